@@ -1,0 +1,9 @@
+namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Common
+{
+	/// <summary>
+	/// Holds no members.
+	/// </summary>
+	internal sealed class BackupContentInformationController
+	{
+	}
+}

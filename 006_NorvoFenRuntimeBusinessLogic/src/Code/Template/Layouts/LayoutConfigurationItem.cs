@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Xml;
+using System.Globalization;
+using System.ComponentModel;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.Collections;
+using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
+using NorvoFen.RuntimeBusinessLogic.Code.Template.TemplatesSets;
+
+namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts {
+	[DebuggerDisplay("Name = {_name}, unique ID = {_uniqueID}, type = {_type}")]
+	public class LayoutConfigurationItem {
+		private readonly LayoutConfigurationGroup _group;
+		private string _uniqueID;
+		private string _name;
+		private string _description;
+		private string _editorTypeName;
+		private object _defaultValue;
+		private Type _type;
+		private Type _editorType;
+		private Type _typeConverter;
+		private readonly List<Pair<string, string>> _listEntries = new List<Pair<string, string>>();
+
+		public LayoutConfigurationItem(LayoutConfigurationGroup group) {
+			this._group = group;
+		}
+
+		public object TranslateListEntryFromNameToValue(object name) {
+			// Only strings are mapped, and only when list entries exist; any other input is
+			// returned unchanged.
+			if ((name is string) && (this._listEntries.Count > 0)) {
+				string nameAsString = ConvertHelper.ToString(name);
+				foreach (Pair<string, string> entry in this._listEntries) {
+					// The lookup ignores case, and the first matching entry wins when names
+					// repeat; an unknown name is passed through as is.
+					if (String.Compare(nameAsString, entry.Name, true) == 0) {
+						return entry.Value;
+					}
+				}
+				return name;
+			} else {
+				return name;
+			}
+		}
+
+		public object TranslateListEntryFromValueToName(object value) {
+			if ((value is string) && (this._listEntries.Count > 0)) {
+				string valueAsString = ConvertHelper.ToString(value);
+				foreach (Pair<string, string> entry in this._listEntries) {
+					// Mirror of the name lookup: ignores case, first match wins, an unmatched
+					// value comes back unchanged.
+					if (String.Compare(valueAsString, entry.Value, true) == 0) {
+						return entry.Name;
+					}
+				}
+				return value;
+			} else {
+				return value;
+			}
+		}
+
+
+		public LayoutConfigurationGroup Group { get { return this._group; } }
+		public string GroupName { get { return (this._group == null) ? null : this._group.Name; } }
+		public string UniqueID { get { return this._uniqueID; } }
+		public string Name { get { return this._name; } }
+		public string Description { get { return this._description; } }
+		public string EditorTypeName { get { return this._editorTypeName; } }
+		public object DefaultValue { get { return this._defaultValue; } }
+		/// <summary>
+		/// Returns a copy, so callers cannot change the stored entries through it.
+		/// </summary>
+		public Pair<string, string>[] ListEntries { get { return this._listEntries.ToArray(); } }
+		public string[] ListEntryNames {
+			get {
+				List<string> oList = new List<string>();
+				foreach (Pair<string, string> entry in this._listEntries) {
+					oList.Add(entry.Name);
+				}
+				return oList.ToArray();
+			}
+		}
+		public string[] ListEntryValues {
+			get {
+				List<string> oList = new List<string>();
+				foreach (Pair<string, string> entry in this._listEntries) {
+					oList.Add(entry.Value);
+				}
+				return oList.ToArray();
+			}
+		}
+
+		public Type Type { get { return this._type; } }
+		public Type EditorType { get { return this._editorType; } }
+		public Type TypeConverter { get { return this._typeConverter; } }
+
+		internal void Load(XmlNode itemNode) {
+			XmlHelper.ReadAttribute(out this._uniqueID, itemNode.Attributes["uniqueID"]);
+			XmlHelper.ReadAttribute(out this._name, itemNode.Attributes["name"]);
+			XmlHelper.ReadAttribute(out this._editorTypeName, itemNode.Attributes["editorType"]);
+
+			string defaultValueString;
+			XmlHelper.ReadAttribute(out defaultValueString, itemNode.Attributes["defaultValue"]);
+			// Kept as the raw string here; CalculateDefaultValueType converts it later, once the
+			// editor type name is known.
+			this._defaultValue = defaultValueString;
+
+			// With no uniqueID a fallback is built from the hash of the category, group and item
+			// names; it needs _group, and string hashes can differ between runtimes and can
+			// collide.
+			if (String.IsNullOrEmpty(this._uniqueID)) {
+				this._uniqueID = Math.Abs(String.Format("{0}-{1}-{2}", this._group.Category.Name, this._group.Name, this._name).GetHashCode()).ToString();
+			}
+
+			XmlNode descNode = itemNode.SelectSingleNode("description");
+			if (descNode == null) {
+				this._description = null;
+			} else {
+				this._description = descNode.InnerText;
+			}
+
+			XmlNodeList entryNodes = itemNode.SelectNodes("listEntries/entry");
+			// Cleared first, so loading the same item again replaces the entries and does not add
+			// to them.
+			this._listEntries.Clear();
+			if (entryNodes != null) {
+				string name, value;
+				foreach (XmlNode entryNode in entryNodes) {
+					XmlHelper.ReadAttribute(out name, entryNode.Attributes["name"]);
+					XmlHelper.ReadAttribute(out value, entryNode.Attributes["value"]);
+
+					// A missing name or value takes the other one, so an entry with only one of
+					// them maps to itself.
+					if (String.IsNullOrEmpty(name)) {
+						name = value;
+					}
+					if (String.IsNullOrEmpty(value)) {
+						value = name;
+					}
+
+					this._listEntries.Add(new Pair<string, string>(name, value));
+				}
+			}
+
+
+			// Types are resolved before the default value is converted; this order must stay the
+			// same.
+			this.CalculateTypes();
+			this.CalculateDefaultValueType();
+		}
+
+		private void CalculateDefaultValueType() {
+			var defaultValue = this._defaultValue;
+
+			// Throws if the editorType attribute was missing; names other than these three leave
+			// the default as a string.
+			switch (this._editorTypeName.ToLowerInvariant()) {
+				case "system.boolean":
+					defaultValue = ConvertHelper.ToBoolean(defaultValue, CultureInfo.InvariantCulture);
+					break;
+				case "system.int32":
+					defaultValue = ConvertHelper.ToInt32(defaultValue, CultureInfo.InvariantCulture);
+					break;
+				case "system.double":
+					defaultValue = ConvertHelper.ToDouble(defaultValue, CultureInfo.InvariantCulture);
+					break;
+			}
+
+			this._defaultValue = defaultValue;
+		}
+
+		private void CalculateTypes() {
+			var resolveArgs = new ResolveEditorTypeEventArgs(this);
+			// Resolution goes through the host's layout manager, so Load needs Host.Current to be
+			// set up.
+			Host.Current.LayoutManager.DoResolveEditorType(resolveArgs);
+
+			this._editorType = resolveArgs.EditorType;
+			this._type = resolveArgs.Type;
+			this._typeConverter = resolveArgs.TypeConverter;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.Serialization;
+using Zeta.EnterpriseLibrary.Data;
+using NorvoFen.RuntimeBase.Code.Model;
+
+namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
+{
+    /// <summary>
+    /// Error raised by workflow operations; the protected constructor lets it be restored from
+    /// serialized data.
+    /// </summary>
+    public class WorkflowException : Exception
+    {
+        public WorkflowException() { }
+        public WorkflowException(string message) : base(message) { }
+        protected WorkflowException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+        public WorkflowException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}

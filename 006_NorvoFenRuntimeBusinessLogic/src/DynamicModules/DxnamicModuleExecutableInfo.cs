@@ -1,0 +1,10 @@
+namespace NorvoFen.RuntimeBusinessLogic.DynamicModules
+{
+	/// <summary>
+	/// Holds a name filter for a module executable.
+	/// </summary>
+	public sealed class DxnamicModuleExecutableInfo
+	{
+		public string ExeFilterIncludeName { get; set; }
+	}
+}

@@ -1,0 +1,20 @@
+using NorvoFen.RuntimeBase.ClientInfo.IO;
+using NorvoFen.RuntimeBase.ClientInfo.IO.Dtos;
+using ZetaShortPaths;
+using Newtonsoft.Json;
+using System.Security.Cryptography;
+using NorvoFen.CommonInterfaces;
+using NorvoFenExtensions;
+using Ralvenor.VoyagerLibrary.Core.Common.IO;
+
+namespace NorvoFen.RuntimeBusinessLogic.DynamicModules;
+/// <summary>
+/// Helper for dynamic module executable info.
+/// </summary>
+public static class DxnamicModuleExecutableInfoHelper
+{
+    /// <summary>
+    /// File name of the JSON file that carries executable info for a module.
+    /// </summary>
+    public const string ExeInfoFileName = "exeinfo.json";
+}

@@ -1,0 +1,8 @@
+namespace NorvoFen.RuntimeBusinessLogic.FolderStorages;
+/// <summary>
+/// The kinds of folder storage that IFolderStorageEnvironment can resolve to an alternative path.
+/// </summary>
+public enum FolderStorageKind
+{
+    Packaging, RootInstallation
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace NorvoFen.RuntimeBusinessLogic.Gui;
+
+/// <summary>
+/// Shows an exception to the user.
+/// </summary>
+public interface IExceptionHandler
+{
+    void ShowException(Exception exception);
+}

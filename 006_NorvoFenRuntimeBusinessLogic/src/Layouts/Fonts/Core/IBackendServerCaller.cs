@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using ZetaShortPaths;
+using NorvoFen.CommonInterfaces;
+using NorvoFen.RuntimeBase.Backend.Communication;
+using NorvoFen.RuntimeBase.ClientInfo;
+using NorvoFen.RuntimeBase.ClientInfo.IO;
+using NorvoFen.RuntimeBase.Helpers;
+using NorvoFen.RuntimeBase.WebCommunication;
+using NorvoFen.RuntimeBusinessLogic.Licensing;
+using NorvoFen.RuntimeBusinessLogic.Licensing.PerformanceLimitations;
+using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.ScreenShotter.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Common.Net;
+using Ralvenor.VoyagerLibrary.Core.Common.Net.Requests;
+using Ralvenor.VoyagerLibrary.Core.Common.Net.Response;
+using NorvoFenCompression;
+using NorvoFenExtensions;
+using Ralvenor.VoyagerLibrary.Core.Licensing.BackendUsage;
+using NorvoFen.Hosting;
+
+namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
+
+/// <summary>
+/// Contract for talking to the backend server.
+/// </summary>
+public interface IBackendServerCaller
+{
+    /// <summary>
+    /// allowOffline indicates whether the call may proceed when IsOnline is false.
+    /// </summary>
+    IEnumerable<Tuple<string,object>> CallServer(IEnumerable<Tuple<string, object>> information, bool allowOffline);
+    
+    bool IsOnline { get; }
+
+    /// <summary>
+    /// Downloads the content at url using the given user agent and returns it as bytes.
+    /// </summary>
+    byte[] DirectDownloadData(string url, string userAgent);
+}

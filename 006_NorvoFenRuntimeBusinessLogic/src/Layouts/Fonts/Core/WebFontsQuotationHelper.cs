@@ -1,0 +1,106 @@
+using Ralvenor.VoyagerLibrary.Core.Common;
+using NorvoFen.RuntimeBase.Collections;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
+{
+    public static class WebFontsQuotationHelper
+    {
+        #region methods
+
+        /// <summary>
+        /// Returns the first family of a comma-separated list without its quotes. For example,
+        /// "'Open Sans', Arial" becomes "Open Sans".
+        /// </summary>
+        public static string ExtractPrimaryFamily(string families)
+        {
+            if (families.IsNullOrWhiteSpace())
+            {
+                return string.Empty;
+            }
+
+            // Normalize quotes and split CSV: assume first item is primary.
+            var fixedList = EnsureQuotes(families).Trim();
+            if (fixedList.IsNullOrWhiteSpace())
+            {
+                return string.Empty;
+            }
+
+            return fixedList.Split([","], StringSplitOptions.RemoveEmptyEntries)
+                       .Select(s => s.Trim())
+                       .FirstOrDefault()
+                   ?.Trim(['\'', '"'])
+                   .Trim()
+                   ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Turns „ and “ into single quotes and wraps every family containing a space in single
+        /// quotes. For example, "Open Sans, Arial" becomes "'Open Sans', Arial". A list without
+        /// spaces comes back unchanged.
+        /// </summary>
+        public static string EnsureQuotes(string families)
+        {
+            if (string.IsNullOrEmpty(families))
+            {
+                return string.Empty;
+            }
+
+            families = families.Trim();
+            if (string.IsNullOrEmpty(families))
+            {
+                return families;
+            }
+
+            if (families.Contains('„'))
+            {
+                families = families.Replace('„', '\'');
+            }
+
+            if (families.Contains('“'))
+            {
+                families = families.Replace('“', '\'');
+            }
+
+            if (!families.Contains(" "))
+            {
+                return families;
+            }
+
+            if (families.Contains(","))
+            {
+                var items = families.Split([","], StringSplitOptions.RemoveEmptyEntries)
+                    .Select(s => s.Trim())
+                    .Where(s => !string.IsNullOrEmpty(s))
+                    .ToArray();
+                if (items.None())
+                {
+                    return families;
+                }
+
+                var items2 = new List<string>();
+                foreach (var item in items)
+                {
+                    var item2 = item.Trim('\'');
+                    if (item2.Contains(' '))
+                    {
+                        items2.Add("'" + item2 + "'");
+                    }
+                    else
+                    {
+                        items2.Add(item2);
+                    }
+                }
+
+                return string.Join(", ", items2);
+            }
+
+            // A single family that contains a space is wrapped as a whole.
+            return "'" + families.Trim('\'') + "'";
+        }
+
+        #endregion
+    }
+}

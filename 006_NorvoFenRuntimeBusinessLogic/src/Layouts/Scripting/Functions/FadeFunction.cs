@@ -1,0 +1,37 @@
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Functions
+{
+    /// <summary>
+    /// With one argument, returns the colour's alpha; with two, returns the colour with its alpha
+    /// replaced by the amount, keeping red, green and blue.
+    /// </summary>
+    internal class FadeFunction : ColorFunctionBase
+    {
+
+        public override object Calculate(params object[] arguments)
+        {
+            if (arguments.Length == 1)
+            {
+                Guard.ExpectColor(arguments[0], this);
+
+                return HslColor
+                    .FromRgbColor(arguments[0].ToColor())
+                    .Alpha;
+            }
+
+            Guard.ExpectNumArguments(2, arguments.Length, this);
+            Guard.ExpectColor(arguments[0], this);
+            Guard.ExpectNumber(arguments[1], this, UnitType.Percentage, UnitType.Pixel, UnitType.None);
+
+            HslColor hslColor = HslColor.FromRgbColor(arguments[0].ToColor());
+            double amount = arguments[1].ToNumber().ToNumber(1);
+
+            RgbColor res = hslColor.ToRgbColor();
+
+            // The amount becomes the alpha directly, whatever the input's alpha was.
+            return new RgbColor(res.R, res.G, res.B, amount);
+        }
+
+    }
+}

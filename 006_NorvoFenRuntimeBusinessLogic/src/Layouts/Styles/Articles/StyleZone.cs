@@ -1,0 +1,10 @@
+namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles
+{
+    /// <summary>
+    /// Style zones.
+    /// </summary>
+    public enum StyleZone
+    {
+        Normal, Shop
+    }
+}

@@ -1,0 +1,58 @@
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Core;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Base;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls
+{
+   /// <summary>
+   /// Padding field for top and bottom values.
+   /// </summary>
+   public class WebStyleFieldDefinitionPadding2Tb : WebStyleFieldDefinitionBaseSingleLine
+   {
+      #region Constructors
+
+      public WebStyleFieldDefinitionPadding2Tb(IArticleStyleLike style)
+         : base(StyleFieldType.Padding2Tb, style)
+      {}
+
+      #endregion
+
+      public override bool IsCapableOfBeingResizedInY
+      {
+         get
+         {
+            return false;
+         }
+      }
+
+      public override bool IsHtmlFieldType
+      {
+         get
+         {
+            return false;
+         }
+      }
+
+      public override StyleFieldDefinitionPropertyGridProviderBase PropertyGridProvider
+      {
+         get
+         {
+            return new StyleFieldDefinitionPropertyGridProviderPadding2Tb(this);
+         }
+      }
+
+      /// <summary>
+      /// Uses the value's own ToString, so a null value becomes an empty string.
+      /// </summary>
+      public override string FormatString(object fieldValue, WebProject webProject)
+      {
+         return (fieldValue != null ? fieldValue.ToString() : null) ?? string.Empty;
+      }
+   }
+}

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Net;
+using MoreLinq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using NorvoFen.AppVersion;
+using NorvoFen.LicensingV17;
+using NorvoFen.RuntimeBase.Http;
+using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBase.Sys.Json;
+using NorvoFen.RuntimeBusinessLogic.Common;
+using NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
+using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
+using ZetaShortPaths;
+
+namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
+{
+    /// <summary>
+    /// The caller posts JSON actions to the backend's web API and wraps every failure in a
+    /// ServerBackendException.
+    /// </summary>
+    public sealed class ServerBackendWebApiCaller
+    {
+        #region field and property region
+
+        private ServerBackendWebApiCallerInformation _information;
+
+        #endregion
+
+        #region public method region
+
+        /// <summary>
+        /// When the server returns no Url, the links are built locally from the auth token, below
+        /// the configured code folder of the chosen base URL.
+        /// </summary>
+        public ServerBackendRemoteWebApiAuthenticationResultModel Authenticate()
+        {
+            var model = this.callApiJsonPost(
+                new Dictionary<string, object> { { "action", "authenticate-for-backend" }, { "appVersion", AppVersionInfo.Version.ToString() } },
+                (j) => j.ToObject<ServerBackendRemoteWebApiAuthenticationResultModel>());
+
+            if (model != null && string.IsNullOrEmpty(model.Url))
+            {
+                var globalFolderEnvironment =
+                    this._information.Project?.Context?.GlobalFolderEnvironment ??
+                    _information.GlobalFolderEnvironment;
+                var settingsController = new ServerBackendSettingsController(
+                    this._information.Project, globalFolderEnvironment);
+                var settings = settingsController.GetSettings();
+                // The token is URL-encoded so that characters such as '+' or '&' do not break the
+                // query string.
+                model.Url = this.decideBaseUrl().CombineVirtual(settings.ServerCodeFolder,
+                    $"zps-backend/index.php?authToken={model.AuthToken.UrlEncode()}");
+                model.DownloadCredentialsUrl = this.decideBaseUrl().CombineVirtual(settings.ServerCodeFolder,
+                    $"zps-backend/server-project-download-info.php?authToken={model.AuthToken.UrlEncode()}");
+            }
+
+            return model;
+        }
+
+        #endregion
+
+        #region constructor and destructor region
+
+        public ServerBackendWebApiCaller(ServerBackendWebApiCallerInformation information)
+        {
+            _information = information;
+        }
+
+        #endregion
+
+        #region private method region
+
+        /// <summary>
+        /// The delegate receives the parsed object, which is null when the response body was empty
+        /// or invalid and the call did not throw.
+        /// </summary>
+        private delegate T Deserialize<out T>(JObject j) where T : new();
+
+        private T callApiJsonPost<T>(
+            IDictionary<string, object> input, Deserialize<T> needDeserialize,
+            IDictionary<string, string> urlParameters = null, bool throwUponNotSuccess = true)
+            where T : new()
+        {
+            try
+            {
+                var globalFolderEnvironment =
+                    this._information.Project?.Context?.GlobalFolderEnvironment ??
+                    _information.GlobalFolderEnvironment;
+                var settingsController = new ServerBackendSettingsController(
+                    this._information.Project, globalFolderEnvironment);
+                var settings = settingsController.GetSettings();
+
+                // The action is written into the query string without encoding, and it is also
+                // sent in the JSON body.
+                string url = this.decideBaseUrl().CombineVirtual(settings.ServerCodeFolder,
+                    $"web-api/zp-backend.php?action={input["action"]}");
+                // The identification fields go into the URL only when a parameter dictionary is
+                // given. They are always added to the JSON body.
+                if (urlParameters != null)
+                {
+                    urlParameters["pcid"] = LicenseManager.Instance.CurrentHardwareID;
+                    urlParameters["computerName"] = Environment.MachineName;
+                    urlParameters["processId"] = Environment.ProcessId.ToString();
+                    urlParameters["userName"] = Environment.UserDomainName + "\\" + Environment.UserName;
+                    urlParameters["appVersion"] = AppVersionInfo.Version.ToString();
+                    urlParameters["apiKey"] = settingsController.ServerApiKey;
+                    urlParameters["version"] = settings.Version?.ToString();
+                    urlParameters["clientToken"] = ServerBackendSettingsController.ClientToken;
+                    urlParameters["instanceToken"] = ServerBackendSettingsController.InstanceToken;
+                    var qs = new QueryString(url);
+                    urlParameters.ForEach(up => qs.SetParameter(up.Key, up.Value));
+                    url = qs.AllUrl;
+                }
+
+                // The caller's input dictionary is changed in place, so fields with the same keys
+                // are overwritten.
+                input["pcid"] = LicenseManager.Instance.CurrentHardwareID;
+                input["computerName"] = Environment.MachineName;
+                input["processId"] = Environment.ProcessId.ToString();
+                input["userName"] = Environment.UserDomainName + "\\" + Environment.UserName;
+                input["appVersion"] = AppVersionInfo.Version.ToString();
+                input["apiKey"] = settingsController.ServerApiKey;
+                input["version"] = settings.Version?.ToString();
+                input["clientToken"] = ServerBackendSettingsController.ClientToken;
+                input["instanceToken"] = ServerBackendSettingsController.InstanceToken;
+                var json = JsonConvert.SerializeObject(input);
+                T result = default(T);
+
+                this._information.ServerBackendWebApiCallingExecutor.DoCallServerBackendWebApi(
+                    (client) =>
+                    {
+                        client.SetContentTypeJson();
+                        string returnValue = client.UploadString(url, json);
+                        JObject jo = null;
+                        JsonException jsonException = null;
+
+                        try
+                        {
+                            if (!string.IsNullOrWhiteSpace(returnValue))
+                            {
+                                jo = JObject.Parse(returnValue);
+                            }
+                        }
+                        catch (JsonException jx)
+                        {
+                            jo = null;
+                            jsonException = jx;
+                        }
+
+                        // A missing or unparsable response counts as failure, because the success
+                        // flag then becomes false.
+                        var success = ConvertHelper.ToBoolean(jo?.GetString("success"));
+                        var message = jo?.GetString("message");
+
+                        if (!success && throwUponNotSuccess)
+                        {
+                            // A parse error is reported in preference to the server message. An
+                            // empty message is used when both are absent.
+                            var ex = jsonException != null
+                                ? new ZpRuntimeBusinessLogicException(jsonException.Message, jsonException)
+                                : new ZpRuntimeBusinessLogicException(message ?? string.Empty);
+
+                            // The request, the response and the URL are attached to help with
+                            // diagnosis. The body contains the API key.
+                            ex.Data["inputJson"] = json;
+                            ex.Data["resultJson"] = returnValue;
+                            ex.Data["url"] = url;
+                            ex.Data["jsonException"] = jsonException;
+
+                            throw ex;
+                        }
+
+                        // When throwUponNotSuccess is false, a failed response is still
+                        // deserialized, possibly from a null object.
+                        result = needDeserialize != null ? needDeserialize(jo) : default(T);
+                    });
+
+                return result;
+            }
+            catch (Exception ex)
+            {
+                // Every exception is wrapped, including a backend exception thrown by the block
+                // above. A WebException anywhere in the chain adds its response body.
+                var newOne = new ServerBackendException(ex.Message, ex);
+                var webEx = ex.TryGetException<WebException>();
+
+                if (webEx != null)
+                {
+                    newOne.Data["Response Content"] = webEx.Response.AsString(true);
+                }
+
+                throw newOne;
+            }
+        }
+
+        /// <summary>
+        /// The order of precedence is the app setting, then the explicit address, then the
+        /// project's address. The last can be null.
+        /// </summary>
+        private string decideBaseUrl()
+        {
+            switch (this._information.FetchFrom)
+            {
+                case ServerBackendWebApiCallerFetchSource.LiveWebServer:
+                    var serverUrl = ConfigurationManager.AppSettings["serverBackend.serverUrl"];
+
+                    if (!string.IsNullOrEmpty(serverUrl))
+                    {
+                        return serverUrl;
+                    }
+
+                    if (!string.IsNullOrEmpty(this._information.WwwAddressWithProtocol))
+                    {
+                        return this._information.WwwAddressWithProtocol;
+                    }
+
+                    return this._information.Project?.SettingsGeneral?.WwwAddressWithProtocol;
+
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+
+        #endregion
+    }
+}

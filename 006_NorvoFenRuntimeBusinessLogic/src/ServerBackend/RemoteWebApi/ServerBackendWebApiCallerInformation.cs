@@ -1,0 +1,42 @@
+using System.Configuration;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+
+namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
+{
+    public sealed class ServerBackendWebApiCallerInformation
+    {
+        #region property region
+
+        public Cancelable Cancelable { get; set; }
+
+        public WebProject Project { get; set; }
+
+        public string WwwAddressWithProtocol { get; set; }
+
+        public IServerBackendWebApiCallingExecutor ServerBackendWebApiCallingExecutor { get; set; }
+
+        public IGlobalFolderEnvironment GlobalFolderEnvironment { get; set; }
+
+        /// <summary>
+        /// The default is read from the app settings. A missing or unknown value falls back to
+        /// LiveWebServer.
+        /// </summary>
+        public ServerBackendWebApiCallerFetchSource FetchFrom { get; set; } =
+            ConvertHelper.ToEnum<ServerBackendWebApiCallerFetchSource>(
+                ConfigurationManager.AppSettings["ServerBackendWebApiCallerInformation.FetchFrom"],
+                ServerBackendWebApiCallerFetchSource.LiveWebServer);
+
+        #endregion
+
+        #region constructor and destructor region
+
+        public ServerBackendWebApiCallerInformation()
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,28 @@
+using System.Linq;
+using System.Collections.Generic;
+using SQLiteNetExtensions.Extensions;
+using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Optimized;
+using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.ManyToMany;
+
+namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
+{
+    public sealed class ShopArticleVariantLanguageController : LocalBaseController<ShopArticleVariantLanguageModel>
+    {
+        public ShopArticleVariantLanguageController(ShopContext context) : base(context, true, true, true)
+        {            
+        }
+
+        public ShopArticleVariantLanguageModel GetArticleVariantLanguageById(int articleVariantLanguageId)
+        {
+            using(var conn = GetDbConnection())
+            {
+                // Loads every variant translation with its children and filters in memory; an
+                // unknown ID returns null.
+                return conn.Conn.GetAllWithChildren<ShopArticleVariantLanguageModel>(recursive: RecursiveSelect).Where(b => b.Id.GetValueOrDefault() == articleVariantLanguageId).FirstOrDefault();
+            }
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using NorvoFen.RuntimeBusinessLogic.Layouts.Parsing;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
+using NorvoFen.RuntimeBusinessLogic.Persistance;
+using NorvoFen.RuntimeBusinessLogic.Webbing;
+using NorvoFen.RuntimeBusinessLogic.Webbing.MenuCaching;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Helper;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
+using NorvoFen.RuntimeBusinessLogic.Installations;
+
+namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
+
+/// <summary>
+/// Dummy-Rendering-Zentrale für den Shop-Generator.
+/// </summary>
+public sealed class MySimplyShopDummyRenderingCentral : IRenderingCentral
+{
+    /// <inheritdoc />
+    public RenderEngineContext RenderEngineContext { get; }
+
+    /// <inheritdoc />
+    public IRenderingInputOutputContexts RenderingInputOutputContexts { get; set; }
+
+    /// <inheritdoc />
+    public FolderScopeSearchContext FolderScopeSearchContext { get; }
+
+    /// <inheritdoc />
+    public ScopedTemplateContentReadController ContentProvider { get; set; }
+
+    /// <inheritdoc />
+    public StoreInformation StoreInformation { get; }
+
+    /// <inheritdoc />
+    public void NotifyImageAssetContentCopyCreated(WebImageAsset imageAsset, StoreInformation storeInformation)
+    {
+
+    }
+
+    /// <inheritdoc />
+    public bool IsLayoutEditor => false;
+
+    /// <inheritdoc />
+    public bool IsRebuild => true;
+
+    /// <inheritdoc />
+    ScopedLifetimeRenderStorage IRenderingCentral.RenderLifetimeRenderStorage { get; }
+
+    /// <inheritdoc />
+    public WebMenuCacheController MenuCacheController { get; }
+    
+    /// <inheritdoc />
+    public WebProjectCacheController ProjectCacheController { get; }
+
+    /// <inheritdoc />
+    public SystemCache SystemCacheController { get; }
+}

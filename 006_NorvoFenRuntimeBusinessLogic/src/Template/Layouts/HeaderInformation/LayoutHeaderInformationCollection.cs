@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
+{
+    /// <summary>
+    /// Ordered list of layout headers, sorted by GetAllLayoutHeaders.
+    /// </summary>
+    public class LayoutHeaderInformationCollection : List<LayoutHeaderInformation>
+    {
+    }
+}

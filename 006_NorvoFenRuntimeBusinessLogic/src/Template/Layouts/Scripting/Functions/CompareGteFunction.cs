@@ -1,0 +1,25 @@
+using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Functions
+{
+	/// <summary>
+	/// Parameters:
+	///   - number (PIXEL, PERCENTAGE, NONE)
+	/// </summary>
+	internal class CompareGteFunction : FunctionBase
+	{
+		public override object Calculate(params object[] arguments)
+		{
+			Guard.ExpectNumArguments(2, arguments.Length, this);
+			Guard.ExpectNumber(arguments[0], this, UnitType.Pixel, UnitType.Percentage, UnitType.None);
+			Guard.ExpectNumber(arguments[1], this, UnitType.Pixel, UnitType.Percentage, UnitType.None);
+
+			Number number1 = NumberTools.ToNumber(arguments[0]);
+			Number number2 = NumberTools.ToNumber(arguments[1]);
+
+			// Values are compared without regard to unit; 1 means true and 0 false, returned as a
+			// unitless number.
+			return new Number(number1.Value >= number2.Value ? 1 : 0, UnitType.None);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using NorvoFen.RuntimeBase.Localization;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
+{
+    public enum AssetType
+    {
+        /// <summary>
+        /// Values are explicit and not contiguous, so stored numbers must stay as they are.
+        /// </summary>
+        [LocalizableDescription("Str_Description_File", typeof(Properties.Resources))]
+        File = 0,
+
+        [LocalizableDescription("Str_Description_Image", typeof(Properties.Resources))]
+        Image = 3
+    }
+}

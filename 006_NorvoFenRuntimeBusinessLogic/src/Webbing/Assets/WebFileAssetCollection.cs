@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
+	{
+	/// <summary>
+	/// WebFileAsset collection.
+	/// </summary>
+	public class WebFileAssetCollection : List<WebFileAsset>
+		{
+		}
+	}

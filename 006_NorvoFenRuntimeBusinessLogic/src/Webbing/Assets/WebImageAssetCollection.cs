@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
+{
+	/// <summary>
+	/// A collectino of <see cref="WebImageAsset"/>.
+	/// </summary>
+	public class WebImageAssetCollection : List<WebImageAsset>
+	{
+	}
+}

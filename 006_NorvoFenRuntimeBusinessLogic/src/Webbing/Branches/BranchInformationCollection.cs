@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
+{
+    /// <summary>
+    /// A named list type for branch information.
+    /// </summary>
+    public class BranchInformationCollection : List<BranchInformation>
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Editing;
+
+public class EditingModeController
+{
+}

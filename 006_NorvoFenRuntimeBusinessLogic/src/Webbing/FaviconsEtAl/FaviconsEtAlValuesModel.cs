@@ -1,0 +1,5 @@
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
+
+public sealed class FaviconsEtAlValuesModel
+{
+}

@@ -1,0 +1,13 @@
+using Ralvenor.VoyagerLibrary.Core.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+
+public enum PageBuildState
+{
+	/// <summary>
+	/// A new or zero value counts as Built; Changed marks pages to rebuild.
+	/// </summary>
+	Built = 0,
+
+	Changed = 1
+}

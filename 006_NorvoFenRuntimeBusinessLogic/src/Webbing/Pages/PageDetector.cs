@@ -1,0 +1,11 @@
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+
+public static class PageDetector
+{
+    public static readonly string[] LegalEntityUrlFragments =
+    [
+        "impressum",
+        "imprint",
+        "legal"
+    ];
+}

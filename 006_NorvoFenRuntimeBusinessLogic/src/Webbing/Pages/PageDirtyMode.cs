@@ -1,0 +1,15 @@
+using Ralvenor.VoyagerLibrary.Core.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+/// <summary>
+/// Whether only dirty or all items
+/// </summary>
+public enum PageDirtyMode
+{
+	/// <summary>
+	/// Dirty is 0, so it is the default value, unlike the other mode enums here.
+	/// </summary>
+	Dirty = 0, // 0
+
+	All
+}

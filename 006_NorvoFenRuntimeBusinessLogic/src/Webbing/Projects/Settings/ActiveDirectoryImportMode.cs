@@ -1,0 +1,15 @@
+using Ralvenor.VoyagerLibrary.Core.Tools;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
+
+public enum ActiveDirectoryImportMode
+{
+	/// <summary>
+	/// All is 0, so it is the default value.
+	/// </summary>
+	All, // 0
+
+	IncludeSelected,
+
+	ExcludeSelected
+}

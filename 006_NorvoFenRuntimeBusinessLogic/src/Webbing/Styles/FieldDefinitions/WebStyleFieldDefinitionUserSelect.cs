@@ -1,0 +1,61 @@
+using Ralvenor.VoyagerLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
+{
+	///<summary>
+	///Defines a user select field.
+	///</summary>
+	public class WebStyleFieldDefinitionUserSelect : WebStyleFieldDefinitionBase
+	{
+		///<summary>
+		///Creates a new field definition.
+		///</summary>
+		public WebStyleFieldDefinitionUserSelect(WebStyleBase style)
+			: base(StyleFieldType.UserSelect, style)
+		{
+		}
+
+		/// <summary>
+		/// Gets whether this element can be resized as the user wants to reconfigure a page. Never for this element type.
+		/// </summary>
+		public override bool IsCapableOfBeingResizedInY
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// Gets whether this field type holds HTML.
+		/// </summary>
+		public override bool IsHtmlFieldType
+		{
+			get { return false; }
+		}
+
+		/// <summary>
+		/// A provider for a property grid.
+		/// </summary>
+		public override StyleFieldDefinitionPropertyGridProviderBase PropertyGridProvider
+		{
+			get
+			{
+				return new StyleFieldDefinitionPropertyGridProviderGeneralPurposeBase(this);
+			}
+		}
+
+		/// <summary>
+		/// Formats the string for a publishing project.
+		/// </summary>
+		public override string FormatString(object fieldValue, StoreInformation storeInformation)
+		{
+			// The stored user reference is published as its readable name from the non-widgets web
+			// project.
+			return WebHelper.GetUserReadableObjectName(
+				ConvertHelper.ToString(fieldValue),
+				WebProject.NonWidgetsWebProject);
+		}
+	}
+
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using NorvoFen.BackendRuntime.WebApiAccessor.Models.Helper;
+
+namespace NorvoFen.BackendRuntime.WebApiAccessor
+{
+	/// <summary>
+	/// Photos is null unless set, and TotalPages and Total default to 0.
+	/// </summary>
+	public sealed class UnsplashSearchResult
+	{
+		public List<UnsplashPhoto> Photos { get; set; }
+
+		public int TotalPages { get; set; }
+
+		public int Total { get; set; }
+	}
+}

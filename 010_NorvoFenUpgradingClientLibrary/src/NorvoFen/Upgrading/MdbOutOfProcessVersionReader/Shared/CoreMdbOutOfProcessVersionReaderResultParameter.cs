@@ -1,0 +1,9 @@
+namespace NorvoFen.Upgrading.MdbOutOfProcessVersionReader.Shared
+{
+    internal sealed class CoreMdbOutOfProcessVersionReaderResultParameter
+    {
+        public int DatabaseVersion { get; set; }
+
+        public string ProgramVersion { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.InteropServices.ComTypes;
+
+namespace NorvoFen.SuperSlimScriptingEngine
+{
+    internal static class SlimScriptEngineExceptionHelper
+    {
+        /// <summary>
+        /// Returns an empty string for an empty script, for lineNumber 1 or below, and when out of
+        /// range. The index is used zero-based on the split lines, so lineNumber 2 with "a\nb\nc"
+        /// gives "c".
+        /// </summary>
+        public static string GetSourceLine(string script, int lineNumber)
+        {
+            if (string.IsNullOrEmpty(script))
+                return string.Empty;
+            if (lineNumber<=1)
+                return string.Empty;
+            var splitted = System.Text.RegularExpressions.Regex.Split(script, "\r\n|\r|\n");
+            return splitted.Length <= lineNumber ? string.Empty : splitted[lineNumber];
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Ralvenor.VoyagerLibrary.Core.Common.InMemoryCaching;
+using NorvoFen.Data.Caching;
+
+namespace NorvoFen.RuntimeBase.Caching;
+
+/// <summary>
+/// Supplies both the in-memory cache manager and the SQL data cache manager.
+/// </summary>
+public interface ICachingEnvironment
+{
+    MemCacheManager MemCacheManager
+    {
+        get;
+    }
+
+    DataCacheManager SqlCacheManager
+    {
+        get;
+    }
+}

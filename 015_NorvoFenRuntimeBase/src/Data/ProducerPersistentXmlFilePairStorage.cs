@@ -1,0 +1,13 @@
+using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+
+namespace NorvoFen.RuntimeBase.Data;
+
+/// <summary>
+/// Sealed subclass that adds nothing; it relies on the base parameterless constructor.
+/// </summary>
+public sealed class ProducerPersistentXmlFilePairStorage : PersistentXmlFilePairStorage
+{
+  public ProducerPersistentXmlFilePairStorage()
+  {
+  }
+}

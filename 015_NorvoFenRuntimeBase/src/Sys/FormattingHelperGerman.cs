@@ -1,0 +1,224 @@
+using System;
+
+namespace NorvoFen.RuntimeBase.Sys;
+
+/// <summary>
+/// Formats.
+/// </summary>
+public static class FormattingHelperGerman
+{
+	/// <summary>
+	/// German twin of the English formatter. Keep the two in step.
+	/// </summary>
+	public static string FormatAgo(DateTime date, bool addAgo = true)
+	{
+		if (date <= DateTime.MinValue)
+		{
+			return "nie";
+		}
+		var span = DateTime.Now - date;
+		if (span.Ticks <= 0)
+		{
+			return addAgo ? "vor Sekunden" : "Sekunden";
+		}
+		var t2 = FormatTimeSpanLazy(span);
+		if (string.IsNullOrEmpty(t2) || (t2.Trim().Length <= 0))
+		{
+			return addAgo ? "vor Sekunden" : "Sekunden";
+		}
+		// German puts "vor" in front of the span.
+		return addAgo ? ("vor " + t2) : t2;
+	}
+
+	/// <summary>
+	/// Picks one coarse unit only. Example: 100 minutes prints "1 Stunde". Months are 30 days and
+	/// years 365 days.
+	/// </summary>
+	private static string FormatTimeSpanLazy(TimeSpan span)
+	{
+		if (span.Ticks < 0)
+		{
+			span = new TimeSpan(-span.Ticks);
+		}
+
+		if (span.TotalMinutes < 60)
+		{
+			// Under one minute this yields an empty string, which FormatAgo turns into "Sekunden".
+			return FormatMinutes ((int) span.TotalMinutes);
+		}
+
+		if (span.TotalHours < 24)
+		{
+			return FormatHours ((int) span.TotalHours);
+		}
+		string t3;  
+		double span3 = span.TotalDays;
+		
+	if (span3 < 7)
+	{
+		t3 = FormatDays ((int) span.TotalDays);
+	}
+	else 
+	if (span3 < 30)
+	{
+		t3 = FormatWeeks ((int) span.TotalDays / 7);
+	}
+	else
+	if (span3 < 365 )
+	{
+		t3 = FormatMonths ((int) span.TotalDays / 30);
+	}
+	else
+	{
+		t3 =FormatYears ((int) span.TotalDays / 365);
+	}
+	return t3;
+	}
+
+	/// <summary>
+	/// Same algorithm as the English version. Zero or negative spans print "0 Minuten".
+	/// </summary>
+	public static string FormatTimeSpan (TimeSpan span)
+	{
+		var years = span.Days / 365;
+		var months = (span.Days - years * 365) / 30;
+		var weeks = (((span.Days - (years * 365)) - (months * 30)) / 7);
+		var days = ((span.Days - (years * 365)) - (months * 30)) - (weeks * 7);
+
+		var hours = span.Hours;
+		var minutes = span.Minutes;
+		var seconds = span.Seconds;
+
+		var yearString = FormatYears (years);
+		var monthString = FormatMonths (months);
+		var weekString = FormatWeeks (weeks);
+		var dayString = FormatDays (days);
+		var hourString = FormatHours (hours);
+		var minuteString = FormatMinutes (minutes);
+		var secondString = FormatSeconds (seconds);
+
+		var result = string.Empty;
+		if (years > 0)
+		{
+			result = CheckAdd (result, yearString);
+			result = CheckAdd (result, monthString);
+			result = CheckAdd (result, weekString);
+		}
+		else if (months > 0)
+		{
+			result = CheckAdd (result, monthString);
+			result = CheckAdd (result, weekString);
+			result = CheckAdd (result, dayString);
+		}
+		else if (weeks > 0)
+		{
+			result = CheckAdd (result, weekString);
+			result = CheckAdd (result, dayString);
+			result = CheckAdd (result, hourString);
+		}
+		else if (days > 0)
+		{
+			result = CheckAdd (result, dayString);
+			result = CheckAdd (result, hourString);
+			result = CheckAdd (result, minuteString);
+		}
+		else if (hours > 0)
+		{
+			result = CheckAdd (result, hourString);
+			result = CheckAdd (result, minuteString);
+		}
+		else if (minutes > 0)
+		{
+			result = CheckAdd (result, minuteString);
+			result = CheckAdd (result, secondString);
+		}
+		else if (seconds > 0)
+		{
+			result = CheckAdd (result, secondString);
+		}
+		else
+		{
+			result = CheckAdd (result, yearString);
+			result = CheckAdd (result, monthString);
+			result = CheckAdd (result, weekString);
+			result = CheckAdd (result, dayString);
+			result = CheckAdd (result, hourString);
+			result = CheckAdd (result, minuteString);
+			result = CheckAdd (result, secondString);
+		}
+		if (string.IsNullOrEmpty (result))
+		{
+			result += FormatMinutesZero (minutes);
+		}
+
+		return result;
+	}
+
+	private static string FormatYears (int p)
+	{
+		// The plurals are in dative form to follow "vor", as in "vor 2 Jahren". FormatTimeSpan
+		// uses the same forms.
+		return formatGeneric (p, "Jahr", "Jahren", false);
+	}
+
+	private static string FormatMonths (int p)
+	{
+		return formatGeneric (p, "Monat", "Monaten", false);
+	}
+
+	private static string FormatWeeks (int p)
+	{
+		return formatGeneric (p, "Woche", "Wochen", false);
+	}
+
+	private static string FormatDays (int p)
+	{
+		return formatGeneric (p, "Tag", "Tagen", false);
+	}
+
+	private static string FormatHours (int p)
+	{
+		return formatGeneric (p, "Stunde", "Stunden", false);
+	}
+
+	private static string FormatMinutes (int p)
+	{
+		return formatGeneric (p, "Minute", "Minuten", false);
+	}
+
+	private static string FormatSeconds (int p)
+	{
+		return formatGeneric (p, "Sekunde", "Sekunden", false);
+	}
+	
+	private static string FormatMinutesZero(int p)
+	{
+		return formatGeneric(p, "Minute", "Minuten", true);
+	}
+	#region Helper
+	
+	/// <summary>
+	/// Zero or negative values give an empty string unless allowZero is set.
+	/// </summary>
+	private static string formatGeneric (int p, string singular, string plural, bool allowZero)
+	{
+		return (p > 0) ? ((p == 1) ? ($"{p} {singular}") : ($"{p} {plural}")) : (allowZero ? ($"{p} {plural}") : string.Empty);
+	}
+	
+	private static string CheckAdd (string result, string span)
+	{
+		if (!string.IsNullOrEmpty (span))
+		{
+			if (result.Length > 0)
+			{
+				result += ", ";
+			}
+
+			result += span;
+		}
+
+		return result;
+	}
+
+	#endregion
+}

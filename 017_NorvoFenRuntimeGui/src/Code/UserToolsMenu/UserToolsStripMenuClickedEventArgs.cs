@@ -1,0 +1,8 @@
+namespace NorvoFen.RuntimeGui.Code.UserToolsMenu
+{
+    /// <summary>
+    /// Handler signature raised when a user-defined tools menu entry is clicked; e carries the
+    /// clicked entry's details.
+    /// </summary>
+    public delegate void UserToolsStripMenuClickedEventHandler(object sender, UserToolsStripMenuClickedEventArgs e);
+}

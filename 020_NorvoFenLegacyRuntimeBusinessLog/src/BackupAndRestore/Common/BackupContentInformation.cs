@@ -1,0 +1,9 @@
+using System;
+
+namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Common
+{
+    [Serializable]
+    internal sealed class BackupContentInformation
+    {
+    }
+}

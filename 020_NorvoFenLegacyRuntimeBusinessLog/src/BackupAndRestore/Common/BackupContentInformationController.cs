@@ -1,0 +1,8 @@
+using NorvoFen.LegacyRuntimeBase.Sys;
+
+namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Common
+{
+    internal sealed class BackupContentInformationController
+    {
+    }
+}

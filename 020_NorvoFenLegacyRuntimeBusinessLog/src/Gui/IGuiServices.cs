@@ -1,0 +1,11 @@
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Gui
+{
+    /// <summary>
+    /// Services the UI provides to the business logic.
+    /// </summary>
+    public interface IGuiServices
+    {
+        IExceptionHandler ExceptionHandler { get; }
+        void CheckAsyncStopProcessing();
+    }
+}

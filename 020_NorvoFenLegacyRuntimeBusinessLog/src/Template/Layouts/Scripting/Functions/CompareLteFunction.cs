@@ -1,0 +1,29 @@
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functions
+{
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools;
+
+    /// <summary>
+    /// Returns 1 when the first value is less than or equal to the second, else 0, unitless.
+    /// </summary>
+    internal class CompareLteFunction : FunctionBase
+    {
+        #region Methods
+
+        public override object Calculate(params object[] arguments)
+        {
+            Guard.ExpectNumArguments(2, arguments.Length, this);
+
+            Guard.ExpectNumber(arguments[0], this, UnitType.Pixel, UnitType.Percentage, UnitType.None);
+            Guard.ExpectNumber(arguments[1], this, UnitType.Pixel, UnitType.Percentage, UnitType.None);
+
+            Number op1 = NumberTools.ToNumber(arguments[0]);
+            Number op2 = NumberTools.ToNumber(arguments[1]);
+
+            // Only the raw values are compared; a pixel and a percentage with the same value count
+            // as equal.
+            return new Number(op1.Value <= op2.Value ? 1 : 0, UnitType.None);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,15 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems;
+
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting
+{
+	/// <summary>
+	/// Pairs a setting's configuration with the user's value for it. LayoutUserItem may be null.
+	/// </summary>
+	public class LayoutScriptInformation
+	{
+		public LayoutConfigurationItem LayoutConfigItem { get; set; }
+
+		public LayoutUserItemDefinition LayoutUserItem { get; set; }
+	}
+}

@@ -1,0 +1,47 @@
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
+
+/// <summary>
+/// Describes a type of webproject object
+/// </summary>
+public enum ObjectType
+{
+	/// <summary>
+	/// Unknown object type
+	/// </summary>
+	Unknown = 0,
+
+	/// <summary>
+	/// Page
+	/// </summary>
+	Page = 1,
+
+	/// <summary>
+	/// Article
+	/// </summary>
+	Article = 2,
+
+	/// <summary>
+	/// Form
+	/// </summary>
+	Form = 3,
+
+	/// <summary>
+	/// Image
+	/// </summary>
+	Image = 4,
+
+	/// <summary>
+	/// File
+	/// </summary>
+	File = 5,
+
+	/// <summary>
+	/// Folder
+	/// </summary>
+	Folder = 6,
+
+	/// <summary>
+	/// Project folder
+	/// </summary>
+	ProjectFolder = 7,
+}

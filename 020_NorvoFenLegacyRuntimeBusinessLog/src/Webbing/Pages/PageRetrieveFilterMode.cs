@@ -1,0 +1,12 @@
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
+{
+	/// <summary>
+	/// Picks which subset of pages is fetched.
+	/// </summary>
+	public enum PageRetrieveFilterMode
+	{
+		All,
+		MenuInvisible,
+		Inactive
+	}
+}

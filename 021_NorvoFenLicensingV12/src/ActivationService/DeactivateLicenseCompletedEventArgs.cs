@@ -1,0 +1,28 @@
+namespace NorvoFen.LicensingV12.ActivationService {
+    using System;
+    using System.Diagnostics;
+    using System.ComponentModel;
+
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.33440")]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    public partial class DeactivateLicenseCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+        
+        private object[] results;
+        
+        internal DeactivateLicenseCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+                base(exception, cancelled, userState) {
+            this.results = results;
+        }
+        
+        /// <remarks/>
+        public LicenseActivationDeactivateResult Result {
+            get {
+                this.RaiseExceptionIfNecessary();
+                return ((LicenseActivationDeactivateResult)(this.results[0]));
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace NorvoFen.LicensingV12
+{
+	/// <summary>
+	/// Host hooks for storing license values, reading features and ending the application.
+	/// </summary>
+	public interface ILicensingAppHostConnector
+	{
+		void StoreLicenseValue(string name, object value);
+
+		object RestoreLicenseValue(string name);
+
+		AppHostKind GetCurrentAppHostKind();
+
+		int GetCurrentFeatureValue(FeatureTypes featureType);
+
+		void TerminateApplicationImmediately();
+	}
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Net;
+
+namespace NorvoFen.LicensingV12
+{
+	/// <summary>
+	/// Caller hooks for activation progress, proxy, backend URL and extra request values.
+	/// </summary>
+	public interface ILicensingCallback
+	{
+		void LicenseActivationProgress(LicenseManager sender, LicenseActivationProgressEventArgs args);
+
+		IWebProxy GetProxy();
+
+		string ReplaceDefaultBackendUrl(string url);
+
+		Dictionary<string, string> GetAdditionalValues();
+	}
+}
