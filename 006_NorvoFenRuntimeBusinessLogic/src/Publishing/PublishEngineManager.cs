@@ -22,7 +22,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using LogLevel = NorvoFen.CommonInterfaces.LogLevel;
 
 namespace NorvoFen.RuntimeBusinessLogic.Publishing {

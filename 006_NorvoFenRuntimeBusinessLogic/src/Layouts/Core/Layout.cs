@@ -5,7 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Stocks;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using System.Diagnostics.CodeAnalysis;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using RalvenorColorTools;
 using System.Drawing;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;

@@ -7,7 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Rendering;
 using NorvoFen.Upgrading.ClientLibrary;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;

@@ -1,5 +1,5 @@
 using System.Collections.Concurrent;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV17;

@@ -2,7 +2,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 
 public static class LayoutExtensions

@@ -1,4 +1,4 @@
-using RalvenorShortPaths;
+using ZetaShortPaths;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 
 public static class LayoutFileHelper

@@ -5,7 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Stocks;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Shop.Flat;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.PictureHandling;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;

@@ -25,7 +25,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.PreCompileMacros;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Preview;
 

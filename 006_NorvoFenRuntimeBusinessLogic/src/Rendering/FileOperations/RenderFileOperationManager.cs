@@ -65,7 +65,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Topology;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Values;
 using NorvoFen.RuntimeBusinessLogic.Statistics;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
 {

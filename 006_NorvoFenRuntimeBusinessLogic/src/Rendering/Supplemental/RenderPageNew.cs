@@ -26,7 +26,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Websites;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 

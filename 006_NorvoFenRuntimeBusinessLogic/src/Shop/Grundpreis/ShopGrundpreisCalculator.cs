@@ -1,4 +1,4 @@
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Grundpreis {

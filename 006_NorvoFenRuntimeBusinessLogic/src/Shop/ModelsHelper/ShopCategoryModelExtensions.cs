@@ -1,4 +1,4 @@
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.CommonInterfaces.Simple;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;

@@ -1,6 +1,6 @@
 using System;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 
 
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using RalvenorAsync;
+using ZetaAsync;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;

@@ -1,7 +1,7 @@
 using System;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 
 
 

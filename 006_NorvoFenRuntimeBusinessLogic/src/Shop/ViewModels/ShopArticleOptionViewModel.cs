@@ -9,7 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Verification;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 
 
 

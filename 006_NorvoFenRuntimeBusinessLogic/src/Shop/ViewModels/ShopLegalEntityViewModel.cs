@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SQLite;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 using ZetaShortPaths;
 
 

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 
 
 

@@ -1,5 +1,5 @@
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using ZetaAsync =  ZetaAsync;
+using ZetaAsync;
 
 
 

@@ -23,7 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using Ralvenor.VoyagerLibrary.Core.Common.OSSpecifica;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
 {

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using RalvenorAsync;
+using ZetaAsync;
 using NorvoFen.Data;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Collections;
@@ -19,7 +19,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 {

@@ -58,7 +58,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Symlink
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Symlinks.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
 {

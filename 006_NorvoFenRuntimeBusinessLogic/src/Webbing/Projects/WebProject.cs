@@ -9,7 +9,7 @@ using System.IO;
 using System.Text;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using RalvenorAsync;
+using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data.Abstract;
 using NorvoFen.LicensingV17;
@@ -53,7 +53,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.AccessControl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.RuntimeBase.App;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 #endregion
 

@@ -1,7 +1,7 @@
 using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Shared;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 using System;
 using System.Diagnostics;

@@ -9,7 +9,7 @@ using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Core.Tools.ResourceFormatter;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 

@@ -1,5 +1,5 @@
 using MoreLinq;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ZetaAsync.Windows.Configuration;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;

@@ -6,7 +6,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.TimePlanning.UserNotify;
 using ZetaShortPaths;
-using ZetaShortPaths.Extensions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.TimePlanning.Reminders
 {

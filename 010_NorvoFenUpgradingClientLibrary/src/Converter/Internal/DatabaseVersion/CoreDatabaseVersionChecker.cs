@@ -13,7 +13,7 @@ using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Invocation;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion;
 

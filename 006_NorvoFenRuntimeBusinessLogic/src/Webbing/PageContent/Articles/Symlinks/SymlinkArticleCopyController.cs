@@ -1,6 +1,6 @@
 using MoreLinq;
-using RalvenorAsync;
-using RalvenorShortPaths;
+using ZetaAsync;
+using ZetaShortPaths;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;

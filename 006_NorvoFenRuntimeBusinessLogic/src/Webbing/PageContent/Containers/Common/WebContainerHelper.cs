@@ -1,5 +1,5 @@
 using MoreLinq;
-using RalvenorAsync;
+using ZetaAsync;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 

@@ -6,7 +6,7 @@ using MoreLinq;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping.ExportImport
 {

@@ -1,0 +1,91 @@
+// Stand-in for the maker's ZetaLongPaths library (long-path file access): replaces its ZlpFileInfo, a file path with its file operations on System.IO.
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace ZetaLongPaths
+{
+    public class ZlpFileInfo
+    {
+        public ZlpFileInfo(string path)
+        {
+            FullName = ZlpPathHelper.GetFullPath(path);
+        }
+
+        public string FullName { get; }
+        public string Name => Path.GetFileName(FullName);
+        public string Extension => Path.GetExtension(FullName);
+        public string DirectoryName => Path.GetDirectoryName(FullName);
+        public ZlpDirectoryInfo Directory => new ZlpDirectoryInfo(DirectoryName);
+        public bool Exists => File.Exists(FullName);
+        public long Length => new FileInfo(FullName).Length;
+
+        public DateTime LastWriteTime
+        {
+            get => File.GetLastWriteTime(FullName);
+            set => File.SetLastWriteTime(FullName, value);
+        }
+
+        public Native.FileAttributes Attributes
+        {
+            get => (Native.FileAttributes)File.GetAttributes(FullName);
+            set => File.SetAttributes(FullName, (FileAttributes)value);
+        }
+
+        public string MD5Hash
+        {
+            get
+            {
+                using (var md5 = MD5.Create())
+                using (var stream = OpenRead())
+                    return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty).ToLowerInvariant();
+            }
+        }
+
+        public FileStream OpenRead()
+        {
+            return File.OpenRead(FullName);
+        }
+
+        public string ReadAllText()
+        {
+            return File.ReadAllText(FullName);
+        }
+
+        public byte[] ReadAllBytes()
+        {
+            return File.ReadAllBytes(FullName);
+        }
+
+        public void MoveTo(ZlpFileInfo destination)
+        {
+            File.Move(FullName, destination.FullName);
+        }
+
+        public void Delete()
+        {
+            if (Exists) File.Delete(FullName);
+        }
+
+        // There is no recycle bin here: the file is deleted.
+        public void MoveToRecycleBin()
+        {
+            Delete();
+        }
+
+        public ZlpFileInfo ChangeExtension(string extension)
+        {
+            return new ZlpFileInfo(Path.ChangeExtension(FullName, extension));
+        }
+
+        public bool EqualsNoCase(string path)
+        {
+            return ZlpExtensions.EqualsNoCase(FullName, ZlpPathHelper.GetFullPath(path));
+        }
+
+        public override string ToString()
+        {
+            return FullName;
+        }
+    }
+}

@@ -1,0 +1,107 @@
+// Stand-in for the maker's ZetaShortPaths library (file access on System.IO types): replaces its ZspExtensions, the extension methods on strings, FileInfo and DirectoryInfo.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace ZetaShortPaths
+{
+    public static class ZspExtensions
+    {
+        public static bool EqualsNoCase(this string one, string two) => string.Equals(one, two, StringComparison.OrdinalIgnoreCase);
+        public static int CompareNoCase(this string one, string two) => string.Compare(one, two, StringComparison.OrdinalIgnoreCase);
+        public static bool StartsWithNoCase(this string text, string value) => text != null && value != null && text.StartsWith(value, StringComparison.OrdinalIgnoreCase);
+        public static bool EndsWithNoCase(this string text, string value) => text != null && value != null && text.EndsWith(value, StringComparison.OrdinalIgnoreCase);
+        public static bool ContainsNoCase(this string text, string value) => text.IndexOfNoCase(value) >= 0;
+        public static int IndexOfNoCase(this string text, string value) => text == null || value == null ? -1 : text.IndexOf(value, StringComparison.OrdinalIgnoreCase);
+        public static int LastIndexOfNoCase(this string text, string value) => text == null || value == null ? -1 : text.LastIndexOf(value, StringComparison.OrdinalIgnoreCase);
+
+        public static string ReplaceNoCase(this string text, string oldValue, string newValue)
+        {
+            return string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldValue)
+                ? text
+                : Regex.Replace(text, Regex.Escape(oldValue), (newValue ?? string.Empty).Replace("$", "$$"), RegexOptions.IgnoreCase);
+        }
+
+        public static string MakeValidFileName(this string fileName)
+        {
+            return fileName == null ? null : new string(fileName.Select(c => Path.GetInvalidFileNameChars().Contains(c) || c == '\\' || c == '/' || c == ':' ? '_' : c).ToArray());
+        }
+
+        public static FileInfo CombineFile(this string folderPath, params string[] paths) => ZspPathHelper.CombineFile(new[] { folderPath }.Concat(paths).ToArray());
+        public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => folder.FullName.CombineFile(paths);
+        public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => ZspPathHelper.CombineDirectory(new[] { folder.FullName }.Concat(paths).ToArray());
+
+        public static DirectoryInfo CheckCreate(this DirectoryInfo folder)
+        {
+            if (!folder.Exists) folder.Create();
+            folder.Refresh();
+            return folder;
+        }
+
+        public static FileInfo CheckExists(this FileInfo file)
+        {
+            if (!file.Exists) throw new FileNotFoundException("The file does not exist.", file.FullName);
+            return file;
+        }
+
+        public static bool IsEmpty(this DirectoryInfo folder) => !folder.Exists || !folder.EnumerateFileSystemInfos().Any();
+        public static bool EqualsNoCase(this FileSystemInfo one, FileSystemInfo two) => EqualsNoCase(trimmed(one), trimmed(two));
+        private static string trimmed(FileSystemInfo info) => info?.FullName.TrimEnd('\\', '/');
+
+        public static string NameWithoutExtension(this FileInfo file) => Path.GetFileNameWithoutExtension(file?.FullName);
+        public static FileInfo ChangeExtension(this FileInfo file, string extension) => new FileInfo(Path.ChangeExtension(file.FullName, extension));
+
+        public static string ReadAllText(this FileInfo file, Encoding encoding = null) => encoding == null ? File.ReadAllText(file.FullName) : File.ReadAllText(file.FullName, encoding);
+        public static string[] ReadAllLines(this FileInfo file) => File.ReadAllLines(file.FullName);
+        public static byte[] ReadAllBytes(this FileInfo file) => File.ReadAllBytes(file.FullName);
+
+        public static void WriteAllText(this FileInfo file, string text, Encoding encoding = null)
+        {
+            file.Directory?.Create();
+            File.WriteAllText(file.FullName, text, encoding ?? new UTF8Encoding(true));
+        }
+
+        public static void WriteAllBytes(this FileInfo file, byte[] bytes)
+        {
+            file.Directory?.Create();
+            File.WriteAllBytes(file.FullName, bytes);
+        }
+
+        /// <summary>
+        /// Sets the file's last write time to now, creating an empty file when there is none.
+        /// </summary>
+        public static void Touch(this FileInfo file)
+        {
+            if (file.Exists) File.SetLastWriteTime(file.FullName, DateTime.Now);
+            else File.WriteAllBytes(file.FullName, Array.Empty<byte>());
+            file.Refresh();
+        }
+
+        /// <summary>
+        /// Copies the file together with its dates and attributes.
+        /// </summary>
+        public static void CopyToExact(this FileInfo source, FileInfo destination, bool overwrite = false)
+        {
+            destination.Directory?.Create();
+            source.CopyTo(destination.FullName, overwrite);
+            destination.SetDateInfos(source.GetDateInfos());
+            File.SetAttributes(destination.FullName, source.Attributes);
+            destination.Refresh();
+        }
+
+        public static ZspFileDateInfos GetDateInfos(this FileInfo file)
+        {
+            return new ZspFileDateInfos(File.GetCreationTime(file.FullName), File.GetLastWriteTime(file.FullName), File.GetLastAccessTime(file.FullName));
+        }
+
+        public static void SetDateInfos(this FileInfo file, ZspFileDateInfos dateInfos)
+        {
+            File.SetCreationTime(file.FullName, dateInfos.CreationTime);
+            File.SetLastWriteTime(file.FullName, dateInfos.LastWriteTime);
+            File.SetLastAccessTime(file.FullName, dateInfos.LastAccessTime);
+            file.Refresh();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for the maker's ZetaShortPaths library (file access on System.IO types): replaces its ZspFileOrDirectoryInfo, a path that names either a file or a folder.
+using System.IO;
+
+namespace ZetaShortPaths
+{
+    public class ZspFileOrDirectoryInfo
+    {
+        public ZspFileOrDirectoryInfo()
+        {
+        }
+
+        /// <summary>
+        /// With lookupType, an existing folder, or a path that is no file and has no extension, is a folder.
+        /// </summary>
+        public ZspFileOrDirectoryInfo(string path, bool lookupType = true)
+        {
+            FullName = ZetaLongPaths.ZlpPathHelper.GetFullPath(path);
+            IsDirectory = lookupType && (System.IO.Directory.Exists(FullName)
+                                         || !System.IO.File.Exists(FullName) && string.IsNullOrEmpty(Path.GetExtension(FullName)));
+        }
+
+        public string FullName { get; }
+        public bool IsEmpty => string.IsNullOrEmpty(FullName);
+        public bool IsDirectory { get; }
+        public bool IsFile => !IsEmpty && !IsDirectory;
+
+        public FileInfo File => new FileInfo(FullName);
+        public DirectoryInfo Directory => new DirectoryInfo(FullName);
+        public DirectoryInfo EffectiveDirectory => IsDirectory ? Directory : File.Directory;
+        public bool Exists => IsDirectory ? Directory.Exists : IsFile && File.Exists;
+
+        public ZspFileOrDirectoryInfo Combine(string path)
+        {
+            return new ZspFileOrDirectoryInfo(ZspPathHelper.Combine(EffectiveDirectory.FullName, path));
+        }
+
+        public override string ToString()
+        {
+            return FullName;
+        }
+    }
+}
