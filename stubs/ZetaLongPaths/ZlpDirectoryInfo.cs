@@ -23,6 +23,9 @@ namespace ZetaLongPaths
             return new ZlpDirectoryInfo(Environment.GetFolderPath(folder));
         }
 
+        public static implicit operator DirectoryInfo(ZlpDirectoryInfo folder) => folder == null ? null : new DirectoryInfo(folder.FullName);
+        public static implicit operator ZlpDirectoryInfo(DirectoryInfo folder) => folder == null ? null : new ZlpDirectoryInfo(folder.FullName);
+
         public string FullName { get; }
         public string Name => Path.GetFileName(FullName);
         public bool Exists => System.IO.Directory.Exists(FullName);
@@ -65,9 +68,20 @@ namespace ZetaLongPaths
             ZlpSafeFileOperations.SafeDeleteDirectory(FullName);
         }
 
-        public void MoveTo(string destinationPath)
+        public void SafeDeleteContents()
         {
-            System.IO.Directory.Move(FullName, destinationPath);
+            ZlpSafeFileOperations.SafeDeleteDirectoryContents(FullName);
+        }
+
+        // There is no recycle bin here: the folder is deleted.
+        public void MoveToRecycleBin()
+        {
+            Delete(true);
+        }
+
+        public void MoveTo(ZlpDirectoryInfo destination)
+        {
+            System.IO.Directory.Move(FullName, destination.FullName);
         }
 
         public ZlpFileInfo[] GetFiles(string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)
@@ -90,9 +104,9 @@ namespace ZetaLongPaths
             return new ZlpDirectoryInfo(ZlpPathHelper.Combine(new[] { FullName }.Concat(paths).ToArray()));
         }
 
-        public bool EqualsNoCase(ZlpDirectoryInfo other)
+        public bool EqualsNoCase(string path)
         {
-            return other != null && ZlpExtensions.EqualsNoCase(FullName, other.FullName);
+            return path != null && ZlpExtensions.EqualsNoCase(FullName, new ZlpDirectoryInfo(path).FullName);
         }
 
         public override string ToString()

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Text;
 
 namespace ZetaLongPaths
 {
@@ -13,7 +14,12 @@ namespace ZetaLongPaths
         }
 
         public string FullName { get; }
+        // The stand-in's file and folder types and those of System.IO stand for the same path.
+        public static implicit operator FileInfo(ZlpFileInfo file) => file == null ? null : new FileInfo(file.FullName);
+        public static implicit operator ZlpFileInfo(FileInfo file) => file == null ? null : new ZlpFileInfo(file.FullName);
+
         public string Name => Path.GetFileName(FullName);
+        public string NameWithoutExtension => Path.GetFileNameWithoutExtension(FullName);
         public string Extension => Path.GetExtension(FullName);
         public string DirectoryName => Path.GetDirectoryName(FullName);
         public ZlpDirectoryInfo Directory => new ZlpDirectoryInfo(DirectoryName);
@@ -52,9 +58,30 @@ namespace ZetaLongPaths
             return File.ReadAllText(FullName);
         }
 
+        public string[] ReadAllLines(Encoding encoding = null)
+        {
+            return File.ReadAllLines(FullName, encoding ?? Encoding.UTF8);
+        }
+
         public byte[] ReadAllBytes()
         {
             return File.ReadAllBytes(FullName);
+        }
+
+        public void WriteAllText(string text, Encoding encoding = null)
+        {
+            ZlpIOHelper.WriteAllText(FullName, text, encoding);
+        }
+
+        public void WriteAllBytes(byte[] bytes)
+        {
+            ZlpIOHelper.WriteAllBytes(FullName, bytes);
+        }
+
+        public ZlpFileInfo CheckExists()
+        {
+            if (!Exists) throw new FileNotFoundException("The file does not exist.", FullName);
+            return this;
         }
 
         public void MoveTo(ZlpFileInfo destination)

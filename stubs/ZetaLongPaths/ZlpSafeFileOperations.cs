@@ -38,6 +38,16 @@ namespace ZetaLongPaths
             if (SafeDirectoryExists(folderPath)) safe(() => { Directory.Delete(folderPath, true); return true; });
         }
 
+        public static void SafeDeleteFile(ZlpFileInfo file)
+        {
+            SafeDeleteFile(file?.FullName);
+        }
+
+        public static void SafeDeleteDirectory(ZlpDirectoryInfo folder)
+        {
+            SafeDeleteDirectory(folder?.FullName);
+        }
+
         public static void SafeDeleteDirectoryContents(string folderPath)
         {
             if (!SafeDirectoryExists(folderPath)) return;

@@ -3,26 +3,21 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
+using ZetaLongPaths;
 
 namespace ZetaShortPaths
 {
     public static class ZspExtensions
     {
-        public static bool EqualsNoCase(this string one, string two) => string.Equals(one, two, StringComparison.OrdinalIgnoreCase);
+        public static bool EqualsNoCase(this string one, string two) => ZlpExtensions.EqualsNoCase(one, two);
         public static int CompareNoCase(this string one, string two) => string.Compare(one, two, StringComparison.OrdinalIgnoreCase);
-        public static bool StartsWithNoCase(this string text, string value) => text != null && value != null && text.StartsWith(value, StringComparison.OrdinalIgnoreCase);
-        public static bool EndsWithNoCase(this string text, string value) => text != null && value != null && text.EndsWith(value, StringComparison.OrdinalIgnoreCase);
-        public static bool ContainsNoCase(this string text, string value) => text.IndexOfNoCase(value) >= 0;
+        public static bool StartsWithNoCase(this string text, string value) => ZlpExtensions.StartsWithNoCase(text, value);
+        public static bool EndsWithNoCase(this string text, string value) => ZlpExtensions.EndsWithNoCase(text, value);
+        public static bool ContainsNoCase(this string text, string value) => ZlpExtensions.ContainsNoCase(text, value);
         public static int IndexOfNoCase(this string text, string value) => text == null || value == null ? -1 : text.IndexOf(value, StringComparison.OrdinalIgnoreCase);
         public static int LastIndexOfNoCase(this string text, string value) => text == null || value == null ? -1 : text.LastIndexOf(value, StringComparison.OrdinalIgnoreCase);
-
-        public static string ReplaceNoCase(this string text, string oldValue, string newValue)
-        {
-            return string.IsNullOrEmpty(text) || string.IsNullOrEmpty(oldValue)
-                ? text
-                : Regex.Replace(text, Regex.Escape(oldValue), (newValue ?? string.Empty).Replace("$", "$$"), RegexOptions.IgnoreCase);
-        }
+        public static string ReplaceNoCase(this string text, string oldValue, string newValue) => ZlpExtensions.ReplaceNoCase(text, oldValue, newValue);
+        public static string ConvertForwardSlashsToBackSlashs(this string path) => ZspPathHelper.ConvertForwardSlashsToBackSlashs(path);
 
         public static string MakeValidFileName(this string fileName)
         {
@@ -30,21 +25,17 @@ namespace ZetaShortPaths
         }
 
         public static FileInfo CombineFile(this string folderPath, params string[] paths) => ZspPathHelper.CombineFile(new[] { folderPath }.Concat(paths).ToArray());
-        public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => folder.FullName.CombineFile(paths);
-        public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => ZspPathHelper.CombineDirectory(new[] { folder.FullName }.Concat(paths).ToArray());
-
-        public static DirectoryInfo CheckCreate(this DirectoryInfo folder)
-        {
-            if (!folder.Exists) folder.Create();
-            folder.Refresh();
-            return folder;
-        }
+        public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => ZlpExtensions.CombineFile(folder, paths);
+        public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => ZlpExtensions.CombineDirectory(folder, paths);
+        public static DirectoryInfo CheckCreate(this DirectoryInfo folder) => ZlpExtensions.CheckCreate(folder);
 
         public static FileInfo CheckExists(this FileInfo file)
         {
             if (!file.Exists) throw new FileNotFoundException("The file does not exist.", file.FullName);
             return file;
         }
+
+        public static void MoveToRecycleBin(this DirectoryInfo folder) => ZlpExtensions.MoveToRecycleBin(folder);
 
         public static bool IsEmpty(this DirectoryInfo folder) => !folder.Exists || !folder.EnumerateFileSystemInfos().Any();
         public static bool EqualsNoCase(this FileSystemInfo one, FileSystemInfo two) => EqualsNoCase(trimmed(one), trimmed(two));
@@ -57,11 +48,7 @@ namespace ZetaShortPaths
         public static string[] ReadAllLines(this FileInfo file) => File.ReadAllLines(file.FullName);
         public static byte[] ReadAllBytes(this FileInfo file) => File.ReadAllBytes(file.FullName);
 
-        public static void WriteAllText(this FileInfo file, string text, Encoding encoding = null)
-        {
-            file.Directory?.Create();
-            File.WriteAllText(file.FullName, text, encoding ?? new UTF8Encoding(true));
-        }
+        public static void WriteAllText(this FileInfo file, string text, Encoding encoding = null) => ZlpExtensions.WriteAllText(file, text, encoding);
 
         public static void WriteAllBytes(this FileInfo file, byte[] bytes)
         {

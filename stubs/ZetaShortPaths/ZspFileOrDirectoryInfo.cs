@@ -1,5 +1,6 @@
 // Stand-in for the maker's ZetaShortPaths library (file access on System.IO types): replaces its ZspFileOrDirectoryInfo, a path that names either a file or a folder.
 using System.IO;
+using ZetaLongPaths;
 
 namespace ZetaShortPaths
 {
@@ -14,14 +15,18 @@ namespace ZetaShortPaths
         /// </summary>
         public ZspFileOrDirectoryInfo(string path, bool lookupType = true)
         {
-            FullName = ZetaLongPaths.ZlpPathHelper.GetFullPath(path);
+            FullName = ZlpPathHelper.GetFullPath(path);
             IsDirectory = lookupType && (System.IO.Directory.Exists(FullName)
                                          || !System.IO.File.Exists(FullName) && string.IsNullOrEmpty(Path.GetExtension(FullName)));
         }
 
-        public string FullName { get; }
+        // The two libraries' types stand for the same path.
+        public static implicit operator ZspFileOrDirectoryInfo(ZlpFileOrDirectoryInfo path) => path == null ? null : new ZspFileOrDirectoryInfo { FullName = path.FullName, IsDirectory = path.IsDirectory };
+        public static implicit operator ZlpFileOrDirectoryInfo(ZspFileOrDirectoryInfo path) => path == null ? null : path.IsDirectory ? new ZlpFileOrDirectoryInfo(new ZlpDirectoryInfo(path.FullName)) : new ZlpFileOrDirectoryInfo(new ZlpFileInfo(path.FullName));
+
+        public string FullName { get; private set; }
         public bool IsEmpty => string.IsNullOrEmpty(FullName);
-        public bool IsDirectory { get; }
+        public bool IsDirectory { get; private set; }
         public bool IsFile => !IsEmpty && !IsDirectory;
 
         public FileInfo File => new FileInfo(FullName);

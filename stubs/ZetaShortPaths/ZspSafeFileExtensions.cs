@@ -10,6 +10,7 @@ namespace ZetaShortPaths
         public static bool SafeDirectoryExists(this DirectoryInfo folder) => folder.SafeExists();
         public static void SafeDelete(this FileInfo file) => ZspSafeFileOperations.SafeDeleteFile(file?.FullName);
         public static void SafeDelete(this DirectoryInfo folder) => ZspSafeFileOperations.SafeDeleteDirectory(folder?.FullName);
+        public static void SafeMove(this FileInfo file, FileInfo destination) => ZspSafeFileOperations.SafeMoveFile(file.FullName, destination.FullName);
         public static void SafeDeleteContents(this DirectoryInfo folder) => ZspSafeFileOperations.SafeDeleteDirectoryContents(folder?.FullName);
 
         public static FileInfo[] SafeGetFiles(this DirectoryInfo folder, string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using App;
 using CommonInterfaces;
 using Sys;
+using ZetaShortPaths;
 
 /// <summary>
 /// Assorted file functions

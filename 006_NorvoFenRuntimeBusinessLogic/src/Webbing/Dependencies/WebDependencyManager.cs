@@ -59,6 +59,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Symlink
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using ZetaShortPaths;
+using ZetaAsync;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
 {
