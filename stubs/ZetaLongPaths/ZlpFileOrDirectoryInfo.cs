@@ -18,6 +18,12 @@ namespace ZetaLongPaths
             IsDirectory = false;
         }
 
+        public ZlpFileOrDirectoryInfo(ZlpFileOrDirectoryInfo path)
+        {
+            FullName = path.FullName;
+            IsDirectory = path.IsDirectory;
+        }
+
         public ZlpFileOrDirectoryInfo(ZlpDirectoryInfo directory)
         {
             FullName = directory.FullName;

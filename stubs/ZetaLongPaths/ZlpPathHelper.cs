@@ -134,6 +134,11 @@ namespace ZetaLongPaths
             return new ZlpSplittedPath(normalize(path));
         }
 
+        public static ZlpSplittedPath SplitPath(ZlpFileInfo file)
+        {
+            return new ZlpSplittedPath(file.FullName);
+        }
+
         // The back slash is the directory separator of the system that the callers were written for.
         public static string SetBackSlashBegin(string path, bool setSlash)
         {

@@ -48,6 +48,11 @@ namespace ZetaLongPaths
             SafeDeleteDirectory(folder?.FullName);
         }
 
+        public static void SafeMoveFile(string sourceFilePath, ZlpFileInfo destinationFile)
+        {
+            SafeMoveFile(sourceFilePath, destinationFile.FullName);
+        }
+
         public static void SafeDeleteDirectoryContents(string folderPath)
         {
             if (!SafeDirectoryExists(folderPath)) return;

@@ -20,6 +20,12 @@ namespace ZetaShortPaths
                                          || !System.IO.File.Exists(FullName) && string.IsNullOrEmpty(Path.GetExtension(FullName)));
         }
 
+        public ZspFileOrDirectoryInfo(ZspFileOrDirectoryInfo path)
+        {
+            FullName = path.FullName;
+            IsDirectory = path.IsDirectory;
+        }
+
         // The two libraries' types stand for the same path.
         public static implicit operator ZspFileOrDirectoryInfo(ZlpFileOrDirectoryInfo path) => path == null ? null : new ZspFileOrDirectoryInfo { FullName = path.FullName, IsDirectory = path.IsDirectory };
         public static implicit operator ZlpFileOrDirectoryInfo(ZspFileOrDirectoryInfo path) => path == null ? null : path.IsDirectory ? new ZlpFileOrDirectoryInfo(new ZlpDirectoryInfo(path.FullName)) : new ZlpFileOrDirectoryInfo(new ZlpFileInfo(path.FullName));
