@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Web.Services.Protocols;
 
 namespace TordaLor.ClientRuntime
@@ -137,6 +138,97 @@ namespace TordaLor.ClientRuntime
       catch (SoapException exc)
         {
         throw new Exception(cleanupSoapExceptionMessage(exc), exc);
+        }
+      }
+
+    /// <summary>
+    /// Like GetServerInformation, and a free desired subdomain is claimed for the user. Cancelling
+    /// the token aborts the request.
+    /// </summary>
+    public Task<HostingServerInformation> GetServerInformationAsync(HostingServerInformationInformation information, CancellationToken cancellationToken = default)
+      {
+      string assemblyLocation = getSomeAssembly().Location;
+      HostingCommunicationServiceReference.ServerInformationRequestInformation ri =
+        new HostingCommunicationServiceReference.ServerInformationRequestInformation
+          {
+          ApiKey = _configuration.ApiKey,
+          ProducerUserEMailAddress = _configuration.ProducerUserEMailAddress,
+          ProducerUserPassword = _configuration.ProducerUserPassword,
+          ClientVersionDate = File.GetLastWriteTime(assemblyLocation),
+          ClientVersionNumber = getSomeAssembly().GetName().Version.ToString(),
+          DesiredSubdomain = information.DesiredSubdomain
+          };
+      HostingCommunicationServiceReference.HostingCommunicationService client = getWebService();
+      client.Timeout = 5000;
+      return invokeAsync<HostingServerInformation>(client, cancellationToken, (tcs, userState) =>
+        {
+        client.GetServerInformationCompleted += (sender, e) =>
+          complete(tcs, e, () => new HostingServerInformation { PublicRootUrl = e.Result.PublicRootUrl });
+        client.GetServerInformationAsync(ri, userState);
+        });
+      }
+
+    /// <summary>
+    /// Asks the server whether the desired subdomain is free for the configured user.
+    /// </summary>
+    public Task<HostingSubdomainAvailabilityResult> GetSubdomainAvailabilityAsync(HostingSubdomainAvailabilityInformation information, CancellationToken cancellationToken = default)
+      {
+      string assemblyLocation = getSomeAssembly().Location;
+      HostingCommunicationServiceReference.SubdomainAvailabilityInformation si =
+        new HostingCommunicationServiceReference.SubdomainAvailabilityInformation
+          {
+          ApiKey = _configuration.ApiKey,
+          ProducerUserEMailAddress = _configuration.ProducerUserEMailAddress,
+          ProducerUserPassword = _configuration.ProducerUserPassword,
+          ClientVersionDate = File.GetLastWriteTime(assemblyLocation),
+          ClientVersionNumber = getSomeAssembly().GetName().Version.ToString(),
+          DesiredSubdomain = information.DesiredSubdomain
+          };
+      HostingCommunicationServiceReference.HostingCommunicationService client = getWebService();
+      return invokeAsync<HostingSubdomainAvailabilityResult>(client, cancellationToken, (tcs, userState) =>
+        {
+        client.GetSubdomainAvailabilityCompleted += (sender, e) =>
+          complete(tcs, e, () => new HostingSubdomainAvailabilityResult { IsSuccess = e.Result.IsAvailable });
+        client.GetSubdomainAvailabilityAsync(si, userState);
+        });
+      }
+
+    /// <summary>
+    /// Starts one event-based call of the proxy and awaits its completion; SOAP errors are reworded
+    /// as in the synchronous members.
+    /// </summary>
+    private static async Task<T> invokeAsync<T>(HostingCommunicationServiceReference.HostingCommunicationService client,
+      CancellationToken cancellationToken, Action<TaskCompletionSource<T>, object> start)
+      {
+      TaskCompletionSource<T> tcs = new TaskCompletionSource<T>();
+      object userState = new object();
+      start(tcs, userState);
+      using (cancellationToken.Register(() => client.CancelAsync(userState)))
+        {
+        try
+          {
+          return await tcs.Task.ConfigureAwait(false);
+          }
+        catch (SoapException exc)
+          {
+          throw new Exception(cleanupSoapExceptionMessage(exc), exc);
+          }
+        }
+      }
+
+    private static void complete<T>(TaskCompletionSource<T> tcs, System.ComponentModel.AsyncCompletedEventArgs e, Func<T> result)
+      {
+      if (e.Cancelled)
+        {
+        tcs.TrySetCanceled();
+        }
+      else if (e.Error != null)
+        {
+        tcs.TrySetException(e.Error);
+        }
+      else
+        {
+        tcs.TrySetResult(result());
         }
       }
 
