@@ -391,9 +391,10 @@ namespace TordaLor.ClientRuntime
               RelativeFilePath = relativeRemoteFilePath
               };
             HostingCommunicationServiceReference.DownloadFileResult r = communicationService.DownloadFile(fi);
-            // The server path may use '/'. It is turned into '\' so only the last segment is kept,
-            // e.g. "img/logo.png" gives "logo.png". Remote subfolders are not recreated locally.
-            string remoteFileName = Path.GetFileName(r.RelativeFilePath.Replace('/', '\\'));
+            // The server path may use '\'. It is turned into '/', a separator on every platform, so
+            // only the last segment is kept, e.g. "img/logo.png" gives "logo.png". Remote
+            // subfolders are not recreated locally.
+            string remoteFileName = Path.GetFileName(r.RelativeFilePath.Replace('\\', '/'));
             string fullLocalFilePath = Path.Combine(localFolderPath, remoteFileName);
             // An existing local file of the same name is replaced.
             if (File.Exists(fullLocalFilePath))
