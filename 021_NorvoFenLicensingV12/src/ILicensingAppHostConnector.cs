@@ -9,6 +9,11 @@ namespace NorvoFen.LicensingV12
 
 		object RestoreLicenseValue(string name);
 
+		/// <summary>
+		/// Reads a value that an earlier version stored, for migrating it; null if there is none.
+		/// </summary>
+		object RestorePreviousLicenseValue(string name);
+
 		AppHostKind GetCurrentAppHostKind();
 
 		int GetCurrentFeatureValue(FeatureTypes featureType);

@@ -11,7 +11,12 @@ namespace NorvoFen.LicensingV12
 	{
 		Producer = 0,
 
-		Designer = 1
+		Designer = 1,
+
+		// Names that the hosts of 006 and 020 use.
+		Unknown = Producer,
+
+		ContentProducer = Producer
 	}
 
 	/// <summary>
@@ -91,7 +96,54 @@ namespace NorvoFen.LicensingV12
 
 		HasCustomPageSettings = 144,
 
-		Manufacturer = 153
+		Manufacturer = 153,
+
+		UpgradesEnabled = 160,
+
+		PROFESSIONAL_SimpleOnlinePublishing = 161,
+
+		PROFESSIONAL_OnlinePublishing = 162,
+
+		// Names that 006, 020 and 027 use for the features above.
+		Freeware = AddWatermark,
+
+		PoweredByLink = AddWatermark,
+
+		[LocalizableDescription("FeatureTypes_LimitCountProjectFolders", typeof(Properties.Resources))]
+		NumberOfFolders = LimitCountProjectFolders,
+
+		[LocalizableDescription("FeatureTypes_LimitCountProjectFolders", typeof(Properties.Resources))]
+		MaxProjectFolders = LimitCountProjectFolders,
+
+		RenderMultipleProjects = HasRenderAbilityMultipleTemplates,
+
+		RenderingWebbingProjectsWithMultipleTemplateProjects = HasRenderAbilityMultipleTemplates,
+
+		Userhandling = HasUserManagement,
+
+		User_management = HasUserManagement,
+
+		OnlineShopUnlimited = HasOnlineshop,
+
+		PortableInstallation = IsPortable,
+
+		ContentProducer_FreeNonCommercialVersion = IsPortable,
+
+		Level1 = LayoutsLevel1,
+
+		LiteLight = LayoutsLevel1,
+
+		ZetaSiteLib_ProductionMode_Layout_Std = LayoutsLevel1,
+
+		Level2 = LayoutsLevel2,
+
+		UpsellingLight = LayoutsLevel2,
+
+		ZetaSiteLib_ProductionMode_Layout_Pro = LayoutsLevel2,
+
+		PreviewServerBasisIsolatedPort = Manufacturer,
+
+		PluginsAvailable = Manufacturer
 	}
 
 	/// <summary>
@@ -145,6 +197,9 @@ namespace NorvoFen.LicensingV12
 
 		Manufacturer = 32,
 
-		Individual = 153
+		Individual = 153,
+
+		// The name that 020's host uses.
+		Complete_Immutable = Manufacturer
 	}
 }

@@ -8,7 +8,9 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using NorvoFen.LicensingV125.ActivationService;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV12.ActivationService;
+using Version = NorvoFen.LicensingV12.Version;
 
 namespace NorvoFen.LicensingV125
 {
@@ -36,6 +38,11 @@ namespace NorvoFen.LicensingV125
     private static readonly Lazy<LicenseManager> Singleton =
         new Lazy<LicenseManager>(() => new LicenseManager());
 
+    public LicenseManager(ILicensingAppHostConnector appHostConnector = null)
+    {
+      _appHostConnector = appHostConnector;
+    }
+
     public void Initialize(ILicensingAppHostConnector appHostConnector)
     {
       _appHostConnector = appHostConnector;
@@ -58,6 +65,18 @@ namespace NorvoFen.LicensingV125
           CurrentVersion.VersionType == VersionTypes.Manufacturer ||
           (!string.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["isManufacturerInstallation"]) &&
           ConfigurationManager.AppSettings["isManufacturerInstallation"].ToLowerInvariant() == "true");
+      }
+    }
+
+    /// <summary>
+    /// Whether the current license is the freeware one, or there is no valid license at all.
+    /// </summary>
+    public bool IsFreeware
+    {
+      get
+      {
+        return _currentVersion == null || _currentVersion.VersionType == VersionTypes.Freeware ||
+          _currentVersion.VersionType == VersionTypes.Unlicensed;
       }
     }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
+using NorvoFen.LicensingV12;
 
 namespace NorvoFen.LicensingV125
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Net;
+using LicenseManager = NorvoFen.LicensingV125.LicenseManager;
 
 namespace NorvoFen.LicensingV12
 {
