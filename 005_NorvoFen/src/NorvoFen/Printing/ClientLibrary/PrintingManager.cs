@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using MainConsole.Shared;
+using NorvoFen.Printing.MainConsole.Shared;
 
 namespace NorvoFen.Printing.ClientLibrary
 {

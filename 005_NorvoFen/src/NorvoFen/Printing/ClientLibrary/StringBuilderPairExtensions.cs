@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using NorvoFen.Printing.MainConsole.Shared;
 
 namespace NorvoFen.Printing.ClientLibrary
@@ -37,6 +39,32 @@ namespace NorvoFen.Printing.ClientLibrary
         public static void AddIt(this Dictionary<string, object> sb, string key, float value)
         {
             sb.Add(key, value);
+        }
+
+        // The older parameters file (PrintingManager): one "key=value" line per entry.
+        public static void AddIt(this StringBuilder sb, string key, string value)
+        {
+            sb.Append(key).Append('=').AppendLine(PrintingHelper.EncodeMultiLine(value));
+        }
+
+        public static void AddIt(this StringBuilder sb, string keyPrefix, IEnumerable<string> value)
+        {
+            var n = 1;
+
+            foreach (var x in value) {
+                sb.AddIt($"{keyPrefix}{n}", x);
+                n++;
+            }
+        }
+
+        public static void AddIt(this StringBuilder sb, string key, bool value)
+        {
+            sb.AddIt(key, value.ToString());
+        }
+
+        public static void AddIt(this StringBuilder sb, string key, float value)
+        {
+            sb.AddIt(key, value.ToString(CultureInfo.InvariantCulture));
         }
     }
 }
