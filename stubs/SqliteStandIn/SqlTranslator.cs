@@ -6,7 +6,7 @@
 //   CONVERT(type, x) -> CAST(x AS type); ISNULL -> IFNULL; LEN -> length; NEWID() -> a random GUID text;
 // - @@IDENTITY, SCOPE_IDENTITY() -> last_insert_rowid(); @@ROWCOUNT -> changes();
 // - CREATE TABLE: a column "... IDENTITY (seed, step)" becomes INTEGER PRIMARY KEY AUTOINCREMENT (seed kept in
-//   sqlite_sequence), another PRIMARY KEY of that table becomes UNIQUE; CLUSTERED, NONCLUSTERED, ROWGUIDCOL dropped;
+//   sqlite_sequence), a PRIMARY KEY of that column alone is dropped, another becomes UNIQUE; CLUSTERED, NONCLUSTERED, ROWGUIDCOL dropped;
 // - ALTER TABLE: ADD [COLUMN] a, b -> one ADD COLUMN each (NOT NULL without DEFAULT dropped); DROP COLUMN a, b -> one
 //   each; ADD CONSTRAINT n PRIMARY KEY / UNIQUE (c) -> CREATE UNIQUE INDEX n; DROP CONSTRAINT n -> DROP INDEX IF EXISTS n;
 //   ADD CONSTRAINT n FOREIGN KEY / DEFAULT and ALTER COLUMN (types are not enforced by SQLite) -> nothing, but
@@ -221,10 +221,15 @@ namespace SqliteStandIn
                 parts[i] = column.Groups[1].Value + " INTEGER PRIMARY KEY AUTOINCREMENT " + rest.Trim();
                 if (id.Groups[2].Success && id.Groups[2].Value != "1") seed = id.Groups[2].Value;
                 for (int j = 0; j < parts.Count; j++)
-                    if (j != i)
-                        parts[j] = Regex.Replace(parts[j], @"\bPRIMARY\s+KEY\b", "UNIQUE", Options);
+                {
+                    if (j == i) continue;
+                    Match key = Regex.Match(parts[j], @"^\s*(CONSTRAINT\s+\S+\s+)?PRIMARY\s+KEY\s*\(\s*(\S+)\s*\)\s*$", Options);
+                    parts[j] = key.Success && NameOf(key.Groups[2].Value, tokens).Equals(NameOf(column.Groups[1].Value, tokens), StringComparison.OrdinalIgnoreCase)
+                        ? ""
+                        : Regex.Replace(parts[j], @"\bPRIMARY\s+KEY\b", "UNIQUE", Options);
+                }
             }
-            string sql = "CREATE TABLE " + table + " (" + string.Join(", ", parts.Select(p => p.Trim())) + ")";
+            string sql = "CREATE TABLE " + table + " (" + string.Join(", ", parts.Select(p => p.Trim()).Where(p => p.Length > 0)) + ")";
             yield return TranslateExpressions(Regex.Replace(sql, @"\b(NON)?CLUSTERED\s*|\bROWGUIDCOL\b", "", Options));
             if (seed != null)
                 yield return "INSERT INTO sqlite_sequence (name, seq) VALUES ('" + NameOf(table, tokens).Replace("'", "''") +

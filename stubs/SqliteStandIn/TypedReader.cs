@@ -1,6 +1,7 @@
 // Stand-in: a data reader over SQLite that gives each column the .NET type that SQL Server Compact / VistaDB give
 // for its declared type (int -> Int32, bit -> Boolean, datetime -> DateTime, uniqueidentifier -> Guid, ...);
-// a column without a declared type (COUNT(*), last_insert_rowid()) gives Int32 for integers.
+// a column without a declared type gets SQLite's name for the value's class: INTEGER (COUNT(*), last_insert_rowid()) gives
+// Int32, REAL Double, TEXT String, BLOB (also a NULL) Object.
 
 using System;
 using System.Collections;
@@ -45,13 +46,12 @@ namespace SqliteStandIn
                 case "smallint": return typeof(short);
                 case "tinyint": return typeof(byte);
                 case "bit": case "boolean": return typeof(bool);
-                case "float": case "double": return typeof(double);
-                case "real": return typeof(float);
+                case "float": case "double": case "real": return typeof(double);
                 case "decimal": case "numeric": case "money": case "smallmoney": return typeof(decimal);
                 case "datetime": case "datetime2": case "smalldatetime": case "date": return typeof(DateTime);
                 case "uniqueidentifier": case "guid": return typeof(Guid);
-                case "image": case "varbinary": case "binary": case "blob": case "rowversion": case "timestamp": return typeof(byte[]);
-                case "": return storedType == typeof(long) ? typeof(int) : storedType == typeof(object) || storedType == null ? typeof(string) : storedType;
+                case "image": case "varbinary": case "binary": case "rowversion": case "timestamp": return typeof(byte[]);
+                case "": case "blob": return typeof(object);
                 default: return typeof(string);
             }
         }
