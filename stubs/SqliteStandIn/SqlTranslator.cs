@@ -5,13 +5,14 @@
 // - GETDATE(), GETUTCDATE() -> strftime text 'yyyy-MM-dd HH:MM:SS.fff'; CONVERT(DATETIME, x) -> the same text of x,
 //   CONVERT(type, x) -> CAST(x AS type); ISNULL -> IFNULL; LEN -> length; NEWID() -> a random GUID text;
 // - @@IDENTITY, SCOPE_IDENTITY() -> last_insert_rowid(); @@ROWCOUNT -> changes();
-// - CREATE TABLE: a column "... IDENTITY (seed, step)" becomes INTEGER PRIMARY KEY AUTOINCREMENT (seed kept in
+// - CREATE TABLE: a column "... IDENTITY (seed, step)" (or Jet's COUNTER) becomes INTEGER PRIMARY KEY AUTOINCREMENT (seed kept in
 //   sqlite_sequence), a PRIMARY KEY of that column alone is dropped, another becomes UNIQUE; CLUSTERED, NONCLUSTERED, ROWGUIDCOL dropped;
 // - ALTER TABLE: ADD [COLUMN] a, b -> one ADD COLUMN each (NOT NULL without DEFAULT dropped); DROP COLUMN a, b -> one
 //   each; ADD CONSTRAINT n PRIMARY KEY / UNIQUE (c) -> CREATE UNIQUE INDEX n; DROP CONSTRAINT n -> DROP INDEX IF EXISTS n;
 //   ADD CONSTRAINT n FOREIGN KEY / DEFAULT and ALTER COLUMN (types are not enforced by SQLite) -> nothing, but
 //   ALTER COLUMN c ... IDENTITY (seed, step) -> the table is rebuilt with c as INTEGER PRIMARY KEY AUTOINCREMENT;
-// - DROP INDEX t.i -> DROP INDEX IF EXISTS i; TRUNCATE TABLE t -> DELETE FROM t; SET IDENTITY_INSERT -> nothing
+// - DROP INDEX t.i / i ON t -> DROP INDEX IF EXISTS i; CREATE INDEX ... WITH PRIMARY -> CREATE UNIQUE INDEX (other WITH
+//   options dropped); UPDATE t SET [t].[c] = ... -> SET [c] = ...; TRUNCATE TABLE t -> DELETE FROM t; SET IDENTITY_INSERT -> nothing
 //   (SQLite takes explicit ids as they are);
 // - "SET @p = expr" (alone or appended to a statement) -> expr is read after the statement into output parameter @p;
 // - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS and VistaDB's [database schema] -> queries on sqlite_master.
@@ -186,7 +187,7 @@ namespace SqliteStandIn
                     yield return s;
                 yield break;
             }
-            if ((m = Regex.Match(statement, @"^DROP\s+INDEX\s+(\S+?)\s*$", Options)).Success)
+            if ((m = Regex.Match(statement, @"^DROP\s+INDEX\s+(\S+?)(\s+ON\s+\S+)?\s*$", Options)).Success)
             {
                 yield return "DROP INDEX IF EXISTS [" + NameOf(m.Groups[1].Value, tokens) + "]";
                 yield break;
@@ -203,13 +204,26 @@ namespace SqliteStandIn
                 yield break;
             }
 
+            if ((m = Regex.Match(statement, @"^CREATE\s+(UNIQUE\s+)?INDEX\s+(.*?)\s+WITH\s+(.*)$", Options)).Success)
+                statement = "CREATE " + (m.Groups[1].Success || Regex.IsMatch(m.Groups[3].Value, @"\bPRIMARY\b", Options) ? "UNIQUE " : "") +
+                            "INDEX " + m.Groups[2].Value;
+            if ((m = Regex.Match(statement, @"^UPDATE\s+(\S+)\s+SET\s+", Options)).Success)
+            {
+                // SET [Page].[Name] = ... : SQLite names the updated table's columns without the table.
+                string table = NameOf(m.Groups[1].Value, tokens);
+                int where = Regex.Match(statement, @"\bWHERE\b", Options) is Match w && w.Success ? w.Index : statement.Length;
+                string assignments = Regex.Replace(statement.Substring(m.Length, where - m.Length), @"(\u0001\d+\u0002|\b\w+)\.(?=\S)",
+                    q => NameOf(q.Groups[1].Value, tokens).Equals(table, StringComparison.OrdinalIgnoreCase) ? "" : q.Value, Options);
+                statement = statement.Substring(0, m.Length) + assignments + statement.Substring(where);
+            }
+
             yield return TranslateExpressions(Regex.Replace(statement, @"\b(NON)?CLUSTERED\s+", "", Options));
         }
 
         private static IEnumerable<string> TranslateCreateTable(string table, string body, List<string> tokens)
         {
             List<string> parts = SplitTopLevel(body, ',');
-            Regex identity = new Regex(@"\bIDENTITY\s*(\(\s*(-?\d+)\s*,\s*-?\d+\s*\))?", Options);
+            Regex identity = new Regex(@"\bIDENTITY\s*(\(\s*(-?\d+)\s*,\s*-?\d+\s*\))?|\bCOUNTER\b", Options);
             string seed = null;
             for (int i = 0; i < parts.Count; i++)
             {
@@ -217,7 +231,7 @@ namespace SqliteStandIn
                 if (!id.Success) continue;
                 Match column = Regex.Match(parts[i].Trim(), @"^(\S+)", Options);
                 string rest = parts[i].Substring(id.Index + id.Length);
-                rest = Regex.Replace(rest, @"\bPRIMARY\s+KEY\b|\bNOT\s+NULL\b|\bNULL\b", "", Options);
+                rest = Regex.Replace(rest, @"(\bCONSTRAINT\s+\S+\s+)?\bPRIMARY\s+KEY\b|\bNOT\s+NULL\b|\bNULL\b", "", Options);
                 parts[i] = column.Groups[1].Value + " INTEGER PRIMARY KEY AUTOINCREMENT " + rest.Trim();
                 if (id.Groups[2].Success && id.Groups[2].Value != "1") seed = id.Groups[2].Value;
                 for (int j = 0; j < parts.Count; j++)

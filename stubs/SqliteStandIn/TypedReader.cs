@@ -41,11 +41,11 @@ namespace SqliteStandIn
             if (paren >= 0) name = name.Substring(0, paren);
             switch (name.Trim())
             {
-                case "int": case "integer": return typeof(int);
+                case "int": case "integer": case "long": case "counter": return typeof(int);
                 case "bigint": return typeof(long);
                 case "smallint": return typeof(short);
                 case "tinyint": return typeof(byte);
-                case "bit": case "boolean": return typeof(bool);
+                case "bit": case "boolean": case "yesno": return typeof(bool);
                 case "float": case "double": case "real": return typeof(double);
                 case "decimal": case "numeric": case "money": case "smallmoney": return typeof(decimal);
                 case "datetime": case "datetime2": case "smalldatetime": case "date": return typeof(DateTime);
@@ -86,7 +86,10 @@ namespace SqliteStandIn
         {
             DataTable schema = _inner.GetSchemaTable();
             foreach (DataRow row in schema.Rows)
+            {
                 row["DataType"] = _types[(int)row["ColumnOrdinal"]];
+                if (true.Equals(row["IsKey"])) row["AllowDBNull"] = false;
+            }
             return schema;
         }
 
