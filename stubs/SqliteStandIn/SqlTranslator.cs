@@ -14,6 +14,7 @@
 // - DROP INDEX t.i / i ON t -> DROP INDEX IF EXISTS i; CREATE INDEX ... WITH PRIMARY -> CREATE UNIQUE INDEX (other WITH
 //   options dropped); UPDATE t SET [t].[c] = ... -> SET [c] = ...; TRUNCATE TABLE t -> DELETE FROM t; SET IDENTITY_INSERT -> nothing
 //   (SQLite takes explicit ids as they are);
+// - text columns (nvarchar, nchar, ntext, varchar, char, text, memo) get COLLATE NOCASE: "=" and ORDER BY ignore case;
 // - "SET @p = expr" (alone or appended to a statement) -> expr is read after the statement into output parameter @p;
 // - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS and VistaDB's [database schema] -> queries on sqlite_master.
 // String concatenation with + is not translated.
@@ -243,7 +244,7 @@ namespace SqliteStandIn
                         : Regex.Replace(parts[j], @"\bPRIMARY\s+KEY\b", "UNIQUE", Options);
                 }
             }
-            string sql = "CREATE TABLE " + table + " (" + string.Join(", ", parts.Select(p => p.Trim()).Where(p => p.Length > 0)) + ")";
+            string sql = "CREATE TABLE " + table + " (" + string.Join(", ", parts.Select(p => NoCase(p.Trim(), tokens)).Where(p => p.Length > 0)) + ")";
             yield return TranslateExpressions(Regex.Replace(sql, @"\b(NON)?CLUSTERED\s*|\bROWGUIDCOL\b", "", Options));
             if (seed != null)
                 yield return "INSERT INTO sqlite_sequence (name, seq) VALUES ('" + NameOf(table, tokens).Replace("'", "''") +
@@ -281,11 +282,21 @@ namespace SqliteStandIn
                     string definition = column.Trim();
                     if (!Regex.IsMatch(definition, @"\bDEFAULT\b", Options))
                         definition = Regex.Replace(definition, @"\bNOT\s+NULL\b", "", Options);
-                    yield return TranslateExpressions("ALTER TABLE " + table + " ADD COLUMN " + definition);
+                    yield return TranslateExpressions("ALTER TABLE " + table + " ADD COLUMN " + NoCase(definition, tokens));
                 }
             }
             else
                 yield return TranslateExpressions("ALTER TABLE " + table + " " + action);
+        }
+
+        // Text columns compare and sort without regard to case, as in SQL Server Compact and VistaDB.
+        private static string NoCase(string columnDefinition, List<string> tokens)
+        {
+            Match m = Regex.Match(columnDefinition, @"^(\S+)\s+([^\s(]+)", Options);
+            if (!m.Success || Regex.IsMatch(columnDefinition, @"\bCOLLATE\b", Options) ||
+                !Regex.IsMatch(NameOf(m.Groups[2].Value, tokens), @"^(n?varchar|n?char|n?text|memo)$", Options))
+                return columnDefinition;
+            return columnDefinition + " COLLATE NOCASE";
         }
 
         private static string TranslateExpressions(string sql)

@@ -5,7 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqliteStandIn
@@ -81,7 +81,8 @@ namespace SqliteStandIn
                         definitions.Add(name.Equals(column, StringComparison.OrdinalIgnoreCase)
                             ? "[" + name + "] INTEGER PRIMARY KEY AUTOINCREMENT"
                             : "[" + name + "] " + reader.GetString(1) + (reader.GetInt64(2) != 0 ? " NOT NULL" : "") +
-                              (reader.IsDBNull(3) ? "" : " DEFAULT " + reader.GetString(3)));
+                              (reader.IsDBNull(3) ? "" : " DEFAULT " + reader.GetString(3)) +
+                              (Regex.IsMatch(reader.GetString(1), @"^(n?varchar|n?char|n?text|memo)\b", RegexOptions.IgnoreCase) ? " COLLATE NOCASE" : ""));
                     }
                 command.CommandText = "SELECT sql FROM sqlite_master WHERE type = 'index' AND tbl_name = @t AND sql IS NOT NULL";
                 using (SqliteDataReader reader = command.ExecuteReader())
