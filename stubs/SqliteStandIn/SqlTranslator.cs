@@ -14,7 +14,8 @@
 // - DROP INDEX t.i / i ON t -> DROP INDEX IF EXISTS i; CREATE INDEX ... WITH PRIMARY -> CREATE UNIQUE INDEX (other WITH
 //   options dropped); UPDATE t SET [t].[c] = ... -> SET [c] = ...; TRUNCATE TABLE t -> DELETE FROM t; SET IDENTITY_INSERT -> nothing
 //   (SQLite takes explicit ids as they are);
-// - text columns (nvarchar, nchar, ntext, varchar, char, text, memo) get COLLATE NOCASE: "=" and ORDER BY ignore case;
+// - a column's [type] loses its brackets; text columns (nvarchar, nchar, ntext, varchar, char, text, memo) get
+//   COLLATE NOCASE: "=" and ORDER BY ignore case;
 // - "SET @p = expr" (alone or appended to a statement) -> expr is read after the statement into output parameter @p;
 // - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS and VistaDB's [database schema] -> queries on sqlite_master.
 // String concatenation with + is not translated.
@@ -48,7 +49,7 @@ namespace SqliteStandIn
         private const string ColumnsView =
             "(SELECT m.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.cid + 1 AS ORDINAL_POSITION, c.dflt_value AS COLUMN_DEFAULT, " +
             "CASE c.\"notnull\" WHEN 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
-            "lower(CASE WHEN instr(c.type,'(') > 0 THEN substr(c.type,1,instr(c.type,'(')-1) ELSE c.type END) AS DATA_TYPE " +
+            "lower(replace(replace(CASE WHEN instr(c.type,'(') > 0 THEN substr(c.type,1,instr(c.type,'(')-1) ELSE c.type END,'[',''),']','')) AS DATA_TYPE " +
             "FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%')";
 
         private const string ConstraintsView =
@@ -58,7 +59,8 @@ namespace SqliteStandIn
             "FROM sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0)";
 
         // VistaDB's schema table: typeId 1 tables, 2 indexes and constraints (options 1 primary key, 4 unique,
-        // 16 foreign key, 0 other; scriptValue the column list), 6 identity columns; foreignReference is the table's objectId.
+        // 16 foreign key, 0 other; scriptValue the column list; an INTEGER PRIMARY KEY without a unique index of its own
+        // shows as "pk_<table>"), 6 identity columns; foreignReference is the table's objectId.
         private const string VistaDBSchemaView =
             "(SELECT m.rowid AS objectId, 1 AS typeId, m.name AS name, 0 AS options, NULL AS scriptValue, 0 AS foreignReference " +
             "FROM sqlite_master m WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' " +
@@ -67,6 +69,8 @@ namespace SqliteStandIn
             "FROM sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table' " +
             "UNION ALL SELECT NULL, 2, 'pk_' || m.name, 1, p.name, m.rowid " +
             "FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk = 1 AND lower(p.type) = 'integer' " +
+            "AND NOT EXISTS (SELECT 1 FROM pragma_index_list(m.name) u WHERE u.\"unique\" = 1 " +
+            "AND (SELECT group_concat(x.name, ';') FROM pragma_index_info(u.name) x) = p.name) " +
             "UNION ALL SELECT NULL, 2, 'fk_' || m.name || '_' || f.id, 16, f.\"from\", m.rowid " +
             "FROM sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0 " +
             "UNION ALL SELECT NULL, 6, p.name, 0, NULL, m.rowid " +
@@ -289,12 +293,16 @@ namespace SqliteStandIn
                 yield return TranslateExpressions("ALTER TABLE " + table + " " + action);
         }
 
-        // Text columns compare and sort without regard to case, as in SQL Server Compact and VistaDB.
+        // A column's type loses its [brackets] (SQLite would keep "nvarchar](255" of "[nvarchar](255)"), and text columns
+        // compare and sort without regard to case, as in SQL Server Compact and VistaDB.
         private static string NoCase(string columnDefinition, List<string> tokens)
         {
             Match m = Regex.Match(columnDefinition, @"^(\S+)\s+([^\s(]+)", Options);
-            if (!m.Success || Regex.IsMatch(columnDefinition, @"\bCOLLATE\b", Options) ||
-                !Regex.IsMatch(NameOf(m.Groups[2].Value, tokens), @"^(n?varchar|n?char|n?text|memo)$", Options))
+            if (!m.Success || Regex.IsMatch(m.Groups[1].Value, @"^(CONSTRAINT|PRIMARY|FOREIGN|UNIQUE|CHECK)$", Options))
+                return columnDefinition;
+            string type = NameOf(m.Groups[2].Value, tokens);
+            columnDefinition = columnDefinition.Substring(0, m.Groups[2].Index) + type + columnDefinition.Substring(m.Groups[2].Index + m.Groups[2].Length);
+            if (Regex.IsMatch(columnDefinition, @"\bCOLLATE\b", Options) || !Regex.IsMatch(type, @"^(n?varchar|n?char|n?text|memo)$", Options))
                 return columnDefinition;
             return columnDefinition + " COLLATE NOCASE";
         }

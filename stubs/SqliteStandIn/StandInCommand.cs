@@ -107,14 +107,15 @@ namespace System.Data.SqlServerCe
             return command;
         }
 
-        // Values as the stand-in stores them: GUIDs and dates as text, decimals as numbers.
+        // Values as the stand-in stores them: GUIDs and dates as text (dates to the millisecond, the form of GETDATE(), so
+        // that a date read back compares equal), decimals as numbers.
         private static object ToSqlite(object value)
         {
             switch (value)
             {
                 case null: return DBNull.Value;
                 case Guid g: return g.ToString();
-                case DateTime d: return d.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+                case DateTime d: return d.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
                 case decimal m: return (double)m;
                 case char c: return c.ToString();
                 case Enum e: return Convert.ToInt64(e, CultureInfo.InvariantCulture);

@@ -39,7 +39,7 @@ namespace SqliteStandIn
             string name = (declaredType ?? "").ToLowerInvariant();
             int paren = name.IndexOf('(');
             if (paren >= 0) name = name.Substring(0, paren);
-            switch (name.Trim())
+            switch (name.Trim().Trim('[', ']', '"'))
             {
                 case "int": case "integer": case "long": case "counter": return typeof(int);
                 case "bigint": return typeof(long);
