@@ -14,8 +14,8 @@
 // - DROP INDEX t.i / i ON t -> DROP INDEX IF EXISTS i; CREATE INDEX ... WITH PRIMARY -> CREATE UNIQUE INDEX (other WITH
 //   options dropped); UPDATE t SET [t].[c] = ... -> SET [c] = ...; TRUNCATE TABLE t -> DELETE FROM t; SET IDENTITY_INSERT -> nothing
 //   (SQLite takes explicit ids as they are);
-// - a column's [type] loses its brackets; text columns (nvarchar, nchar, ntext, varchar, char, text, memo) get
-//   COLLATE NOCASE: "=" and ORDER BY ignore case;
+// - a column's [type] loses its brackets; text and GUID columns (nvarchar, nchar, ntext, varchar, char, text, memo,
+//   uniqueidentifier) get COLLATE NOCASE: "=" and ORDER BY ignore case;
 // - "SET @p = expr" (alone or appended to a statement) -> expr is read after the statement into output parameter @p;
 // - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS and VistaDB's [database schema] -> queries on sqlite_master.
 // String concatenation with + is not translated.
@@ -302,7 +302,7 @@ namespace SqliteStandIn
                 return columnDefinition;
             string type = NameOf(m.Groups[2].Value, tokens);
             columnDefinition = columnDefinition.Substring(0, m.Groups[2].Index) + type + columnDefinition.Substring(m.Groups[2].Index + m.Groups[2].Length);
-            if (Regex.IsMatch(columnDefinition, @"\bCOLLATE\b", Options) || !Regex.IsMatch(type, @"^(n?varchar|n?char|n?text|memo)$", Options))
+            if (Regex.IsMatch(columnDefinition, @"\bCOLLATE\b", Options) || !Regex.IsMatch(type, @"^(n?varchar|n?char|n?text|memo|uniqueidentifier)$", Options))
                 return columnDefinition;
             return columnDefinition + " COLLATE NOCASE";
         }

@@ -82,7 +82,7 @@ namespace SqliteStandIn
                             ? "[" + name + "] INTEGER PRIMARY KEY AUTOINCREMENT"
                             : "[" + name + "] " + reader.GetString(1) + (reader.GetInt64(2) != 0 ? " NOT NULL" : "") +
                               (reader.IsDBNull(3) ? "" : " DEFAULT " + reader.GetString(3)) +
-                              (Regex.IsMatch(reader.GetString(1), @"^\[?(n?varchar|n?char|n?text|memo)\b", RegexOptions.IgnoreCase) ? " COLLATE NOCASE" : ""));
+                              (Regex.IsMatch(reader.GetString(1), @"^\[?(n?varchar|n?char|n?text|memo|uniqueidentifier)\b", RegexOptions.IgnoreCase) ? " COLLATE NOCASE" : ""));
                     }
                 command.CommandText = "SELECT sql FROM sqlite_master WHERE type = 'index' AND tbl_name = @t AND sql IS NOT NULL";
                 using (SqliteDataReader reader = command.ExecuteReader())
