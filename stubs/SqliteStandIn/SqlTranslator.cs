@@ -1,7 +1,8 @@
 // Stand-in: turns the SQL Server Compact / VistaDB dialect that the project writes into SQLite's, statement by statement.
 // What it translates (everything else passes unchanged; SQLite itself reads [brackets], @parameters and the
 // T-SQL type names such as nvarchar, ntext, bit, datetime, uniqueidentifier, image):
-// - SELECT TOP n / TOP (n) -> LIMIT n at the end of that SELECT; N'text' -> 'text'; (max) lengths dropped;
+// - SELECT TOP n / TOP (n) -> LIMIT n at the end of that SELECT (TOP n PERCENT, used as TOP 100 PERCENT, dropped);
+//   N'text' -> 'text'; (max) lengths dropped;
 // - GETDATE(), GETUTCDATE() -> strftime text 'yyyy-MM-dd HH:MM:SS.fff'; CONVERT(DATETIME, x) -> the same text of x,
 //   CONVERT(type, x) -> CAST(x AS type); ISNULL -> IFNULL; LEN -> length; NEWID() -> a random GUID text;
 // - @@IDENTITY, SCOPE_IDENTITY() -> last_insert_rowid(); @@ROWCOUNT -> changes();
@@ -353,8 +354,9 @@ namespace SqliteStandIn
             {
                 string count = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
                 int end = FindClosingParen(sql, m.Index + m.Length);
+                string limit = m.Groups[4].Success ? "" : " LIMIT " + count + (end < sql.Length ? " " : "");
                 sql = sql.Substring(0, m.Index) + "SELECT" + m.Groups[1].Value + sql.Substring(m.Index + m.Length, end - m.Index - m.Length).TrimEnd() +
-                      " LIMIT " + count + (end < sql.Length ? " " : "") + sql.Substring(end);
+                      limit + sql.Substring(end);
             }
             return sql;
         }
