@@ -7,15 +7,23 @@ namespace NorvoFen.CommonInterfaces
     {
         Lowest,
         BelowNormal,
-        Normal
+        Normal,
+        Warn,
+        Error,
+
+        Trace = Lowest,
+        Debug = BelowNormal,
+        Info = Normal,
+        Default = Normal,
+
+        // The older names: a message logged at Information in the older files is logged at Debug
+        // in the newer ones, and one logged at Summary at Info.
+        Information = Debug,
+        Summary = Info
     }
 
-    public interface ILogTarget
+    public interface ILogTarget : ILogTargetSimple
     {
-        void Log(string text);
-        void LogError(string text);
-        void LogWarning(string text);
-
         void Log(LogLevel level, string text);
         void LogError(LogLevel level, string text);
         void LogWarning(LogLevel level, string text);

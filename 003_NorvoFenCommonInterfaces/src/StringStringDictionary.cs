@@ -17,6 +17,7 @@ namespace NorvoFen.CommonInterfaces
         IDictionary<string, string>
     {
         private Dictionary<string, string> _contents;
+        private Dictionary<string, Func<string>> _dynamicKeyLookups;
 
         public StringStringDictionary()
         {
@@ -95,8 +96,33 @@ namespace NorvoFen.CommonInterfaces
 
         public string GetValue(string key, string defaultValue = null)
         {
+            // A key with a dynamic lookup is computed by it on every read.
+            if (_dynamicKeyLookups != null && _dynamicKeyLookups.TryGetValue(key, out var lookup))
+            {
+                return lookup();
+            }
+
             // A missing key yields defaultValue instead of throwing.
-            return _contents.GetValueOrDefault(key, defaultValue);
+            return _contents.TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        public string GetValueOrDefault(string key, string defaultValue)
+        {
+            return GetValue(key, defaultValue);
+        }
+
+        /// <summary>
+        /// Reading the key (case-insensitive, like every key here) calls lookup instead of reading
+        /// a stored value, so a value that is costly to compute is computed only when asked for.
+        /// </summary>
+        public void SetDynamicKeyLookup(string key, Func<string> lookup)
+        {
+            if (_dynamicKeyLookups == null)
+            {
+                _dynamicKeyLookups = new Dictionary<string, Func<string>>(StringComparer.OrdinalIgnoreCase);
+            }
+
+            _dynamicKeyLookups[key] = lookup;
         }
 
         public void SetValue(string key, string value)

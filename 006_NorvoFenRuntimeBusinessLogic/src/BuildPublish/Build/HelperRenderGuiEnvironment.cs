@@ -123,17 +123,17 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
            
         }
 
-        void ILogTarget.Log(string text)
+        void ILogTargetSimple.Log(string text)
         {
 			LogAndTraceHelper.LogInfo(text);
 		}
 
-        void ILogTarget.LogError(string text)
+        void ILogTargetSimple.LogError(string text)
         {
 			LogAndTraceHelper.LogError(text);
 		}
 
-        void ILogTarget.LogWarning(string text)
+        void ILogTargetSimple.LogWarning(string text)
         {
 			LogAndTraceHelper.LogWarn(text);
 		}

@@ -100,15 +100,15 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
 				_owner = owner;
 				}
 
-			void ILogTarget.Log(string text)
+			void ILogTargetSimple.Log(string text)
 				{
 				}
 
-			void ILogTarget.LogError(string text)
+			void ILogTargetSimple.LogError(string text)
 				{
 				}
 
-			void ILogTarget.LogWarning(string text)
+			void ILogTargetSimple.LogWarning(string text)
 				{
 				}
 

@@ -29,15 +29,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Preview
 		}
 		public Action<HelperRenderGuiWrapperProgressInfo> ProgressAction { get; set; }
 
-		void ILogTarget.Log(string text)
+		void ILogTargetSimple.Log(string text)
 		{
 		}
 
-		void ILogTarget.LogError(string text)
+		void ILogTargetSimple.LogError(string text)
 		{
 		}
 
-		void ILogTarget.LogWarning(string text)
+		void ILogTargetSimple.LogWarning(string text)
 		{
 		}
 

@@ -1,5 +1,4 @@
 using RalvenorShortPaths;
-using NorvoFen.CommonInterfaces.Simple;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.MultiLanguage;

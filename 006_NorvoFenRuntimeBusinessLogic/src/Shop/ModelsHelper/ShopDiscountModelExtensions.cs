@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using RalvenorShortPaths;
-using NorvoFen.CommonInterfaces.Simple;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Helper;

@@ -8,7 +8,6 @@ using Zeta.EnterpriseLibrary.Common;
 using Zeta.EnterpriseLibrary.Data;
 using Zeta.EnterpriseLibrary.Tools;
 using ZetaHtmlTidy;
-using NorvoFen.CommonInterfaces.Flavoring;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Properties;

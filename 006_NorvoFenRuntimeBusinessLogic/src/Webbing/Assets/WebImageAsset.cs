@@ -13,7 +13,6 @@ using System.Drawing;
 using Zeta.EnterpriseLibrary.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
-using NorvoFen.CommonInterfaces.ProducerLib11.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Properties;

@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.CommonInterfaces.Logging;
-using NorvoFen.CommonInterfaces.User;
 using NorvoFen.Data;
 using NorvoFen.Data.Abstract;
 using NorvoFen.Data.Caching;

@@ -89,7 +89,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
             LogCentral.Current.LogWarn(text);
         }
 
-        void ILogTarget.LogWarning(string text)
+        void ILogTargetSimple.LogWarning(string text)
         {
             LogCentral.Current.LogWarn(text);
         }
@@ -119,7 +119,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
             LogCentral.Current.LogInfo(text);
         }
 
-        void ILogTarget.LogError(string text)
+        void ILogTargetSimple.LogError(string text)
         {
             LogCentral.Current.LogError(text);
         }

@@ -5,7 +5,6 @@ using AngleSharp;
 
 using MoreLinq;
 
-using NorvoFen.CommonInterfaces.Fonts;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;

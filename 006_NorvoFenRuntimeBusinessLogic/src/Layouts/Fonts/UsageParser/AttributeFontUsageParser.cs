@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 using AngleSharp.Css.Parser;
 
-using NorvoFen.CommonInterfaces.Css;
-using NorvoFen.CommonInterfaces.Fonts;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Definition.DataModels;

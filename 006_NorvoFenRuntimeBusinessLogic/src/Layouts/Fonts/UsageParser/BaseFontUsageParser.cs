@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using NorvoFen.CommonInterfaces.Fonts;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -3,7 +3,6 @@ using System.Linq;
 
 using MoreLinq;
 
-using NorvoFen.CommonInterfaces.Fonts;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using NorvoFen.CommonInterfaces.Configuration.BaseContentPageAttributes;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Images.ImageResultHolders;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping;
