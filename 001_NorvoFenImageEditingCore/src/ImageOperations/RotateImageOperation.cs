@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using NorvoFen.ImageEditing.Core.Store;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.ImageEditing.Core.Helper;
 
 namespace NorvoFen.ImageEditing.Core.ImageOperations

@@ -1,6 +1,6 @@
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data.Abstract;
 using NorvoFen.Data.Common;

@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using System.Security.Cryptography;
 using NorvoFen.CommonInterfaces;
 using NorvoFenExtensions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.DynamicModules;
 /// <summary>

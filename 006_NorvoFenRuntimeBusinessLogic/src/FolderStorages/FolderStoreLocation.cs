@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Gui
 {

@@ -78,7 +78,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
         {
             // The flags live in the dynamic settings dictionary and are stored as text, so a
             // missing key is read through ConvertHelper rather than indexed directly.
-            return Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(DynamicSettings["IsServerBackendJob"]);
+            return Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(DynamicSettings["IsServerBackendJob"]);
         }
         set
         {
@@ -90,7 +90,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
     {
         get
         {
-            return Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(DynamicSettings["IsShopJob"]);
+            return Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(DynamicSettings["IsShopJob"]);
         }
         set
         {
@@ -102,7 +102,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
     {
         get
         {
-            return Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(DynamicSettings["IsWebFontJob"]);
+            return Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(DynamicSettings["IsWebFontJob"]);
         }
         set
         {

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 using MoreLinq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
@@ -49,7 +49,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Pages.Frames;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Rendering.Editing;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Rendering.Scoping;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Web;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 using Newtonsoft.Json.Converters;
 using NorvoFen.Data.Storage;

@@ -4,7 +4,7 @@ using System.Threading;
 using RazorEngine.Templating;
 using RazorEngine;
 using RazorEngine.Configuration;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Razor
 {

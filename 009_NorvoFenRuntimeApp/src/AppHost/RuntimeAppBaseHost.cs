@@ -15,10 +15,10 @@ using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.App;
@@ -51,9 +51,9 @@ namespace NorvoFen.RuntimeApp.AppHost
         protected RuntimeAppBaseHost()
         {
             _folderStorageManager = new FolderStorageManager(this);
-            global::Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.MacroResolver = new ExpandFilePathMacrosResolverWrapper(expandFilePathMacros);
+            global::Ralvenor.VoyagerLibrary.Logging.LogCentral.MacroResolver = new ExpandFilePathMacrosResolverWrapper(expandFilePathMacros);
 
-            global::Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.WantAddTraceListener = true;
+            global::Ralvenor.VoyagerLibrary.Logging.LogCentral.WantAddTraceListener = true;
         }
 
         protected virtual void InitializeInstance()

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common.Reporting;
+using Ralvenor.VoyagerLibrary.Common.Reporting;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject;

@@ -23,7 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 {

@@ -5,10 +5,10 @@ using NorvoFen.RuntimeBase.Sys.Linq;
 using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBase.Files;
 using ZetaShortPaths.Deprecated;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBase.App;
 

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.ThreadPooling;

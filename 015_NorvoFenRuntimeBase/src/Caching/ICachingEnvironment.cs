@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common.InMemoryCaching;
+using Ralvenor.VoyagerLibrary.Common.InMemoryCaching;
 using NorvoFen.Data.Caching;
 
 namespace NorvoFen.RuntimeBase.Caching;

@@ -10,8 +10,8 @@ using JetBrains.Annotations;
 using NorvoFen.AppVersion;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBase.Configuration;

@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 namespace NorvoFen.RuntimeBase.Data;
 

@@ -1,6 +1,6 @@
 using System.Text;
 using System.Xml;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 namespace NorvoFen.RuntimeBase.Data;
 

@@ -4,7 +4,7 @@ namespace NorvoFen.RuntimeBase.Files;
 
 using System.Threading;
 using CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 /// <summary>
 /// Class <c>FolderSizeCalculator</c> calculates the size of a path.

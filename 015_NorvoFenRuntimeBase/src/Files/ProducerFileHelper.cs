@@ -12,9 +12,9 @@ using Sys;
 /// </summary>
 public static partial class ProducerFileHelper
 {
-    public delegate Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult CopyFileErrorDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath, int currentRetryNumber, Exception x);
+    public delegate Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult CopyFileErrorDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath, int currentRetryNumber, Exception x);
 
-    public delegate Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult CopyFolderErrorDelegate(DirectoryInfo folderPath, int currentRetryNumber, Exception x);
+    public delegate Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult CopyFolderErrorDelegate(DirectoryInfo folderPath, int currentRetryNumber, Exception x);
 
     public delegate bool CopyFileDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath);
 
@@ -342,9 +342,9 @@ public static partial class ProducerFileHelper
             {
                 // Retries while the count is below DefaultRetryCount, then reports Error, which
                 // makes the copy throw.
-                Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
-                                     ? Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry
-                                     : Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error;
+                Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
+                                     ? Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry
+                                     : Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error;
 
                 LogAndTraceHelper.LogWarn(x,
                     $"Fehler beim Datei-Kopieren von „{sourceFilePath}“ " +
@@ -356,9 +356,9 @@ public static partial class ProducerFileHelper
 
             FolderErrorAction = (folderPath, currentRetryCount, x) =>
             {
-                Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
-                                     ? Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry
-                                     : Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error;
+                Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
+                                     ? Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry
+                                     : Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error;
 
                 LogAndTraceHelper.LogWarn(x,
                     $"Fehler beim Ordner-Erstellen von „{folderPath}“, " +
@@ -402,21 +402,21 @@ public static partial class ProducerFileHelper
                     if (currentRetryCount++ > options.MaxRetryCount)
                         throw new ZpRuntimeBaseException($"Fehler beim Ordner-Erstellen, mehr als {options.MaxRetryCount} mal probiert.", x);
 
-                    Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
+                    Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
                         options.FolderErrorAction(destinationFolderPath, currentRetryCount, x);
 
                     switch (nextExceptionAction)
                     {
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry:
                             Thread.Sleep(TimeSpan.FromSeconds(options.RetrySleepDelaySeconds));
                             // In a do-while, continue jumps to the condition; errorTriedAgain is
                             // still false here, so the loop runs again.
                             continue;
 
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error:
                             throw new ZpRuntimeBaseException("Fehler beim Ordner-Erstellen.", x);
 
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Ignore:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Ignore:
                             // Setting this flag ends the loop at the condition, so the error is
                             // ignored and copying goes on.
                             errorTriedAgain = true;
@@ -460,19 +460,19 @@ public static partial class ProducerFileHelper
                         if (currentRetryCount++ > options.MaxRetryCount)
                             throw new ZpRuntimeBaseException($"Fehler beim Datei-Kopieren, mehr als {options.MaxRetryCount} mal probiert.", x);
 
-                        Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
+                        Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
                             options.FileErrorAction(sourceFile, destinationFile, currentRetryCount, x);
 
                         switch (nextExceptionAction)
                         {
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry:
                                 Thread.Sleep(TimeSpan.FromSeconds(options.RetrySleepDelaySeconds));
                                 continue;
 
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error:
                                 throw new ZpRuntimeBaseException("Fehler beim Datei-Kopieren.", x);
 
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Ignore:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Ignore:
                                 // Ignore leaves this file uncopied and moves on to the next one.
                                 errorTriedAgain = true;
                                 continue;

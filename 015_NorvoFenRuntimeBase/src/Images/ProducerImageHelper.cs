@@ -8,7 +8,7 @@ using System.Net.Mime;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using NorvoFen.CommonInterfaces;
 using ZetaShortPaths;
 

@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 
 namespace NorvoFen.RuntimeBase.Logging;
 

@@ -48,7 +48,7 @@ public static class ExceptionHelper
                 || t.InnerException is ExitApplicationException
                 || t.InnerException is OperationCanceledException
                 || t.InnerException is System.Data.DBConcurrencyException
-                || t.InnerException is Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistentPairStorageException
+                || t.InnerException is Ralvenor.VoyagerLibrary.Tools.Storage.PersistentPairStorageException
                 || ZetaShortPaths.ZspSimpleFileAccessProtectorException.IsSimpleFileAccessProtectorException(t)
                 || t.GetType().Name.EqualsNoCase("BackgroundProcessingException")
                 || t.InnerException.GetType().Name.EqualsNoCase("LicensingException")

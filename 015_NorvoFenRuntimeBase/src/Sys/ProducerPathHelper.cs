@@ -1,9 +1,9 @@
 using System;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaShortPaths;
 
-using static Ralvenor.VoyagerLibrary.Core.Common.IO.PathHelper;
+using static Ralvenor.VoyagerLibrary.Common.IO.PathHelper;
 
 namespace NorvoFen.RuntimeBase.Sys
 {

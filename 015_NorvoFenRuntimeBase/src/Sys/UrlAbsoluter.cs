@@ -8,7 +8,7 @@ using System.Xml;
 using Sgml;
 using NorvoFen.CommonInterfaces;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBase.Sys
 {

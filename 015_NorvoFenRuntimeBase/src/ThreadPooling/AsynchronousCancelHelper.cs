@@ -2,7 +2,7 @@ using Amib.Threading;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 namespace NorvoFen.RuntimeBase.ThreadPooling
 {
     public static class AsynchronousCancelHelper
@@ -35,8 +35,8 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
         /// <summary>
         /// Maps a pending BackgroundWorker cancellation to CancelMode.All; otherwise None.
         /// </summary>
-        public static Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable ToCancelable(this BackgroundWorker bw)
-            => new Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable((c) =>
+        public static Ralvenor.VoyagerLibrary.Common.IO.Cancelable ToCancelable(this BackgroundWorker bw)
+            => new Ralvenor.VoyagerLibrary.Common.IO.Cancelable((c) =>
             {
                 if (bw.CancellationPending)
                     return CancelMode.All;

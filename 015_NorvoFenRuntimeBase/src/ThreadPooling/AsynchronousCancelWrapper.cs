@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 namespace NorvoFen.RuntimeBase.ThreadPooling
 {
     /// <summary>

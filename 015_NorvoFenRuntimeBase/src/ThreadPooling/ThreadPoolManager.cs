@@ -8,10 +8,10 @@ using System.Linq;
 using System.Threading;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using Thread = System.Threading.Thread;
-using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using System.Runtime.CompilerServices;
 namespace NorvoFen.RuntimeBase.ThreadPooling
 {

@@ -304,8 +304,8 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
       {
         _queueDescriptions[hashCode] = description;
 
-        if (Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.IsConfigured &&
-            Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.Current.IsLoggingEnabled(Ralvenor.VoyagerLibrary.Core.Logging.LogType.FileLog))
+        if (Ralvenor.VoyagerLibrary.Logging.LogCentral.IsConfigured &&
+            Ralvenor.VoyagerLibrary.Logging.LogCentral.Current.IsLoggingEnabled(Ralvenor.VoyagerLibrary.Logging.LogType.FileLog))
         {
           _queueDescriptionsLog.Add(description);
         }

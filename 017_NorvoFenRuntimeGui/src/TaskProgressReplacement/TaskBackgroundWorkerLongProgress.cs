@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using NorvoFen.RuntimeGui.TaskBackgroundWorkerReplacement;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
+using Ralvenor.VoyagerLibrary.WinForms.Common;
 
 namespace NorvoFen.RuntimeGui.TaskProgressReplacement;
 

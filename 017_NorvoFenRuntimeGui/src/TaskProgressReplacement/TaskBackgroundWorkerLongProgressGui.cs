@@ -8,7 +8,7 @@ using DevExpress.XtraEditors;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeGui.Properties;
 using NorvoFen.RuntimeGui.TaskBackgroundWorkerReplacement;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
+using Ralvenor.VoyagerLibrary.WinForms.Common;
 
 namespace NorvoFen.RuntimeGui.TaskProgressReplacement;
 

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.Utils;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
+using Ralvenor.VoyagerLibrary.WinForms.Common;
 using NorvoFen.RuntimeGui.TaskBackgroundWorkerReplacement;
 
 namespace NorvoFen.RuntimeGui.TaskProgressReplacement;

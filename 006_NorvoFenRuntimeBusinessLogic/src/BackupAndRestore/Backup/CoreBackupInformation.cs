@@ -1,6 +1,6 @@
 using System.IO;
 using System.Threading;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
 {

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Cloud;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,7 +1,7 @@
 using System;
 using NorvoFen.CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;

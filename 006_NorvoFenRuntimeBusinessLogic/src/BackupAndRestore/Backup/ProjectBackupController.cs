@@ -9,9 +9,9 @@ using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 

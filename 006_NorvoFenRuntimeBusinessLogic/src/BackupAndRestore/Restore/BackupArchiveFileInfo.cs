@@ -3,7 +3,7 @@ using System.IO;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBase.Sys;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Restore

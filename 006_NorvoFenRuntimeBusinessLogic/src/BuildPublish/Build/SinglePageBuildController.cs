@@ -14,7 +14,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 using NorvoFen.RuntimeBusinessLogic.VariableEditing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build

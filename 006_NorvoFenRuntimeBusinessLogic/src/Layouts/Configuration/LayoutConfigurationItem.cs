@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Common;

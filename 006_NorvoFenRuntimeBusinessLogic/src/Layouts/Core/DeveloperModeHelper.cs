@@ -1,7 +1,7 @@
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 
 using System;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 /// <summary>

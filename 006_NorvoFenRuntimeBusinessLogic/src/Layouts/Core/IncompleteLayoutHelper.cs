@@ -2,7 +2,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 
 using System;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;

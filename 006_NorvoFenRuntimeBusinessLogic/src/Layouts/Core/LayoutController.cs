@@ -1,6 +1,6 @@
 using System.Collections.Concurrent;
 using RalvenorShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV17;
 using NorvoFen.RuntimeBusinessLogic.Common;

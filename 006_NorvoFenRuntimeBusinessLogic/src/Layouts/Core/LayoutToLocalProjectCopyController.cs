@@ -1,6 +1,6 @@
 using System.IO;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBase.Sys;

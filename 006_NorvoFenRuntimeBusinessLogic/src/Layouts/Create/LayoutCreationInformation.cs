@@ -1,7 +1,7 @@
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Create;
 
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using global::NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using global::NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
-using Ralvenor.VoyagerLibrary.Core.Tools.ResourceFormatter;
+using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom;
 

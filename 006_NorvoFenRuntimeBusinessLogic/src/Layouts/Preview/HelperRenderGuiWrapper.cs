@@ -1,9 +1,9 @@
 using System;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
-using Cancelable = Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable;
+using Cancelable = Ralvenor.VoyagerLibrary.Common.IO.Cancelable;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Preview
 {
@@ -129,9 +129,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Preview
 				});
 		}
 
-		public Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable Cancelable => _cancelable;
+		public Ralvenor.VoyagerLibrary.Common.IO.Cancelable Cancelable => _cancelable;
 
-		private readonly Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable _cancelable;
+		private readonly Ralvenor.VoyagerLibrary.Common.IO.Cancelable _cancelable;
 		private int _pageCount;
 		private int _currentPage;
 		private string _progressText;

@@ -23,7 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Operations.Editing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Operations;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.PreCompileMacros;
 using RalvenorShortPaths;
 

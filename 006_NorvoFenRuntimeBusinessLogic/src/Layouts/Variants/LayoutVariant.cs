@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaColorTools;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.App;

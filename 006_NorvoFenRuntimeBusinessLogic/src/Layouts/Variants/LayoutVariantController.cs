@@ -1,5 +1,5 @@
 using System.Drawing;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.LicensingV17;
 using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBase.Sys;

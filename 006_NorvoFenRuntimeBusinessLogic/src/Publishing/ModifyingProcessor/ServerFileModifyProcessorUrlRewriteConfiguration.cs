@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.TemporaryFiles;
 using NorvoFen.RuntimeBusinessLogic.Publishing.ModifyingInformation;

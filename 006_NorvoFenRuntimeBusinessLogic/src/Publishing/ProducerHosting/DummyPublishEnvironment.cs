@@ -3,7 +3,7 @@ using System;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 using NorvoFen.RuntimeBase.Logging;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Publishing.ProducerHosting;
 

@@ -18,7 +18,7 @@ using TordaLor.ClientRuntime;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements;
 

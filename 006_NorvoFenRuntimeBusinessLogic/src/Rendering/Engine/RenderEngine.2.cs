@@ -1,9 +1,9 @@
 using MoreLinq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common.Primitives;
-using Ralvenor.VoyagerLibrary.Core.Exceptions;
-using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Encoding;
+using Ralvenor.VoyagerLibrary.Common.Primitives;
+using Ralvenor.VoyagerLibrary.Exceptions;
+using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Tools.Encoding;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Logging;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering.Caching;

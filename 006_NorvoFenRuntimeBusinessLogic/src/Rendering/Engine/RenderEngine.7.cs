@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV17;
 using NorvoFen.RuntimeBase.Logging;

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBase.Sys;

@@ -1,6 +1,6 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 

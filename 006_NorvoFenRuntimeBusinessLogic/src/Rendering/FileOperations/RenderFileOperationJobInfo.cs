@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Data.Common;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.Data.Abstract;

@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Preview;
 using ZetaShortPaths;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaAsync;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring.Symlinks;
 

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
@@ -242,7 +242,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         // The whole matched link is escaped literally, so every copy of the same
                         // link in the text is replaced in one pass, not just this one.
                         var match2 = 
-                            Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
+                            Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                             + CheckAddGeneratedOidRX(oidID);
 
                         // A missing image leaves replacementUrl null here, and ApplyQueryString
@@ -289,7 +289,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         
                         var replacementUrl = replacementUrlTemp;
                         var match2 =
-                            Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
+                            Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                             + CheckAddGeneratedOidRX(oidID);
 
                         replacementUrl = doDispatch(replacementUrl);
@@ -342,7 +342,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         }
                         
                         var match2 = 
-                            Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.EscapeRXPattern(match.Value) 
+                            Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value) 
                             + CheckAddGeneratedOidRX(oidID);
 
                         // Applied after dispatching, so the query is added to the final URL, not
@@ -367,7 +367,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                             gui?.LogWarning(string.Format(Resources.ArticleNotFoundOrInactive, oidID, PageTemplateFileManager.GetPageTemplateFilePath(page, layout).Name));
 
                             var match2 =
-                                Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
+                                Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                                 + CheckAddGeneratedOidRX(oidID);
 
                             // Links from context.Page to the fallback page, so the broken article
@@ -425,7 +425,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                                 replacementUrl2 = ApplyQueryString(replacementUrl2, oidQueryString);
 
                                 var match2 =
-                                    Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
+                                    Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                                     + CheckAddGeneratedOidRX(oidID);
 
                                 textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl2);

@@ -10,8 +10,8 @@ using System.ServiceModel.Syndication;
 using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.LicensingV17;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Configuration;
@@ -295,7 +295,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
             if ((areaInfo == null) || areaInfo.AllowRssFeedFromArticles)
             {
                 var rssAllow = article.Page?.GetInheritedAttributeValue("rss_allow");
-                return string.IsNullOrEmpty(rssAllow) || (Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(rssAllow));
+                return string.IsNullOrEmpty(rssAllow) || (Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(rssAllow));
             }
 
             return false;

@@ -1,8 +1,8 @@
 using System.Data;
 using System.Text;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;

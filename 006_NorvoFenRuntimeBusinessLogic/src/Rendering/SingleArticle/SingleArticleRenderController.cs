@@ -23,7 +23,7 @@ public static class SingleArticleRenderController
 
         sw.Stop();
         // The timing log uses the same tab-separated format as the single-container entry point.
-        Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.Current["Timing"].Info($"[{nameof(RenderSingleArticle)}]\t'-'\t"
+        Ralvenor.VoyagerLibrary.Logging.LogCentral.Current["Timing"].Info($"[{nameof(RenderSingleArticle)}]\t'-'\t"
                                                                            + sw.ElapsedMilliseconds + "\tms\t'-'");
 
         return result;

@@ -19,7 +19,7 @@ public static class SingleContainerRenderController
 
         sw.Stop();
         // The log line is tab-separated: name, elapsed milliseconds and the unit.
-        Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.Current["Timing"].Info($"[{nameof(RenderSingleContainer)}]\t'-'\t"
+        Ralvenor.VoyagerLibrary.Logging.LogCentral.Current["Timing"].Info($"[{nameof(RenderSingleContainer)}]\t'-'\t"
                                                                            + sw.ElapsedMilliseconds + "\tms\t'-'");
 
         return result;

@@ -1,5 +1,5 @@
 using System.Diagnostics;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBusinessLogic.Rendering.SingleContainer;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 

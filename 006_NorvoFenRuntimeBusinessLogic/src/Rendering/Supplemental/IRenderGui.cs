@@ -1,7 +1,7 @@
 using System;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Logging;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.Data.Abstract;

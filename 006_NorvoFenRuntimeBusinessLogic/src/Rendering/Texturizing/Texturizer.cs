@@ -7,7 +7,7 @@ using AngleSharp.Dom;
 using AngleSharp.Html;
 using AngleSharp.Html.Dom;
 using AngleSharp.Html.Parser;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaShortPaths;
 using System.Text.RegularExpressions;
 

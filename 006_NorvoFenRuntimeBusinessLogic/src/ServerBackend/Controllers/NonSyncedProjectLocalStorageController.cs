@@ -2,8 +2,8 @@ using System.IO;
 using ZetaShortPaths;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.SimpleFlushableStorage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.SimpleFlushableStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;

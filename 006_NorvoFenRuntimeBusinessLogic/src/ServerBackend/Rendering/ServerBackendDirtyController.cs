@@ -14,7 +14,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
     using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
     using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
     using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-    using Ralvenor.VoyagerLibrary.Core.Logging;
+    using Ralvenor.VoyagerLibrary.Logging;
 
     /// <summary>
     /// Tracks whether server backend files must be copied again to an output flavor.

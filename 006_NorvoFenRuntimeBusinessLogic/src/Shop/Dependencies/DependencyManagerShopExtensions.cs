@@ -7,7 +7,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.Data.Caching;
 
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Dependencies
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Text.RegularExpressions;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 using SQLite;
 using System.Diagnostics;

@@ -7,8 +7,8 @@ using NorvoFen.Data.Entities;
 using ZetaShortPaths;
 using Array=System.Array;
 using MoreLinq;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 

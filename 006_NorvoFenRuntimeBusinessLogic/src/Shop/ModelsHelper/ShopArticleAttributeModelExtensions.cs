@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.MultiLanguage;

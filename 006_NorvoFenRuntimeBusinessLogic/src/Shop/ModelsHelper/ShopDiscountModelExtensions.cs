@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using RalvenorShortPaths;
 using NorvoFen.CommonInterfaces.Simple;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.BaseControls.DropDowns;
 using NorvoFen.RuntimeBusinessLogic.Globalization.Currencies.CodeProviders;
 using NorvoFen.RuntimeBusinessLogic.Globalization.Languages.CodeProviders;

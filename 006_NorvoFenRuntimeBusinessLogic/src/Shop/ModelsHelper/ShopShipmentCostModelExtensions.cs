@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBusinessLogic.Models.Helper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Helper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;

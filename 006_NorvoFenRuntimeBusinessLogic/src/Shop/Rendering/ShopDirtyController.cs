@@ -10,8 +10,8 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
 
 using ZetaShortPaths;
 

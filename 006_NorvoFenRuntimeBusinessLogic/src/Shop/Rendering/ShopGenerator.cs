@@ -14,7 +14,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Categories;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 using ZetaShortPaths;
 

@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;

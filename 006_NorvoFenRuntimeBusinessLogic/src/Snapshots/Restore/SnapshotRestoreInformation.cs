@@ -1,6 +1,6 @@
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Restore;

@@ -20,9 +20,9 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Common.OSSpecifica;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.OSSpecifica;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject

@@ -6,7 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBase.Caching;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 
 

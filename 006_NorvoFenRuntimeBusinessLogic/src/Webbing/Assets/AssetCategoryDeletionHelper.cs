@@ -2,7 +2,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 
 using System.Collections.Generic;
 using MoreLinq;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using System.Data.Common;
 using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;

@@ -21,7 +21,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using ZetaShortPaths;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 
 /// <summary>

@@ -155,7 +155,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 			{
 				return null;
 			}
-			return Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToString(_values["value"]);
+			return Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(_values["value"]);
 		}
 		set
 		{

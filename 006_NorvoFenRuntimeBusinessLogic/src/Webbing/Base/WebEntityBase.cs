@@ -68,7 +68,7 @@ public class WebEntityBase : WebObjectBase
     /// </summary>
     protected virtual string StoreValues()
     {
-        var doc = Ralvenor.VoyagerLibrary.Core.Common.XmlHelper.CreateDocument();
+        var doc = Ralvenor.VoyagerLibrary.Common.XmlHelper.CreateDocument();
         var root = doc.CreateElement("root");
         doc.AppendChild(root);
         StoreValues(root);
@@ -98,7 +98,7 @@ public class WebEntityBase : WebObjectBase
                         if (addNode.Attributes != null)
                         {
                             string name, value;
-                            Ralvenor.VoyagerLibrary.Core.Common.XmlHelper.ReadAttribute(out name, addNode.Attributes["name"]);
+                            Ralvenor.VoyagerLibrary.Common.XmlHelper.ReadAttribute(out name, addNode.Attributes["name"]);
                             value = addNode.InnerText;
                             // Entries without a name are skipped; for a repeated name the last
                             // entry wins.
@@ -120,7 +120,7 @@ public class WebEntityBase : WebObjectBase
     /// </summary>
     public static string StoreDynamicSettings(StringStringDictionary dynamicSettings)
     {
-        var doc = Ralvenor.VoyagerLibrary.Core.Common.XmlHelper.CreateDocument();
+        var doc = Ralvenor.VoyagerLibrary.Common.XmlHelper.CreateDocument();
         var settingsNode = doc.CreateElement("settings");
         doc.AppendChild(settingsNode);
         if (dynamicSettings != null)

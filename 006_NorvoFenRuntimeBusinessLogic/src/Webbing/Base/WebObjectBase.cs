@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 public class WebObjectBase : IEmpty
@@ -129,7 +129,7 @@ public class WebObjectBase : IEmpty
         // The stream has to be rewound after writing, or the load would start at its end.
         stream.Seek(0, SeekOrigin.Begin); // Fokus am Anfang positionieren
         
-        var ret = Ralvenor.VoyagerLibrary.Core.Common.XmlHelper.CreateDocument();
+        var ret = Ralvenor.VoyagerLibrary.Common.XmlHelper.CreateDocument();
         ret.Load(stream);
         
         return ret;

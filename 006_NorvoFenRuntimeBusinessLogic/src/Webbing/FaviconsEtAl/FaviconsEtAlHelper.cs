@@ -3,7 +3,7 @@ using MoreLinq;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FaviconsEtAl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;

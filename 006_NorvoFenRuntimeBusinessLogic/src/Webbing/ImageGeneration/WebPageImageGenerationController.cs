@@ -7,8 +7,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.ScreenShotter.ClientLibrary;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ImageGeneration;

@@ -1,7 +1,7 @@
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using System.Diagnostics;
 using System.Drawing;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ImageGeneration;
 

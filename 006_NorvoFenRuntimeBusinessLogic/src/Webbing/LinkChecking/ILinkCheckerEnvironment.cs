@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 

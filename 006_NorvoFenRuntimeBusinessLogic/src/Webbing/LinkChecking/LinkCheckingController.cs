@@ -7,9 +7,9 @@ using System.Threading.Tasks;
 using System.Net;
 using System.Net.Http;
 
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.AppVersion;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;

@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
@@ -2623,7 +2623,7 @@ ORDER BY [Position], [ID]",
 				// ParentPageIDs holds hyphen-separated ancestor IDs. The page's own ID is
 				// appended, and pages whose ancestor list contains that chain are matched with
 				// LIKE as descendants.
-				string pageIDsString = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToString(
+				string pageIDsString = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(
 					WebProject.DataQuerier.ExecuteTable(
 						$@"SELECT [ParentPageIDs]
                                     FROM [Page]

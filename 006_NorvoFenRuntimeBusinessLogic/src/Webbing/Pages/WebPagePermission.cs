@@ -5,7 +5,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages
 using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Properties;

@@ -3,7 +3,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages
 #region Using directives
 
 using System;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.Data;
 using NorvoFen.Data.Caching;

@@ -37,7 +37,7 @@ public sealed class WebsitePrintingInformation
     /// <summary>
     ///     Makes it possible to cancel the running webpage / webproject processing thread.
     /// </summary>
-    public Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable Cancelable { get; set; }
+    public Ralvenor.VoyagerLibrary.Common.IO.Cancelable Cancelable { get; set; }
 
     public bool PrintWholeWebsite { get; set; }
 

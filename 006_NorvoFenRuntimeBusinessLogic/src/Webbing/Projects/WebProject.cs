@@ -7,8 +7,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Logging;
 using RalvenorAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data.Abstract;
@@ -52,7 +52,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Screenshots;
 using NorvoFen.RuntimeBusinessLogic.Webbing.AccessControl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.RuntimeBase.App;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using RalvenorShortPaths;
 
 #endregion

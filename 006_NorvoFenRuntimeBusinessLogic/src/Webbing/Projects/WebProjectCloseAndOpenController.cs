@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Database;
+using Ralvenor.VoyagerLibrary.Database;
 
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.ThreadPooling;

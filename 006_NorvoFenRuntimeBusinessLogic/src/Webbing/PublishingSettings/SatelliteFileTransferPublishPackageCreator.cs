@@ -3,7 +3,7 @@
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 #endregion
 

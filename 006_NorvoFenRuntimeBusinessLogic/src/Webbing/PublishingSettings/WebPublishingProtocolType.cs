@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 

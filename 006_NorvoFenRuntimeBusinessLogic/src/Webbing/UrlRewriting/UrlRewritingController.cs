@@ -1,5 +1,5 @@
 using System;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
@@ -109,7 +109,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting
 
         #region Public
 
-        public void CheckFill(Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable)
+        public void CheckFill(Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable)
         {
             if (MustFill)
             {
@@ -117,7 +117,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting
             }
         }
 
-        private void coreFill(Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable)
+        private void coreFill(Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable)
         {
             var upcc = new UrlRewritingPageChangeController(_project);
             foreach (int pageID in _project.PageManager.GetAllPageIDs(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All))

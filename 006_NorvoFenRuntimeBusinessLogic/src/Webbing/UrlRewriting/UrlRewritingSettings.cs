@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

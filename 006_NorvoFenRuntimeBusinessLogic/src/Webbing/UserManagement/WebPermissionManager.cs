@@ -1,5 +1,5 @@
 using System.Data;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.App;

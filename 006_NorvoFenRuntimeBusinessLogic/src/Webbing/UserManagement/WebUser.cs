@@ -19,9 +19,9 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Tools;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using Resources = NorvoFen.RuntimeBusinessLogic.Properties.Resources;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement

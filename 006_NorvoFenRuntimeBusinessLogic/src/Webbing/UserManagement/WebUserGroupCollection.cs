@@ -5,14 +5,14 @@ using NorvoFen.Data;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using Newtonsoft.Json;
 using NorvoFen.Data.Caching;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement

@@ -12,8 +12,8 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.DirectoryServices;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.CommonInterfaces;
 

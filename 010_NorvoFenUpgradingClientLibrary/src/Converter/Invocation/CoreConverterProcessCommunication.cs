@@ -10,7 +10,7 @@ using System.Text;
 
 using Newtonsoft.Json;
 
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 
 using Formatting = Newtonsoft.Json.Formatting;
 
@@ -421,7 +421,7 @@ internal static class CoreConverterProcessCommunication
                 LogFolderLocation = info.LogFolderLocation,
                 TempErrorLogFilePath = tempErrorLogFilePath,
                 ProgressFilePath = tempProgressFilePath,
-                AlternativePackagingBaseFolderPath = Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.ExpandFilePathMacros(info.AlternativePackagingBaseFolderPath),
+                AlternativePackagingBaseFolderPath = Ralvenor.VoyagerLibrary.Logging.LogCentral.ExpandFilePathMacros(info.AlternativePackagingBaseFolderPath),
                 WebProjectFileOrFolderPath = info.WebProjectFileOrFolderPath,
                 DestinationProjectBaseFolderPath = info.DestinationProjectBaseFolderPath,
                 SkinName = info.SkinName,

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Data.SqlClient;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;

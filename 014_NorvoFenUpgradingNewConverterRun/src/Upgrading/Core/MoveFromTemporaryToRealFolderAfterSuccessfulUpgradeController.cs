@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Configuration;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.RuntimeBase.ThreadPooling;
@@ -30,7 +30,7 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
     /// Read once per process; a missing or unparsable setting yields false, which turns off all
     /// additional progress text.
     /// </summary>
-    private static readonly bool wantAdditionalProgressText = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(ConfigurationManager.AppSettings["upgradeConverter.wantAdditionalProgressText"]);
+    private static readonly bool wantAdditionalProgressText = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(ConfigurationManager.AppSettings["upgradeConverter.wantAdditionalProgressText"]);
 
     /// <summary>
     /// realWebProjectBaseFolder is passed by ref because a major upgrade can redirect it to the

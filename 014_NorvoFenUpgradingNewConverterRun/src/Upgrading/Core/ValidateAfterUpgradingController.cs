@@ -1,5 +1,5 @@
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Gui;

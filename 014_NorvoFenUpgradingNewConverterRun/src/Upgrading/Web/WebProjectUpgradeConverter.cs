@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -684,7 +684,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
         [UpgradeControl(OnlyExecuteWithoutBackup = true)]
         object performUpdateToVersion244()
         {
-            int numLinked = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToInt32(
+            int numLinked = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToInt32(
                 _webProject.DataQuerier.ExecuteValue(
                     "SELECT COUNT (*) FROM Asset WHERE IsDynamicallyLinked = $(true)"));
 

@@ -6,7 +6,7 @@ using System.Text;
 using NorvoFen.RuntimeBase.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBase.Sys.Json
 {

@@ -5,7 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 

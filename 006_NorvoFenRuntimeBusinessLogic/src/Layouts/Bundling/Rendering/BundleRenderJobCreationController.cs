@@ -15,7 +15,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
 		}
 
 		////public
-		public System.Collections.Generic.List<RuntimeBusinessLogic.Rendering.FileOperations.RenderFileOperationJobInfo> GenerateJobs(Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable, RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation storeInformation, BundleSourceInfo[] alternativeBundles = null)
+		public System.Collections.Generic.List<RuntimeBusinessLogic.Rendering.FileOperations.RenderFileOperationJobInfo> GenerateJobs(Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable, RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation storeInformation, BundleSourceInfo[] alternativeBundles = null)
 		{
 			////get bundles
 			var bundles = alternativeBundles ?? new BundleRenderSourceCollectionController(this.searchContext).GetBundles(cancelable);

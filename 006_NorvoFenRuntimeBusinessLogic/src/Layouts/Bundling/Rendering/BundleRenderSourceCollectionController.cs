@@ -15,7 +15,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
 
 
 		////public
-		public BundleSourceInfo[] GetBundles(Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable)
+		public BundleSourceInfo[] GetBundles(Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable)
 		{
 			// Shared bundles come first; the final sort by order position decides the real order,
 			// not the order of adding.

@@ -11,13 +11,13 @@ using NorvoFen.RuntimeBusinessLogic.Licensing;
 using NorvoFen.RuntimeBusinessLogic.Licensing.PerformanceLimitations;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.ScreenShotter.Common;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.Net;
-using Ralvenor.VoyagerLibrary.Core.Common.Net.Requests;
-using Ralvenor.VoyagerLibrary.Core.Common.Net.Response;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.Net;
+using Ralvenor.VoyagerLibrary.Common.Net.Requests;
+using Ralvenor.VoyagerLibrary.Common.Net.Response;
 using NorvoFenCompression;
 using NorvoFenExtensions;
-using Ralvenor.VoyagerLibrary.Core.Licensing.BackendUsage;
+using Ralvenor.VoyagerLibrary.Licensing.BackendUsage;
 using NorvoFen.Hosting;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;

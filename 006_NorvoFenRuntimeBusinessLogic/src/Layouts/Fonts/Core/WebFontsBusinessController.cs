@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.App.AdditionalClientSettings;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.Sys.Json;

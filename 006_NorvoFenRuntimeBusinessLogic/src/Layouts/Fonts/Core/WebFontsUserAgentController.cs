@@ -5,8 +5,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 /// <summary>
 /// Picks the user agent sent when downloading web fonts, so the font service returns the file

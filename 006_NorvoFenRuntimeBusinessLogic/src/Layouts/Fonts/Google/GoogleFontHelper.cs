@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.Xml;

@@ -1,7 +1,7 @@
 using System.Linq;
 using AngleSharp.Css.Dom;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;

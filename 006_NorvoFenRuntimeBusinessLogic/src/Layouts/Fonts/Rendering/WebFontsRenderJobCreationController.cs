@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;
@@ -75,7 +75,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 			DownloadedOtherFontsCache cache = new DownloadedOtherFontsCache(_project.Context.GlobalFolderEnvironment);
 
 			WebFontFinalGroupModel[] finalGroupModels = webFontFinalFilesParseController.GetModels();
-			string fontDisplay = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToString(Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.RestoreValue("webFonts-AddFontDisplay", "auto"), "auto");
+			string fontDisplay = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(Ralvenor.VoyagerLibrary.Tools.Storage.PersistanceHelper.RestoreValue("webFonts-AddFontDisplay", "auto"), "auto");
 			List<string> tmpCssList = new List<string>();
 			foreach(WebFontFinalGroupModel finalGroupModel in finalGroupModels) {
 				// The cancelable parameter defaults to null, yet it is called here without a null
@@ -180,7 +180,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 			DownloadedOtherFontsCache cache = new DownloadedOtherFontsCache(_project.Context.GlobalFolderEnvironment);
 
 			WebFontFinalGroupModel[] finalGroupModels = webFontFinalFilesParseController.GetModels();
-			string fontDisplay = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToString(Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.RestoreValue("webFonts-AddFontDisplay", "auto"), "auto");
+			string fontDisplay = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(Ralvenor.VoyagerLibrary.Tools.Storage.PersistanceHelper.RestoreValue("webFonts-AddFontDisplay", "auto"), "auto");
 			List<string> tmpCssList = new List<string>();
 
 			foreach(WebFontFinalGroupModel finalGroupModel in finalGroupModels) {

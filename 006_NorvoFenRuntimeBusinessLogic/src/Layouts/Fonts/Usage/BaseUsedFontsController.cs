@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Tools.ResourceFormatter;
+using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;

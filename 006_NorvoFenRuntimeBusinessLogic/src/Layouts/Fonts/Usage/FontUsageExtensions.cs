@@ -5,7 +5,7 @@ using System.Xml;
 
 using MoreLinq;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Helper;
 

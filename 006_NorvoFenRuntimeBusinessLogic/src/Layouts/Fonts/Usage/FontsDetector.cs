@@ -4,11 +4,11 @@ using MoreLinq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.CssGradient.Parsing;
-using Ralvenor.VoyagerLibrary.Core.Tools.ResourceFormatter;
+using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;

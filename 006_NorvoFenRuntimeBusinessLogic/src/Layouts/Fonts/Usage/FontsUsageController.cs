@@ -8,7 +8,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 using ZetaShortPaths;
 

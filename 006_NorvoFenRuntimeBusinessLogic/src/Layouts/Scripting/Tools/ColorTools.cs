@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using Ralvenor.VoyagerLibrary.Core.Tools.Media;
+using Ralvenor.VoyagerLibrary.Tools.Media;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
 

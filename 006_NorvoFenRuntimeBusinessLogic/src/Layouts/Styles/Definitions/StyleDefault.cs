@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBase.Sys.Json;
 using ZetaShortPaths;
 

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Helpers;
 

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 
-using Conv = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper;
+using Conv = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.ParagraphsAndColumns
 {

@@ -16,7 +16,7 @@ using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBase.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using ZetaShortPaths;
 

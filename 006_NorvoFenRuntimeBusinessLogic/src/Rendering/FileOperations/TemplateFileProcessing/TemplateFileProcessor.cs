@@ -15,7 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Common.InMemoryCaching;
+using Ralvenor.VoyagerLibrary.Common.InMemoryCaching;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing

@@ -1,7 +1,7 @@
 using System;
 using NorvoFen.JavaScriptEngineRunner;
 using NorvoFen.JavaScriptEngineRunner.Logging;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 

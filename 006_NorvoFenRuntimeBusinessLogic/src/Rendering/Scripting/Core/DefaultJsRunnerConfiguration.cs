@@ -1,7 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using NorvoFen.JavaScriptEngineRunner;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 

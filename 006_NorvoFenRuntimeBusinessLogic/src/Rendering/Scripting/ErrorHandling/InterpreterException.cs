@@ -1,5 +1,5 @@
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 

@@ -7,7 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.CommonInterfaces;
 using SQLiteNetExtensions.Extensions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;

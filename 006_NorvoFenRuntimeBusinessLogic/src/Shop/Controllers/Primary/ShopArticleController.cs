@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using MoreLinq;
 using MoreLinq.Extensions;
 using SQLiteNetExtensions.Extensions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;

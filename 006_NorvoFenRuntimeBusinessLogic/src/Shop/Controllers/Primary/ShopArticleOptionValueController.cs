@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using SQLiteNetExtensions.Extensions;
 using NorvoFen.CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Optimized;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using SQLiteNetExtensions.Extensions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Optimized;

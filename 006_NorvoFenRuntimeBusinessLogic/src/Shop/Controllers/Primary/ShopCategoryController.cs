@@ -15,7 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 using Category = NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopCategoryModel;
 using CategoryLanguage = NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopCategoryLanguageModel;
@@ -191,7 +191,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
         }
     }
 
-    public override void Delete(Category category, Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable = null)
+    public override void Delete(Category category, Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable = null)
     {
         {
             using (SQLiteConnectionWrapperLock db1 = GetDbConnection())

@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Alm;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;

@@ -11,7 +11,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
     using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
     using ZetaShortPaths;
-    using Ralvenor.VoyagerLibrary.Core.Common;
+    using Ralvenor.VoyagerLibrary.Common;
 
     /// <summary>
     /// Controller for the single shop settings row plus the shop flags and API key kept in the

@@ -10,7 +10,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
     using NorvoFen.RuntimeBusinessLogic.Shop.ViewModels;
     using ZetaShortPaths;
-    using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+    using Ralvenor.VoyagerLibrary.Tools.Text;
 
     public sealed class ShopTextController : LocalBaseController<ShopTextModel>
     {

@@ -9,7 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.CommonInterfaces;
 using OfficeOpenXml;
 using NorvoFen.RuntimeBusinessLogic.Preview;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Export.Excel

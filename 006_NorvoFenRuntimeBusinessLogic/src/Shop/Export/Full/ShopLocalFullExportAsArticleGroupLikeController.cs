@@ -6,7 +6,7 @@ using System.Text;
 using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.AppVersion;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Extensions;

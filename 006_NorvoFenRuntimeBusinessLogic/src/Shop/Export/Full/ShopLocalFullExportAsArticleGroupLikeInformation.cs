@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Export.Full

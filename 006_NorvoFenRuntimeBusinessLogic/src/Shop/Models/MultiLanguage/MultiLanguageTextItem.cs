@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using SQLite;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Models.MultiLanguage;
 

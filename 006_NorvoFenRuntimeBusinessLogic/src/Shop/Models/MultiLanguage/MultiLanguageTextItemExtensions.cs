@@ -1,5 +1,5 @@
 using System.Globalization;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Models.MultiLanguage;
 

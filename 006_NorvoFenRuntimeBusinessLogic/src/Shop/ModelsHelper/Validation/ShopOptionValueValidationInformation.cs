@@ -1,5 +1,5 @@
 using NorvoFen.CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper.Validation
 {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using SQLite;
 using SQLiteNetExtensions.Extensions;
 using ZetaShortPaths;

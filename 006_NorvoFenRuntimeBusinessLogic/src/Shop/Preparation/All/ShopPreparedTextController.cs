@@ -36,7 +36,7 @@ public sealed class ShopPreparedTextController: LocalBaseController<ShopPrepared
         return new SQLiteConnectionWrapperLock(ShopLocalStorageController.CoreGetDbConnection(_alternativeDbFilePath));
     }
 
-    public void PrepareAllTexts(FileInfo dbFilePath, Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable)
+    public void PrepareAllTexts(FileInfo dbFilePath, Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable)
     {
         // The alternative file is only set for the duration of one preparation run and is cleared
         // in the finally block, so later calls fall back to the regular database.
@@ -51,7 +51,7 @@ public sealed class ShopPreparedTextController: LocalBaseController<ShopPrepared
         }
     }
 
-    private void corePrepareAllTexts(Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable cancelable)
+    private void corePrepareAllTexts(Ralvenor.VoyagerLibrary.Common.IO.Cancelable cancelable)
     {
         var allDbTexts = new ShopTextController(Context).GetAll();
         var allTextInfos = KnownShopTextHelper.GetAllInfos(Context.Project.Context.GlobalFolderEnvironment);

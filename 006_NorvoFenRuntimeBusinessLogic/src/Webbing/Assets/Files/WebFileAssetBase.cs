@@ -7,7 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 using System.Xml;
 using NorvoFen.Data;
@@ -15,7 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 

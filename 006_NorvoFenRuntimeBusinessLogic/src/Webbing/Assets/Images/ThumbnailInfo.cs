@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 	public class ThumbnailInfo {
 		public bool WasThumbnailCreated { get; set; }

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;

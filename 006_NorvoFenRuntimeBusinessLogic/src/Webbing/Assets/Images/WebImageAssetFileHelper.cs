@@ -1,5 +1,5 @@
 using System.IO;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using NorvoFen.BaseImaging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Files;

@@ -11,8 +11,8 @@ using System.Data.Common;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Db;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Db;
 using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images

@@ -11,7 +11,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images

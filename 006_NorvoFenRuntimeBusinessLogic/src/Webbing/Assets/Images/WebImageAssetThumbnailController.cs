@@ -6,9 +6,9 @@ using System.IO;
 
 using ZetaShortPaths;
 
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Imaging;
 
 using NorvoFen.CommonInterfaces;
 using NorvoFen.BaseImaging;

@@ -17,7 +17,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Images;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Branches;
 

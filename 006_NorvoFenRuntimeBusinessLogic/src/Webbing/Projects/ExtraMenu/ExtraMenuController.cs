@@ -5,7 +5,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Globalization;
-using RCommon = Ralvenor.VoyagerLibrary.Core.Common;
+using RCommon = Ralvenor.VoyagerLibrary.Common;
 using CollectionExtensionMethods = NorvoFen.RuntimeBase.Collections.CollectionExtensionMethods;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 using RCollections = NorvoFen.RuntimeBase.Collections;

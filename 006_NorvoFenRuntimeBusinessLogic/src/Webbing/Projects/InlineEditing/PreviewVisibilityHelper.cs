@@ -1,5 +1,5 @@
 using NorvoFen.Data;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.InlineEditing;
 

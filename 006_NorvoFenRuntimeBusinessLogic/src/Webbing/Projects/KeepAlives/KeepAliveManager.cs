@@ -7,11 +7,11 @@ using NorvoFen.Data;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Production;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Logging.Common;
-using Ralvenor.VoyagerLibrary.Core.Logging.Tools;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Logging.Common;
+using Ralvenor.VoyagerLibrary.Logging.Tools;
+using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.KeepAlives;
 

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Threading.Tasks;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV17;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Loading;
 

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Microsoft.Data.SqlClient;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data.Abstract;
 using NorvoFen.Data.Base;

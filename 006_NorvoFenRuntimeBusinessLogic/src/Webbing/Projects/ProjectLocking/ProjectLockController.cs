@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using NorvoFen.CommonInterfaces;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using MoreLinq;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.ProjectLocking;

@@ -1,8 +1,8 @@
 using System;
 using System.IO;
 using NorvoFen.CommonInterfaces;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.ProjectLocking
 {

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Globalization;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using System;
 using System.Xml;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBase.DirectoryServices;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using ActiveDirectory=NorvoFen.RuntimeBase.DirectoryServices.ActiveDirectory;

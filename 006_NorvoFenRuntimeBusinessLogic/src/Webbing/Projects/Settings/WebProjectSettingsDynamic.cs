@@ -8,7 +8,7 @@ using NorvoFen.Data.Common;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.UsageHandler;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.Data.Abstract;

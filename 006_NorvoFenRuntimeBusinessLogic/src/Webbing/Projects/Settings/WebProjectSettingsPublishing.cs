@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Xml;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings

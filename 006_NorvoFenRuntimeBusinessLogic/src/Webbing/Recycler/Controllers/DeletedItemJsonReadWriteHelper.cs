@@ -2,7 +2,7 @@ using System.IO;
 
 using Newtonsoft.Json;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;

@@ -2,8 +2,8 @@ using System;
 
 using MoreLinq;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -7,7 +7,7 @@ using System.IO;
 using System.Threading;
 using Microsoft.Data.SqlClient;
 using VistaDB.Provider;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;
@@ -127,7 +127,7 @@ internal sealed class CoreDatabaseVersionChecker
     private void traceAndLog(string text)
     {
         Trace.TraceInformation(text);
-        Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.SafeLogInfo(text);
+        Ralvenor.VoyagerLibrary.Logging.LogCentral.SafeLogInfo(text);
 
         _input.LogAction?.Invoke(text);
     }
@@ -172,7 +172,7 @@ internal sealed class CoreDatabaseVersionChecker
                 {
                     var adjusted = "[Core DB Version Checker] " + text;
 
-                    Ralvenor.VoyagerLibrary.Core.Logging.LogCentral.SafeLogInfo(adjusted);
+                    Ralvenor.VoyagerLibrary.Logging.LogCentral.SafeLogInfo(adjusted);
 
                     Trace.TraceInformation(adjusted);
 

@@ -36,13 +36,13 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Helper
             project.QuickLoad(new ZetaShortPaths.ZspFileOrDirectoryInfo(projectBaseFolderPath));
             try
             {
-                if (Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(
+                if (Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(
                     project.SettingsDynamic["upgrade.wantPostProcessTbb.main"]))
                 {
                     LogAndTraceHelper.LogInfo($"B. PostProcessMonitoring('{projectBaseFolderPath}')");
 
                     var helper = new TbbDetailedWebProjectHelper("NorvoFen 17");
-                    bool monitor = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(
+                    bool monitor = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToBoolean(
                         project.SettingsDynamic["upgrade.wantPostProcessTbb.monitor"]);
                     helper.EnsureProjectMonitoredOrUnmonitored(projectBaseFolderPath, monitor);
 

@@ -3,7 +3,7 @@ using System.Text;
 using Newtonsoft.Json;
 using NUglify;
 using NUglify.JavaScript;
-using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
 

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using System.Xml;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.ReadModels;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;

@@ -1,6 +1,6 @@
 using System.Globalization;
 using System.Xml;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.ReadModels;
 

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Xml;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
@@ -487,7 +487,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 
 		private string storeFieldValues()
 		{
-			XmlDocument doc = Ralvenor.VoyagerLibrary.Core.Common.XmlHelper.CreateDocument();
+			XmlDocument doc = Ralvenor.VoyagerLibrary.Common.XmlHelper.CreateDocument();
 
 			var fieldsNode = doc.CreateElement("fields");
 			doc.AppendChild(fieldsNode);

@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;

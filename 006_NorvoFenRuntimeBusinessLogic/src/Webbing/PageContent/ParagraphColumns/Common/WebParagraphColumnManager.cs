@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

@@ -8,7 +8,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;

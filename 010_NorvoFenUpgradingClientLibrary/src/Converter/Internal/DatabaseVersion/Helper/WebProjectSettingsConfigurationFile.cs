@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Xml;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 using NorvoFen.Data;
 using ZetaShortPaths;

@@ -3,7 +3,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
 using NorvoFen.Upgrading.MdbOutOfProcessVersionReader.Shared;
 using ZetaShortPaths;

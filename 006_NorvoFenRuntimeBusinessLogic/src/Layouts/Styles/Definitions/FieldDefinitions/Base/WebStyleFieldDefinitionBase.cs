@@ -20,8 +20,8 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsG
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Tools.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base
 {

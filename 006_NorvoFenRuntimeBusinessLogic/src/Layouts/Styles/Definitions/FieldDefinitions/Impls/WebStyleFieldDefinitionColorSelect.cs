@@ -1,5 +1,5 @@
 using System.Drawing;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaColorTools;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;

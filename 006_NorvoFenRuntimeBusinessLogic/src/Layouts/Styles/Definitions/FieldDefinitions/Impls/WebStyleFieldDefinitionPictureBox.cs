@@ -11,7 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Model.FileSystem.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Definitions.ScriptCall;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Trees;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls
 {

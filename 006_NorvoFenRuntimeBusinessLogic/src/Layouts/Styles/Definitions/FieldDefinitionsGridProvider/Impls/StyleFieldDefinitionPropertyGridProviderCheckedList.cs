@@ -6,7 +6,7 @@ using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Base;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.AppVersion;
 using NorvoFen.BaseImaging;
 using NorvoFen.RuntimeBase.Sys.Json;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JetBrains.Annotations;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.Header
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Indexing;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.Tabs

@@ -8,7 +8,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using ZetaShortPaths;
 using MoreLinq;
 

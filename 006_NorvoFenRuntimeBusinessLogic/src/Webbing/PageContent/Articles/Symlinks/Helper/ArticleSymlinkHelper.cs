@@ -3,7 +3,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Symlinks.He
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

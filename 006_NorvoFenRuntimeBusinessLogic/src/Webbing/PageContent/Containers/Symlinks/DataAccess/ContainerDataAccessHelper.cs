@@ -2,7 +2,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.DataAccess

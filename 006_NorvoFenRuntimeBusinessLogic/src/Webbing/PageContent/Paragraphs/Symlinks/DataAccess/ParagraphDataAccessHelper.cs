@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data;
 using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Common;
