@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Core;
-using Ralvenor.VoyagerLibrary.Data.Core.ExceptionHandling;
 
 namespace Ralvenor.VoyagerLibrary.Data.Base
 {

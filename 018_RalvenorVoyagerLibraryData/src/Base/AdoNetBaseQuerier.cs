@@ -1,0 +1,765 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Common;
+using Ralvenor.VoyagerLibrary.Data.Core;
+
+namespace Ralvenor.VoyagerLibrary.Data.Base
+{
+	/// <summary>
+	/// Runs SQL with its parameters on one ADO.NET provider and returns tables, rows, values and row counts.
+	/// Reads that name a <see cref="DataCacheInformation"/> are answered from the <see cref="CacheManager"/>
+	/// when it holds them; writes that name one drop the cached results of their related objects.
+	/// A provider derives from this class with its command, connection, adapter and parameter types.
+	/// </summary>
+	public abstract class AdoNetBaseQuerier<TDbCommand, TDbConnection, TDbDataAdapter, TDbParameter> :
+		IAdoNetQuerier, IAdoNetParameterCreator
+		where TDbCommand : DbCommand, new()
+		where TDbConnection : DbConnection, new()
+		where TDbDataAdapter : DbDataAdapter, new()
+		where TDbParameter : DbParameter, new()
+	{
+		private static readonly Regex GoSplitter = new Regex(@"^\s*GO\s*;?\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+
+		#region Properties
+
+		public SmartConnectionString ConnectionString { get; set; }
+
+		public DataCacheManager CacheManager { get; set; }
+
+		/// <summary>Seconds a command may run; 0 or less keeps the provider's default.</summary>
+		public int CommandTimeoutSeconds { get; set; }
+
+		public int NumberOfPerformedQueries { get; set; }
+
+		public int NumberOfQueriesFromCache { get; set; }
+
+		public int NumberOfQueriesFromDatabase { get; set; }
+
+		public IAdoNetStatisticInformation StatisticInformation
+		{
+			get { return new AdoNetBaseStatisticInformation(NumberOfPerformedQueries, NumberOfQueriesFromCache, NumberOfQueriesFromDatabase); }
+		}
+
+		/// <summary>The object that serializes the use of this querier, or null where the provider needs none.</summary>
+		public abstract object LockObject { get; set; }
+
+		public abstract string QuotePrefix { get; }
+
+		public abstract string QuoteSuffix { get; }
+
+		#endregion
+
+		#region Events
+
+		/// <summary>Raised when a query fails; the handler chooses whether to retry it.</summary>
+		public event QueryErrorOccurredEvent QueryErrorOccurred;
+
+		/// <summary>Raised after a statement that names related objects changed the database.</summary>
+		public event EventHandler<InvalidatedDataEventArgs> DatabaseDataModified;
+
+		#endregion
+
+		#region Initialization
+
+		public void Initialize(DataCacheManager cacheManager)
+		{
+			CacheManager = cacheManager;
+		}
+
+		public void Initialize(DataCacheManager cacheManager, SmartConnectionString connectionString)
+		{
+			CacheManager = cacheManager;
+			ConnectionString = connectionString;
+		}
+
+		#endregion
+
+		#region Provider-specific members
+
+		public abstract IAdoNetParameterCollection CreateParameterCollection(params DbParameter[] parameters);
+
+		public abstract IAdoNetUpdater CreateUpdater();
+
+		public abstract string[] GetTableNames(SmartConnectionString connectionString);
+
+		public abstract void DropTableColumn(SmartConnectionString connectionString, string tableName, string columnName);
+
+		public abstract void DropIndex(SmartConnectionString connectionString, string tableName, string indexName);
+
+		public abstract void DropAllTableConstraints(SmartConnectionString connectionString, string tableName);
+
+		public abstract bool ContainsConstraint(SmartConnectionString connectionString, string tableName, string constraintName);
+
+		public abstract bool ContainsIndex(SmartConnectionString connectionString, string tableName, string indexName);
+
+		public abstract void DropConstraint(SmartConnectionString connectionString, string tableName, string constraintName);
+
+		public abstract string FormatDateAndTime(DateTime dateToFormat);
+
+		public abstract string FormatDateOnly(DateTime dateToFormat);
+
+		public abstract string FormatTimeOnly(DateTime dateToFormat);
+
+		public virtual bool IsIdentityColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		{
+			throw new NotSupportedException();
+		}
+
+		public virtual void MakeIdentityColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		{
+			throw new NotSupportedException();
+		}
+
+		public virtual bool IsPrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		{
+			throw new NotSupportedException();
+		}
+
+		public virtual void MakePrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		{
+			throw new NotSupportedException();
+		}
+
+		/// <summary>Replaces the provider-neutral placeholders such as $(true) in the SQL text.</summary>
+		public virtual string ReplaceQueryPlaceholders(string sql)
+		{
+			if (string.IsNullOrEmpty(sql))
+				return sql;
+			return sql.Replace("$(true)", "1").Replace("$(false)", "0");
+		}
+
+		public string ReplaceQueryBoolean(string sql)
+		{
+			return ReplaceQueryPlaceholders(sql);
+		}
+
+		#endregion
+
+		#region Schema
+
+		public string[] GetTableNames()
+		{
+			return GetTableNames(ConnectionString);
+		}
+
+		public string[] GetViewNames()
+		{
+			return GetViewNames(ConnectionString);
+		}
+
+		public virtual string[] GetViewNames(SmartConnectionString connectionString)
+		{
+			var table = ExecuteTable(connectionString, "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW' ORDER BY TABLE_NAME");
+			return table == null ? new string[0] : table.Rows.Cast<DataRow>().Select(row => Convert.ToString(row[0])).ToArray();
+		}
+
+		public bool ContainsTable(string tableName)
+		{
+			return ContainsTable(ConnectionString, tableName);
+		}
+
+		public virtual bool ContainsTable(SmartConnectionString connectionString, string tableName)
+		{
+			tableName = TrimQuotes(tableName);
+			var names = GetTableNames(connectionString);
+			return names != null && names.Any(name => string.Equals(name, tableName, StringComparison.OrdinalIgnoreCase));
+		}
+
+		public bool ContainsTableColumn(string tableName, string columnName)
+		{
+			return ContainsTableColumn(ConnectionString, tableName, columnName);
+		}
+
+		public virtual bool ContainsTableColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		{
+			columnName = TrimQuotes(columnName);
+			var columns = GetTableSchema(connectionString, tableName);
+			return columns != null && columns.Cast<DataColumn>().Any(column => string.Equals(column.ColumnName, columnName, StringComparison.OrdinalIgnoreCase));
+		}
+
+		public DataColumnCollection GetTableSchema(string tableName)
+		{
+			return GetTableSchema(ConnectionString, tableName);
+		}
+
+		/// <summary>The columns of a table, read from the schema of an empty SELECT on it; null when the table is missing.</summary>
+		public virtual DataColumnCollection GetTableSchema(SmartConnectionString connectionString, string tableName)
+		{
+			tableName = TrimQuotes(tableName);
+			var names = GetTableNames(connectionString);
+			if (names == null || !names.Any(name => string.Equals(name, tableName, StringComparison.OrdinalIgnoreCase)))
+				return null;
+			var table = ExecuteTable(connectionString, "SELECT * FROM " + QuotePrefix + tableName + QuoteSuffix + " WHERE 1=0");
+			return table == null ? null : table.Columns;
+		}
+
+		public void DropTableColumn(string tableName, string columnName)
+		{
+			DropTableColumn(ConnectionString, tableName, columnName);
+		}
+
+		public void DropIndex(string tableName, string indexName)
+		{
+			DropIndex(ConnectionString, tableName, indexName);
+		}
+
+		public void DropAllTableConstraints(string tableName)
+		{
+			DropAllTableConstraints(ConnectionString, tableName);
+		}
+
+		public bool ContainsConstraint(string tableName, string constraintName)
+		{
+			return ContainsConstraint(ConnectionString, tableName, constraintName);
+		}
+
+		public bool ContainsIndex(string tableName, string indexName)
+		{
+			return ContainsIndex(ConnectionString, tableName, indexName);
+		}
+
+		public void DropConstraint(string tableName, string constraintName)
+		{
+			DropConstraint(ConnectionString, tableName, constraintName);
+		}
+
+		public bool IsIdentityColumn(string tableName, string columnName)
+		{
+			return IsIdentityColumn(ConnectionString, tableName, columnName);
+		}
+
+		public void MakeIdentityColumn(string tableName, string columnName)
+		{
+			MakeIdentityColumn(ConnectionString, tableName, columnName);
+		}
+
+		public bool IsPrimaryKeyColumn(string tableName, string columnName)
+		{
+			return IsPrimaryKeyColumn(ConnectionString, tableName, columnName);
+		}
+
+		public void MakePrimaryKeyColumn(string tableName, string columnName)
+		{
+			MakePrimaryKeyColumn(ConnectionString, tableName, columnName);
+		}
+
+		/// <summary>The foreign key constraints of the database, from INFORMATION_SCHEMA.</summary>
+		public virtual SchemaConstraintInfo[] GetConstraintInfos()
+		{
+			var table = ExecuteTable(@"SELECT rc.CONSTRAINT_NAME, fk.TABLE_NAME AS FK_TABLE_NAME, pk.TABLE_NAME AS PK_TABLE_NAME
+				FROM INFORMATION_SCHEMA.REFERENTIAL_CONSTRAINTS rc
+				INNER JOIN INFORMATION_SCHEMA.TABLE_CONSTRAINTS fk ON fk.CONSTRAINT_NAME = rc.CONSTRAINT_NAME
+				INNER JOIN INFORMATION_SCHEMA.TABLE_CONSTRAINTS pk ON pk.CONSTRAINT_NAME = rc.UNIQUE_CONSTRAINT_NAME");
+			if (table == null)
+				return new SchemaConstraintInfo[0];
+			return table.Rows.Cast<DataRow>()
+				.Select(row => new SchemaConstraintInfo(Convert.ToString(row["CONSTRAINT_NAME"]), Convert.ToString(row["FK_TABLE_NAME"]), Convert.ToString(row["PK_TABLE_NAME"])))
+				.ToArray();
+		}
+
+		#endregion
+
+		#region Parameters (IAdoNetParameterCreator)
+
+		public DbParameter CreateParameter(string name, object value)
+		{
+			return CreateParameter(name, value, NullBehaviour.ConvertNullToDBNull);
+		}
+
+		public DbParameter CreateParameter(string name, object value, NullBehaviour nullBehaviour)
+		{
+			return new TDbParameter { ParameterName = name, Value = AdoNetBaseParameterCollection<TDbParameter>.ApplyNullBehaviourToValue(value, nullBehaviour) };
+		}
+
+		public DbParameter CreateParameter(string name, object value, DbType dataType)
+		{
+			return CreateParameter(name, value, dataType, NullBehaviour.ConvertNullToDBNull);
+		}
+
+		public DbParameter CreateParameter(string name, object value, DbType dataType, NullBehaviour nullBehaviour)
+		{
+			var parameter = CreateParameter(name, value, nullBehaviour);
+			parameter.DbType = dataType;
+			return parameter;
+		}
+
+		public DbParameter CreateParameter(string name, object value, DbType dataType, int size)
+		{
+			return CreateParameter(name, value, dataType, size, NullBehaviour.ConvertNullToDBNull);
+		}
+
+		public DbParameter CreateParameter(string name, object value, DbType dataType, int size, NullBehaviour nullBehaviour)
+		{
+			var parameter = CreateParameter(name, value, dataType, nullBehaviour);
+			parameter.Size = size;
+			return parameter;
+		}
+
+		public DbParameter CreateParameter(string name, object value, int size)
+		{
+			return CreateParameter(name, value, size, NullBehaviour.ConvertNullToDBNull);
+		}
+
+		public DbParameter CreateParameter(string name, object value, int size, NullBehaviour nullBehaviour)
+		{
+			var parameter = CreateParameter(name, value, nullBehaviour);
+			parameter.Size = size;
+			return parameter;
+		}
+
+		#endregion
+
+		#region ExecuteTable
+
+		public DataTable ExecuteTable(string sql)
+		{
+			return ExecuteTable(ConnectionString, sql, null, null);
+		}
+
+		public DataTable ExecuteTable(string sql, DataCacheInformation cacheInformation)
+		{
+			return ExecuteTable(ConnectionString, sql, null, cacheInformation);
+		}
+
+		public DataTable ExecuteTable(string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteTable(ConnectionString, sql, parameters, null);
+		}
+
+		public DataTable ExecuteTable(string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			return ExecuteTable(ConnectionString, sql, parameters, cacheInformation);
+		}
+
+		public DataTable ExecuteTable(SmartConnectionString connectionString, string sql)
+		{
+			return ExecuteTable(connectionString, sql, null, null);
+		}
+
+		public DataTable ExecuteTable(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteTable(connectionString, sql, parameters, null);
+		}
+
+		public DataTable ExecuteTable(SmartConnectionString connectionString, string sql, DataCacheInformation cacheInformation)
+		{
+			return ExecuteTable(connectionString, sql, null, cacheInformation);
+		}
+
+		/// <summary>
+		/// Fills a table with the result of the query. A wanted cache answers it when it holds the same
+		/// query with the same parameter values; otherwise the result is read and stored for the related objects.
+		/// </summary>
+		public DataTable ExecuteTable(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			NumberOfPerformedQueries++;
+			var wantCache = CacheManager != null && CacheManager.CheckWantCache(cacheInformation);
+			var cacheKey = wantCache ? makeCacheKey(connectionString, sql, parameters) : null;
+
+			DataTable table;
+			if (wantCache && CacheManager.GetDataTable(out table, cacheKey))
+			{
+				NumberOfQueriesFromCache++;
+				return table;
+			}
+
+			NumberOfQueriesFromDatabase++;
+			table = runWithConnection(null, connectionString, sql, parameters, command =>
+			{
+				var result = new DataTable { Locale = CultureInfo.InvariantCulture };
+				using (var adapter = new TDbDataAdapter())
+				{
+					adapter.SelectCommand = command;
+					adapter.Fill(result);
+				}
+				return result;
+			});
+
+			if (wantCache)
+				CacheManager.SetDataTable(cacheKey, table.Copy(), cacheInformation.RelatedObjectNames);
+			return table;
+		}
+
+		public DataTable ExecuteTable(DbConnection connection, string sql)
+		{
+			return ExecuteTable(connection, sql, null);
+		}
+
+		public DataTable ExecuteTable(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		{
+			NumberOfPerformedQueries++;
+			NumberOfQueriesFromDatabase++;
+			return runWithConnection(connection, null, sql, parameters, command =>
+			{
+				var result = new DataTable { Locale = CultureInfo.InvariantCulture };
+				using (var adapter = new TDbDataAdapter())
+				{
+					adapter.SelectCommand = command;
+					adapter.Fill(result);
+				}
+				return result;
+			});
+		}
+
+		#endregion
+
+		#region ExecuteRow
+
+		public DataRow ExecuteRow(string sql)
+		{
+			return firstRow(ExecuteTable(ConnectionString, sql, null, null));
+		}
+
+		public DataRow ExecuteRow(string sql, DataCacheInformation cacheInformation)
+		{
+			return firstRow(ExecuteTable(ConnectionString, sql, null, cacheInformation));
+		}
+
+		public DataRow ExecuteRow(string sql, IAdoNetParameterCollection parameters)
+		{
+			return firstRow(ExecuteTable(ConnectionString, sql, parameters, null));
+		}
+
+		public DataRow ExecuteRow(string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			return firstRow(ExecuteTable(ConnectionString, sql, parameters, cacheInformation));
+		}
+
+		public DataRow ExecuteRow(SmartConnectionString connectionString, string sql)
+		{
+			return firstRow(ExecuteTable(connectionString, sql, null, null));
+		}
+
+		public DataRow ExecuteRow(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)
+		{
+			return firstRow(ExecuteTable(connectionString, sql, parameters, null));
+		}
+
+		public DataRow ExecuteRow(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			return firstRow(ExecuteTable(connectionString, sql, parameters, cacheInformation));
+		}
+
+		#endregion
+
+		#region ExecuteValue
+
+		public object ExecuteValue(string sql)
+		{
+			return ExecuteValue(ConnectionString, sql, null, null);
+		}
+
+		public object ExecuteValue(string sql, DataCacheInformation cacheInformation)
+		{
+			return ExecuteValue(ConnectionString, sql, null, cacheInformation);
+		}
+
+		public object ExecuteValue(string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteValue(ConnectionString, sql, parameters, null);
+		}
+
+		public object ExecuteValue(string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			return ExecuteValue(ConnectionString, sql, parameters, cacheInformation);
+		}
+
+		public object ExecuteValue(SmartConnectionString connectionString, string sql)
+		{
+			return ExecuteValue(connectionString, sql, null, null);
+		}
+
+		public object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteValue(connectionString, sql, parameters, null);
+		}
+
+		/// <summary>
+		/// The first column of the first row of the result, or null when there is none. A cached query
+		/// goes through <see cref="ExecuteTable(SmartConnectionString,string,IAdoNetParameterCollection,DataCacheInformation)"/>.
+		/// </summary>
+		public object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			if (CacheManager != null && CacheManager.CheckWantCache(cacheInformation))
+			{
+				var row = firstRow(ExecuteTable(connectionString, sql, parameters, cacheInformation));
+				return row == null || row.Table.Columns.Count == 0 ? null : row[0];
+			}
+
+			NumberOfPerformedQueries++;
+			NumberOfQueriesFromDatabase++;
+			return runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteScalar());
+		}
+
+		public object ExecuteValue(DbConnection connection, string sql)
+		{
+			return ExecuteValue(connection, sql, null);
+		}
+
+		public object ExecuteValue(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		{
+			NumberOfPerformedQueries++;
+			NumberOfQueriesFromDatabase++;
+			return runWithConnection(connection, null, sql, parameters, command => command.ExecuteScalar());
+		}
+
+		#endregion
+
+		#region ExecuteNonQuery
+
+		public int ExecuteNonQuery(string sql)
+		{
+			return ExecuteNonQuery(ConnectionString, sql, null, null);
+		}
+
+		public int ExecuteNonQuery(string sql, DataCacheInformation cacheInformation)
+		{
+			return ExecuteNonQuery(ConnectionString, sql, null, cacheInformation);
+		}
+
+		public int ExecuteNonQuery(string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteNonQuery(ConnectionString, sql, parameters, null);
+		}
+
+		public int ExecuteNonQuery(string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			return ExecuteNonQuery(ConnectionString, sql, parameters, cacheInformation);
+		}
+
+		public int ExecuteNonQuery(SmartConnectionString connectionString, string sql)
+		{
+			return ExecuteNonQuery(connectionString, sql, null, null);
+		}
+
+		public int ExecuteNonQuery(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)
+		{
+			return ExecuteNonQuery(connectionString, sql, parameters, null);
+		}
+
+		public int ExecuteNonQuery(SmartConnectionString connectionString, string sql, DataCacheInformation cacheInformation)
+		{
+			return ExecuteNonQuery(connectionString, sql, null, cacheInformation);
+		}
+
+		/// <summary>
+		/// Runs a statement and returns the number of rows it touched. The cached results of the
+		/// objects that <paramref name="cacheInformation"/> names are dropped afterwards.
+		/// </summary>
+		public int ExecuteNonQuery(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
+		{
+			NumberOfPerformedQueries++;
+			NumberOfQueriesFromDatabase++;
+			var result = runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteNonQuery());
+			InvalidateData(cacheInformation);
+			return result;
+		}
+
+		public int ExecuteNonQuery(DbConnection connection, string sql)
+		{
+			return ExecuteNonQuery(connection, sql, null);
+		}
+
+		public int ExecuteNonQuery(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		{
+			NumberOfPerformedQueries++;
+			NumberOfQueriesFromDatabase++;
+			return runWithConnection(connection, null, sql, parameters, command => command.ExecuteNonQuery());
+		}
+
+		/// <summary>Runs the statements one after another on one connection.</summary>
+		public void ExecuteNonQueryBatch(IEnumerable<string> sqlStatements)
+		{
+			ExecuteNonQueryBatch(ConnectionString, sqlStatements);
+		}
+
+		public void ExecuteNonQueryBatch(SmartConnectionString connectionString, IEnumerable<string> sqlStatements)
+		{
+			bool mustClose;
+			var connection = getConnection(connectionString, out mustClose);
+			try
+			{
+				foreach (var sql in sqlStatements)
+				{
+					if (!string.IsNullOrWhiteSpace(sql))
+						ExecuteNonQuery(connection, sql);
+				}
+			}
+			finally
+			{
+				if (mustClose)
+					connection.Dispose();
+			}
+		}
+
+		/// <summary>Splits a script at its GO lines into the statements between them.</summary>
+		public static string[] SplitSqlStatementsOnGO(string sql)
+		{
+			if (string.IsNullOrEmpty(sql))
+				return new string[0];
+			return GoSplitter.Split(sql).Select(statement => statement.Trim()).Where(statement => statement.Length > 0).ToArray();
+		}
+
+		#endregion
+
+		#region Cache
+
+		/// <summary>Drops every cached result.</summary>
+		public void InvalidateData()
+		{
+			if (CacheManager != null)
+				CacheManager.InvalidateData().Notify(this);
+		}
+
+		/// <summary>Drops the cached results of the objects that the information names.</summary>
+		public void InvalidateData(DataCacheInformation cacheInformation)
+		{
+			if (cacheInformation == null || cacheInformation.RelatedObjectNames.Count == 0)
+				return;
+
+			if (CacheManager != null)
+				CacheManager.InvalidateData(cacheInformation.RelatedObjectNames).Notify(this);
+
+			var handler = DatabaseDataModified;
+			if (handler != null)
+				handler(this, new InvalidatedDataEventArgs(cacheInformation.RelatedObjectNames));
+		}
+
+		private static string makeCacheKey(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)
+		{
+			var key = new StringBuilder(connectionString == null ? null : connectionString.ConnectionString).Append('\n').Append(sql);
+			if (parameters != null)
+			{
+				foreach (DbParameter parameter in parameters)
+					key.Append('\n').Append(parameter.ParameterName).Append('=').Append(Convert.ToString(parameter.Value, CultureInfo.InvariantCulture));
+			}
+			return key.ToString();
+		}
+
+		#endregion
+
+		#region Connections and commands
+
+		/// <summary>
+		/// A new open connection to the database; the caller closes it when <paramref name="mustClose"/> is true.
+		/// </summary>
+		public IDbConnection GetConnection(out bool mustClose)
+		{
+			return getConnection(ConnectionString, out mustClose);
+		}
+
+		private DbConnection getConnection(SmartConnectionString connectionString, out bool mustClose)
+		{
+			var connection = new TDbConnection { ConnectionString = connectionString.ConnectionString };
+			connection.Open();
+			mustClose = true;
+			return connection;
+		}
+
+		/// <summary>Builds a command of this provider on the connection, with the placeholders replaced and the parameters added.</summary>
+		protected TDbCommand CreateCommand(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		{
+			sql = ReplaceQueryPlaceholders(sql);
+			var command = new TDbCommand { Connection = connection, CommandText = sql, CommandType = DetectCommandType(sql) };
+			if (CommandTimeoutSeconds > 0)
+				command.CommandTimeout = CommandTimeoutSeconds;
+			if (parameters != null)
+			{
+				foreach (DbParameter parameter in parameters)
+				{
+					// A parameter belongs to one command at a time; runWithConnection detaches it again.
+					command.Parameters.Add(parameter);
+				}
+			}
+			return command;
+		}
+
+		private T runWithConnection<T>(DbConnection connection, SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, Func<TDbCommand, T> run)
+		{
+			var retryCount = 0;
+			while (true)
+			{
+				var mustClose = false;
+				var lockObject = LockObject;
+				if (lockObject != null)
+					System.Threading.Monitor.Enter(lockObject);
+				try
+				{
+					if (connection == null)
+						connection = getConnection(connectionString, out mustClose);
+					else if (connection.State == ConnectionState.Closed)
+						connection.Open();
+
+					using (var command = CreateCommand(connection, sql, parameters))
+					{
+						try
+						{
+							return run(command);
+						}
+						finally
+						{
+							command.Parameters.Clear();
+						}
+					}
+				}
+				catch (Exception exception)
+				{
+					var handler = QueryErrorOccurred;
+					if (handler == null)
+						throw;
+					var args = new QueryErrorOccurredEventArgs(exception, retryCount);
+					handler(this, args);
+					if (args.ContinueMode == ErrorContinueMode.Retry)
+					{
+						retryCount++;
+						continue;
+					}
+					if (args.ContinueMode == ErrorContinueMode.Cancel)
+						return default(T);
+					throw;
+				}
+				finally
+				{
+					if (mustClose)
+					{
+						connection.Dispose();
+						connection = null;
+					}
+					if (lockObject != null)
+						System.Threading.Monitor.Exit(lockObject);
+				}
+			}
+		}
+
+		private static DataRow firstRow(DataTable table)
+		{
+			return table == null || table.Rows.Count == 0 ? null : table.Rows[0];
+		}
+
+		/// <summary>A single word without blanks is taken for the name of a stored procedure, anything else for SQL text.</summary>
+		public static CommandType DetectCommandType(string sql)
+		{
+			return !string.IsNullOrEmpty(sql) && sql.Trim().IndexOfAny(new[] { ' ', '\t', '\r', '\n', '(' }) < 0 && !sql.Trim().StartsWith("[") ? CommandType.StoredProcedure : CommandType.Text;
+		}
+
+		/// <summary>Removes the provider's quote characters around a name, e.g. [Page] becomes Page.</summary>
+		public string TrimQuotes(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				return name;
+			name = name.Trim();
+			if (name.StartsWith(QuotePrefix) && name.EndsWith(QuoteSuffix) && name.Length >= QuotePrefix.Length + QuoteSuffix.Length)
+				name = name.Substring(QuotePrefix.Length, name.Length - QuotePrefix.Length - QuoteSuffix.Length);
+			return name;
+		}
+
+		#endregion
+	}
+}
