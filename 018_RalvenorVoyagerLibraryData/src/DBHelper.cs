@@ -163,6 +163,20 @@ namespace Ralvenor.VoyagerLibrary.Data
 			return (T)Enum.ToObject(typeof(T), Convert.ToInt64(value, CultureInfo.InvariantCulture));
 		}
 
+		/// <summary>Reads an enum; <see cref="EnumMode.String"/> takes the stored text for its name, the other modes its number.</summary>
+		public static T ReadFieldEnum<T>(object value, EnumMode enumMode) where T : struct, Enum
+		{
+			if (enumMode == EnumMode.String && !isNull(value))
+				return (T)Enum.Parse(typeof(T), Convert.ToString(value, CultureInfo.InvariantCulture), true);
+			return ReadFieldEnum<T>(value);
+		}
+
+		/// <summary>Reads an enum; DBNull gives <paramref name="defaultValue"/>.</summary>
+		public static T ReadFieldEnum<T>(object value, T defaultValue) where T : struct, Enum
+		{
+			return isNull(value) ? defaultValue : ReadFieldEnum<T>(value);
+		}
+
 		#endregion
 
 		#region Writing

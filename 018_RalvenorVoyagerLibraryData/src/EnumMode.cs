@@ -20,6 +20,13 @@ namespace Ralvenor.VoyagerLibrary.Data
         /// <summary>
         /// The enum value is persisted using their value as it is present in an associated "EnumAttribute"
         /// </summary>
-        AttributeString = 2
+        AttributeString = 2,
+
+        // Further names that the callers use for the values above.
+        ReadByName = String,
+        ValueFromName = String,
+        IntegerValue = Integer,
+        EnumByValue = Integer,
+        ValueStrict = Integer
     }
 }

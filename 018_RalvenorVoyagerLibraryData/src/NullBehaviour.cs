@@ -36,6 +36,17 @@ namespace Ralvenor.VoyagerLibrary.Data
         /// Similiar to <see cref="ConvertNullToDBNull"/> except that zero values of integer types
         /// are also converted to <see cref="System.DBNull.Value"/>
         /// </summary>
-        ConvertZeroIntToDBNull = 5
+        ConvertZeroIntToDBNull = 5,
+
+        // Further names that the callers use for the values above.
+        ConvertToDBNull = ConvertNullToDBNull,
+        LeaveNull = NoConversion,
+        DBNullOnEmptyString = ConvertEmptyStringToDBNull,
+        ConvertEmptyStringIntoDBNull = ConvertEmptyStringToDBNull,
+        ConvertZeroIntoDBNull = ConvertZeroIntToDBNull,
+        DBNullOnZero = ConvertZeroIntToDBNull,
+        ZeroAsNull = ConvertZeroIntToDBNull,
+        DBNullIfLessThanOrEqualToZero = ConvertZeroIntToDBNull,
+        DBNullWhenZeroOrNegative = ConvertZeroIntToDBNull
     }
 }

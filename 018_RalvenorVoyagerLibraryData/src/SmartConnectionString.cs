@@ -17,6 +17,11 @@ namespace Ralvenor.VoyagerLibrary.Data
 		{
 		}
 
+		public SmartConnectionString(SmartConnectionString connectionString)
+			: this(connectionString.ConnectionString, connectionString.ProviderName)
+		{
+		}
+
 		public SmartConnectionString(string connectionString, string providerName)
 		{
 			ConnectionString = connectionString;

@@ -25,6 +25,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		where TDbDataAdapter : DbDataAdapter, new()
 		where TDbParameter : DbParameter, new()
 	{
+		[ThreadStatic]
+		private static bool _lockNotWanted;
+
 		private static readonly Regex GoSplitter = new Regex(@"^\s*GO\s*;?\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
 
 		#region Properties
@@ -48,7 +51,10 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		}
 
 		/// <summary>The object that serializes the use of this querier, or null where the provider needs none.</summary>
-		public abstract object LockObject { get; set; }
+		public virtual object LockObject { get; set; }
+
+		/// <summary>Whether the SQL of the queriers of this provider is written to the trace.</summary>
+		public static bool WantTrace { get; set; }
 
 		public abstract string QuotePrefix { get; }
 
@@ -250,19 +256,6 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			MakePrimaryKeyColumn(ConnectionString, tableName, columnName);
 		}
 
-		/// <summary>The foreign key constraints of the database, from INFORMATION_SCHEMA.</summary>
-		public virtual SchemaConstraintInfo[] GetConstraintInfos()
-		{
-			var table = ExecuteTable(@"SELECT rc.CONSTRAINT_NAME, fk.TABLE_NAME AS FK_TABLE_NAME, pk.TABLE_NAME AS PK_TABLE_NAME
-				FROM INFORMATION_SCHEMA.REFERENTIAL_CONSTRAINTS rc
-				INNER JOIN INFORMATION_SCHEMA.TABLE_CONSTRAINTS fk ON fk.CONSTRAINT_NAME = rc.CONSTRAINT_NAME
-				INNER JOIN INFORMATION_SCHEMA.TABLE_CONSTRAINTS pk ON pk.CONSTRAINT_NAME = rc.UNIQUE_CONSTRAINT_NAME");
-			if (table == null)
-				return new SchemaConstraintInfo[0];
-			return table.Rows.Cast<DataRow>()
-				.Select(row => new SchemaConstraintInfo(Convert.ToString(row["CONSTRAINT_NAME"]), Convert.ToString(row["FK_TABLE_NAME"]), Convert.ToString(row["PK_TABLE_NAME"])))
-				.ToArray();
-		}
 
 		#endregion
 
@@ -338,6 +331,23 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			return ExecuteTable(ConnectionString, sql, parameters, cacheInformation);
 		}
 
+		/// <summary>Fills a table; with <see cref="AdoNetExecuteOption.ConcurrencyAllowed"/> the query does not wait for the <see cref="LockObject"/>.</summary>
+		public DataTable ExecuteTable(string sql, AdoNetExecuteOption executeOption, DataCacheInformation cacheInformation)
+		{
+			if (executeOption != AdoNetExecuteOption.ConcurrencyAllowed)
+				return ExecuteTable(ConnectionString, sql, null, cacheInformation);
+
+			_lockNotWanted = true;
+			try
+			{
+				return ExecuteTable(ConnectionString, sql, null, cacheInformation);
+			}
+			finally
+			{
+				_lockNotWanted = false;
+			}
+		}
+
 		public DataTable ExecuteTable(SmartConnectionString connectionString, string sql)
 		{
 			return ExecuteTable(connectionString, sql, null, null);
@@ -387,16 +397,16 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			return table;
 		}
 
-		public DataTable ExecuteTable(DbConnection connection, string sql)
+		public DataTable ExecuteTable(IDbConnection connection, string sql)
 		{
 			return ExecuteTable(connection, sql, null);
 		}
 
-		public DataTable ExecuteTable(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		public DataTable ExecuteTable(IDbConnection connection, string sql, IAdoNetParameterCollection parameters)
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection(connection, null, sql, parameters, command =>
+			return runWithConnection((DbConnection)connection, null, sql, parameters, command =>
 			{
 				var result = new DataTable { Locale = CultureInfo.InvariantCulture };
 				using (var adapter = new TDbDataAdapter())
@@ -498,16 +508,16 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			return runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteScalar());
 		}
 
-		public object ExecuteValue(DbConnection connection, string sql)
+		public object ExecuteValue(IDbConnection connection, string sql)
 		{
 			return ExecuteValue(connection, sql, null);
 		}
 
-		public object ExecuteValue(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		public object ExecuteValue(IDbConnection connection, string sql, IAdoNetParameterCollection parameters)
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection(connection, null, sql, parameters, command => command.ExecuteScalar());
+			return runWithConnection((DbConnection)connection, null, sql, parameters, command => command.ExecuteScalar());
 		}
 
 		#endregion
@@ -562,22 +572,29 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			return result;
 		}
 
-		public int ExecuteNonQuery(DbConnection connection, string sql)
+		public int ExecuteNonQuery(IDbConnection connection, string sql)
 		{
 			return ExecuteNonQuery(connection, sql, null);
 		}
 
-		public int ExecuteNonQuery(DbConnection connection, string sql, IAdoNetParameterCollection parameters)
+		public int ExecuteNonQuery(IDbConnection connection, string sql, IAdoNetParameterCollection parameters)
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection(connection, null, sql, parameters, command => command.ExecuteNonQuery());
+			return runWithConnection((DbConnection)connection, null, sql, parameters, command => command.ExecuteNonQuery());
 		}
 
 		/// <summary>Runs the statements one after another on one connection.</summary>
 		public void ExecuteNonQueryBatch(IEnumerable<string> sqlStatements)
 		{
 			ExecuteNonQueryBatch(ConnectionString, sqlStatements);
+		}
+
+		/// <summary>Runs the statements one after another and then drops the cached results of the named objects.</summary>
+		public void ExecuteNonQueryBatch(IEnumerable<string> sqlStatements, DataCacheInformation cacheInformation)
+		{
+			ExecuteNonQueryBatch(ConnectionString, sqlStatements);
+			InvalidateData(cacheInformation);
 		}
 
 		public void ExecuteNonQueryBatch(SmartConnectionString connectionString, IEnumerable<string> sqlStatements)
@@ -687,7 +704,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			while (true)
 			{
 				var mustClose = false;
-				var lockObject = LockObject;
+				var lockObject = _lockNotWanted ? null : LockObject;
+				if (WantTrace)
+					System.Diagnostics.Trace.WriteLine("[SQL] " + sql);
 				if (lockObject != null)
 					System.Threading.Monitor.Enter(lockObject);
 				try

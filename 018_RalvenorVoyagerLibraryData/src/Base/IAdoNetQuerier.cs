@@ -12,7 +12,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 	/// Runs SQL on one database and returns tables, rows, values and row counts; see
 	/// <see cref="AdoNetBaseQuerier{TDbCommand,TDbConnection,TDbDataAdapter,TDbParameter}"/>.
 	/// </summary>
-	public interface IAdoNetQuerier
+	public interface IAdoNetQuerier : IAdoNetParameterCreator
 	{
 		SmartConnectionString ConnectionString { get; set; }
 		DataCacheManager CacheManager { get; set; }
@@ -70,18 +70,18 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		bool IsPrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName);
 		void MakePrimaryKeyColumn(string tableName, string columnName);
 		void MakePrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName);
-		SchemaConstraintInfo[] GetConstraintInfos();
 
 		DataTable ExecuteTable(string sql);
 		DataTable ExecuteTable(string sql, DataCacheInformation cacheInformation);
 		DataTable ExecuteTable(string sql, IAdoNetParameterCollection parameters);
 		DataTable ExecuteTable(string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation);
+		DataTable ExecuteTable(string sql, AdoNetExecuteOption executeOption, DataCacheInformation cacheInformation);
 		DataTable ExecuteTable(SmartConnectionString connectionString, string sql);
 		DataTable ExecuteTable(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters);
 		DataTable ExecuteTable(SmartConnectionString connectionString, string sql, DataCacheInformation cacheInformation);
 		DataTable ExecuteTable(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation);
-		DataTable ExecuteTable(DbConnection connection, string sql);
-		DataTable ExecuteTable(DbConnection connection, string sql, IAdoNetParameterCollection parameters);
+		DataTable ExecuteTable(IDbConnection connection, string sql);
+		DataTable ExecuteTable(IDbConnection connection, string sql, IAdoNetParameterCollection parameters);
 
 		DataRow ExecuteRow(string sql);
 		DataRow ExecuteRow(string sql, DataCacheInformation cacheInformation);
@@ -98,8 +98,8 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		object ExecuteValue(SmartConnectionString connectionString, string sql);
 		object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters);
 		object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation);
-		object ExecuteValue(DbConnection connection, string sql);
-		object ExecuteValue(DbConnection connection, string sql, IAdoNetParameterCollection parameters);
+		object ExecuteValue(IDbConnection connection, string sql);
+		object ExecuteValue(IDbConnection connection, string sql, IAdoNetParameterCollection parameters);
 
 		int ExecuteNonQuery(string sql);
 		int ExecuteNonQuery(string sql, DataCacheInformation cacheInformation);
@@ -109,9 +109,10 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		int ExecuteNonQuery(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters);
 		int ExecuteNonQuery(SmartConnectionString connectionString, string sql, DataCacheInformation cacheInformation);
 		int ExecuteNonQuery(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation);
-		int ExecuteNonQuery(DbConnection connection, string sql);
-		int ExecuteNonQuery(DbConnection connection, string sql, IAdoNetParameterCollection parameters);
+		int ExecuteNonQuery(IDbConnection connection, string sql);
+		int ExecuteNonQuery(IDbConnection connection, string sql, IAdoNetParameterCollection parameters);
 		void ExecuteNonQueryBatch(IEnumerable<string> sqlStatements);
+		void ExecuteNonQueryBatch(IEnumerable<string> sqlStatements, DataCacheInformation cacheInformation);
 		void ExecuteNonQueryBatch(SmartConnectionString connectionString, IEnumerable<string> sqlStatements);
 
 		void InvalidateData();

@@ -7,6 +7,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Common
 	{
 		ForwardError,
 		Retry,
-		Cancel
+		Cancel,
+
+		Throw = ForwardError,
+		RetrySilently = Retry
 	}
 }

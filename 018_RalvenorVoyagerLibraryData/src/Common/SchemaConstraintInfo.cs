@@ -1,21 +1,27 @@
 namespace Ralvenor.VoyagerLibrary.Data.Common
 {
 	/// <summary>
-	/// Describes one foreign key constraint: its name, the table that holds it and the table it refers to.
+	/// Describes one constraint of a table: its name, its table and its kind.
 	/// </summary>
 	public class SchemaConstraintInfo
 	{
-		public SchemaConstraintInfo(string constraintName, string foreignKeyTableName, string primaryKeyTableName)
+		public SchemaConstraintInfo(string constraintName, string tableName, SchemaConstraintType constraintType)
 		{
 			ConstraintName = constraintName;
-			ForeignKeyTableName = foreignKeyTableName;
-			PrimaryKeyTableName = primaryKeyTableName;
+			TableName = tableName;
+			ConstraintType = constraintType;
 		}
 
 		public string ConstraintName { get; private set; }
 
-		public string ForeignKeyTableName { get; private set; }
+		public string TableName { get; private set; }
 
-		public string PrimaryKeyTableName { get; private set; }
+		public SchemaConstraintType ConstraintType { get; private set; }
+	}
+
+	public enum SchemaConstraintType
+	{
+		PrimaryKey,
+		ForeignKey
 	}
 }
