@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Common;
 
 namespace Ralvenor.VoyagerLibrary.Data.Base
 {

@@ -1,4 +1,4 @@
-namespace Ralvenor.VoyagerLibrary.Data.Base
+namespace Ralvenor.VoyagerLibrary.Data.Common
 {
 	/// <summary>
 	/// Whether an updater reads back the identity value of the last inserted row after an update.
