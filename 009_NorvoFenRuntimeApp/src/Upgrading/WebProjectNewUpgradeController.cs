@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.Common.Reporting;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject;

@@ -3,30 +3,21 @@ namespace Ralvenor.VoyagerLibrary.Logging
 {
     using System;
     using System.IO;
-    using System.Reflection;
     using System.Text.RegularExpressions;
     using System.Xml;
     using NLog;
     using NLog.Config;
     using NLog.Targets;
 
-    public sealed class LogCentral
+    public sealed class LogCentral : Logger
     {
         private static readonly object TypeLock = new object();
         private static LogCentral _current;
         private const string TraceTargetName = "trace";
 
-        private static readonly Regex PasswordPattern = new Regex(
-            @"\b(password|passwort|pwd|kennwort)(\s*[=:]\s*)(""[^""]*""|'[^']*'|[^\s;,&""']+)",
-            RegexOptions.IgnoreCase | RegexOptions.Compiled);
-
-        private readonly Logger _logger;
-        private readonly bool _protectPasswords;
-
         private LogCentral(string name, bool protectPasswords)
+            : base(name, protectPasswords)
         {
-            _logger = LogManager.GetLogger(string.IsNullOrEmpty(name) ? "Central" : name);
-            _protectPasswords = protectPasswords;
         }
 
         public static LogCentral Current
@@ -48,10 +39,10 @@ namespace Ralvenor.VoyagerLibrary.Logging
         public static event FindConfigurationFilePathEventHandler FindConfigurationFilePath;
 
         /// <summary>A logger of the given name (the name shows in the log and can be routed by the setup).</summary>
-        public LogCentral this[string name] => new LogCentral(name, _protectPasswords);
+        public LogCentral this[string name] => new LogCentral(name, ProtectPasswords);
 
         /// <summary>A logger that masks password values in its messages (or stops masking them).</summary>
-        public LogCentral PasswordProtection(bool protect = true) => new LogCentral(_logger.Name, protect);
+        public LogCentral PasswordProtection(bool protect = true) => new LogCentral(NLogLogger.Name, protect);
 
         /// <summary>Replaces "$(Name)" macros through MacroResolver; unknown macros stay as they are.</summary>
         public static string ExpandFilePathMacros(string text)
@@ -97,6 +88,9 @@ namespace Ralvenor.VoyagerLibrary.Logging
             lock (TypeLock) IsConfigured = true;
         }
 
+        /// <summary>True when info entries of this logger are written anywhere.</summary>
+        public bool IsInfoActive => NLogLogger.IsInfoEnabled;
+
         public bool IsLoggingEnabled(LogType type)
         {
             switch (type)
@@ -106,7 +100,7 @@ namespace Ralvenor.VoyagerLibrary.Logging
                 case LogType.Trace:
                     return LogManager.Configuration?.AllTargets is var all && all != null && hasTraceTarget(all);
                 default:
-                    return _logger.IsEnabled(map(type));
+                    return NLogLogger.IsEnabled(Map(type));
             }
         }
 
@@ -121,59 +115,6 @@ namespace Ralvenor.VoyagerLibrary.Logging
             foreach (var t in targets) if (t.Name == TraceTargetName) return true;
             return false;
         }
-
-        private static LogLevel map(LogType type)
-        {
-            switch (type)
-            {
-                case LogType.Pef: return LogLevel.Trace;
-                case LogType.Verbose: return LogLevel.Debug;
-                case LogType.Warning: return LogLevel.Warn;
-                case LogType.Error: return LogLevel.Error;
-                case LogType.Fatal: return LogLevel.Fatal;
-                default: return LogLevel.Info;
-            }
-        }
-
-        private void write(LogLevel level, Exception exception, string message, object[] args)
-        {
-            if (!_logger.IsEnabled(level)) return;
-            var text = args != null && args.Length > 0 ? string.Format(message ?? string.Empty, args) : message;
-            if (_protectPasswords && text != null) text = PasswordPattern.Replace(text, "$1$2*****");
-            _logger.Log(LogEventInfo.Create(level, _logger.Name, exception, null, text));
-        }
-
-        public void LogTyped(LogType type, string message) => write(map(type), null, message, null);
-
-        public void LogDebug(string message, params object[] args) => write(LogLevel.Debug, null, message, args);
-
-        public void LogInfo(string message, params object[] args) => write(LogLevel.Info, null, message, args);
-
-        public void LogInfo(string message, Exception exception) => write(LogLevel.Info, exception, message, null);
-
-        public void LogWarn(string message, params object[] args) => write(LogLevel.Warn, null, message, args);
-
-        public void LogWarn(string message, Exception exception) => write(LogLevel.Warn, exception, message, null);
-
-        public void LogWarn(Exception exception) => write(LogLevel.Warn, exception, exception?.Message, null);
-
-        public void LogError(string message, params object[] args) => write(LogLevel.Error, null, message, args);
-
-        public void LogError(string message, Exception exception) => write(LogLevel.Error, exception, message, null);
-
-        public void LogError(Exception exception) => write(LogLevel.Error, exception, exception?.Message, null);
-
-        public void Info(string message, params object[] args) => write(LogLevel.Info, null, message, args);
-
-        public void Info(Exception exception, string message, params object[] args) => write(LogLevel.Info, exception, message, args);
-
-        public void Warn(string message, params object[] args) => write(LogLevel.Warn, null, message, args);
-
-        public void Warn(Exception exception, string message, params object[] args) => write(LogLevel.Warn, exception, message, args);
-
-        public void Error(string message, params object[] args) => write(LogLevel.Error, null, message, args);
-
-        public void Error(Exception exception, string message, params object[] args) => write(LogLevel.Error, exception, message, args);
 
         // The Safe* methods never throw: logging must not break the caller.
 

@@ -1,12 +1,31 @@
 // Stand-in for the maker's Ralvenor.VoyagerLibrary: the string helpers under their older namespace (they hand on to Tools.Text.StringHelper).
 namespace Ralvenor.VoyagerLibrary.Tools
 {
+    using System;
+    using System.Text.RegularExpressions;
+
     public static class StringHelper
     {
         public static bool IsValidEMailAddress(string text) => Text.StringHelper.IsValidEMailAddress(text);
 
+        public static string EscapeRXPattern(string text) => Text.StringHelper.EscapeRXPattern(text);
+
         public static string EscapeRXPattern(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXPattern(text, charactersToKeep);
 
         public static string EscapeRXReplacement(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXReplacement(text, charactersToKeep);
+
+        public static RegexOptions ConvertRXOptionsFromString(string options) => Text.StringHelper.ConvertRXOptionsFromString(options);
+
+        public static string GetEnumDescription(Enum value) => Text.StringHelper.GetEnumDescription(value);
+
+        public static string FormatFileSize(long size) => Text.StringHelper.FormatFileSize(size);
+
+        public static string FormatFileSize(long size, IFormatProvider provider) => Text.StringHelper.FormatFileSize(size, provider);
+
+        public static string EncryptString(string text) => Text.StringHelper.EncryptString(text);
+
+        public static string DecryptString(string text) => Text.StringHelper.DecryptString(text);
+
+        public static string DecryptString(string text, bool throwOnError) => Text.StringHelper.DecryptString(text, throwOnError);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Common.Logging;
 using ZetaShortPaths;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Collections;

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom;
 

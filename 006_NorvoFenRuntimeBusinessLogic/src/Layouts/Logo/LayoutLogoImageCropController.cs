@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.CropPan;
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Logo;

@@ -1,9 +1,6 @@
 using MoreLinq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Common.Primitives;
-using Ralvenor.VoyagerLibrary.Exceptions;
 using Ralvenor.VoyagerLibrary.Logging;
-using Ralvenor.VoyagerLibrary.Tools.Encoding;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Logging;

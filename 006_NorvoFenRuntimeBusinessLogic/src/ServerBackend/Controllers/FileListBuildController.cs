@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.ThirdPartyOrVzExtensions.CodeArt;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;

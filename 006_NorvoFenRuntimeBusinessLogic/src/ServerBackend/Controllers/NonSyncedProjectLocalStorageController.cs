@@ -3,7 +3,6 @@ using ZetaShortPaths;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Common.SimpleFlushableStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;

@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.ThirdPartyOrVzExtensions.CodeArt;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Helper

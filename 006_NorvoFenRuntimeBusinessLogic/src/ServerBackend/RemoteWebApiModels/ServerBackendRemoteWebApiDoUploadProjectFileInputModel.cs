@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.ThirdPartyOrVzExtensions.CodeArt;
 using ZetaLongPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels

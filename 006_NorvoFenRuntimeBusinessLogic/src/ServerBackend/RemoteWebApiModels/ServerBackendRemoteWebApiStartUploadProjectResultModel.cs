@@ -1,5 +1,4 @@
 using System;
-using Ralvenor.VoyagerLibrary.ThirdPartyOrVzExtensions.CodeArt;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Ralvenor.VoyagerLibrary.DataStructures;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Common;

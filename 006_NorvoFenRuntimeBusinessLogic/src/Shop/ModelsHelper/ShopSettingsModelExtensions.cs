@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.Tools.I18N;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Helper;

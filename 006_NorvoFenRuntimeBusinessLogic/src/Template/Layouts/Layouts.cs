@@ -2,7 +2,6 @@
 
 using System;
 
-using Ralvenor.VoyagerLibrary.Tools.Localization;
 using ZetaAsync;
 using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;

@@ -22,7 +22,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Common.OSSpecifica;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject

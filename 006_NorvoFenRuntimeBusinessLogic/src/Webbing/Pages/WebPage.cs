@@ -6,7 +6,6 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
-using Ralvenor.VoyagerLibrary.Tools.Blockmark;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using ZetaAsync;
 using NorvoFen.CommonDataStructures;

@@ -1,5 +1,4 @@
 using System;
-using Ralvenor.VoyagerLibrary.Common.Enumeration;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Enumeration;
 using NorvoFen.RuntimeBase.Localization;
 

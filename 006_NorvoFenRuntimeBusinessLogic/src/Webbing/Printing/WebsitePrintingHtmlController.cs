@@ -8,7 +8,6 @@ using Ralvenor.VoyagerLibrary;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
-using Ralvenor.VoyagerLibrary.Tools.Dataflow.Conversion;
 using System.Text;
 using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.Database;
 
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.ThreadPooling;

@@ -1,5 +1,4 @@
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Common.Enumeration;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Accessor;

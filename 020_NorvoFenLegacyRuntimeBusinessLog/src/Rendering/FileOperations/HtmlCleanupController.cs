@@ -10,7 +10,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common.Collections;
-using Ralvenor.VoyagerLibrary.Common.Text;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Common;
 

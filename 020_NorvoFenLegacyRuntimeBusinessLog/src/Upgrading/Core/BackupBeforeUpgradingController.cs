@@ -4,7 +4,6 @@ using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.FileSystem;
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;

@@ -10,7 +10,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Voyager3Library.Publishing.Connection;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.FileSystem;
 using Ralvenor.VoyagerLibrary.Logging;
 using System.Windows.Forms;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;

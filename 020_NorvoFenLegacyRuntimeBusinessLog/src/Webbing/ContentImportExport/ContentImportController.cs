@@ -22,7 +22,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
     using ZetaLongPaths.Native;
     using Ralvenor.VoyagerLibrary.Common;
     using Ralvenor.VoyagerLibrary.Common.IO;
-    using Ralvenor.VoyagerLibrary.Tools.Threading;
 
     /// <summary>
     /// 	Representation of a ContentImportController.

@@ -2,9 +2,7 @@ using System;
 using System.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Content.Interfaces;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using Ralvenor.VoyagerLibrary.Content.Collections;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using System.Data.Common;
 

@@ -12,12 +12,8 @@ using NorvoFen.RuntimeBusinessLogic.Licensing.PerformanceLimitations;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.ScreenShotter.Common;
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Common.Net;
-using Ralvenor.VoyagerLibrary.Common.Net.Requests;
-using Ralvenor.VoyagerLibrary.Common.Net.Response;
 using NorvoFenCompression;
 using NorvoFenExtensions;
-using Ralvenor.VoyagerLibrary.Licensing.BackendUsage;
 using NorvoFen.Hosting;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;

@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
-using Ralvenor.VoyagerLibrary.Tools.Storage.OldHardWebPages;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer;
 using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer.Functions;

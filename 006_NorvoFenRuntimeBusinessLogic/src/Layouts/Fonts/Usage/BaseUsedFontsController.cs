@@ -8,7 +8,6 @@ using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;

@@ -8,7 +8,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.CssGradient.Parsing;
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using RalvenorShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;

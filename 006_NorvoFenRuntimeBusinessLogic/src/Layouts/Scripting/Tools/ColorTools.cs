@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using Ralvenor.VoyagerLibrary.Tools.Media;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
 

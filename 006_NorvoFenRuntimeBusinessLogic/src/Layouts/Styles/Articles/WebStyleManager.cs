@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ZetaShortPaths;
-using Ralvenor.VoyagerLibrary.Tools.Logic.Filtering;
 using NorvoFen.Data.Caching;
 using NorvoFen.Data.Extensions;
 using NorvoFen.RuntimeBase.Caching;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Tools.Html;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;

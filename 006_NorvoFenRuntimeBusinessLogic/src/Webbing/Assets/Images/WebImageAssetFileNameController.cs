@@ -12,7 +12,6 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Db;
 using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images

@@ -9,8 +9,6 @@ using NorvoFen.RuntimeBusinessLogic.Production;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
-using Ralvenor.VoyagerLibrary.Logging.Common;
-using Ralvenor.VoyagerLibrary.Logging.Tools;
 using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.KeepAlives;

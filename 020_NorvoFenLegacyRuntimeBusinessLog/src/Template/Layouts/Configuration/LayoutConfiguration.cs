@@ -11,7 +11,6 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.Tools;
-using CommonTools = Ralvenor.VoyagerLibrary.Common.Tools;
 
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.AppHost;

@@ -6,7 +6,6 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.Tools;
-using CommonTools = Ralvenor.VoyagerLibrary.Common.Tools;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 {

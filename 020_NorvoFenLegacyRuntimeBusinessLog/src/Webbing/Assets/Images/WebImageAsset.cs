@@ -18,7 +18,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Utilities;
 
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Images.Transformations;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using System.Linq;

@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Common.Sys;
 using System.Data.OleDb;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;

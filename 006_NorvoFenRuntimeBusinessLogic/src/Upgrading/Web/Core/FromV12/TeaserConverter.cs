@@ -5,7 +5,6 @@ using System.Text;
 using HtmlAgilityPack;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
-using Ralvenor.VoyagerLibrary.Common.Helpers;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaHtmlCleanup;
 using NorvoFen.CommonInterfaces;

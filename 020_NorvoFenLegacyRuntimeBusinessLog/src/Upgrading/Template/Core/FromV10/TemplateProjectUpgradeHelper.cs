@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Common.Xml;
 using Ralvenor.VoyagerLibrary.Tools;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.Sys;

@@ -1,7 +1,6 @@
 using System;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Common.Xml;
 using Ralvenor.VoyagerLibrary.Tools;
 using ZetaLongPaths;
 

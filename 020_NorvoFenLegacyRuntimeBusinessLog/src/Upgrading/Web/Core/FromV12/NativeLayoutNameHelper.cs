@@ -10,7 +10,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Collections;
 #endregion ---------------------------------------------------------------------
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 
-using Ralvenor.VoyagerLibrary.Tools.ExtensionMethods;
 using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendDimensions;
 
 namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendBase {

@@ -1,7 +1,6 @@
 namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendBase {
     using System;
 
-    using Ralvenor.VoyagerLibrary.Tools.ExtensionMethods;
     using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendInfos;
     using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendViewInfos;
 

@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.Tools.ExtensionMethods;
 
 namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendInfos {
     internal static class BackendInfoWrapperExtensions {

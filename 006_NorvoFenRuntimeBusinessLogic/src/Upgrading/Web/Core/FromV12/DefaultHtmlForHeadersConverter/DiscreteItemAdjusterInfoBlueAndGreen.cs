@@ -6,9 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Upgrading;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Ralvenor.VoyagerLibrary.HtmlTools;
 using ZetaLongPaths;
-using Ralvenor.VoyagerLibrary.Strings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlForHeadersConverter
 {
