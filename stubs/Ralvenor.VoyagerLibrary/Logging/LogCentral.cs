@@ -13,7 +13,6 @@ namespace Ralvenor.VoyagerLibrary.Logging
     {
         private static readonly object TypeLock = new object();
         private static LogCentral _current;
-        private const string TraceTargetName = "trace";
 
         private LogCentral(string name, bool protectPasswords)
             : base(name, protectPasswords)
@@ -31,8 +30,20 @@ namespace Ralvenor.VoyagerLibrary.Logging
         /// <summary>True once ConfigureLogging has read a logging setup.</summary>
         public static bool IsConfigured { get; private set; }
 
-        /// <summary>When set, ConfigureLogging also sends every entry to System.Diagnostics.Trace.</summary>
-        public static bool WantAddTraceListener { get; set; }
+        /// <summary>When set, what the program writes to System.Diagnostics.Trace goes into the log too.</summary>
+        public static bool WantAddTraceListener
+        {
+            get => System.Diagnostics.Trace.Listeners.Contains(TraceToLogListener.Instance);
+            set
+            {
+                lock (TypeLock)
+                {
+                    if (value == WantAddTraceListener) return;
+                    if (value) System.Diagnostics.Trace.Listeners.Add(TraceToLogListener.Instance);
+                    else System.Diagnostics.Trace.Listeners.Remove(TraceToLogListener.Instance);
+                }
+            }
+        }
 
         public static ExpandFilePathMacrosResolverWrapper MacroResolver { get; set; }
 
@@ -73,13 +84,6 @@ namespace Ralvenor.VoyagerLibrary.Logging
                 }
             }
 
-            if (WantAddTraceListener)
-            {
-                configuration = configuration ?? new LoggingConfiguration();
-                configuration.AddRuleForAllLevels(new MethodCallTarget(TraceTargetName, (e, _) =>
-                    System.Diagnostics.Trace.WriteLine($"{e.TimeStamp:yyyy-MM-dd HH:mm:ss.fff} {e.Level.Name.ToUpperInvariant()} {e.LoggerName} {e.FormattedMessage}{(e.Exception == null ? null : " " + e.Exception)}")));
-            }
-
             if (configuration != null)
             {
                 LogManager.Configuration = configuration;
@@ -98,7 +102,7 @@ namespace Ralvenor.VoyagerLibrary.Logging
                 case LogType.FileLog:
                     return LogManager.Configuration?.AllTargets is var targets && targets != null && hasFileTarget(targets);
                 case LogType.Trace:
-                    return LogManager.Configuration?.AllTargets is var all && all != null && hasTraceTarget(all);
+                    return WantAddTraceListener;
                 default:
                     return NLogLogger.IsEnabled(Map(type));
             }
@@ -107,12 +111,6 @@ namespace Ralvenor.VoyagerLibrary.Logging
         private static bool hasFileTarget(System.Collections.Generic.IEnumerable<Target> targets)
         {
             foreach (var t in targets) if (t is FileTarget || t is NLog.Targets.Wrappers.WrapperTargetBase w && w.WrappedTarget is FileTarget) return true;
-            return false;
-        }
-
-        private static bool hasTraceTarget(System.Collections.Generic.IEnumerable<Target> targets)
-        {
-            foreach (var t in targets) if (t.Name == TraceTargetName) return true;
             return false;
         }
 

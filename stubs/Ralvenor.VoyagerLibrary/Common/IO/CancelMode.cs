@@ -3,8 +3,14 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
 {
     public enum CancelMode
     {
+        /// <summary>Go on.</summary>
         None,
         Continue = None,
-        Cancel
+        NoCancel = None,
+
+        /// <summary>Stop the operation.</summary>
+        Cancel,
+        DoCancel = Cancel,
+        All = Cancel
     }
 }

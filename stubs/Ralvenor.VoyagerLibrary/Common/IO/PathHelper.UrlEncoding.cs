@@ -12,6 +12,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
             Default = 0,
             XUrlEncode = Default,
             UrlEncodeSpacesAsPercent = Default,
+            UrlEncodeSpacesAsPercent20 = Default,
             EncodeSpace = Default,
 
             /// <summary>Slashes stay: each path segment is escaped.</summary>

@@ -22,7 +22,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO.Compression
                 {
                     foreach (var info in infos)
                     {
-                        progress.CheckThrowCancel(info);
+                        if (progress != null && progress(info) != CancelMode.None) throw new OperationCanceledException();
                         archive.CreateEntryFromFile(info.FilePath, info.RelativeFilePath.Replace('\\', '/').TrimStart('/'), CompressionLevel.Optimal);
                     }
                 }
