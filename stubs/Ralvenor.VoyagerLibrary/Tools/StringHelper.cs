@@ -12,6 +12,10 @@ namespace Ralvenor.VoyagerLibrary.Tools
 
         public static string EscapeRXPattern(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXPattern(text, charactersToKeep);
 
+        public static string EscapeRXReplacement(string text) => Text.StringHelper.EscapeRXReplacement(text);
+
+        public static string Left(string text, int length) => Text.StringHelper.Left(text, length);
+
         public static string EscapeRXReplacement(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXReplacement(text, charactersToKeep);
 
         public static RegexOptions ConvertRXOptionsFromString(string options) => Text.StringHelper.ConvertRXOptionsFromString(options);

@@ -50,7 +50,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
                         {
                             var f = new OnlineBackupHistoryFile();
 
-                            XmlHelper.ReadAttribute(CultureInfo.InvariantCulture, ref a, node.Attributes["date"]);
+                            XmlHelper.ReadAttribute(CultureInfo.InvariantCulture, out a, node.Attributes["date"]);
                             f.CreatedAt = a;
                             XmlHelper.ReadAttribute(out string fn, node.Attributes["fileName"]);
                             f.FileName = fn;

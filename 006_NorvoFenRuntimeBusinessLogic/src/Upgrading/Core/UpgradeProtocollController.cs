@@ -94,7 +94,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Core
     private static string getResultText(UpgradeResult upgradeResult)
     {
       StringBuilder stringBuilder = new StringBuilder();
-      foreach (MyTuple<UpgradeResult.EntryType, string> entry in upgradeResult.ErrorsAndWarnings)
+      foreach (var entry in upgradeResult.ErrorsAndWarnings)
       {
         stringBuilder.AppendLine(string.Format("[{0}] {1}", entry.Item1, entry.Item2));
         stringBuilder.AppendLine();

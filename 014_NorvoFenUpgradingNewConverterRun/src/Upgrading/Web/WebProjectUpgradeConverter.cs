@@ -15,6 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Gui;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
+using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 using SyvaZa.Runtime.Protocols.FtpProtocol;
 using ZetaShortPaths;
 using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Helper;

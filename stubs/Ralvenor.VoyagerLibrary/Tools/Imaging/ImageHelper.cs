@@ -30,6 +30,22 @@ namespace Ralvenor.VoyagerLibrary.Tools.Imaging
 
         public static void SaveImage(Image image, FileInfo file) => SaveImage(image, file.FullName);
 
+        /// <summary>Saves with encoder parameters (e.g. the JPEG quality) for the format that the file's extension names.</summary>
+        public static void SaveImage(Image image, string filePath, EncoderParameters parameters)
+        {
+            var format = GetImageFormatFromFileExtension(Path.GetExtension(filePath));
+            ImageCodecInfo codec = null;
+            foreach (var c in ImageCodecInfo.GetImageEncoders()) if (c.FormatID == format.Guid) codec = c;
+            if (codec == null || parameters == null)
+            {
+                SaveImage(image, filePath);
+                return;
+            }
+            var folder = Path.GetDirectoryName(Path.GetFullPath(filePath));
+            if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
+            image.Save(filePath, codec, parameters);
+        }
+
         /// <summary>The pixel size of the image file (empty when it can't be read).</summary>
         public static Size GetImageDimensions(string filePath)
         {

@@ -306,7 +306,7 @@ public abstract class WebFileAssetBase : WebAsset
         if (nodeBase?.Attributes != null)
         {
             XmlHelper.ReadAttribute(out _lastImportedFilePath, nodeBase.Attributes["lastImportedFilepath"]);
-            XmlHelper.ReadAttribute(ref _lastImportedFileSize, nodeBase.Attributes["lastImportedFileSize"]);
+            XmlHelper.ReadAttribute(out _lastImportedFileSize, nodeBase.Attributes["lastImportedFileSize"]);
             XmlHelper.ReadAttribute(out _lastImportedDate, nodeBase.Attributes["lastImportedDate"]);
         }
     }

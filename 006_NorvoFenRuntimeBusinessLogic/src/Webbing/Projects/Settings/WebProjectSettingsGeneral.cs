@@ -560,7 +560,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
             XmlHelper.ReadAttribute(out _logFileFolder, ndSettings.Attributes["LogfileFolder"]);
             XmlHelper.ReadAttribute(out _wantWriteLogFile, ndSettings.Attributes["WantWriteLogfile"]);
             XmlHelper.ReadAttribute(out _wantGenerateRobotsTxt, ndSettings.Attributes["WantGenerateRobotsTxt"], true);
-            XmlHelper.ReadAttribute(ref _logFileMaxSizeKB, ndSettings.Attributes["LogfileMaxSizeKB"]);
+            XmlHelper.ReadAttribute(out _logFileMaxSizeKB, ndSettings.Attributes["LogfileMaxSizeKB"]);
             XmlHelper.ReadAttribute(out _userManagementDisabled, ndSettings.Attributes["UserManagementDisabled"]);
             XmlHelper.ReadAttribute(out _useRenderCache, ndSettings.Attributes["UseRenderCache"], true);
             XmlHelper.ReadAttribute(out _autoLogonUserName, ndSettings.Attributes["AutoLogonUserName"]);
