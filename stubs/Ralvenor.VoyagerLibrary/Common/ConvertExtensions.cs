@@ -7,6 +7,8 @@ namespace Ralvenor.VoyagerLibrary.Common
     {
         public static bool ToBoolean(this object o, bool defaultValue = false) => ConvertHelper.ToBoolean(o, defaultValue);
 
+        public static bool ToBoolean(this object o, bool defaultValue, IFormatProvider provider) => ConvertHelper.ToBoolean(o, defaultValue, provider);
+
         public static int ToInt32(this object o, int defaultValue = 0) => ConvertHelper.ToInt32(o, defaultValue);
 
         public static int ToInt32(this object o, IFormatProvider provider) => ConvertHelper.ToInt32(o, provider);

@@ -14,6 +14,10 @@ namespace Ralvenor.VoyagerLibrary.Tools
 
         public static string EscapeRXReplacement(string text) => Text.StringHelper.EscapeRXReplacement(text);
 
+        public static string SerializeToString(object value) => Text.StringHelper.SerializeToString(value);
+
+        public static object DeserializeFromString(string text) => Text.StringHelper.DeserializeFromString(text);
+
         public static string Left(string text, int length) => Text.StringHelper.Left(text, length);
 
         public static string EscapeRXReplacement(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXReplacement(text, charactersToKeep);

@@ -133,7 +133,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 			return ProducerPathHelper.UrlEncode(
 				ZspPathHelper.ConvertBackSlashsToForwardSlashs(_webProject.PageManager.GetRelativePathFromTo(
 				WebPageManager.GetVirtualRelativePageOutputFilePath(page, layout, true, false),
-				thisAssetAbsoluteVirtualFilePath)), UrlEncoding.NonUnicode, Encoding.Default);
+				thisAssetAbsoluteVirtualFilePath)), PathHelper.UrlEncoding.NonUnicode, Encoding.Default);
 		}
 
 		//----------------------------------------------------------------------
