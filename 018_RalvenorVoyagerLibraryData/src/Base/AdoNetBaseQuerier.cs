@@ -45,11 +45,6 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 
 		public int NumberOfQueriesFromDatabase { get; set; }
 
-		public IAdoNetStatisticInformation StatisticInformation
-		{
-			get { return new AdoNetBaseStatisticInformation(NumberOfPerformedQueries, NumberOfQueriesFromCache, NumberOfQueriesFromDatabase); }
-		}
-
 		/// <summary>The object that serializes the use of this querier, or null where the provider needs none.</summary>
 		public virtual object LockObject { get; set; }
 
@@ -66,9 +61,6 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 
 		/// <summary>Raised when a query fails; the handler chooses whether to retry it.</summary>
 		public event QueryErrorOccurredEvent QueryErrorOccurred;
-
-		/// <summary>Raised after a statement that names related objects changed the database.</summary>
-		public event EventHandler<InvalidatedDataEventArgs> DatabaseDataModified;
 
 		#endregion
 
@@ -157,24 +149,14 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 
 		public string[] GetViewNames()
 		{
-			return GetViewNames(ConnectionString);
-		}
-
-		public virtual string[] GetViewNames(SmartConnectionString connectionString)
-		{
-			var table = ExecuteTable(connectionString, "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW' ORDER BY TABLE_NAME");
+			var table = ExecuteTable( "SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'VIEW' ORDER BY TABLE_NAME");
 			return table == null ? new string[0] : table.Rows.Cast<DataRow>().Select(row => Convert.ToString(row[0])).ToArray();
 		}
 
 		public bool ContainsTable(string tableName)
 		{
-			return ContainsTable(ConnectionString, tableName);
-		}
-
-		public virtual bool ContainsTable(SmartConnectionString connectionString, string tableName)
-		{
 			tableName = TrimQuotes(tableName);
-			var names = GetTableNames(connectionString);
+			var names = GetTableNames(ConnectionString);
 			return names != null && names.Any(name => string.Equals(name, tableName, StringComparison.OrdinalIgnoreCase));
 		}
 
@@ -183,20 +165,20 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			return ContainsTableColumn(ConnectionString, tableName, columnName);
 		}
 
-		public virtual bool ContainsTableColumn(SmartConnectionString connectionString, string tableName, string columnName)
+		public bool ContainsTableColumn(SmartConnectionString connectionString, string tableName, string columnName)
 		{
 			columnName = TrimQuotes(columnName);
-			var columns = GetTableSchema(connectionString, tableName);
+			var columns = getTableSchema(connectionString, tableName);
 			return columns != null && columns.Cast<DataColumn>().Any(column => string.Equals(column.ColumnName, columnName, StringComparison.OrdinalIgnoreCase));
 		}
 
 		public DataColumnCollection GetTableSchema(string tableName)
 		{
-			return GetTableSchema(ConnectionString, tableName);
+			return getTableSchema(ConnectionString, tableName);
 		}
 
 		/// <summary>The columns of a table, read from the schema of an empty SELECT on it; null when the table is missing.</summary>
-		public virtual DataColumnCollection GetTableSchema(SmartConnectionString connectionString, string tableName)
+		private DataColumnCollection getTableSchema(SmartConnectionString connectionString, string tableName)
 		{
 			tableName = TrimQuotes(tableName);
 			var names = GetTableNames(connectionString);
@@ -234,26 +216,6 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		public void DropConstraint(string tableName, string constraintName)
 		{
 			DropConstraint(ConnectionString, tableName, constraintName);
-		}
-
-		public bool IsIdentityColumn(string tableName, string columnName)
-		{
-			return IsIdentityColumn(ConnectionString, tableName, columnName);
-		}
-
-		public void MakeIdentityColumn(string tableName, string columnName)
-		{
-			MakeIdentityColumn(ConnectionString, tableName, columnName);
-		}
-
-		public bool IsPrimaryKeyColumn(string tableName, string columnName)
-		{
-			return IsPrimaryKeyColumn(ConnectionString, tableName, columnName);
-		}
-
-		public void MakePrimaryKeyColumn(string tableName, string columnName)
-		{
-			MakePrimaryKeyColumn(ConnectionString, tableName, columnName);
 		}
 
 
@@ -643,10 +605,6 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 
 			if (CacheManager != null)
 				CacheManager.InvalidateData(cacheInformation.RelatedObjectNames).Notify(this);
-
-			var handler = DatabaseDataModified;
-			if (handler != null)
-				handler(this, new InvalidatedDataEventArgs(cacheInformation.RelatedObjectNames));
 		}
 
 		private static string makeCacheKey(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters)

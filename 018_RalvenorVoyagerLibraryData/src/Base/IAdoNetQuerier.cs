@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using Ralvenor.VoyagerLibrary.Data.Core;
 
 namespace Ralvenor.VoyagerLibrary.Data.Base
 {
@@ -23,10 +22,8 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		int NumberOfPerformedQueries { get; set; }
 		int NumberOfQueriesFromCache { get; set; }
 		int NumberOfQueriesFromDatabase { get; set; }
-		IAdoNetStatisticInformation StatisticInformation { get; }
 
 		event QueryErrorOccurredEvent QueryErrorOccurred;
-		event EventHandler<InvalidatedDataEventArgs> DatabaseDataModified;
 
 		void Initialize(DataCacheManager cacheManager);
 		void Initialize(DataCacheManager cacheManager, SmartConnectionString connectionString);
@@ -43,13 +40,10 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		string[] GetTableNames();
 		string[] GetTableNames(SmartConnectionString connectionString);
 		string[] GetViewNames();
-		string[] GetViewNames(SmartConnectionString connectionString);
 		bool ContainsTable(string tableName);
-		bool ContainsTable(SmartConnectionString connectionString, string tableName);
 		bool ContainsTableColumn(string tableName, string columnName);
 		bool ContainsTableColumn(SmartConnectionString connectionString, string tableName, string columnName);
 		DataColumnCollection GetTableSchema(string tableName);
-		DataColumnCollection GetTableSchema(SmartConnectionString connectionString, string tableName);
 		void DropTableColumn(string tableName, string columnName);
 		void DropTableColumn(SmartConnectionString connectionString, string tableName, string columnName);
 		void DropIndex(string tableName, string indexName);
@@ -62,13 +56,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		bool ContainsIndex(SmartConnectionString connectionString, string tableName, string indexName);
 		void DropConstraint(string tableName, string constraintName);
 		void DropConstraint(SmartConnectionString connectionString, string tableName, string constraintName);
-		bool IsIdentityColumn(string tableName, string columnName);
 		bool IsIdentityColumn(SmartConnectionString connectionString, string tableName, string columnName);
-		void MakeIdentityColumn(string tableName, string columnName);
 		void MakeIdentityColumn(SmartConnectionString connectionString, string tableName, string columnName);
-		bool IsPrimaryKeyColumn(string tableName, string columnName);
 		bool IsPrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName);
-		void MakePrimaryKeyColumn(string tableName, string columnName);
 		void MakePrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName);
 
 		DataTable ExecuteTable(string sql);
