@@ -8,7 +8,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using Ralvenor.VoyagerLibrary.Data.Core;
 
 namespace Ralvenor.VoyagerLibrary.Data.Base
 {
@@ -343,16 +342,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			}
 
 			NumberOfQueriesFromDatabase++;
-			table = runWithConnection(null, connectionString, sql, parameters, command =>
-			{
-				var result = new DataTable { Locale = CultureInfo.InvariantCulture };
-				using (var adapter = new TDbDataAdapter())
-				{
-					adapter.SelectCommand = command;
-					adapter.Fill(result);
-				}
-				return result;
-			});
+			table = runWithConnection(null, connectionString, sql, parameters, fillTable);
 
 			if (wantCache)
 				CacheManager.SetDataTable(cacheKey, table.Copy(), cacheInformation.RelatedObjectNames);
@@ -368,16 +358,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection((DbConnection)connection, null, sql, parameters, command =>
-			{
-				var result = new DataTable { Locale = CultureInfo.InvariantCulture };
-				using (var adapter = new TDbDataAdapter())
-				{
-					adapter.SelectCommand = command;
-					adapter.Fill(result);
-				}
-				return result;
-			});
+			return runWithConnection((DbConnection)connection, null, sql, parameters, fillTable);
 		}
 
 		#endregion
@@ -713,6 +694,17 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 						System.Threading.Monitor.Exit(lockObject);
 				}
 			}
+		}
+
+		private static DataTable fillTable(TDbCommand command)
+		{
+			var result = new DataTable { Locale = CultureInfo.InvariantCulture };
+			using (var adapter = new TDbDataAdapter())
+			{
+				adapter.SelectCommand = command;
+				adapter.Fill(result);
+			}
+			return result;
 		}
 
 		private static DataRow firstRow(DataTable table)
