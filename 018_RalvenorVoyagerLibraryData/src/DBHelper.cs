@@ -22,6 +22,12 @@ namespace Ralvenor.VoyagerLibrary.Data
 			target = isNull(value) ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>Reads a text; DBNull gives <paramref name="fallBack"/>.</summary>
+		public static void ReadField(out string target, object value, string fallBack)
+		{
+			target = isNull(value) ? fallBack : Convert.ToString(value, CultureInfo.InvariantCulture);
+		}
+
 		public static void ReadField(out int target, object value)
 		{
 			target = isNull(value) ? 0 : Convert.ToInt32(value, CultureInfo.InvariantCulture);
@@ -125,14 +131,14 @@ namespace Ralvenor.VoyagerLibrary.Data
 			target = ReadFieldEnum<T>(value);
 		}
 
-		public static string ReadFieldString(object value)
+		public static string ReadFieldString(this object value)
 		{
 			string result;
 			ReadField(out result, value);
 			return result;
 		}
 
-		public static int ReadFieldInteger(object value)
+		public static int ReadFieldInteger(this object value)
 		{
 			int result;
 			ReadField(out result, value);
@@ -182,7 +188,7 @@ namespace Ralvenor.VoyagerLibrary.Data
 		#region Writing
 
 		/// <summary>The value to store in a data row: null becomes DBNull.</summary>
-		public static object WriteField(object value)
+		public static object WriteField(this object value)
 		{
 			return WriteField(value, NullBehaviour.ConvertNullToDBNull);
 		}
@@ -192,10 +198,15 @@ namespace Ralvenor.VoyagerLibrary.Data
 			return AdoNetBaseParameterCollection<System.Data.SqlClient.SqlParameter>.ApplyNullBehaviourToValue(value, nullBehaviour) ?? DBNull.Value;
 		}
 
-		/// <summary>An integer to store; 0 or less is stored as DBNull (an empty reference).</summary>
 		public static object WriteFieldInteger(int value)
 		{
-			return value <= 0 ? (object)DBNull.Value : value;
+			return value;
+		}
+
+		/// <summary>An integer to store; <paramref name="nullValue"/> is stored as <paramref name="nullReplacement"/>, e.g. 0 as DBNull.</summary>
+		public static object WriteFieldInteger(int value, int nullValue, object nullReplacement)
+		{
+			return value == nullValue ? nullReplacement : value;
 		}
 
 		#endregion
