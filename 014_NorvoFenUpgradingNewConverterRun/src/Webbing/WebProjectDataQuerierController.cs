@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using ZetaLongPaths;
 using NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage;
 

@@ -24,7 +24,6 @@ using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using Ralvenor.VoyagerLibrary.Data.Db;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids {
 	/// <summary>

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using System.Data;
-using Ralvenor.VoyagerLibrary.Data.Statements;
 using VistaDB;
 using VistaDB.Provider;
 using VistaDB.DDA;
@@ -64,7 +62,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
         /// </summary>
         public override string QuoteSuffix { get { return "]"; } }
 
-        public override object LockObject { get; }
+        public override object LockObject { get; set; }
 
         private static string escapeLiteral(string value)
         {

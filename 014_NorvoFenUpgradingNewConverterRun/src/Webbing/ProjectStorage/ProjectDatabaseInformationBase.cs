@@ -1,5 +1,5 @@
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using ZetaLongPaths;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage

@@ -13,7 +13,6 @@ using Ralvenor.VoyagerLibrary.Common.Collections;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
-using Ralvenor.VoyagerLibrary.Data.Criteria;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.CommonInterfaces;

@@ -6,7 +6,6 @@ using System.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using Ralvenor.VoyagerLibrary.Data.Synchronization;
 using Ralvenor.VoyagerLibrary.Logging;
 
 using NorvoFen.LegacyRuntimeBase.Caching;

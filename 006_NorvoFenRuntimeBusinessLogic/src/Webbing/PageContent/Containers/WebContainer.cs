@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.CommonInterfaces;

@@ -24,7 +24,6 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using Ralvenor.VoyagerLibrary.Data.QueryReliever;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.RuntimeBase.Model;
 using ZetaAsync;

@@ -6,7 +6,6 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using Ralvenor.VoyagerLibrary.Data.SqlHelper;
 using NorvoFen.LegacyRuntimeBase.App;
 using NorvoFen.LegacyRuntimeBase.Images;
 using NorvoFen.LegacyRuntimeBase.Sys;

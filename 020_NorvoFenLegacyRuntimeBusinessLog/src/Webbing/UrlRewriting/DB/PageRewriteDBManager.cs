@@ -11,7 +11,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using Ralvenor.VoyagerLibrary.Data.QueryBuilding;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.DB {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
