@@ -43,6 +43,8 @@ namespace Ralvenor.VoyagerLibrary.Data
         LeaveNull = NoConversion,
         DBNullOnEmptyString = ConvertEmptyStringToDBNull,
         ConvertEmptyStringIntoDBNull = ConvertEmptyStringToDBNull,
+        SaveEmptyStringAsDbNull = ConvertEmptyStringToDBNull,
+        DBNull = ConvertZeroIntToDBNull,
         ConvertZeroIntoDBNull = ConvertZeroIntToDBNull,
         DBNullOnZero = ConvertZeroIntToDBNull,
         ZeroAsNull = ConvertZeroIntToDBNull,
