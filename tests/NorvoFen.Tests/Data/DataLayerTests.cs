@@ -71,6 +71,29 @@ namespace NorvoFen.Tests.Data
             Assert.False(querier.ContainsTableColumn("Page", "Title"));
         }
 
+        // As 014's queriers handle QueryErrorOccurred: a handler may have the failed query run again, else it is thrown.
+        [Fact]
+        public void FailedQueryIsRetriedWhenTheHandlerSaysSoAndThrownOtherwise()
+        {
+            var querier = createQuerier(null);
+            var retryCounts = new System.Collections.Generic.List<int>();
+            querier.QueryErrorOccurred += (sender, args) =>
+            {
+                retryCounts.Add(args.RetryCount);
+                if (retryCounts.Count == 1)
+                {
+                    querier.ExecuteNonQuery("CREATE TABLE [Asset] ([ID] int NOT NULL)");
+                    args.ContinueMode = Ralvenor.VoyagerLibrary.Data.Common.ErrorContinueMode.Retry;
+                }
+            };
+
+            Assert.Equal(0, Convert.ToInt32(querier.ExecuteValue("SELECT COUNT(*) FROM [Asset]")));
+            Assert.Equal(new[] { 0 }, retryCounts);
+
+            Assert.ThrowsAny<Exception>(() => querier.ExecuteTable("SELECT * FROM [Missing]"));
+            Assert.Equal(new[] { 0, 0 }, retryCounts);
+        }
+
         // A cached read is answered from the cache until a write names one of its related objects.
         [Fact]
         public void CachedQueryIsAnsweredFromCacheUntilARelatedWriteDropsIt()
