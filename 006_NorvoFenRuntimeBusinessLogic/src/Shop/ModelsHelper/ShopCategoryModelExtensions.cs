@@ -1,4 +1,4 @@
-using RalvenorShortPaths;
+using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.MultiLanguage;
