@@ -85,6 +85,13 @@ namespace NorvoFen.ToolsConverterRuntime.Tools
               }
             }
             break;
+          case ReadType.AllowEmpty:
+          case ReadType.NotEmpty:
+            // An attribute of that name is read, else the text of the child element.
+            readValue = nodeParent.Attributes?[fieldValueCarrier]?.Value ?? nodeParent.SelectSingleNode(fieldValueCarrier)?.InnerText;
+            if (readType == ReadType.NotEmpty && string.IsNullOrEmpty(readValue))
+              throw new XmlException("Value '" + fieldValueCarrier + "' is missing or empty.");
+            break;
         }
 
         if (readValue == null)
@@ -114,7 +121,11 @@ namespace NorvoFen.ToolsConverterRuntime.Tools
       /// <summary/>
       ReadAttributeValue,
       /// <summary/>
-      ReadCdataSection
+      ReadCdataSection,
+      /// <summary/>
+      AllowEmpty,
+      /// <summary/>
+      NotEmpty
     }
   }
 }

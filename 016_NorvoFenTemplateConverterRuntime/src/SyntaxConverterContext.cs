@@ -8,6 +8,9 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion
 		Unknown,
 		Html,
 		JavaScript,
-		Css
+		Css,
+		MixedContent,
+		Template,
+		LayoutStyle
 	}
 }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-using NorvoFen.TemplateConverterRuntime.Tools;
 using NorvoFen.ToolsConverterRuntime.Tools;
 
 using ZetaShortPaths;

@@ -18,8 +18,7 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.ZptplConversion
 			// The definition file is copied first because navigation conversion reads it, and its
 			// template folders, from the destination.
 			File.Copy(zptplSourceFilePath, zptplPath,true);
-			// Backslash separator ties the partials path to Windows-style paths.
-			string fileFolderPath= Path.Combine(destinationFolderPath, "templates\\partials");
+			string fileFolderPath= Path.Combine(destinationFolderPath, "templates", "partials");
 
 			new NavigationConverterHighLevel(zptplPath,fileFolderPath).Convert();
 			Log.Instance.Info("Ende der ZPTPL-Konvertierung.");

@@ -30,7 +30,7 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.ZptplConversion
 
 		public string[] GetTemplateFilePaths() {
 			string zptplTemplatesFolderPath= Path.Combine(Path.GetDirectoryName(_filePath),"templates");
-			string zptplTemplatesPagesFolderPath= Path.Combine(Path.GetDirectoryName(_filePath),@"templates\pages");
+			string zptplTemplatesPagesFolderPath= Path.Combine(Path.GetDirectoryName(_filePath),"templates","pages");
 			// Both folders must exist or GetFiles throws. Union removes duplicate paths; order is
 			// root html, root php, pages html, pages php.
 			return Directory.GetFiles(zptplTemplatesFolderPath, "*.html").Union(Directory.GetFiles(zptplTemplatesFolderPath, "*.php")).Union(Directory.GetFiles(zptplTemplatesPagesFolderPath, "*.html")).Union(Directory.GetFiles(zptplTemplatesPagesFolderPath, "*.php")).ToArray();

@@ -6,7 +6,6 @@ using System.Text;
 
 using Newtonsoft.Json.Linq;
 
-using NorvoFen.TemplateConverterRuntime.Tools;
 using NorvoFen.ToolsConverterRuntime.Tools;
 
 using ZetaShortPaths;

@@ -2,9 +2,9 @@ using System.Text.RegularExpressions;
 using NorvoFen.ToolsConverterRuntime.Tools;
 using ZetaShortPaths;
 
-namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.PageTemplateConversion
+namespace NorvoFen.TemplateConverterRuntime.TemplateConversion
 {
-    internal static class HtmlTemplateSyntaxConverter
+    public static class SyntaxConverter
     {
         public static string Convert(string input, SyntaxConverterContext context)
         {
