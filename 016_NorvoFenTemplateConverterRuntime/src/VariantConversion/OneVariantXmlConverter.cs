@@ -113,13 +113,13 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.VariantConversion
                                 value.Add(obj);
                                 if (realValue.ToString().StartsWithNoCase("../assets/"))
                                 {
-                                    var realRelativeAssetPath = realValue.ToString().Replace('/', '\\');
+                                    var realRelativeAssetPath = realValue.ToString().Replace('/', Path.DirectorySeparatorChar);
                                     var realAssetPath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(configurationXmlFilePath), realRelativeAssetPath));
                                     if (!File.Exists(realAssetPath))
                                     {
-                                        realAssetPath = realAssetPath.Replace("\\assets\\", "\\_media\\");
+                                        realAssetPath = realAssetPath.Replace(Path.DirectorySeparatorChar + "assets" + Path.DirectorySeparatorChar, Path.DirectorySeparatorChar + "_media" + Path.DirectorySeparatorChar);
                                     }
-                                    var destinationAssetPath = Path.Combine(variantDestinationFolderPath, realRelativeAssetPath.Replace("..\\", string.Empty));
+                                    var destinationAssetPath = Path.Combine(variantDestinationFolderPath, realRelativeAssetPath.Replace(".." + Path.DirectorySeparatorChar, string.Empty));
                                     var destinationAssetFolderPath = Path.GetDirectoryName(destinationAssetPath);
                                     if (File.Exists(realAssetPath))
                                     {
@@ -208,13 +208,13 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.VariantConversion
             {
                 return String.Empty;
             }
-            folderPath = folderPath.Replace('/', '\\');
-            folderPath = folderPath.Trim('\\');
+            folderPath = folderPath.Replace('/', Path.DirectorySeparatorChar);
+            folderPath = folderPath.Trim(Path.DirectorySeparatorChar);
             if (folderPath.StartsWith("_media"))
             {
                 folderPath = folderPath.Substring("_media".Length);
             }
-            folderPath = folderPath.Trim('\\');
+            folderPath = folderPath.Trim(Path.DirectorySeparatorChar);
             return folderPath;
         }
     }

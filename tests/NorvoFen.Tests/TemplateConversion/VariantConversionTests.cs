@@ -37,6 +37,9 @@ namespace NorvoFen.Tests.TemplateConversion
             Assert.Equal("#eeeeee", (string)ValueOf(values, "footColor")["value"]);
             Assert.Equal(960, (int)ValueOf(values, "width")["value"]);
             Assert.Null(ValueOf(values, "footColor")["manuallyModified"]);
+            // A default pointing at the layout's media is copied into the variant's assets.
+            Assert.Equal("../assets/css/style.css", (string)ValueOf(values, "extraCss")["value"]);
+            Assert.Equal("h1 { color: #336699; }\n", File.ReadAllText(Path.Combine(output, "Dark", "assets", "css", "style.css")));
             // The snapshot file is decoded into the variant's assets, below _media's own path.
             Assert.Equal("assets/*", (string)values["assets"][0]["fileName"]);
             Assert.Equal("body { background: url(../_media/bg.png); }", File.ReadAllText(Path.Combine(output, "Dark", "assets", "css", "dark.css")));
