@@ -321,6 +321,10 @@ namespace NorvoFen.SuperSlimScriptingEngine
             catch (COMException)
             {
             }
+            catch (ArgumentException)
+            {
+                // The Jint stand-in engines are no COM objects, and ReleaseComObject refuses them.
+            }
         }
     }
 }

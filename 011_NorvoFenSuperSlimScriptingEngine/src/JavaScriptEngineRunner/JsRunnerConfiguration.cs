@@ -1,0 +1,11 @@
+namespace NorvoFen.JavaScriptEngineRunner
+{
+    /// <summary>
+    /// PreferedImplementation names the engine the host would rather have; the only one here is the
+    /// SlimScriptEngine, which every JsRunner runs through.
+    /// </summary>
+    public class JsRunnerConfiguration
+    {
+        public string PreferedImplementation { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace NorvoFen.JavaScriptEngineRunner.Logging
+{
+    /// <summary>
+    /// IsLoggingActive is checked before every log call.
+    /// </summary>
+    public interface IJsRunnerLogger
+    {
+        bool IsLoggingActive { get; }
+        JsRunnerStatistics Statistics { get; }
+        void Log(string text);
+        void Log(Exception x, string text = "");
+    }
+}

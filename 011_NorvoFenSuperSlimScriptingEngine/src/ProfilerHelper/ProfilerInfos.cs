@@ -1,0 +1,10 @@
+namespace NorvoFen.SuperSlimScriptingEngineProfiler.Helper
+{
+    /// <summary>
+    /// What the host asks of the profiler when it creates a SlimScriptEngine.
+    /// </summary>
+    public class ProfilerInfos
+    {
+        public bool UseProfiler { get; set; }
+    }
+}
