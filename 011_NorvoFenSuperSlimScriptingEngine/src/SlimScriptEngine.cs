@@ -216,6 +216,7 @@ namespace NorvoFen.SuperSlimScriptingEngine
         /// </summary>
         private void doExecute(string script)
         {
+            _scriptFrame.ScriptError = null;
             addItemsToEngine();
             try
             {
@@ -257,8 +258,6 @@ namespace NorvoFen.SuperSlimScriptingEngine
                 }
                 throw;
             }
-            // ScriptError is not cleared after throwing, so later runs on this engine see it
-            // again.
             if (_scriptFrame.ScriptError != null)
             {
                 var info = _scriptFrame.ScriptError;

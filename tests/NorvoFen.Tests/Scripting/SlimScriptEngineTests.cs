@@ -61,6 +61,8 @@ namespace NorvoFen.Tests.Scripting
                 Assert.Equal("var c = missing + a;", x.SourceLine);
                 Assert.Contains("missing", x.Description);
                 Assert.Null(x.InnerException);
+                // A later run that succeeds doesn't bring the old error back.
+                engine.Execute("var e = 5;");
             }
         }
 
