@@ -27,8 +27,9 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
         private ScriptState _state = ScriptState.Uninitialized;
         private Engine _jint;
         private IActiveScriptProfilerCallback _profiler;
-        private readonly Dictionary<string, int> _functionIds = new Dictionary<string, int>();
-        private readonly Stack<int> _enteredFunctions = new Stack<int>();
+        private readonly Dictionary<string, (int ScriptId, int FunctionId)> _functions =
+            new Dictionary<string, (int ScriptId, int FunctionId)>();
+        private readonly Stack<(int ScriptId, int FunctionId)> _enteredFunctions = new Stack<(int ScriptId, int FunctionId)>();
         private int _scriptId;
 
         public void InitNew()
@@ -121,8 +122,8 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
                 if (_jint != null) return _jint;
                 // Calls are followed only for a profiler, through the debugger's steps.
                 _jint = _profiler == null
-                    ? new Engine()
-                    : new Engine(options => options.DebugMode().InitialStepMode(StepMode.Into));
+                    ? new Engine(options => options.CatchClrExceptions())
+                    : new Engine(options => options.CatchClrExceptions().DebugMode().InitialStepMode(StepMode.Into));
                 if (_profiler != null) _jint.Debugger.Step += onStep;
                 return _jint;
             }
@@ -130,6 +131,7 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
 
         private void run(string code)
         {
+            var enteredBefore = _enteredFunctions.Count;
             _site.OnEnterScript();
             try
             {
@@ -149,7 +151,7 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
             }
             finally
             {
-                while (_enteredFunctions.Count > 0) _profiler?.OnFunctionExit(_scriptId, _enteredFunctions.Pop());
+                while (_enteredFunctions.Count > enteredBefore) exitFunction();
                 _site?.OnLeaveScript();
             }
         }
@@ -164,25 +166,31 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
             var depth = frames.Count - 1;
             while (_enteredFunctions.Count > depth)
             {
-                _profiler.OnFunctionExit(_scriptId, _enteredFunctions.Pop());
+                exitFunction();
             }
             while (_enteredFunctions.Count < depth)
             {
                 var frame = frames[depth - 1 - _enteredFunctions.Count];
                 var functionKey = $"{frame.FunctionName}@{frame.FunctionLocation?.Start}";
-                if (!_functionIds.TryGetValue(functionKey, out var functionId))
+                if (!_functions.TryGetValue(functionKey, out var function))
                 {
-                    functionId = _functionIds[functionKey] = _functionIds.Count + 1;
-                    _profiler.FunctionCompiled(functionId, _scriptId, frame.FunctionName, null, IntPtr.Zero);
+                    function = _functions[functionKey] = (_scriptId, _functions.Count + 1);
+                    _profiler.FunctionCompiled(function.FunctionId, function.ScriptId, frame.FunctionName, null, IntPtr.Zero);
                 }
-                _profiler.OnFunctionEnter(_scriptId, functionId);
-                _enteredFunctions.Push(functionId);
+                _profiler.OnFunctionEnter(function.ScriptId, function.FunctionId);
+                _enteredFunctions.Push(function);
             }
             if (info.ReturnValue != null && depth > 0)
             {
-                _profiler.OnFunctionExit(_scriptId, _enteredFunctions.Pop());
+                exitFunction();
             }
             return StepMode.Into;
+        }
+
+        private void exitFunction()
+        {
+            var function = _enteredFunctions.Pop();
+            _profiler?.OnFunctionExit(function.ScriptId, function.FunctionId);
         }
 
         /// <summary>
