@@ -63,6 +63,11 @@ namespace NorvoFen.Tests.Scripting
                 Assert.Null(x.InnerException);
                 // A later run that succeeds doesn't bring the old error back.
                 engine.Execute("var e = 5;");
+
+                // A syntax error, found before the script runs, has its line too.
+                x = Assert.Throws<SlimScriptEngineException>(() => engine.Execute("var f = 1;\nvar g = 2;\nvar h = (3;"));
+                Assert.Equal(2, x.LineNumber);
+                Assert.Equal("var h = (3;", x.SourceLine);
             }
         }
 
