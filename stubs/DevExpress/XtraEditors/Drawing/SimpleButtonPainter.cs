@@ -1,0 +1,72 @@
+// Stand-in for DevExpress.XtraEditors.Drawing button painters: SimpleButtonPainter, DropDownButtonPainter and SkinDropDownButtonPainter.
+using System.Drawing;
+using System.Drawing.Imaging;
+using DevExpress.Skins;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors.ViewInfo;
+
+namespace DevExpress.XtraEditors.Drawing
+{
+    public class SimpleButtonPainter : BaseControlPainter
+    {
+        public override void Draw(ControlGraphicsInfoArgs info)
+        {
+            var vi = (SimpleButtonViewInfo)info.ViewInfo;
+            vi.ButtonInfo.Cache = info.Cache;
+            vi.ButtonPainter.DrawObject(vi.ButtonInfo);
+        }
+    }
+
+    /// <summary>Draws a drop-down button: the button part with the painter it wraps, then the arrow.</summary>
+    public class DropDownButtonPainter : EditorButtonPainter
+    {
+        public DropDownButtonPainter(EditorButtonPainter buttonPainter) { ButtonPainter = buttonPainter; }
+
+        public EditorButtonPainter ButtonPainter { get; }
+
+        protected override void DrawButton(EditorButtonObjectInfoArgs e)
+        {
+            if (ButtonPainter != null) ButtonPainter.DrawObject(e); else base.DrawButton(e);
+        }
+
+        protected override void DrawContent(EditorButtonObjectInfoArgs e, Rectangle content)
+        {
+            if (ButtonPainter == null) base.DrawContent(e, content);
+        }
+    }
+
+    public class SkinDropDownButtonPainter : SkinEditorButtonPainter
+    {
+        public SkinDropDownButtonPainter(ISkinProvider provider) : base(provider) { }
+
+        protected override void DrawContent(EditorButtonObjectInfoArgs e, Rectangle content)
+        {
+            var size = CalcDropDownArrowSize(e);
+            var arrow = new Rectangle(content.Right - size.Width - 2, content.Y + (content.Height - size.Height) / 2, size.Width, size.Height);
+            base.DrawContent(e, new Rectangle(content.X, content.Y, content.Width - size.Width - 4, content.Height));
+            DrawDropDownArrow(e, arrow);
+        }
+
+        protected virtual Size CalcDropDownArrowSize(EditorButtonObjectInfoArgs e)
+        {
+            var glyph = GetDropDownArrowGlyph();
+            var b = glyph?.GetImageBounds(0) ?? Rectangle.Empty;
+            return b.IsEmpty ? new Size(8, 4) : b.Size;
+        }
+
+        protected virtual SkinImage GetDropDownArrowGlyph()
+        {
+            var glyph = CommonSkins.GetSkin(Provider)[CommonSkins.SkinDropDownButton2].Glyph;
+            return glyph.Image == null ? null : glyph;
+        }
+
+        protected virtual int CalcDropDownArrowGlyphIndex(ObjectState state) => 0;
+
+        protected virtual void DrawDropDownArrow(EditorButtonObjectInfoArgs ee, Rectangle dropDownArrowRect)
+        {
+            var c = new Point(dropDownArrowRect.X + dropDownArrowRect.Width / 2, dropDownArrowRect.Y + dropDownArrowRect.Height / 2);
+            ee.Cache.Graphics.FillPolygon(ee.Cache.GetSolidBrush(GetForeColor(ee)),
+                new[] { new Point(c.X - 4, c.Y - 2), new Point(c.X + 4, c.Y - 2), new Point(c.X, c.Y + 2) });
+        }
+    }
+}
