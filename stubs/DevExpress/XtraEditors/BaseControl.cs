@@ -27,19 +27,20 @@ namespace DevExpress.XtraEditors
         public string ToolTip { get; set; }
         public string ToolTipTitle { get; set; }
         public virtual bool AllowFocus { get => GetStyle(ControlStyles.Selectable); set => SetStyle(ControlStyles.Selectable, value); }
-        protected virtual BaseControlViewInfo ViewInfo => null;
+        protected virtual BaseControlViewInfo ViewInfo => GetBaseViewInfo();
+        protected virtual BaseControlViewInfo GetBaseViewInfo() => null;
         protected internal virtual BaseControlPainter Painter => null;
         public virtual bool IsLoading => false;
 
         public virtual void LayoutChanged() { ViewInfo?.SetDirty(); Invalidate(); }
         protected virtual void OnLoaded() { }
         protected override void OnCreateControl() { base.OnCreateControl(); OnLoaded(); }
-        public BaseControlViewInfo GetViewInfo() => ViewInfo;
+        public BaseControlViewInfo GetViewInfo() => GetBaseViewInfo();
     }
 
     public class BaseStyleControl : BaseControl
     {
-        private BaseStyleControlViewInfo _viewInfo;
+        private BaseStyleControlViewInfo viewInfo;
         private BaseControlPainter _painter;
         private BorderStyles _borderStyle;
 
@@ -51,7 +52,7 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public virtual BorderStyles BorderStyle { get => _borderStyle; set { _borderStyle = value; LayoutChanged(); } }
 
-        protected override BaseControlViewInfo ViewInfo => _viewInfo ?? (_viewInfo = CreateViewInfo());
+        protected override BaseControlViewInfo GetBaseViewInfo() => viewInfo ?? (viewInfo = CreateViewInfo());
         protected internal override BaseControlPainter Painter => _painter ?? (_painter = CreatePainter());
 
         protected virtual BaseStyleControlViewInfo CreateViewInfo() => new BaseStyleControlViewInfo(this);

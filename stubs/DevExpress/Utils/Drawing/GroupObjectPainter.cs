@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Utils.Drawing group panel painting: IPanelControlOwner, GroupObjectInfoArgs and SkinGroupObjectPainter.
 using System.Drawing;
 using DevExpress.Skins;
+using DevExpress.XtraEditors;
 
 namespace DevExpress.Utils.Drawing
 {
@@ -9,14 +10,6 @@ namespace DevExpress.Utils.Drawing
         Color GetForeColor();
         ObjectPainter CreateBorderPainter();
         void OnCustomDrawCaption(GroupCaptionCustomDrawEventArgs e);
-    }
-
-    public class GroupCaptionCustomDrawEventArgs : ObjectCustomDrawEventArgs
-    {
-        public GroupCaptionCustomDrawEventArgs(GraphicsCache cache, ObjectPainter painter, GroupObjectInfoArgs info) : base(cache, painter, info) { }
-        public GroupObjectInfoArgs Info => (GroupObjectInfoArgs)ObjectArgs;
-        public Rectangle CaptionBounds => Info.CaptionBounds;
-        public AppearanceObject Appearance => Info.AppearanceCaption;
     }
 
     public class ObjectCustomDrawEventArgs : System.EventArgs
@@ -35,10 +28,12 @@ namespace DevExpress.Utils.Drawing
         public string Caption { get; set; }
         public bool ShowCaption { get; set; } = true;
         public Rectangle CaptionBounds { get; set; }
+        public Rectangle TextBounds { get; set; }
         public Rectangle ControlClientBounds { get; set; }
         public AppearanceObject AppearanceCaption { get; set; } = new AppearanceObject();
         public Locations CaptionLocation { get; set; }
         public int BorderSize => 1;
+        public AppearanceObject Appearance => BackAppearance;
     }
 
     public class GroupObjectPainter : ObjectPainter
@@ -55,7 +50,7 @@ namespace DevExpress.Utils.Drawing
             {
                 var args = new GroupCaptionCustomDrawEventArgs(e.Cache, this, info);
                 Owner?.OnCustomDrawCaption(args);
-                if (!args.Handled) info.AppearanceCaption.DrawString(e.Cache, info.Caption, info.CaptionBounds);
+                if (!args.Handled) info.AppearanceCaption.DrawString(e.Cache, info.Caption, info.TextBounds);
             }
         }
 
@@ -65,6 +60,7 @@ namespace DevExpress.Utils.Drawing
             if (info == null || !info.ShowCaption) return e.Bounds;
             var h = info.AppearanceCaption.Font.Height + 4;
             info.CaptionBounds = new Rectangle(e.Bounds.X, e.Bounds.Y, e.Bounds.Width, h);
+            info.TextBounds = Rectangle.Inflate(info.CaptionBounds, -4, 0);
             return new Rectangle(e.Bounds.X, e.Bounds.Y + h, e.Bounds.Width, e.Bounds.Height - h);
         }
     }
@@ -83,5 +79,19 @@ namespace DevExpress.Utils.Drawing
         protected virtual Skin GetSkin() => CommonSkins.GetSkin(Provider);
         protected virtual SkinElement GetPanelSkinElement(GroupObjectInfoArgs info) => GetSkin()[GroupPanelSkinElementName];
         protected virtual SkinElement GetPanelCaptionSkinElement(GroupObjectInfoArgs info) => GetSkin()[GroupPanelSkinElementName + CommonSkins.SkinGroupPanelCaptionTop];
+    }
+}
+
+namespace DevExpress.XtraEditors
+{
+    using DevExpress.Utils;
+    using DevExpress.Utils.Drawing;
+
+    public class GroupCaptionCustomDrawEventArgs : ObjectCustomDrawEventArgs
+    {
+        public GroupCaptionCustomDrawEventArgs(GraphicsCache cache, ObjectPainter painter, GroupObjectInfoArgs info) : base(cache, painter, info) { }
+        public GroupObjectInfoArgs Info => (GroupObjectInfoArgs)ObjectArgs;
+        public Rectangle CaptionBounds => Info.CaptionBounds;
+        public AppearanceObject Appearance => Info.AppearanceCaption;
     }
 }

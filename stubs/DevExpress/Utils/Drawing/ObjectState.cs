@@ -4,5 +4,5 @@ using System;
 namespace DevExpress.Utils.Drawing
 {
     [Flags]
-    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8 }
+    public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8, Focused = 16 }
 }
