@@ -134,7 +134,7 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.Repository
 {
-    public class RepositoryItemBreadCrumbEdit : RepositoryItemPopupBase
+    public class RepositoryItemBreadCrumbEdit : RepositoryItemComboBox
     {
         public event EventHandler<BreadCrumbQueryChildNodesEventArgs> QueryChildNodes;
         public event EventHandler<BreadCrumbValidatePathEventArgs> ValidatePath;
@@ -181,7 +181,6 @@ namespace DevExpress.XtraEditors.Popup
     public class BreadCrumbPopupListBox : PopupListBox
     {
         public BreadCrumbPopupListBox(BreadCrumbPopupFormBase ownerForm) : base(ownerForm) { }
-        protected override Drawing.BaseListBoxItemPainter CreateItemPainter() => new BreadCrumbPopupItemPainter();
     }
 
     public class BreadCrumbNodePopupListBox : BreadCrumbPopupListBox
@@ -189,17 +188,18 @@ namespace DevExpress.XtraEditors.Popup
         public BreadCrumbNodePopupListBox(BreadCrumbNodePopupForm popupForm) : base(popupForm) { }
         protected override ViewInfo.BaseStyleControlViewInfo CreateViewInfo() => new BreadCrumbNodePopupListBoxViewInfo(this);
         protected override Drawing.BaseControlPainter CreatePainter() => new BreadCrumbNodePopupListBoxPainter();
-        protected override Drawing.BaseListBoxItemPainter CreateItemPainter() => new BreadCrumbNodePopupItemPainter();
     }
 
     public class BreadCrumbPopupListBoxViewInfo : PopupListBoxViewInfo
     {
         public BreadCrumbPopupListBoxViewInfo(BreadCrumbPopupListBox owner) : base(owner) { }
+        protected override Drawing.BaseListBoxItemPainter CreateItemPainter() => new BreadCrumbPopupItemPainter();
     }
 
     public class BreadCrumbNodePopupListBoxViewInfo : BreadCrumbPopupListBoxViewInfo
     {
         public BreadCrumbNodePopupListBoxViewInfo(BreadCrumbPopupListBox owner) : base(owner) { }
+        protected override Drawing.BaseListBoxItemPainter CreateItemPainter() => new BreadCrumbNodePopupItemPainter();
     }
 
     public class BreadCrumbNodePopupListBoxPainter : Drawing.BaseListBoxPainter { }

@@ -85,10 +85,13 @@ namespace DevExpress.XtraEditors
         public void MakeItemVisible(int index) { if (index >= 0 && index < ItemCount) _list.TopIndex = Math.Min(_list.TopIndex, index); }
         public new void Refresh() { base.Refresh(); _list.Invalidate(); }
 
-        protected BaseListBoxItemPainter ItemPainter => _itemPainter ?? (_itemPainter = CreateItemPainter());
-        private BaseListBoxItemPainter _itemPainter;
+        protected BaseListBoxItemPainter ItemPainter => ((BaseListBoxViewInfo)ViewInfo).ItemPainter;
 
-        protected virtual BaseListBoxItemPainter CreateItemPainter() => new ListBoxItemPainter();
+        public event MeasureItemEventHandler MeasureItem
+        {
+            add { _list.DrawMode = DrawMode.OwnerDrawVariable; _list.MeasureItem += value; }
+            remove { _list.MeasureItem -= value; }
+        }
         protected override BaseStyleControlViewInfo CreateViewInfo() => new BaseListBoxViewInfo(this);
         protected override BaseControlPainter CreatePainter() => new BaseListBoxPainter();
 
@@ -232,7 +235,6 @@ namespace DevExpress.XtraEditors
         private void ToggleItem(int index)
             => SetItemCheckState(index, Items[index].CheckState == CheckState.Checked ? CheckState.Unchecked : CheckState.Checked);
 
-        protected override BaseListBoxItemPainter CreateItemPainter() => new CheckedListBoxItemPainter();
         protected override BaseStyleControlViewInfo CreateViewInfo() => new CheckedListBoxViewInfo(this);
         protected override BaseControlPainter CreatePainter() => new PainterCheckedListBox();
     }

@@ -71,5 +71,7 @@ namespace DevExpress.Utils.Drawing
     {
         public SkinGroupBorderPainter(SkinGroupObjectPainter groupPainter, ISkinProvider provider) : base(provider) { GroupPainter = groupPainter; }
         public SkinGroupObjectPainter GroupPainter { get; }
+        protected virtual SkinElement GetPanelSkinElement(GroupObjectInfoArgs info) => CommonSkins.GetSkin(Provider)[CommonSkins.SkinGroupPanel];
+        protected override SkinElementInfo CreateInfo(ObjectInfoArgs e) => new SkinElementInfo(GetPanelSkinElement(e as GroupObjectInfoArgs), e.Bounds);
     }
 }

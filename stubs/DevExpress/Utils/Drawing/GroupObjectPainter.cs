@@ -40,6 +40,8 @@ namespace DevExpress.Utils.Drawing
     {
         public GroupObjectPainter(IPanelControlOwner owner) { Owner = owner; }
         public IPanelControlOwner Owner { get; }
+        public virtual AppearanceDefault DefaultAppearanceCaption => new AppearanceDefault(System.Drawing.SystemColors.ControlText, System.Drawing.Color.Empty);
+        protected virtual ObjectPainter GetBorderPainter(ObjectInfoArgs e) => Owner?.CreateBorderPainter() ?? new BorderPainter();
 
         public override void DrawObject(ObjectInfoArgs e)
         {

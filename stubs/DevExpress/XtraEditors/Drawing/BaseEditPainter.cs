@@ -57,6 +57,6 @@ namespace DevExpress.XtraEditors.Drawing
         }
 
         protected virtual void DrawButton(ButtonEditViewInfo viewInfo, EditorButtonObjectInfoArgs info)
-            => viewInfo.EditorButtonPainter.DrawObject(info);
+            => viewInfo.GetButtonPainter(info).DrawObject(info);
     }
 }

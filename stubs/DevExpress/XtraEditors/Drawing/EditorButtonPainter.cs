@@ -97,6 +97,30 @@ namespace DevExpress.XtraEditors.Drawing
             }
         }
 
+        protected virtual Size CalcDropDownArrowSize(EditorButtonObjectInfoArgs e)
+        {
+            var glyph = GetDropDownArrowGlyph();
+            var b = glyph?.GetImageBounds(0) ?? Rectangle.Empty;
+            return b.IsEmpty ? new Size(8, 4) : b.Size;
+        }
+
+        protected virtual SkinImage GetDropDownArrowGlyph()
+        {
+            var glyph = CommonSkins.GetSkin(DropDownSkinProvider)[CommonSkins.SkinDropDownButton2].Glyph;
+            return glyph.Image == null ? null : glyph;
+        }
+
+        protected virtual int CalcDropDownArrowGlyphIndex(ObjectState state) => 0;
+
+        protected virtual void DrawDropDownArrow(EditorButtonObjectInfoArgs ee, Rectangle dropDownArrowRect)
+        {
+            var c = new Point(dropDownArrowRect.X + dropDownArrowRect.Width / 2, dropDownArrowRect.Y + dropDownArrowRect.Height / 2);
+            ee.Cache.Graphics.FillPolygon(ee.Cache.GetSolidBrush(GetForeColor(ee)),
+                new[] { new Point(c.X - 4, c.Y - 2), new Point(c.X + 4, c.Y - 2), new Point(c.X, c.Y + 2) });
+        }
+
+        protected virtual ISkinProvider DropDownSkinProvider => LookAndFeel.UserLookAndFeel.Default;
+
         protected virtual void DrawFocusRect(EditorButtonObjectInfoArgs e, Rectangle rect)
             => e.Paint.DrawFocusRectangle(e.Cache.Graphics, rect, e.Appearance.GetForeColor(), Color.Empty);
 
@@ -131,6 +155,9 @@ namespace DevExpress.XtraEditors.Drawing
         public ISkinProvider Provider { get; }
 
         protected virtual ObjectPainter CreatePainter() => SkinElementPainter.Default;
+        protected override ISkinProvider DropDownSkinProvider => Provider ?? base.DropDownSkinProvider;
+        protected virtual int CalcImageIndexCore(ObjectState state)
+            => (state & ObjectState.Disabled) != 0 ? 4 : (state & ObjectState.Pressed) != 0 ? 2 : (state & ObjectState.Hot) != 0 ? 1 : 0;
 
         protected virtual SkinElement GetSkinElement(EditorButtonObjectInfoArgs e, ButtonPredefines kind)
             => EditorsSkins.GetSkin(Provider)[kind == ButtonPredefines.Glyph ? "Button" : "EditorButton"];
@@ -139,7 +166,7 @@ namespace DevExpress.XtraEditors.Drawing
         {
             var element = GetSkinElement(e, e.Button?.Kind ?? ButtonPredefines.Glyph);
             if (element?.Image.Image == null || fButtonPainter == null) { base.DrawButton(e); return; }
-            var info = new SkinElementInfo(element, e.Bounds) { Cache = e.Cache, State = e.State };
+            var info = new SkinElementInfo(element, e.Bounds) { Cache = e.Cache, State = e.State, ImageIndex = CalcImageIndexCore(e.State) };
             fButtonPainter.DrawObject(info);
         }
     }

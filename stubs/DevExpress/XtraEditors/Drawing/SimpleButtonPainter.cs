@@ -46,27 +46,5 @@ namespace DevExpress.XtraEditors.Drawing
             base.DrawContent(e, new Rectangle(content.X, content.Y, content.Width - size.Width - 4, content.Height));
             DrawDropDownArrow(e, arrow);
         }
-
-        protected virtual Size CalcDropDownArrowSize(EditorButtonObjectInfoArgs e)
-        {
-            var glyph = GetDropDownArrowGlyph();
-            var b = glyph?.GetImageBounds(0) ?? Rectangle.Empty;
-            return b.IsEmpty ? new Size(8, 4) : b.Size;
-        }
-
-        protected virtual SkinImage GetDropDownArrowGlyph()
-        {
-            var glyph = CommonSkins.GetSkin(Provider)[CommonSkins.SkinDropDownButton2].Glyph;
-            return glyph.Image == null ? null : glyph;
-        }
-
-        protected virtual int CalcDropDownArrowGlyphIndex(ObjectState state) => 0;
-
-        protected virtual void DrawDropDownArrow(EditorButtonObjectInfoArgs ee, Rectangle dropDownArrowRect)
-        {
-            var c = new Point(dropDownArrowRect.X + dropDownArrowRect.Width / 2, dropDownArrowRect.Y + dropDownArrowRect.Height / 2);
-            ee.Cache.Graphics.FillPolygon(ee.Cache.GetSolidBrush(GetForeColor(ee)),
-                new[] { new Point(c.X - 4, c.Y - 2), new Point(c.X + 4, c.Y - 2), new Point(c.X, c.Y + 2) });
-        }
     }
 }

@@ -94,6 +94,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public EditorButtonPainter EditorButtonPainter => _buttonPainter ?? (_buttonPainter = CreateButtonPainter());
 
         protected virtual EditorButtonPainter CreateButtonPainter() => new SkinEditorButtonPainter(Provider);
+        public virtual ObjectPainter GetButtonPainter(EditorButtonObjectInfoArgs e) => EditorButtonPainter;
         protected override void UpdatePainters() { base.UpdatePainters(); _buttonPainter = null; }
 
         protected override void CalcContentRect(Rectangle bounds)

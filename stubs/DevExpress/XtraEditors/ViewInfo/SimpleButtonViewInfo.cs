@@ -21,6 +21,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public EditorButtonObjectInfoArgs ButtonInfo { get; }
         public EditorButtonPainter ButtonPainter => _buttonPainter ?? (_buttonPainter = GetButtonPainter());
         public Rectangle ImageBounds { get; protected set; }
+        public virtual bool AllowAnimation => false;
 
         protected virtual SkinElement GetSkinElement(string commonElement) => CommonSkins.GetSkin(Provider)[commonElement];
         protected virtual EditorButtonPainter CreateButtonPainter() => new SkinEditorButtonPainter(Provider);
