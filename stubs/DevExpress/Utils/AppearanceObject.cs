@@ -24,7 +24,7 @@ namespace DevExpress.Utils
         public Trimming Trimming { get; set; }
     }
 
-    public class AppearanceObject : IDisposable
+    public class AppearanceObject : IDisposable, ICloneable
     {
         private Font _font;
         private Color _foreColor, _backColor, _borderColor;
@@ -58,6 +58,9 @@ namespace DevExpress.Utils
             TextOptions.WordWrap = source.TextOptions.WordWrap; TextOptions.Trimming = source.TextOptions.Trimming;
         }
 
+        public virtual object Clone() => new AppearanceObject(this);
+        public void FillRectangle(GraphicsCache cache, Rectangle bounds) => cache.FillRectangle(BackColor.IsEmpty ? SystemColors.Window : BackColor, bounds);
+        public Brush GetBackBrush(GraphicsCache cache) => cache.GetSolidBrush(BackColor.IsEmpty ? SystemColors.Window : BackColor);
         public virtual void Reset() { _font = null; _foreColor = _backColor = _borderColor = Color.Empty; }
         public Font GetFont() => Font;
         public Color GetForeColor() => ForeColor.IsEmpty ? SystemColors.ControlText : ForeColor;

@@ -34,13 +34,21 @@ namespace DevExpress.Utils
         public ToolTipType CurrentToolTipType { get; protected set; } = ToolTipType.Standard;
         public SuperToolTip SuperTooltip { get; protected set; }
         public bool Active { get => _tip.Active; set => _tip.Active = value; }
+        public event ToolTipControllerBeforeShowEventHandler BeforeShow;
+
+        protected virtual bool RaiseBeforeShow(string text, string title)
+        {
+            var e = new ToolTipControllerShowEventArgs { ToolTip = text, Title = title };
+            BeforeShow?.Invoke(this, e);
+            return e.Show;
+        }
 
         protected virtual ToolTipViewInfoBase CreateViewInfo() => new ToolTipViewInfo();
 
         public void ShowHint(string text, Point screenPoint)
         {
             var form = Form.ActiveForm;
-            if (form == null || string.IsNullOrEmpty(text)) return;
+            if (form == null || string.IsNullOrEmpty(text) || !RaiseBeforeShow(text, null)) return;
             _shownOn = form;
             _tip.Show(text, form, form.PointToClient(screenPoint));
         }
@@ -59,5 +67,19 @@ namespace DevExpress.Utils
             if (disposing) _tip.Dispose();
             base.Dispose(disposing);
         }
+    }
+
+    public class ToolTipControllerShowEventArgs : System.EventArgs
+    {
+        public string ToolTip { get; set; }
+        public string Title { get; set; }
+        public bool Show { get; set; } = true;
+    }
+
+    public delegate void ToolTipControllerBeforeShowEventHandler(object sender, ToolTipControllerShowEventArgs e);
+
+    public interface IAppearanceOwner
+    {
+        bool IsLoading { get; }
     }
 }
