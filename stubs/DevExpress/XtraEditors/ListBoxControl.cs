@@ -178,15 +178,6 @@ namespace DevExpress.XtraEditors
         protected override void OnClearComplete() { base.OnClearComplete(); _owner.ItemsCore.Clear(); }
     }
 
-    public class ItemCheckEventArgs : EventArgs
-    {
-        public ItemCheckEventArgs(int index, CheckState state) { Index = index; State = state; }
-        public int Index { get; }
-        public CheckState State { get; }
-    }
-
-    public delegate void ItemCheckEventHandler(object sender, ItemCheckEventArgs e);
-
     public class ItemCheckingEventArgs : CancelEventArgs
     {
         public ItemCheckingEventArgs(int index, CheckState newValue, CheckState oldValue) { Index = index; NewValue = newValue; OldValue = oldValue; }
@@ -210,7 +201,7 @@ namespace DevExpress.XtraEditors
             InnerListBox.KeyPress += (s, e) => { if (e.KeyChar == ' ' && SelectedIndex >= 0) ToggleItem(SelectedIndex); };
         }
 
-        public event ItemCheckEventHandler ItemCheck;
+        public event DevExpress.XtraEditors.Controls.ItemCheckEventHandler ItemCheck;
         public event ItemCheckingEventHandler ItemChecking;
 
         public CheckedListBoxItemCollection Items { get; }
@@ -225,7 +216,7 @@ namespace DevExpress.XtraEditors
             if (checking.Cancel) return;
             item.CheckState = checking.NewValue;
             InnerListBox.Invalidate(InnerListBox.GetItemRectangle(index));
-            ItemCheck?.Invoke(this, new ItemCheckEventArgs(index, item.CheckState));
+            ItemCheck?.Invoke(this, new DevExpress.XtraEditors.Controls.ItemCheckEventArgs(index, item.CheckState));
         }
 
         public void SetItemChecked(int index, bool value) => SetItemCheckState(index, value ? CheckState.Checked : CheckState.Unchecked);
@@ -238,4 +229,19 @@ namespace DevExpress.XtraEditors
         protected override BaseStyleControlViewInfo CreateViewInfo() => new CheckedListBoxViewInfo(this);
         protected override BaseControlPainter CreatePainter() => new PainterCheckedListBox();
     }
+}
+
+namespace DevExpress.XtraEditors.Controls
+{
+    using System;
+    using System.Windows.Forms;
+
+    public class ItemCheckEventArgs : EventArgs
+    {
+        public ItemCheckEventArgs(int index, CheckState state) { Index = index; State = state; }
+        public int Index { get; }
+        public CheckState State { get; }
+    }
+
+    public delegate void ItemCheckEventHandler(object sender, ItemCheckEventArgs e);
 }

@@ -110,6 +110,11 @@ namespace DevExpress.XtraEditors.Repository
         public string Caption { get; set; }
         protected internal void RaiseOpenLink(OpenLinkEventArgs e) => OpenLink?.Invoke(OwnerEdit, e);
     }
+}
+
+namespace DevExpress.XtraEditors.Controls
+{
+    using System;
 
     public class OpenLinkEventArgs : EventArgs
     {
