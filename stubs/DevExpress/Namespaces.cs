@@ -7,7 +7,6 @@ namespace DevExpress.Utils.Controls { internal static class NamespaceMarker { } 
 namespace DevExpress.Utils.Drawing.Helpers { internal static class NamespaceMarker { } }
 namespace DevExpress.Utils.Layout { internal static class NamespaceMarker { } }
 namespace DevExpress.Utils.Menu { internal static class NamespaceMarker { } }
-namespace DevExpress.Utils.Text { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.Filtering { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.Internal { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.TouchUI { internal static class NamespaceMarker { } }
