@@ -20,6 +20,14 @@ namespace DevExpress.Skins
         public SkinProperties Properties { get; } = new SkinProperties();
 
         public Color GetForeColor(Utils.Drawing.ObjectState state) => Color.ForeColor;
+
+        /// <summary>Fills the appearance's empty colours from this element's colours.</summary>
+        public Utils.AppearanceDefault Apply(Utils.AppearanceDefault appearance)
+        {
+            if (appearance.ForeColor.IsEmpty) appearance.ForeColor = Color.ForeColor;
+            if (appearance.BackColor.IsEmpty) appearance.BackColor = Color.BackColor;
+            return appearance;
+        }
     }
 
     public class SkinImage
@@ -63,6 +71,9 @@ namespace DevExpress.Skins
 
     public class SkinPaddingEdges
     {
+        public SkinPaddingEdges() { }
+        public SkinPaddingEdges(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+
         public int Left { get; set; }
         public int Top { get; set; }
         public int Right { get; set; }

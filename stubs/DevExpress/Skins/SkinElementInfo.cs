@@ -12,6 +12,7 @@ namespace DevExpress.Skins
         public SkinElement Element { get; set; }
         public int ImageIndex { get; set; } = -1;
         public int GlyphIndex { get; set; } = -1;
+        public System.Drawing.Imaging.ImageAttributes Attributes { get; set; }
     }
 
     public class SkinElementPainter : ObjectPainter
@@ -24,7 +25,8 @@ namespace DevExpress.Skins
             var element = info?.Element;
             if (e.Cache == null || element == null) { base.DrawObject(e); return; }
             var image = element.Image.Image;
-            if (image != null) e.Cache.Graphics.DrawImage(image, e.Bounds);
+            if (image != null && info.Attributes != null) e.Cache.Graphics.DrawImage(image, e.Bounds, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, info.Attributes);
+            else if (image != null) e.Cache.Graphics.DrawImage(image, e.Bounds);
             else if (!element.Color.BackColor.IsEmpty) e.Cache.FillRectangle(element.Color.BackColor, e.Bounds);
         }
 

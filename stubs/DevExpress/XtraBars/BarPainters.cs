@@ -12,6 +12,20 @@ namespace DevExpress.XtraBars.Painters
 {
     public static class PaintHelper
     {
+        public static ImageAttributes RibbonDisabledAttributes { get; } = CreateDisabledAttributes();
+
+        private static ImageAttributes CreateDisabledAttributes()
+        {
+            var m = new ColorMatrix(new[]
+            {
+                new[] { 0.3f, 0.3f, 0.3f, 0, 0 }, new[] { 0.59f, 0.59f, 0.59f, 0, 0 }, new[] { 0.11f, 0.11f, 0.11f, 0, 0 },
+                new[] { 0f, 0, 0, 0.5f, 0 }, new[] { 0f, 0, 0, 0, 1 }
+            });
+            var a = new ImageAttributes();
+            a.SetColorMatrix(m);
+            return a;
+        }
+
         public static void DrawString(GraphicsCache cache, string text, Font font, Brush brush, Rectangle bounds, StringFormat format)
             => cache.Graphics.DrawString(text ?? string.Empty, font, brush, bounds, format);
 

@@ -33,6 +33,7 @@ namespace DevExpress.XtraEditors
         public LabelLineOrientation LineOrientation { get; set; }
         public Image Image { get; set; }
         public bool UseMnemonic { get; set; } = true;
+        public bool AutoEllipsis { get => Appearance.TextOptions.Trimming == Trimming.EllipsisCharacter; set => Appearance.TextOptions.Trimming = value ? Trimming.EllipsisCharacter : Trimming.Default; }
         public LabelControlAppearanceObject AppearanceHovered { get; } = new LabelControlAppearanceObject();
 
         /// <summary>The text as drawn: without HTML tags when AllowHtmlString is set.</summary>

@@ -15,11 +15,24 @@ namespace DevExpress.XtraEditors
         public bool ShowValueToolTip { get; set; }
     }
 
+    /// <summary>The track bar's appearance holder; its font becomes the control's font.</summary>
+    public class TrackBarViewInfo
+    {
+        public TrackBarViewInfo(Control owner)
+        {
+            Appearance.Changed += (s, e) => { if (Appearance.Options.UseFont) owner.Font = Appearance.Font; };
+        }
+
+        public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
+    }
+
     public class TrackBarControl : TrackBar
     {
         private UserLookAndFeel _lookAndFeel;
 
-        public TrackBarControl() { }
+        public TrackBarControl() { ViewInfo = new TrackBarViewInfo(this); }
+
+        protected TrackBarViewInfo ViewInfo { get; }
 
         public event EventHandler EditValueChanged;
         public virtual UserLookAndFeel LookAndFeel => _lookAndFeel ?? (_lookAndFeel = new UserLookAndFeel(this));

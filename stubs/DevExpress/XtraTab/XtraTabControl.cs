@@ -23,7 +23,7 @@ namespace DevExpress.XtraTab
         public bool PageVisible { get => _pageVisible; set { _pageVisible = value; TabControl?.UpdatePageVisibility(this); } }
         public bool PageEnabled { get => Enabled; set => Enabled = value; }
         public Image Image { get; set; }
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public PageAppearance Appearance { get; } = new PageAppearance();
     }
 
     public class XtraTabPageCollection : IEnumerable<XtraTabPage>

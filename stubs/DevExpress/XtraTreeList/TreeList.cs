@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Nodes.Operations;
@@ -76,7 +77,7 @@ namespace DevExpress.XtraTreeList
 
     public class TreeList : Control
     {
-        private readonly TreeView _view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, BorderStyle = BorderStyle.None };
+        private readonly TreeView _view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, BorderStyle = System.Windows.Forms.BorderStyle.None };
         private readonly Dictionary<TreeNode, TreeListNode> _map = new Dictionary<TreeNode, TreeListNode>();
         private readonly ScrollInfo scrollInfo;
         private TreeListViewInfo _viewInfo;
@@ -131,6 +132,10 @@ namespace DevExpress.XtraTreeList
         internal UserLookAndFeel ElementsLookAndFeel => LookAndFeel.ActiveLookAndFeel;
         public TreeListViewInfo ViewInfo => _viewInfo ?? (_viewInfo = CreateViewInfo());
         protected internal TreeListPainter Painter => _painter ?? (_painter = CreatePainter());
+        public int RowHeight { get => _view.ItemHeight; set => _view.ItemHeight = Math.Max(1, value); }
+        public BorderStyles BorderStyle { get => _borderStyle; set { _borderStyle = value; _view.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; } }
+        private BorderStyles _borderStyle;
+        internal Rectangle GetNodeBounds(TreeListNode node) => node?.TreeNode.IsVisible == true ? new Rectangle(0, node.TreeNode.Bounds.Y, _view.ClientSize.Width, node.TreeNode.Bounds.Height) : Rectangle.Empty;
         public object StateImageList { get => _view.StateImageList; set => _view.StateImageList = value as ImageList; }
         public object SelectImageList { get => _view.ImageList; set => _view.ImageList = value as ImageList; }
         protected TreeView InnerTreeView => _view;
@@ -229,6 +234,7 @@ namespace DevExpress.XtraTreeList
         public void Add(TreeListNode node) { if (node != null && !_nodes.Contains(node)) { _nodes.Add(node); _owner.RaiseSelectionChanged(); } }
         public void Remove(TreeListNode node) { if (_nodes.Remove(node)) _owner.RaiseSelectionChanged(); }
         public void Clear() { _nodes.Clear(); _owner.RaiseSelectionChanged(); }
+        public void Add(IEnumerable<TreeListNode> nodes) { foreach (var n in nodes) if (n != null && !_nodes.Contains(n)) _nodes.Add(n); _owner.RaiseSelectionChanged(); }
         public void Set(IEnumerable<TreeListNode> nodes) { _nodes.Clear(); _nodes.AddRange(nodes); _owner.RaiseSelectionChanged(); }
         internal void SetSingle(TreeListNode node) { _nodes.Clear(); if (node != null) _nodes.Add(node); }
         public IEnumerator<TreeListNode> GetEnumerator() => _nodes.GetEnumerator();

@@ -7,6 +7,7 @@ using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraTreeList;
 
 namespace DevExpress.XtraTreeList.ViewInfo
 {
@@ -15,6 +16,22 @@ namespace DevExpress.XtraTreeList.ViewInfo
         public TreeListViewInfo(TreeList treeList) { TreeList = treeList; }
         public TreeList TreeList { get; }
         public TreeListAppearanceCollection PaintAppearance => TreeList.Appearance;
+        public RowsInfoCollection RowsInfo => new RowsInfoCollection(TreeList);
+        public TreeListHitInfo GetHitTest(Point pt) => TreeList.CalcHitInfo(pt);
+    }
+
+    public class RowInfo
+    {
+        public RowInfo(TreeListNode node, Rectangle bounds) { Node = node; Bounds = bounds; }
+        public TreeListNode Node { get; }
+        public Rectangle Bounds { get; }
+    }
+
+    public class RowsInfoCollection
+    {
+        private readonly TreeList _tree;
+        public RowsInfoCollection(TreeList tree) { _tree = tree; }
+        public RowInfo this[TreeListNode node] { get { var b = _tree.GetNodeBounds(node); return b.IsEmpty ? null : new RowInfo(node, b); } }
     }
 }
 
@@ -112,9 +129,17 @@ namespace DevExpress.XtraTreeList.Painter
         }
     }
 
+    public class PaintLink
+    {
+        public PaintLink(TreeListPainter painter) { Painter = painter; }
+        public TreeListPainter Painter { get; }
+    }
+
     public class TreeListPainter
     {
         private ITreeListPaintHelper _helper;
+        private PaintLink _paintLink;
+        protected internal PaintLink PaintLink => _paintLink ?? (_paintLink = new PaintLink(this));
         public ITreeListPaintHelper PaintHelper => _helper ?? (_helper = CreatePaintHelper());
         public virtual ITreeListPaintHelper CreatePaintHelper() => new TreeListPaintHelper();
     }

@@ -148,6 +148,14 @@ namespace DevExpress.XtraTreeList.Nodes.Operations
         public TreeListNodesIterator(TreeList owner) { _owner = owner; }
 
         public void DoOperation(TreeListOperation operation) => Visit(_owner.Nodes, operation);
+        public void DoOperation(Action<TreeListNode> operation) => Visit(_owner.Nodes, new DelegateOperation(operation));
+
+        private sealed class DelegateOperation : TreeListOperation
+        {
+            private readonly Action<TreeListNode> _action;
+            public DelegateOperation(Action<TreeListNode> action) { _action = action; }
+            public override void Execute(TreeListNode node) => _action(node);
+        }
         public void DoOperation(TreeListNodes nodes, TreeListOperation operation) => Visit(nodes, operation);
         public void DoLocalOperation(TreeListOperation operation, TreeListNodes nodes) => Visit(nodes, operation);
 

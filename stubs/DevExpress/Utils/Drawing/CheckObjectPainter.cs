@@ -15,6 +15,7 @@ namespace DevExpress.Utils.Drawing
         public string Caption { get; set; }
         public Rectangle GlyphRect { get; set; }
         public Rectangle CaptionRect { get; set; }
+        public int TextGlyphIndent { get; set; } = 3;
     }
 
     public class BaseCheckObjectPainter : ObjectPainter
@@ -36,7 +37,7 @@ namespace DevExpress.Utils.Drawing
             var b = ee.Bounds;
             var glyph = new Rectangle(b.X, b.Y + (b.Height - GlyphSize) / 2, GlyphSize, GlyphSize);
             ee.GlyphRect = glyph;
-            ee.CaptionRect = CalcCaptionRect(ee, b, new Rectangle(glyph.Right + 3, b.Y, b.Right - glyph.Right - 3, b.Height), glyph);
+            ee.CaptionRect = CalcCaptionRect(ee, b, new Rectangle(glyph.Right + ee.TextGlyphIndent, b.Y, b.Right - glyph.Right - ee.TextGlyphIndent, b.Height), glyph);
         }
 
         protected virtual Rectangle CalcCaptionRect(BaseCheckObjectInfoArgs ee, Rectangle bounds, Rectangle caption, Rectangle glyph) => caption;

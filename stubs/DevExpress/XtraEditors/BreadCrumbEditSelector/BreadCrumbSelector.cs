@@ -3,6 +3,7 @@ using System.Drawing;
 using DevExpress.Skins;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraEditors.BreadCrumbEditSelector.ViewInfo;
+using DevExpress.XtraEditors.Drawing;
 using DevExpress.XtraEditors.ViewInfo;
 
 namespace DevExpress.XtraEditors.BreadCrumbEditSelector
@@ -37,6 +38,12 @@ namespace DevExpress.XtraEditors.BreadCrumbEditSelector.ViewInfo
         protected virtual Rectangle CalcDropDownButtonBounds(BreadCrumbNode node, Rectangle nodeBounds)
             => new Rectangle(nodeBounds.Right, nodeBounds.Y, 12, nodeBounds.Height);
     }
+}
+
+namespace DevExpress.XtraEditors.Drawing
+{
+    using DevExpress.Skins;
+    using DevExpress.Utils.Drawing;
 
     public class BreadCrumbNodeObjectInfoArgs : ObjectInfoArgs
     {

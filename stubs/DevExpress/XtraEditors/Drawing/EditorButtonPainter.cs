@@ -24,6 +24,10 @@ namespace DevExpress.XtraEditors.Drawing
         public string Caption => Button?.Caption;
         public Image Image => Button?.Image;
         public Rectangle ImageBounds { get; set; }
+        public bool IsImageExists => Image != null;
+        public Size ImageSize => Image?.Size ?? Size.Empty;
+        public DefaultBoolean AllowGlyphSkinning { get; set; } = DefaultBoolean.Default;
+        public bool GetAllowGlyphSkinning() => AllowGlyphSkinning == DefaultBoolean.True;
     }
 
     public class EditorButtonPainter : ObjectPainter

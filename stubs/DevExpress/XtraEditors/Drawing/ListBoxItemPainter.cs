@@ -38,7 +38,9 @@ namespace DevExpress.XtraEditors.Drawing
             if ((ee.ItemState & DrawItemState.Focus) != 0) ControlPaint.DrawFocusRectangle(e.Cache.Graphics, e.Bounds);
         }
 
-        protected virtual void DrawItemBar(ListBoxItemObjectInfoArgs e)
+        protected virtual void DrawItemBar(ListBoxItemObjectInfoArgs e) => DrawItemBarCore(e);
+
+        protected void DrawItemBarCore(ListBoxItemObjectInfoArgs e)
         {
             var selected = (e.ItemState & DrawItemState.Selected) != 0;
             var back = selected ? SystemColors.Highlight : (e.PaintAppearance.BackColor.IsEmpty ? SystemColors.Window : e.PaintAppearance.BackColor);

@@ -18,7 +18,8 @@ namespace DevExpress.XtraEditors.ViewInfo
         public Control OwnerControl { get; protected set; }
         public Rectangle Bounds { get; set; }
         public Rectangle ClientRect { get; set; }
-        public Rectangle ContentRect { get; set; }
+        protected Rectangle fContentRect;
+        public Rectangle ContentRect { get => fContentRect; set => fContentRect = value; }
         public bool IsReady { get; set; }
         public virtual ObjectState State { get; set; }
         public virtual AppearanceObject PaintAppearance { get; } = new AppearanceObject();

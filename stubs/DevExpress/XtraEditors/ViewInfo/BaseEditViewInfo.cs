@@ -27,6 +27,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public override ISkinProvider Provider => LookAndFeel;
         public object EditValue => OwnerEdit?.EditValue;
         public virtual bool DefaultAllowDrawFocusRect => false;
+        public bool AllowDrawFocusRect => DefaultAllowDrawFocusRect && OwnerEdit != null && OwnerEdit.Focused;
 
         public override AppearanceObject PaintAppearance
         {
