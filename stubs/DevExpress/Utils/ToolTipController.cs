@@ -56,6 +56,8 @@ namespace DevExpress.Utils
         public void ShowHint(string text) => ShowHint(text, Control.MousePosition);
         public void ShowHint(string text, string title) => ShowHint(text, Control.MousePosition);
 
+        public void SetToolTip(Control control, string text) => _tip.SetToolTip(control, text);
+
         public void HideHint()
         {
             if (_shownOn != null) _tip.Hide(_shownOn);

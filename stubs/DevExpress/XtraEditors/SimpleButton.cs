@@ -22,6 +22,11 @@ namespace DevExpress.XtraEditors
         }
 
         public Image Image { get => _image; set { _image = value; LayoutChanged(); } }
+        public SimpleButtonImageOptions ImageOptions => _imageOptions ?? (_imageOptions = new SimpleButtonImageOptions(this));
+        private SimpleButtonImageOptions _imageOptions;
+        public AppearanceObject AppearanceDisabled { get; } = new AppearanceObject();
+        public AppearanceObject AppearanceHovered { get; } = new AppearanceObject();
+        public AppearanceObject AppearancePressed { get; } = new AppearanceObject();
         public ImageList ImageList { get; set; }
         public int ImageIndex { get; set; } = -1;
         public ImageLocation ImageLocation { get; set; }
@@ -69,6 +74,17 @@ namespace DevExpress.XtraEditors
                 return new Size(Math.Max(w, 20), Math.Max(t.Height + 10, Image?.Height + 6 ?? 0));
             }
         }
+    }
+
+    public class SimpleButtonImageOptions
+    {
+        private readonly SimpleButton _owner;
+        internal SimpleButtonImageOptions(SimpleButton owner) { _owner = owner; }
+        public Image Image { get => _owner.Image; set => _owner.Image = value; }
+        public DefaultBoolean AllowGlyphSkinning { get => _owner.AllowGlyphSkinning; set => _owner.AllowGlyphSkinning = value; }
+        public ImageLocation Location { get => _owner.ImageLocation; set => _owner.ImageLocation = value; }
+        public ImageList ImageList { get => _owner.ImageList; set => _owner.ImageList = value; }
+        public int ImageIndex { get => _owner.ImageIndex; set => _owner.ImageIndex = value; }
     }
 
     public enum ImageLocation { Default, TopCenter, TopLeft, TopRight, MiddleCenter, MiddleLeft, MiddleRight, BottomCenter, BottomLeft, BottomRight }

@@ -44,6 +44,7 @@ namespace DevExpress.XtraTab
         public void AddRange(XtraTabPage[] pages) { foreach (var p in pages) Add(p); }
         public void Insert(int index, XtraTabPage page)
         {
+            page.Padding = TabControl.Padding;
             _pages.Insert(index, page);
             TabControl.SyncNativePages();
         }
@@ -102,6 +103,8 @@ namespace DevExpress.XtraTab
         public virtual BorderStyles BorderStyle { get; set; }
         public virtual BorderStyles BorderStylePage { get; set; }
         public bool ShowHeaderFocus { get; set; }
+        private Padding _padding;
+        public new Padding Padding { get => _padding; set { _padding = value; foreach (var p in _pages) p.Padding = value; } }
 
         public virtual DefaultBoolean ShowTabHeader
         {

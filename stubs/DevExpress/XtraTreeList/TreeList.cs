@@ -185,6 +185,30 @@ namespace DevExpress.XtraTreeList
             return node;
         }
 
+        public void BeginSort() => _view.BeginUpdate();
+        public void EndSort() => _view.EndUpdate();
+
+        public int GetNodeIndex(TreeListNode node) => node == null ? -1 : (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
+
+        public void SetNodeIndex(TreeListNode node, int index)
+        {
+            if (node == null) return;
+            var owner = node.ParentNode?.Nodes ?? Nodes;
+            var old = owner.IndexOf(node);
+            if (old < 0 || old == index) return;
+            owner.DetachInternal(node);
+            owner.InsertInternal(index, node);
+        }
+
+        public bool MoveNode(TreeListNode node, TreeListNode destinationParent)
+        {
+            if (node == null || node == destinationParent || destinationParent != null && destinationParent.HasAsParent(node)) return false;
+            (node.ParentNode?.Nodes ?? Nodes).DetachInternal(node);
+            var target = destinationParent?.Nodes ?? Nodes;
+            target.InsertInternal(target.Count, node);
+            return true;
+        }
+
         public TreeListNode GetNodeAt(Point p) => Wrap(_view.GetNodeAt(p));
         public TreeListHitInfo CalcHitInfo(Point p)
         {

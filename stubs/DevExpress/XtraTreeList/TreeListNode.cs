@@ -84,7 +84,12 @@ namespace DevExpress.XtraTreeList.Nodes
     {
         private readonly List<TreeListNode> _nodes = new List<TreeListNode>();
 
+        private readonly bool _detached;
+
         public TreeListNodes(TreeList treeList, TreeListNode parentNode) { TreeList = treeList; ParentNode = parentNode; }
+
+        /// <summary>A free list of nodes of the tree (a selection, for example); adding holds the node, it does not move it.</summary>
+        public TreeListNodes(TreeList treeList) { TreeList = treeList; _detached = true; }
 
         public TreeList TreeList { get; }
         public TreeListNode ParentNode { get; }
@@ -95,7 +100,26 @@ namespace DevExpress.XtraTreeList.Nodes
         private TreeNodeCollection Native => ParentNode?.TreeNode.Nodes ?? TreeList.RootTreeNodes;
 
         public TreeListNode Add(object nodeData) => TreeList.AppendNode(nodeData, ParentNode);
+
+        public void Add(TreeListNode node)
+        {
+            if (_detached) { if (node != null) _nodes.Add(node); return; }
+            TreeList.MoveNode(node, ParentNode);
+        }
         public TreeListNode Add(object[] nodeData) => TreeList.AppendNode(nodeData, ParentNode);
+
+        internal void InsertInternal(int index, TreeListNode node)
+        {
+            node.ParentNode = ParentNode;
+            index = System.Math.Max(0, System.Math.Min(index, _nodes.Count));
+            _nodes.Insert(index, node);
+            Native.Insert(index, node.TreeNode);
+        }
+
+        internal void DetachInternal(TreeListNode node)
+        {
+            if (_nodes.Remove(node)) Native.Remove(node.TreeNode);
+        }
 
         internal void AddInternal(TreeListNode node)
         {
@@ -107,6 +131,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Remove(TreeListNode node)
         {
+            if (_detached) { _nodes.Remove(node); return; }
             if (!_nodes.Remove(node)) return;
             Native.Remove(node.TreeNode);
             Unregister(node);
@@ -114,6 +139,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Clear()
         {
+            if (_detached) { _nodes.Clear(); return; }
             foreach (var n in _nodes) Unregister(n);
             _nodes.Clear();
             Native.Clear();

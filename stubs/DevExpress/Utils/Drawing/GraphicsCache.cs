@@ -16,7 +16,7 @@ namespace DevExpress.Utils.Drawing
 
         public Graphics Graphics { get; set; }
         public PaintEventArgs PaintArgs { get; }
-        public GraphicsCache Paint => this;
+        public Paint.XPaint Paint => DevExpress.Utils.Paint.XPaint.Graphics;
 
         public Brush GetSolidBrush(Color color)
         {
@@ -40,6 +40,13 @@ namespace DevExpress.Utils.Drawing
             => Graphics.DrawString(text ?? string.Empty, font, brush, rect, format);
         public SizeF CalcTextSize(string text, Font font, StringFormat format, int maxWidth)
             => Graphics.MeasureString(text ?? string.Empty, font, maxWidth <= 0 ? int.MaxValue : maxWidth, format);
+
+        public SizeF CalcTextSize(string text, Font font, StringFormat format, int maxWidth, int maxHeight, out bool isCropped)
+        {
+            var full = CalcTextSize(text, font, format, maxWidth);
+            isCropped = full.Height > maxHeight;
+            return isCropped ? new SizeF(full.Width, maxHeight) : full;
+        }
 
         public void Dispose()
         {

@@ -74,6 +74,7 @@ namespace DevExpress.XtraEditors.Drawing
 
     public class SkinBreadCrumbNodePainter : BaseBreadCrumbNodePainter
     {
+        public SkinBreadCrumbNodePainter() : this(LookAndFeel.UserLookAndFeel.Default) { }
         public SkinBreadCrumbNodePainter(ISkinProvider provider) { Provider = provider; }
         public ISkinProvider Provider { get; }
         protected virtual SkinElementInfo GetDropDownButtonArrowInfo(BreadCrumbNodeObjectInfoArgs arg)

@@ -16,6 +16,7 @@ namespace DevExpress.XtraEditors.Controls
         public ButtonPredefines Kind { get; set; } = ButtonPredefines.Ellipsis;
         public string Caption { get; set; }
         public Image Image { get; set; }
+        public Image ActualImage => Image;
         public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
         public bool IsLeft { get; set; }

@@ -71,7 +71,7 @@ namespace DevExpress.XtraEditors.Drawing
         }
 
         protected virtual Color GetForeColor(EditorButtonObjectInfoArgs e)
-            => (e.State & ObjectState.Disabled) != 0 ? SystemColors.GrayText : e.Appearance.GetForeColor();
+            => (e.State & ObjectState.Disabled) != 0 && !e.Appearance.Options.UseForeColor ? SystemColors.GrayText : e.Appearance.GetForeColor();
 
         protected virtual void DrawKindImage(EditorButtonObjectInfoArgs e, Rectangle rect)
         {

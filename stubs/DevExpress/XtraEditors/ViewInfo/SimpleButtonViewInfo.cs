@@ -23,6 +23,13 @@ namespace DevExpress.XtraEditors.ViewInfo
         public Rectangle ImageBounds { get; protected set; }
         public virtual bool AllowAnimation => false;
 
+        private static Utils.AppearanceObject MergeDisabled(SimpleButton owner)
+        {
+            var a = new Utils.AppearanceObject(owner.Appearance);
+            a.ForeColor = owner.AppearanceDisabled.ForeColor;
+            return a;
+        }
+
         protected virtual SkinElement GetSkinElement(string commonElement) => CommonSkins.GetSkin(Provider)[commonElement];
         protected virtual EditorButtonPainter CreateButtonPainter() => new SkinEditorButtonPainter(Provider);
         protected virtual EditorButtonPainter GetButtonPainter() => CreateButtonPainter();
@@ -46,6 +53,7 @@ namespace DevExpress.XtraEditors.ViewInfo
             ButtonInfo.Button.Image = owner.Image ?? (owner.ImageList != null && owner.ImageIndex >= 0 && owner.ImageIndex < owner.ImageList.Images.Count ? owner.ImageList.Images[owner.ImageIndex] : null);
             ButtonInfo.Bounds = bounds;
             ButtonInfo.State = State;
+            ButtonInfo.BackAppearance = !owner.Enabled && owner.AppearanceDisabled.Options.UseForeColor ? MergeDisabled(owner) : owner.Appearance;
             ButtonInfo.Focused = owner.Focused;
             ButtonInfo.DrawFocusRectangle = owner.ShowFocusRectangle != Utils.DefaultBoolean.False;
             ImageBounds = CalculateImageRectangleCore();
