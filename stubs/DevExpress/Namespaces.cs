@@ -5,7 +5,6 @@ namespace DevExpress.Data.Filtering { internal static class NamespaceMarker { } 
 namespace DevExpress.Skins.XtraForm { internal static class NamespaceMarker { } }
 namespace DevExpress.Utils.Controls { internal static class NamespaceMarker { } }
 namespace DevExpress.Utils.Drawing.Helpers { internal static class NamespaceMarker { } }
-namespace DevExpress.Utils.Layout { internal static class NamespaceMarker { } }
 namespace DevExpress.Utils.Menu { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.Filtering { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraBars.Ribbon.Internal { internal static class NamespaceMarker { } }

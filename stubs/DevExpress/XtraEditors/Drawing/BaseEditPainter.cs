@@ -59,4 +59,6 @@ namespace DevExpress.XtraEditors.Drawing
         protected virtual void DrawButton(ButtonEditViewInfo viewInfo, EditorButtonObjectInfoArgs info)
             => viewInfo.GetButtonPainter(info).DrawObject(info);
     }
+
+    public class HyperLinkEditPainter : ButtonEditPainter { }
 }
