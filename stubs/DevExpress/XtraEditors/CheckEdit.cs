@@ -17,6 +17,7 @@ namespace DevExpress.XtraEditors
         public event EventHandler CheckStateChanged;
 
         public override string EditorTypeName => "CheckEdit";
+        protected override Size DefaultSize => new Size(75, 19);
         public new RepositoryItemCheckEdit Properties => (RepositoryItemCheckEdit)base.Properties;
         public bool Checked { get => EditValue is bool b && b; set => EditValue = value; }
         public CheckState CheckState { get => EditValue == null ? CheckState.Indeterminate : Checked ? CheckState.Checked : CheckState.Unchecked; set => EditValue = value == CheckState.Indeterminate ? (object)null : value == CheckState.Checked; }

@@ -43,6 +43,8 @@ namespace DevExpress.XtraEditors
         protected override BaseControlPainter CreatePainter() => new LabelControlPainter();
 
         protected override void OnTextChanged(EventArgs e) { base.OnTextChanged(e); AdjustSize(); }
+        protected override void OnParentChanged(EventArgs e) { base.OnParentChanged(e); AdjustSize(); }
+        protected override Size DefaultSize => new Size(63, 13);
         protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); AdjustSize(); }
         protected override void OnSizeChanged(EventArgs e) { base.OnSizeChanged(e); if (_autoSizeMode == LabelAutoSizeMode.Vertical) AdjustSize(); }
 
