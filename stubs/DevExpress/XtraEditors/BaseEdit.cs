@@ -52,6 +52,7 @@ namespace DevExpress.XtraEditors
         public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
         public virtual Controls.BorderStyles BorderStyle { get => Properties.BorderStyle; set => Properties.BorderStyle = value; }
         public virtual bool EditorContainsFocus => ContainsFocus;
+        public bool UseOptimizedRendering { get; set; }
 
         protected new BaseEditViewInfo ViewInfo => _viewInfo ?? (_viewInfo = Properties.CreateViewInfo());
         protected override BaseControlViewInfo GetBaseViewInfo() => ViewInfo;

@@ -107,6 +107,9 @@ namespace DevExpress.XtraEditors
         public virtual UserLookAndFeel LookAndFeel => _lookAndFeel ?? (_lookAndFeel = new UserLookAndFeel(this));
         public DefaultBoolean AllowFormSkin { get; set; }
         public FormBorderEffect FormBorderEffect { get; set; }
+
+        /// <summary>Whether the caption shows its close button; a plain form shows its control box or none.</summary>
+        public bool CloseBox { get => ControlBox; set => ControlBox = value; }
     }
 
     public enum FormBorderEffect { Default, None, Shadow, Glow }
