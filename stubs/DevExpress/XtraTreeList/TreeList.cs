@@ -106,6 +106,8 @@ namespace DevExpress.XtraTreeList
             _view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
             _view.KeyDown += (s, e) => OnKeyDown(e);
             _view.ItemDrag += (s, e) => OnItemDrag(e);
+            _view.DrawMode = TreeViewDrawMode.OwnerDrawText;
+            _view.DrawNode += OnDrawNode;
             Controls.Add(_view);
         }
 
@@ -118,8 +120,12 @@ namespace DevExpress.XtraTreeList
         public event EventHandler SelectionChanged;
         public event GetCustomNodeCellStyleEventHandler NodeCellStyle;
         public event CustomDrawNodeCellEventHandler CustomDrawNodeCell;
-        public event CustomDrawNodeImagesEventHandler CustomDrawNodeImages;
-        public event CustomDrawNodeIndentEventHandler CustomDrawNodeIndent;
+
+        // The WinForms TreeView draws indents, lines and images itself, so these handlers are kept but not called.
+        private CustomDrawNodeImagesEventHandler _customDrawNodeImages;
+        private CustomDrawNodeIndentEventHandler _customDrawNodeIndent;
+        public event CustomDrawNodeImagesEventHandler CustomDrawNodeImages { add => _customDrawNodeImages += value; remove => _customDrawNodeImages -= value; }
+        public event CustomDrawNodeIndentEventHandler CustomDrawNodeIndent { add => _customDrawNodeIndent += value; remove => _customDrawNodeIndent -= value; }
 
         public TreeListNodes Nodes { get; }
         public TreeListColumnCollection Columns { get; }
@@ -220,6 +226,32 @@ namespace DevExpress.XtraTreeList
         internal void Unregister(TreeListNode node) { _map.Remove(node.TreeNode); if (_focused == node) FocusedNode = null; }
         internal TreeListNode Wrap(TreeNode n) => n != null && _map.TryGetValue(n, out var w) ? w : null;
         internal TreeNodeCollection RootTreeNodes => _view.Nodes;
+
+        /// <summary>Draws a node's text with the row appearance, after NodeCellStyle and CustomDrawNodeCell.</summary>
+        private void OnDrawNode(object sender, DrawTreeNodeEventArgs e)
+        {
+            var node = Wrap(e.Node);
+            if (node == null || e.Bounds.IsEmpty) { e.DrawDefault = true; return; }
+            var selected = (e.State & TreeNodeStates.Selected) != 0;
+            var source = selected ? (ContainsFocus || !_view.HideSelection ? Appearance.SelectedRow : Appearance.HideSelectionRow) : Appearance.Row;
+            var app = new AppearanceObject(source);
+            if (!app.Options.UseFont) app.Font = Font;
+            if (!app.Options.UseForeColor) app.ForeColor = selected ? SystemColors.HighlightText : ForeColor;
+            if (!app.Options.UseBackColor) app.BackColor = selected ? SystemColors.Highlight : Color.Empty;
+            var column = Columns.Count > 0 ? Columns[0] : null;
+            NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, column, app));
+            using (var cache = new Utils.Drawing.GraphicsCache(e.Graphics))
+            {
+                var text = node.GetDisplayText(0);
+                var bounds = new Rectangle(e.Bounds.X, e.Bounds.Y, Math.Max(e.Bounds.Width, _view.ClientSize.Width - e.Bounds.X), e.Bounds.Height);
+                var args = new CustomDrawNodeCellEventArgs(cache, bounds, app, node, column) { CellText = text };
+                CustomDrawNodeCell?.Invoke(this, args);
+                if (args.Handled) return;
+                if (!app.BackColor.IsEmpty) cache.FillRectangle(app.BackColor, bounds);
+                var format = new StringFormat { LineAlignment = StringAlignment.Center, FormatFlags = StringFormatFlags.NoWrap };
+                cache.DrawString(args.CellText, app.Font ?? Font, cache.GetSolidBrush(app.ForeColor.IsEmpty ? ForeColor : app.ForeColor), bounds, format);
+            }
+        }
 
         protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); _view.Font = Font; }
         protected override void OnBackColorChanged(EventArgs e) { base.OnBackColorChanged(e); _view.BackColor = BackColor; }
