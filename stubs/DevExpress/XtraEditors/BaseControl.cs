@@ -36,6 +36,22 @@ namespace DevExpress.XtraEditors
         protected virtual void OnLoaded() { }
         protected override void OnCreateControl() { base.OnCreateControl(); OnLoaded(); }
         public BaseControlViewInfo GetViewInfo() => GetBaseViewInfo();
+
+        /// <summary>Lays the view info out in the client area and has the painter draw it.</summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            var vi = ViewInfo;
+            var painter = Painter;
+            if (vi != null && painter != null)
+            {
+                using (var cache = new GraphicsCache(e))
+                {
+                    vi.CalcViewInfo(e.Graphics, ClientRectangle);
+                    painter.Draw(new ControlGraphicsInfoArgs(vi, cache, ClientRectangle));
+                }
+            }
+            base.OnPaint(e);
+        }
     }
 
     public class BaseStyleControl : BaseControl
@@ -57,20 +73,6 @@ namespace DevExpress.XtraEditors
 
         protected virtual BaseStyleControlViewInfo CreateViewInfo() => new BaseStyleControlViewInfo(this);
         protected virtual BaseControlPainter CreatePainter() => new BaseControlPainter();
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            var vi = ViewInfo;
-            using (var cache = new GraphicsCache(e))
-            {
-                if (vi != null)
-                {
-                    vi.CalcViewInfo(e.Graphics, ClientRectangle);
-                    Painter?.Draw(new ControlGraphicsInfoArgs(vi, cache, ClientRectangle));
-                }
-            }
-            base.OnPaint(e);
-        }
 
         protected override void OnMouseEnter(EventArgs e) { base.OnMouseEnter(e); LayoutChanged(); }
         protected override void OnMouseLeave(EventArgs e) { base.OnMouseLeave(e); LayoutChanged(); }

@@ -75,17 +75,6 @@ namespace DevExpress.XtraEditors
         public virtual void Reset() => EditValue = null;
         public virtual bool DoValidate() => true;
 
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            var vi = ViewInfo;
-            using (var cache = new GraphicsCache(e))
-            {
-                vi.CalcViewInfo(e.Graphics, ClientRectangle);
-                Painter.Draw(new ControlGraphicsInfoArgs(vi, cache, ClientRectangle));
-            }
-            base.OnPaint(e);
-        }
-
         protected override void OnMouseEnter(EventArgs e) { base.OnMouseEnter(e); Invalidate(); }
         protected override void OnMouseLeave(EventArgs e) { base.OnMouseLeave(e); Invalidate(); }
         protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); Invalidate(); }
