@@ -25,6 +25,7 @@ namespace DevExpress.XtraEditors.Drawing
         public Image Image => Button?.Image;
         public Rectangle ImageBounds { get; set; }
         public bool IsImageExists => Image != null;
+        internal bool DrawDropDownArrow { get; set; }
         public Size ImageSize => Image?.Size ?? Size.Empty;
         public DefaultBoolean AllowGlyphSkinning { get; set; } = DefaultBoolean.Default;
         public bool GetAllowGlyphSkinning() => AllowGlyphSkinning == DefaultBoolean.True;
@@ -53,6 +54,12 @@ namespace DevExpress.XtraEditors.Drawing
 
         protected virtual void DrawContent(EditorButtonObjectInfoArgs e, Rectangle content)
         {
+            if (e.DrawDropDownArrow)
+            {
+                var size = CalcDropDownArrowSize(e);
+                DrawDropDownArrow(e, new Rectangle(content.Right - size.Width - 2, content.Y + (content.Height - size.Height) / 2, size.Width, size.Height));
+                content = new Rectangle(content.X, content.Y, content.Width - size.Width - 4, content.Height);
+            }
             if (e.Button != null && e.Button.Kind != ButtonPredefines.Glyph) { DrawKindImage(e, content); return; }
             if (e.Image != null)
             {

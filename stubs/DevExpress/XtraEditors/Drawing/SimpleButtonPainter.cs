@@ -38,13 +38,5 @@ namespace DevExpress.XtraEditors.Drawing
     public class SkinDropDownButtonPainter : SkinEditorButtonPainter
     {
         public SkinDropDownButtonPainter(ISkinProvider provider) : base(provider) { }
-
-        protected override void DrawContent(EditorButtonObjectInfoArgs e, Rectangle content)
-        {
-            var size = CalcDropDownArrowSize(e);
-            var arrow = new Rectangle(content.Right - size.Width - 2, content.Y + (content.Height - size.Height) / 2, size.Width, size.Height);
-            base.DrawContent(e, new Rectangle(content.X, content.Y, content.Width - size.Width - 4, content.Height));
-            DrawDropDownArrow(e, arrow);
-        }
     }
 }

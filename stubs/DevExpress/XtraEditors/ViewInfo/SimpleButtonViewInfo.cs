@@ -84,6 +84,7 @@ namespace DevExpress.XtraEditors.ViewInfo
         public override void CalcViewInfo(Rectangle bounds)
         {
             base.CalcViewInfo(bounds);
+            ButtonInfo.DrawDropDownArrow = OwnerControl.ShowArrowButton;
             DropDownArrowBounds = OwnerControl.ShowArrowButton
                 ? new Rectangle(bounds.Right - ArrowWidth, bounds.Y, ArrowWidth, bounds.Height) : Rectangle.Empty;
         }
