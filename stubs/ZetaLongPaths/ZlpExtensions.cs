@@ -39,7 +39,6 @@ namespace ZetaLongPaths
 
         public static void WriteAllText(this FileInfo file, string text, Encoding encoding = null)
         {
-            file.Directory?.Create();
             ZlpIOHelper.WriteAllText(file.FullName, text, encoding);
         }
     }

@@ -76,7 +76,8 @@ namespace ZetaLongPaths
 
         public static void WriteAllText(string filePath, string content, Encoding encoding = null)
         {
-            File.WriteAllText(filePath, content, encoding ?? new UTF8Encoding(true));
+            if (encoding == null) File.WriteAllText(filePath, content);
+            else File.WriteAllText(filePath, content, encoding);
         }
 
         public static ZlpFileInfo[] GetFiles(string folderPath, string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)

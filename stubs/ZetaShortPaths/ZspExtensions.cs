@@ -52,7 +52,6 @@ namespace ZetaShortPaths
 
         public static void WriteAllBytes(this FileInfo file, byte[] bytes)
         {
-            file.Directory?.Create();
             File.WriteAllBytes(file.FullName, bytes);
         }
 
@@ -71,7 +70,6 @@ namespace ZetaShortPaths
         /// </summary>
         public static void CopyToExact(this FileInfo source, FileInfo destination, bool overwrite = false)
         {
-            destination.Directory?.Create();
             source.CopyTo(destination.FullName, overwrite);
             destination.SetDateInfos(source.GetDateInfos());
             File.SetAttributes(destination.FullName, source.Attributes);
