@@ -55,6 +55,7 @@ namespace ZetaLongPaths
 
         public static string GetRelativePath(string pathToWhichToMakeRelativeTo, string pathToMakeRelative)
         {
+            if (pathToWhichToMakeRelativeTo == null || pathToMakeRelative == null) return null;
             var comparison = Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             var from = GetFullPath(pathToWhichToMakeRelativeTo).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
             var to = GetFullPath(pathToMakeRelative).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
