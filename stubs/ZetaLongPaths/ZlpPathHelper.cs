@@ -29,7 +29,7 @@ namespace ZetaLongPaths
         public static string CombineVirtual(params string[] parts)
         {
             return parts.Where(p => !string.IsNullOrEmpty(p))
-                .Aggregate((a, p) => a.TrimEnd('/') + "/" + p.TrimStart('/'));
+                .Aggregate(string.Empty, (a, p) => a.Length == 0 ? p : a.TrimEnd('/') + "/" + p.TrimStart('/'));
         }
 
         public static string ConvertBackSlashsToForwardSlashs(string path)
