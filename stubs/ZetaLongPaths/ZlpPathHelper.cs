@@ -29,7 +29,7 @@ namespace ZetaLongPaths
         public static string CombineVirtual(params string[] parts)
         {
             return parts.Where(p => !string.IsNullOrEmpty(p))
-                .Aggregate((a, p) => a.TrimEnd('/') + "/" + p.TrimStart('/'));
+                .Aggregate(string.Empty, (a, p) => a.Length == 0 ? p : a.TrimEnd('/') + "/" + p.TrimStart('/'));
         }
 
         public static string ConvertBackSlashsToForwardSlashs(string path)
@@ -55,6 +55,7 @@ namespace ZetaLongPaths
 
         public static string GetRelativePath(string pathToWhichToMakeRelativeTo, string pathToMakeRelative)
         {
+            if (pathToWhichToMakeRelativeTo == null || pathToMakeRelative == null) return null;
             var comparison = Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             var from = GetFullPath(pathToWhichToMakeRelativeTo).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
             var to = GetFullPath(pathToMakeRelative).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
