@@ -24,6 +24,10 @@ namespace ZetaShortPaths
             return fileName == null ? null : new string(fileName.Select(c => Path.GetInvalidFileNameChars().Contains(c) || c == '\\' || c == '/' || c == ':' ? '_' : c).ToArray());
         }
 
+        public static string MakeValidFolderName(this string folderName) => folderName.MakeValidFileName();
+
+        public static bool EndsWithAnyNoCase(this string text, params string[] values) => values.Any(text.EndsWithNoCase);
+
         public static FileInfo CombineFile(this string folderPath, params string[] paths) => ZspPathHelper.CombineFile(new[] { folderPath }.Concat(paths).ToArray());
         public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => ZlpExtensions.CombineFile(folder, paths);
         public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => ZlpExtensions.CombineDirectory(folder, paths);

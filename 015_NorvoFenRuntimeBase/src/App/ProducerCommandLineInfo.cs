@@ -7,7 +7,6 @@ using ZetaShortPaths;
 using RalroVik.Helper;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using NorvoFen.RuntimeBase.Files;
-using ZetaShortPaths.Deprecated;
 using Ralvenor.VoyagerLibrary.Core.Common;
 
 namespace NorvoFen.RuntimeBase.App;
