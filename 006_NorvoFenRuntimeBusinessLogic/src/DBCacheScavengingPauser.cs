@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Caching;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.EnterpriseLibrary.Logging;
 using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;

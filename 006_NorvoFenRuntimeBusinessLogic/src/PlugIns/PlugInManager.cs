@@ -7,13 +7,13 @@ namespace NorvoFen.RuntimeBusinessLogic.PlugIns
     using System.Reflection;
     using System.IO;
 
-    using Zeta.EnterpriseLibrary.Logging;
+    using Ralvenor.EnterpriseLibrary.Logging;
 
     using NorvoFen.PlugInConnector;
 
     using NorvoFen.RuntimeBusinessLogic.AppHost;
     using NorvoFen.RuntimeBusinessLogic.Properties;
-    using Zeta.EnterpriseLibrary.Common.IO;
+    using Ralvenor.EnterpriseLibrary.Common.IO;
 
     #endregion
 

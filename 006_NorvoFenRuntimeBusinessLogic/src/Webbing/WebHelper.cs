@@ -1,7 +1,7 @@
 #region Using directives
 
 using System;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.EnterpriseLibrary.Tools;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
 using ZetaLongPaths;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Imaging;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing

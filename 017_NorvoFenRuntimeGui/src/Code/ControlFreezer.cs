@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.EnterpriseLibrary.Logging;
 
 namespace NorvoFen.RuntimeGui.Code
 {

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace NorvoFen.RuntimeGui.Code
 {
-    public class FormBase : Zeta.EnterpriseLibrary.Windows.Base.FormBase, IUpdateUI
+    public class FormBase : Ralvenor.EnterpriseLibrary.Windows.Base.FormBase, IUpdateUI
     {
         #region external dll calls
         [DllImport("user32.dll", CharSet = CharSet.Auto)]

@@ -1,6 +1,7 @@
 using System;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Windows.Controls;
 
 namespace NorvoFen.RuntimeGui.ExtendedControls
 {

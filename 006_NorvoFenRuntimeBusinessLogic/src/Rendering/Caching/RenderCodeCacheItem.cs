@@ -1,9 +1,9 @@
 using System;
 using System.Data;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.EnterpriseLibrary.Tools;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using Zeta.EnterpriseLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching
 {
@@ -51,10 +51,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching
             // this new instance.
             _outputInformation = new OutputInformation();
             int versionNumber;
-            Zeta.EnterpriseLibrary.Data.DBHelper.ReadField(out versionNumber, row["Version"]);
+            Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out versionNumber, row["Version"]);
             OutputInformation.VersioningVersion = (VersioningVersion) versionNumber;
             int outputFlavor;
-            Zeta.EnterpriseLibrary.Data.DBHelper.ReadField(out outputFlavor, row["OutputFlavor"]);
+            Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out outputFlavor, row["OutputFlavor"]);
             OutputInformation.OutputFlavor = (OutputFlavor) outputFlavor;
         }
 

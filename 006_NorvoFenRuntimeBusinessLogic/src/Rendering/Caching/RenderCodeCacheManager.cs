@@ -4,8 +4,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Grids;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.EnterpriseLibrary.Tools;
 using WB = NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 

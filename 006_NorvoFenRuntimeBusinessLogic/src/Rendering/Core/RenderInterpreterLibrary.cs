@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Diagnostics;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
@@ -11,7 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;
 using NorvoFen.RuntimeBusinessLogic.Gui;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 {
@@ -92,7 +92,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			return PathHelper.HtmlDecode(text);
 		}
 
-		public string UrlEncode(string text, PathHelper.UrlEncoding flags)
+		public string UrlEncode(string text, Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding flags)
 		{
 			return ProducerPathHelper.UrlEncode(text, flags, Encoding.Default);
 		}
@@ -104,7 +104,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 		public string UrlEncode2(string text, string flags)
 		{
 			return ProducerPathHelper.UrlEncode(text,
-				(PathHelper.UrlEncoding)Enum.Parse(typeof(PathHelper.UrlEncoding), flags, true), Encoding.Default);
+				(Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding)Enum.Parse(typeof(Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding), flags, true), Encoding.Default);
 		}
 
 		public string UrlDecode(string text)
@@ -234,7 +234,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 		public void StopProcessing()
 		{
 			// Ends the current rendering by throwing; script code after this call does not run.
-			throw new Zeta.EnterpriseLibrary.Common.IO.CancelOperationException();
+			throw new Ralvenor.EnterpriseLibrary.Common.IO.CancelOperationException();
 		}
 
 		public string ExpandDollarMacros(string text)

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
 {

@@ -1,8 +1,8 @@
 using System;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 using System.Xml;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes
 {

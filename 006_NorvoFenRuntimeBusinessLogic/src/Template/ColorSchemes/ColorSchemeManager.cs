@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes
@@ -96,7 +96,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes
 
 		#region IDataCacheManagerNotification Members
 
-		void Zeta.EnterpriseLibrary.Data.Caching.IDataCacheManagerNotification.OnInvalidatedData(object sender,
+		void Ralvenor.VoyagerLibrary.Data.Caching.IDataCacheManagerNotification.OnInvalidatedData(object sender,
 			InvalidatedDataEventArgs args)
 			{
 			}

@@ -2,7 +2,6 @@ using System;
 using NorvoFen.RuntimeBusinessLogic.Template.Base;
 using System.Xml;
 using System.Diagnostics;
-using Ralvenor.EnterpriseLibrary.Common.Exceptions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
 {

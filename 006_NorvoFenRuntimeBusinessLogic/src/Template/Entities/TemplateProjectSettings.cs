@@ -2,9 +2,8 @@
 
 using System.IO;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Common.PathProvider;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
 
 #endregion
 
@@ -112,7 +111,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
 			    else
 			        XmlHelper.ReadAttribute(out id, node.Attributes["ID"], "0");
                 // An ID that is not numeric leaves the ID unchanged.
-                if(Zeta.EnterpriseLibrary.Common.ConvertHelper.IsInt32(id))
+                if(Ralvenor.EnterpriseLibrary.Common.ConvertHelper.IsInt32(id))
 					ID = ConvertHelper.ToInt32(id);
 
 				XmlNode descriptionNode = node.SelectSingleNode("description");

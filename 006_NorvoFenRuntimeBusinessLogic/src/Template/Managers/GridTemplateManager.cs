@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using Ralvenor.EnterpriseLibrary.Common.Collections;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.EnterpriseLibrary.Tools;
 using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBase.Caching;

@@ -3,9 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Zeta.EnterpriseLibrary;
-using Zeta.EnterpriseLibrary.Common.Collections;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.EnterpriseLibrary;
+using Ralvenor.EnterpriseLibrary.Common.Collections;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Template.Base;
 using NorvoFen.RuntimeBusinessLogic.Template.Entities;

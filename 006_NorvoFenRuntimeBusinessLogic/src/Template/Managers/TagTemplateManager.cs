@@ -4,9 +4,9 @@ using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Template.Base;
 using NorvoFen.RuntimeBusinessLogic.Template.Entities;
-using Zeta.EnterpriseLibrary.Common.Collections;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.EnterpriseLibrary.Common.Collections;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using System.Xml;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Managers

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 
 #endregion Using Directives

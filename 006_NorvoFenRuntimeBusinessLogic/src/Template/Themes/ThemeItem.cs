@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 using System.Xml;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes

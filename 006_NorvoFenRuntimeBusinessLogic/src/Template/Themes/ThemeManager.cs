@@ -10,7 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.EnterpriseLibrary.Common.IO;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 {

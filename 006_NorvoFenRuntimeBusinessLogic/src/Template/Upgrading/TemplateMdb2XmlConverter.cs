@@ -4,7 +4,7 @@ using System;
 using System.Data.OleDb;
 using System.IO;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 
 #endregion

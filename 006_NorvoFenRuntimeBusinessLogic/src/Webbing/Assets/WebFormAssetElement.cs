@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Windows.Sorting;
+using Ralvenor.EnterpriseLibrary.Common;
+using ZetaAsync;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;

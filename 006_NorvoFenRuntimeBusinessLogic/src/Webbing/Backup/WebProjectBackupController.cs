@@ -22,17 +22,17 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.EnterpriseLibrary.Logging;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
 using System.Drawing;
 using NorvoFen.RuntimeBase.Caching;
 using System.Drawing.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
-using Zeta.EnterpriseLibrary.Common.IO.Compression;
+using Ralvenor.EnterpriseLibrary.Common.IO.Compression;
 using Image = System.Drawing.Image;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using ZetaLongPaths;
@@ -344,7 +344,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
             // Eliminating:
             // 
             // Test 'BackendTests.WebProjectTests' failed: BackendTests.WebProjectTests.BackupTest 
-            // Zeta.EnterpriseLibrary.Common.IO.CancelOperationException : Vorgang wurde abgebrochen.
+            // Ralvenor.EnterpriseLibrary.Common.IO.CancelOperationException : Vorgang wurde abgebrochen.
             // 
             // when the user cancelles the operation through the dialog.
           catch (CancelOperationException)

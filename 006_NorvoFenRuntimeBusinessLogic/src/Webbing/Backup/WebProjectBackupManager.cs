@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using Zeta.EnterpriseLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -20,10 +20,10 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Common.IO.Compression;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO.Compression;
+using Ralvenor.EnterpriseLibrary.Logging;
 
 #endregion
 

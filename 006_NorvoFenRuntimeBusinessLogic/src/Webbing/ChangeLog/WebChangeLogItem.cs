@@ -1,8 +1,8 @@
 using System;
 using System.Data.Common;
 using System.Data;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -53,7 +53,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
         {
             base.Store(outputInformation);
 
-            using (Zeta.EnterpriseLibrary.Data.Base.IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
+            using (Ralvenor.VoyagerLibrary.Data.Base.IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
             {
                 // The ID goes straight into the SQL text; it is an int field, so only digits reach
                 // the query.

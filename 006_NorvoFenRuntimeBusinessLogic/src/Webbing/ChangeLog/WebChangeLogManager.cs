@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Data.Common;
-using Ralvenor.EnterpriseLibrary.Data;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Diagnostics;
 using Ralvenor.EnterpriseLibrary.Common;
-using Ralvenor.EnterpriseLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage

@@ -4,7 +4,7 @@ using System.IO;
 
 using Ralvenor.EnterpriseLibrary.Common.IO;
 using Ralvenor.EnterpriseLibrary.Common.Collections;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Model;

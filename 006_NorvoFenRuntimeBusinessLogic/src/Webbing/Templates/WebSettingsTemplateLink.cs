@@ -9,8 +9,8 @@ using NorvoFen.RuntimeBusinessLogic.Template.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Zeta.EnterpriseLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using System.Data;
 using System.Data.Common;
 using System.Xml;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using System.Reflection;
@@ -62,7 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			// web.producer so the older program can still find it.
 			if (_instanceCount <= 1 && currentDatabaseVersion < minimumAllowedDatabaseVersion)
 			{
-				CheckRenameWebPathBackToVersion10(new Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
+				CheckRenameWebPathBackToVersion10(new Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
 				throw new ApplicationException(string.Format(WebUpgradingResources.Str_WebProjectUpgradeConverter_TooOld, currentDatabaseVersion, minimumAllowedDatabaseVersion));
 			}
 		}
@@ -272,7 +272,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 
 		bool handleLocalDBException(Exception dbx)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogError("Caught DbException while upgrading web project.", dbx);
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogError("Caught DbException while upgrading web project.", dbx);
 			int errorCount;
 			// TryGetValue leaves errorCount at 0 for a version not seen before. The fifth error
 			// for the same stored version exceeds the limit and is rethrown.
@@ -282,7 +282,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 
 			if (errorCount > MaxErrorCountPerVersion)
 			{
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
 					string.Format("Too ({0} of {1} allowed) often caught DbException for upgrading version {2} to {3}. Letting exception pass through now."
 					, errorCount
 					, MaxErrorCountPerVersion
@@ -300,7 +300,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 				return true;
 			}
 
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
 				string.Format("Ignoring  DbException ({0} of {1} allowed times) for upgrading version {2} to {3}. "
 				, errorCount
 				, MaxErrorCountPerVersion
@@ -313,12 +313,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 
 		bool handleGlobalDBException(Exception dbx)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogError("Caught DbException while upgrading web project.", dbx);
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogError("Caught DbException while upgrading web project.", dbx);
 			_totalErrorCount++;
 
 			if (_totalErrorCount > MaxTotalErrorCount)
 			{
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogError(
 					string.Format("Maximum total error count reached ({0} of {1} allowed) often caught while upgrading version {2} to {3}. Letting exception pass through now."
 					, _totalErrorCount
 					, MaxTotalErrorCount
@@ -427,7 +427,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 
 		int doUpgradeDatabase(int currentVersion, int latestVersion)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("About to upgrade database/web project '{0}'. Current version is {1}, latest version is {2}...", _webProject.SettingsGeneral.BaseFolder.FullName, currentVersion, latestVersion)
 				);
 
@@ -467,7 +467,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 				}
 			}
 
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("Finished upgrading database/web project '{0}' to version {1}.", _webProject.SettingsGeneral.BaseFolder.FullName, result)
 				);
 
@@ -483,7 +483,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			}
 			catch (DbException dbx)
 			{
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 					string.Format("Ignoring DbException while dropping constrain '{0}'.", constrainName)
 					, dbx);
 			}
@@ -498,7 +498,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			}
 			catch (DbException dbx)
 			{
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 					string.Format("Ignoring DbException while dropping view '{0}'.", viewName)
 					, dbx);
 			}
@@ -1028,7 +1028,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 		{
 			// The project file is renamed to the new name. If both files already exist, nothing is
 			// moved.
-			CheckRenameWebPathFromVersion10(new Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(_webProject.ProjectFolderPath));
+			CheckRenameWebPathFromVersion10(new Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(_webProject.ProjectFolderPath));
 		}
 
 		[System.Reflection.Obfuscation(Exclude=true)]
@@ -1063,7 +1063,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			}
 			catch (DbException dbx)
 			{
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogWarn(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogWarn(
 					"Ignoring SQL exception when trying to add primary key to Permissions table.", dbx);
 			}
 		}
@@ -1084,7 +1084,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			if (!_webProject.IsWidgetWebProject)
 			{
 				int c = new SimilarArticleStylesDeleter(_webProject, _webProject.WidgetsWebProject).DeleteSimilarStyles();
-				Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+				Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 					string.Format("Removed {0} similar styles from web project.", c));
 			}
 		}
@@ -1375,7 +1375,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			return content;
 		}
 
-		public static void CheckRenameWebPathBackToVersion10(Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo path)
+		public static void CheckRenameWebPathBackToVersion10(Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo path)
 		{
 			// The path may name either the project folder or a file inside it. Both cases resolve
 			// to the same folder.
@@ -1393,7 +1393,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 			}
 		}
 
-		public static Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo CheckRenameWebPathFromVersion10(Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo path)
+		public static Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo CheckRenameWebPathFromVersion10(Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo path)
 		{
 			var weDirPath = path.IsDirectory ? path.Directory : path.File.Directory;
 			var oldWeFilePath = PathHelper.Combine(weDirPath.FullName, "web.producer");
@@ -1412,9 +1412,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading
 				// a directory path for a directory.
 				if (!path.IsDirectory)
 				{
-					return new Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(new ZlpFileInfo(newWeFilePath));
+					return new Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(new ZlpFileInfo(newWeFilePath));
 				}
-				return new Zeta.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(new ZlpFileInfo(newWeFilePath).Directory);
+				return new Ralvenor.EnterpriseLibrary.Common.IO.FileOrDirectoryInfo(new ZlpFileInfo(newWeFilePath).Directory);
 			}
 
 			// If there is no web.producer file, the input path is returned unchanged.

@@ -1,5 +1,5 @@
 using System;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeGui.Code.MruMenu
 {

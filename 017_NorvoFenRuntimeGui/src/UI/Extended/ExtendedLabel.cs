@@ -2,12 +2,12 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 
 using NorvoFen.RuntimeBase.Code;
 using NorvoFen.RuntimeGui.UI.Validation;
 using NorvoFen.RuntimeGui.UI.Validation.Rule;
-using Zeta.EnterpriseLibrary.Windows.Common;
+using Ralvenor.EnterpriseLibrary.Windows.Common;
 using NorvoFen.RuntimeBase.Code.Sys;
 
 namespace NorvoFen.RuntimeGui.UI.Extended

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 
 
 namespace NorvoFen.RuntimeGui.UI.Progress
@@ -10,7 +10,7 @@ namespace NorvoFen.RuntimeGui.UI.Progress
     /// Shows a progress dialog on the calling thread while work runs there; Step pumps messages so
     /// the dialog repaints and can be cancelled.
     /// </summary>
-    public class LongProgressGuiSingleThreaded : IDisposable, IProgressEventPump, Zeta.EnterpriseLibrary.Common.IO.IProgress
+    public class LongProgressGuiSingleThreaded : IDisposable, IProgressEventPump, Ralvenor.EnterpriseLibrary.Common.IO.IProgress
     {
         public enum CancelMode
         {

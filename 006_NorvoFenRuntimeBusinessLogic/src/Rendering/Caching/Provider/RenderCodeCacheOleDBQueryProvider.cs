@@ -5,10 +5,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 	using System.Data.Common;
 	using System.Globalization;
 
-	using Ralvenor.EnterpriseLibrary.Data;
-	using Ralvenor.EnterpriseLibrary.Data.Base;
-	using Ralvenor.EnterpriseLibrary.Data.Caching;
-	using Ralvenor.EnterpriseLibrary.Data.Common;
+	using Ralvenor.VoyagerLibrary.Data;
+	using Ralvenor.VoyagerLibrary.Data.Base;
+	using Ralvenor.VoyagerLibrary.Data.Caching;
+	using Ralvenor.VoyagerLibrary.Data.Common;
 
 	using NorvoFen.RuntimeBusinessLogic.Properties;
 	using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;

@@ -1,7 +1,7 @@
 using System.Data.Common;
 using System.Text.RegularExpressions;
-using Zeta.EnterpriseLibrary.Common.IO;
-using Zeta.EnterpriseLibrary.Data.Base;
+using Ralvenor.EnterpriseLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBase.Sys;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
@@ -49,7 +49,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 					_asset.WebProject.DataQuerier.CreateParameter("Path", path),
 					_asset.WebProject.DataQuerier.CreateParameter("ID", _asset.ID));
 
-				int count = System.Convert.ToInt32(myQuerier.ExecuteValue(query, paramz, new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation("Asset")));
+				int count = System.Convert.ToInt32(myQuerier.ExecuteValue(query, paramz, new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("Asset")));
 
 				if (count <= 0)
 					{

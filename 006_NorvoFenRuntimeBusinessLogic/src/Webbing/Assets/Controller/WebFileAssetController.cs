@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
@@ -12,7 +12,7 @@ using NorvoFen.RuntimeBase.Sys;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.IO;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 {
@@ -114,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 			var result = filePath;
 			result = PathHelper.ConvertBackSlashsToForwardSlashs(result);
 			// Spaces become %20, so "a b.pdf" is linked as "a%20b.pdf".
-			result = ProducerPathHelper.UrlEncode(result, PathHelper.UrlEncoding.UrlEncodeSpacesAsPercent20, Encoding.Default);
+			result = ProducerPathHelper.UrlEncode(result, Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.UrlEncodeSpacesAsPercent20, Encoding.Default);
 			return result;
 		}
 
@@ -157,7 +157,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 					templateProject, true),
 				result);
 			result = PathHelper.ConvertBackSlashsToForwardSlashs(result);
-			result = ProducerPathHelper.UrlEncode(result, PathHelper.UrlEncoding.UrlEncodeSpacesAsPercent20, Encoding.Default);
+			result = ProducerPathHelper.UrlEncode(result, Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.UrlEncodeSpacesAsPercent20, Encoding.Default);
 			return result;
 		}
 

@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 
 using ZetaLongPaths;
 
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -117,7 +117,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       // Partial URL encoding runs after slash conversion so the path separators stay literal in
       // the emitted URL.
       s = s.UrlEncode(
-          PathHelper.UrlEncoding.PartialUrlEncode,
+          Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.PartialUrlEncode,
           Encoding.Default);
       return s;
     }
@@ -153,7 +153,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       s = PathHelper.ConvertBackSlashsToForwardSlashs(s);
 
       s = s.UrlEncode(
-          PathHelper.UrlEncoding.PartialUrlEncode,
+          Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.PartialUrlEncode,
           Encoding.Default);
 
       return s;
@@ -311,7 +311,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       ivfp = PathHelper.ConvertBackSlashsToForwardSlashs(ivfp);
 
       ivfp = ivfp.UrlEncode(
-          PathHelper.UrlEncoding.PartialUrlEncode,
+          Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.PartialUrlEncode,
           Encoding.Default);
 
       return ivfp;
@@ -354,7 +354,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       s = PathHelper.ConvertBackSlashsToForwardSlashs(s);
 
       s = s.UrlEncode(
-          PathHelper.UrlEncoding.PartialUrlEncode,
+          Ralvenor.VoyagerLibrary.Common.IO.PathHelper.UrlEncoding.PartialUrlEncode,
           Encoding.Default);
       return s;
     }
@@ -392,8 +392,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 
         if (doCreateFile)
         {
-          System.Drawing.Image img = Zeta.EnterpriseLibrary.Tools.ImageHelper.LoadImage(ifp.FullName);
-          img = Zeta.EnterpriseLibrary.Tools.ImageScaler.ReduceSizeProportionallyX(img, thumbnailWidth);
+          System.Drawing.Image img = Ralvenor.EnterpriseLibrary.Tools.ImageHelper.LoadImage(ifp.FullName);
+          img = Ralvenor.EnterpriseLibrary.Tools.ImageScaler.ReduceSizeProportionallyX(img, thumbnailWidth);
           CheckSaveImage(img, ofp);
 
           _webProject.DependencyManager.NotifyFileCreated(ofp, flavorOutputInformation);
@@ -427,7 +427,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       destinationFilePath.FullName.SafeDeleteFile();
 
       System.Drawing.Imaging.ImageFormat targetFormat =
-          Zeta.EnterpriseLibrary.Tools.ImageHelper.GetImageFormatFromFileExtension(destinationFilePath.Extension);
+          Ralvenor.EnterpriseLibrary.Tools.ImageHelper.GetImageFormatFromFileExtension(destinationFilePath.Extension);
 
       if (targetFormat == System.Drawing.Imaging.ImageFormat.Jpeg)
       {
@@ -445,16 +445,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
           var myEncoderParameter = new System.Drawing.Imaging.EncoderParameter(myEncoder, quality);
           parameters.Param[0] = myEncoderParameter;
 
-          Zeta.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName, parameters);
+          Ralvenor.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName, parameters);
         }
         else
         {
-          Zeta.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName);
+          Ralvenor.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName);
         }
       }
       else
       {
-        Zeta.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName);
+        Ralvenor.EnterpriseLibrary.Tools.ImageHelper.SaveImage(image, destinationFilePath.FullName);
       }
     }
   }

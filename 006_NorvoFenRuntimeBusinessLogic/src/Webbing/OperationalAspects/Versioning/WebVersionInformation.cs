@@ -5,7 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
-using Zeta.EnterpriseLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
 {
@@ -45,7 +45,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
                 WebProject.DataQuerier.ExecuteValue(string.Format(@"SELECT (MAX(VersionNumber) + 1)
 							FROM [{0}]
 							WHERE [VersionAssociatedID]={1}", this.AssociatedTableName, this._associatedID),
-                        new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation(this.AssociatedTableName));
+                        new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation(this.AssociatedTableName));
             // Convert.ToInt32 turns a null reference into 0 but throws on DBNull.
             return Convert.ToInt32(result);
         }
@@ -80,11 +80,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
             base.Store(outputInformation);
 
             // The updater is disposed even if Update throws, so the connection does not stay open.
-            using (Zeta.EnterpriseLibrary.Data.Base.IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
+            using (Ralvenor.VoyagerLibrary.Data.Base.IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
             {
                 // When _versionID is 0 or below the query matches no row, and CheckGetOrAddNewRow
                 // adds a fresh one, so the same path both inserts and updates.
-                updater.Open(new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation(AssociatedTableName),
+                updater.Open(new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation(AssociatedTableName),
                     string.Format(@"SELECT * 
 						FROM [{0}] 
 						WHERE [ID]={1}", this.AssociatedTableName, this._versionID));

@@ -2,9 +2,9 @@ using System;
 using System.Data;
 
 using Ralvenor.EnterpriseLibrary.Common;
-using Ralvenor.EnterpriseLibrary.Data;
-using Ralvenor.EnterpriseLibrary.Data.Base;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;

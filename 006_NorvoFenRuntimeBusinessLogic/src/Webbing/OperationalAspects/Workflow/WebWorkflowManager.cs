@@ -1,10 +1,10 @@
 using System;
 using System.Data;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Common.Collections;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Base;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common.Collections;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

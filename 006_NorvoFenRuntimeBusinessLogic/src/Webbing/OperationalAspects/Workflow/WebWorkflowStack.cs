@@ -1,8 +1,8 @@
 using System.Data;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using Ralvenor.EnterpriseLibrary.Common;
-using Ralvenor.EnterpriseLibrary.Data;
-using Ralvenor.EnterpriseLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.EnterpriseLibrary.Logging;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,10 +1,10 @@
 using System;
 using System.Data;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Base;
-using Zeta.EnterpriseLibrary.Data.Caching;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Properties;

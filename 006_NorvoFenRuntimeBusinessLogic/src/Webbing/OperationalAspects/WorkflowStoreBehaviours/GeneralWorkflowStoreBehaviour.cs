@@ -8,7 +8,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStoreBehaviours
 {
@@ -16,7 +16,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 	{
 		public override void Initialize(WorkflowStoreBehaviourInstance instance, Webbing.OperationalAspects.Workflow.WebWorkflowEnabledEntityBase inspectedObject)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Initializing workflow store behaviour '{0}'.",
 				GetType().FullName));
 			DoInitialize(instance, inspectedObject);
@@ -28,7 +28,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndStay(string stayComment, IDictionary workflowData, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and stay."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -54,7 +54,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override void NotifyAfterStoreAndStay(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and stay."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndForward(string forwardComment, IDictionary workflowData, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and forward."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -85,7 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override void NotifyAfterStoreAndForward(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and forward."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -108,7 +108,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndReject(string rejectComment, IDictionary workflowData, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and reject."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -135,7 +135,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override void NotifyAfterStoreAndReject(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
         {
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and reject."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -192,7 +192,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndRelease(string releaseComment, IDictionary workflowData, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and release."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -225,7 +225,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		public override void NotifyAfterStoreAndRelease(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and release."));
 			if (InspectedObject.IsWorkflowEnabled)
 			{
@@ -361,17 +361,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 						WebProject.DataQuerier.CreateParameterCollection(new System.Data.Common.DbParameter[]
 						{
 									WebProject.DataQuerier.CreateParameter("@State", (int)workflowState),
-						}), new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation(new string[] { "PageItem", "PageItemVersion" }));
-					var pageItemIdPageIds = new System.Collections.Generic.List<Zeta.EnterpriseLibrary.Common.Collections.Pair<int, int>>();
+						}), new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation(new string[] { "PageItem", "PageItemVersion" }));
+					var pageItemIdPageIds = new System.Collections.Generic.List<Ralvenor.EnterpriseLibrary.Common.Collections.Pair<int, int>>();
 					if (table != null)
 					{
 						foreach (DataRow row in table.Rows)
 						{
 							int pageItemId;
 							int pageId;
-							Zeta.EnterpriseLibrary.Data.DBHelper.ReadField(out pageItemId, row["ID"]);
-							Zeta.EnterpriseLibrary.Data.DBHelper.ReadField(out pageId, row["PageID"]);
-							pageItemIdPageIds.Add(new Zeta.EnterpriseLibrary.Common.Collections.Pair<int, int>(pageItemId, pageId));
+							Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out pageItemId, row["ID"]);
+							Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out pageId, row["PageID"]);
+							pageItemIdPageIds.Add(new Ralvenor.EnterpriseLibrary.Common.Collections.Pair<int, int>(pageItemId, pageId));
 						}
 					}
 
@@ -412,7 +412,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 								FROM [{0}]
 								WHERE [ID] IN ({1})", WebPageItem.GetTableNameFromVersioningVersion(VersioningVersion.LatestVersion),
 									string.Join(",", pageItemReadyIds.ToArray()))
-								, new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation(new string[] { "PageItem", "PageItemVersion" }));
+								, new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation(new string[] { "PageItem", "PageItemVersion" }));
 							if (table != null)
 							{
 								foreach (DataRow row in table.Rows)
@@ -489,7 +489,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 						{
 												WebProject.DataQuerier.CreateParameter("@State", (int)workflowState),
 												WebProject.DataQuerier.CreateParameter("@Type", (int)assetType),
-						}), new Zeta.EnterpriseLibrary.Data.Caching.DataCacheInformation(new string[] { "Asset", "AssetVersion" }));
+						}), new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation(new string[] { "Asset", "AssetVersion" }));
 					var result = new WebAssetCollection();
 					if (table != null)
 					{
@@ -516,7 +516,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			DateTime now = DateTime.Now;
 			// With no current user, the entries are stamped with an empty user name.
 			string userSamName = WebProject.Settings.CurrentUser == null ? string.Empty : WebProject.Settings.CurrentUser.SamName;
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Refreshing version info with user '{0}' and result '{1}'.",
 					userSamName, DumpBuilder.Dump(beforeResult, false)));
 			// A new version gets the next version number and the modified stamps. Any release info
@@ -665,7 +665,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
 		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, int userGroupIDGoesTo, string userDefinedInfo, OutputInformation outputInformation)
 		{
-			Zeta.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
+			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Helper push with state to set to '{0}', goes to user '{1}', group '{2}', info '{3}', result '{4}'.",
 					workflowStateToSetTo, userSamNameGoesTo, userGroupIDGoesTo, userDefinedInfo, DumpBuilder.Dump(beforeResult, false)));
 			// The top stack item before the push supplies the state the transition comes from.

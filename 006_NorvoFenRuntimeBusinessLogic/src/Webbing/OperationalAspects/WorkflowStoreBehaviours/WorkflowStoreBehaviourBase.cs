@@ -3,7 +3,7 @@
 using System;
 using System.Collections;
 using System.Security.Principal;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.EnterpriseLibrary.Logging;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Zeta.EnterpriseLibrary.Common.Collections;
-using Zeta.EnterpriseLibrary.Logging;
+using Ralvenor.EnterpriseLibrary.Common.Collections;
+using Ralvenor.EnterpriseLibrary.Logging;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStoreBehaviours

@@ -5,10 +5,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
     using System;
     using System.IO;
 
-    using Zeta.EnterpriseLibrary.Common;
+    using Ralvenor.EnterpriseLibrary.Common;
     using System.Xml;
     using System.Text;
-    using Zeta.EnterpriseLibrary.Data;
+    using Ralvenor.VoyagerLibrary.Data;
 
     #endregion
 

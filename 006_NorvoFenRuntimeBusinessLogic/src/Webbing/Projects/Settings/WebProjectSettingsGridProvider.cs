@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Ralvenor.EnterpriseLibrary.Common.Exceptions;
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
