@@ -23,6 +23,11 @@ namespace Ralvenor.EnterpriseLibrary.Logging
             write("INFO", message, null);
         }
 
+        public void LogInfo(string message, Exception exception)
+        {
+            write("INFO", message, exception);
+        }
+
         public void LogWarn(string message)
         {
             write("WARN", message, null);

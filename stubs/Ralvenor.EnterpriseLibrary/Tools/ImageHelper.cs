@@ -18,6 +18,11 @@ namespace Ralvenor.EnterpriseLibrary.Tools
             return Image.FromStream(new MemoryStream(File.ReadAllBytes(PathHelper.normalize(filePath))));
         }
 
+        public static Image LoadImage(FileInfo filePath)
+        {
+            return LoadImage(filePath.FullName);
+        }
+
         /// <summary>
         /// Saves in the format that the file's extension names.
         /// </summary>

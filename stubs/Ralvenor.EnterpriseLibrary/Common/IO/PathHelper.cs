@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using ZetaLongPaths;
 
 namespace Ralvenor.EnterpriseLibrary.Common.IO
 {
@@ -92,13 +93,13 @@ namespace Ralvenor.EnterpriseLibrary.Common.IO
         /// <summary>
         /// A path for a new file in the temporary folder, with the given extension.
         /// </summary>
-        public static string GetTempFileName(string extension)
+        public static ZlpFileInfo GetTempFileName(string extension)
         {
             if (!string.IsNullOrEmpty(extension) && !extension.StartsWith("."))
             {
                 extension = "." + extension;
             }
-            return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+            return new ZlpFileInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension));
         }
 
         public static string HtmlEncode(string text)

@@ -1,5 +1,6 @@
 // Stand-in for the maker's Ralvenor.EnterpriseLibrary (SafeFileOperations): file operations that leave missing paths alone.
 using System.IO;
+using ZetaLongPaths;
 
 namespace Ralvenor.EnterpriseLibrary.Common.IO
 {
@@ -19,6 +20,14 @@ namespace Ralvenor.EnterpriseLibrary.Common.IO
             {
                 File.SetAttributes(filePath, FileAttributes.Normal);
                 File.Delete(filePath);
+            }
+        }
+
+        public static void SafeDeleteFile(ZlpFileInfo file)
+        {
+            if (file != null)
+            {
+                SafeDeleteFile(file.FullName);
             }
         }
 
