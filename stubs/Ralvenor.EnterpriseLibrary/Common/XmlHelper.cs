@@ -28,11 +28,6 @@ namespace Ralvenor.EnterpriseLibrary.Common
             value = ConvertText<T>(node == null ? null : node.InnerText, null);
         }
 
-        public static void ReadNode<T>(out T value, XmlNode node, object defaultValue)
-        {
-            value = ConvertText<T>(node == null ? null : node.InnerText, defaultValue);
-        }
-
         public static XmlDocument CreateDocument()
         {
             return CreateDocument(Encoding.UTF8);

@@ -7,10 +7,6 @@ namespace Ralvenor.EnterpriseLibrary.Common.Collections
     /// </summary>
     public class Pair<TFirst, TSecond>
     {
-        public Pair()
-        {
-        }
-
         public Pair(TFirst first, TSecond second)
         {
             First = first;

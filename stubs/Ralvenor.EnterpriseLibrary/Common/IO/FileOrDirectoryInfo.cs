@@ -70,11 +70,6 @@ namespace Ralvenor.EnterpriseLibrary.Common.IO
             }
         }
 
-        public bool IsFile
-        {
-            get { return !IsDirectory; }
-        }
-
         public bool Exists
         {
             get { return System.IO.Directory.Exists(_fullName) || System.IO.File.Exists(_fullName); }

@@ -1,10 +1,10 @@
-// Stand-in for the maker's Ralvenor.EnterpriseLibrary (IProgressEventPump): receives the progress events of long operations.
-using System;
-
+// Stand-in for the maker's Ralvenor.EnterpriseLibrary (IProgressEventPump): marks objects that receive the progress events of long operations.
 namespace Ralvenor.EnterpriseLibrary.Common.IO
 {
+    /// <summary>
+    /// The implementers define OnProgress themselves; nothing calls it through this interface.
+    /// </summary>
     public interface IProgressEventPump
     {
-        void OnProgress(object sender, EventArgs args);
     }
 }
