@@ -47,21 +47,21 @@ namespace NorvoFen.BackendRuntime.Code
 				// Fields are read in place from root attributes; if a matching attribute is
 				// absent, what the field keeps depends on XmlHelper.ReadAttribute, so a default
 				// set by the initializers may or may not survive.
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _version, nRoot.Attributes["version"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _totalContentFileSizeBytes, nRoot.Attributes["totalContentFileSizeBytes"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _uniqueID, nRoot.Attributes["uniqueID"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _contentFileName, nRoot.Attributes["contentFileName"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _receiverEMailAddress, nRoot.Attributes["receiverEMailAddress"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseName, nRoot.Attributes["senderLicenseName"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseNumber, nRoot.Attributes["senderLicenseNumber"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _version, nRoot.Attributes["version"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _totalContentFileSizeBytes, nRoot.Attributes["totalContentFileSizeBytes"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _uniqueID, nRoot.Attributes["uniqueID"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _contentFileName, nRoot.Attributes["contentFileName"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _receiverEMailAddress, nRoot.Attributes["receiverEMailAddress"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseName, nRoot.Attributes["senderLicenseName"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseNumber, nRoot.Attributes["senderLicenseNumber"]);
 				// sentDate is read back from text written by DateTime.ToString() under the current
 				// culture, so a file written under one culture may not parse the same way under
 				// another.
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _sentDate, nRoot.Attributes["sentDate"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectName, nRoot.Attributes["webProjectName"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectBaseFolderPath, nRoot.Attributes["webProjectBaseFolderPath"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _isWebProjectContained, nRoot.Attributes["isWebProjectContained"]);
-				Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _areWebProjectAssetsContained, nRoot.Attributes["areWebProjectAssetsContained"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _sentDate, nRoot.Attributes["sentDate"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectName, nRoot.Attributes["webProjectName"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectBaseFolderPath, nRoot.Attributes["webProjectBaseFolderPath"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _isWebProjectContained, nRoot.Attributes["isWebProjectContained"]);
+				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _areWebProjectAssetsContained, nRoot.Attributes["areWebProjectAssetsContained"]);
 
 				System.Xml.XmlNode nReceiverEMailBody = nRoot.SelectSingleNode("receiverEMailBody");
 				if (nReceiverEMailBody != null)
@@ -80,13 +80,13 @@ namespace NorvoFen.BackendRuntime.Code
 					foreach (System.Xml.XmlNode nTemplateProject in nlTemplateProjects)
 					{
 						string baseFolderPath;
-						Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out baseFolderPath, nTemplateProject.Attributes["baseFolderPath"]);
+						Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out baseFolderPath, nTemplateProject.Attributes["baseFolderPath"]);
 
 						string folderName;
-						Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out folderName, nTemplateProject.Attributes["folderName"]);
+						Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out folderName, nTemplateProject.Attributes["folderName"]);
 
 						string symbolicName;
-						Zeta.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out symbolicName, nTemplateProject.Attributes["symbolicName"]);
+						Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out symbolicName, nTemplateProject.Attributes["symbolicName"]);
 
 						var fti = new TemplateProjectInfo
 							{
@@ -121,7 +121,7 @@ namespace NorvoFen.BackendRuntime.Code
 
 		public System.Xml.XmlDocument StoreToXml()
 		{
-			System.Xml.XmlDocument doc = Zeta.EnterpriseLibrary.Common.XmlHelper.CreateDocument(System.Text.Encoding.UTF8);
+			System.Xml.XmlDocument doc = Ralvenor.EnterpriseLibrary.Common.XmlHelper.CreateDocument(System.Text.Encoding.UTF8);
 
 			System.Xml.XmlElement nRoot = doc.CreateElement("root");
 			doc.AppendChild(nRoot);

@@ -8,7 +8,7 @@ using Ralvenor.VoyagerLibrary.Logging;
 using System.Diagnostics;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools;
-using NorvoFen.BackendRuntime.Code;
+using NorvoFen.BackendRuntime.Helper;
 using LinkLabel = System.Windows.Forms.LinkLabel;
 
 namespace NorvoFen.DevConverter.Main

@@ -10,7 +10,7 @@ using ZetaLongPaths;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using Ralvenor.VoyagerLibrary.WinForms.Common;
-using NorvoFen.BackendRuntime.Code;
+using NorvoFen.BackendRuntime.Helper;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Configuration;
 using NorvoFen.RuntimeBase.Sys;
