@@ -42,11 +42,23 @@ namespace NorvoFen.Tests.Backend
 
             Service = new BackendService(ContentFolder, 0);
 
-            // The test host's own config file gets the settings that the program's App.config would hold.
+            pointAppSettingsAt(Service);
+        }
+
+        /// <summary>
+        /// The test host's own config file gets the settings that the program's App.config would hold.
+        /// </summary>
+        private static void pointAppSettingsAt(BackendService service)
+        {
+            // Under Mono the first SOAP client (013's tests) installs System.Web's config system once,
+            // and that one doesn't read this host's config file: let it install now, then put a
+            // fresh reader of the file back (Mono's RefreshSection doesn't reread it either).
+            _ = System.Web.Services.Configuration.WebServicesSection.Current;
+
             var config = ConfigurationManager.OpenMappedExeConfiguration(
                 new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
                 ConfigurationUserLevel.None);
-            foreach (var setting in new[] { ("alternativeBackendBaseUrl", Service.BaseUrl), ("alternativeBackendBaseUrlForApiCalls", Service.ApiBaseUrl) })
+            foreach (var setting in new[] { ("alternativeBackendBaseUrl", service.BaseUrl), ("alternativeBackendBaseUrlForApiCalls", service.ApiBaseUrl) })
             {
                 config.AppSettings.Settings.Remove(setting.Item1);
                 config.AppSettings.Settings.Add(setting.Item1, setting.Item2);
@@ -54,12 +66,10 @@ namespace NorvoFen.Tests.Backend
 
             config.Save(ConfigurationSaveMode.Modified);
             ConfigurationManager.RefreshSection("appSettings");
-            if (ConfigurationManager.AppSettings["alternativeBackendBaseUrl"] != Service.BaseUrl)
-            {
-                // Mono's RefreshSection leaves the loaded file in place: drop it, so it is read again.
-                var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                system.GetType().GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(system, null);
-            }
+
+            var monoConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            monoConfigSystem?.SetValue(null, Activator.CreateInstance(
+                typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
         }
 
         public string ContentFolder { get; }
