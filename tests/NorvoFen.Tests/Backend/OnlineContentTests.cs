@@ -104,6 +104,11 @@ namespace NorvoFen.Tests.Backend
             Assert.Equal("MZ module", Encoding.UTF8.GetString(download.ContentBytes));
 
             Assert.True(manager.CheckDownloadModuleSync(new DynamicModuleDownloadRequestApiModel { ModuleName = "Minifier", HaveVersionNumber = "1.5" }).YourVersionIsUpToDate);
+
+            // A module that the backend doesn't hold fails with the call's name and the server's answer.
+            var missing = Assert.Throws<System.Exception>(() => manager.CheckDownloadModuleSync(new DynamicModuleDownloadRequestApiModel { ModuleName = "Spellchecker" }));
+            Assert.Contains("DynamicModulesRestApiManager.CheckDownloadModuleSync", missing.Message);
+            Assert.Contains("No such module: Spellchecker", missing.Message);
         }
 
         [Fact]
