@@ -29,7 +29,7 @@ namespace ZetaLongPaths
         public static string CombineVirtual(params string[] parts)
         {
             return parts.Where(p => !string.IsNullOrEmpty(p))
-                .Aggregate((a, p) => a.TrimEnd('/') + "/" + p.TrimStart('/'));
+                .Aggregate(string.Empty, (a, p) => a.Length == 0 ? p : a.TrimEnd('/') + "/" + p.TrimStart('/'));
         }
 
         public static string ConvertBackSlashsToForwardSlashs(string path)
@@ -55,6 +55,7 @@ namespace ZetaLongPaths
 
         public static string GetRelativePath(string pathToWhichToMakeRelativeTo, string pathToMakeRelative)
         {
+            if (pathToWhichToMakeRelativeTo == null || pathToMakeRelative == null) return null;
             var comparison = Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             var from = GetFullPath(pathToWhichToMakeRelativeTo).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
             var to = GetFullPath(pathToMakeRelative).Split(Slashes, StringSplitOptions.RemoveEmptyEntries);
@@ -132,6 +133,11 @@ namespace ZetaLongPaths
         public static ZlpSplittedPath SplitPath(string path)
         {
             return new ZlpSplittedPath(normalize(path));
+        }
+
+        public static ZlpSplittedPath SplitPath(ZlpFileInfo file)
+        {
+            return new ZlpSplittedPath(file.FullName);
         }
 
         // The back slash is the directory separator of the system that the callers were written for.

@@ -8,7 +8,6 @@ using Ralvenor.EnterpriseLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.EnterpriseLibrary.Tools;
 using ZetaHtmlTidy;
-using NorvoFen.CommonInterfaces.Flavoring;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Properties;
