@@ -30,6 +30,7 @@ namespace Ralvenor.VoyagerLibrary.Logging
             {
                 if (result.Length > 0) result.AppendLine().AppendLine("--- Inner exception ---");
                 result.AppendLine($"{x.GetType().FullName}: {x.Message}");
+                if (x is IExtendedException extended && !string.IsNullOrEmpty(extended.AlternativeMessage)) result.AppendLine(extended.AlternativeMessage);
                 if (x.StackTrace != null) result.AppendLine(x.StackTrace);
             }
             return result.ToString();

@@ -3,6 +3,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Testing
 {
 using System.Globalization;
 using System.Net;
+using Ralvenor.VoyagerLibrary.Common.IO;
+using Ralvenor.VoyagerLibrary.Logging;
 using Common;
 using CommonInterfaces;
 using FolderStorages;
