@@ -22,12 +22,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
-<<<<<<< HEAD
-using Ralvenor.VoyagerLibrary.Common.OSSpecifica;
 using ZetaShortPaths;
-=======
-using RalvenorShortPaths;
->>>>>>> h/i4
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
 {

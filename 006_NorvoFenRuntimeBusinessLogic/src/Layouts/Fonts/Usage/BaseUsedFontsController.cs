@@ -8,12 +8,7 @@ using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-<<<<<<< HEAD
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using ZetaShortPaths;
-=======
-using RalvenorShortPaths;
->>>>>>> h/i4
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 

@@ -8,12 +8,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.CssGradient.Parsing;
-<<<<<<< HEAD
-using Ralvenor.VoyagerLibrary.Tools.ResourceFormatter;
 using ZetaShortPaths;
-=======
-using RalvenorShortPaths;
->>>>>>> h/i4
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 
