@@ -5,9 +5,9 @@ using NorvoFen.RuntimeBase.Sys.Linq;
 using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBase.Files;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBase.App;
 

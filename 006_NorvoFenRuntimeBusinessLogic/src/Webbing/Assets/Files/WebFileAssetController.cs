@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 
 using NorvoFen.Data.Caching;
 
@@ -133,7 +133,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 			return ProducerPathHelper.UrlEncode(
 				ZspPathHelper.ConvertBackSlashsToForwardSlashs(_webProject.PageManager.GetRelativePathFromTo(
 				WebPageManager.GetVirtualRelativePageOutputFilePath(page, layout, true, false),
-				thisAssetAbsoluteVirtualFilePath)), UrlEncoding.NonUnicode, Encoding.Default);
+				thisAssetAbsoluteVirtualFilePath)), PathHelper.UrlEncoding.NonUnicode, Encoding.Default);
 		}
 
 		//----------------------------------------------------------------------
