@@ -13,7 +13,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
 
         public static string HtmlEncode(string text) => text == null ? null : HttpUtility.HtmlEncode(text);
 
-        public static string HtmlDecode(string text) => text == null ? null : HttpUtility.HtmlDecode(text);
+        public static string HtmlDecode(this string text) => text == null ? null : HttpUtility.HtmlDecode(text);
 
         public static string UrlDecode(string text) => UrlDecode(text, Encoding.UTF8);
 
