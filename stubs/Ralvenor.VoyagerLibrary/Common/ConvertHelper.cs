@@ -68,6 +68,8 @@ namespace Ralvenor.VoyagerLibrary.Common
 
         public static double ToDouble(object o, IFormatProvider provider, double fallBackTo) => ToDouble(o, fallBackTo, provider);
 
+        public static double ToDouble(object o, IFormatProvider provider, NumberStyles styles) => ToDouble(o, styles, provider, 0d);
+
         public static double ToDouble(object o, NumberStyles styles) => ToDouble(o, styles, CultureInfo.InvariantCulture, 0d);
 
         public static double ToDouble(object o, double fallBackTo, IFormatProvider provider) => ToDouble(o, NumberStyles.Any, provider, fallBackTo);
