@@ -8,7 +8,7 @@ using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage;
 
