@@ -23,7 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Common.OSSpecifica;
-using RalvenorShortPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
 {
