@@ -18,7 +18,7 @@ namespace NorvoFen.ImageEditing.Core.Helper
 		/// <param name="pixelFormat"></param>
 		/// <param name="disposeInput"></param>
 		/// <returns></returns>
-		public static Bitmap CloneEnsurePixelFormat(Image image, PixelFormat pixelFormat = PixelFormat.Format32bppArgb, bool disposeInput = false)
+		public static Bitmap CloneEnsurePixelFormat(this Image image, PixelFormat pixelFormat = PixelFormat.Format32bppArgb, bool disposeInput = false)
 		{
 			// Already in the format: a clone is returned and the input is not disposed even when
 			// disposeInput is set.
@@ -53,7 +53,7 @@ namespace NorvoFen.ImageEditing.Core.Helper
 		/// <returns></returns>
 		public static Image LoadImage(string imageFilePath, bool useEmbeddedColorManagement, PixelFormat pixelFormat = PixelFormat.Format32bppArgb)
 		{
-			var scaler = new RalvenorImagingLoaderSaver();
+			var scaler = new ZetaImagingLoaderSaver();
 			var image = scaler.LoadImage(new System.IO.FileInfo(imageFilePath), useEmbeddedColorManagement, null);
 			// Conversion only when needed; the loaded image is disposed after conversion because
 			// it is not returned.
@@ -74,7 +74,7 @@ namespace NorvoFen.ImageEditing.Core.Helper
 		/// <param name="filePath"></param>
 		public static void SaveImage(Image image, string filePath)
 		{
-			var scaler = new RalvenorImagingLoaderSaver();
+			var scaler = new ZetaImagingLoaderSaver();
 			scaler.SaveImage(new System.IO.FileInfo(filePath), image);
 		}
 		#endregion

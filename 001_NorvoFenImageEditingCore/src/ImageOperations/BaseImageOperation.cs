@@ -35,6 +35,27 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		/// <summary />
 		public abstract SortSuggestion SortSuggestion { get; }
 
+		/// <summary>
+		/// True when the behaviour records the operation; the two reset behaviours clear the store
+		/// first.
+		/// </summary>
+		protected bool CheckStore(ImageOperationApplyStoreBehaviour storeOperation)
+		{
+			if (storeOperation is ImageOperationApplyStoreBehaviour.RemoveAndStoreAll or ImageOperationApplyStoreBehaviour.ApplyStoreReset)
+			{
+				StoreController.Clear();
+			}
+			return storeOperation is ImageOperationApplyStoreBehaviour.StoreOnly or ImageOperationApplyStoreBehaviour.ApplyAndStore or ImageOperationApplyStoreBehaviour.RemoveAndStoreAll or ImageOperationApplyStoreBehaviour.ApplyStoreReset;
+		}
+
+		/// <summary>
+		/// True when the behaviour changes the image.
+		/// </summary>
+		protected static bool WantApply(ImageOperationApplyStoreBehaviour storeOperation)
+		{
+			return storeOperation is ImageOperationApplyStoreBehaviour.ApplyOnly or ImageOperationApplyStoreBehaviour.ApplyAndStore or ImageOperationApplyStoreBehaviour.ApplyStoreReset;
+		}
+
 		/// <summary />
 		public bool IsSameType(BaseImageOperation op)
 		{

@@ -45,11 +45,11 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		{
 			// The values are recorded before the image changes, so the stored width and height are
 			// those of the input image. StoreAndDoNotApply returns the input image unchanged.
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore || storeOperation == ImageOperationApplyStoreBehaviour.StoreAndDoNotApply)
+			if (CheckStore(storeOperation))
 			{
 				LastStoredOperation = StoreController.StoreImageOperation(new ImageOperationStoreInformation { Operation = this }.AddInfo(StaticInternalName, brightness.ToString(CultureInfo.InvariantCulture)).AddInfo("img-width", image.Width.ToString(CultureInfo.InvariantCulture)).AddInfo("img-height", image.Height.ToString(CultureInfo.InvariantCulture)));
 			}
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
 				return doSetBrightness(image, brightness);
 			}

@@ -45,11 +45,11 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		{
 			// As with brightness, recording happens first and uses the dimensions of the input
 			// image.
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore || storeOperation == ImageOperationApplyStoreBehaviour.StoreAndDoNotApply)
+			if (CheckStore(storeOperation))
 			{
 				LastStoredOperation = StoreController.StoreImageOperation(new ImageOperationStoreInformation { Operation = this }.AddInfo(StaticInternalName, contrast.ToString(CultureInfo.InvariantCulture)).AddInfo("img-width", image.Width.ToString(CultureInfo.InvariantCulture)).AddInfo("img-height", image.Height.ToString(CultureInfo.InvariantCulture)));
 			}
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
 				return doSetContrast(image, contrast);
 			}

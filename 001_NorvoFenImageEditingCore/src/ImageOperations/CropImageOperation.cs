@@ -68,8 +68,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
         public Image Crop(Image image, Rectangle rectangle, CropType cropType, ImageOperationApplyStoreBehaviour storeOperation)
         {
             //-----------------auf Historie setzen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (CheckStore(storeOperation))
             {
                 LastStoredOperation = StoreController.StoreImageOperation(new ImageOperationStoreInformation()
                 {
@@ -85,8 +84,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
                 );
             }
             //-----------------Bildoperation ausführen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (WantApply(storeOperation))
             {
                 image = cropImage(image, cropType, rectangle);
             }

@@ -75,8 +75,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
         public Image CropZoom(out bool wantPng, Image image, float inMemoryImageZoomFactor, Size inMemoryCropSize, Point inMemoryImageToCropRectOffset, ImageOperationApplyStoreBehaviour storeOperation, bool useEmbeddedColorManagement)
         {
             //-----------------auf Historie setzen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (CheckStore(storeOperation))
             {
                 // The zoom factor is written with the invariant culture, so it round-trips
                 // regardless of the server locale.
@@ -91,8 +90,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
                 );
             }
             //-----------------Bildoperation ausführen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (WantApply(storeOperation))
             {
                 return cropImageAndSize(out wantPng, image, inMemoryImageZoomFactor, inMemoryCropSize, inMemoryImageToCropRectOffset, useEmbeddedColorManagement);
             }

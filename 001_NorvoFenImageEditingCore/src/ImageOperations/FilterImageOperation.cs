@@ -99,8 +99,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
         public Image Apply(Image image, FilterInformation filterInformation, ImageOperationApplyStoreBehaviour storeOperation, bool useEmbeddedColorManagement)
         {
             //-----------------auf Historie setzen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (CheckStore(storeOperation))
             {
                 // The name is stored as well, but replay only uses filter-internalname.
                 LastStoredOperation = StoreController.StoreImageOperation(new ImageOperationStoreInformation() {Operation = this}
@@ -111,8 +110,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
                 );
             }
             //-----------------Bildoperation ausführen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (WantApply(storeOperation))
             {
                 return ApplyFilter(image, filterInformation.Effect, useEmbeddedColorManagement);
             }

@@ -57,8 +57,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
         public Image SetFocusPoint(Image image, PointF inMemoryFocusPointPercentage, ImageOperationApplyStoreBehaviour storeOperation)
         {
             //-----------------auf Historie setzen-------------------
-            if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly ||
-                storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+            if (CheckStore(storeOperation))
             {
                 LastStoredOperation = StoreController.StoreImageOperation(new ImageOperationStoreInformation() { Operation = this }
                     .AddInfo("in-memory-focus-point-percentage-x", ((Int32) inMemoryFocusPointPercentage.X).ToString(CultureInfo.InvariantCulture))

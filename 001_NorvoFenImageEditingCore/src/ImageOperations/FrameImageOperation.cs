@@ -86,29 +86,29 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 					},
 					new FrameInformation()
 					{
-						FrameImage = CoreImageEditingResources.frame_ralvenor_03,
-						InternalName = "frame_ralvenor_03",
+						FrameImage = CoreImageEditingResources.frame_zeta_03,
+						InternalName = "frame_zeta_03",
 						Name =  "Rahmen schwarz",
 						Operation = FrameOperation.Overlay,
 					},
 					new FrameInformation()
 					{
-						FrameImage = CoreImageEditingResources.frame_ralvenor_04,
-						InternalName = "frame_ralvenor_04",
+						FrameImage = CoreImageEditingResources.frame_zeta_04,
+						InternalName = "frame_zeta_04",
 						Name =  "Rahmen grau",
 						Operation = FrameOperation.Overlay,
 					},
 					new FrameInformation()
 					{
-						FrameImage = CoreImageEditingResources.frame_ralvenor_05,
-						InternalName = "frame_ralvenor_05",
+						FrameImage = CoreImageEditingResources.frame_zeta_05,
+						InternalName = "frame_zeta_05",
 						Name =  "Rahmen doppelt",
 						Operation = FrameOperation.Overlay,
 					},
 					new FrameInformation()
 					{
-						FrameImage = CoreImageEditingResources.frame_ralvenor_06,
-						InternalName = "frame_ralvenor_06",
+						FrameImage = CoreImageEditingResources.frame_zeta_06,
+						InternalName = "frame_zeta_06",
 						Name =  "Rahmen rund",
 						Operation = FrameOperation.Overlay,
 					},
@@ -280,7 +280,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		public Image Combine(out bool wantPng, Image image, FrameInformation frameInformation, ImageOperationApplyStoreBehaviour storeOperation)
 		{
 			// persist operation
-			if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (CheckStore(storeOperation))
 			{
 				// KEY "frame-name" => framename
 				// KEY "frame-internalname" => frameinternalname
@@ -294,7 +294,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 
 			// With StoreOnly the operation is recorded but the image comes back unchanged, with
 			// wantPng false.
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
 				return ApplyFrameToImage(out wantPng, image, frameInformation);
 			}

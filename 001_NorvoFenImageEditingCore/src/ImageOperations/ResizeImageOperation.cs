@@ -52,10 +52,10 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		{
 			var size = ResizeImageOperation.ReadSize(information);
 			// A new scaler is created on every call; no scaler state is shared between calls.
-			var scaler = new RalvenorImagingScaler();
+			var scaler = new ZetaImagingScaler();
 			// Width and height are set independently, so the aspect ratio is kept only if the
 			// stored values keep it.
-			return scaler.ScaleImage(image, size.Width, size.Height, RalvenorImagingFuncUsageInformation.Default, useEmbeddedColorManagement);
+			return scaler.ScaleImage(image, size.Width, size.Height, ZetaImagingFuncUsageInformation.Default, useEmbeddedColorManagement);
 		}
 		#endregion
 
@@ -102,7 +102,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 			height = Math.Max(1, height);
 			
 			// persist operation
-			if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (CheckStore(storeOperation))
 			{
 				// KEY "width" => width in px
 				// KEY "height" => height in px
@@ -114,10 +114,10 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 				);
 			}
 
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
-				var scaler = new RalvenorImagingScaler();
-				return scaler.ScaleImage(image, width, height, RalvenorImagingFuncUsageInformation.Default, useEmbeddedColorManagement);
+				var scaler = new ZetaImagingScaler();
+				return scaler.ScaleImage(image, width, height, ZetaImagingFuncUsageInformation.Default, useEmbeddedColorManagement);
 			}
 
 			// StoreOnly returns the input unscaled.

@@ -90,7 +90,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		public Image Rotate(Image image, int degrees, ImageOperationApplyStoreBehaviour storeOperation)
 		{
 			// persist operation
-			if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (CheckStore(storeOperation))
 			{
 				// KEY "degress" => rotation degrees
 				this.LastStoredOperation = this.StoreController.StoreImageOperation(new ImageOperationStoreInformation() { Operation = this }
@@ -102,7 +102,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 
 			// The degrees are recorded before they are checked, so an invalid angle with
 			// ApplyAndStore is stored and then throws.
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
 				var rotatedImage = doRotate(image, degrees);
 				return rotatedImage;

@@ -87,7 +87,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		public Image Sharpen(Image image, int factor, ImageOperationApplyStoreBehaviour storeOperation)
 		{
 			// persist operation
-			if (storeOperation == ImageOperationApplyStoreBehaviour.StoreOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (CheckStore(storeOperation))
 			{
 				// KEY "factor" => sharpen factor
 				this.LastStoredOperation = this.StoreController.StoreImageOperation(new ImageOperationStoreInformation() { Operation = this }.AddInfo("factor", factor.ToString(CultureInfo.InvariantCulture))
@@ -96,7 +96,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 				);
 			}
 
-			if (storeOperation == ImageOperationApplyStoreBehaviour.ApplyOnly || storeOperation == ImageOperationApplyStoreBehaviour.ApplyAndStore)
+			if (WantApply(storeOperation))
 			{
 				var imageSharped = doSharpenIntelligent(image, factor);
 				return imageSharped;

@@ -31,7 +31,7 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 
       extension = extension.Trim('.').ToLowerInvariant();
 
-      extension = ImageTypesMap.GetValueOrDefault(extension, "png");
+      extension = ImageTypesMap.TryGetValue(extension, out var webType) ? webType : "png";
 
       if (string.IsNullOrEmpty(extension))
         extension = "png";

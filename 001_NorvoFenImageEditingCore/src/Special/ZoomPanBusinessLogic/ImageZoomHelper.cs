@@ -14,26 +14,26 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 		/// Sets a side's flag when the source rectangle lies within 4 pixels of that edge of the
 		/// source image, so only the edges that touch the image border get mirrored padding.
 		/// </summary>
-		public static DalraRaZoomBorderProtection CalculatBorderProtection(Rectangle sourceRectangle, Size sourceSize)
+		public static ZoomBorderProtection CalculatBorderProtection(Rectangle sourceRectangle, Size sourceSize)
 		{
-			DalraRaZoomBorderProtection dir = DalraRaZoomBorderProtection.None;
+			ZoomBorderProtection dir = ZoomBorderProtection.None;
 			if (sourceRectangle.X <= 4)
 			{
-				dir |= DalraRaZoomBorderProtection.Left;
+				dir |= ZoomBorderProtection.Left;
 			}
 			if (sourceRectangle.Y <= 4)
 			{
-				dir |= DalraRaZoomBorderProtection.Top;
+				dir |= ZoomBorderProtection.Top;
 			}
 			// Example: for width 100 and a rectangle whose right edge is 97, 100 < 101 is true, so
 			// the right side is protected.
 			if (sourceSize.Width < sourceRectangle.Right + 4)
 			{
-				dir |= DalraRaZoomBorderProtection.Right;
+				dir |= ZoomBorderProtection.Right;
 			}
 			if (sourceSize.Height < sourceRectangle.Bottom + 4)
 			{
-				dir |= DalraRaZoomBorderProtection.Bottom;
+				dir |= ZoomBorderProtection.Bottom;
 			}
 			return dir;
 		}
@@ -43,7 +43,7 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 		/// the corners get 180-degree-rotated blocks. Padding on unprotected sides stays
 		/// transparent.
 		/// </summary>
-		private static Image make9X9Image(Image image, int mirrorSize, DalraRaZoomBorderProtection borderProtection)
+		private static Image make9X9Image(Image image, int mirrorSize, ZoomBorderProtection borderProtection)
 		{
 			// Example: a 200x100 image with mirrorSize 30 gives a 260x160 canvas.
 			Bitmap res = new Bitmap(image.Width + (2 * mirrorSize), image.Height + (2 * mirrorSize));
@@ -57,7 +57,7 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 				{
 					Rectangle rectangle = new Rectangle(0, 0, image1.Width, image1.Height);
 					image1.SetResolution(image.HorizontalResolution, image.VerticalResolution);
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Left) || borderProtection.HasFlag(DalraRaZoomBorderProtection.Top))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Left) || borderProtection.HasFlag(ZoomBorderProtection.Top))
 					{
 						// Each flip is undone right after the draw, so every later step starts
 						// from the unflipped copy. Reordering or dropping a restore flip would
@@ -66,7 +66,7 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 						graphic1.DrawImage(image1, new Rectangle(0, 0, mirrorSize, mirrorSize), new Rectangle(image1.Width - mirrorSize, image1.Height - mirrorSize, mirrorSize, mirrorSize), GraphicsUnit.Pixel);
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 					}
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Top))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Top))
 					{
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipY);
 						graphic1.DrawImage(image1, new Rectangle(mirrorSize, 0, image1.Width, mirrorSize), new Rectangle(0, image1.Height - mirrorSize, image1.Width, mirrorSize), GraphicsUnit.Pixel);
@@ -74,13 +74,13 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 					}
 					// The top-right corner is gated on Right or Top, like the other corners that
 					// depend on two adjacent sides.
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Right) || borderProtection.HasFlag(DalraRaZoomBorderProtection.Top))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Right) || borderProtection.HasFlag(ZoomBorderProtection.Top))
 					{
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 						graphic1.DrawImage(image1, new Rectangle(image1.Width + mirrorSize, 0, mirrorSize, mirrorSize), new Rectangle(0, image1.Height - mirrorSize, mirrorSize, mirrorSize), GraphicsUnit.Pixel);
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 					}
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Left))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Left))
 					{
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipX);
 						graphic1.DrawImage(image1, new Rectangle(0, mirrorSize, mirrorSize, image1.Height), new Rectangle(image1.Width - mirrorSize, 0, mirrorSize, image1.Height), GraphicsUnit.Pixel);
@@ -89,25 +89,25 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 					// The center is drawn from the original image, not the working copy, so it is
 					// never affected by the flips.
 					graphic1.DrawImage(image, new Rectangle(mirrorSize, mirrorSize, image1.Width, image1.Height), rectangle, GraphicsUnit.Pixel);
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Right))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Right))
 					{
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipX);
 						graphic1.DrawImage(image1, new Rectangle(image1.Width + mirrorSize, mirrorSize, mirrorSize, image1.Height), new Rectangle(0, 0, mirrorSize, image1.Height), GraphicsUnit.Pixel);
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipX);
 					}
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Left) || borderProtection.HasFlag(DalraRaZoomBorderProtection.Bottom))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Left) || borderProtection.HasFlag(ZoomBorderProtection.Bottom))
 					{
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 						graphic1.DrawImage(image1, new Rectangle(0, image1.Height + mirrorSize, mirrorSize, mirrorSize), new Rectangle(image1.Width - mirrorSize, 0, mirrorSize, mirrorSize), GraphicsUnit.Pixel);
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 					}
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Bottom))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Bottom))
 					{
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipY);
 						graphic1.DrawImage(image1, new Rectangle(mirrorSize, image1.Height + mirrorSize, image1.Width, mirrorSize), new Rectangle(0, 0, image1.Width, mirrorSize), GraphicsUnit.Pixel);
 						image1.RotateFlip(RotateFlipType.RotateNoneFlipY);
 					}
-					if (borderProtection.HasFlag(DalraRaZoomBorderProtection.Right) || borderProtection.HasFlag(DalraRaZoomBorderProtection.Bottom))
+					if (borderProtection.HasFlag(ZoomBorderProtection.Right) || borderProtection.HasFlag(ZoomBorderProtection.Bottom))
 					{
 						image1.RotateFlip(RotateFlipType.Rotate180FlipNone);
 						graphic1.DrawImage(image1, new Rectangle(image1.Width + mirrorSize, image1.Height + mirrorSize, mirrorSize, mirrorSize), new Rectangle(0, 0, mirrorSize, mirrorSize), GraphicsUnit.Pixel);
@@ -125,11 +125,24 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 			return res;
 		}
 
-		public static Image ZoomImage(Image image, float zoomFactor, DalraRaZoomBorderProtection borderProtection, Size idealSizeForRounding)
+		/// <summary>
+		/// The imaging scaler's zoom-and-crop: zooms the whole image, then cuts cropRectangle (in
+		/// zoomed coordinates) out at its own size. Parts of the rectangle outside the zoomed image
+		/// stay transparent.
+		/// </summary>
+		public static Image ZoomAndCropAndSizeImage(this ZetaImagingScaler scaler, Image image, float zoomFactor, ZoomBorderProtection borderProtection, Rectangle cropRectangle, ZetaImagingFuncUsageInformation information, bool useEmbeddedColorManagement)
+		{
+			using (Image zoomed = ZoomImage(image, zoomFactor, borderProtection, cropRectangle.Size))
+			{
+				return ImageCropHelper.CropImageAndSize(zoomed, cropRectangle, cropRectangle.Size);
+			}
+		}
+
+		public static Image ZoomImage(Image image, float zoomFactor, ZoomBorderProtection borderProtection, Size idealSizeForRounding)
 		{
 			// With no protection the caller's image is used directly and must not be disposed;
 			// otherwise a temporary padded copy is made and disposed in the finally block.
-			Image imageKeepByEdges = borderProtection == DalraRaZoomBorderProtection.None ? image : make9X9Image(image, kEEP_BY_EDGES_SIZE, borderProtection);
+			Image imageKeepByEdges = borderProtection == ZoomBorderProtection.None ? image : make9X9Image(image, kEEP_BY_EDGES_SIZE, borderProtection);
 			try
 			{
 				// Each dimension is at least 1 pixel, then snapped to the ideal size when it is
@@ -148,13 +161,13 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 					// The source rectangle skips the padding and covers the original image area,
 					// so bicubic sampling at the border reads mirrored pixels instead of
 					// transparency.
-					grfx.DrawImage(imageKeepByEdges, new RectangleF(0, 0, destSize.Width, destSize.Height), new RectangleF(borderProtection == DalraRaZoomBorderProtection.None ? 0 : kEEP_BY_EDGES_SIZE, borderProtection == DalraRaZoomBorderProtection.None ? 0 : kEEP_BY_EDGES_SIZE, image.Width, image.Height), GraphicsUnit.Pixel);
+					grfx.DrawImage(imageKeepByEdges, new RectangleF(0, 0, destSize.Width, destSize.Height), new RectangleF(borderProtection == ZoomBorderProtection.None ? 0 : kEEP_BY_EDGES_SIZE, borderProtection == ZoomBorderProtection.None ? 0 : kEEP_BY_EDGES_SIZE, image.Width, image.Height), GraphicsUnit.Pixel);
 					return imageOut;
 				}
 			}
 			finally
 			{
-				if (borderProtection != DalraRaZoomBorderProtection.None)
+				if (borderProtection != ZoomBorderProtection.None)
 				{
 					imageKeepByEdges.Dispose();
 				}
