@@ -238,9 +238,11 @@ public sealed class VintageJs
         {
             CenterPoint = new PointF(size.Width / 2f, size.Height / 2f),
             CenterColor = Color.FromArgb(0, 0, 0, 0),
-            SurroundColors = new[] { Color.FromArgb(0, 0, 0, 0), Color.FromArgb(0, 0, 0, 0), Color.FromArgb((int)(vintage * 255), 0, 0, 0) },
+            SurroundColors = new[] { Color.FromArgb((int)(vintage * 255), 0, 0, 0), Color.FromArgb(0, 0, 0, 0), Color.FromArgb(0, 0, 0, 0) },
         };
 
+        // Blend positions run from the path boundary (0) to the centre (1), so the colours are
+        // listed edge first.
         var blend = new ColorBlend(3)
         {
             Colors = pth.SurroundColors,
@@ -272,8 +274,10 @@ public sealed class VintageJs
         {
             CenterPoint = new PointF(size.Width / 2f, size.Height / 2f),
             CenterColor = Color.FromArgb((int)(lighten * 255), 255, 255, 255),
-            SurroundColors = new[] { Color.FromArgb((int)(lighten * 255), 255, 255, 255), Color.FromArgb(0, 255, 255, 255), Color.FromArgb(0, 0, 0, 0) }
+            SurroundColors = new[] { Color.FromArgb(0, 0, 0, 0), Color.FromArgb(0, 255, 255, 255), Color.FromArgb((int)(lighten * 255), 255, 255, 255) }
         };
+        // Blend positions run from the path boundary (0) to the centre (1), so the colours are
+        // listed edge first.
         var blend = new ColorBlend(3)
         {
             Colors = pth.SurroundColors,

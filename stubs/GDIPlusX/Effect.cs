@@ -74,7 +74,6 @@ namespace GDIPlusX.GDIPlus11.Effects
         public static Bitmap CloneWithEffect(this Bitmap bitmap, Effect effect)
         {
             var result = new Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format32bppArgb);
-            result.SetResolution(bitmap.HorizontalResolution, bitmap.VerticalResolution);
             using (var g = Graphics.FromImage(result))
             {
                 g.DrawImage(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
