@@ -18,7 +18,12 @@ public static class ImageHelper
         }
 
         var result = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
-        result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        // New bitmaps under Mono report 0 dpi, which SetResolution refuses.
+        if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+        {
+            result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        }
+
         using (var g = Graphics.FromImage(result))
         {
             g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height));

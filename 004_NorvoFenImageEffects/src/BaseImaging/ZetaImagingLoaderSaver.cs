@@ -20,7 +20,12 @@ public sealed class ZetaImagingLoaderSaver
         using var stream = new MemoryStream(File.ReadAllBytes(filePath.FullName));
         using var image = Image.FromStream(stream, useEmbeddedColorManagement);
         var result = new Bitmap(image);
-        result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        // New bitmaps under Mono report 0 dpi, which SetResolution refuses.
+        if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+        {
+            result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        }
+
         return result;
     }
 

@@ -17,7 +17,12 @@ public sealed class ZetaImagingScaler
     public Image ScaleImage(Image image, int newWidth, int newHeight, ZetaImagingFuncUsageInformation information, bool useEmbeddedColorManagement)
     {
         var result = new Bitmap(Math.Max(1, newWidth), Math.Max(1, newHeight), PixelFormat.Format32bppArgb);
-        result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        // New bitmaps under Mono report 0 dpi, which SetResolution refuses.
+        if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+        {
+            result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+        }
+
         using (var g = Graphics.FromImage(result))
         using (var attributes = new ImageAttributes())
         {
