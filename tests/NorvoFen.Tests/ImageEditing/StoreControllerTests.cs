@@ -74,10 +74,12 @@ namespace NorvoFen.Tests.ImageEditing
             using var replayed = store.ReplayStoredImageOperations(original, false);
             Assert.Equal(TestImage.Pixels(result.Image), TestImage.Pixels(replayed));
 
-            // A zoomed image smaller than the crop leaves transparent room and asks for PNG.
+            // A zoomed image smaller than the crop leaves transparent room and asks for PNG. The
+            // input is another operation's output (a new bitmap, 0 dpi under Mono).
+            using var rotated = new RotateImageOperation(new StoreController()).Rotate(original, 180, ImageOperationApplyStoreBehaviour.ApplyOnly);
             var small = ImageZoomCropOperationController.ZoomCropImage(new ImageZoomCropOperationInformation
             {
-                InMemoryContentImage = original,
+                InMemoryContentImage = rotated,
                 InMemoryImageZoomFactor = 0.2f,
                 InMemoryCropSize = new Size(30, 20),
                 InMemoryImageToCropRectOffset = Point.Empty,

@@ -14,7 +14,8 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
     {
       var target = new Bitmap(destinationSize.Width, destinationSize.Height);
       // Copies the source DPI so the result reports the same resolution.
-      target.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+      if (image.HorizontalResolution > 0) // new bitmaps under Mono report 0 dpi, which SetResolution refuses
+        target.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
       var destinationContentRectangle = new Rectangle(0, 0, target.Width, target.Height);
 

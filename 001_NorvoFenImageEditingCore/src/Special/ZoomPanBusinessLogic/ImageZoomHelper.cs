@@ -51,12 +51,14 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 			{
 				// Keeps the source DPI so pixel-unit draws are not rescaled by a resolution
 				// mismatch.
-				res.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+				if (image.HorizontalResolution > 0) // new bitmaps under Mono report 0 dpi, which SetResolution refuses
+					res.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 				using (Graphics graphic1 = Graphics.FromImage(res))
 				using (Bitmap image1 = new Bitmap(image))
 				{
 					Rectangle rectangle = new Rectangle(0, 0, image1.Width, image1.Height);
-					image1.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+					if (image.HorizontalResolution > 0) // new bitmaps under Mono report 0 dpi, which SetResolution refuses
+						image1.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 					if (borderProtection.HasFlag(ZoomBorderProtection.Left) || borderProtection.HasFlag(ZoomBorderProtection.Top))
 					{
 						// Each flip is undone right after the draw, so every later step starts
@@ -151,7 +153,8 @@ namespace NorvoFen.ImageEditing.Core.Special.ZoomPanBusinessLogic
 				Size newSize = new Size((int)Math.Max(1, (image.Width * zoomFactor)), (int)Math.Max(1, (image.Height * zoomFactor))).RoundTolerant(idealSizeForRounding);
 				Rectangle destSize = new Rectangle(0, 0, newSize.Width, newSize.Height);
 				Bitmap imageOut = new Bitmap(destSize.Width, destSize.Height);
-				imageOut.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+				if (image.HorizontalResolution > 0) // new bitmaps under Mono report 0 dpi, which SetResolution refuses
+					imageOut.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 				using (Graphics grfx = Graphics.FromImage(imageOut))
 				{
 					grfx.CompositingQuality = CompositingQuality.HighQuality;
