@@ -91,5 +91,26 @@ namespace NorvoFen.Tests.ImageEditing
                 Assert.Equal(new Size(20, 15), zoomed.Size);
             Assert.Equal("cropzoom", Assert.Single(controller.GetAllStoredImageOperations()).Operation.InternalName);
         }
+
+        [Fact]
+        public void EllipseCropSmoothingAndBadAnglesTakeTheirOwnPaths()
+        {
+            using var image = TestImage.Load();
+            var controller = new StoreController();
+
+            using var ellipse = (Bitmap)new CropImageOperation(controller).Crop(image, new Rectangle(10, 8, 40, 30), CropImageOperation.CropType.Ellipse, ImageOperationApplyStoreBehaviour.ApplyOnly);
+            Assert.Equal(new Size(40, 30), ellipse.Size);
+            Assert.Equal(0, ellipse.GetPixel(0, 0).A);
+            Assert.Equal(255, ellipse.GetPixel(20, 15).A);
+
+            // Negative factors blur: the checkered blue channel evens out.
+            using var smooth = (Bitmap)new SharpenImageOperation(controller).Sharpen(image, -6, ImageOperationApplyStoreBehaviour.ApplyOnly);
+            var sharpBlue = System.Math.Abs(((Bitmap)image).GetPixel(20, 20).B - ((Bitmap)image).GetPixel(21, 20).B);
+            Assert.True(System.Math.Abs(smooth.GetPixel(20, 20).B - smooth.GetPixel(21, 20).B) < sharpBlue / 4);
+
+            // An angle that is no multiple of 90 is recorded before it throws.
+            Assert.ThrowsAny<System.Exception>(() => new RotateImageOperation(controller).Rotate(image, 45, ImageOperationApplyStoreBehaviour.ApplyAndStore));
+            Assert.Equal(45, RotateImageOperation.ReadDegrees(controller.FindInformation(typeof(RotateImageOperation))));
+        }
     }
 }
