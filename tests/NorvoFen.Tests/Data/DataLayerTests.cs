@@ -123,5 +123,23 @@ namespace NorvoFen.Tests.Data
             }
             Assert.Equal("C", readName());
         }
+
+        // The background scavenger drops results older than their maximum age.
+        [Fact]
+        public void ScavengerDropsExpiredResults()
+        {
+            var cacheManager = new DataCacheManager();
+            cacheManager.Initialize(new DataCacheManagerConfiguration { ObjectInCacheMaxLiveTimeSeconds = 0, BackgroundScavengerIntervalSeconds = 1 });
+            var querier = createQuerier(cacheManager);
+            querier.ExecuteTable("SELECT * FROM [Page]", new DataCacheInformation("Page"));
+            Assert.Equal(1, cacheManager.StatusInformation.ItemsInCacheCount);
+
+            cacheManager.StartScavenge();
+            for (var i = 0; i < 50 && cacheManager.StatusInformation.ScavengeRunCount == 0; i++)
+                System.Threading.Thread.Sleep(100);
+            cacheManager.StopScavenge();
+
+            Assert.Equal(0, cacheManager.StatusInformation.ItemsInCacheCount);
+        }
     }
 }
