@@ -18,6 +18,8 @@ namespace VistaDB.Provider
     {
         public VistaDBRowUpdatedEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
             : base(row, command, statementType, tableMapping) { }
+
+        public new VistaDBCommand Command => (VistaDBCommand)base.Command;
     }
 
     public sealed class VistaDBDataAdapter : DbDataAdapter
