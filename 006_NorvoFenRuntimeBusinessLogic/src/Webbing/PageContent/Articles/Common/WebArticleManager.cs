@@ -1,5 +1,8 @@
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
+
 /// <summary>
 /// Dient der Datenbankkommunikation von WebArticle.
 /// </summary>
