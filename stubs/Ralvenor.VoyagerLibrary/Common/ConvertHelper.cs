@@ -84,11 +84,15 @@ namespace Ralvenor.VoyagerLibrary.Common
 
         public static decimal ToDecimal(object o) => ToDecimal(o, 0m);
 
-        public static decimal ToDecimal(object o, decimal fallBackTo)
+        public static decimal ToDecimal(object o, decimal fallBackTo) => ToDecimal(o, fallBackTo, CultureInfo.InvariantCulture, NumberStyles.Any);
+
+        public static decimal ToDecimal(object o, IFormatProvider provider, NumberStyles styles) => ToDecimal(o, 0m, provider, styles);
+
+        public static decimal ToDecimal(object o, decimal fallBackTo, IFormatProvider provider, NumberStyles styles)
         {
             if (isEmpty(o)) return fallBackTo;
-            if (o is IConvertible && !(o is string)) return Convert.ToDecimal(o, CultureInfo.InvariantCulture);
-            return decimal.TryParse(text(o), NumberStyles.Any, CultureInfo.InvariantCulture, out var r) ? r : fallBackTo;
+            if (o is IConvertible && !(o is string)) return Convert.ToDecimal(o, provider);
+            return decimal.TryParse(text(o, provider), styles, provider, out var r) ? r : fallBackTo;
         }
 
         public static DateTime ToDateTime(object o) => ToDateTime(o, DateTime.MinValue);
@@ -140,11 +144,17 @@ namespace Ralvenor.VoyagerLibrary.Common
 
         public static bool IsDouble(object o) => IsDouble(o, CultureInfo.InvariantCulture);
 
-        public static bool IsDouble(object o, IFormatProvider provider) => !isEmpty(o) && double.TryParse(text(o, provider), NumberStyles.Any, provider, out _);
+        public static bool IsDouble(object o, IFormatProvider provider) => IsDouble(o, provider, NumberStyles.Any);
+
+        public static bool IsDouble(object o, IFormatProvider provider, NumberStyles styles) => !isEmpty(o) && double.TryParse(text(o, provider), styles, provider, out _);
 
         public static bool IsNumeric(object o) => IsDouble(o);
 
+        public static bool IsNumeric(object o, NumberStyles styles) => IsDouble(o, CultureInfo.InvariantCulture, styles);
+
         public static bool IsBoolean(object o) => !isEmpty(o) && (o is bool || bool.TryParse(text(o), out _));
+
+        public static bool IsBoolean(object o, IFormatProvider provider) => IsBoolean(o);
 
         public static bool IsDateTime(object o) => IsDateTime(o, CultureInfo.InvariantCulture);
 
