@@ -26,6 +26,8 @@ namespace Ralvenor.VoyagerLibrary.Tools
 
         public static string GetEnumDescription(Enum value) => Text.StringHelper.GetEnumDescription(value);
 
+        public static string GetEnumDescription(Enum value, bool nameIfNoDescription) => Text.StringHelper.GetEnumDescription(value, nameIfNoDescription);
+
         public static string FormatFileSize(long size) => Text.StringHelper.FormatFileSize(size);
 
         public static string FormatFileSize(long size, IFormatProvider provider) => Text.StringHelper.FormatFileSize(size, provider);

@@ -8,6 +8,7 @@ using System.Linq;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools;
 using Ralvenor.VoyagerLibrary.Tools.Imaging;
+using ImageHelper = Ralvenor.VoyagerLibrary.Tools.Imaging.ImageHelper;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using NorvoFen.RuntimeBase.Images;
