@@ -5,6 +5,8 @@ namespace NorvoFen.Upgrading.ClientLibrary.Helper
 {
     internal static class ConvertHelper
     {
+        public static Version ToVersion(this string input) => Convert<Version>(input);
+
         public static T Convert<T>(string input)
         {
             if (string.IsNullOrEmpty(input))

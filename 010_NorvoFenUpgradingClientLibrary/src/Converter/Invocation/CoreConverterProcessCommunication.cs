@@ -428,6 +428,8 @@ internal static class CoreConverterProcessCommunication
                 ShowUI = info.ShowUI,
                 Validate = info.Validate,
                 DisableCheckForAllowedLayout = info.DisableCheckForAllowedLayout,
+                UseTemplateAsLayoutIfNoLayout = info.UseTemplateAsLayoutIfNoLayout,
+                CheckRenameLocalWidgetReferences = info.CheckRenameLocalWidgetReferences,
                 NoCreateOrDeleteVariantIfNotPresent = info.NoCreateOrDeleteVariantIfNotPresent,
                 ForceStartBackup = info.ForceStartBackup,
                 ForceRealWebProjectBaseFolder = info.ForceRealWebProjectBaseFolder,

@@ -28,6 +28,8 @@ namespace NorvoFen.Upgrading.ClientLibrary.Converter.Shared
         public bool RebuildAtTheEnd { get; set; }
         public bool Validate { get; set; }
         public bool DisableCheckForAllowedLayout { get; set; }
+        public bool UseTemplateAsLayoutIfNoLayout { get; set; }
+        public bool CheckRenameLocalWidgetReferences { get; set; }
         public string DestinationProjectBaseFolderPath { get; set; }
         public bool NoCreateOrDeleteVariantIfNotPresent { get; set; }
         public bool ForceStartBackup { get; set; }

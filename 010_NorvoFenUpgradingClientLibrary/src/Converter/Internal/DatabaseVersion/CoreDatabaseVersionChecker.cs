@@ -8,7 +8,7 @@ using System.Threading;
 using Microsoft.Data.SqlClient;
 using VistaDB.Provider;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Invocation;

@@ -1,5 +1,5 @@
 using System.IO;
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;
 

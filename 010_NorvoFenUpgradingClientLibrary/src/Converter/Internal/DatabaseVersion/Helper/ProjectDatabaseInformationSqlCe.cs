@@ -1,6 +1,6 @@
 using System.Data.SqlServerCe;
 using System.IO;
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.Data.SqlCe;
 using ZetaShortPaths;
 

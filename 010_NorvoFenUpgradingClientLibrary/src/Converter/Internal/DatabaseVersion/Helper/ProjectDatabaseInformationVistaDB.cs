@@ -1,6 +1,6 @@
 using System.IO;
 using VistaDB.Provider;
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using ZetaShortPaths;
 
 namespace NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;

@@ -1,4 +1,4 @@
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using ZetaShortPaths;
 
 namespace NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;

@@ -178,7 +178,7 @@ internal static class WebProjectDatabaseInformationFactory
 
         if (string.Equals(path.File.Extension, ".zpproject", StringComparison.OrdinalIgnoreCase))
         {
-            path = new ZspFileOrDirectoryInfo(path.File.Directory!);
+            path = new ZspFileOrDirectoryInfo(path.File.DirectoryName!);
         }
 
         if (path.Combine(fileName).File.Exists)
@@ -209,7 +209,7 @@ internal static class WebProjectDatabaseInformationFactory
 
         if (path.File.Extension.EqualsNoCase(".zpproject"))
         {
-            path = new ZspFileOrDirectoryInfo(path.File.Directory!);
+            path = new ZspFileOrDirectoryInfo(path.File.DirectoryName!);
         }
 
         if (path.Combine(fileName).File.Exists)
@@ -240,7 +240,7 @@ internal static class WebProjectDatabaseInformationFactory
 
         if (path.File.Extension.EqualsNoCase(".zpproject"))
         {
-            path = new ZspFileOrDirectoryInfo(path.File.Directory!);
+            path = new ZspFileOrDirectoryInfo(path.File.DirectoryName!);
         }
 
         if (path.Combine(fileName).File.Exists)

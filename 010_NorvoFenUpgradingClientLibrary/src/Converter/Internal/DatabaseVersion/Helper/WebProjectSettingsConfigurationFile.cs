@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 
-using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using ZetaShortPaths;
 
 namespace NorvoFen.Upgrading.ClientLibrary.Converter.Internal.DatabaseVersion.Helper;

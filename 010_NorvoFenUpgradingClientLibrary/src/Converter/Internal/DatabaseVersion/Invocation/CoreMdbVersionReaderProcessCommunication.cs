@@ -275,9 +275,9 @@ internal static class CoreMdbVersionReaderProcessCommunication
         catch(Exception)
         {
             //cleanup error files...
-            _ = ZspSafeFileOperations.SafeDeleteFile(tempErrorExceptionFilePath);
-            _ = ZspSafeFileOperations.SafeDeleteFile(tempErrorMessageFilePath);
-            _ = ZspSafeFileOperations.SafeDeleteFile(tempErrorLogFilePath);
+            ZspSafeFileOperations.SafeDeleteFile(tempErrorExceptionFilePath);
+            ZspSafeFileOperations.SafeDeleteFile(tempErrorMessageFilePath);
+            ZspSafeFileOperations.SafeDeleteFile(tempErrorLogFilePath);
 
             throw;
         }
@@ -286,8 +286,8 @@ internal static class CoreMdbVersionReaderProcessCommunication
             if(!info.KeepTemporarySerializedFiles)
             {
                 //cleanup...
-                _ = ZspSafeFileOperations.SafeDeleteFile(tempParamsFilePath);
-                _ = ZspSafeFileOperations.SafeDeleteFile(tempResultFilePath);
+                ZspSafeFileOperations.SafeDeleteFile(tempParamsFilePath);
+                ZspSafeFileOperations.SafeDeleteFile(tempResultFilePath);
             }
         }
 
