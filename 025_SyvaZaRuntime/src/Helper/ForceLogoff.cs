@@ -1,4 +1,4 @@
-using SyvaZa.Runtime.Annotations;
+using JetBrains.Annotations;
 
 namespace SyvaZa.Runtime.Helper {
   #region Public Enumerators

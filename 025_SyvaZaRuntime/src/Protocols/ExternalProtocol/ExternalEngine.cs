@@ -159,7 +159,7 @@ namespace SyvaZa.Runtime.Protocols.ExternalProtocol
                 var exitTime = process.ExitTime;
 
                 // Check success result
-                if (exitCode < startConfiguration.SuccessResult.Start || exitCode > startConfiguration.SuccessResult.End + 1)
+                if (exitCode < startConfiguration.SuccessResult.Start || exitCode > startConfiguration.SuccessResult.End)
                 {
                     // Create exception
                     var exception = new PublishingException(
@@ -321,7 +321,7 @@ namespace SyvaZa.Runtime.Protocols.ExternalProtocol
                 var exitTime = process.ExitTime;
 
                 // Check success result
-                if (exitCode < startConfiguration.SuccessResult.Start || exitCode >= startConfiguration.SuccessResult.End)
+                if (exitCode < startConfiguration.SuccessResult.Start || exitCode > startConfiguration.SuccessResult.End)
                 {
                     // Create exception
                     var exception = new PublishingException(
@@ -393,7 +393,7 @@ namespace SyvaZa.Runtime.Protocols.ExternalProtocol
                 var exitTime = process.ExitTime;
 
                 // Check success result
-                if (exitCode < startConfiguration.SuccessResult.Start || exitCode >= startConfiguration.SuccessResult.End)
+                if (exitCode < startConfiguration.SuccessResult.Start || exitCode > startConfiguration.SuccessResult.End)
                 {
                     // Create exception
                     var exception = new PublishingException(

@@ -22,7 +22,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
 			_holder = holder;
 			_guardDelegate = guardDelegate;
 			// An explicitly configured mode runs the action once with no retries.
-			if (_holder.OriginalPassiveMode == PassiveMode.None)
+			if (_holder.OriginalPassiveMode == PassiveMode.Automatic)
 			{
 				doGuard();
 			}
@@ -54,7 +54,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
 				{
 					// Restore original state if we've been called again while original state is set explicitly and the Ftp object
 					// hasn't already been reset to that state
-					if (_holder.CurrentPassiveMode != PassiveMode.None)
+					if (_holder.CurrentPassiveMode != PassiveMode.Automatic)
 					{
 						bool passiveMode = _holder.CurrentPassiveMode == PassiveMode.Passive;
 						if (_holder.Ftp.Passive != passiveMode)

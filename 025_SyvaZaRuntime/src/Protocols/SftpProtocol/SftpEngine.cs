@@ -35,9 +35,9 @@ namespace SyvaZa.Runtime.Protocols.SftpProtocol
 			this._ensuredExistingPaths = new List<string>();
 
 			this._sftp.BannerReceived += this._sftp_BannerReceived;
-			this._sftp.BatchTransferProblemDetected += this.sftpBatchTransferProblemDetected;
+			this._sftp.BatchTransferProblemDetected += sftpBatchTransferProblemDetected;
 			this._sftp.BatchTransferProgress += this.sftpBatchTransferProgress;
-			this._sftp.CommandSent += this.sftpCommandSent;
+			this._sftp.CommandSent += sftpCommandSent;
 			this._sftp.FingerprintCheck += this._sftp_FingerprintCheck;
 			this._sftp.ListItemReceived += this._sftp_ListItemReceived;
 			this._sftp.ResponseRead += this._sftp_ResponseRead;

@@ -1,7 +1,7 @@
 // Stand-in for Rebex's log writer interface: receives the log lines of the Ftp, Sftp and Scp stand-ins.
 using System;
 
-namespace Rebex
+namespace Rebex.Net
 {
     public enum LogLevel
     {

@@ -1,0 +1,11 @@
+using SyvaZa.Runtime.Protocols.Base;
+
+namespace SyvaZa.Runtime.Main
+{
+    /// <summary>
+    /// Returns the result of closing a connection.
+    /// </summary>
+    public class CloseResult : BaseResult
+    {
+    }
+}
