@@ -370,7 +370,8 @@ namespace Rebex.Net
             }
             catch (TimeoutException x)
             {
-                throw new FtpException(x.Message, FtpExceptionStatus.Timeout, null, x);
+                var status = State == FtpState.LoggedIn ? FtpExceptionStatus.Timeout : FtpExceptionStatus.ConnectFailure;
+                throw new FtpException(x.Message, status, null, x);
             }
             catch (Exception x) when (x is SocketException || x.InnerException is SocketException)
             {
