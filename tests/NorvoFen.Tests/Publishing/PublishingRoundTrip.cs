@@ -40,8 +40,10 @@ namespace NorvoFen.Tests.Publishing
         /// <param name="remoteBase">The site's folder as the engine names it.</param>
         /// <param name="serverFolder">The same folder on this machine's disk.</param>
         /// <param name="sendFolder">Upload with SendFolder rather than SendFile.</param>
+        /// <param name="downloadsKeepRemotePath">Downloads land below their path relative to the server's
+        /// root (hosting service, PHP script), not directly in the local folder.</param>
         public static void Run(BasePublishingEngine engine, string remoteBase, string serverFolder, RoundTrip steps,
-            bool sendFolder = false, RecordingSink sink = null)
+            bool sendFolder = false, RecordingSink sink = null, bool downloadsKeepRemotePath = false)
         {
             string work = Path.Combine(Path.GetTempPath(), "publishing-" + Guid.NewGuid().ToString("N"));
             string local = Path.Combine(work, "site");
@@ -93,8 +95,9 @@ namespace NorvoFen.Tests.Publishing
                     var folderInformation = new DownloadFolderInformation();
                     folderInformation.Folders.Add(new SingleDownloadFolderInformation { RemoteFolderPath = remoteBase, LocalFolderPath = downloaded });
                     engine.DownloadFolder(folderInformation);
+                    string prefix = downloadsKeepRemotePath ? remoteBase : string.Empty;
                     foreach (var file in Site)
-                        Assert.Equal(file.Value, File.ReadAllBytes(Path.Combine(downloaded, file.Key)));
+                        Assert.Equal(file.Value, File.ReadAllBytes(Path.Combine(downloaded, prefix, file.Key)));
 
                     string single = Path.Combine(work, "single");
                     Directory.CreateDirectory(single);
@@ -102,7 +105,7 @@ namespace NorvoFen.Tests.Publishing
                     {
                         Files = { new SingleDownloadFileInformation { RemoteFilePath = remote(remoteBase, "img/logo.png"), LocalFolderPath = single } }
                     });
-                    Assert.Equal(Site["img/logo.png"], File.ReadAllBytes(Path.Combine(single, "logo.png")));
+                    Assert.Equal(Site["img/logo.png"], File.ReadAllBytes(Path.Combine(single, prefix, downloadsKeepRemotePath ? "img/logo.png" : "logo.png")));
                 }
 
                 if ((steps & RoundTrip.Remove) != 0)
