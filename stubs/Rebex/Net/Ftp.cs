@@ -320,15 +320,7 @@ namespace Rebex.Net
             var current = _client;
             _client = null;
             State = FtpState.Disconnected;
-            if (current == null) return;
-            try
-            {
-                current.Disconnect();
-            }
-            finally
-            {
-                current.Dispose();
-            }
+            ClientCall.Close(current, () => current.Disconnect());
         }
 
         public void Dispose()
@@ -336,53 +328,36 @@ namespace Rebex.Net
             if (_client != null) Disconnect();
         }
 
-        private FtpClient client
-        {
-            get
-            {
-                if (_client == null) throw new InvalidOperationException("Not logged in.");
-                return _client;
-            }
-        }
+        private FtpClient client => ClientCall.Connected(_client);
 
-        private void call(Action action)
-        {
-            call<object>(() =>
-            {
-                action();
-                return null;
-            });
-        }
+        private void call(Action action) => ClientCall.Run(action, translate);
+
+        private T call<T>(Func<T> function) => ClientCall.Run(function, translate);
 
         /// <summary>
-        /// Turns FluentFTP's and the socket's exceptions into an FtpException with the status that
-        /// Rebex gives.
+        /// The exception with the status that Rebex gives for an exception of the library or the socket, or null.
         /// </summary>
-        private T call<T>(Func<T> function)
+        private Exception translate(Exception x)
         {
-            try
-            {
-                return function();
-            }
-            catch (FtpCommandException x)
-            {
-                throw new FtpException(x.Message, FtpExceptionStatus.ProtocolError, response(x.CompletionCode, x.Message), x);
-            }
-            catch (TimeoutException x)
+            var command = x as FtpCommandException;
+            if (command != null)
+                return new FtpException(x.Message, FtpExceptionStatus.ProtocolError, response(command.CompletionCode, x.Message), x);
+            if (x is TimeoutException)
             {
                 var status = State == FtpState.LoggedIn ? FtpExceptionStatus.Timeout : FtpExceptionStatus.ConnectFailure;
-                throw new FtpException(x.Message, status, null, x);
+                return new FtpException(x.Message, status, null, x);
             }
-            catch (Exception x) when (x is SocketException || x.InnerException is SocketException)
+            if (x is SocketException || x.InnerException is SocketException)
             {
                 var status = State == FtpState.LoggedIn ? FtpExceptionStatus.ConnectionClosed : FtpExceptionStatus.ConnectFailure;
-                throw new FtpException(x.Message, status, null, x);
+                return new FtpException(x.Message, status, null, x);
             }
-            catch (Exception x) when (x is IOException || x is FluentFTP.Exceptions.FtpException)
+            if (x is IOException || x is FluentFTP.Exceptions.FtpException)
             {
                 var status = State == FtpState.LoggedIn ? FtpExceptionStatus.ConnectionClosed : FtpExceptionStatus.UnclassifiableError;
-                throw new FtpException(x.Message, status, null, x);
+                return new FtpException(x.Message, status, null, x);
             }
+            return null;
         }
 
         private static FtpResponse response(string code, string message)

@@ -185,15 +185,7 @@ namespace Rebex.Net
             var current = _client;
             _client = null;
             State = SftpState.Disconnected;
-            if (current == null) return;
-            try
-            {
-                current.Disconnect();
-            }
-            finally
-            {
-                current.Dispose();
-            }
+            ClientCall.Close(current, () => current.Disconnect());
         }
 
         public void Dispose()
@@ -201,43 +193,25 @@ namespace Rebex.Net
             if (_client != null) Disconnect();
         }
 
-        private SftpClient client
-        {
-            get
-            {
-                if (_client == null) throw new InvalidOperationException("Not logged in.");
-                return _client;
-            }
-        }
+        private SftpClient client => ClientCall.Connected(_client);
 
-        private void call(Action action)
-        {
-            call<object>(() =>
-            {
-                action();
-                return null;
-            });
-        }
+        private void call(Action action) => ClientCall.Run(action, translate);
+
+        private T call<T>(Func<T> function) => ClientCall.Run(function, translate);
 
         /// <summary>
-        /// Turns SSH.NET's and the socket's exceptions into an SftpException with the status that
-        /// Rebex gives.
+        /// The exception with the status that Rebex gives for an exception of the library or the socket, or null.
         /// </summary>
-        private T call<T>(Func<T> function)
+        private Exception translate(Exception x)
         {
-            try
-            {
-                return function();
-            }
-            catch (Exception x) when (x is SshConnectionException || x is SocketException || x is SshOperationTimeoutException)
+            if (x is SshConnectionException || x is SocketException || x is SshOperationTimeoutException)
             {
                 var status = State == SftpState.Authenticated ? SftpExceptionStatus.ConnectionClosed : SftpExceptionStatus.ConnectFailure;
-                throw new SftpException(x.Message, status, x);
+                return new SftpException(x.Message, status, x);
             }
-            catch (SshException x)
-            {
-                throw new SftpException(x.Message, SftpExceptionStatus.ProtocolError, x);
-            }
+            if (x is SshException)
+                return new SftpException(x.Message, SftpExceptionStatus.ProtocolError, x);
+            return null;
         }
     }
 
