@@ -24,13 +24,19 @@ namespace NorvoFen.Tests.Publishing
             if (Directory.Exists(_folderPath)) Directory.Delete(_folderPath, true);
         }
 
+        /// <summary>
+        /// Configured as for a share with its own account: under Mono the folder is used as it is.
+        /// </summary>
         [Fact]
         public void FileEngineCopiesToALocalFolder()
         {
             string target = Path.Combine(_folderPath, "www", "site");
             var sink = new RecordingSink();
             var engine = new FileEngine(sink);
-            engine.Configure(new FileConfiguration { ServerFolder = target });
+            engine.Configure(new FileConfiguration
+            {
+                ServerFolder = target, UseImpersonation = true, RemoteName = target, UserName = "publisher", Password = "secret"
+            });
             PublishingRoundTrip.Run(engine, target, target, RoundTrip.All, sink: sink);
         }
 
