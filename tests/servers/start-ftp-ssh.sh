@@ -1,4 +1,4 @@
-#!/bin/sh
+#!/bin/bash
 # Starts the FTP/FTPS (vsftpd) and SSH/SFTP/SCP (OpenSSH) servers that the publishing tests of
 # 025 SyvaZa.Runtime use, on 127.0.0.1, with one test account. Idempotent: installs what is
 # missing, keeps an existing account, key and certificate, and starts only daemons not yet
