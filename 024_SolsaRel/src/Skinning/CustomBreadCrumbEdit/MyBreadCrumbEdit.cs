@@ -136,7 +136,7 @@ namespace SolsaRel.Skinning.CustomBreadCrumbEdit
          return new MyBreadCrumbNodePopupForm(this);
       }
 
-      protected override BreadCrumbEditSelector.BreadCrumbSelector CreateSelectorInstance()
+      protected override DevExpress.XtraEditors.BreadCrumbEditSelector.BreadCrumbSelector CreateSelectorInstance()
       {
          return new MyBreadCrumbSelector(this);
       }

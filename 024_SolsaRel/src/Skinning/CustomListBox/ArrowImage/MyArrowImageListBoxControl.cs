@@ -19,8 +19,8 @@ namespace SolsaRel.Skinning.CustomListBox.ArrowImage
 {
 	public class MyArrowImageListBoxControl : ListBoxControl
 	{
-		private readonly Image _cacheForSelectedItemImage;
-		private readonly Image _cacheForHoverItemImage;
+		private readonly System.Drawing.Image _cacheForSelectedItemImage;
+		private readonly System.Drawing.Image _cacheForHoverItemImage;
 		private readonly List<XtraTabPage> _shownTabPages = new List<XtraTabPage>();
 		private int _hoverIndex = -1;
 

@@ -1,7 +1,6 @@
 using DevExpress.Accessibility;
 using DevExpress.LookAndFeel;
 using System.Drawing.Drawing2D;
-using SolsaRel.Helpers;
 using SolsaRel;
 using DevExpress.Utils.Drawing;
 using DevExpress.Skins;

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using FocusPreserver = Ralvenor.VoyagerLibrary.WinForms.CommonControls.FocusPreserver;
 
 #endregion
 

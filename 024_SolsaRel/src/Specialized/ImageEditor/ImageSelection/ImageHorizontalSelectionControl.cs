@@ -10,7 +10,6 @@ using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.Utils.Drawing.Helpers;
 using DevExpress.XtraEditors;
-using SolsaRel.Helpers.Native._Win32;
 using SolsaRel.Skinning;
 using SolsaRel.Specialized.TextTabs;
 
