@@ -5,6 +5,7 @@ using DevExpress.Skins;
 using DevExpress.Utils.Text;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Drawing;
+using SolsaRel.Skinning;
 using SolsaRel.Skinning.CustomButton.Normal;
 using SolsaRel.Skinning.CustomTextEdit;
 using Skin = DevExpress.Skins.Skin;
