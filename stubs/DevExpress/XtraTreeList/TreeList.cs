@@ -75,7 +75,7 @@ namespace DevExpress.XtraTreeList
     public delegate void BeforeExpandEventHandler(object sender, BeforeExpandEventArgs e);
     public delegate void BeforeCollapseEventHandler(object sender, BeforeCollapseEventArgs e);
 
-    public class TreeList : Control
+    public class TreeList : Control, ISupportInitialize
     {
         private readonly TreeView _view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, BorderStyle = System.Windows.Forms.BorderStyle.None };
         private readonly Dictionary<TreeNode, TreeListNode> _map = new Dictionary<TreeNode, TreeListNode>();
@@ -167,6 +167,8 @@ namespace DevExpress.XtraTreeList
         protected virtual void OnItemDrag(ItemDragEventArgs e) { }
         internal void RaiseSelectionChanged() => SelectionChanged?.Invoke(this, EventArgs.Empty);
 
+        public void BeginInit() { }
+        public void EndInit() { }
         public void BeginUpdate() => _view.BeginUpdate();
         public void EndUpdate() => _view.EndUpdate();
         public void BeginUnboundLoad() => BeginUpdate();

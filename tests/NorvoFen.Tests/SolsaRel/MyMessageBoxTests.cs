@@ -8,6 +8,7 @@ using Xunit;
 
 namespace NorvoFen.Tests.SolsaRel
 {
+    [Collection(UiThread.Collection)]
     public class MyMessageBoxTests
     {
         private static MyMessageBoxTemplateForm openBox()

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace NorvoFen.Tests.SolsaRel
 {
+    [Collection(UiThread.Collection)]
     public class SkinStartupTests
     {
         [Fact]

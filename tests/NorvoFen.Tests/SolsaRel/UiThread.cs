@@ -11,6 +11,11 @@ namespace NorvoFen.Tests.SolsaRel
     /// </summary>
     internal static class UiThread
     {
+        /// <summary>
+        /// The WinForms tests share one collection, so they never run side by side.
+        /// </summary>
+        public const string Collection = "SolsaRel WinForms";
+
         public static void Run(Action body)
         {
             Exception failure = null;
