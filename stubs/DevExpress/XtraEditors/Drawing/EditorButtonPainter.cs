@@ -73,6 +73,7 @@ namespace DevExpress.XtraEditors.Drawing
             {
                 var format = e.Appearance.GetStringFormat();
                 if (e.Appearance.TextOptions.HAlignment == HorzAlignment.Default) format.Alignment = StringAlignment.Center;
+                format.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.Show;
                 e.Cache.DrawString(caption, e.Appearance.GetFont(), e.Cache.GetSolidBrush(GetForeColor(e)), content, format);
             }
         }
