@@ -14,6 +14,17 @@ namespace SolsaRel.Skinning.CustomMemoEdit
     {
         public MyBorderSkinInfo BorderSkinInfo { get; private set; }
 
+        /// <summary>
+        /// Text shown in grey while the editor is empty.
+        /// </summary>
+        [Localizable(true)]
+        [DefaultValue("")]
+        public string CueText
+        {
+            get { return Properties.NullValuePrompt; }
+            set { Properties.NullValuePrompt = value; }
+        }
+
         [DefaultValue(true)]
         public bool WantHoverBorder { get; set; }
 

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils.Drawing;
+using DevExpress.Utils.Layout;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Drawing;
 using DevExpress.XtraEditors.ViewInfo;
@@ -27,6 +28,27 @@ namespace SolsaRel.Skinning.CustomButton.Normal
         public Point InternalImageOffset { get; set; }
 
         public Point InternalCaptionOffset { get; set; }
+
+        [DefaultValue(true)]
+        public bool WantDrawFocusRectangle { get; set; } = true;
+
+        /// <summary>
+        /// Shows or hides the column of the parent TablePanel that holds this button, and, if
+        /// wanted, the button itself.
+        /// </summary>
+        public void SetParentTablePanelColumnVisibility(bool visible, bool alsoButton)
+        {
+            var tablePanel = Parent as TablePanel;
+            if (tablePanel != null)
+            {
+                tablePanel.Columns[tablePanel.GetColumn(this)].Visible = visible;
+                tablePanel.PerformLayout();
+            }
+            if (alsoButton)
+            {
+                Visible = visible;
+            }
+        }
 
         protected override Padding DefaultMargin
         {
@@ -75,6 +97,14 @@ namespace SolsaRel.Skinning.CustomButton.Normal
             protected override Color GetForeColor(EditorButtonObjectInfoArgs e)
             {
                 return _owner.Enabled ? SkinHelper.DialogButtonTextColor : SkinHelper.DisabledTextColor;
+            }
+
+            protected override void DrawFocusRect(EditorButtonObjectInfoArgs e, Rectangle rect)
+            {
+                if (_owner.WantDrawFocusRectangle)
+                {
+                    e.Paint.DrawFocusRectangle(e.Graphics, rect, SkinHelper.ButtonFocusRectangleColor, Color.Empty);
+                }
             }
         }
     }
