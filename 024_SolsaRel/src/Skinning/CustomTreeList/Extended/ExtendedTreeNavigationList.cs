@@ -31,37 +31,50 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
             _current = _nodes.Count - 1;
         }
 
+        /// <summary>
+        /// Steps back and returns that node, or null where it was removed from the tree. With
+        /// nothing before, it stays and returns the current node.
+        /// </summary>
         public TreeListNode NavigateBackward()
         {
-            if (!CanNavigateBackward) return null;
-            _current--;
+            if (IsEmpty) return null;
+            if (CanNavigateBackward) _current--;
             return usable(_nodes[_current]);
         }
 
         public TreeListNode NavigateForward()
         {
-            if (!CanNavigateForward) return null;
-            _current++;
+            if (IsEmpty) return null;
+            if (CanNavigateForward) _current++;
             return usable(_nodes[_current]);
         }
 
         /// <summary>
-        /// Removes the entry before the current one.
+        /// Removes the entry stepped over before the current one; with none before, the current
+        /// one. Each call removes one entry, so the callers' skip loops end.
         /// </summary>
         public void DeletePrevious()
         {
-            if (_current <= 0) return;
-            _nodes.RemoveAt(_current - 1);
-            _current--;
+            if (IsEmpty) return;
+            _nodes.RemoveAt(_current > 0 ? _current - 1 : _current);
+            if (_current > 0 || _nodes.Count == 0) _current--;
         }
 
         /// <summary>
-        /// Removes the entry after the current one.
+        /// Removes the entry after the current one; with none after, the current one.
         /// </summary>
         public void DeleteNext()
         {
-            if (_current + 1 >= _nodes.Count) return;
-            _nodes.RemoveAt(_current + 1);
+            if (IsEmpty) return;
+            if (_current + 1 < _nodes.Count)
+            {
+                _nodes.RemoveAt(_current + 1);
+            }
+            else
+            {
+                _nodes.RemoveAt(_current);
+                _current--;
+            }
         }
 
         public void ClearAll()
