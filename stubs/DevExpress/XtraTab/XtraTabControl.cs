@@ -80,7 +80,7 @@ namespace DevExpress.XtraTab
     public delegate void TabPageChangedEventHandler(object sender, TabPageChangedEventArgs e);
     public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
 
-    public class XtraTabControl : TabControl
+    public class XtraTabControl : TabControl, ISupportInitialize
     {
         private readonly XtraTabPageCollection _pages;
         private UserLookAndFeel _lookAndFeel;
@@ -92,6 +92,9 @@ namespace DevExpress.XtraTab
         {
             _pages = CreateTabCollection();
         }
+
+        public void BeginInit() { }
+        public void EndInit() { }
 
         public event TabPageChangedEventHandler SelectedPageChanged;
         public event TabPageChangingEventHandler SelectedPageChanging;

@@ -21,7 +21,6 @@ namespace SolsaRel.Skinning.CustomHyperLinkEdit
         public AutoWidthHyperLinkEdit()
         {
             BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
-            BackColor = Color.Transparent;
         }
 
         [DefaultValue(false)]
