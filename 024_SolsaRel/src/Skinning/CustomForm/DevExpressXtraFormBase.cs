@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using SolsaRel.General.UIUpdating;
 
 namespace SolsaRel.Skinning.CustomForm
@@ -12,19 +11,9 @@ namespace SolsaRel.Skinning.CustomForm
         {
         }
 
-        /// <summary>
-        /// Runs DoUpdateUI on the form's thread.
-        /// </summary>
         public virtual void PerformUpdateUI(object userState = null)
         {
-            if (InvokeRequired)
-            {
-                Invoke(new MethodInvoker(() => DoUpdateUI(new UpdateUIInformation(userState))));
-            }
-            else
-            {
-                DoUpdateUI(new UpdateUIInformation(userState));
-            }
+            UpdateUIHelper.PerformUpdateUI(this, this, userState);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using SolsaRel.General.UIUpdating;
 
@@ -19,19 +18,9 @@ namespace SolsaRel.Skinning.CustomUserControl
         {
         }
 
-        /// <summary>
-        /// Runs DoUpdateUI on the control's thread.
-        /// </summary>
         public virtual void PerformUpdateUI(object userState = null)
         {
-            if (InvokeRequired)
-            {
-                Invoke(new MethodInvoker(() => DoUpdateUI(new UpdateUIInformation(userState))));
-            }
-            else
-            {
-                DoUpdateUI(new UpdateUIInformation(userState));
-            }
+            UpdateUIHelper.PerformUpdateUI(this, this, userState);
         }
     }
 }
