@@ -20,6 +20,8 @@ namespace SolsaRel.Skinning.CustomForm
             // The padding is fixed at 12,8,7,1. The Padding setter below ignores any assigned
             // value and writes this value back to the base.
             Padding = _padding = new Padding(12, 8, 7, 1);
+            // Mono's layout does not read the size limits below, so the height is set here too.
+            Height = SkinningResourcesHolder.X01.Height;
         }
 
         protected override Padding DefaultPadding
