@@ -1,8 +1,8 @@
 using System.Reflection;
-using NorvoFen.Data.Caching;
+//TMP using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Properties;
-using NorvoFen.RuntimeBase.Sys.Linq;
-using NorvoFen.RuntimeBase.Sys.Text;
+//TMP using NorvoFen.RuntimeBase.Sys.Linq;
+//TMP using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
 using Ralvenor.VoyagerLibrary.Logging;

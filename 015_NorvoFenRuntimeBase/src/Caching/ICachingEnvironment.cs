@@ -1,5 +1,5 @@
 using Ralvenor.VoyagerLibrary.Common.InMemoryCaching;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 namespace NorvoFen.RuntimeBase.Caching;
 

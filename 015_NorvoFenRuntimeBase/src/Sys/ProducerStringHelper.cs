@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using System.Collections;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.IO;
+//TMP using NorvoFen.RuntimeBase.IO;
 using ZetaShortPaths;
 
 

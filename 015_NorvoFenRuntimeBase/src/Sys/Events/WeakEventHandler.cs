@@ -16,7 +16,7 @@ namespace NorvoFen.RuntimeBase.Sys.Events
         /// <summary>
         /// Cleared after it runs, so the deregistration code runs at most once.
         /// </summary>
-        internal RalvenorAction? DeregisterCode;
+        internal ZetaAction? DeregisterCode;
 
         internal WeakEventHandler(object listeningObject)
         {
@@ -30,10 +30,10 @@ namespace NorvoFen.RuntimeBase.Sys.Events
         /// </summary>
         public static WeakEventHandler Register<TEventSource, TEventListener>(
             TEventSource senderObject,
-            RalvenorAction<TEventSource, EventHandler> registerEvent,
-            RalvenorAction<TEventSource, EventHandler> deregisterEvent,
+            ZetaAction<TEventSource, EventHandler> registerEvent,
+            ZetaAction<TEventSource, EventHandler> deregisterEvent,
             TEventListener listeningObject,
-            RalvenorAction<TEventListener, object?, EventArgs> forwarderAction
+            ZetaAction<TEventListener, object?, EventArgs> forwarderAction
             )
             where TEventSource : class
             where TEventListener : class
@@ -78,8 +78,8 @@ namespace NorvoFen.RuntimeBase.Sys.Events
 
         private EventHandler makeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>(
             TEventSource senderObject,
-            RalvenorAction<TEventSource, EventHandler> deregisterEvent,
-            RalvenorAction<TEventListener, object?, EventArgs> forwarderAction)
+            ZetaAction<TEventSource, EventHandler> deregisterEvent,
+            ZetaAction<TEventListener, object?, EventArgs> forwarderAction)
             where TEventSource : class
             where TEventListener : class
         {
@@ -125,10 +125,10 @@ namespace NorvoFen.RuntimeBase.Sys.Events
     {
         public static WeakEventHandler Register<TEventSource, TEventListener>(
             TEventSource senderObject,
-            RalvenorAction<TEventSource, EventHandler<TEventArgs>> registerEvent,
-            RalvenorAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
+            ZetaAction<TEventSource, EventHandler<TEventArgs>> registerEvent,
+            ZetaAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
             TEventListener listeningObject,
-            RalvenorAction<TEventListener, object?, TEventArgs> forwarderAction)
+            ZetaAction<TEventListener, object?, TEventArgs> forwarderAction)
             where TEventSource : class
             where TEventListener : class
         {
@@ -157,8 +157,8 @@ namespace NorvoFen.RuntimeBase.Sys.Events
         private static EventHandler<TEventArgs> MakeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>(
             WeakEventHandler weh,
             TEventSource senderObject,
-            RalvenorAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
-            RalvenorAction<TEventListener, object?, TEventArgs> forwarderAction)
+            ZetaAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
+            ZetaAction<TEventListener, object?, TEventArgs> forwarderAction)
             where TEventSource : class
             where TEventListener : class
         {
