@@ -1,8 +1,5 @@
 using System.Reflection;
-//TMP using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Properties;
-//TMP using NorvoFen.RuntimeBase.Sys.Linq;
-//TMP using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
 using Ralvenor.VoyagerLibrary.Logging;

@@ -158,7 +158,7 @@ namespace NorvoFen.RuntimeBase.BackgroundThreading
 
         public Cancelable GetCancelable()
         {
-            return _bw.GetCancelable();
+            return _bw.ToCancelable();
         }
 
         public void CancelAsync( Action? finishedCancelAction = null )

@@ -97,7 +97,7 @@ public class RuntimeBaseConfiguration
   }
 
   // state: startup behaviour.
-  public StartupBehaviour StartupBehaviour { get => _startupBehaviour == StartupBehaviour.Undefined ? StartupBehaviour.LoadLastProject : _startupBehaviour; set { _startupBehaviour = value; saveSettings(); } }
+  public StartupBehaviour StartupBehaviour { get => _startupBehaviour == StartupBehaviour.Default ? StartupBehaviour.LoadLastProject : _startupBehaviour; set { _startupBehaviour = value; saveSettings(); } }
 
   // state: config persistence — stable constructor state.
   public RuntimeBaseConfiguration(IConfigurationFilePathProvider host) // state: host has no defaults — supplied by the application shell.

@@ -201,7 +201,7 @@ public sealed class LicenseDiagnosticLog
   {
     if (value == null) return "null";
     // Escaping CR, LF and tab keeps each event on one line and each field in its own column.
-    var text = value.Replace("\r", "\\r", StringComparison.Ordinal).Replace("\n", "\\n", StringComparison.Ordinal).Replace("\t", "\\t", StringComparison.Ordinal);
+    var text = value.Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
     // Values longer than 1024 characters are cut after escaping, so the escapes count toward the
     // limit.
     return text.Length <= 1024 ? text : text[..1024];

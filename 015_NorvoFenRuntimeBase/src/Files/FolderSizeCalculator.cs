@@ -5,6 +5,7 @@ namespace NorvoFen.RuntimeBase.Files;
 using System.Threading;
 using CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Common.IO;
+using ZetaShortPaths;
 
 /// <summary>
 /// Class <c>FolderSizeCalculator</c> calculates the size of a path.

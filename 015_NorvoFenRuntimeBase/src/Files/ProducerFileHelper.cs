@@ -7,6 +7,7 @@ using App;
 using CommonInterfaces;
 using Sys;
 using ZetaShortPaths;
+using ZetaShortPaths.Deprecated;
 
 /// <summary>
 /// Assorted file functions
@@ -151,7 +152,7 @@ public static partial class ProducerFileHelper
 
                 cancellationToken.ThrowIfCancellationRequested();
 
-                await using FileStream sourceStream = new FileStream(
+                using FileStream sourceStream = new FileStream(
                     sourceFilePath.FullName,
                     FileMode.Open,
                     FileAccess.Read,
@@ -159,7 +160,7 @@ public static partial class ProducerFileHelper
                     CopyFileBufferSize,
                     FileOptions.SequentialScan | FileOptions.Asynchronous);
 
-                await using FileStream destinationStream = new FileStream(
+                using FileStream destinationStream = new FileStream(
                     destinationFilePath.FullName,
                     FileMode.Create,
                     FileAccess.Write,
@@ -711,7 +712,7 @@ public static partial class ProducerFileHelper
         if (numberMatches.Count > 0)
         {
             // Only the last digit run counts, so "a12b34" splits into "a12b", 34 and "".
-            var lastMatch = numberMatches.Last().GetEffectiveMatchGroups()[1];
+            var lastMatch = numberMatches.Cast<Match>().Last().GetEffectiveMatchGroups()[1];
 
             // A digit run too long for int is treated as having no number at all.
             if (int.TryParse(lastMatch.Value, out foundNumber))
@@ -839,5 +840,11 @@ public static partial class ProducerFileHelper
 
             filePath.SafeMoveFile(filePathNew);
         }
+    }
+
+    private static void cloneFileDates(FileInfo sourceFilePath, FileInfo destinationFilePath)
+    {
+        destinationFilePath.Refresh();
+        destinationFilePath.SetDateInfos(sourceFilePath.GetDateInfos());
     }
 }

@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using System.Collections;
 using NorvoFen.RuntimeBase.Collections;
-//TMP using NorvoFen.RuntimeBase.IO;
 using ZetaShortPaths;
 
 
@@ -924,7 +923,7 @@ namespace NorvoFen.RuntimeBase.Sys
             return s.Substring(0, 2).ToLowerInvariant() + s.Substring(2);
         }
 
-        public static string GetFirstLines(string? text, int lineCount)
+        public static string GetFirstLines(this string? text, int lineCount)
         {
             if (string.IsNullOrWhiteSpace(text))
             {

@@ -154,7 +154,7 @@ public static class UnicodeString
                     var bytes = fileEncoding.GetBytes(text ?? string.Empty);
                     bomSizeBytes = 0;
 
-                    await using var fs = new FileStream(
+                    using var fs = new FileStream(
                         filePath.FullName,
                         FileMode.Create,
                         FileAccess.Write,
@@ -168,7 +168,7 @@ public static class UnicodeString
                 }
                 else
                 {
-                    await using var fs = new FileStream(
+                    using var fs = new FileStream(
                         filePath.FullName,
                         FileMode.Create,
                         FileAccess.Write,
@@ -176,7 +176,7 @@ public static class UnicodeString
                         bufferSize: 4096,
                         options: FileOptions.Asynchronous);
 
-                    await using var sw = new StreamWriter(fs, fileEncoding);
+                    using var sw = new StreamWriter(fs, fileEncoding);
 
                     await sw.WriteAsync(text.AsMemory(), cancellationToken).ConfigureAwait(false);
                 }

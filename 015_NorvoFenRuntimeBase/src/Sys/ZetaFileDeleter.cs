@@ -39,7 +39,7 @@ namespace NorvoFen.RuntimeBase.Sys
         {
             if (FilePaths?.Length > 0)
                 foreach (string? filePath in FilePaths)
-                    _ = ZspSafeFileOperations.SafeDeleteFile(filePath);
+                    ZspSafeFileOperations.SafeDeleteFile(filePath);
         }
 
         // Destruktor

@@ -20,7 +20,7 @@ namespace NorvoFen.RuntimeBase.Images.Svg
         {
             // The file is parsed again on every call. Rendering and reading the size each open it
             // separately.
-            SvgDocument svgDocument = SvgDocument.Open<SvgDocument>(svgFilePath, null);
+            SvgDocument svgDocument = SvgDocument.Open<SvgDocument>(svgFilePath);
 
             return svgDocument.Draw();
         }
@@ -32,7 +32,7 @@ namespace NorvoFen.RuntimeBase.Images.Svg
 
         public static Size GetSvgDimensions(string svgFilePath)
         {
-            SvgDocument svgDocument = SvgDocument.Open<SvgDocument>(svgFilePath, null);
+            SvgDocument svgDocument = SvgDocument.Open<SvgDocument>(svgFilePath);
 
             SizeF size = SizeF.Empty;
 

@@ -55,7 +55,7 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
             }
         }
 
-        private static IEnumerable<ZlpFileInfo> filter(IEnumerable<ZlpFileInfo> imageFilePaths)
+        private static IEnumerable<FileInfo> filter(IEnumerable<FileInfo> imageFilePaths)
         {
             return imageFilePaths.Where(f => f.Extension.EndsWithNoCase(".jpg")
                                             || f.Extension.EndsWithNoCase(".jpeg"));
