@@ -421,6 +421,7 @@ public sealed class ProducerCommandLineInfo
                             Password = param;
                             break;
 
+                        case "macro":
                         case "command":
                             CommandToExecute = param;
                             // Values here are not lowercased and are compared exactly. Only these
