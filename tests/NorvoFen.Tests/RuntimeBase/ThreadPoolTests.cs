@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using Xunit;
+using ZetaAsync;
+
+namespace NorvoFen.Tests.RuntimeBase
+{
+    public class ThreadPoolTests : IThreadPoolEnvironment
+    {
+        private readonly ConcurrentQueue<Exception> _notified = new ConcurrentQueue<Exception>();
+
+        void IThreadPoolEnvironment.NotifyAboutException(Exception x) => _notified.Enqueue(x);
+        void IThreadPoolEnvironment.ApplyCulture() { }
+
+        // The program queues from its (foreground) UI thread; from a background thread the pool runs work inline.
+        private static void onForegroundThread(Action action)
+        {
+            var thread = new Thread(() => action()) { IsBackground = false };
+            thread.Start();
+            thread.Join();
+        }
+
+        private static ThreadQueuePostExecuteCallbackParameters queue(string description, ThreadQueueWorkItemCallback callback)
+        {
+            ThreadQueuePostExecuteCallbackParameters reported = null;
+            var parameters = new ThreadQueueWorkItemCallbackParameters
+            {
+                Finished = new ManualResetEventSlim(),
+                PostExecuteTag = description,
+                PostExecute = p => reported = p,
+            };
+            onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem(description, AsynchronousMode.UseBackgroundThreadPool, callback, parameters));
+            Assert.True(ThreadPoolManager.Instance.WaitForIdle(TimeSpan.FromSeconds(20)));
+            parameters.WaitFinishedTimeout();
+            return reported;
+        }
+
+        [Fact]
+        public void QueuedWorkRunsInTheBackgroundOneAfterAnotherAndReportsHowItEnded()
+        {
+            ThreadPoolManager.Instance.SetEnvironment(this);
+            ThreadPoolManager.Instance.Start();
+            var order = new ConcurrentQueue<string>();
+
+            var done = queue("first", p =>
+            {
+                Thread.Sleep(200);
+                order.Enqueue(Thread.CurrentThread.IsBackground ? "first in background" : "first in foreground");
+            });
+            Assert.True(done.IsCompleted);
+            Assert.False(done.IsCanceled);
+            Assert.Null(done.Exception);
+            Assert.Equal("first", done.Description);
+            Assert.Equal("first", done.Tag);
+            Assert.Equal(new[] { "first in background" }, order.ToArray());
+            Assert.True(ThreadPoolManager.Instance.IsIdle);
+
+            var canceled = queue("canceled", p => throw new OperationCanceledException());
+            Assert.True(canceled.IsCanceled);
+            Assert.False(canceled.IsCompleted);
+
+            var failed = queue("failed", p => throw new InvalidOperationException("disk full"));
+            Assert.IsType<InvalidOperationException>(failed.Exception);
+            Assert.Contains(_notified, x => x.Message == "disk full");
+
+            var inline = false;
+            onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem("inline", AsynchronousMode.Synchronously, p => inline = !Thread.CurrentThread.IsBackground));
+            Assert.True(inline);
+        }
+    }
+}
