@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using ZetaLongPaths;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBase.Properties;
 
@@ -272,6 +272,6 @@ namespace NorvoFen.RuntimeBase.Data.VistaDB
 			return value == null ? null : value.Replace("'", "''");
 		}
 
-		public override object LockObject { get; } = new object();
+		public override object LockObject { get; set; } = new object();
 	}
 }
