@@ -20,6 +20,8 @@ namespace Ralvenor.VoyagerLibrary.Common
 
         public static bool ToBoolean(object o) => ToBoolean(o, false);
 
+        public static bool ToBoolean(object o, bool fallBackTo, IFormatProvider provider) => ToBoolean(o, fallBackTo);
+
         public static bool ToBoolean(object o, bool fallBackTo)
         {
             if (isEmpty(o)) return fallBackTo;
@@ -65,6 +67,8 @@ namespace Ralvenor.VoyagerLibrary.Common
         public static double ToDouble(object o, IFormatProvider provider) => ToDouble(o, 0d, provider);
 
         public static double ToDouble(object o, IFormatProvider provider, double fallBackTo) => ToDouble(o, fallBackTo, provider);
+
+        public static double ToDouble(object o, IFormatProvider provider, NumberStyles styles) => ToDouble(o, styles, provider, 0d);
 
         public static double ToDouble(object o, NumberStyles styles) => ToDouble(o, styles, CultureInfo.InvariantCulture, 0d);
 
