@@ -7,7 +7,6 @@ using App;
 using CommonInterfaces;
 using Sys;
 using ZetaShortPaths;
-using ZetaShortPaths.Deprecated;
 
 /// <summary>
 /// Assorted file functions
