@@ -5,7 +5,7 @@ namespace NorvoFen.RuntimeBase.Model
         /// <summary>
         /// Null counts as empty, so callers need no separate null check.
         /// </summary>
-        public static bool IsNullOrEmpty(IEmpty? obj)
+        public static bool IsNullOrEmpty(this IEmpty? obj)
         {
             return obj is null || obj.IsEmpty;
         }
