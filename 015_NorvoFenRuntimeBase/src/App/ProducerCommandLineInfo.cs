@@ -290,6 +290,13 @@ public sealed class ProducerCommandLineInfo
     public bool WantCreateDatabaseViews { get; private set; }
 
     /// <summary>
+    /// The command line can only turn portable mode on (-portable=true); otherwise the "portable"
+    /// app setting decides.
+    /// </summary>
+    public bool IsPortable =>
+        ConvertHelper.ToBoolean(GetValue("portable")) || ConvertHelper.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["portable"]);
+
+    /// <summary>
     /// Any nonempty importad value turns the import on.
     /// </summary>
     private bool WantImportUsersAndGroupFromActiveDirectory

@@ -46,6 +46,8 @@ namespace NorvoFen.Tests.RuntimeBase
             Assert.False(info.WantUiTestMode);
             Assert.Equal("de", info.GetValue("language"));
             Assert.Equal("de", info.Language2);
+            Assert.False(info.IsPortable);
+            Assert.True(parse("-Portable=true").IsPortable);
             Assert.Equal(project, info.WebFileOrFolderPath.FullName);
             Assert.True(info.WebFileOrFolderPath.IsDirectory);
         }
