@@ -1,8 +1,5 @@
 using System.Reflection;
-using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Properties;
-using NorvoFen.RuntimeBase.Sys.Linq;
-using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -293,6 +290,13 @@ public sealed class ProducerCommandLineInfo
     public bool WantCreateDatabaseViews { get; private set; }
 
     /// <summary>
+    /// The command line can only turn portable mode on (-portable=true); otherwise the "portable"
+    /// app setting decides.
+    /// </summary>
+    public bool IsPortable =>
+        ConvertHelper.ToBoolean(GetValue("portable")) || ConvertHelper.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["portable"]);
+
+    /// <summary>
     /// Any nonempty importad value turns the import on.
     /// </summary>
     private bool WantImportUsersAndGroupFromActiveDirectory
@@ -423,6 +427,7 @@ public sealed class ProducerCommandLineInfo
                             Password = param;
                             break;
 
+                        case "macro":
                         case "command":
                             CommandToExecute = param;
                             // Values here are not lowercased and are compared exactly. Only these
