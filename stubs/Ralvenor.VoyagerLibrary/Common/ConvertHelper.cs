@@ -20,6 +20,8 @@ namespace Ralvenor.VoyagerLibrary.Common
 
         public static bool ToBoolean(object o) => ToBoolean(o, false);
 
+        public static bool ToBoolean(object o, IFormatProvider provider) => ToBoolean(o, false, provider);
+
         public static bool ToBoolean(object o, bool fallBackTo, IFormatProvider provider) => ToBoolean(o, fallBackTo);
 
         public static bool ToBoolean(object o, bool fallBackTo)

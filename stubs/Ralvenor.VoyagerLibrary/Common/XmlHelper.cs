@@ -78,7 +78,7 @@ namespace Ralvenor.VoyagerLibrary.Common
             return doc;
         }
 
-        public static XmlDocument LoadXmlDocumentFromFile(string filePath)
+        public static XmlDocument LoadXmlDocumentFromFile(this string filePath)
         {
             var doc = new XmlDocument();
             doc.Load(filePath);

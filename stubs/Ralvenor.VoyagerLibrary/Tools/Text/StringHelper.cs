@@ -34,6 +34,14 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
 
         public static string EscapeRXCharacters(string text) => EscapeRXPattern(text);
 
+        /// <summary>Cuts the text to at most maxLength characters, ending it with the given marker where it was cut.</summary>
+        public static string SubstringIntelligent(this string text, int maxLength, string cutMarker = "...")
+        {
+            if (text == null || text.Length <= maxLength) return text;
+            var keep = Math.Max(0, maxLength - (cutMarker ?? string.Empty).Length);
+            return text.Substring(0, keep) + cutMarker;
+        }
+
         /// <summary>Escapes "$" so that the text is taken literally as a Regex replacement.</summary>
         public static string EscapeRXReplacement(this string text) => text?.Replace("$", "$$");
 
