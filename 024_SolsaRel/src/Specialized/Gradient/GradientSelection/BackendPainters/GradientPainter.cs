@@ -55,7 +55,7 @@ namespace SolsaRel.Specialized.Gradient.GradientSelection.BackendPainters
 
 			if (backgroundColor.HasValue)
 			{
-				graphics.FillRectangle(backgroundColor.Value.GetUntranslatedBrush(), drawRect);
+				graphics.FillRectangle(SkinHelper.GetUntranslatedBrush(backgroundColor.Value), drawRect);
 			}
 
 			// With no stop marks, only the background and border are drawn.
@@ -106,7 +106,7 @@ namespace SolsaRel.Specialized.Gradient.GradientSelection.BackendPainters
 				drawRect.Top,
 				drawRect.Width - 1,
 				drawRect.Height - 1);
-			graphics.DrawRectangle(DimensionInfos.Colors.GradientBorderColor.GetUntranslatedPen(), borderDrawRect);
+			graphics.DrawRectangle(SkinHelper.GetUntranslatedPen(DimensionInfos.Colors.GradientBorderColor), borderDrawRect);
 		}
 	}
 }
