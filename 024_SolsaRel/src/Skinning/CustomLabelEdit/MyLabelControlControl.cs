@@ -27,6 +27,15 @@ namespace SolsaRel.Skinning.CustomLabelEdit
             }
         }
 
+        /// <summary>
+        /// The text colour that the label keeps (the notify bar sets it from its context).
+        /// </summary>
+        public System.Drawing.Color MyForeColor
+        {
+            get { return Appearance.ForeColor; }
+            set { Appearance.ForeColor = value; }
+        }
+
         protected override BaseStyleControlViewInfo CreateViewInfo()
         {
             if (DesignModeHelper.IsDesignMode)
