@@ -458,7 +458,7 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase
             // The plus is hot only while the pointer is over it. The new state shows on the next
             // repaint of the plus area.
             _plusState = hitTestResult.OverPlus
-                ? ItemState.HotItem
+                ? ItemState.Hover
                 : ItemState.None;
 
             _hitTestController.NotifyMouseMove(hitTestResult);
