@@ -411,7 +411,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
                 if (_dragAndDropController.DragIndicatorInformation.DragIndicatorVisible)
                 {
                     var x = HitTestHelper.GetCombinedItemStartX(_dragAndDropController.DragIndicatorInformation.ShowIndicatorBesideItem.Index);
-                    if (_dragAndDropController.DragIndicatorInformation.IndicatorLocation == ImplyDropLocation.Left)
+                    if (_dragAndDropController.DragIndicatorInformation.IndicatorLocation == DragIndicatorLocation.Left)
                     {
                         // For a left drop the indicator is drawn 2 pixels left of the item's
                         // start. For a right drop it is drawn on the item's last pixel column, at
@@ -510,7 +510,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
 
             // The plus is hot only while the pointer is over it. Every move that misses it resets
             // the state.
-            _plusState = hit.OverPlus ? ItemState.Hot : ItemState.None;
+            _plusState = hit.OverPlus ? ItemState.Hover : ItemState.None;
 
             // process hovering.
             _hitTestController.NotifyMouseMove(hit);
