@@ -570,7 +570,7 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
                         _dragAndDropController.DragIndicatorInformation.ShowIndicatorBesideItem.Index);
 
                     // linke Kante?
-                    if (_dragAndDropController.DragIndicatorInformation.IndicatorLocation == IndicatorLocation.Left)
+                    if (_dragAndDropController.DragIndicatorInformation.IndicatorLocation == DragIndicatorLocation.Left)
                     {
                         indexOfDragIndicator = indexOfDragIndicator - 2;
                     }
@@ -704,7 +704,7 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
                 );
 
             // The plus hover state is kept here for OnPaint. No invalidation happens here.
-            this._plusState = _hitTestResult.OverPlus ? ItemState.MouseOver : ItemState.None;
+            this._plusState = _hitTestResult.OverPlus ? ItemState.Hover : ItemState.None;
 
             // Wird vom Hit-Test-Controller verarbeitet:
             _hitTestController.NotifyMouseMove(_hitTestResult);

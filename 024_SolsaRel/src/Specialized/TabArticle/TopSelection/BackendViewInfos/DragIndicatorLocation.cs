@@ -1,0 +1,11 @@
+namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendViewInfos
+{
+    /// <summary>
+    /// The side of the target item on which a dragged item is dropped.
+    /// </summary>
+    internal enum DragIndicatorLocation
+    {
+        Left,
+        Right
+    }
+}
