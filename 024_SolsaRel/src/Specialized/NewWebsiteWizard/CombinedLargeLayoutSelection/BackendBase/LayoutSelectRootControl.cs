@@ -206,7 +206,7 @@ namespace SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.Bac
         public int GetXScrollPosition()
         {
             // Parent must be a CustomScrollable.MyScrollableControl, otherwise the cast throws.
-            return ((CustomScrollable.MyScrollableControl)Parent).AutoScrollPositionX;
+            return ((Skinning.CustomScrollable.MyScrollableControl)Parent).AutoScrollPositionX;
         }
 
         public void SetXScrollPosition(int posX)

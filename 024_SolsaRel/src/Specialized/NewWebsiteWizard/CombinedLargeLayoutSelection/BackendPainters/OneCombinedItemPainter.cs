@@ -3,7 +3,6 @@ using System.Drawing.Imaging;
 
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendInfos;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendViewInfos;
-using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendPaintResources;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendDimensions;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendBase;
 

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendInfos;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendViewInfos;
-using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendPaintResources;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendDimensions;
 using SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.BackendBase;
 

@@ -1,0 +1,9 @@
+using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendInfos;
+
+namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.BackendViewInfos
+{
+    internal class HitTestResult
+    {
+        public BackendLayoutWrapper Layout { get; set; }
+    }
+}
