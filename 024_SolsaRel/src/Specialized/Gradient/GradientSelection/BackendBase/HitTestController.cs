@@ -28,7 +28,7 @@ namespace SolsaRel.Specialized.Gradient.GradientSelection.BackendBase
 
         public void NotifyMouseMove(HitTestResult hitTestResult)
         {
-            if (_mouseDownStopMark != null && Control.MouseButtons == MouseButtons.Left)
+            if (_mouseDownStopMark != null)
             {
                 if (!_isDragging && Math.Abs(hitTestResult.Location.X - _mouseDownX) >= DimensionInfos.DragDelta)
                 {
