@@ -92,6 +92,7 @@ namespace DevExpress.XtraEditors
     public class CheckButton : SimpleButton
     {
         private bool _checked;
+        [ThreadStatic] private static bool _inGroupChange;
 
         public event EventHandler CheckedChanged;
         public int GroupIndex { get; set; } = -1;
@@ -104,11 +105,27 @@ namespace DevExpress.XtraEditors
             {
                 if (_checked == value) return;
                 _checked = value;
-                if (value && GroupIndex >= 0 && Parent != null)
-                    foreach (Control c in Parent.Controls)
-                        if (c is CheckButton other && other != this && other.GroupIndex == GroupIndex) other.Checked = false;
                 LayoutChanged();
-                OnCheckedChanged(EventArgs.Empty);
+                // Handlers that set Checked on the group's buttons again while a change runs
+                // (re-selecting by index) change only the state, so the change does not recurse.
+                if (_inGroupChange) return;
+                _inGroupChange = GroupIndex >= 0;
+                try
+                {
+                    if (value && GroupIndex >= 0 && Parent != null)
+                        foreach (Control c in Parent.Controls)
+                            if (c is CheckButton other && other != this && other.GroupIndex == GroupIndex && other._checked)
+                            {
+                                other._checked = false;
+                                other.LayoutChanged();
+                                other.OnCheckedChanged(EventArgs.Empty);
+                            }
+                    OnCheckedChanged(EventArgs.Empty);
+                }
+                finally
+                {
+                    if (GroupIndex >= 0) _inGroupChange = false;
+                }
             }
         }
 
