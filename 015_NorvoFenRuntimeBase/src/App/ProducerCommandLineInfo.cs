@@ -1,13 +1,10 @@
 using System.Reflection;
-using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Properties;
-using NorvoFen.RuntimeBase.Sys.Linq;
-using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
-using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBase.Files;
-using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBase.App;
 
@@ -423,6 +420,7 @@ public sealed class ProducerCommandLineInfo
                             Password = param;
                             break;
 
+                        case "macro":
                         case "command":
                             CommandToExecute = param;
                             // Values here are not lowercased and are compared exactly. Only these

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.ThreadPooling;
@@ -158,7 +158,7 @@ namespace NorvoFen.RuntimeBase.BackgroundThreading
 
         public Cancelable GetCancelable()
         {
-            return _bw.GetCancelable();
+            return _bw.ToCancelable();
         }
 
         public void CancelAsync( Action? finishedCancelAction = null )

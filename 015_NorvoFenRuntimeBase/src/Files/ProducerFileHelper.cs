@@ -7,15 +7,16 @@ using App;
 using CommonInterfaces;
 using Sys;
 using ZetaShortPaths;
+using ZetaShortPaths.Deprecated;
 
 /// <summary>
 /// Assorted file functions
 /// </summary>
 public static partial class ProducerFileHelper
 {
-    public delegate Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult CopyFileErrorDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath, int currentRetryNumber, Exception x);
+    public delegate Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult CopyFileErrorDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath, int currentRetryNumber, Exception x);
 
-    public delegate Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult CopyFolderErrorDelegate(DirectoryInfo folderPath, int currentRetryNumber, Exception x);
+    public delegate Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult CopyFolderErrorDelegate(DirectoryInfo folderPath, int currentRetryNumber, Exception x);
 
     public delegate bool CopyFileDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath);
 
@@ -151,7 +152,7 @@ public static partial class ProducerFileHelper
 
                 cancellationToken.ThrowIfCancellationRequested();
 
-                await using FileStream sourceStream = new FileStream(
+                using FileStream sourceStream = new FileStream(
                     sourceFilePath.FullName,
                     FileMode.Open,
                     FileAccess.Read,
@@ -159,7 +160,7 @@ public static partial class ProducerFileHelper
                     CopyFileBufferSize,
                     FileOptions.SequentialScan | FileOptions.Asynchronous);
 
-                await using FileStream destinationStream = new FileStream(
+                using FileStream destinationStream = new FileStream(
                     destinationFilePath.FullName,
                     FileMode.Create,
                     FileAccess.Write,
@@ -343,9 +344,9 @@ public static partial class ProducerFileHelper
             {
                 // Retries while the count is below DefaultRetryCount, then reports Error, which
                 // makes the copy throw.
-                Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
-                                     ? Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry
-                                     : Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error;
+                Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
+                                     ? Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry
+                                     : Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error;
 
                 LogAndTraceHelper.LogWarn(x,
                     $"Fehler beim Datei-Kopieren von „{sourceFilePath}“ " +
@@ -357,9 +358,9 @@ public static partial class ProducerFileHelper
 
             FolderErrorAction = (folderPath, currentRetryCount, x) =>
             {
-                Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
-                                     ? Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry
-                                     : Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error;
+                Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult result = currentRetryCount < DefaultRetryCount
+                                     ? Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry
+                                     : Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error;
 
                 LogAndTraceHelper.LogWarn(x,
                     $"Fehler beim Ordner-Erstellen von „{folderPath}“, " +
@@ -403,21 +404,21 @@ public static partial class ProducerFileHelper
                     if (currentRetryCount++ > options.MaxRetryCount)
                         throw new ZpRuntimeBaseException($"Fehler beim Ordner-Erstellen, mehr als {options.MaxRetryCount} mal probiert.", x);
 
-                    Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
+                    Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
                         options.FolderErrorAction(destinationFolderPath, currentRetryCount, x);
 
                     switch (nextExceptionAction)
                     {
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry:
                             Thread.Sleep(TimeSpan.FromSeconds(options.RetrySleepDelaySeconds));
                             // In a do-while, continue jumps to the condition; errorTriedAgain is
                             // still false here, so the loop runs again.
                             continue;
 
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error:
                             throw new ZpRuntimeBaseException("Fehler beim Ordner-Erstellen.", x);
 
-                        case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Ignore:
+                        case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Ignore:
                             // Setting this flag ends the loop at the condition, so the error is
                             // ignored and copying goes on.
                             errorTriedAgain = true;
@@ -461,19 +462,19 @@ public static partial class ProducerFileHelper
                         if (currentRetryCount++ > options.MaxRetryCount)
                             throw new ZpRuntimeBaseException($"Fehler beim Datei-Kopieren, mehr als {options.MaxRetryCount} mal probiert.", x);
 
-                        Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
+                        Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult nextExceptionAction =
                             options.FileErrorAction(sourceFile, destinationFile, currentRetryCount, x);
 
                         switch (nextExceptionAction)
                         {
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Retry:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Retry:
                                 Thread.Sleep(TimeSpan.FromSeconds(options.RetrySleepDelaySeconds));
                                 continue;
 
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Error:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Error:
                                 throw new ZpRuntimeBaseException("Fehler beim Datei-Kopieren.", x);
 
-                            case Ralvenor.VoyagerLibrary.Core.Tools.Storage.CheckHandleExceptionResult.Ignore:
+                            case Ralvenor.VoyagerLibrary.Tools.Storage.CheckHandleExceptionResult.Ignore:
                                 // Ignore leaves this file uncopied and moves on to the next one.
                                 errorTriedAgain = true;
                                 continue;
@@ -711,7 +712,7 @@ public static partial class ProducerFileHelper
         if (numberMatches.Count > 0)
         {
             // Only the last digit run counts, so "a12b34" splits into "a12b", 34 and "".
-            var lastMatch = numberMatches.Last().GetEffectiveMatchGroups()[1];
+            var lastMatch = numberMatches.Cast<Match>().Last().GetEffectiveMatchGroups()[1];
 
             // A digit run too long for int is treated as having no number at all.
             if (int.TryParse(lastMatch.Value, out foundNumber))
@@ -839,5 +840,11 @@ public static partial class ProducerFileHelper
 
             filePath.SafeMoveFile(filePathNew);
         }
+    }
+
+    private static void cloneFileDates(FileInfo sourceFilePath, FileInfo destinationFilePath)
+    {
+        destinationFilePath.Refresh();
+        destinationFilePath.SetDateInfos(sourceFilePath.GetDateInfos());
     }
 }

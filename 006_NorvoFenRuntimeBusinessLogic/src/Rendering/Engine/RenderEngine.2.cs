@@ -1,9 +1,6 @@
 using MoreLinq;
 using Newtonsoft.Json;
-using Ralvenor.VoyagerLibrary.Core.Common.Primitives;
-using Ralvenor.VoyagerLibrary.Core.Exceptions;
-using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Encoding;
+using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Logging;
