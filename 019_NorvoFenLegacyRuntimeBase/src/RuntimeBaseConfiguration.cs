@@ -333,11 +333,11 @@ namespace NorvoFen.LegacyRuntimeBase {
 			// read values
 			_useColoredPageTreeTexts = Convert.ToBoolean(PersistanceHelper.RestoreValue("UseColoredPageTreeTexts", true));
 			_useExtendedAreaListInfos = Convert.ToBoolean(PersistanceHelper.RestoreValue("UseExtendedAreaListInfos", true));
-			int startBehaviour = ConvertHelper.ToInt32(PersistanceHelper.RestoreValue("StartupBehaviour"), (int) StartupBehaviour.Continue);
-			// A stored number that is not a defined StartupBehaviour falls back to Continue. For
-			// example, a stored 99 becomes Continue, while a missing value is already Continue
+			int startBehaviour = ConvertHelper.ToInt32(PersistanceHelper.RestoreValue("StartupBehaviour"), (int) StartupBehaviour.LoadLastProject);
+			// A stored number that is not a defined StartupBehaviour falls back to LoadLastProject. For
+			// example, a stored 99 becomes LoadLastProject, while a missing value is already LoadLastProject
 			// from the line above.
-			_startupBehaviour = (StartupBehaviour) (Enum.IsDefined(typeof (StartupBehaviour), startBehaviour) ? startBehaviour : (int) StartupBehaviour.Continue);
+			_startupBehaviour = (StartupBehaviour) (Enum.IsDefined(typeof (StartupBehaviour), startBehaviour) ? startBehaviour : (int) StartupBehaviour.LoadLastProject);
 			_doubleClickOnPageTreeOpensProperties = Convert.ToBoolean(PersistanceHelper.RestoreValue("DoubleClickOnPageTreeOpensProperties", true));
 			_advancedGuiMode = Convert.ToBoolean(PersistanceHelper.RestoreValue("AdvancedGuiMode", false));
 			_showTaskList = Convert.ToBoolean(PersistanceHelper.RestoreValue("ShowTaskList", true));

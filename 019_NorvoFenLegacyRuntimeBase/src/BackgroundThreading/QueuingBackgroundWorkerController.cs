@@ -166,7 +166,7 @@ namespace NorvoFen.LegacyRuntimeBase.BackgroundThreading
                 if (_exceptionNotify == null)
                     throw new Exception("Fehler während der Verarbeitung.", eArgs.Error);
                 else
-                    _exceptionNotify.NotifyAboutException(eArgs.Error);
+                    _exceptionNotify.NotifyAboutException(eArgs.Error, null);
             }
 
             // Start the next job before the cancel callback, so a callback that enqueues does not

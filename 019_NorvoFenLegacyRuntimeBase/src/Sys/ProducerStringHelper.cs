@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using NorvoFen.LegacyRuntimeBase.App;
-using NorvoFen.LegacyRuntimeBase.Backend.InfoTypes;
 using NorvoFen.LegacyRuntimeBase.Collections;
 using Ralvenor.VoyagerLibrary.Tools;
 

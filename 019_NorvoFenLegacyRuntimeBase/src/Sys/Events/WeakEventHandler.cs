@@ -17,7 +17,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		/// <summary>
 		/// Null until registration sets it, and null again after Deregister.
 		/// </summary>
-		internal ZetaAction DeregisterCode;
+		internal TaldeVia DeregisterCode;
 
 		internal WeakEventHandler (object listeningObject)
 		{
@@ -30,14 +30,14 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		/// on every raise.
 		/// </summary>
 		public static WeakEventHandler Register<TEventSource, TEventListener> (TEventSource senderObject,
-		                                                                       ZetaAction
+		                                                                       TaldeVia
 		                                                                       	<TEventSource, EventHandler>
 		                                                                       	registerEvent,
-		                                                                       ZetaAction
+		                                                                       TaldeVia
 		                                                                       	<TEventSource, EventHandler>
 		                                                                       	deregisterEvent,
 		                                                                       TEventListener listeningObject,
-		                                                                       ZetaAction<TEventListener, object,
+		                                                                       TaldeVia<TEventListener, object,
 		                                                                         EventArgs> forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -69,14 +69,14 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 			// A delegate bound to an instance holds a strong reference to that instance, which
 			// would undo the weak link to the listener.
 			if (!d.Method.IsStatic)
-				throw new ArgumentException (Properties.Resources.WeakEventHandler_VerifyDelegate_MustBeStatic,
+				throw new ArgumentException (LegacyRuntimeBase.Properties.Resources.WeakEventHandler_VerifyDelegate_MustBeStatic,
 				                             parameterName);
 		}
 
 		private EventHandler MakeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>
 			(TEventSource senderObject,
-			 ZetaAction<TEventSource, EventHandler> deregisterEvent,
-			 ZetaAction<TEventListener, object, EventArgs>
+			 TaldeVia<TEventSource, EventHandler> deregisterEvent,
+			 TaldeVia<TEventListener, object, EventArgs>
 			 	forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -86,7 +86,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 			EventHandler weakEventHandlerCode = null;
 			// Holds senderObject strongly. The source already references the handler, so this adds
 			// no new lifetime.
-			DeregisterCode = new ZetaAction (() => deregisterEvent (senderObject, weakEventHandlerCode));
+			DeregisterCode = new TaldeVia (() => deregisterEvent (senderObject, weakEventHandlerCode));
 
 			weakEventHandlerCode = (sender, args) =>
 			       	{
@@ -125,14 +125,14 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 	public static class WeakEventHandler<TEventArgs> where TEventArgs : EventArgs
 	{
 		public static WeakEventHandler Register<TEventSource, TEventListener> (TEventSource senderObject,
-		                                                                        ZetaAction
+		                                                                        TaldeVia
 		                                                                        	<TEventSource, EventHandler<TEventArgs>>
 		                                                                        	registerEvent,
-		                                                                        ZetaAction
+		                                                                        TaldeVia
 		                                                                        	<TEventSource, EventHandler<TEventArgs>>
 		                                                                        	deregisterEvent,
 		                                                                        TEventListener listeningObject,
-		                                                                        ZetaAction<TEventListener, object,
+		                                                                        TaldeVia<TEventListener, object,
 		                                                                          TEventArgs> forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -159,8 +159,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		private static EventHandler<TEventArgs> MakeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>
 			(WeakEventHandler weh,
 			 TEventSource senderObject,
-			 ZetaAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
-			 ZetaAction<TEventListener, object, TEventArgs>
+			 TaldeVia<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
+			 TaldeVia<TEventListener, object, TEventArgs>
 			 	forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -168,7 +168,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 			// when we deregister the event we do not have to be weak viva-a-vis senderObject as
 			// both the registration and deregistration of the event are handled by the same object
 			EventHandler<TEventArgs> weakEventHandlerCode = null;
-			weh.DeregisterCode = new ZetaAction (() => deregisterEvent (senderObject, weakEventHandlerCode));
+			weh.DeregisterCode = new TaldeVia (() => deregisterEvent (senderObject, weakEventHandlerCode));
 
 			weakEventHandlerCode = (sender, args) =>
 			                                                	{
