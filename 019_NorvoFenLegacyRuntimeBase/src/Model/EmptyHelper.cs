@@ -11,7 +11,7 @@ namespace NorvoFen.LegacyRuntimeBase.Model
 		/// <summary>
 		/// Null counts as empty. Otherwise the object's own IsEmpty decides.
 		/// </summary>
-		public static bool IsNullOrEmpty (IEmpty obj)
+		public static bool IsNullOrEmpty (this IEmpty obj)
 		{
 			return obj == null || obj.IsEmpty;
 		}
