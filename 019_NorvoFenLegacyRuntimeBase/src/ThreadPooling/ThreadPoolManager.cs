@@ -42,10 +42,7 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 			{
 				try
 				{
-					if (!parameters.WantCancel)
-					{
-						callback(parameters);
-					}
+					callback(parameters);
 				}
 				catch (Exception x)
 				{
@@ -79,7 +76,7 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 		}
 
 		/// <summary>
-		/// Work items not yet started are skipped; those running are waited for.
+		/// Tells the work items to stop (their parameters' WantCancel) and waits until all have run.
 		/// </summary>
 		public void Finish()
 		{

@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using NorvoFen.LegacyRuntimeBase.AppHost;
 using NorvoFen.LegacyRuntimeBase.Data.VistaDB;
+using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBase.TemporaryFiles;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
@@ -106,6 +107,20 @@ namespace NorvoFen.Tests.LegacyRuntimeBase
             TemporaryFileManager.Instance.Clear();
             Assert.False(File.Exists(file));
             Assert.False(Directory.Exists(Path.GetDirectoryName(inFolder)));
+        }
+
+        // As 020's asset imports pick a free name beside the files already there.
+        [Fact]
+        public void UniqueDestinationPathCountsUpTheTrailingNumberOrAddsOne()
+        {
+            File.WriteAllText(Path.Combine(_folder, "Scan007.jpg"), "");
+            File.WriteAllText(Path.Combine(_folder, "Scan008.jpg"), "");
+            File.WriteAllText(Path.Combine(_folder, "Logo.png"), "");
+            var folder = new ZlpDirectoryInfo(_folder);
+
+            Assert.Equal("Scan009.jpg", ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo("/x/Scan007.jpg"), folder).Name);
+            Assert.Equal("Logo2.png", ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo("/x/Logo.png"), folder).Name);
+            Assert.Equal("New.png", ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo("/x/Logo.png"), folder, "New.png").Name);
         }
 
         [Fact]
