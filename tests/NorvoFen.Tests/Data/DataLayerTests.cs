@@ -71,6 +71,29 @@ namespace NorvoFen.Tests.Data
             Assert.False(querier.ContainsTableColumn("Page", "Title"));
         }
 
+        // As 014's queriers handle QueryErrorOccurred: a handler may have the failed query run again, else it is thrown.
+        [Fact]
+        public void FailedQueryIsRetriedWhenTheHandlerSaysSoAndThrownOtherwise()
+        {
+            var querier = createQuerier(null);
+            var retryCounts = new System.Collections.Generic.List<int>();
+            querier.QueryErrorOccurred += (sender, args) =>
+            {
+                retryCounts.Add(args.RetryCount);
+                if (retryCounts.Count == 1)
+                {
+                    querier.ExecuteNonQuery("CREATE TABLE [Asset] ([ID] int NOT NULL)");
+                    args.ContinueMode = Ralvenor.VoyagerLibrary.Data.Common.ErrorContinueMode.Retry;
+                }
+            };
+
+            Assert.Equal(0, Convert.ToInt32(querier.ExecuteValue("SELECT COUNT(*) FROM [Asset]")));
+            Assert.Equal(new[] { 0 }, retryCounts);
+
+            Assert.ThrowsAny<Exception>(() => querier.ExecuteTable("SELECT * FROM [Missing]"));
+            Assert.Equal(new[] { 0, 0 }, retryCounts);
+        }
+
         // A cached read is answered from the cache until a write names one of its related objects.
         [Fact]
         public void CachedQueryIsAnsweredFromCacheUntilARelatedWriteDropsIt()
@@ -99,6 +122,24 @@ namespace NorvoFen.Tests.Data
                 updater.Update();
             }
             Assert.Equal("C", readName());
+        }
+
+        // The background scavenger drops results older than their maximum age.
+        [Fact]
+        public void ScavengerDropsExpiredResults()
+        {
+            var cacheManager = new DataCacheManager();
+            cacheManager.Initialize(new DataCacheManagerConfiguration { ObjectInCacheMaxLiveTimeSeconds = 0, BackgroundScavengerIntervalSeconds = 1 });
+            var querier = createQuerier(cacheManager);
+            querier.ExecuteTable("SELECT * FROM [Page]", new DataCacheInformation("Page"));
+            Assert.Equal(1, cacheManager.StatusInformation.ItemsInCacheCount);
+
+            cacheManager.StartScavenge();
+            for (var i = 0; i < 50 && cacheManager.StatusInformation.ScavengeRunCount == 0; i++)
+                System.Threading.Thread.Sleep(100);
+            cacheManager.StopScavenge();
+
+            Assert.Equal(0, cacheManager.StatusInformation.ItemsInCacheCount);
         }
     }
 }
