@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using ZetaLongPaths;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBase.Properties;
 
