@@ -2,8 +2,8 @@ using System.IO;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Data.Abstract;
-using NorvoFen.Data.Common;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 

@@ -2034,5 +2034,1093 @@ namespace NorvoFen.RuntimeBusinessLogic.Properties {
                 return ResourceManager.GetString("WebStyleRootCategory_DefaultName", resourceCulture);
             }
         }
+            internal static byte[] EmptyMdb {
+            get {
+                object obj = ResourceManager.GetObject("EmptyMdb", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] EmptyVistaDB {
+            get {
+                object obj = ResourceManager.GetObject("EmptyVistaDB", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static string ErrorMovingConvertedProject {
+            get {
+                return ResourceManager.GetString("ErrorMovingConvertedProject", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorUpgradingProject {
+            get {
+                return ResourceManager.GetString("ErrorUpgradingProject", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorValidatingProject {
+            get {
+                return ResourceManager.GetString("ErrorValidatingProject", resourceCulture);
+            }
+        }
+        
+        internal static string FileUploaded {
+            get {
+                return ResourceManager.GetString("FileUploaded", resourceCulture);
+            }
+        }
+        
+        internal static string FileUploadedStart {
+            get {
+                return ResourceManager.GetString("FileUploadedStart", resourceCulture);
+            }
+        }
+        
+        internal static string FormUrlPhpCaptchaScript {
+            get {
+                return ResourceManager.GetString("FormUrlPhpCaptchaScript", resourceCulture);
+            }
+        }
+        
+        internal static string FormUrlPhpScript {
+            get {
+                return ResourceManager.GetString("FormUrlPhpScript", resourceCulture);
+            }
+        }
+        
+        internal static System.Drawing.Bitmap Img_NoLayoutPreviewImage {
+            get {
+                object obj = ResourceManager.GetObject("Img_NoLayoutPreviewImage", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static string LayoutConfiguration_CheckForDuplicateLayoutConfigurationItems_Duplicate_layout_configuration_item_with_unique_ID___0___ {
+            get {
+                return ResourceManager.GetString("LayoutConfiguration_CheckForDuplicateLayoutConfigurationItems_Duplicate_layout_configuration_item_with_unique_ID___0___", resourceCulture);
+            }
+        }
+        
+        internal static string LayoutConfiguration_defaultFontSizes__Default_size_ {
+            get {
+                return ResourceManager.GetString("LayoutConfiguration_defaultFontSizes__Default_size_", resourceCulture);
+            }
+        }
+        
+        internal static string LayoutController_ApplyLayoutToWebProject_Forbidden {
+            get {
+                return ResourceManager.GetString("LayoutController_ApplyLayoutToWebProject_Forbidden", resourceCulture);
+            }
+        }
+        
+        internal static string LayoutDesignerHelper_NoLogoItemFound {
+            get {
+                return ResourceManager.GetString("LayoutDesignerHelper_NoLogoItemFound", resourceCulture);
+            }
+        }
+        
+        internal static string LayoutSnapshotManager_TakeAutomaticSnapshot_AutoSaveVariantName {
+            get {
+                return ResourceManager.GetString("LayoutSnapshotManager_TakeAutomaticSnapshot_AutoSaveVariantName", resourceCulture);
+            }
+        }
+        
+        internal static string LogoImportController_LogoImportController_SpecifyAttributes {
+            get {
+                return ResourceManager.GetString("LogoImportController_LogoImportController_SpecifyAttributes", resourceCulture);
+            }
+        }
+        
+        internal static string MultipleFilesUploaded {
+            get {
+                return ResourceManager.GetString("MultipleFilesUploaded", resourceCulture);
+            }
+        }
+        
+        internal static string PageItemSelectCategoryInformation_CategoryType_Active_objects {
+            get {
+                return ResourceManager.GetString("PageItemSelectCategoryInformation_CategoryType_Active_objects", resourceCulture);
+            }
+        }
+        
+        internal static string PageItemSelectCategoryInformation_CategoryType_Databases {
+            get {
+                return ResourceManager.GetString("PageItemSelectCategoryInformation_CategoryType_Databases", resourceCulture);
+            }
+        }
+        
+        internal static string PageItemSelectCategoryInformation_CategoryType_Forms {
+            get {
+                return ResourceManager.GetString("PageItemSelectCategoryInformation_CategoryType_Forms", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg02 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg02", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg04 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg04", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg06 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg06", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg07 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg07", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg08 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg08", resourceCulture);
+            }
+        }
+        
+        internal static string PhpCheckResultFormatter_FormatHtml_Msg09 {
+            get {
+                return ResourceManager.GetString("PhpCheckResultFormatter_FormatHtml_Msg09", resourceCulture);
+            }
+        }
+        
+        internal static string PngImageCompressor_callApp_Error__0__compressing_PNG_image___1_ {
+            get {
+                return ResourceManager.GetString("PngImageCompressor_callApp_Error__0__compressing_PNG_image___1_", resourceCulture);
+            }
+        }
+        
+        internal static string PngImageCompressor_doCompressImage_Failed_to_compress_image___0___ {
+            get {
+                return ResourceManager.GetString("PngImageCompressor_doCompressImage_Failed_to_compress_image___0___", resourceCulture);
+            }
+        }
+        
+        internal static string PrimaryTemplateLinkNotFound {
+            get {
+                return ResourceManager.GetString("PrimaryTemplateLinkNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAreaGridNoArticleItemTemplateFound {
+            get {
+                return ResourceManager.GetString("RenderAreaGridNoArticleItemTemplateFound", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAreaGrid_FormatGridItem_The_items_for_the_area_grid_are_empty_ {
+            get {
+                return ResourceManager.GetString("RenderAreaGrid_FormatGridItem_The_items_for_the_area_grid_are_empty_", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAreaGrid_freewareVersionAddCode_Created_with_the_Freeware_version {
+            get {
+                return ResourceManager.GetString("RenderAreaGrid_freewareVersionAddCode_Created_with_the_Freeware_version", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAttributeMacros_getNorvoFenFooterLink_Create_your_own_website_with_Desktop_CMS {
+            get {
+                return ResourceManager.GetString("RenderAttributeMacros_getNorvoFenFooterLink_Create_your_own_website_with_Desktop_CMS", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAttributeMacros_getNorvoFenFooterLink_http___www_norvofen_com_index_html {
+            get {
+                return ResourceManager.GetString("RenderAttributeMacros_getNorvoFenFooterLink_http___www_norvofen_com_index_html", resourceCulture);
+            }
+        }
+        
+        internal static string RenderAttributeMacros_getNorvoFenFooterLink_made_with__0_NorvoFen_Desktop_CMS_1_ {
+            get {
+                return ResourceManager.GetString("RenderAttributeMacros_getNorvoFenFooterLink_made_with__0_NorvoFen_Desktop_CMS_1_", resourceCulture);
+            }
+        }
+        
+        internal static string RenderCodeCacheDataTableQueryProvider_StoreCodeCacheItem_Code_cache_item_must_be_empty__but_is_not_ {
+            get {
+                return ResourceManager.GetString("RenderCodeCacheDataTableQueryProvider_StoreCodeCacheItem_Code_cache_item_must_be_empty__but_is_not_", resourceCulture);
+            }
+        }
+        
+        internal static string RenderEngine_CurrentlyRenderedOutputFlavor_Output_flavor_not_yet_set_ {
+            get {
+                return ResourceManager.GetString("RenderEngine_CurrentlyRenderedOutputFlavor_Output_flavor_not_yet_set_", resourceCulture);
+            }
+        }
+        
+        internal static string RenderIncludeMacros_DoProcess_Type_was_expected_to_be__file__but_is___0___ {
+            get {
+                return ResourceManager.GetString("RenderIncludeMacros_DoProcess_Type_was_expected_to_be__file__but_is___0___", resourceCulture);
+            }
+        }
+        
+        internal static string RenderObjectIDMacros_DoProcess_Group_count_of__0__is_unexpected_ {
+            get {
+                return ResourceManager.GetString("RenderObjectIDMacros_DoProcess_Group_count_of__0__is_unexpected_", resourceCulture);
+            }
+        }
+        
+        internal static string RuntimeBusinessLogicHost_GetCurrentFeatureValue_UnknownFeature {
+            get {
+                return ResourceManager.GetString("RuntimeBusinessLogicHost_GetCurrentFeatureValue_UnknownFeature", resourceCulture);
+            }
+        }
+        
+        internal static string RuntimeBusinessLogicHost_InitializeInstance_NonPortable {
+            get {
+                return ResourceManager.GetString("RuntimeBusinessLogicHost_InitializeInstance_NonPortable", resourceCulture);
+            }
+        }
+        
+        internal static string RuntimeBusinessLogicHost_ReadHtmlResourceFile_FileNotFound {
+            get {
+                return ResourceManager.GetString("RuntimeBusinessLogicHost_ReadHtmlResourceFile_FileNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string SR_GeneralWorkflowStoreBehaviour_GetPageItemsWithWorkflowState_UnexpectedWorkflowState {
+            get {
+                return ResourceManager.GetString("SR_GeneralWorkflowStoreBehaviour_GetPageItemsWithWorkflowState_UnexpectedWorkflowState", resourceCulture);
+            }
+        }
+        
+        internal static string SR_GeneralWorkflowStoreBehaviour_NotifyBeforeStoreAndForward_WorkflowMustBeEnabledForTheMethodToBeCalled {
+            get {
+                return ResourceManager.GetString("SR_GeneralWorkflowStoreBehaviour_NotifyBeforeStoreAndForward_WorkflowMustBeEnabledForTheMethodToBeCalled", resourceCulture);
+            }
+        }
+        
+        internal static string SR_GeneralWorkflowStoreBehaviour_NotifyBeforeStoreAndRelease_StateMustNOTBe {
+            get {
+                return ResourceManager.GetString("SR_GeneralWorkflowStoreBehaviour_NotifyBeforeStoreAndRelease_StateMustNOTBe", resourceCulture);
+            }
+        }
+        
+        internal static string SR_Images {
+            get {
+                return ResourceManager.GetString("SR_Images", resourceCulture);
+            }
+        }
+        
+        internal static string SR_LayoutConfiguration_DefaultLayoutCategory_Layouts {
+            get {
+                return ResourceManager.GetString("SR_LayoutConfiguration_DefaultLayoutCategory_Layouts", resourceCulture);
+            }
+        }
+        
+        internal static string SR_PlugInManager_TryLoadPlugInFile_LoadingPluginFileFrom {
+            get {
+                return ResourceManager.GetString("SR_PlugInManager_TryLoadPlugInFile_LoadingPluginFileFrom", resourceCulture);
+            }
+        }
+        
+        internal static string SR_RenderAreaGrid_ImprintStrings {
+            get {
+                return ResourceManager.GetString("SR_RenderAreaGrid_ImprintStrings", resourceCulture);
+            }
+        }
+        
+        internal static string SR_UrlRewritingServerType_MicrosoftIis {
+            get {
+                return ResourceManager.GetString("SR_UrlRewritingServerType_MicrosoftIis", resourceCulture);
+            }
+        }
+        
+        internal static string SR_WebStyleFieldDefinitionItemTemplateSelect_WebStyleFieldDefinitionInheritanceSelect_View {
+            get {
+                return ResourceManager.GetString("SR_WebStyleFieldDefinitionItemTemplateSelect_WebStyleFieldDefinitionInheritanceSelect_View", resourceCulture);
+            }
+        }
+        
+        internal static string Str_Description_None {
+            get {
+                return ResourceManager.GetString("Str_Description_None", resourceCulture);
+            }
+        }
+        
+        internal static string Str_GeneralWorkflowStoreBehaviour_Description {
+            get {
+                return ResourceManager.GetString("Str_GeneralWorkflowStoreBehaviour_Description", resourceCulture);
+            }
+        }
+        
+        internal static string Str_GeneralWorkflowStoreBehaviour_Name {
+            get {
+                return ResourceManager.GetString("Str_GeneralWorkflowStoreBehaviour_Name", resourceCulture);
+            }
+        }
+        
+        internal static string Str_GeneralWorkflowStoreBehaviour_UserReadableName {
+            get {
+                return ResourceManager.GetString("Str_GeneralWorkflowStoreBehaviour_UserReadableName", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_AccessMdb_1_Tables {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_AccessMdb_1_Tables", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_AccessMdb_2_Views {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_AccessMdb_2_Views", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_AccessMdb_3_ForeignKeys {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_AccessMdb_3_ForeignKeys", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_AccessMdb_4_Identities {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_AccessMdb_4_Identities", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_AccessMdb_5_Indexes {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_AccessMdb_5_Indexes", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_VistaDB_1_Tables {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_VistaDB_1_Tables", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_VistaDB_2_Views {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_VistaDB_2_Views", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_VistaDB_3_ForeignKeys {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_VistaDB_3_ForeignKeys", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_VistaDB_4_Identities {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_VistaDB_4_Identities", resourceCulture);
+            }
+        }
+        
+        internal static string Str_ProjectMover_VistaDB_5_Indexes {
+            get {
+                return ResourceManager.GetString("Str_ProjectMover_VistaDB_5_Indexes", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_AreaMatchName {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_AreaMatchName", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_MissingValueForAreaTemplateValidarticlestyle {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_MissingValueForAreaTemplateValidarticlestyle", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_MissingValueForGridtemplateAreaname {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_MissingValueForGridtemplateAreaname", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAttributeMacros_CannotReplaceAttribute {
+            get {
+                return ResourceManager.GetString("Str_RenderAttributeMacros_CannotReplaceAttribute", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_MissingValueForDatabaseTemplateGridtemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_MissingValueForDatabaseTemplateGridtemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_StandardTemplateForDatabaseColumnheadersWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_StandardTemplateForDatabaseColumnheadersWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_StandardTemplateForDatabaseWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_StandardTemplateForDatabaseWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_StandardTemplateForDatabaseelementsWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_StandardTemplateForDatabaseelementsWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_StandardTemplateForImageDatabaseelementsWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_StandardTemplateForImageDatabaseelementsWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_StandardTemplateForLinkDatabaseelementsWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_StandardTemplateForLinkDatabaseelementsWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDatabaseGrid_UseTheDirectLiteralNameInsteadOfAMacro {
+            get {
+                return ResourceManager.GetString("Str_RenderDatabaseGrid_UseTheDirectLiteralNameInsteadOfAMacro", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderDispatcher_NestingLevelIsTooDeep {
+            get {
+                return ResourceManager.GetString("Str_RenderDispatcher_NestingLevelIsTooDeep", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_CopyingFile {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_CopyingFile", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_DeletingFileInTheOutputFolder {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_DeletingFileInTheOutputFolder", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_FilesAndImagesToCopy {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_FilesAndImagesToCopy", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_NoPrimaryTemplateForRSS {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_NoPrimaryTemplateForRSS", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_NoPrimaryTemplateForRobotsTxt {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_NoPrimaryTemplateForRobotsTxt", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_NoPrimaryTemplateForSitemap {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_NoPrimaryTemplateForSitemap", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_NoPrimaryTemplateForUrlRewrite {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_NoPrimaryTemplateForUrlRewrite", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_NumberOfPagesToBuild {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_NumberOfPagesToBuild", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_OtherTemplateProjectsWillBeIgnored {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_OtherTemplateProjectsWillBeIgnored", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_PagesToCopy {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_PagesToCopy", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_SkippedFileBecauseItWasNotModified {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_SkippedFileBecauseItWasNotModified", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderEngine_TemplateName {
+            get {
+                return ResourceManager.GetString("Str_RenderEngine_TemplateName", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormAdditionalTextIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormAdditionalTextIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormCheckIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormCheckIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormCheckItemIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormCheckItemIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormComboIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormComboIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormComboItemIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormComboItemIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormDescriptionIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormDescriptionIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormFileUploadIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormFileUploadIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormHiddenInputIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormHiddenInputIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormRadioIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormRadioIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormRadioItemIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormRadioItemIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormRequiredSignIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormRequiredSignIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormSeparatorIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormSeparatorIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormSubmitIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormSubmitIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormTextMultilineIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormTextMultilineIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderFormGrid_TextTemplateFormTextSinglelineIsMissing {
+            get {
+                return ResourceManager.GetString("Str_RenderFormGrid_TextTemplateFormTextSinglelineIsMissing", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGridMacros_GridTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderGridMacros_GridTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_CannotCreateGridTemplateTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_CannotCreateGridTemplateTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_ColumnValueIsInvalid {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_ColumnValueIsInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_InvalidParameterForDataMacro {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_InvalidParameterForDataMacro", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_PageElement {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_PageElement", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_RowValueIsInvalid {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_RowValueIsInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_StandardName {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_StandardName", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_TableTemplateIsEmpty {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_TableTemplateIsEmpty", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderGrid_TemplateWithNameTypeNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderGrid_TemplateWithNameTypeNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderIncludeMacros_FileToIncludeDoesNotExists {
+            get {
+                return ResourceManager.GetString("Str_RenderIncludeMacros_FileToIncludeDoesNotExists", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderMenuGrid_InvalidValueOfTheMenulevelMenuLevel {
+            get {
+                return ResourceManager.GetString("Str_RenderMenuGrid_InvalidValueOfTheMenulevelMenuLevel", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateactive {
+            get {
+                return ResourceManager.GetString("Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateactive", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateinactive {
+            get {
+                return ResourceManager.GetString("Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateinactive", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateopen {
+            get {
+                return ResourceManager.GetString("Str_RenderMenuGrid_MissingValueForMenutemplateItemtemplateopen", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderMenuGrid_PleaseCorrectYourTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderMenuGrid_PleaseCorrectYourTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_ArticledatabaseWasNotFoundOrItIsCurrentlyInactive {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_ArticledatabaseWasNotFoundOrItIsCurrentlyInactive", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_CannotReplaceFilelinkToTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_CannotReplaceFilelinkToTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_CannotReplaceFormlinkTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_CannotReplaceFormlinkTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_CannotReplaceImagelink {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_CannotReplaceImagelink", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_PageWasNotFoundOrIsCurrentlyInactive {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_PageWasNotFoundOrIsCurrentlyInactive", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderObjectIDMacros_SymbolicNameWasNotFoundTemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderObjectIDMacros_SymbolicNameWasNotFoundTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderPageMacros_NameCannotBeFound {
+            get {
+                return ResourceManager.GetString("Str_RenderPageMacros_NameCannotBeFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderTagMacros_CannotReplaceTagmacro {
+            get {
+                return ResourceManager.GetString("Str_RenderTagMacros_CannotReplaceTagmacro", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderTextMacros_CannotReplaceTextmacro {
+            get {
+                return ResourceManager.GetString("Str_RenderTextMacros_CannotReplaceTextmacro", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderTopMenuItem_ActiveMenuEntryWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderTopMenuItem_ActiveMenuEntryWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderTopMenuItem_OpenMenuEntryWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderTopMenuItem_OpenMenuEntryWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderTopMenuItem_TheInactiveMenuEntryWasNotFound {
+            get {
+                return ResourceManager.GetString("Str_RenderTopMenuItem_TheInactiveMenuEntryWasNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderWebArticleOverviewGrid_ValueForArticleoverviewTemplateItemtemplate {
+            get {
+                return ResourceManager.GetString("Str_RenderWebArticleOverviewGrid_ValueForArticleoverviewTemplateItemtemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_TemplateProjectsManager_TemplateProjectForFolder0NotFound {
+            get {
+                return ResourceManager.GetString("Str_TemplateProjectsManager_TemplateProjectForFolder0NotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_UIPageItems_AllAreas {
+            get {
+                return ResourceManager.GetString("Str_UIPageItems_AllAreas", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebArticle_NoViewsAreAssociatedWithTheArticleStyle {
+            get {
+                return ResourceManager.GetString("Str_WebArticle_NoViewsAreAssociatedWithTheArticleStyle", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebDatabase_PleaseSpecifyAnotherObjectID {
+            get {
+                return ResourceManager.GetString("Str_WebDatabase_PleaseSpecifyAnotherObjectID", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebDatabase_TheSpecifiedObjectIDIsInvalid {
+            get {
+                return ResourceManager.GetString("Str_WebDatabase_TheSpecifiedObjectIDIsInvalid", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFileAsset_CannotDeleteTheFileBecauseItIsMarkedAsNotDeletable {
+            get {
+                return ResourceManager.GetString("Str_WebFileAsset_CannotDeleteTheFileBecauseItIsMarkedAsNotDeletable", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFileChangeManager_StatusOfTheFileCannotBeRetrieved {
+            get {
+                return ResourceManager.GetString("Str_WebFileChangeManager_StatusOfTheFileCannotBeRetrieved", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFolderAsset_EnterADestinationFolder {
+            get {
+                return ResourceManager.GetString("Str_WebFolderAsset_EnterADestinationFolder", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFolderAsset_SpecifyAnExistingFolder {
+            get {
+                return ResourceManager.GetString("Str_WebFolderAsset_SpecifyAnExistingFolder", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_EnterANameForTheForm {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_EnterANameForTheForm", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_EnterAScript {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_EnterAScript", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_EnterASuccessURL {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_EnterASuccessURL", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_EnterAnEmailAddress {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_EnterAnEmailAddress", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_EnterAnErrorURL {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_EnterAnErrorURL", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebFormAsset_SelectATemplate {
+            get {
+                return ResourceManager.GetString("Str_WebFormAsset_SelectATemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_ArticlePage {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_ArticlePage", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_DatabasePage {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_DatabasePage", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_Form {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_Form", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_ImageCategory {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_ImageCategory", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_Page {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_Page", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebHelper_PageTemplate {
+            get {
+                return ResourceManager.GetString("Str_WebHelper_PageTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebImageAsset_TheImageIsMarkedAsNotDeletable {
+            get {
+                return ResourceManager.GetString("Str_WebImageAsset_TheImageIsMarkedAsNotDeletable", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebPageItemManager_UnknownPageItemType {
+            get {
+                return ResourceManager.GetString("Str_WebPageItemManager_UnknownPageItemType", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebPage_ValidationBeginMustBeBeforeTheValidationEnd {
+            get {
+                return ResourceManager.GetString("Str_WebPage_ValidationBeginMustBeBeforeTheValidationEnd", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebStyleManager_ArticleStyleNotFound {
+            get {
+                return ResourceManager.GetString("Str_WebStyleManager_ArticleStyleNotFound", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebWorkflowManager_AutomaticallyCreated {
+            get {
+                return ResourceManager.GetString("Str_WebWorkflowManager_AutomaticallyCreated", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebWorkflowManager_DefaultWorkflowInstance {
+            get {
+                return ResourceManager.GetString("Str_WebWorkflowManager_DefaultWorkflowInstance", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebWorkflowManager_InsufficientPermissions {
+            get {
+                return ResourceManager.GetString("Str_WebWorkflowManager_InsufficientPermissions", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebWorkflowManager_TheWorkflowStateDeniesIt {
+            get {
+                return ResourceManager.GetString("Str_WebWorkflowManager_TheWorkflowStateDeniesIt", resourceCulture);
+            }
+        }
+        
+        internal static string Str_WebWorkflowStackItem_UserDefinedInfo {
+            get {
+                return ResourceManager.GetString("Str_WebWorkflowStackItem_UserDefinedInfo", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateMdb2XmlConverter_ConvertAppendTable2Xml_No_root_element_found_in_the_given_XML_ {
+            get {
+                return ResourceManager.GetString("TemplateMdb2XmlConverter_ConvertAppendTable2Xml_No_root_element_found_in_the_given_XML_", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateMdb2XmlConverter_ConvertMdb2Xml_The_file___0___is_not_a__template_mdb__file_ {
+            get {
+                return ResourceManager.GetString("TemplateMdb2XmlConverter_ConvertMdb2Xml_The_file___0___is_not_a__template_mdb__file_", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateMdb2XmlConverter_TemplateMdb2XmlConverter_The_given_directory___0___does_not_exist_ {
+            get {
+                return ResourceManager.GetString("TemplateMdb2XmlConverter_TemplateMdb2XmlConverter_The_given_directory___0___does_not_exist_", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateProjectSettings_storeToXml_Could_not_write_settings_to_template_xml_at___0____No_root_element_ {
+            get {
+                return ResourceManager.GetString("TemplateProjectSettings_storeToXml_Could_not_write_settings_to_template_xml_at___0____No_root_element_", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateProject_Load_NotFound {
+            get {
+                return ResourceManager.GetString("TemplateProject_Load_NotFound", resourceCulture);
+            }
+        }
+        
+        internal static string TemplateProject_Load_The_file__template_xml__could_not_be_found_under_the_proposed_path___0___ {
+            get {
+                return ResourceManager.GetString("TemplateProject_Load_The_file__template_xml__could_not_be_found_under_the_proposed_path___0___", resourceCulture);
+            }
+        }
+        
+        internal static string Tools {
+            get {
+                return ResourceManager.GetString("Tools", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep1 {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep1", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep1Major {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep1Major", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep2 {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep2", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep3 {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep3", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep4 {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep4", resourceCulture);
+            }
+        }
+        
+        internal static string UpgradeLogStep5 {
+            get {
+                return ResourceManager.GetString("UpgradeLogStep5", resourceCulture);
+            }
+        }
+        
+        internal static string WebAsset_ToString_Type___0____object_ID___1____ID___2___ {
+            get {
+                return ResourceManager.GetString("WebAsset_ToString_Type___0____object_ID___1____ID___2___", resourceCulture);
+            }
+        }
+        
+        internal static string WebFormAssetController_CreateNewFormWithDefaults_Subject {
+            get {
+                return ResourceManager.GetString("WebFormAssetController_CreateNewFormWithDefaults_Subject", resourceCulture);
+            }
+        }
+        
+        internal static string WebImageAsset_PerformFileOperation_CopyImageAsset_Copy_of__0_ {
+            get {
+                return ResourceManager.GetString("WebImageAsset_PerformFileOperation_CopyImageAsset_Copy_of__0_", resourceCulture);
+            }
+        }
+        
+        internal static string WebProjectCreationController_CreateProject_NoLogoItemFound {
+            get {
+                return ResourceManager.GetString("WebProjectCreationController_CreateProject_NoLogoItemFound", resourceCulture);
+            }
+        }
+        
+        internal static string WebProjectScriptObject_GetAssetCategoryByID_The_album___0___was_not_found__Please_ensure_that_it_was_not_deleted_ {
+            get {
+                return ResourceManager.GetString("WebProjectScriptObject_GetAssetCategoryByID_The_album___0___was_not_found__Please_ensure_that_it_was_not_deleted_", resourceCulture);
+            }
+        }
+        
+        internal static string WebProjectUpgradeConverter_checkNeedUpgradeDatabaseDueToProgram_TooOld {
+            get {
+                return ResourceManager.GetString("WebProjectUpgradeConverter_checkNeedUpgradeDatabaseDueToProgram_TooOld", resourceCulture);
+            }
+        }
     }
 }

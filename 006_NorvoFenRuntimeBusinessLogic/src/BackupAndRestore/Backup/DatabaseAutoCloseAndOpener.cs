@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;

@@ -1,6 +1,7 @@
 using System.Drawing;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;

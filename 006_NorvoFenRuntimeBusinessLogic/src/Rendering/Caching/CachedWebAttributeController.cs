@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Linq;
 using System.Collections.Generic;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Attributes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

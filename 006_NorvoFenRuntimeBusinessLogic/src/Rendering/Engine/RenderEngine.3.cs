@@ -32,7 +32,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Rendering;
 using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Tools;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 

@@ -1,6 +1,7 @@
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;

@@ -3,7 +3,7 @@ using System.Text;
 using Newtonsoft.Json;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;

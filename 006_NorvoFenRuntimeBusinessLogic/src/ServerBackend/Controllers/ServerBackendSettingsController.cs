@@ -11,7 +11,8 @@ using ZetaShortPaths;
 using System;
 using System.Text;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 

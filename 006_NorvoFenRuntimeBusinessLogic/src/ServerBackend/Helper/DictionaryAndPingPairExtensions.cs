@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Helper;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using MoreLinq;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using System.Data.Common;
-using NorvoFen.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

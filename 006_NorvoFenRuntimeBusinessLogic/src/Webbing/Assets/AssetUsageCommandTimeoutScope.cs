@@ -2,7 +2,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 
 using System;
 using System.Data.Common;
-using NorvoFen.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MoreLinq;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;

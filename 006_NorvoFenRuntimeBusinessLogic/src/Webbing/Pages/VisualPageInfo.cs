@@ -4,6 +4,7 @@ using System.Diagnostics;
 using Newtonsoft.Json;
 using ZetaAsync;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -10,13 +10,14 @@ using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Data.Caching;
-using NorvoFen.Data.Common;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 #endregion
 

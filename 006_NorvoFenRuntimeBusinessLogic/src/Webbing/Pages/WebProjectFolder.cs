@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 #endregion
 

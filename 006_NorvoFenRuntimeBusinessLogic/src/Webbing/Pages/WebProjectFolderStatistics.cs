@@ -6,7 +6,8 @@ using System;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.Data;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 #endregion
 

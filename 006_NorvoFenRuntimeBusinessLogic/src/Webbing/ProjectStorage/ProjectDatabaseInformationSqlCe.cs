@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Common;

@@ -1,4 +1,5 @@
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase.Diagnostics;
 using NorvoFen.RuntimeBase.IO;
 using NorvoFen.RuntimeBase.Sys;

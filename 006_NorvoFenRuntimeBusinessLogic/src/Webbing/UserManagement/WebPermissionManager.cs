@@ -1,7 +1,8 @@
 using System.Data;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;

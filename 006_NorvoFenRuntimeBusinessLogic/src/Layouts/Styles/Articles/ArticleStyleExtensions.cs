@@ -1,5 +1,6 @@
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -1,5 +1,6 @@
 using System;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles

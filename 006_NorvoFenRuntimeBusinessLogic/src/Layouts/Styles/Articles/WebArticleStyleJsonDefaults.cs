@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZetaShortPaths;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;

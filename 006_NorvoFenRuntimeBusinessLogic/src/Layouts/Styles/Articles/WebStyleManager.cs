@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ZetaShortPaths;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.Data.Extensions;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;

@@ -5,7 +5,7 @@ using System.Data;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Infrastructure;
 using NorvoFen.RuntimeBase.Model;

@@ -30,6 +30,7 @@ using Ralvenor.VoyagerLibrary.Tools;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.CoreUiFacility.FormGeneration;
 using NorvoFen.RuntimeBase.Layouts.Formatting.Html;

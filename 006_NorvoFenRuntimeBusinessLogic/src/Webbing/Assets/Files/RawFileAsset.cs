@@ -4,6 +4,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 {

@@ -12,6 +12,7 @@ using Ralvenor.VoyagerLibrary.Common;
 
 using System.Xml;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using ZetaShortPaths;
 using Resources = NorvoFen.RuntimeBusinessLogic.Properties.Resources;
 

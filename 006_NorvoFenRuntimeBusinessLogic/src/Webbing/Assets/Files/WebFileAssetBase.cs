@@ -11,6 +11,7 @@ using Ralvenor.VoyagerLibrary.Common;
 
 using System.Xml;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 using Ralvenor.VoyagerLibrary.Common.IO;
 
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBase.Sys;

@@ -10,6 +10,7 @@ using Ralvenor.VoyagerLibrary.Tools;
 using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBase.Sys;

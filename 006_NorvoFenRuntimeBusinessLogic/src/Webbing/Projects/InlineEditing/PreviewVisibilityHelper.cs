@@ -1,4 +1,5 @@
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.InlineEditing;

@@ -2,7 +2,8 @@ using System;
 using System.Configuration;
 using System.Threading.Tasks;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Loading;

@@ -1,4 +1,4 @@
-using NorvoFen.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving;

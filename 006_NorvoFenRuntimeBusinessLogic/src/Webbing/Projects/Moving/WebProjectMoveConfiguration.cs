@@ -1,8 +1,9 @@
 using System;
 using System.Data.Common;
 using NorvoFen.Data;
-using NorvoFen.Data.Abstract;
-using NorvoFen.Data.Sql;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Sql;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;

@@ -1,4 +1,5 @@
-using NorvoFen.LicensingV17;
+using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings

@@ -2,6 +2,7 @@ using JetBrains.Annotations;
 using LiteDB;
 using System.Linq;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.TimePlanning.UserNotify;

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBase.Model;
 using System.Diagnostics;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
 {

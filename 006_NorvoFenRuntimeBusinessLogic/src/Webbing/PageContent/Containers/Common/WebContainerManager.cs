@@ -1,8 +1,8 @@
 using System.Data;
 using System.Data.Common;
 
-using NorvoFen.Data.Abstract;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;

@@ -5,7 +5,7 @@ using System.Linq;
 
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Model;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;

@@ -3,7 +3,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Symlinks.He
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 public static class PageArticleSymlinkHelper

@@ -3,7 +3,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.DataAccess
 {

@@ -1,5 +1,6 @@
 using NorvoFen.Data;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.Helper

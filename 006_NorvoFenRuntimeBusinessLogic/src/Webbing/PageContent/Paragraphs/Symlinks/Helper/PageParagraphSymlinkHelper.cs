@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.Data;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks.Helper
