@@ -1,7 +1,6 @@
 #nullable enable
 using LiteDB;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
-using NorvoFen.Zugriff.Interfaces;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Persistance
