@@ -1,7 +1,9 @@
 using System;
+using JetBrains.Annotations;
 using System.Net;
 using System.Text;
 using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Logging;

@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Logging;

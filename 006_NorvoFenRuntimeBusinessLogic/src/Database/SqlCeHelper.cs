@@ -4,6 +4,7 @@ using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Common;
+using NorvoFen.Data;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 

@@ -1,10 +1,7 @@
-using NorvoFen.RuntimeBase.ClientInfo.IO;
-using NorvoFen.RuntimeBase.ClientInfo.IO.Dtos;
 using ZetaShortPaths;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using NorvoFen.CommonInterfaces;
-using NorvoFenExtensions;
 using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.DynamicModules;

@@ -1,0 +1,13 @@
+// NorvoFen.Data (a product assembly that is not in the repository; only 006 uses it): the project database's querier,
+// 018's IAdoNetQuerier with the members that 006 calls beside it.
+using Ralvenor.VoyagerLibrary.Data.Base;
+
+namespace NorvoFen.Data
+{
+    public interface IDataQuerier : IAdoNetQuerier, IAdoNetParameterCreator
+    {
+        IExternalConnectionProvider ExternalConnectionProvider { get; set; }
+
+        void FlushDatabase();
+    }
+}
