@@ -4,5 +4,8 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages;
 /// </summary>
 public enum FolderStorageKind
 {
-    Packaging, RootInstallation
+    Packaging, RootInstallation,
+
+    // The names 027's MinimumNewHost switches on.
+    PackagingBase = Packaging, ResourceBase = RootInstallation
 }
