@@ -388,6 +388,14 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 			return PersistanceHelper.RestoreValue(decideStorage(name), name);
 		}
 
+		/// <summary>
+		/// This host keeps no values of an earlier version: none to migrate.
+		/// </summary>
+		object ILicensingAppHostConnector.RestorePreviousLicenseValue(string name)
+		{
+			return null;
+		}
+
 		public AppHostKind GetCurrentAppHostKind()
 		{
 			return AppHostKind.Unknown;
@@ -520,7 +528,9 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 			PersistanceHelper.Storage = UserPersistentStorage;
 
 
-			LicenseManager = new LicenseManager(this);
+			// The one instance that the rest of the program reads (LicenseManager.Instance).
+			LicenseManager = LicenseManager.Instance;
+			LicenseManager.Initialize(this);
 			LicenseManager.RestoreLicenseFromPersistentStorage();
 
 			// Any one of the three conditions marks a manufacturer installation.

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Text;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = System.Version;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.ProjectTemplates.Core;

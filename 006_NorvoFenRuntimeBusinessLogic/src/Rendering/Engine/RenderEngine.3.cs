@@ -34,6 +34,7 @@ using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using LicenseManager = NorvoFen.LicensingV125.LicenseManager;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 

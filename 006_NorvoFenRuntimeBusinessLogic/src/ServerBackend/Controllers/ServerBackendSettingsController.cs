@@ -13,6 +13,7 @@ using System.Text;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = System.Version;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 

@@ -14,6 +14,7 @@ using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = System.Version;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Configuration;
 using NorvoFen.RuntimeBase.Sys;

@@ -13,6 +13,7 @@ using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = System.Version;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.Assets;
 using NorvoFen.RuntimeBase.Images;
