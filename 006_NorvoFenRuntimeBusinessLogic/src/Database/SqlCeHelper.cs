@@ -3,8 +3,8 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using NorvoFen.Data;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 

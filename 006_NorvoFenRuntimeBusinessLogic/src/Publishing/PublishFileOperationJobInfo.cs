@@ -7,6 +7,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;

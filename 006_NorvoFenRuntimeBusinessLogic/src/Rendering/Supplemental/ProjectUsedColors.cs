@@ -10,6 +10,7 @@ using ZetaColorTools;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;

@@ -5,6 +5,7 @@ using MoreLinq;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

@@ -3,6 +3,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using System;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

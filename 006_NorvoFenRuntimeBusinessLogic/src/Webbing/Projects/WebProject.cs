@@ -12,6 +12,7 @@ using Ralvenor.VoyagerLibrary.Logging;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using Version = System.Version;

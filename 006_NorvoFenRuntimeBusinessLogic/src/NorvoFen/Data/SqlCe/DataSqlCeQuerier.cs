@@ -9,10 +9,11 @@ using System.IO;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 
 namespace NorvoFen.Data.SqlCe
 {
-    public sealed class DataSqlCeQuerier : AdoNetBaseQuerier<SqlCeCommand, SqlCeConnection, SqlCeDataAdapter, SqlCeParameter>, IDataQuerier
+    public sealed class DataSqlCeQuerier : BaseQuerier<SqlCeCommand, SqlCeConnection, SqlCeDataAdapter, SqlCeParameter>, IDataQuerier
     {
         public override object LockObject { get; set; } = new object();
 

@@ -9,6 +9,7 @@ using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.Common;

@@ -1,4 +1,5 @@
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving;

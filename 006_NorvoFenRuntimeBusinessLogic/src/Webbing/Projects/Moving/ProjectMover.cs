@@ -10,6 +10,7 @@ using Microsoft.Data.SqlClient;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Sql;

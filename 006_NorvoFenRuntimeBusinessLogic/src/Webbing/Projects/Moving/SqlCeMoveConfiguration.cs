@@ -4,6 +4,7 @@ using System.Data.Common;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;

@@ -4,6 +4,7 @@ using System.Data.Common;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Sql;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Properties;

@@ -3,6 +3,7 @@ using System.Data.Common;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Sql;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;

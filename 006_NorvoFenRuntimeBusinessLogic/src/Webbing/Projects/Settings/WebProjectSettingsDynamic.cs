@@ -13,6 +13,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using System.Data.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Layouts;
 using System.Collections.Concurrent;

@@ -10,6 +10,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;

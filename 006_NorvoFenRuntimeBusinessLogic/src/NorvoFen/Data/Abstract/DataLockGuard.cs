@@ -3,7 +3,7 @@
 using System;
 using System.Threading;
 
-namespace NorvoFen.Data
+namespace NorvoFen.Data.Abstract
 {
     public sealed class DataLockGuard : IDisposable
     {

@@ -2,7 +2,7 @@
 // connection of the caller's, and the object to lock while it is used.
 using System.Data;
 
-namespace NorvoFen.Data
+namespace NorvoFen.Data.Abstract
 {
     public interface IExternalConnectionProvider
     {

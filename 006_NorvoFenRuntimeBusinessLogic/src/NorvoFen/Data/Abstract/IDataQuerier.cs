@@ -2,7 +2,7 @@
 // 018's IAdoNetQuerier with the members that 006 calls beside it.
 using Ralvenor.VoyagerLibrary.Data.Base;
 
-namespace NorvoFen.Data
+namespace NorvoFen.Data.Abstract
 {
     public interface IDataQuerier : IAdoNetQuerier, IAdoNetParameterCreator
     {
