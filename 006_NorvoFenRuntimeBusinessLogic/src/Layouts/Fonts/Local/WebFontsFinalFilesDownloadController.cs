@@ -7,8 +7,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer;
-using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer.Functions;
 using NorvoFen.RuntimeBase.App.AdditionalClientSettings;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.ThreadPooling;
