@@ -10,11 +10,9 @@ using NorvoFen.RuntimeBase.WebCommunication;
 using NorvoFen.RuntimeBusinessLogic.Licensing;
 using NorvoFen.RuntimeBusinessLogic.Licensing.PerformanceLimitations;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.ScreenShotter.Common;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFenCompression;
 using NorvoFenExtensions;
-using NorvoFen.Hosting;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 

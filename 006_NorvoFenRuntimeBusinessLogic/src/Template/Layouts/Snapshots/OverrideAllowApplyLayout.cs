@@ -1,4 +1,3 @@
-using NorvoFen.Hosting.ClientRuntime.VistaDB;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots

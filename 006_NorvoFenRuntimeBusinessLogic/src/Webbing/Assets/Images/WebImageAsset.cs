@@ -9,7 +9,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.Hosting.Client;
 using ZetaShortPaths;
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 	public sealed class WebImageAsset: WebImageAssetBase {

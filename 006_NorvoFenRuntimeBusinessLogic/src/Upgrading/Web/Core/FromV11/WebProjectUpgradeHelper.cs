@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.CommonLibrary.Entities;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.HtmlImport;
 using NorvoFen.RuntimeBusinessLogic.Templates;
