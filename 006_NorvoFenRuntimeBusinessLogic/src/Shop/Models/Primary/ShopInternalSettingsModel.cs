@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using SQLite;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;

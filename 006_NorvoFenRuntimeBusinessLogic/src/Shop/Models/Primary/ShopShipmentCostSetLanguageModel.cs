@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
 
