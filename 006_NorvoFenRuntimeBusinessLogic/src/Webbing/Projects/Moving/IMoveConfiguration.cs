@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Data.Common;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBusinessLogic.Properties;

@@ -1,8 +1,9 @@
 using System.Data;
 using System.Data.Common;
 
+using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
-using NorvoFen.Data.Caching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
