@@ -123,7 +123,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching
         private bool checkDontCacheAreaGrid(IRenderEnvironment env, RenderAreaGrid areaGrid)
         {
             // True means do not cache. Only active page items in this area are counted.
-            return !WebProject.Settings.UseRenderCache || WebProject.PageManager.HasPageDontCacheItems(env.WebPage, areaGrid.AreaName, PageRetrieveActiveMode.OnlyActive);
+            return !WebProject.Settings.UseRenderCache || WebProject.PageManager.HasPageDontCacheItems(env.WebPage, areaGrid.AreaName, PageActiveMode.Active);
         }
 
         private static RenderMenuGridBase isMenuGrid(RenderGrid grid)

@@ -678,7 +678,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 				FolderName = "/_media", 
 				FileName = "index", 
 				FileType = ".html", 
-				ProjectFolder = this.WebProject.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible)
+				ProjectFolder = this.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible)
 			}, templateProject, rStoreInformation);
 			string rFingerPrintPageHtml = Resources.SR_BacklinkPageHtml;
 			// Placeholders in the resource template are replaced with the current time, a new GUID

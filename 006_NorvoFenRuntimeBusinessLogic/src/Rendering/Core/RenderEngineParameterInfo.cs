@@ -159,12 +159,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 
         protected IntCollection GetPredefinedDirtyPageIDs()
         {
-            return WebProject.PageManager.GetAllPageIDs(PageRetrieveActiveMode.OnlyActive, PageRetrieveDirtyMode.OnlyDirty, StoreInformation);
+            return WebProject.PageManager.GetAllPageIDs(PageActiveMode.Active, PageRetrieveDirtyMode.OnlyDirty, StoreInformation);
         }
 
         public IntCollection GetPredefinedAllPageIDs()
         {
-            return WebProject.PageManager.GetAllPageIDs(PageRetrieveActiveMode.OnlyActive, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation);
+            return WebProject.PageManager.GetAllPageIDs(PageActiveMode.Active, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation);
         }
         
         /// <summary>
@@ -235,7 +235,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
                 assetDictionary[asset.ID] = asset;
             }
 
-            Webbing.PageItems.Common.WebPageItemCollection pageItems = page.WebProject.PageManager.GetPageItems(page, PageRetrieveActiveMode.OnlyActive);
+            Webbing.PageItems.Common.WebPageItemCollection pageItems = page.WebProject.PageManager.GetPageItems(page, PageActiveMode.Active);
             foreach (Webbing.PageItems.Common.WebPageItem pageItem in pageItems)
             {
                 Webbing.Assets.WebAssetCollection assetsPageItem = pageItem.GetReferredAssets(storeInformation);

@@ -104,7 +104,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
             if(RenderDispatcher.DoesContainDispatchableCode(text))
             {
                 string renderText = text;
-                WebPage globalPage = _engine.WebProject.PageManager.GetFirstGlobalPage(_engine.WebProject.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.VisibleAndInvisible), PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+                WebPage globalPage = _engine.WebProject.PageManager.GetFirstGlobalPage(_engine.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.All), PageActiveMode.Active, PageVisibleMode.All);
                 // Output files are located relative to the output base folder and all other files
                 // relative to the preview folder; the comparison ignores case because Windows
                 // paths do.

@@ -12,7 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBase.Sys;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Upgrading;
+using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Presets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.TemplateManagers;
 using ZetaLongPaths;

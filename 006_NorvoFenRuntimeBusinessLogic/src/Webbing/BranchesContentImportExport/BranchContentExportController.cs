@@ -103,7 +103,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
         {
             // Inactive and invisible folders are included too, so the export covers the whole tree
             // regardless of state.
-            foreach (WebProjectFolder folder in _project.PageManager.GetAllProjectFolders(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible))
+            foreach (WebProjectFolder folder in _project.PageManager.GetAllProjectFolders(PageActiveMode.All, PageVisibleMode.All))
             {
                 XmlElement pageNode = doc.CreateElement("page");
                 rootNode.AppendChild(pageNode);

@@ -54,8 +54,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 		/// </summary>
 		private void importPages(BranchContentImportInformation information, XmlNode doc) {
 			//--- first delete all existing
-			foreach (WebProjectFolder projectFolder in _project.PageManager.GetAllProjectFolders(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible)) {
-				foreach (var page in _project.PageManager.GetAllProjectFolderPagesDeep(projectFolder.ID, PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation.All))
+			foreach (WebProjectFolder projectFolder in _project.PageManager.GetAllProjectFolders(PageActiveMode.All, PageVisibleMode.All)) {
+				foreach (var page in _project.PageManager.GetAllProjectFolderPagesDeep(projectFolder.ID, PageActiveMode.All, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation.All))
 					page.Delete();
 				// Pages under the folder are deleted first, then the folder itself.
 				projectFolder.Delete();

@@ -103,7 +103,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             // Inactive and invisible folders are included so the export keeps the complete tree,
             // not just what is published.
             WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
-                PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All, PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)
             {
                 XmlElement pageNode = doc.CreateElement("page");

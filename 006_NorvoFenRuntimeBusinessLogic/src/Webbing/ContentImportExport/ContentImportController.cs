@@ -71,13 +71,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         {
             // Delete old pages
             WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)
             {
                 WebPageCollection pages = _project.PageManager.GetAllProjectFolderPagesDeep(
                     folder.ID,
-                    PageRetrieveActiveMode.ActiveAndInactive,
+                    PageActiveMode.All,
                     PageRetrieveDirtyMode.DirtyAndClean,
                     StoreInformation.All);
 

@@ -229,7 +229,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
         {
             get
             {
-                return this._associatedObject.WebProject.PageManager.HasPageChildren(this._associatedObject, PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible);
+                return this._associatedObject.WebProject.PageManager.HasPageChildren(this._associatedObject, PageActiveMode.Active, PageVisibleMode.Visible);
             }
         }
 

@@ -72,7 +72,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
                 // not only what gets published.
                 return new WebProjectFolderCollectionScriptObject(Host, RealScriptContext,
                     _associatedObject.PageManager.GetAllProjectFolders(
-                    PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible));
+                    PageActiveMode.All, PageVisibleMode.All));
             }
         }
 
@@ -334,7 +334,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
             return new WebPageCollectionScriptObject(Host,
                 RealScriptContext,
                 _associatedObject.PageManager.GetPagesBySql(sql,
-                NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive));
+                NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All));
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
                             RealScriptContext,
                             _associatedObject.PageManager
                             .GetAllProjectFolderPagesDeep(projectFolderID,
-                            onlyActive ? PageRetrieveActiveMode.OnlyActive : PageRetrieveActiveMode.ActiveAndInactive,
+                            onlyActive ? PageActiveMode.Active : PageActiveMode.All,
                             PageRetrieveDirtyMode.DirtyAndClean,
                             RealScriptContext.ContextStoreInformation));
         }
@@ -429,7 +429,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
         {
             return new WebPageItemCollectionScriptObject(Host, RealScriptContext,
                 _associatedObject.PageItemManager.GetItemsBySql(sql,
-                NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive));
+                NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All));
         }
 
 

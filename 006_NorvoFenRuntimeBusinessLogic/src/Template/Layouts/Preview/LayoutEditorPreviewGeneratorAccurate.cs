@@ -117,9 +117,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
         if (result == null)
         {
           result = _webProject.PageManager.GetFirstGlobalPage(
-            _webProject.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.ActiveAndInactive,
-              PageRetrieveVisibilityMode.VisibleAndInvisible), PageRetrieveActiveMode.ActiveAndInactive,
-            PageRetrieveVisibilityMode.VisibleAndInvisible);
+            _webProject.PageManager.GetFirstProjectFolder(PageActiveMode.All,
+              PageVisibleMode.All), PageActiveMode.All,
+            PageVisibleMode.All);
 
           if (result == null)
           {

@@ -2271,7 +2271,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 		    {
 		        // Recalculates folder data, including the ParentPageIDs column added above, for
 		        // every folder whatever its state.
-		        WebProjectFolderCollection allFolders = _webProject.PageManager.GetAllProjectFolders(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+		        WebProjectFolderCollection allFolders = _webProject.PageManager.GetAllProjectFolders(PageActiveMode.All, PageVisibleMode.All);
 		        if (allFolders != null)
 		        {
 		            foreach (WebProjectFolder folder in allFolders)
@@ -3657,7 +3657,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
                 // Since none is even used, since this only applies to widget System pages, this should be safe to do.
 			    List<WebPage> allPages = new List<WebPage>(
 			        _webProject.PageManager.GetAllPagesDeep(
-			            PageRetrieveActiveMode.ActiveAndInactive
+			            PageActiveMode.All
 			            , PageRetrieveDirtyMode.DirtyAndClean
                         , StoreInformation.All));
 			    allPages.AddRange(_webProject.PageManager.GetAllProjectFolders().ToArray());

@@ -47,8 +47,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
             // Success page defaults to the first active, visible global page of the first active,
             // visible project folder.
             formAsset.SuccessPageUrl = _project.PageManager.GetFirstGlobalPage(
-                    _project.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible), PageRetrieveActiveMode.OnlyActive,
-                    PageRetrieveVisibilityMode.OnlyVisible).ObjectIDUri;
+                    _project.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible), PageActiveMode.Active,
+                    PageVisibleMode.Visible).ObjectIDUri;
             // make error page = success page for later user changes
             formAsset.ErrorPageUrl = formAsset.SuccessPageUrl;
 

@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
             form.ActionUrl = PhpScriptUrl;
             // The success and error pages both default to the first active, visible global page of
             // the first active, visible project folder; no null check is made on the page found.
-            WebPage webPage = _project.PageManager.GetFirstGlobalPage(_project.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible), PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible);
+            WebPage webPage = _project.PageManager.GetFirstGlobalPage(_project.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible), PageActiveMode.Active, PageVisibleMode.Visible);
             form.SuccessPageUrl = webPage.ObjectIDUri;
             // Copies the success address, so both start out pointing at the same page.
             form.ErrorPageUrl = form.SuccessPageUrl;

@@ -69,7 +69,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				pageItem.ActiveEnd);
 		}
 
-		public WebPageItemCollection GetItemsBySql(string sql, PageRetrieveActiveMode activeMode)
+		public WebPageItemCollection GetItemsBySql(string sql, PageActiveMode activeMode)
 		{
 			var info = new DataCacheInformation(DataCacheType.PageItem);
 			var table = WebProject.DataQuerier.ExecuteTable(sql, info);
@@ -83,7 +83,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				var item = CreateAndLoad(row);
 				// Active state is checked in code against IsActive, ActiveBegin and ActiveEnd, not
 				// in the SQL, so the caller's SQL should not filter on activity itself.
-				if (activeMode == PageRetrieveActiveMode.RetrieveAll || IsItemActive(item))
+				if (activeMode == PageActiveMode.All || IsItemActive(item))
 				{
 					collection.Add(item);
 				}

@@ -267,8 +267,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
             }
 
             var pageChildPages = _webProject.PageManager.GetPageChildPages(page,
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
 
             foreach (WebPage childPage in pageChildPages)
             {
@@ -286,8 +286,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
                 ChangeRootInheritanceID(page.ID, previousPageItemID, currentPageItemID);
 
             var pageChildPages = _webProject.PageManager.GetPageChildPages(page,
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
 
             foreach (WebPage childPage in pageChildPages)
             {
@@ -338,8 +338,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
             }
 
             var pageChildPages = _webProject.PageManager.GetPageChildPages(page,
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
 
             foreach (WebPage childPage in pageChildPages)
             {
@@ -366,8 +366,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
             foreach (WebPageItem inheritanceRelatedArticle in inheritanceRelatedArticles)
             {
                 var pageChildPages = _webProject.PageManager.GetPageChildPages(page,
-                    PageRetrieveActiveMode.ActiveAndInactive,
-                    PageRetrieveVisibilityMode.VisibleAndInvisible);
+                    PageActiveMode.All,
+                    PageVisibleMode.All);
 
                 foreach (WebPage childPage in pageChildPages)
                 {
@@ -384,8 +384,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
             PageItemInheritanceContentCopier.CopyContent(page, pageItem);
 
             WebPageCollection pageChildPages = _webProject.PageManager.GetPageChildPages(page,
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
 
             foreach (WebPage childPage in pageChildPages)
             {

@@ -26,7 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance {
         public void RealculateAll() {
             CancelHelper.CheckThrowCancel(_cancelable);
             WebProjectFolderCollection allProjectFolders = _webProject.PageManager.GetAllProjectFolders(
-                PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All, PageVisibleMode.All);
             foreach (WebProjectFolder wpf in allProjectFolders) {
                 processProjectFolder(wpf);
             }

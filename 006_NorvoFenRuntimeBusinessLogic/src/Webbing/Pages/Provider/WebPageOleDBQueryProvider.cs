@@ -93,7 +93,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 		internal override IEnumerable<IWebPage> GetPageChildPagesDeep(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode, PageRetrieveVisibilityMode visibilityMode)
+			PageActiveMode activeMode, PageVisibleMode visibilityMode)
 		{
 			if (page.IsNullOrEmpty())
 			{
@@ -101,11 +101,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 			}
 
 			string selectClause = "SELECT * FROM [Page] WHERE ";
-			if (activeMode == PageRetrieveActiveMode.OnlyActive)
+			if (activeMode == PageActiveMode.Active)
 			{
 				selectClause += "[Active]=$(true) AND ";
 			}
-			if (visibilityMode == PageRetrieveVisibilityMode.OnlyVisible)
+			if (visibilityMode == PageVisibleMode.Visible)
 			{
 				selectClause += "[Visible]=$(true) AND ";
 			}
@@ -143,7 +143,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 		internal override IEnumerable<IWebPage> GetPageChildPages(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode, PageRetrieveVisibilityMode visibilityMode)
+			PageActiveMode activeMode, PageVisibleMode visibilityMode)
 		{
 			if (page.IsNullOrEmpty())
 			{
@@ -151,11 +151,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 			}
 
 			string selectClause = "SELECT * FROM [Page] WHERE ";
-			if (activeMode == PageRetrieveActiveMode.OnlyActive)
+			if (activeMode == PageActiveMode.Active)
 			{
 				selectClause += "[Active]=$(true) AND ";
 			}
-			if (visibilityMode == PageRetrieveVisibilityMode.OnlyVisible)
+			if (visibilityMode == PageVisibleMode.Visible)
 			{
 				selectClause += "[Visible]=$(true) AND ";
 			}
@@ -189,7 +189,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 		internal override int GetPageChildCount(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode, PageRetrieveVisibilityMode visibilityMode)
+			PageActiveMode activeMode, PageVisibleMode visibilityMode)
 		{
 			if (page == null || page.IsEmpty)
 			{
@@ -203,11 +203,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 			if (webPage == null || webPage.PrecalculatedChildCount == -1)
 			{
 				string sqlQuery = "SELECT COUNT(*) FROM [Page] WHERE ";
-				if (activeMode == PageRetrieveActiveMode.OnlyActive)
+				if (activeMode == PageActiveMode.Active)
 				{
 					sqlQuery += "[Active]=$(true) AND ";
 				}
-				if (visibilityMode == PageRetrieveVisibilityMode.OnlyVisible)
+				if (visibilityMode == PageVisibleMode.Visible)
 				{
 					sqlQuery += "[Visible]=$(true) AND ";
 				}
@@ -232,7 +232,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 		internal override int GetPageChildCountDeep(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode, PageRetrieveVisibilityMode visibilityMode)
+			PageActiveMode activeMode, PageVisibleMode visibilityMode)
 		{
 			if (page == null || page.IsEmpty)
 			{
@@ -263,11 +263,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 			return page;
 		}
 
-		internal override bool HasPageDontCacheItems(WebPage page, string areaName, PageRetrieveActiveMode activeMode)
+		internal override bool HasPageDontCacheItems(WebPage page, string areaName, PageActiveMode activeMode)
 		{
 			string activeQuery;
 
-			if (activeMode == PageRetrieveActiveMode.OnlyActive)
+			if (activeMode == PageActiveMode.Active)
 			{
 				activeQuery = @"AND [Active]=$(true)";
 			}
@@ -307,15 +307,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 		/// </summary>
 		private int doGetPageChildCountDeep(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode, PageRetrieveVisibilityMode visibilityMode)
+			PageActiveMode activeMode, PageVisibleMode visibilityMode)
 		{
 			if (page.IsNullOrEmpty())
 			{
 				return 0;
 			}
 
-			IEnumerable<IWebPage> childPages = GetPageChildPages(page, PageRetrieveActiveMode.ActiveAndInactive,
-			                                                     PageRetrieveVisibilityMode.VisibleAndInvisible);
+			IEnumerable<IWebPage> childPages = GetPageChildPages(page, PageActiveMode.All,
+			                                                     PageVisibleMode.All);
 			if (childPages == null)
 			{
 				return 0;
@@ -325,9 +325,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 			foreach (IWebPage childPage in childPages)
 			{
-				if (activeMode == PageRetrieveActiveMode.OnlyActive)
+				if (activeMode == PageActiveMode.Active)
 				{
-					if (visibilityMode == PageRetrieveVisibilityMode.OnlyVisible)
+					if (visibilityMode == PageVisibleMode.Visible)
 					{
 						if ((WebPageManager.IsPageActive(childPage)) && childPage.IsVisible)
 						{
@@ -344,7 +344,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 				}
 				else
 				{
-					if (visibilityMode == PageRetrieveVisibilityMode.OnlyVisible)
+					if (visibilityMode == PageVisibleMode.Visible)
 					{
 						if (childPage.IsVisible)
 						{

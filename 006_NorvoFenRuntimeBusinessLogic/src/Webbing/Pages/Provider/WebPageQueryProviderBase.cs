@@ -52,23 +52,23 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 		internal abstract WebPage GetGlobalPageByPosition(WebProjectFolder projectFolder, int position);
 		internal abstract IEnumerable<IWebPage> GetPageChildPages(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode,
-			PageRetrieveVisibilityMode visibilityMode);
+			PageActiveMode activeMode,
+			PageVisibleMode visibilityMode);
 		/// <summary>
 		/// Deep variants cover every descendant, not only direct children.
 		/// </summary>
 		internal abstract IEnumerable<IWebPage> GetPageChildPagesDeep(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode,
-			PageRetrieveVisibilityMode visibilityMode);
+			PageActiveMode activeMode,
+			PageVisibleMode visibilityMode);
 		internal abstract int GetPageChildCount(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode,
-			PageRetrieveVisibilityMode visibilityMode);
+			PageActiveMode activeMode,
+			PageVisibleMode visibilityMode);
 		internal abstract int GetPageChildCountDeep(
 			IWebPage page,
-			PageRetrieveActiveMode activeMode,
-			PageRetrieveVisibilityMode visibilityMode);
+			PageActiveMode activeMode,
+			PageVisibleMode visibilityMode);
 		internal abstract WebPage GetPageByID(int id);
 		/// <summary>
 		/// True when the page has at least one item in the named area marked as not cacheable.
@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 		internal abstract bool HasPageDontCacheItems(
 			WebPage page,
 			string areaName,
-			PageRetrieveActiveMode activeMode);
+			PageActiveMode activeMode);
 
 		#endregion Methods
 	}

@@ -127,7 +127,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV10
 
 		public void CopyMetaAttributes(IUpgradeInfoSink info)
 		{
-			var pages = _webProject.PageManager.GetAllPagesDeep(PageRetrieveActiveMode.ActiveAndInactive,
+			var pages = _webProject.PageManager.GetAllPagesDeep(PageActiveMode.All,
 			                                                    PageRetrieveDirtyMode.DirtyAndClean,
 			                                                    StoreInformation.All);
 			foreach (WebPage page in pages)

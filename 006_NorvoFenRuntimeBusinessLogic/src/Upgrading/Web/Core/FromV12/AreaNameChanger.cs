@@ -38,7 +38,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				public void ChangeAll()
 				{
 						var pages = this._webProject.PageManager.GetAllPagesDeep(
-							PageRetrieveActiveMode.ActiveAndInactive, 
+							PageActiveMode.All, 
 							PageRetrieveDirtyMode.DirtyAndClean, 
 							RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation.All);
 
@@ -59,7 +59,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 						var ais = this._webProject.SettingsTemplateLink.PrimaryTemplateProject.GetAreaInfos(page);
 
 						var pagea = this._webProject.PageManager.GetPageItems(page,
-						                                                      PageRetrieveActiveMode.
+						                                                      PageActiveMode.
 						                                                      	ActiveAndInactive);
 						foreach (WebPageItem item in pagea)
 						{

@@ -113,7 +113,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 			// We are going to do it very simply! Hard coded! It is incredible no one has ever done it like this so far!
 			// This overrides normal behavior (even though I know there is little chance someone still has a custom template here)
-			var pages = _webProject.PageManager.GetAllPagesDeep(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation.All);
+			var pages = _webProject.PageManager.GetAllPagesDeep(PageActiveMode.All, PageRetrieveDirtyMode.DirtyAndClean, StoreInformation.All);
 			foreach(var page in pages)
 			{
 				_cancelable.CheckThrowCancel();

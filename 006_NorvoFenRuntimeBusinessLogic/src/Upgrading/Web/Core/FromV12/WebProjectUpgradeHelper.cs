@@ -33,7 +33,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				coreCalculate(folder);
 				// Inactive and invisible pages are included, so every stored hierarchy is
 				// refreshed.
-				var items=_webProject.PageManager.GetPageChildPages(folder, PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+				var items=_webProject.PageManager.GetPageChildPages(folder, PageActiveMode.All, PageVisibleMode.All);
 
 				foreach(var item in items) {
 					doRecalculateAllPageHierachyPaths(item);
@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 			CancelHelper.CheckThrowCancel(_cancelable, null);
 			coreCalculate(page);
 
-			var items=_webProject.PageManager.GetPageChildPages(page, PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+			var items=_webProject.PageManager.GetPageChildPages(page, PageActiveMode.All, PageVisibleMode.All);
 
 			foreach(var chlPage in items) {
 				doRecalculateAllPageHierachyPaths(chlPage);

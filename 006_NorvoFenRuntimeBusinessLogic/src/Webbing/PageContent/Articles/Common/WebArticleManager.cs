@@ -1,6 +1,21 @@
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 
+using System.Data;
+using System.Data.Common;
+using MoreLinq;
+using NorvoFen.RuntimeBase.Collections;
+using NorvoFen.RuntimeBase.Model;
+using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBusinessLogic.Hierarchy;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Logging;
 
 /// <summary>

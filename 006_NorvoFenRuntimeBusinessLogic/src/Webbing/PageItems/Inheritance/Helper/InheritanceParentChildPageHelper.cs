@@ -20,8 +20,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper
             WebPageCollection result = new WebPageCollection();
             result.AddRange(page.WebProject.PageManager.GetPageChildPages(
                 page, 
-                PageRetrieveActiveMode.ActiveAndInactive, 
-                PageRetrieveVisibilityMode.VisibleAndInvisible));
+                PageActiveMode.All, 
+                PageVisibleMode.All));
 
             WebProjectFolder pageProjectFolder = page.ProjectFolder;
             // This call can set and store the folder's root page ID as a side effect, so reading
@@ -32,8 +32,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper
                 if (page.ID == inheritanceRootPage.ID)
                 {
                     result.AddRange(page.WebProject.PageManager.GetGlobalPages(pageProjectFolder,
-                            PageRetrieveActiveMode.ActiveAndInactive,
-                            PageRetrieveVisibilityMode.VisibleAndInvisible));
+                            PageActiveMode.All,
+                            PageVisibleMode.All));
                 }
             }
 
@@ -90,8 +90,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper
             var webProject = projectFolder.WebProject;
             if (projectFolder.PageItemInheritanceRootPageID <= 0)
             {
-                WebPage page = projectFolder.PageManager.GetFirstGlobalPage(projectFolder, PageRetrieveActiveMode.ActiveAndInactive,
-                    PageRetrieveVisibilityMode.VisibleAndInvisible);
+                WebPage page = projectFolder.PageManager.GetFirstGlobalPage(projectFolder, PageActiveMode.All,
+                    PageVisibleMode.All);
                 if (page == null)
                 {
                     return null;

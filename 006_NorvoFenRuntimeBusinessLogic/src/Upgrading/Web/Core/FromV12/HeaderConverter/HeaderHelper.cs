@@ -14,7 +14,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
     public static WebPageItem GetNewHeaderArticleOnPage(NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebPage page)
     {
       var project = page.WebProject;
-      var pageItems = project.PageManager.GetPageItems(page, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive);
+      var pageItems = project.PageManager.GetPageItems(page, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All);
       var headerArticleStyle = project.StyleManager.GetArticleStyleByMetaInfo(PageItemMetaInfo.SlidingPageHeader, NorvoFen.RuntimeBusinessLogic.Webbing.Styles.WebStyleLookupKind.Bubble);
       return pageItems.FirstOrDefault(pi => string.Equals(pi.StyleName, headerArticleStyle.Name, StringComparison.InvariantCultureIgnoreCase));
     }

@@ -62,7 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
     {
       while (page != null)
       {
-        var headerLocale = _project.PageManager.GetPageItems(page, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.OnlyActive)
+        var headerLocale = _project.PageManager.GetPageItems(page, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.Active)
           .Where(
             pi =>
               pi.Type == PageItemType.Article &&

@@ -68,8 +68,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
       private bool checkCreateRootHeaderArticleIfNotPresent()
       {
         int allRootsHaveHeader = 0;
-        var projectFolders = _project.PageManager.GetAllProjectFolders(NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive,
-                                                                        PageRetrieveVisibilityMode.VisibleAndInvisible);
+        var projectFolders = _project.PageManager.GetAllProjectFolders(NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All,
+                                                                        PageVisibleMode.All);
         // for each root folder...
         // if no header in folder, migrate from root professionally (in case of missing article)
         foreach (NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebProjectFolder folder in projectFolders)
@@ -99,8 +99,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
 
       private void migrateOldHeadersToNewHeaders()
       {
-        var projectFolders = _project.PageManager.GetAllProjectFolders(NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive,
-                                                                        PageRetrieveVisibilityMode.VisibleAndInvisible);
+        var projectFolders = _project.PageManager.GetAllProjectFolders(NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All,
+                                                                        PageVisibleMode.All);
         // for each root folder ...
         // make each header global
         foreach (NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebProjectFolder folder in projectFolders)
@@ -108,8 +108,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
           // Cancel is checked per folder and per page, so a long run can stop between pages.
           CancelHelper.CheckThrowCancel(_cancelable);
 
-          var globalPage = _project.PageManager.GetGlobalPages(folder, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageRetrieveActiveMode.ActiveAndInactive,
-                                                                PageRetrieveVisibilityMode.VisibleAndInvisible);
+          var globalPage = _project.PageManager.GetGlobalPages(folder, NorvoFen.RuntimeBusinessLogic.Webbing.Pages.PageActiveMode.All,
+                                                                PageVisibleMode.All);
           var inheritanceRootPage =
             InheritanceParentChildPageHelper.CheckGetInheritanceRootPage(folder);
           foreach (NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebPage page in globalPage)

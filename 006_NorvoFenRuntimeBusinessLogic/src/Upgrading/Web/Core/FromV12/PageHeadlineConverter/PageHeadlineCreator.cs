@@ -47,13 +47,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineC
 			{
 				_project.EnsureTemplatesLoaded();
 
-				var pfs = _project.PageManager.GetAllProjectFolders(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+				var pfs = _project.PageManager.GetAllProjectFolders(PageActiveMode.All, PageVisibleMode.All);
 				foreach (var pf in pfs)
 				{
 					// Checked once per folder and then every 20th top-level page (i1 = 20, 40, …),
 					// so a large folder can still be cancelled mid-way.
 					_cancelable.CheckThrowCancel();
-					var pages1 = _project.PageManager.GetGlobalPages(pf, PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+					var pages1 = _project.PageManager.GetGlobalPages(pf, PageActiveMode.All, PageVisibleMode.All);
 					var i1 = 0;
 					foreach (var currentPage in pages1)
 					{
