@@ -6,7 +6,10 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using MemoryWebParagraphColumn = NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.MemoryWebParagraphColumn;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using MemoryWebParagraph = NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.MemoryWebParagraph;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 #endregion

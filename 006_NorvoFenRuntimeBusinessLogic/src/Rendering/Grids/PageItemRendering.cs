@@ -9,7 +9,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids {
 	using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 	using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 	using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-	using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+	using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+	using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 	using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 	using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 	using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStructure;

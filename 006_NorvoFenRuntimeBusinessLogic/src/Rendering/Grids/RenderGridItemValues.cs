@@ -1,6 +1,7 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;

@@ -10,7 +10,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 	using Webbing.Assets.Images;
 	using Webbing.Attributes;
 	using Webbing.Pages;
-	using Webbing.Articles.Core;
+	using Webbing.PageContent.Articles.Core;
 	using Articles.Common;
 	using Paragraphs;
 	using Projects;

@@ -1,8 +1,8 @@
 using Ralvenor.VoyagerLibrary.Tools;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
 {

@@ -5,7 +5,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Grids;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Base;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Rendering
 {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
 {

@@ -3,7 +3,7 @@ using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Grids;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
 {

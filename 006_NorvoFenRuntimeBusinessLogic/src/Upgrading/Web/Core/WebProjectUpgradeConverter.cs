@@ -31,7 +31,7 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV09;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV10;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Preparing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files

@@ -7,7 +7,7 @@ using System.Threading;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Categories;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LicensingV125;
 using Ralvenor.VoyagerLibrary.Tools;

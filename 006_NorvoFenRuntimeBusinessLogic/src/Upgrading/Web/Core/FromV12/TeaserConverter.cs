@@ -23,7 +23,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;

@@ -8,7 +8,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.DataAccess;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper

@@ -6,7 +6,6 @@ using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DiscreteArticleConverters
