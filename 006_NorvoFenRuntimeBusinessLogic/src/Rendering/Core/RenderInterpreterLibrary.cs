@@ -5,6 +5,7 @@ using Ralvenor.EnterpriseLibrary.Common.IO;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.AppHost;

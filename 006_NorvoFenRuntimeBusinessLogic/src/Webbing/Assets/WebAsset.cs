@@ -19,6 +19,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 {

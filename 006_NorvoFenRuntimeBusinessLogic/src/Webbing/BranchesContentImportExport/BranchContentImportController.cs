@@ -11,8 +11,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 	using Webbing.Attributes;
 	using Webbing.Pages;
 	using Webbing.PageContent.Articles.Core;
-	using Articles.Common;
-	using Paragraphs;
+	using Webbing.PageContent.Articles.Common;
+	using Webbing.PageContent.ParagraphColumns.Core;
+	using Webbing.PageContent.Paragraphs.Core;
 	using Projects;
 	using Base;
 	using Ralvenor.VoyagerLibrary.Common;
