@@ -4,6 +4,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using MoreLinq;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers;
 

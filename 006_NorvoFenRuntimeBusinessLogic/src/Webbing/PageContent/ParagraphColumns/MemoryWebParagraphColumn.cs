@@ -12,6 +12,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.WebTables;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns
 {

@@ -3,6 +3,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
 {
@@ -11,14 +13,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
     /// </summary>
     public class MemoryWebParagraph : IWebParagraph
     {
-        NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.IWebParagraphColumn[] _columns;
+        IWebParagraphColumn[] _columns;
 
         public MemoryWebParagraph(Projects.WebProject webProject)
         {
             this.WebProject = webProject;
         }
 
-        public NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.IWebParagraphColumn[] Columns
+        public IWebParagraphColumn[] Columns
         {
             set
             {
@@ -32,7 +34,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
         /// Only columns that return at least one article for the given mode are returned; a null
         /// column array yields an empty array, never null.
         /// </summary>
-        public NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.IWebParagraphColumn[] GetColumns(ArticleActiveMode activeMode)
+        public IWebParagraphColumn[] GetColumns(ArticleActiveMode activeMode)
         {
             var allColumns = new List<IWebParagraphColumn>();
             if (this._columns != null)

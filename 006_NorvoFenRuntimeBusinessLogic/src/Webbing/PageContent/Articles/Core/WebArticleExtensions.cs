@@ -2,6 +2,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 

@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.Data
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks
 {

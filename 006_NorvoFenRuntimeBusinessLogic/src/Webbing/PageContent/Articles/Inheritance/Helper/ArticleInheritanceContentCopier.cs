@@ -7,6 +7,9 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Inheritance.Helper
 {
