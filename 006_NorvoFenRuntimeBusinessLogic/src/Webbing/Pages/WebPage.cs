@@ -8,6 +8,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using ZetaAsync;
+using IProgress = Ralvenor.EnterpriseLibrary.Common.IO.IProgress;
 using NorvoFen.CommonDataStructures;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;

@@ -21,7 +21,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
     {
         #region Private member
 
-        private readonly NorvoFen.LicensingV12.LicenseManager _licenseManager;
+        private readonly NorvoFen.LicensingV125.LicenseManager _licenseManager;
         private readonly ThreadPoolManager _tpm;
         private readonly WebProject _webProject;
 
@@ -45,7 +45,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
         #endregion
 
-        public PageItemSelectionCacheManager(ThreadPoolManager tpm, NorvoFen.LicensingV12.LicenseManager licenseManager, WebProject webProject)
+        public PageItemSelectionCacheManager(ThreadPoolManager tpm, NorvoFen.LicensingV125.LicenseManager licenseManager, WebProject webProject)
         {
             _tpm = tpm;
             _licenseManager = licenseManager;

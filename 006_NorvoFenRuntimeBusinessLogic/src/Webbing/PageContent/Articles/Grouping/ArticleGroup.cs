@@ -10,6 +10,7 @@ using NorvoFen.ConverterToolbox.BL;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = System.Version;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Attributes;
