@@ -2,7 +2,7 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Database;
-using NorvoFen.RuntimeBusinessLogic.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 
 using ZetaShortPaths;
