@@ -22,6 +22,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Common;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
