@@ -16,10 +16,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
     /// Reads and writes the project configuration XML. A missing file yields an instance that has
     /// only its path set, with IsValid false and all values at their defaults.
     /// </summary>
-    public class ProjectConfigurationFileSettings
+    public class WebProjectSettingsConfigurationFile
     {
-        public static readonly String FixConfigurationFileName = "web.producer";
-        public static readonly String FixConfigurationFileExtension = ".producer";
+        public const string LegacyV10FixConfigurationFileName = "web.producer";
+        public const string LegacyV11FixConfigurationFileExtension = ".zpweb";
+        public const string FixConfigurationFileExtension = ".zpproject";
 
         private const ConnectionPoolGuardUsage DefaultUseConnectionPoolGuard = ConnectionPoolGuardUsage.Default;
 
@@ -29,7 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         private ConnectionPoolGuardUsage _useConnectionPoolGuard;
         private String _alternativeConnectionStringProviderName;
 
-        public ProjectConfigurationFileSettings(string configFilePath)
+        public WebProjectSettingsConfigurationFile(string configFilePath)
         {
             if (File.Exists(configFilePath))
             {
@@ -54,6 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         public String Version
         {
             get { return _version; }
+            internal set { _version = value; }
         }
 
         public String AlternativeTitle
@@ -95,6 +97,27 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         {
             get { return _useConnectionPoolGuard; }
             internal set { _useConnectionPoolGuard = value; }
+        }
+
+        /// <summary>
+        /// The file name of the first "*.zpproject" file in the folder, or an empty string.
+        /// </summary>
+        public static string GetFixConfigurationFileName(DirectoryInfo projectFolderPath)
+        {
+            var files = projectFolderPath.GetFiles("*" + FixConfigurationFileExtension);
+            return files.Length > 0 ? files[0].Name : string.Empty;
+        }
+
+        public static string GetLegacyV11FixConfigurationFileName(DirectoryInfo projectFolderPath)
+        {
+            var files = projectFolderPath.GetFiles("*" + LegacyV11FixConfigurationFileExtension);
+            return files.Length > 0 ? files[0].Name : string.Empty;
+        }
+
+        public static string GetLegacyV10FixConfigurationFileName(DirectoryInfo projectFolderPath)
+        {
+            var files = projectFolderPath.GetFiles(LegacyV10FixConfigurationFileName);
+            return files.Length > 0 ? files[0].Name : string.Empty;
         }
 
         private void readFromXml(XmlNode doc)
