@@ -4,6 +4,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 {
     public static class WebProjectSettingsConfigurationFileExtensions
     {
+        public static string GetFixConfigurationFileName(this System.IO.DirectoryInfo projectFolderPath) =>
+            WebProjectSettingsConfigurationFile.GetFixConfigurationFileName(projectFolderPath);
+
+        public static string GetLegacyV11FixConfigurationFileName(this System.IO.DirectoryInfo projectFolderPath) =>
+            WebProjectSettingsConfigurationFile.GetLegacyV11FixConfigurationFileName(projectFolderPath);
+
+        public static string GetLegacyV10FixConfigurationFileName(this System.IO.DirectoryInfo projectFolderPath) =>
+            WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(projectFolderPath);
+
         public static WebProjectSettingsConfigurationFile Create(System.IO.FileInfo configFilePath)
         {
             // Returns null when the file is missing or no file is given, so callers must check the
