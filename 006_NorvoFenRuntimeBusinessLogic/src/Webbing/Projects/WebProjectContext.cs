@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.ErrorHandling;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 
 using NorvoFen.RuntimeBase.Logging;
-using NorvoFen.RuntimeBase.Sys.RuntimeExtensions;
 using NorvoFen.RuntimeBase.Sys.ShellLink;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 
