@@ -12,7 +12,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
@@ -103,7 +104,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             // Inactive and invisible folders are included so the export keeps the complete tree,
             // not just what is published.
             WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
-                PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All, PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)
             {
                 XmlElement pageNode = doc.CreateElement("page");

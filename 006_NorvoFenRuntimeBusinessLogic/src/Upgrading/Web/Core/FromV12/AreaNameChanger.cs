@@ -5,7 +5,8 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 
@@ -38,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				public void ChangeAll()
 				{
 						var pages = this._webProject.PageManager.GetAllPagesDeep(
-							PageRetrieveActiveMode.ActiveAndInactive, 
+							PageActiveMode.All, 
 							PageRetrieveDirtyMode.DirtyAndClean, 
 							RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation.All);
 
@@ -59,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 						var ais = this._webProject.SettingsTemplateLink.PrimaryTemplateProject.GetAreaInfos(page);
 
 						var pagea = this._webProject.PageManager.GetPageItems(page,
-						                                                      PageRetrieveActiveMode.
+						                                                      PageActiveMode.
 						                                                      	ActiveAndInactive);
 						foreach (WebPageItem item in pagea)
 						{
