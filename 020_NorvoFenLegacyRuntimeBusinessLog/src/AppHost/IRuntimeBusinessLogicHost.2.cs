@@ -9,6 +9,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.FolderStorages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.AppHost
 {

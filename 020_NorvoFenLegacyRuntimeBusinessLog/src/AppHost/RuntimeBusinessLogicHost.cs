@@ -16,6 +16,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -262,6 +263,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.AppHost
         object ILicensingAppHostConnector.RestoreLicenseValue(string name)
         {
             return PersistanceHelper.RestoreValue(decideStorage(name), name);
+        }
+
+        object ILicensingAppHostConnector.RestorePreviousLicenseValue(string name)
+        {
+            // This host keeps no license values of an earlier version.
+            return null;
         }
 
         public AppHostKind GetCurrentAppHostKind()
