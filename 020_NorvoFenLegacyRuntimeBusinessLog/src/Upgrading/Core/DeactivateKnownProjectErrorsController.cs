@@ -8,7 +8,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.Writing.Core;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
@@ -18,7 +17,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.ApplicationCore;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Core
 {

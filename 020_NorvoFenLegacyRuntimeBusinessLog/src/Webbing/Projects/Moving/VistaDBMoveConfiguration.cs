@@ -15,9 +15,7 @@ using NorvoFen.LegacyRuntimeBase.Data;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using System;
-using NorvoFen.LegacyRuntimeBusinessLogic.BasicSession;
 using System.Collections.Generic;
-using NorvoFen.LegacyRuntimeBusinessLogic.Data;
 using ZetaLongPaths;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving

@@ -7,7 +7,6 @@ using Ralvenor.VoyagerLibrary.Tools;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.DtoWrappers;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10

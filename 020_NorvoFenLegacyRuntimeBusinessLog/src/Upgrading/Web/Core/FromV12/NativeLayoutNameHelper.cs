@@ -5,7 +5,6 @@ using System.Xml;
 using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Sys;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Files;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;

@@ -3,8 +3,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
     using System.Collections.Generic;
     using System.Linq;
     using AppHost;
-    using Template.Layouts;
-    using Template.Layouts.Tools;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Tools;
     using Webbing.Base;
     using Webbing.Misc;
     using Webbing.PageItems;

@@ -4,8 +4,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
     using System.Collections.Generic;
     using System.Linq;
     using AppHost;
-    using Template.Layouts;
-    using Template.Layouts.Tools;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Tools;
     using Webbing.Attributes;
     using Webbing.Base;
     using Webbing.Misc;
@@ -16,7 +16,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
     using Webbing.Pages;
     using Webbing.Projects;
     using Webbing.Projects.Create;
-    using Webbing.Resources;
     using Webbing.Styles;
     using Ralvenor.VoyagerLibrary.Common;
     using NorvoFen.CommonInterfaces;

@@ -4,9 +4,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
     using System.Collections.Generic;
     using System.Linq;
     using AppHost;
-    using Template.Layouts;
-    using Template.Layouts.Stocks;
-    using Template.Layouts.Tools;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;
+    using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Tools;
     using Webbing.Base;
     using Webbing.PageItems;
     using Webbing.PageItems.Articles;
@@ -15,7 +15,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
     using Webbing.Pages;
     using Webbing.Projects;
     using Webbing.Projects.Create;
-    using Webbing.Resources;
     using Webbing.Styles;
     using Ralvenor.VoyagerLibrary.Common;
     using Ralvenor.VoyagerLibrary.Common.Collections;
