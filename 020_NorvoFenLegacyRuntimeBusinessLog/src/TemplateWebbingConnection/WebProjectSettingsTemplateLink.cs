@@ -17,7 +17,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection
         public WebProjectSettingsTemplateLink(WebProject webProject)
         {
             _webProject = webProject;
-            Load();
         }
 
         public WebSettingsTemplateLink[] TemplateLinks => _links.ToArray();
@@ -52,6 +51,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection
         public void RemoveTemplateLink(WebSettingsTemplateLink link)
         {
             _links.Remove(link);
+        }
+
+        public WebProjectSettingsTemplateLink Clone(WebProject webProject)
+        {
+            var clone = new WebProjectSettingsTemplateLink(webProject);
+            foreach (var link in _links)
+                clone._links.Add((WebSettingsTemplateLink)link.Clone(webProject, Rendering.Flavoring.StoreInformation.All));
+            return clone;
         }
 
         public void Load()

@@ -278,7 +278,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading
 				return;
 			}
 
-			var headerInformation = new Template.Layouts.HeaderInformation.LayoutHeaderInformation();
+			var headerInformation = new LegacyRuntimeBusinessLogic.Template.Layouts.HeaderInformation.LayoutHeaderInformation();
 			headerInformation.LoadFromFolder(webProject.SettingsLayout.LayoutFolderPath);
 			upgradeInformation.LayoutDownloadProcessImplementer.CheckDownloadLayout(webProject, headerInformation,
 				upgradeInformation.Progress);

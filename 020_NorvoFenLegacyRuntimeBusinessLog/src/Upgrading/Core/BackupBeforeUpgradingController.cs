@@ -38,7 +38,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Core
 			// Only SQL Server projects get a database copy; for any other database type this stays
 			// null and the copy step below is skipped.
 			SqlServerMoveConfiguration sourceMoveConfig = (originalWebProject.DatabaseInformation.DatabaseType == WebDatabaseType.SqlServer)
-				? new SqlServerMoveConfiguration().Initialize(originalWebProject.SettingsConfigFile.AlternativeConnectionString)
+				? (SqlServerMoveConfiguration)new SqlServerMoveConfiguration().Initialize(originalWebProject.SettingsConfigFile.AlternativeConnectionString)
 				: null;
 
 			CoreBackupInformation info = new CoreBackupInformation

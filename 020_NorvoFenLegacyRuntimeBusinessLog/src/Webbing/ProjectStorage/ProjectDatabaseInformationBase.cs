@@ -35,6 +35,26 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
 
 		public WebProjectSettingsConfigurationFile ConfigurationFileSettings { get; }
 
+		/// <summary>
+		/// Null when no settings object was given.
+		/// </summary>
+		public string SafeConfigFilePath => ConfigurationFileSettings?.ConfigFilePath;
+
+		public bool ConfigurationFileExists => SafeConfigFilePath != null && ZlpIOHelper.FileExists(SafeConfigFilePath);
+
+		/// <summary>
+		/// The same kind of database for another project; Configure gives it its own querier.
+		/// </summary>
+		public ProjectDatabaseInformationBase Clone(IRuntimeBusinessLogicHost host, WebProject project, WebProjectSettingsConfigurationFile configurationFileSettings)
+		{
+			switch (DatabaseType)
+			{
+				case WebDatabaseType.AccessMdb: return new ProjectDatabaseInformationAccessMdb(host, project, configurationFileSettings);
+				case WebDatabaseType.SqlServer: return new ProjectDatabaseInformationSqlServer(host, project, configurationFileSettings);
+				default: return new ProjectDatabaseInformationVistaDB(host, project, configurationFileSettings);
+			}
+		}
+
 		public SmartConnectionString ConnectionString { get; protected set; }
 
 		public IAdoNetQuerier DataQuerier { get; protected set; }

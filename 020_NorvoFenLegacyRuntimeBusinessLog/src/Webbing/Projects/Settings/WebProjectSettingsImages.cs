@@ -6,11 +6,26 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 {
 	public class WebProjectSettingsImages
 	{
+		private readonly IRuntimeBusinessLogicHost _host;
 		private readonly WebProject _webProject;
 
 		public WebProjectSettingsImages(IRuntimeBusinessLogicHost host, WebProject webProject)
 		{
+			_host = host;
 			_webProject = webProject;
+		}
+
+		public WebProjectSettingsImages Clone(WebProject webProject) => new WebProjectSettingsImages(_host, webProject);
+
+		/// <summary>
+		/// The value is read from the dynamic settings on every access: nothing to load or store here.
+		/// </summary>
+		public void Load()
+		{
+		}
+
+		public void Store()
+		{
 		}
 
 		/// <summary>

@@ -17,7 +17,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		{
 			_host = host;
 			_webProject = webProject;
-			Load();
 		}
 
 		public string LayoutFolderName { get; set; }
@@ -38,6 +37,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		public LayoutSnapshot Variant => LayoutSnapshotManager.GetSnapshotByName(_host, _webProject, LayoutFolderName, VariantFileName, _webProject.SettingsGeneral.LocalLayoutsFolder);
 
 		private Layout findLayout(bool throwIfNotFound) => _host.LayoutManager.GetLayoutByFolderName(LayoutFolderName, _webProject.SettingsGeneral.LocalLayoutsFolder, throwIfNotFound);
+
+		/// <summary>
+		/// The values are the same for the clone; lookups go through the clone's project.
+		/// </summary>
+		public WebProjectSettingsLayout Clone(WebProject webProject)
+		{
+			return new WebProjectSettingsLayout(_host, webProject) { LayoutFolderName = LayoutFolderName, VariantFileName = VariantFileName };
+		}
 
 		public void Load()
 		{

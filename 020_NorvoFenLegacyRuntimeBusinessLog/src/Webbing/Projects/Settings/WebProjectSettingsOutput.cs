@@ -13,7 +13,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		public WebProjectSettingsOutput(WebProject webProject)
 		{
 			_webProject = webProject;
-			_outputBaseFolder = XmlHelper.ReadAttributeValue(WebProjectSettingsXml.Read(webProject, SettingName), "outputBaseFolder");
 		}
 
 		/// <summary>
@@ -37,6 +36,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		public void SetOutputBaseFolder(ZlpDirectoryInfo folder)
 		{
 			_outputBaseFolder = folder?.FullName;
+		}
+
+		public WebProjectSettingsOutput Clone(WebProject webProject)
+		{
+			return new WebProjectSettingsOutput(webProject) { _outputBaseFolder = _outputBaseFolder };
+		}
+
+		public void Load()
+		{
+			_outputBaseFolder = XmlHelper.ReadAttributeValue(WebProjectSettingsXml.Read(_webProject, SettingName), "outputBaseFolder");
 		}
 
 		public void Store()

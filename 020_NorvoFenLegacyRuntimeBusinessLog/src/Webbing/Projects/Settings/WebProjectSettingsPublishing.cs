@@ -18,7 +18,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		{
 			_host = host;
 			_webProject = webProject;
-			Load();
 		}
 
 		/// <summary>
@@ -43,6 +42,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		public void ClearPublishingServer()
 		{
 			_servers.Clear();
+		}
+
+		public WebProjectSettingsPublishing Clone(WebProject webProject)
+		{
+			var clone = new WebProjectSettingsPublishing(_host, webProject);
+			clone._servers.AddRange(_servers);
+			return clone;
 		}
 
 		public void Load()

@@ -395,8 +395,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 
 					// The result keeps the kind of the input: a directory stays a directory, and a
 					// file path points at the renamed file.
-					return new ZlpFileOrDirectoryInfo(
-						path.IsDirectory ? new ZlpFileInfo(projectFilePath2).Directory : new ZlpFileInfo(projectFilePath2));
+					return path.IsDirectory ? new ZlpFileOrDirectoryInfo(new ZlpFileInfo(projectFilePath2).Directory) : new ZlpFileOrDirectoryInfo(new ZlpFileInfo(projectFilePath2));
 				}
 			}
 			else

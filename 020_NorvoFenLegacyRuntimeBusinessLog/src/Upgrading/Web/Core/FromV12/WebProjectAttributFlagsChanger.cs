@@ -72,7 +72,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 			// Update, damit Werte für Text-Templates auf jeden Fall sichtbar sind (weil wir die Webbing-Version
 			// für GetAllTextWebElements(...) unten verwenden).
 			// Jedes Layout muss also konvertiert werden.
-			CoreUpgradeController.UpgradeAllTemplateProjects(null, _host, _webProject, false);
+			CoreUpgradeController.UpgradeAllTemplateProjects(null, _host, _webProject, false, null);
 			foreach (var twlk in _webProject.SettingsTemplateLink.TemplateLinks)
 			{
 				// Links whose template folder is missing are skipped rather than raising an error.
