@@ -597,7 +597,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                                                        "									FROM [PageItem]\r\n" +
                                                        "									WHERE [ID]={0}", articleRow["ID"]));
                             if (updater.HasRow) {
-                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.WebArticle));
+                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.Article));
                                 updater.Row["Style"] = articleRow["ArticleStyle"];
                                 updater.Row["ItemTemplate"] = articleRow["ItemTemplate"];
                                 updater.Row["FieldValues"] = articleRow["FieldValues"];
@@ -624,7 +624,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                                                        "									FROM [PageItem]\r\n" +
                                                        "									WHERE [ID]={0}", databaseRow["ID"]));
                             if (updater.HasRow) {
-                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.WebDatabase));
+                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.Database));
                                 updater.Row["Style"] = databaseRow["DatabaseStyle"];
                                 updater.Row["ItemTemplate"] = DBNull.Value;
                                 updater.Row["FieldValues"] = databaseRow["FieldValues"];

@@ -2,6 +2,7 @@ using System;
 using System.Data.SqlClient;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using SqlServerQuerier = Ralvenor.VoyagerLibrary.Data.Sql.AdoNetSqlQuerier;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;

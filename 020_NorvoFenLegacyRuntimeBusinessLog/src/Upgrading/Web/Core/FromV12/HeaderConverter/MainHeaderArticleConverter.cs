@@ -102,7 +102,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
 				// Cancellation is checked per folder and per global page; work already done is
 				// kept.
 				CancelHelper.CheckThrowCancel(_cancelable);
-				var globalPages = _project.PageManager.GetGlobalPages(projectFolder);
+				var globalPages = _project.PageManager.GetGlobalPages(projectFolder, PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible);
 				var rootPage = Webbing.PageItems.Inheritance.Helper.InheritanceParentChildPageHelper.CheckGetInheritanceRootPage(projectFolder);
 				foreach (var page in globalPages)
 				{
