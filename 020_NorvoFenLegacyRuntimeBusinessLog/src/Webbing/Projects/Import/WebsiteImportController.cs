@@ -143,7 +143,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import
             var webProjectCreationController = new WebProjectCreationController(_host,s=>pumpProgress());
             WebProjectCreateResult createResult = webProjectCreationController.CreateProject(informationCreate);
 
-            _webProject = _host.ManufactureNewWebProject();
+            _webProject = _host.ManufactureNewWebProject(false);
             // Always answers the open check with success, so loading the freshly created project
             // cannot be refused.
             _webProject.Events.CheckOpen.Add((s, e) => { e.Success = true; });
