@@ -10,6 +10,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools;
+using ZetaLongPaths;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
