@@ -46,16 +46,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup
 
             switch (args.Direction)
             {
-                case LoggingEventArgs.DirectionType.Client:
+                case LoggingEventArgs.DirectionType.FromClient:
                     prefix = "[FTP-C]";
                     break;
-                case LoggingEventArgs.DirectionType.Info:
+                case LoggingEventArgs.DirectionType.Informative:
                     prefix = "[FTP-I]";
                     break;
-                case LoggingEventArgs.DirectionType.Outgoing:
+                case LoggingEventArgs.DirectionType.Other:
                     prefix = "[FTP-O]";
                     break;
-                case LoggingEventArgs.DirectionType.Server:
+                case LoggingEventArgs.DirectionType.FromServer:
                     prefix = "[FTP-S]";
                     break;
                 default:
