@@ -10,12 +10,10 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Voyager3Library.Publishing.Connection;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving.DeferredProperties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using ZetaLongPaths;
@@ -40,7 +38,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Core
 			// Only SQL Server projects get a database copy; for any other database type this stays
 			// null and the copy step below is skipped.
 			SqlServerMoveConfiguration sourceMoveConfig = (originalWebProject.DatabaseInformation.DatabaseType == WebDatabaseType.SqlServer)
-				? new SqlServerMoveConfiguration().Initialize(originalWebProject.SettingsConfigFile.AlternativeConnectionString)
+				? (SqlServerMoveConfiguration)new SqlServerMoveConfiguration().Initialize(originalWebProject.SettingsConfigFile.AlternativeConnectionString)
 				: null;
 
 			CoreBackupInformation info = new CoreBackupInformation

@@ -16,19 +16,8 @@ using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
-using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.CheckDelete;
-using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.CheckDelete.LowLevel;
-using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.RestorePublishing;
-using NorvoFen.LegacyRuntimeBusinessLogic.Caching;
-using NorvoFen.LegacyRuntimeBusinessLogic.Caching.Version12;
-using NorvoFen.LegacyRuntimeBusinessLogic.Checks;
-using NorvoFen.LegacyRuntimeBusinessLogic.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.CoreSchemas;
-using NorvoFen.LegacyRuntimeBusinessLogic.Outputting.Lists;
-using NorvoFen.LegacyRuntimeBusinessLogic.Outputting.LookeeLoo;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Workflows;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Downloading;
@@ -42,19 +31,16 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV09;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV10;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12;
-using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.ArticleHeadlineConverter;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlForHeadersConverter;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DiscreteArticleConverters;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineConverter;
-using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageItemConverters;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Events;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
@@ -611,7 +597,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                                                        "									FROM [PageItem]\r\n" +
                                                        "									WHERE [ID]={0}", articleRow["ID"]));
                             if (updater.HasRow) {
-                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.WebArticle));
+                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.Article));
                                 updater.Row["Style"] = articleRow["ArticleStyle"];
                                 updater.Row["ItemTemplate"] = articleRow["ItemTemplate"];
                                 updater.Row["FieldValues"] = articleRow["FieldValues"];
@@ -638,7 +624,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                                                        "									FROM [PageItem]\r\n" +
                                                        "									WHERE [ID]={0}", databaseRow["ID"]));
                             if (updater.HasRow) {
-                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.WebDatabase));
+                                updater.Row["Type"] = DBHelper.WriteField(((int) PageItemType.Database));
                                 updater.Row["Style"] = databaseRow["DatabaseStyle"];
                                 updater.Row["ItemTemplate"] = DBNull.Value;
                                 updater.Row["FieldValues"] = databaseRow["FieldValues"];

@@ -10,6 +10,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools;
+using ZetaLongPaths;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
@@ -72,7 +73,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 			// Update, damit Werte für Text-Templates auf jeden Fall sichtbar sind (weil wir die Webbing-Version
 			// für GetAllTextWebElements(...) unten verwenden).
 			// Jedes Layout muss also konvertiert werden.
-			CoreUpgradeController.UpgradeAllTemplateProjects(null, _host, _webProject, false);
+			CoreUpgradeController.UpgradeAllTemplateProjects(null, _host, _webProject, false, null);
 			foreach (var twlk in _webProject.SettingsTemplateLink.TemplateLinks)
 			{
 				// Links whose template folder is missing are skipped rather than raising an error.
