@@ -13,10 +13,8 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.ModifyingProcessor;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProducerHosting;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.Trashbin;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
 

@@ -1,6 +1,4 @@
 using System;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Constants;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using SyvaZa.Runtime.Configuration;

@@ -5,14 +5,11 @@ using Ralvenor.VoyagerLibrary.Tools;
 using Ralvenor.VoyagerLibrary.Logging;
 
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ResourceManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Files;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Layouts;
 
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build

@@ -2,7 +2,6 @@ using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Collections;
 using NorvoFen.LegacyRuntimeBase.Logging;
-using NorvoFen.LegacyRuntimeBusinessLogic.Actions.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
@@ -11,17 +10,14 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageTypes.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Websites;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.Gui;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Tags.Catalog;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
 {

@@ -9,7 +9,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Workaround;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;

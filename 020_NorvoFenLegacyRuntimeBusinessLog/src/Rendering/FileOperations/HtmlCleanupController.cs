@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Sgml;
 using ZetaHtmlCleanup;
-using NorvoFen.LegacyRuntimeBase.Html;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;

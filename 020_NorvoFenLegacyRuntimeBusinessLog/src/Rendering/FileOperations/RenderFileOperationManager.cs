@@ -9,7 +9,6 @@ using System.Data;
 
 using NorvoFen.LegacyRuntimeBase;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Publishing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBase.Model;
 
@@ -20,7 +19,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Settings;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Folders;

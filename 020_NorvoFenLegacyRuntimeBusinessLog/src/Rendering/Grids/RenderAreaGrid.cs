@@ -13,7 +13,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
-using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros.Area;
 using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids

@@ -5,7 +5,6 @@ using NorvoFen.LegacyRuntimeBase.Logging;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.Nodes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;

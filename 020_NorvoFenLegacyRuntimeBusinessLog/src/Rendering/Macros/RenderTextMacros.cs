@@ -6,13 +6,10 @@ using NorvoFen.LegacyRuntimeBase.Logging;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.Manager.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.Manager.OneType;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 

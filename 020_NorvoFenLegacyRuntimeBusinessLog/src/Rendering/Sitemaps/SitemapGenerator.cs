@@ -3,28 +3,21 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LegacyRuntimeBase.Exceptions;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBase.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.PageFormatting.Tags;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Manager;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Cache;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Search.ProjectWideSearch;
 using ZetaLongPaths;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.DocumentItems;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.DocumentItems.Captions;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Sitemaps {
 /// <summary>

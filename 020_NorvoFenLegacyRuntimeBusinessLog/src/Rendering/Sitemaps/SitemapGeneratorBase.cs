@@ -1,6 +1,5 @@
 using System;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.PageFormatting.Tags;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;

@@ -4,7 +4,6 @@ using System.Text;
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter;
-using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Site;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Engine {
     /// <summary>

@@ -12,9 +12,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 
 using NorvoFen.LegacyRuntimeBase.Caching;
-using NorvoFen.LegacyRuntimeBase.Serialization;
 using NorvoFen.LegacyRuntimeBase.Sys;
-using NorvoFen.LegacyRuntimeBase.Templatesys.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;

@@ -8,12 +8,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base
 	using CommonInterfaces;
 	using Dependencies;
 	using LegacyRuntimeBase.Model;
-	using PageItems.Satellites;
-	using PageItems.Satellites.Collections;
 	using Projects;
-	using Projects.Flavors;
 	using Rendering.Flavoring;
-	using StoreRelated;
 
 	/// <summary>
 	/// Base of stored project objects, loaded from a data row. Persistence and validation do

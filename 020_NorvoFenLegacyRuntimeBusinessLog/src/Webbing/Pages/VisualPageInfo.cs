@@ -5,9 +5,7 @@ using ZetaAsync;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Tree;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Tree;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {

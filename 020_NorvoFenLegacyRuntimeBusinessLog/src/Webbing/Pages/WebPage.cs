@@ -19,7 +19,6 @@ using ZetaAsync;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.App;
 using NorvoFen.LegacyRuntimeBase.Collections;
-using NorvoFen.LegacyRuntimeBase.Database;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
@@ -36,7 +35,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
-using NorvoFen.LegacyRuntimeBase.Sys.Settings;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {

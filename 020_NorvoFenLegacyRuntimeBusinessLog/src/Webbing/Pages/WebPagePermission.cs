@@ -9,18 +9,11 @@ using NorvoFen.LegacyRuntimeBase.App;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Indices;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Menus;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Publishing;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Templating;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Settings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Categorization;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using System.Data.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.IO;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {

@@ -6,11 +6,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Publishing;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Templating;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Settings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Categorization;
 using System.Data.Common;
 
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;

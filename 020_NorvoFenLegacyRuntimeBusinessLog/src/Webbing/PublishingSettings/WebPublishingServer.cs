@@ -1,7 +1,6 @@
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings {
    using System;
    using System.Xml;
-   using Deployment.Virtualization.WebHosting;
    using LegacyRuntimeBase.Sys;
    using Properties;
    using Rendering.Flavoring;

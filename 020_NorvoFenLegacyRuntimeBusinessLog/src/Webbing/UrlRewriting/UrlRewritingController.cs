@@ -6,7 +6,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.DB;
 using Ralvenor.VoyagerLibrary.Tools;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Navigation;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting {
 	/// <summary>

@@ -16,7 +16,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Apps;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Php;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.WebSettings;
 using TordaLor.ClientRuntime;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.JScript;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web

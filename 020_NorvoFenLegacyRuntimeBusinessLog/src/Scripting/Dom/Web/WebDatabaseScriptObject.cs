@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Analysis.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web

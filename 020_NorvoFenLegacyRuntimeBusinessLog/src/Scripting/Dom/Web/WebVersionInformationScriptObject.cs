@@ -1,8 +1,6 @@
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Enums;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Filesystem;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web {
     /// <summary>

@@ -3,18 +3,13 @@ using System.Data;
 using System.Windows.Forms;
 using System.Xml;
 using NorvoFen.LegacyRuntimeBase.Images;
-using NorvoFen.LegacyRuntimeBusinessLogic.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.Interfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Filtering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Repositories;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Utilities;
 
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Organizing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Entries;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Tools;
 

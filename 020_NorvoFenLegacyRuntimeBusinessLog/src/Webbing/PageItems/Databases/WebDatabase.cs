@@ -16,7 +16,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldValues;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 {

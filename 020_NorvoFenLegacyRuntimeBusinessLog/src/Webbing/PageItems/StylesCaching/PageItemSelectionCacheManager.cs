@@ -12,7 +12,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
     using NorvoFen.LegacyRuntimeBase;
     using NorvoFen.LegacyRuntimeBase.Caching;
     using NorvoFen.LegacyRuntimeBase.ThreadPooling;
-    using NorvoFen.LegacyRuntimeBase.Utilities;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles;

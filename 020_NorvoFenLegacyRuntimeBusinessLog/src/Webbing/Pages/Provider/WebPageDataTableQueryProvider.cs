@@ -7,7 +7,6 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.LegacyRuntimeBase.Model;
-using NorvoFen.LegacyRuntimeBase.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 
 #endregion

@@ -4,7 +4,6 @@ using System.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.LegacyRuntimeBase.Model;
-using NorvoFen.LegacyRuntimeBase.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBase.Webbing;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 {

@@ -4,18 +4,10 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Localization;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
-using NorvoFen.LegacyRuntimeBase.Tools.Controls;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Header;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Validation;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Custom.Rendering;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.CssStyles;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Events;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Widgets;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Designers;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions

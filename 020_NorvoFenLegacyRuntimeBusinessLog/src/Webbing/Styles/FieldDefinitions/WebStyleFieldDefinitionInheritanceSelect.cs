@@ -3,7 +3,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Widgets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions

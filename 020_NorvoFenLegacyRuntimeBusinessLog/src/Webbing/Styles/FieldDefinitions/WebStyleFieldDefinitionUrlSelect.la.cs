@@ -4,9 +4,6 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBusinessLogic.Models.Assets;
-using NorvoFen.LegacyRuntimeBusinessLogic.Models.Items;
-using NorvoFen.LegacyRuntimeBusinessLogic.Models.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;

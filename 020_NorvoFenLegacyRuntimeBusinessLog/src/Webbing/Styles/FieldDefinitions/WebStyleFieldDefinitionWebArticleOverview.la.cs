@@ -1,9 +1,6 @@
 using Ralvenor.VoyagerLibrary.Common;
 
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBusinessLogic.Interpreting.Widgets;
-using NorvoFen.LegacyRuntimeBusinessLogic.Items.WebArticles;
-using NorvoFen.LegacyRuntimeBusinessLogic.Models.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
 
