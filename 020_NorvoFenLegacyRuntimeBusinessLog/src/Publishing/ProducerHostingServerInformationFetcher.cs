@@ -158,6 +158,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
             {
             }
 
+            public string GetPrevLogMessage(LogLevel level) => null;
+
             public bool AutoBreak
             {
                 set { }

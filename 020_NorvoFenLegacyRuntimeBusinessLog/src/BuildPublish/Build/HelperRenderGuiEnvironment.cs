@@ -114,6 +114,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
         {
         }
 
+        string ILogTarget.GetPrevLogMessage(LogLevel level) => null;
+
         public void Log(string text)
         {
             LogCentral.Current.LogInfo(text);

@@ -246,6 +246,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
 					{
 					}
 
+					string ILogTarget.GetPrevLogMessage(LogLevel level) => null;
+
 					void ILogTarget.LogWarning(LogLevel level, string text)
 					{
 					}

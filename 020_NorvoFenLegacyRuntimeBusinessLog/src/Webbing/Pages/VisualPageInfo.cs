@@ -165,7 +165,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
             }
         }
 
-        void IOrderPosition.StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object userValue)
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
+        public void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object userValue)
         {
             // The summary keeps its own order position; it is copied onto the full page before
             // storing, or the page's stored value would be written instead.

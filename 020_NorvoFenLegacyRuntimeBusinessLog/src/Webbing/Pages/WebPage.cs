@@ -848,6 +848,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 		}
 
 
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
 		/// <summary>
 		/// Nothing is written when the project is read-only. The outputInformation argument must be
 		/// a StoreInformation or null, because it is cast for the store.

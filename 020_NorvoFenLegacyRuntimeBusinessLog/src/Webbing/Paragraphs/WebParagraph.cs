@@ -150,6 +150,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs
             return CompareTo(other) == 0;
         }
 
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
         /// <summary>
         /// StoreOrderPosition
         /// </summary>

@@ -153,6 +153,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs {
 
     #region IOrderPosition Members
 
+    public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
     /// <summary>
     /// Writes only the order position, not the whole row. The cast assumes outputInformation is a
     /// StoreInformation or null.

@@ -92,6 +92,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview
             {
             }
 
+            string ILogTarget.GetPrevLogMessage(LogLevel level) => null;
+
+            void ILogTargetSimple.LogError(string text) { }
+
+            void ILogTargetSimple.LogWarning(string text) { }
+
             bool ILogTarget.AutoBreak
             {
                 set { }

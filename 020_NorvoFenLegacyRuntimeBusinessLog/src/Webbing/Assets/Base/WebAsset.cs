@@ -284,6 +284,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 			set { _orderPosition = value; }
 		}
 
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
 		public void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
 		{
 			OrderPositionHelper.SafeStoreOrderPosition(postExecuteCallback, asynchronousMode, outputInformation, delegate

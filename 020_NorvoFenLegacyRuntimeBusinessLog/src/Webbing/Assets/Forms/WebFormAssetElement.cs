@@ -167,6 +167,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
             set { _orderPosition = value; }
         }
 
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
         public void StoreOrderPosition(object postExecuteCallback,
                                        AsynchronousMode asynchronousMode,
                                        object outputInformation)

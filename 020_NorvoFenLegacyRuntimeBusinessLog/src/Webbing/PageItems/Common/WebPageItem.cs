@@ -538,7 +538,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
             }
         }
 
-        void IOrderPosition.StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
+        private void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
         {
 			this.StoreOrderPosition((ThreadQueueWorkItemCallbackParameters) postExecuteCallback, asynchronousMode, (StoreInformation) outputInformation);
         }

@@ -208,6 +208,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 			}
 		}
 
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
 		/// <summary>
 		/// Updates the order position of the item to the database.
 		/// </summary>

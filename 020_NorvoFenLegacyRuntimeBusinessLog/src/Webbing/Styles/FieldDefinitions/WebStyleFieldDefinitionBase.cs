@@ -313,6 +313,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
         #region IOrderPosition Member
 
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
         public void StoreOrderPosition(
             [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "object")] object
                 postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
