@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Zeta.EnterpriseLibrary.Windows.Forms;
-using NorvoFen.RuntimeBase.Code.Gui;
-using NorvoFen.RuntimeBase.Code.Sys;
+using NorvoFen.LegacyRuntimeBase.Sys;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts {
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts {
     /// <summary>
     /// A stock media file in a template, addressed in pages through the fixed
     /// "../_media/stock-files/" prefix.
@@ -82,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts {
         public string PrintableFileSize {
             get {
                 if (FilePath != null && FilePath.Exists) {
-                    return Zeta.EnterpriseLibrary.Tools.StringHelper.FormatFileSize(FileSize);
+                    return Ralvenor.EnterpriseLibrary.Tools.StringHelper.FormatFileSize(FileSize);
                 }
                 return String.Empty;
             }

@@ -1,6 +1,6 @@
-using NorvoFen.RuntimeBase.Code.Collections;
+using NorvoFen.LegacyRuntimeBase.Collections;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Entities
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
 {
     /// <summary>
     /// Exposes a map of free-form named settings.

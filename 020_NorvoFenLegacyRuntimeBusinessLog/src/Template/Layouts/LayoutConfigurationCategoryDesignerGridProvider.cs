@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using NorvoFen.RuntimeBase.Code.Sys.Properties;
+using NorvoFen.LegacyRuntimeBase.Sys.Properties;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
 {
 	/// <summary>
 	/// Exposes one layout configuration category as a property bag for a property grid; reads and

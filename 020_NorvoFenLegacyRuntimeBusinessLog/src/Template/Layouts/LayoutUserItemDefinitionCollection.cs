@@ -1,13 +1,13 @@
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
 {
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.IO;
-    using Zeta.EnterpriseLibrary.Common.IO;
-    using Zeta.EnterpriseLibrary.Data;
-    using Zeta.EnterpriseLibrary.Data.Base;
-    using Zeta.EnterpriseLibrary.Data.Caching;
+    using Ralvenor.EnterpriseLibrary.Common.IO;
+    using Ralvenor.VoyagerLibrary.Data;
+    using Ralvenor.VoyagerLibrary.Data.Base;
+    using Ralvenor.VoyagerLibrary.Data.Caching;
 
     /// <summary>
     /// User values for a layout's configuration items, stored as TextTemplate rows of type Layout.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 {
 	[Serializable]
 	public class PublishException : Exception

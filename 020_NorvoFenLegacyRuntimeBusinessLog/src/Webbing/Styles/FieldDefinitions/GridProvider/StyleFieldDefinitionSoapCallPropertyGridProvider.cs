@@ -1,10 +1,9 @@
 using System.ComponentModel;
-using NorvoFen.RuntimeBase.Code.Localization;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions.Helper;
-using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.LegacyRuntimeBase.Localization;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions.GridProvider
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider
 {
     /// <summary>
     /// Adds helper methods and properties for property grids.

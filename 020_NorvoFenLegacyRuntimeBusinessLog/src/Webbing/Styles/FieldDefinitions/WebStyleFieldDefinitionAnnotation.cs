@@ -5,46 +5,26 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
 
-using NorvoFen.RuntimeBusinessLogic.Code.Runtime;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Collections;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Items;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.SyntaxModel;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Templates;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.HTML;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Dependencies;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Versioning;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.RuntimeConfig;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Scripting;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Resources;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.MediaObjects;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Syniverse;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.BusinessLogics;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Files;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Collections.Mount;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Aspects;
-using NorvoFen.RuntimeBusinessLogic.Helpers;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.EnterpriseLibrary.Common;
 
-using NorvoFen.RuntimeBase.Code;
-using NorvoFen.RuntimeBase.Code.Model;
+using NorvoFen.LegacyRuntimeBase;
+using NorvoFen.LegacyRuntimeBase.Model;
 
-using NorvoFen.RuntimeBusinessLogic.Code.Gui.Designers.Items;
-using Zeta.EnterpriseLibrary.Common.IO;
+using Ralvenor.EnterpriseLibrary.Common.IO;
 
-using Zeta.EnterpriseLibrary.Data.Common.Schema;
 
-using Zeta.EnterpriseLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Base;
 
-using Zeta.EnterpriseLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
 	/// <summary>
 	/// A field shown only in the editor (IsForGuiOnly) to hold a note; it has no label and is never
@@ -61,7 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
 		{
 			this.IncludeInSpellCheck = false;
 
-			this.Name = NorvoFen.RuntimeBusinessLogic.Properties.Resources.Str_WebStyleFieldDefinitionAnnotation_Annotation;
+			this.Name = NorvoFen.LegacyRuntimeBusinessLogic.Properties.Resources.Str_WebStyleFieldDefinitionAnnotation_Annotation;
 		}
 
 		/// <summary>
@@ -79,7 +59,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
 					// from before the load is kept.
 					text = nodeOrder.InnerText ?? string.Empty;
 
-					text = NorvoFen.RuntimeBase.Code.Sys.ProducerStringHelper.ConvertLiteralsToEscapes(text);
+					text = NorvoFen.LegacyRuntimeBase.Sys.ProducerStringHelper.ConvertLiteralsToEscapes(text);
 
 					// make sure every line ends with \r\n
 					text = text.Replace("\r\n", "\n");
@@ -103,7 +83,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
 				XmlElement root2 = root.OwnerDocument.CreateElement("text");
 				// Stored escaped and read back with the reverse conversion, so the two calls must
 				// stay paired.
-				root2.InnerText = NorvoFen.RuntimeBase.Code.Sys.ProducerStringHelper.ConvertEscapesToLiterals(text);
+				root2.InnerText = NorvoFen.LegacyRuntimeBase.Sys.ProducerStringHelper.ConvertEscapesToLiterals(text);
 				root.AppendChild(root2);
 			}
 		}

@@ -1,13 +1,10 @@
 using System.Runtime.InteropServices;
-using NorvoFen.RuntimeBase.Code.Collections;
-using NorvoFen.RuntimeBase.Code.Localization;
-using NorvoFen.RuntimeBase.Code.Scripting;
-using NorvoFen.RuntimeBase.Code.Webbing.Entities;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Entities;
-using NorvoFen.RuntimeBusinessLogic.Properties;
-using Resources = NorvoFen.RuntimeBusinessLogic.Properties.Resources;
+using NorvoFen.LegacyRuntimeBase.Collections;
+using NorvoFen.LegacyRuntimeBase.Localization;
+using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using Resources = NorvoFen.LegacyRuntimeBusinessLogic.Properties.Resources;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Scripting
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting
 {
     /// <summary>
     /// Dual COM interface, so scripts can reach these objects by name through late binding.

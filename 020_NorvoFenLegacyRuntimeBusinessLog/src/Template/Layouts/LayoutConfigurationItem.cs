@@ -6,10 +6,9 @@ using System.Globalization;
 using System.ComponentModel;
 using Ralvenor.EnterpriseLibrary.Common;
 using Ralvenor.EnterpriseLibrary.Common.Collections;
-using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Code.Template.TemplatesSets;
+using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts {
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts {
 	[DebuggerDisplay("Name = {_name}, unique ID = {_uniqueID}, type = {_type}")]
 	public class LayoutConfigurationItem {
 		private readonly LayoutConfigurationGroup _group;

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
 {
     [System.Serializable]
     public class RenderException : System.Exception

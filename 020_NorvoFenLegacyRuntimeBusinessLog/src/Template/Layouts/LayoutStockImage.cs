@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using System.IO;
 using System.Drawing;
-using Zeta.EnterpriseLibrary.Tools;
+using Ralvenor.EnterpriseLibrary.Tools;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
 {
     [DebuggerDisplay("FilePath = {FilePath}")]
     public class LayoutStockImage

@@ -2,10 +2,10 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using System.Resources;
-using Zeta.EnterpriseLibrary.Common;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions;
+using Ralvenor.EnterpriseLibrary.Common;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
 	/// <summary>
 	/// Attribute to store style field type information.
