@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Ralvenor.VoyagerLibrary.Tools;
+using ImageScaler = Ralvenor.EnterpriseLibrary.Tools.ImageScaler;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Imaging
 {

@@ -16,6 +16,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
+using NorvoFen.LegacyRuntimeBase.Sys;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 {

@@ -19,7 +19,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 			FilePath = ZlpPathHelper.Combine(ZlpPathHelper.GetTempDirectoryPath(), fileName);
 			// CreateAlways overwrites an existing file of the same name.
 			using (var s = new FileStream(
-				ZlpIOHelper.CreateFileHandle(FilePath, CreationDisposition.CreateAlways, FileAccess.GenericWrite, FileShare.Read),
+				ZlpIOHelper.CreateFileHandle(FilePath, CreationDisposition.CreateAlways, ZetaLongPaths.Native.FileAccess.GenericWrite, ZetaLongPaths.Native.FileShare.Read),
 				System.IO.FileAccess.Write))
 			{
 				using (var sw = new StreamWriter(s, Encoding.UTF8))

@@ -4,6 +4,7 @@ using System.Linq;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core
 {

@@ -19,6 +19,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 {

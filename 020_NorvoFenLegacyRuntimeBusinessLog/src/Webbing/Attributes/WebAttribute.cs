@@ -18,6 +18,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes
 {

@@ -1,4 +1,5 @@
 using NorvoFen.LegacyRuntimeBase.Collections;
+using NorvoFen.CommonInterfaces;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
 {

@@ -35,6 +35,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {

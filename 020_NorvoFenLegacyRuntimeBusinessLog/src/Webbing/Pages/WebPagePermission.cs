@@ -14,6 +14,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using System.Data.Common;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {

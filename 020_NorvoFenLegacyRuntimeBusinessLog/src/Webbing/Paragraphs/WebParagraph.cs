@@ -15,6 +15,7 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 // ReSharper disable once CheckNamespace
 

@@ -28,6 +28,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles

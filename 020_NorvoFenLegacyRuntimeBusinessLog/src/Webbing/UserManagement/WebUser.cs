@@ -20,6 +20,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 {

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functions;
+using NorvoFen.LegacyRuntimeBusinessLogic.Scripting;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting
 {

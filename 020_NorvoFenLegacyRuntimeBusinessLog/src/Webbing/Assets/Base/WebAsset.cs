@@ -19,6 +19,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles;
 using NorvoFen.CommonInterfaces;
+using IUniqueID = Ralvenor.EnterpriseLibrary.Common.IUniqueID;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 {

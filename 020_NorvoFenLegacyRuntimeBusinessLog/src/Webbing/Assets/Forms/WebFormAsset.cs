@@ -19,6 +19,7 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 {

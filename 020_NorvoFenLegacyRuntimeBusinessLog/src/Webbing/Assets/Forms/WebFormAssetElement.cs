@@ -11,6 +11,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.LegacyRuntimeBase.App;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 {

@@ -17,6 +17,7 @@ using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using System.Linq;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 {

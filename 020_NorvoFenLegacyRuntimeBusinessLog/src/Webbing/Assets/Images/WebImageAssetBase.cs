@@ -20,6 +20,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
+using ImageScaler = Ralvenor.EnterpriseLibrary.Tools.ImageScaler;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 {

@@ -14,6 +14,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Tools;
+using ImageScaler = Ralvenor.EnterpriseLibrary.Tools.ImageScaler;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 {

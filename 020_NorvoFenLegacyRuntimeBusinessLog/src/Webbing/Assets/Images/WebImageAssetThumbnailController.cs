@@ -11,6 +11,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
+using ImageScaler = Ralvenor.EnterpriseLibrary.Tools.ImageScaler;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 {

@@ -26,6 +26,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 {

@@ -9,6 +9,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {

@@ -21,6 +21,8 @@ using Ralvenor.EnterpriseLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data.Base;
 
 using Ralvenor.VoyagerLibrary.Data;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 
 
 

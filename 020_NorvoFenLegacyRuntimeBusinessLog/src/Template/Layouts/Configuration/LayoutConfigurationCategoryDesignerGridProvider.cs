@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using NorvoFen.LegacyRuntimeBase.Sys.Properties;
 
-namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 {
 	/// <summary>
 	/// Exposes one layout configuration category as a property bag for a property grid; reads and

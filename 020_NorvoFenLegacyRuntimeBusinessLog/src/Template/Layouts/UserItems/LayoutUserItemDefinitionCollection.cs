@@ -1,4 +1,4 @@
-namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
     using System;
     using System.Collections.Generic;

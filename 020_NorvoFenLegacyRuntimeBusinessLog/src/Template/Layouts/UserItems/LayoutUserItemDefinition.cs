@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
 	/// <summary>
 	/// Defines a user item that shall be used on a layout instead of a placeholder object.

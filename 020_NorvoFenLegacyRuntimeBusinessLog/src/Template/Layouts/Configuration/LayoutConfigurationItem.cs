@@ -8,7 +8,7 @@ using Ralvenor.EnterpriseLibrary.Common;
 using Ralvenor.EnterpriseLibrary.Common.Collections;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 
-namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts {
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 	[DebuggerDisplay("Name = {_name}, unique ID = {_uniqueID}, type = {_type}")]
 	public class LayoutConfigurationItem {
 		private readonly LayoutConfigurationGroup _group;
