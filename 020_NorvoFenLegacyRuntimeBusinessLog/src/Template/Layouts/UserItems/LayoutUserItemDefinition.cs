@@ -1,5 +1,7 @@
 using System.Diagnostics;
 
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;
+
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
 	/// <summary>

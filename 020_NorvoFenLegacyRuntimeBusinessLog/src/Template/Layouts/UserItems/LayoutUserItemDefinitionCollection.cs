@@ -1,3 +1,5 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;
+
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
     using System;

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools
 {
-    public class ColorTools
+    public static class ColorTools
     {
         public static bool IsColor(object o)
         {
@@ -33,7 +33,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools
             if (o is Color)
             {
                 var systemColor = (Color) o;
-                rgbColor =  new RgbColor(systemColor.R, systemColor.G, systemColor.B, systemColor.A);
+                rgbColor =  new RgbColor((double)systemColor.R, systemColor.G, systemColor.B, systemColor.A);
                 return true;
             }
 
@@ -122,7 +122,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools
             return rgbColor == null ? string.Empty : ColorTranslator.ToHtml(rgbColor);
         }
 
-        public static RgbColor ToColor(object o)
+        public static RgbColor ToColor(this object o)
         {
             RgbColor color;
             if (!TryParseColor(out color, o))

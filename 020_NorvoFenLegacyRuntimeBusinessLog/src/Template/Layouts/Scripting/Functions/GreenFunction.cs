@@ -1,0 +1,34 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools;
+
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functions
+{
+    /// <summary>
+    /// With one argument, returns the green channel; with two, adds the amount to green.
+    /// </summary>
+    internal class GreenFunction : ColorFunctionBase
+    {
+
+        public override object Calculate(params object[] arguments)
+        {
+            if (arguments.Length == 1)
+            {
+                Guard.ExpectColor(arguments[0], this);
+
+                return arguments[0]
+                    .ToColor()
+                    .G;
+            }
+
+            Guard.ExpectNumArguments(2, arguments.Length, this);
+            Guard.ExpectColor(arguments[0], this);
+            Guard.ExpectNumber(arguments[1], this, UnitType.Percentage, UnitType.Pixel, UnitType.None);
+
+            RgbColor color = arguments[0].ToColor();
+            double amount = arguments[1].ToNumber().ToNumber(1);
+
+            // Alpha is always set to 1 here, so any transparency in the input is dropped.
+            return new RgbColor(color.R, color.G + amount, color.B, 1);
+        }
+
+    }
+}
