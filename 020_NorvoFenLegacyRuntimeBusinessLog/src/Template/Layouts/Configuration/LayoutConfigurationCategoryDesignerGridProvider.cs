@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using NorvoFen.LegacyRuntimeBase.Sys.Properties;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 {
