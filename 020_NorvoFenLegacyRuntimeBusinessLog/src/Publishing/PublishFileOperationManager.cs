@@ -763,7 +763,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
                                                                                            item.GetUserReadableName());
 
                         ZlpFileInfo filePath = WebImageAssetFileNameController.GetImageAssetOutputFilePath(
-                            item, tl, ImageFileVersion3.WorkingCopy, this._storeInformation);
+                            item, tl, ImageFileVersion.WorkingCopy, this._storeInformation);
 
                         result.UnionWith(generateTodoJobCopy(filePath, info));
 

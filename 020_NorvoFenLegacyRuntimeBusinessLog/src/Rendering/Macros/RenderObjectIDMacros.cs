@@ -128,7 +128,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             }
                             else
                             {
-                                replacementUrl = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion3.ContentCopy, WebPage);
+                                replacementUrl = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion.ContentCopy, WebPage);
                             }
                             // A missing image still goes through the replacement with an empty
                             // URL, so the oid is removed from the output instead of being left as

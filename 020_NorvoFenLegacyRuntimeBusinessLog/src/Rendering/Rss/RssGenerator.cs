@@ -143,7 +143,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 		private string generateRssDocument()
 		{
 			// Returns null for no feed; CreateRss then writes no file.
-			if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.GenerateNoRssFeed)
+			if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.DoNotGenerateRssFeed)
 				return null;
 
 			var rootDocument = new RssDocument();

@@ -148,7 +148,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
         private string GetRssFileUrl(WebPage pageFrom)
         {
             // Returns null when feed generation is disabled.
-            if (WebProject.SettingsGeneral.RssGenerationOption == RssGenerationOption.Disabled)
+            if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.DoNotGenerateRssFeed)
                 return null;
             var pageTo = new WebPage(WebProject.PageManager) { IsTemporaryInMemoryOnly = true, FolderName = rssFolderName, FileName = rssFileNameWithoutExtension, FileType = rssFileExtension, ProjectFolder = _scopePage == null ? WebProject.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible) : _scopePage.ProjectFolder };
             // With no source page, the link is relative from the feed to itself.
@@ -162,7 +162,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
         /// </summary>
         protected string GetRssFileUrlAbsolute()
         {
-            if (WebProject.SettingsGeneral.RssGenerationOption == RssGenerationOption.Disabled)
+            if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.DoNotGenerateRssFeed)
                 // ReSharper disable once ReturnNullFromProtectedMethod
                 return null;
             var pageTo = new WebPage(WebProject.PageManager) { IsTemporaryInMemoryOnly = true, FolderName = rssFolderName, FileName = rssFileNameWithoutExtension, FileType = rssFileExtension, ProjectFolder = _scopePage == null ? WebProject.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible) : _scopePage.ProjectFolder };

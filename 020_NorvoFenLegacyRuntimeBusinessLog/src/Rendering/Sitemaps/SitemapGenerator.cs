@@ -212,7 +212,7 @@ public sealed class SitemapGenerator : SitemapGeneratorBase, IRenderEnvironment 
 				if(imageAsset==null)
 					throw new Exception(String.Format(Properties.Resources.SitemapGenerator_coreGetFullUrl_Image_asset_with_object_ID___0___was_not_found_during_sitemap_generation_, virtualUrl));
 
-				string relativePath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion3.ContentCopy, fakePage);
+				string relativePath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion.ContentCopy, fakePage);
 
 				if (NorvoFen.LegacyRuntimeBase.Sys.UrlAbsoluter.IsAbsoluteUrl(relativePath))
 					return relativePath;

@@ -491,9 +491,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport
             addAttribute(imageNode, "isNotDeletable",
                 image.IsNotDeletable.ToString(CultureInfo.InvariantCulture));
             addAttribute(imageNode, "visualOutputFileName-contentCopy",
-                image.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
+                image.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
             addAttribute(imageNode, "visualOutputFileName-workingCopy",
-                image.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
+                image.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
             addAttribute(imageNode, "objectID",
                 image.ObjectID);
             addAttribute(imageNode, "orderPosition",
@@ -507,9 +507,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport
 
             // Each file version is embedded only if it exists on disk, so an image node may carry
             // the original, the working copy, both or neither.
-            if (image.DoesFileExist(ImageFileVersion1.Original))
+            if (image.DoesFileExist(ImageFileVersion.Original))
             {
-                var fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.Original));
+                var fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.Original));
                 if (fileInfo.Directory != null)
                 {
                     // The folder is stored relative to the working-copy images folder so the
@@ -523,9 +523,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport
                 addChildNode(imageNode, "data-original", Convert.ToBase64String(ZlpIOHelper.ReadAllBytes(fileInfo.FullName),
                     Base64FormattingOptions.InsertLineBreaks));
             }
-            if (image.DoesFileExist(ImageFileVersion1.WorkingCopy))
+            if (image.DoesFileExist(ImageFileVersion.WorkingCopy))
             {
-                var fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.WorkingCopy));
+                var fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.WorkingCopy));
                 if (fileInfo.Directory != null)
                 {
                     addAttribute(imageNode, "folderPath-workingCopy",

@@ -419,9 +419,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
             imageAsset.Category = checkGetCreateImageAssetCategory(readAttribute(imageNode, "categoryName"));
             imageAsset.IsNotDeletable = ConvertHelper.ToBoolean(readAttribute(imageNode, "isNotDeletable"), CultureInfo.InvariantCulture);
 
-            imageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy,
+            imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy,
                 readAttribute(imageNode, "visualOutputFileName-contentCopy"));
-            imageAsset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy,
+            imageAsset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy,
                 readAttribute(imageNode, "visualOutputFileName-workingCopy"));
 
             imageAsset.ObjectID = readAttribute(imageNode, "objectID");
@@ -446,7 +446,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
                     ZlpIOHelper.CreateDirectory(directoryPath);
                 }
                 ZlpIOHelper.WriteAllBytes(filePath, Convert.FromBase64String(base64));
-                imageAsset.SetFileName(ImageFileVersion2.Original, fileName);
+                imageAsset.SetFileName(ImageFileVersion.Original, fileName);
             }
 
             base64 = readChildNode(imageNode, "data-workingCopy");
@@ -460,7 +460,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
                     ZlpIOHelper.CreateDirectory(directoryPath);
                 }
                 ZlpIOHelper.WriteAllBytes(filePath, Convert.FromBase64String(base64));
-                imageAsset.SetFileName(ImageFileVersion2.WorkingCopy, fileName);
+                imageAsset.SetFileName(ImageFileVersion.WorkingCopy, fileName);
             }
 
             imageAsset.Store();

@@ -174,15 +174,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web {
         public string GetFileName(string imageFileVersion) {
             // The string is mapped through makeEnumString first, so "w" or "c" parse as
             // workingcopy or contentcopy.
-            return _associatedObject.GetFileName(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return _associatedObject.GetFileName(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public string GetFilePath(string imageFileVersion) {
-            return _associatedObject.GetFilePath(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return _associatedObject.GetFilePath(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public string GetVisualOutputFileName(string imageFileVersion) {
-            return _associatedObject.GetVisualOutputFileName(ConvertHelper.ToEnum<ImageFileVersion3>(makeEnumString(imageFileVersion)));
+            return _associatedObject.GetVisualOutputFileName(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web {
             return WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
                 _associatedObject,
                 RealScriptContext.ContextTemplateLink.GetTemplateProject(),
-                ConvertHelper.ToEnum<ImageFileVersion3>(makeEnumString(imageFileVersion)),
+                ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)),
                 RealScriptContext.ContextPage);
         }
 
@@ -203,23 +203,23 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web {
             return WebImageAssetFileNameController.GetImageAssetAbsoluteVirtualFilePath(
                 _associatedObject,
                 RealScriptContext.ContextTemplateLink.GetTemplateProject(),
-                ConvertHelper.ToEnum<ImageFileVersion3>(makeEnumString(imageFileVersion)));
+                ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public int GetFileSize(string imageFileVersion) {
-            return (int) _associatedObject.GetFileSize(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return (int) _associatedObject.GetFileSize(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public System.DateTime GetFileChangeDate(string imageFileVersion) {
-            return _associatedObject.GetFileChangeDate(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return _associatedObject.GetFileChangeDate(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public bool DoesFileExist(string imageFileVersion) {
-            return _associatedObject.DoesFileExist(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return _associatedObject.DoesFileExist(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public string GetFileExtension(string imageFileVersion) {
-            return _associatedObject.GetFileExtension(ConvertHelper.ToEnum<ImageFileVersion1>(makeEnumString(imageFileVersion)));
+            return _associatedObject.GetFileExtension(ConvertHelper.ToEnum<ImageFileVersion>(makeEnumString(imageFileVersion)));
         }
 
         public int GetWidth(string imageFileVersion) {

@@ -71,7 +71,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 		public string AbsolutePath1
 		{
-			get { return _cacheForAbsolutePath1 ?? (_cacheForAbsolutePath1 = ImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy)); }
+			get { return _cacheForAbsolutePath1 ?? (_cacheForAbsolutePath1 = ImageAsset.GetFilePath(ImageFileVersion.WorkingCopy)); }
 		}
 
 		public string AbsolutePath2
@@ -82,7 +82,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				{
 					// Uses the template link as it is on first read; set TemplateLink before
 					// reading this if the link matters.
-					ZlpFileInfo absolutePath2 = WebImageAssetFileNameController.GetImageAssetOutputFilePath(ImageAsset, _templateLink, ImageFileVersion3.WorkingCopy, StoreInformation);
+					ZlpFileInfo absolutePath2 = WebImageAssetFileNameController.GetImageAssetOutputFilePath(ImageAsset, _templateLink, ImageFileVersion.WorkingCopy, StoreInformation);
                     _cacheForAbsolutePath2 = absolutePath2.FullName;
 				}
 

@@ -197,19 +197,19 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 		#endregion
 
-		public string GetFileName(ImageFileVersion1 imageFileVersion)
+		public string GetFileName(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion1.Foundation:
+				case ImageFileVersion.Foundation:
 					// The foundation is stored as a full path, so only its file name part is
 					// returned; original and working copy are stored as bare file names.
 					return FoundationFilePath != null ? ZlpPathHelper.GetFileNameFromFilePath(FoundationFilePath) : null;
 
-				case ImageFileVersion1.Original:
+				case ImageFileVersion.Original:
 					return OriginalFileName;
 
-				case ImageFileVersion1.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return WorkingCopyFileName;
 
 				default:
@@ -217,15 +217,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public void SetFileName(ImageFileVersion2 imageFileVersion, string fileName)
+		public void SetFileName(ImageFileVersion imageFileVersion, string fileName)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion2.Original:
+				case ImageFileVersion.Original:
 					OriginalFileName = fileName;
 					break;
 
-				case ImageFileVersion2.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					WorkingCopyFileName = fileName;
 					break;
 
@@ -234,11 +234,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public void SetFilePath(ImageFileVersion4 imageFileVersion, string filePath)
+		public void SetFilePath(ImageFileVersion imageFileVersion, string filePath)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion4.Foundation:
+				case ImageFileVersion.Foundation:
 					FoundationFilePath = filePath;
 					break;
 
@@ -247,19 +247,19 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public string GetFilePath(ImageFileVersion1 imageFileVersion)
+		public string GetFilePath(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion1.Foundation:
+				case ImageFileVersion.Foundation:
 					return FoundationFilePath;
 
-				case ImageFileVersion1.Original:
+				case ImageFileVersion.Original:
 					// Original and working copy paths are built from the project media folders on
 					// each call, so changing those folders moves where these files are looked up.
 					return OriginalFilePath;
 
-				case ImageFileVersion1.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return WorkingCopyFilePath;
 
 				default:
@@ -269,22 +269,22 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 		#region - Dateiinfos -
 
-		public string GetVisualOutputFileName(ImageFileVersion3 imageFileVersion)
+		public string GetVisualOutputFileName(ImageFileVersion imageFileVersion)
 		{
 			// The prefix is added after the name is made a valid file name, so the prefix itself
 			// is not passed through that step.
 			return checkAddOutputFileNamePrefix(GetVisualOutputFileNameWithoutPrefix(imageFileVersion));
 		}
 
-		public string GetVisualOutputFileNameWithoutPrefix(ImageFileVersion3 imageFileVersion)
+		public string GetVisualOutputFileNameWithoutPrefix(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion3.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return ProducerStringHelper.MakeValidFileName
 						(VisualWorkingCopyOutputFileName, new ValidFileOrFolderNameParameters {ForceLowerCase = false});
 
-				case ImageFileVersion3.ContentCopy:
+				case ImageFileVersion.ContentCopy:
 					return ProducerStringHelper.MakeValidFileName
 						(VisualContentCopyOutputFileName, new ValidFileOrFolderNameParameters {ForceLowerCase = false});
 
@@ -305,16 +305,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public void SetVisualOutputFileName(ImageFileVersion3 imageFileVersion, string fileName)
+		public void SetVisualOutputFileName(ImageFileVersion imageFileVersion, string fileName)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion3.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					VisualWorkingCopyOutputFileName = ProducerStringHelper.MakeValidFileName
 						(fileName, new ValidFileOrFolderNameParameters {ForceLowerCase = false});
 					break;
 
-				case ImageFileVersion3.ContentCopy:
+				case ImageFileVersion.ContentCopy:
 					VisualContentCopyOutputFileName = ProducerStringHelper.MakeValidFileName
 						(fileName, new ValidFileOrFolderNameParameters {ForceLowerCase = false});
 					break;
@@ -324,7 +324,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public long GetFileSize(ImageFileVersion1 imageFileVersion)
+		public long GetFileSize(ImageFileVersion imageFileVersion)
 		{
 			string path = GetFilePath(imageFileVersion);
 			if (!string.IsNullOrEmpty(path))
@@ -336,13 +336,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			return 0;
 		}
 
-		public string GetFileExtension(ImageFileVersion1 imageFileVersion)
+		public string GetFileExtension(ImageFileVersion imageFileVersion)
 		{
 			string path = GetFilePath(imageFileVersion);
 			return !string.IsNullOrEmpty(path) ? ZlpPathHelper.GetExtension(path) : path;
 		}
 
-		public DateTime GetFileChangeDate(ImageFileVersion1 imageFileVersion)
+		public DateTime GetFileChangeDate(ImageFileVersion imageFileVersion)
 		{
 			string path = GetFilePath(imageFileVersion);
 
@@ -358,14 +358,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public bool DoesFileExist(ImageFileVersion1 imageFileVersion)
+		public bool DoesFileExist(ImageFileVersion imageFileVersion)
 		{
 			string path = GetFilePath(imageFileVersion);
 
 			return !string.IsNullOrEmpty(path) && ZlpIOHelper.FileExists(path);
 		}
 
-		public Image GetImage(ImageFileVersion1 imageFileVersion)
+		public Image GetImage(ImageFileVersion imageFileVersion)
 		{
 			if (!DoesFileExist(imageFileVersion))
 			{
@@ -383,14 +383,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				case ImageFileVersion.Original:
 				case ImageFileVersion.WorkingCopy:
 					// This cast relies on Foundation, Original and WorkingCopy sharing numeric
-					// values between ImageFileVersion and ImageFileVersion1.
-					return getImageSizeInPixel(GetImage((ImageFileVersion1) imageFileVersion));
+					// values between ImageFileVersion and ImageFileVersion.
+					return getImageSizeInPixel(GetImage((ImageFileVersion) imageFileVersion));
 
 				case ImageFileVersion.ContentCopy:
 					// The stored content copy size wins when set; otherwise the working copy size
 					// is read from disk, which loads the whole image.
 					if (_contentCopySize.IsEmpty)
-						return getImageSizeInPixel(GetImage(ImageFileVersion1.WorkingCopy));
+						return getImageSizeInPixel(GetImage(ImageFileVersion.WorkingCopy));
 					else
 						return _contentCopySize;
 
@@ -424,8 +424,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 		/// </summary>
 		public void DeleteAllFiles()
 		{
-			ZlpSafeFileOperations.SafeDeleteFile(GetFilePath(ImageFileVersion1.Original));
-			ZlpSafeFileOperations.SafeDeleteFile(GetFilePath(ImageFileVersion1.WorkingCopy));
+			ZlpSafeFileOperations.SafeDeleteFile(GetFilePath(ImageFileVersion.Original));
+			ZlpSafeFileOperations.SafeDeleteFile(GetFilePath(ImageFileVersion.WorkingCopy));
 
 			// Thumbnails löschen
 			string[] tFiles = ThumbnailImageFileNames;
@@ -705,7 +705,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 			var controller = imageAsset.WebProject.ImageAssetContentCopyOptimizingCacheController;
 
-			string workingCopyFilePath = imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+			string workingCopyFilePath = imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
 			bool createdContentCopy = false;
 
 			if (ZlpIOHelper.FileExists(workingCopyFilePath))
@@ -800,8 +800,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			#region fallback
 
 			// es kann sein, dass noch der falsche Dateiname gespeichert ist (etwa, wenn importiert)
-			if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)))
-				imageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset, imageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy)));
+			if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
+				imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset, imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)));
 
 			#endregion
 
@@ -812,7 +812,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 			string outputFilePath = templateLink.RawOutputBaseFolder;
 			outputFilePath = ZlpPathHelper.Combine(outputFilePath, @"media\images");
-			string imageFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+			string imageFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			outputFilePath = ZlpPathHelper.Combine(outputFilePath, imageFileName);
 			outputFilePath = ZlpPathHelper.ConvertForwardSlashsToBackSlashs(outputFilePath);
 

@@ -75,7 +75,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 		}
 
 		public static ZlpFileInfo GetImageAssetOutputFilePath(WebImageAsset imageAsset, WebSettingsTemplateLink templateLink,
-			ImageFileVersion3 imageFileVersion, StoreInformation storeInformation) {
+			ImageFileVersion imageFileVersion, StoreInformation storeInformation) {
 
 			String path = ZlpPathHelper.Combine(templateLink.GetOutputMediaImagesFolder(storeInformation).FullName, imageAsset.GetVisualOutputFileName(imageFileVersion));
 			return new ZlpFileInfo(path);
@@ -85,7 +85,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 		/// Gibt den absoluten virtuellen Pfad auf der Webseite zurück, URL-kodiert.
 		/// </summary>
 		public static string GetImageAssetAbsoluteVirtualFilePath(WebImageAsset imageAsset, TemplateProject templateProject,
-			ImageFileVersion3 imageFileVersion) {
+			ImageFileVersion imageFileVersion) {
 			WebProject webProject = imageAsset.WebProject;
 			WebSettingsTemplateLink templateLink = webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
 			if (templateLink == null) {
@@ -113,7 +113,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 		/// Gibt den relativen virtuellen Pfad von der Seite aus zurück, URL-kodiert.
 		/// </summary>
 		public static string GetImageAssetRelativeVirtualFilePath(WebImageAsset imageAsset, TemplateProject templateProject,
-			ImageFileVersion3 imageFileVersion, WebPage page) {
+			ImageFileVersion imageFileVersion, WebPage page) {
 			WebProject webProject = imageAsset.WebProject;
 			WebSettingsTemplateLink templateLink = webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
 			if (templateLink == null) {
@@ -230,25 +230,25 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 			// Null or whitespace input falls back to the current content-copy name, which is then
 			// made unique again.
 			if (string.IsNullOrWhiteSpace(contentCopySuggestedFileName)) {
-				contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+				contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			}
 
 			// Prüfen ob Dateiendung fehlt
 			if (String.IsNullOrWhiteSpace(ZlpPathHelper.GetExtension(contentCopySuggestedFileName))) {
-				contentCopySuggestedFileName = contentCopySuggestedFileName.Trim(new[] { '.' }) + ZlpPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
+				contentCopySuggestedFileName = contentCopySuggestedFileName.Trim(new[] { '.' }) + ZlpPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
 			}
 
 			// Dateiendung des DateiserverName-Strings auf die der alten VisualOutputFileName der Inhaltskopie abändern
 			if (!allowExtensionChange) {
 				// Unless allowExtensionChange is set, the previous content-copy extension is
 				// always kept.
-				contentCopySuggestedFileName = ZlpPathHelper.ChangeExtension(contentCopySuggestedFileName, ZlpPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)));
+				contentCopySuggestedFileName = ZlpPathHelper.ChangeExtension(contentCopySuggestedFileName, ZlpPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)));
 			}
 
-			imageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, LookupUniqueVisualOutputFileName(imageAsset, contentCopySuggestedFileName));
+			imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, LookupUniqueVisualOutputFileName(imageAsset, contentCopySuggestedFileName));
 			// The working-copy name is derived from the suggested name, not from the unique name
 			// chosen above, then made unique on its own. For example "a.jpg" gives "a-large.jpg".
-			imageAsset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, LookupUniqueVisualOutputFileName(imageAsset, FormatWorkingCopyOutputFileNameFromContentCopy(contentCopySuggestedFileName)));
+			imageAsset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, LookupUniqueVisualOutputFileName(imageAsset, FormatWorkingCopyOutputFileNameFromContentCopy(contentCopySuggestedFileName)));
 		}
 
 		public static void ReplaceWorkingCopyWithNewFile(WebImageAsset imageAsset, string sourceFilePath, bool allowExtensionChange) {
@@ -257,7 +257,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 			// setze außerdem den Namen der ContentCopy auf den der neuen Datei.
 
 			// Alte Arbeitskopie löschen
-			String oldFilePath = imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+			String oldFilePath = imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
 			// The old working copy is deleted before the move, so if the move fails, neither the
 			// old nor the new file is in place.
 			ZlpSafeFileOperations.SafeDeleteFile(oldFilePath);
@@ -266,7 +266,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 			ZlpFileInfo targetFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(sourceFilePath),
 				imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Rename);
 			ZlpSafeFileOperations.SafeMoveFile(sourceFilePath, targetFilePath);
-			imageAsset.SetFileName(ImageFileVersion2.WorkingCopy, targetFilePath.Name);
+			imageAsset.SetFileName(ImageFileVersion.WorkingCopy, targetFilePath.Name);
 
 			// The output names follow the original source file name, not the renamed name in the
 			// pool.

@@ -88,7 +88,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				"media\\images\\thumbnails\\");
 
 			ZlpFileInfo imageFile = new ZlpFileInfo(
-				_imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
+				_imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
 
 			// Name is "<base>-<size><ext>"; with height 0 or less only the width is used, e.g.
 			// "photo-120.jpg", otherwise "photo-120x80.jpg".
@@ -139,7 +139,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			string resultBaseFolderPath = ZlpPathHelper.CombineVirtual("/",
 				templateLink.RawOutputBaseFolder, "media/images/thumbnails/");
 
-			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			string thumbnailImageFile = string.Format("{0}-{1}{2}",
 				ZlpPathHelper.GetFileNameWithoutExtension(imageFileName),
 				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : (object)thumbnailWidth,
@@ -184,7 +184,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			string resultBaseFolderPath = ZlpPathHelper.CombineVirtual("/",
 				templateLink.RawOutputBaseFolder, "media/images/thumbnails/");
 
-			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			string thumbnailImageFile = string.Format("{0}-{1}{2}",
 				ZlpPathHelper.GetFileNameWithoutExtension(imageFileName),
 				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : (object)thumbnailWidth,
@@ -221,7 +221,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			int thumbnailWidth, int thumbnailHeight,
 			bool returnFullInfo)
 		{
-			string sourceImageFilePath = _imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+			string sourceImageFilePath = _imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
 
 			// Without a working copy nothing is written and the result says nothing was created.
 			if (ZlpIOHelper.FileExists(sourceImageFilePath))
