@@ -300,7 +300,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 	    
         private void SetPageItemDirty(WebPageItem item, StoreInformation storeInformation)
 		{
-            if (!item.IsEmpty())
+            if (!item.IsNullOrEmpty())
 			{
 				internalSetPageDirty(item.PageID, PageDirtyOption.Unknown, storeInformation);
 			}
@@ -333,7 +333,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		private void SetAllProjectFolderPagesDirty(WebProjectFolder projectFolder)
 		{
 			// An empty folder falls back to dirtying every page in the project.
-			if (projectFolder.IsEmpty())
+			if (projectFolder.IsNullOrEmpty())
 			{
 				SetAllPagesDirty();
 				return;
@@ -700,7 +700,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		public void CheckDependencies(WebAttribute item, DependencyCheckMode checkMode, StoreInformation storeInformation)
 		{
-			if (Enabled && !item.IsEmpty() && checkMode == DependencyCheckMode.AfterStore && ConvertHelper.ToBoolean(item.DependencyCheckData.GetValue("PropagateFieldToChildren")))
+			if (Enabled && !item.IsNullOrEmpty() && checkMode == DependencyCheckMode.AfterStore && ConvertHelper.ToBoolean(item.DependencyCheckData.GetValue("PropagateFieldToChildren")))
 			{
 				_threadPoolManager.QueueWorkItem(parameters =>
 				                                 	{
@@ -736,7 +736,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		public void CheckDependencies(WebPage item, DependencyCheckMode checkMode, StoreInformation storeInformation, object data)
 		{
-			if (Enabled && !item.IsEmpty())
+			if (Enabled && !item.IsNullOrEmpty())
 			{
 				if (checkMode == DependencyCheckMode.BeforeStore || checkMode == DependencyCheckMode.BeforeDelete)
 				{
@@ -756,7 +756,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		public void CheckDependencies(WebProjectFolder item, DependencyCheckMode checkMode, StoreInformation storeInformation)
 		{
-			if (Enabled && !item.IsEmpty())
+			if (Enabled && !item.IsNullOrEmpty())
 			{
 				if (checkMode == DependencyCheckMode.BeforeStore || checkMode == DependencyCheckMode.BeforeDelete)
 				{
@@ -889,7 +889,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 				{
 					SetPageItemDirty(item, storeInformation);
 					var oldDatabase = WebProject.PageItemManager.GetDatabaseByID(item.ID);
-					if (!oldDatabase.IsEmpty())
+					if (!oldDatabase.IsNullOrEmpty())
 					{
 						//try to find old page if page was moved
 						if (oldDatabase.PageID != item.PageID)
@@ -985,7 +985,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		public void CheckDependencies(WebFileAsset item, DependencyCheckMode checkMode, StoreInformation storeInformation)
 		{
-			if (Enabled && !item.IsEmpty())
+			if (Enabled && !item.IsNullOrEmpty())
 			{
                 using (var fileAssetFileOperationManager = new RenderFileOperationManager(WebProject, storeInformation))
                 {
@@ -1022,7 +1022,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 							}
 							// If the output folder changed, ignoring case, the copy in the old
 							// location is queued for deletion before the new copy is queued.
-							if (!itemDB.IsEmpty() && string.Compare(path, newPath, StringComparison.OrdinalIgnoreCase) != 0)
+							if (!itemDB.IsNullOrEmpty() && string.Compare(path, newPath, StringComparison.OrdinalIgnoreCase) != 0)
 							{
 								fileAssetFileOperationManager.AddTodoJobDeleteFileAsset(item);
 							}
@@ -1059,7 +1059,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		public void CheckDependencies(WebImageAsset item, DependencyCheckMode checkMode, StoreInformation storeInformation)
 		{
-			if (Enabled && !item.IsEmpty())
+			if (Enabled && !item.IsNullOrEmpty())
 			{
                 using (var imageAssetFileOperationManager = new RenderFileOperationManager(WebProject, storeInformation))
                 {
@@ -1092,7 +1092,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             if (Enabled)
             {
-	            item.IsEmpty();
+	            item.IsNullOrEmpty();
             }
 		}
 
@@ -1101,7 +1101,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             if (Enabled)
             {
-	            item.IsEmpty(); 
+	            item.IsNullOrEmpty(); 
             }
 		}
 
@@ -1109,7 +1109,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             if (Enabled)
             {
-	            item.IsEmpty();
+	            item.IsNullOrEmpty();
             }
 		}
 
@@ -1117,7 +1117,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             if (Enabled)
             {
-	            item.IsEmpty();
+	            item.IsNullOrEmpty();
             }
 		}
 
@@ -1125,13 +1125,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             if (Enabled)
             {
-                item.IsEmpty();
+                item.IsNullOrEmpty();
             }
 		}
 
 		public void CheckDependencies(WebFormAsset item, DependencyCheckMode checkMode, StoreInformation storeInformation)
 		{
-			if (Enabled && !item.IsEmpty())
+			if (Enabled && !item.IsNullOrEmpty())
 			{
 				if (checkMode == DependencyCheckMode.BeforeStore)
 				{
@@ -1242,7 +1242,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 			// no stored page exists, for example a new page, there is nothing to compare and
 			// nothing is queued.
 			var storedPage = WebProject.PageManager.GetPageByID(page.ID,DataCacheUsage.NoCacheReadNoCacheWrite);
-			if (storedPage.IsEmpty())
+			if (storedPage.IsNullOrEmpty())
 			{
 				return;
 			}
@@ -1471,7 +1471,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
             var storedPageFolder = WebProject.PageManager.GetProjectFolderByID(projectFolder.ID, DataCacheUsage.NoCacheReadNoCacheWrite);
 			// Unlike a page, a project folder that is missing from the database is an error.
-			if (storedPageFolder.IsEmpty())
+			if (storedPageFolder.IsNullOrEmpty())
 			{
 				throw new ApplicationException(string.Format(Properties.Resources.Str_WebDependencyManager_PageWasDeletedByAnotherUser, projectFolder.ID));
 			}
@@ -1567,7 +1567,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
         private void internalSetPageDirty(WebPage page, PageDirtyOption dirtyOption, StoreInformation storeInformation)
 		{
             //we perform a fast exit without storing ...
-			if (!page.IsEmpty())
+			if (!page.IsNullOrEmpty())
 			{
                 if (page.OutputBuildState != PageBuildState.Changed || page.PreviewBuildState != PageBuildState.Changed)
                 {
