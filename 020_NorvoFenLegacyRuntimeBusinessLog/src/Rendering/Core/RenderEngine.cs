@@ -35,6 +35,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.RobotsTxt;
 using RenderingContext = NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts.RenderingContext;
+using Entities = NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 
 #endregion
 
@@ -341,7 +342,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                     //// generate sitemap if there is no need to generate pages but needed to generate sitemap
                     //// do it now because otherwise no sitemap is found
                     if (parameterInfo.GenerateSitemapIfApplicable &&
-                        WebProject.SettingsGeneral.SitemapGenerationOption != SitemapGenerationOption.DontGenerateSitemap)
+                        WebProject.SettingsGeneral.SitemapGenerationOption != ProjectSitemapGenerationOption.DoNotGenerateSitemap)
                     {
                         WebSettingsTemplateLink templateLink = getPrimaryTemplateLink(_templateLinks);
                         if (templateLink == null || templateLink.IsEmpty)

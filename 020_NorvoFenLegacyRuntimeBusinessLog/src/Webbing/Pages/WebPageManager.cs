@@ -347,7 +347,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			// A cheap COUNT(*) comes first so an empty dirty set returns at once, before the full
 			// ID query is built. The count uses the same conditions as the main query, so a zero
 			// here means the main query would also return nothing.
-			if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				// Optimierung
 				//	Es ist schneller, erst alles fr diese Vorraussetzungen auszufiltern, bevor alle Seiten 
@@ -432,7 +432,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			{
 				sql += "[Active]=$(true) AND ";
 			}
-			if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				sql += " ( ";
 				sql += string.Format(
@@ -471,7 +471,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			PageRetrieveDirtyMode dirtyMode,
 			StoreInformation storeInformation)
 		{
-			if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				// Optimierung
 				//	Es ist schneller, erst alles fr diese Vorraussetzungen auszufiltern, bevor alle Seiten 
@@ -555,7 +555,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			{
 				sql += "[Active]=$(true) AND ";
 			}
-			if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				sql += " ( ";
 				sql += string.Format(
@@ -604,10 +604,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			
 			// With both filters off there is nothing to check, so this count query runs only when
 			// at least one filter applies.
-			if (activeMode == PageRetrieveActiveMode.OnlyActive || dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (activeMode == PageRetrieveActiveMode.OnlyActive || dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				var count = 0;
-				if (activeMode == PageRetrieveActiveMode.OnlyActive && dirtyMode == PageRetrieveDirtyMode.Dirty)
+				if (activeMode == PageRetrieveActiveMode.OnlyActive && dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					// Pagebuild ist PageBuildState.Changed oder AlwaysBuild
 					string countSql = $@"SELECT COUNT(*)
@@ -632,7 +632,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 									[ID]={parentPageID}";
 					count = System.Convert.ToInt32(WebProject.DataQuerier.ExecuteValue(countSql, new DataCacheInformation("Page", "PageItem")));
 				}
-				else if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+				else if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					// Pagebuild ist PageBuildState.Changed oder AlwaysBuild
 					string countSql = $@"SELECT COUNT(*)
@@ -694,7 +694,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 
 			if (activeMode == PageRetrieveActiveMode.OnlyActive)
 			{
-				if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+				if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					table = WebProject.DataQuerier.ExecuteTable($@"SELECT [ID], [Active], [BuildState] , [PreviewBuildState] 
 							FROM [Page] 
@@ -735,7 +735,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			}
 			else
 			{
-				if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+				if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					table = WebProject.DataQuerier.ExecuteTable(
 						$@"SELECT [ID], [Active], [BuildState], [PreviewBuildState]
@@ -794,7 +794,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 
 			if (activeMode == PageRetrieveActiveMode.OnlyActive)
 			{
-				if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+				if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					table = WebProject.DataQuerier.ExecuteTable(
 						$@"SELECT * 
@@ -836,7 +836,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			}
 			else
 			{
-				if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+				if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 				{
 					table = WebProject.DataQuerier.ExecuteTable(
 						$@"SELECT * 
@@ -904,7 +904,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 						WHERE [ID]=@ID AND [Type]=@Type",
 					WebProject.DataQuerier.CreateParameterCollection(
 						WebProject.DataQuerier.CreateParameter("@ID", id),
-						WebProject.DataQuerier.CreateParameter("@Type", (int)PageType.Folder)),
+						WebProject.DataQuerier.CreateParameter("@Type", (int)PageType.ProjectFolder)),
 					new DataCacheInformation("Page")));
 
 			return (count > 0);
@@ -1046,7 +1046,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			DataTable table = WebProject.DataQuerier.ExecuteTable(
 				$@"SELECT *
 						FROM [CalculatedPageView]
-						WHERE [Type]={(int)PageType.Folder}
+						WHERE [Type]={(int)PageType.ProjectFolder}
 						ORDER BY [Position], [Name]
 						",
 				new DataCacheInformation(new string[] { "Page", "PrecalculatedValue" }));
@@ -1380,7 +1380,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 				where += " [Active]=$(true) AND ";
 			}
 
-			if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+			if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 			{
 				where += " ( ";
 				where += string.Format(
@@ -2824,7 +2824,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 				var previewBuildState = (PageBuildState)DBHelper.ReadFieldInteger(row[getPageBuiltColumnName(storeInformation)[1]]);
 				if (activeMode == PageRetrieveActiveMode.OnlyActive)
 				{
-					if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+					if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 					{
 						// The dirty rule is the same one the SQL count queries use: either build
 						// column is Changed, the page is AlwaysBuild, or at least one of its items
@@ -2844,7 +2844,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 				}
 				else
 				{
-					if (dirtyMode == PageRetrieveDirtyMode.Dirty)
+					if (dirtyMode == PageRetrieveDirtyMode.OnlyDirty)
 					{
 						if (buildState == PageBuildState.Changed || previewBuildState == PageBuildState.Changed || alwaysBuild || itemCount > 0)
 						{
