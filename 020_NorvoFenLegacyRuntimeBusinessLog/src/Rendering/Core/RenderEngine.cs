@@ -308,7 +308,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                     //// generate rss if there is no need to generate pages but needed to generate rss
                     //// do it now because otherwise no rss is found
                     if (parameterInfo.GenerateRssIfApplicable &&
-                        WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.DontGenerateRss)
+                        WebProject.SettingsGeneral.RssGenerationOption != ProjectRssGenerationOption.DoNotGenerateRssFeed)
                     {
                         WebSettingsTemplateLink templateLink = getPrimaryTemplateLink(_templateLinks);
                         if (templateLink == null || templateLink.IsEmpty)
