@@ -30,7 +30,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 		/// <returns>
 		///   <see cref="StyleFieldTypeInformationAttribute">StyleFieldType information attributes</see> holding information about the given style field type.
 		/// </returns>
-		public static StyleFieldTypeInformationAttribute GetStyleFieldType(Enum value) {
+		public static StyleFieldTypeInformationAttribute Get(Enum value) {
 			// Looks up the enum member by its name, so a value that names no declared member
 			// yields a null FieldInfo and the next call throws.
 			FieldInfo info = value.GetType().GetField(value.ToString());
@@ -118,6 +118,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 		/// The name of the attribute string returned by the clr specification.
 		/// </summary>
 		public string XmlAttributeString { get; set; }
+
+		/// <summary>
+		/// Free text for people about the field type; it is not parsed.
+		/// </summary>
+		public string InternalInformation { get; set; }
 
 		/// <summary>
 		/// <c>true</c> if this StyleFieldType can be used for attributes.
