@@ -90,10 +90,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 			}
 		}
 
-		public override string FormatString(object fieldValue)
-		{
-			return WebHelper.GetUserReadableObjectName(ConvertHelper.ToString(fieldValue), WebProject.CurrentWebProject, VersioningVersion.CurrentVersion);
-		}
 
 		//
 		// properties
@@ -113,13 +109,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 			}
 		}
 
-		public override bool HasListValues
-		{
-			get
-			{
-				return true;
-			}
-		}
 
 		/// <summary>
 		/// The note text is reported as the list values, so editors that work on list values edit
