@@ -99,7 +99,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 				// The result is built before the manager is disposed when the using block ends.
 				using (var publishFileOperationManager = new PublishFileOperationManager(_webProject, versioningVersion)) {
 					return publishFileOperationManager.GetAllDirtyJobs(PublishFileOperationType.Backup,
-						FileOperationOriginalType.PageFile
+						FileOperationOriginalType.Page
 					);
 				}
 			}
@@ -156,12 +156,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 				using (var publishFileOperationManager = new PublishFileOperationManager(_webProject, storeInformation)) {
 					var result	= new PublishFileOperationJobInfoCollection();
 					result.UnionWith(publishFileOperationManager.GetAllDirtyJobs(PublishFileOperationType.Backup,
-						FileOperationOriginalType.PageFile
+						FileOperationOriginalType.Page
 					));
 					// Together with the dirty page backups, this yields a copy job for every page
 					// file.
 					result.UnionWith(publishFileOperationManager.GenerateTodoJobCopyAll(
-						FileOperationOriginalType.PageFile
+						FileOperationOriginalType.Page
 					));
 					return result;
 				}

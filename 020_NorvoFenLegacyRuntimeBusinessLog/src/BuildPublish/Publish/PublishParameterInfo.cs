@@ -23,7 +23,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Publish {
 			this.DirtyMode = BuildPublishDirtyMode.Modified;
 			// Only Full replaces the job lists; other modes keep the lists already set and change
 			// just the flags and dirty mode.
-			if(listFillMode == ListFillMode.Full) {
+			if(listFillMode == ListFillMode.FillLists) {
 				this.PageJobsToCopy = GetPredefinedDirtyPageCopyJobs(StoreInformation);
 				this.NonPageJobsToCopy = GetPredefinedDirtyNonPageCopyJobs(StoreInformation);
 			}
@@ -33,7 +33,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Publish {
 			this.WantProcessNonCopyJobs = true;
 			// Republish treats every item as dirty, unlike Modified in AutoConfigureForPublish.
 			this.DirtyMode = BuildPublishDirtyMode.All;
-			if(listFillMode == ListFillMode.Full) {
+			if(listFillMode == ListFillMode.FillLists) {
 				this.PageJobsToCopy = GetPredefinedAllPageCopyJobs(StoreInformation);
 				this.NonPageJobsToCopy = GetPredefinedAllNonPageCopyJobs(StoreInformation);
 			}

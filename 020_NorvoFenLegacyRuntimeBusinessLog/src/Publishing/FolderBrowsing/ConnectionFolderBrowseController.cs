@@ -50,7 +50,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.FolderBrowsing
 
                 switch (_publishingServer.WebPublishingProtocol)
                 {
-                    case WebPublishingProtocolType.Ftp:
+                    case WebPublishingProtocolType.FTP:
                         return doBrowseFtp(cancelable);
                 }
             }

@@ -162,11 +162,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 		}
 
 		/// <summary>
-		/// With OutputFlavor.None no flavor filter applies; otherwise a job matches any one of the
+		/// With OutputFlavor.NoneFlavor no flavor filter applies; otherwise a job matches any one of the
 		/// configured flavors, e.g. two flavors give " ([OutputFlavor]=a OR [OutputFlavor]=b) ".
 		/// </summary>
 		string getOutputFlavorFilterSql() {
-			if (_storeInformation.OutputFlavor == OutputFlavor.None) {
+			if (_storeInformation.OutputFlavor == OutputFlavor.NoneFlavor) {
 				return " (1=1) ";
 			}
 			else {

@@ -74,7 +74,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
                 case OutputFlavor.OutputFlavor:
                     return PageItemRetrieveActiveMode.OnlyActive;
 
-                case OutputFlavor.PublishingFlavor:
+                case OutputFlavor.OutputFlavor:
                 default:
                     throw new ArgumentOutOfRangeException("currentlyRenderedOutputFlavor");
             }

@@ -266,7 +266,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                                 }
                                 textToProcess = Regex.Replace(textToProcess, generateOidRX5, overviewPage);
                             }
-                            else if (articleOverviewPageItem.Type == PageItemType.WebArticle || articleOverviewPageItem.Type == PageItemType.Database)
+                            else if (articleOverviewPageItem.Type == PageItemType.Article || articleOverviewPageItem.Type == PageItemType.Database)
                             {
                                 articleOverviewPage = WebProject.PageManager.GetPageByID(articleOverviewPageItem.PageID, DataCacheUsage.Default);
                                 string articleOverviewUrl = WebProject.PageManager.GetRelativeVirtualPageUrlFromTo(WebPage, articleOverviewPage, TemplateProject, TemplateProject, Engine.StoreInformation, false);

@@ -211,7 +211,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs
         /// </summary>
         public WebParagraphColumnCollection GetParagraphColumns(int paragraphID, PageItemRetrieveActiveMode retrieveActiveMode)
         {
-            if (retrieveActiveMode == PageItemRetrieveActiveMode.AllItems)
+            if (retrieveActiveMode == PageItemRetrieveActiveMode.ActiveAndInactive)
                 return GetParagraphColumns(paragraphID);
 
             // Here the paragraph ID is formatted into the SQL text instead of passed as a
@@ -357,7 +357,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs
         /// </summary>
         public WebParagraphCollection GetParagraphsForPageAndArea(int pageID, string areaName, PageItemRetrieveActiveMode retrieveActiveMode)
         {
-            if (retrieveActiveMode == PageItemRetrieveActiveMode.AllItems)
+            if (retrieveActiveMode == PageItemRetrieveActiveMode.ActiveAndInactive)
                 return GetParagraphsForPageAndArea(pageID, areaName);
 
             // The page ID is formatted into the text while the area name stays a parameter; the

@@ -241,7 +241,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebPageCollectionScriptObject GetAllPagesForProjectFolderID(int projectFolderID,bool onlyActive)
         {
-            var webPageCollection = _associatedObject.PageManager.GetAllProjectFolderPagesDeep(projectFolderID, onlyActive ? PageRetrieveActiveMode.ActiveOnly : PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, RealScriptContext.ContextStoreInformation);
+            var webPageCollection = _associatedObject.PageManager.GetAllProjectFolderPagesDeep(projectFolderID, onlyActive ? PageRetrieveActiveMode.OnlyActive : PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, RealScriptContext.ContextStoreInformation);
             return new WebPageCollectionScriptObject(Host, RealScriptContext, webPageCollection);
         }
 

@@ -87,7 +87,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 				area = CreateAndLoad(row);
 				// Active filtering happens in memory after loading. The SQL itself returns active
 				// and inactive rows alike.
-				if (activeMode == PageRetrieveActiveMode.OnlyActiveItems && !IsItemActive(area))
+				if (activeMode == PageRetrieveActiveMode.OnlyActive && !IsItemActive(area))
 					continue;
 
 				areas.Add(area);
