@@ -22,6 +22,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
+using NorvoFen.LegacyRuntimeBusinessLogic.Imaging;
 
 #endregion
 

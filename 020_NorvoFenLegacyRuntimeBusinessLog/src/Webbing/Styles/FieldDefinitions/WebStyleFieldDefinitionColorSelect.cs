@@ -2,6 +2,7 @@ using System.Drawing;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.LegacyRuntimeBusinessLogic.Imaging;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
