@@ -19,6 +19,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
     using NorvoFen.LicensingV12;
+    using NorvoFen.LicensingV125;
 
     /// <summary>
     /// Caches the insertable page items of one web project. Refill builds the cache on the thread
