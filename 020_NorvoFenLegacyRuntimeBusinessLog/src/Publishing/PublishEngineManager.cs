@@ -282,16 +282,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 			string datacode;
 			switch (args.Direction)
 			{
-				case LoggingEventArgs.DirectionType.Command:
+				case LoggingEventArgs.DirectionType.FromClient:
 					datacode = "[C]";
 					break;
-				case LoggingEventArgs.DirectionType.Server:
+				case LoggingEventArgs.DirectionType.FromServer:
 					datacode = "[S]";
 					break;
-				case LoggingEventArgs.DirectionType.Internal:
+				case LoggingEventArgs.DirectionType.Informative:
 					datacode = "[I]";
 					break;
-				case LoggingEventArgs.DirectionType.Outbound:
+				case LoggingEventArgs.DirectionType.Other:
 					datacode = "[O]";
 					break;
 				default:

@@ -71,20 +71,20 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.FolderBrowsing
         {
             CancelHelper.CheckThrowCancel(args.UserState as Cancelable, null);
             // Debug and trace messages are dropped so the log holds only protocol-level traffic.
-            if (args.Level == LoggingLevel.Debug || args.Level == LoggingLevel.Trace)
+            if (args.Level == LoggingLevel.Debug || args.Level == LoggingLevel.Verbose)
             {
                 return;
             }
             var prefix = string.Empty;
             switch (args.Direction)
             {
-                case LoggingEventArgs.DirectionType.Receive:
+                case LoggingEventArgs.DirectionType.FromServer:
                     prefix = "[R]";
                     break;
-                case LoggingEventArgs.DirectionType.Send:
+                case LoggingEventArgs.DirectionType.FromClient:
                     prefix = "[S]";
                     break;
-                case LoggingEventArgs.DirectionType.Internal:
+                case LoggingEventArgs.DirectionType.Informative:
                     prefix = "[I]";
                     break;
                 case LoggingEventArgs.DirectionType.Other:

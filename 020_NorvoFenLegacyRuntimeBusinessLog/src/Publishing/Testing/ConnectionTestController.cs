@@ -338,27 +338,27 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 
 			// Trace and debug lines are dropped so the user log shows only the meaningful
 			// exchange.
-			if (args.Level != LoggingLevel.Trace && args.Level != LoggingLevel.Debug)
+			if (args.Level != LoggingLevel.Verbose && args.Level != LoggingLevel.Debug)
 			{
 				string prefix;
 				switch (args.Direction)
 				{
-					case LoggingEventArgs.DirectionType.Sent:
+					case LoggingEventArgs.DirectionType.FromClient:
 						{
 							prefix = "[S]";
 							break;
 						}
-					case LoggingEventArgs.DirectionType.Received:
+					case LoggingEventArgs.DirectionType.FromServer:
 						{
 							prefix = "[R]";
 							break;
 						}
-					case LoggingEventArgs.DirectionType.InsideFtp:
+					case LoggingEventArgs.DirectionType.Informative:
 						{
 							prefix = "[I]";
 							break;
 						}
-					case LoggingEventArgs.DirectionType.ExternalProgram:
+					case LoggingEventArgs.DirectionType.Other:
 						{
 							prefix = "[O]";
 							break;
