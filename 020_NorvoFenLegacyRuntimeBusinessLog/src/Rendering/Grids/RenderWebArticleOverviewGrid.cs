@@ -80,7 +80,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 					{
 						var article = pageItem as WebArticle;
 						RenderGridItemValues item = GetPageItemMacros(pageItem);
-						if (item.PageItem.Type == ItemType.Article)
+						if (item.PageItem.Type == PageItemType.Article)
 						{
 							item.ItemTemplate = _itemTemplate;
 							StringObjectDictionary additionalParameters = Page.Styles.ApplyStyleFormat(article);
@@ -102,7 +102,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 		protected override string FormatGridItem()
 		{
 			string tmpCode = string.Empty;
-			if (CurrentGridItem != null && CurrentGridItem.PageItem.Type == ItemType.Article)
+			if (CurrentGridItem != null && CurrentGridItem.PageItem.Type == PageItemType.Article)
 			{
 				if (CurrentGridItem.ItemTemplate == null)
 					throw new Exception("CurrentGridItem.ItemTemplate must not be NULL.");
@@ -134,7 +134,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 					([MetaInfo] IS null OR 
 					[MetaInfo]='' OR [MetaInfo]='0')";
 			}
-			tmpSql = tmpSql + string.Format(" AND [Type]={0} ", (int)ItemType.Article);
+			tmpSql = tmpSql + string.Format(" AND [Type]={0} ", (int)PageItemType.Article);
 			if (!string.IsNullOrEmpty(sort))
 				tmpSql = tmpSql + " ORDER BY " + sort;
 			return tmpSql;

@@ -355,7 +355,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 					FROM [BackpackInfo] 
 					WHERE [RefType]={0} AND [Name]=@Name AND [Value]=@Value
 				)",
-				(int)BackPackType.File
+				(int)BackpackInfoType.Asset
 				);
 
 			var parameterCollection = WebProject.DataQuerier.CreateParameterCollection(

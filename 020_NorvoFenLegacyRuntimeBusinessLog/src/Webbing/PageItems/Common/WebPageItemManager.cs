@@ -269,7 +269,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 						SELECT [RefID] 
 						FROM [BackpackInfo] 
 						WHERE [RefType]={0} AND [Name]='{1}'
-					)", (int)BackpackRefType.PageItem, DBHelper.EscapeSql(backPackInfoKey)),
+					)", (int)BackpackInfoType.PageItem, DBHelper.EscapeSql(backPackInfoKey)),
 										new DataCacheInformation(WebBubbleTable.TABLE_NAME_PageItem, WebBubbleTable.TABLE_NAME_Backpack_Info));
 			if (table == null)
 				return new WebArticleCollection();
@@ -302,7 +302,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 						FROM [BackpackInfo] 
 						WHERE [RefType]={0} AND [Name]='{1}' AND [Value]='{2}'
 						
-					)", (int)BackpackRefType.PageItem, DBHelper.EscapeSql(backPackInfoKey), DBHelper.EscapeSql(backPackInfoValue)),
+					)", (int)BackpackInfoType.PageItem, DBHelper.EscapeSql(backPackInfoKey), DBHelper.EscapeSql(backPackInfoValue)),
 											new DataCacheInformation(WebBubbleTable.TABLE_NAME_PageItem, WebBubbleTable.TABLE_NAME_Backpack_Info));
 			if (row == null)
 				return null;
