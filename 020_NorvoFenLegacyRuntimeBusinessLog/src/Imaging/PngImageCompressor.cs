@@ -6,6 +6,7 @@ using System.Reflection;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using ZetaLongPaths;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Imaging

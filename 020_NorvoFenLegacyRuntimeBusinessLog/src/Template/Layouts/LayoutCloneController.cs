@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using ZetaLongPaths;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using NorvoFen.LegacyRuntimeBase.Caching;
 using NorvoFen.LegacyRuntimeBase.Sys;
 

@@ -89,7 +89,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.HeaderInformation
     internal static bool IsValidLayoutHeaderFolder(ZlpDirectoryInfo folderPath) {
       string filePath = ZlpPathHelper.Combine(folderPath.FullName, "meta", LayoutHeaderInformation.ConfigurationFileName);
       bool fileExists = ZlpIOHelper.FileExists(filePath);
-      bool isNoHiddenFolder = ((folderPath.Attributes & System.IO.FileAttributes.Hidden) == 0);
+      bool isNoHiddenFolder = ((folderPath.Attributes & ZetaLongPaths.Native.FileAttributes.Hidden) == 0);
       return fileExists && isNoHiddenFolder;
     }
   }
