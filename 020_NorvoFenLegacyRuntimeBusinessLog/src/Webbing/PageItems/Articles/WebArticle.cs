@@ -376,7 +376,7 @@ Inspectable("Element-Stil", InspectionKind.AlwaysInspected, finalTemplateProject
 
 			// Appends every field value, each followed by a space, after the base text and the
 			// Index.
-			return _values.Keys.Cast<object>().Aggregate(text, (current, key) => current + (_values[key] + " "));
+			return _values.Keys.Cast<string>().Aggregate(text, (current, key) => current + (_values[key] + " "));
 		}
 
 		/// <summary>

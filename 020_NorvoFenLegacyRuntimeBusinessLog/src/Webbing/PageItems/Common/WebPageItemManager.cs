@@ -364,7 +364,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 		{
 			if (additionalValues != null && additionalValues.Count > 0)
 			{
-				foreach (object key in additionalValues.Keys)
+				foreach (string key in additionalValues.Keys)
 				{
 					object val = additionalValues[key];
 					// Null values are skipped, so they never clear a value already set on the
