@@ -13,10 +13,8 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.ModifyingProcessor;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProducerHosting;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.Trashbin;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
 
@@ -284,16 +282,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 			string datacode;
 			switch (args.Direction)
 			{
-				case LoggingEventArgs.DirectionType.Command:
+				case LoggingEventArgs.DirectionType.FromClient:
 					datacode = "[C]";
 					break;
-				case LoggingEventArgs.DirectionType.Server:
+				case LoggingEventArgs.DirectionType.FromServer:
 					datacode = "[S]";
 					break;
-				case LoggingEventArgs.DirectionType.Internal:
+				case LoggingEventArgs.DirectionType.Informative:
 					datacode = "[I]";
 					break;
-				case LoggingEventArgs.DirectionType.Outbound:
+				case LoggingEventArgs.DirectionType.Other:
 					datacode = "[O]";
 					break;
 				default:

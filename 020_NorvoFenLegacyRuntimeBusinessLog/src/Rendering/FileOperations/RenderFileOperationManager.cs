@@ -9,7 +9,6 @@ using System.Data;
 
 using NorvoFen.LegacyRuntimeBase;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Publishing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBase.Model;
 
@@ -20,7 +19,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Settings;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Folders;
@@ -164,11 +162,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 		}
 
 		/// <summary>
-		/// With OutputFlavor.None no flavor filter applies; otherwise a job matches any one of the
+		/// With OutputFlavor.NoneFlavor no flavor filter applies; otherwise a job matches any one of the
 		/// configured flavors, e.g. two flavors give " ([OutputFlavor]=a OR [OutputFlavor]=b) ".
 		/// </summary>
 		string getOutputFlavorFilterSql() {
-			if (_storeInformation.OutputFlavor == OutputFlavor.None) {
+			if (_storeInformation.OutputFlavor == OutputFlavor.NoneFlavor) {
 				return " (1=1) ";
 			}
 			else {

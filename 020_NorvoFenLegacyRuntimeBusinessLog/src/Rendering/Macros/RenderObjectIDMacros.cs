@@ -128,7 +128,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             }
                             else
                             {
-                                replacementUrl = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion3.ContentCopy, WebPage);
+                                replacementUrl = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion.ContentCopy, WebPage);
                             }
                             // A missing image still goes through the replacement with an empty
                             // URL, so the oid is removed from the output instead of being left as
@@ -266,7 +266,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                                 }
                                 textToProcess = Regex.Replace(textToProcess, generateOidRX5, overviewPage);
                             }
-                            else if (articleOverviewPageItem.Type == PageItemType.WebArticle || articleOverviewPageItem.Type == PageItemType.Database)
+                            else if (articleOverviewPageItem.Type == PageItemType.Article || articleOverviewPageItem.Type == PageItemType.Database)
                             {
                                 articleOverviewPage = WebProject.PageManager.GetPageByID(articleOverviewPageItem.PageID, DataCacheUsage.Default);
                                 string articleOverviewUrl = WebProject.PageManager.GetRelativeVirtualPageUrlFromTo(WebPage, articleOverviewPage, TemplateProject, TemplateProject, Engine.StoreInformation, false);

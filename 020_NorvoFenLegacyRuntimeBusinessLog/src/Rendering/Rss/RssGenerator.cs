@@ -21,7 +21,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.TemplateLinks;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 {
@@ -144,7 +143,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 		private string generateRssDocument()
 		{
 			// Returns null for no feed; CreateRss then writes no file.
-			if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.GenerateNoRssFeed)
+			if (WebProject.SettingsGeneral.RssGenerationOption == ProjectRssGenerationOption.DoNotGenerateRssFeed)
 				return null;
 
 			var rootDocument = new RssDocument();

@@ -3,28 +3,21 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.LegacyRuntimeBase.Exceptions;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBase.Logging;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.PageFormatting.Tags;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Manager;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Cache;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Search.ProjectWideSearch;
 using ZetaLongPaths;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.DocumentItems;
-using NorvoFen.LegacyRuntimeBusinessLogic.Template.DocumentItems.Captions;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Sitemaps {
 /// <summary>
@@ -219,7 +212,7 @@ public sealed class SitemapGenerator : SitemapGeneratorBase, IRenderEnvironment 
 				if(imageAsset==null)
 					throw new Exception(String.Format(Properties.Resources.SitemapGenerator_coreGetFullUrl_Image_asset_with_object_ID___0___was_not_found_during_sitemap_generation_, virtualUrl));
 
-				string relativePath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion3.ContentCopy, fakePage);
+				string relativePath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, TemplateProject, ImageFileVersion.ContentCopy, fakePage);
 
 				if (NorvoFen.LegacyRuntimeBase.Sys.UrlAbsoluter.IsAbsoluteUrl(relativePath))
 					return relativePath;

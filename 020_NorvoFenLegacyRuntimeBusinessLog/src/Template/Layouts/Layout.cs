@@ -12,9 +12,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 
 using NorvoFen.LegacyRuntimeBase.Caching;
-using NorvoFen.LegacyRuntimeBase.Serialization;
 using NorvoFen.LegacyRuntimeBase.Sys;
-using NorvoFen.LegacyRuntimeBase.Templatesys.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;
@@ -24,6 +22,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
+using NorvoFen.LegacyRuntimeBusinessLogic.Imaging;
 
 #endregion
 

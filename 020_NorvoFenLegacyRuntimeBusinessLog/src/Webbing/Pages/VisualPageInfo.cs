@@ -5,9 +5,7 @@ using ZetaAsync;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Tree;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Tree;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {
@@ -167,7 +165,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
             }
         }
 
-        void IOrderPosition.StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object userValue)
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
+        public void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object userValue)
         {
             // The summary keeps its own order position; it is copied onto the full page before
             // storing, or the page's stored value would be written instead.

@@ -19,7 +19,6 @@ using ZetaAsync;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.App;
 using NorvoFen.LegacyRuntimeBase.Collections;
-using NorvoFen.LegacyRuntimeBase.Database;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
@@ -36,7 +35,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
-using NorvoFen.LegacyRuntimeBase.Sys.Settings;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 {
@@ -849,6 +848,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
                 new DataCacheInformation(@"Page"));
 		}
 
+
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
 		/// <summary>
 		/// Nothing is written when the project is read-only. The outputInformation argument must be

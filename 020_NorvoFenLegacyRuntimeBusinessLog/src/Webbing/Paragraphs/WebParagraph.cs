@@ -15,6 +15,7 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 // ReSharper disable once CheckNamespace
 
@@ -149,6 +150,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs
         {
             return CompareTo(other) == 0;
         }
+
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
         /// <summary>
         /// StoreOrderPosition

@@ -14,6 +14,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs {
   /// <summary>
@@ -152,6 +153,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs {
     #endregion
 
     #region IOrderPosition Members
+
+    public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
     /// <summary>
     /// Writes only the order position, not the whole row. The cast assumes outputInformation is a

@@ -7,15 +7,12 @@ using NorvoFen.LegacyRuntimeBase.Collections;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
-using NorvoFen.LegacyRuntimeBusinessLogic.Exceptions;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Rendering;
-using NorvoFen.LegacyRuntimeBusinessLogic.Scripting.JScript;
-using NorvoFen.LegacyRuntimeBusinessLogic.Utilities.Exceptions;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files;
@@ -244,7 +241,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebPageCollectionScriptObject GetAllPagesForProjectFolderID(int projectFolderID,bool onlyActive)
         {
-            var webPageCollection = _associatedObject.PageManager.GetAllProjectFolderPagesDeep(projectFolderID, onlyActive ? PageRetrieveActiveMode.ActiveOnly : PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, RealScriptContext.ContextStoreInformation);
+            var webPageCollection = _associatedObject.PageManager.GetAllProjectFolderPagesDeep(projectFolderID, onlyActive ? PageRetrieveActiveMode.OnlyActive : PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveDirtyMode.DirtyAndClean, RealScriptContext.ContextStoreInformation);
             return new WebPageCollectionScriptObject(Host, RealScriptContext, webPageCollection);
         }
 

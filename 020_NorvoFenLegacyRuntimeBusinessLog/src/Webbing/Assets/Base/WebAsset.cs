@@ -19,6 +19,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles;
 using NorvoFen.CommonInterfaces;
+using IUniqueID = Ralvenor.EnterpriseLibrary.Common.IUniqueID;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 {
@@ -283,6 +284,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 			get { return _orderPosition; }
 			set { _orderPosition = value; }
 		}
+
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
 		public void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
 		{

@@ -8,23 +8,18 @@ using NorvoFen.LegacyRuntimeBase.App;
 using NorvoFen.LegacyRuntimeBase.Images;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
-using NorvoFen.LegacyRuntimeBase.Web;
-using NorvoFen.LegacyRuntimeBusinessLogic.ImageHandling;
-using NorvoFen.LegacyRuntimeBusinessLogic.Interfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Filtering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Search.Helpers;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Snippets;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 {

@@ -11,6 +11,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaAsync;
 using NorvoFen.LegacyRuntimeBase.App;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 {
@@ -166,6 +167,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
             get { return _orderPosition; }
             set { _orderPosition = value; }
         }
+
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
         public void StoreOrderPosition(object postExecuteCallback,
                                        AsynchronousMode asynchronousMode,

@@ -26,6 +26,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 {
@@ -538,7 +539,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
             }
         }
 
-        void IOrderPosition.StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
+
+        private void StoreOrderPosition(object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
         {
 			this.StoreOrderPosition((ThreadQueueWorkItemCallbackParameters) postExecuteCallback, asynchronousMode, (StoreInformation) outputInformation);
         }

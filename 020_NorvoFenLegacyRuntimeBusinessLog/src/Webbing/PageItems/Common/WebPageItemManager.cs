@@ -7,7 +7,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Collections;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
-using NorvoFen.LegacyRuntimeBusinessLogic.Common.Interfaces;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
@@ -20,7 +19,6 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldValues;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
@@ -89,7 +87,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 				area = CreateAndLoad(row);
 				// Active filtering happens in memory after loading. The SQL itself returns active
 				// and inactive rows alike.
-				if (activeMode == PageRetrieveActiveMode.OnlyActiveItems && !IsItemActive(area))
+				if (activeMode == PageRetrieveActiveMode.OnlyActive && !IsItemActive(area))
 					continue;
 
 				areas.Add(area);
@@ -271,7 +269,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 						SELECT [RefID] 
 						FROM [BackpackInfo] 
 						WHERE [RefType]={0} AND [Name]='{1}'
-					)", (int)BackpackRefType.PageItem, DBHelper.EscapeSql(backPackInfoKey)),
+					)", (int)BackpackInfoType.PageItem, DBHelper.EscapeSql(backPackInfoKey)),
 										new DataCacheInformation(WebBubbleTable.TABLE_NAME_PageItem, WebBubbleTable.TABLE_NAME_Backpack_Info));
 			if (table == null)
 				return new WebArticleCollection();
@@ -304,7 +302,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 						FROM [BackpackInfo] 
 						WHERE [RefType]={0} AND [Name]='{1}' AND [Value]='{2}'
 						
-					)", (int)BackpackRefType.PageItem, DBHelper.EscapeSql(backPackInfoKey), DBHelper.EscapeSql(backPackInfoValue)),
+					)", (int)BackpackInfoType.PageItem, DBHelper.EscapeSql(backPackInfoKey), DBHelper.EscapeSql(backPackInfoValue)),
 											new DataCacheInformation(WebBubbleTable.TABLE_NAME_PageItem, WebBubbleTable.TABLE_NAME_Backpack_Info));
 			if (row == null)
 				return null;
@@ -366,7 +364,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 		{
 			if (additionalValues != null && additionalValues.Count > 0)
 			{
-				foreach (object key in additionalValues.Keys)
+				foreach (string key in additionalValues.Keys)
 				{
 					object val = additionalValues[key];
 					// Null values are skipped, so they never clear a value already set on the

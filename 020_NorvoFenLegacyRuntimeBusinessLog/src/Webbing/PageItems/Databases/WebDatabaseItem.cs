@@ -5,16 +5,15 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using ZetaAsync;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.LegacyRuntimeBase.FS;
 using NorvoFen.LegacyRuntimeBase.Model;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.FileSystems;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 {
@@ -209,6 +208,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 				_orderPosition = value;
 			}
 		}
+
+		public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
 		/// <summary>
 		/// Updates the order position of the item to the database.

@@ -12,7 +12,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
     using NorvoFen.LegacyRuntimeBase;
     using NorvoFen.LegacyRuntimeBase.Caching;
     using NorvoFen.LegacyRuntimeBase.ThreadPooling;
-    using NorvoFen.LegacyRuntimeBase.Utilities;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles;
@@ -20,6 +19,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
     using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
     using NorvoFen.LicensingV12;
+    using NorvoFen.LicensingV125;
 
     /// <summary>
     /// Caches the insertable page items of one web project. Refill builds the cache on the thread

@@ -9,23 +9,12 @@ using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBase.App;
-using NorvoFen.LegacyRuntimeBusinessLogic.App.CustomData;
-using NorvoFen.LegacyRuntimeBusinessLogic.App.CustomData.XmlProviders;
-using NorvoFen.LegacyRuntimeBusinessLogic.Base;
-using NorvoFen.LegacyRuntimeBusinessLogic.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy;
-using NorvoFen.LegacyRuntimeBusinessLogic.Html.CleanUp;
-using NorvoFen.LegacyRuntimeBusinessLogic.Licensing;
-using NorvoFen.LegacyRuntimeBusinessLogic.Priorization;
-using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Versioning;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Renderings;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.SearchIndexCreation;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Widgets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Properties;
 using NorvoFen.LegacyRuntimeBase.Localization;
 using Ralvenor.VoyagerLibrary.Common;
@@ -323,6 +312,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         #endregion
 
         #region IOrderPosition Member
+
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(information.PostExecuteCallback, information.AsynchronousMode, information.UserValue);
 
         public void StoreOrderPosition(
             [SuppressMessage("Microsoft.Naming", "CA1720:IdentifiersShouldNotContainTypeNames", MessageId = "object")] object

@@ -1,6 +1,8 @@
 using System.Diagnostics;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Layouts
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration;
+
+namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
 	/// <summary>
 	/// Defines a user item that shall be used on a layout instead of a placeholder object.
