@@ -1,8 +1,5 @@
 using System.Reflection;
-using NorvoFen.Data.Caching;
 using NorvoFen.RuntimeBase.Properties;
-using NorvoFen.RuntimeBase.Sys.Linq;
-using NorvoFen.RuntimeBase.Sys.Text;
 using ZetaShortPaths;
 using RalroVik.Helper;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -423,6 +420,7 @@ public sealed class ProducerCommandLineInfo
                             Password = param;
                             break;
 
+                        case "macro":
                         case "command":
                             CommandToExecute = param;
                             // Values here are not lowercased and are compared exactly. Only these

@@ -11,6 +11,7 @@ using Ralvenor.VoyagerLibrary.Tools.Imaging;
 using ImageHelper = Ralvenor.VoyagerLibrary.Tools.Imaging.ImageHelper;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBase.Sys;
