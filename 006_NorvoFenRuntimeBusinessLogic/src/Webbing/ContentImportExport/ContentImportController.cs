@@ -11,7 +11,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases;
@@ -71,13 +72,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         {
             // Delete old pages
             WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
-                PageRetrieveActiveMode.ActiveAndInactive,
-                PageRetrieveVisibilityMode.VisibleAndInvisible);
+                PageActiveMode.All,
+                PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)
             {
                 WebPageCollection pages = _project.PageManager.GetAllProjectFolderPagesDeep(
                     folder.ID,
-                    PageRetrieveActiveMode.ActiveAndInactive,
+                    PageActiveMode.All,
                     PageRetrieveDirtyMode.DirtyAndClean,
                     StoreInformation.All);
 
