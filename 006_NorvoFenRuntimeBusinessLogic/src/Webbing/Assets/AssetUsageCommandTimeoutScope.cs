@@ -6,6 +6,7 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.Data;
 
 /// <summary>
 /// Raises the command timeout to at least 300 seconds for the life of the scope and puts the old

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 {

@@ -1,6 +1,7 @@
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 {

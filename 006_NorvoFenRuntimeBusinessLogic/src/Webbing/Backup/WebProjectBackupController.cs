@@ -36,6 +36,7 @@ using Ralvenor.EnterpriseLibrary.Common.IO.Compression;
 using Image = System.Drawing.Image;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using ZetaLongPaths;
+using NorvoFen.RuntimeBase.Files;
 
 // ReSharper disable StringLiteralTypo
 

@@ -6,6 +6,7 @@ using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 {

@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using System.Linq;
 using ZetaLongPaths;
-using Alba.CsCss.IO;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Tools;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 {

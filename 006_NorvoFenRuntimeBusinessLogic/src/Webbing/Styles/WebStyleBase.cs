@@ -28,6 +28,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 using NorvoFen.CommonInterfaces;
 using System.Linq;
+using Ralvenor.EnterpriseLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 {

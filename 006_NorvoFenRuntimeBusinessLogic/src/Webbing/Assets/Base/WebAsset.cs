@@ -21,6 +21,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using ZetaAsync;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 

@@ -13,6 +13,7 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.IO;
 using Ralvenor.EnterpriseLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 {

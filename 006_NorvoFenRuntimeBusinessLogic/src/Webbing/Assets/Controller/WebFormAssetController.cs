@@ -3,6 +3,7 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 {

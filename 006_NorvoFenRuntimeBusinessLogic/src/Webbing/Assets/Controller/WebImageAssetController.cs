@@ -10,6 +10,7 @@ using Ralvenor.EnterpriseLibrary.Common.IO;
 
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 {

@@ -17,6 +17,8 @@ using NorvoFen.RuntimeBase.Sys;
 using Ralvenor.VoyagerLibrary.Tools;
 using System.Globalization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
+using Ralvenor.EnterpriseLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 {

@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.EnterpriseLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
 {

@@ -14,6 +14,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 {

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 
 #endregion
 

@@ -15,6 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {

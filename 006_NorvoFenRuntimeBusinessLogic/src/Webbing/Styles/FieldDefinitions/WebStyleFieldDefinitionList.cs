@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {

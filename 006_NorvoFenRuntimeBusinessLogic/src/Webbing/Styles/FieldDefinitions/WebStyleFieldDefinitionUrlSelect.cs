@@ -5,6 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
 using Ralvenor.VoyagerLibrary.Common;
 using System.Globalization;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {

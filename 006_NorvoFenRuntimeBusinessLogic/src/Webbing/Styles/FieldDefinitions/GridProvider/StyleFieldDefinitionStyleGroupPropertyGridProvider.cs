@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Security.Permissions;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.RuntimeBase.Localization;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider
 {
