@@ -2,9 +2,7 @@ using System;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Generic;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
-using NorvoFen.RuntimeBusinessLogic.Webbing.VirtualNavigation;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 {

@@ -13,7 +13,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.AppVersion;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;

@@ -8,8 +8,7 @@ public static partial class LinkCheckingIssueHelper
     /// Matches text like URL "x" with a word boundary before URL and at least one whitespace; the
     /// url group stops at the first closing quote.
     /// </summary>
-    [GeneratedRegex("\\bURL\\s+\"(?<url>[^\"]+)\"", RegexOptions.CultureInvariant)]
-    private static partial Regex ExternalUrlMessageRegex();
+    private static Regex ExternalUrlMessageRegex() => new("\\bURL\\s+\"(?<url>[^\"]+)\"", RegexOptions.CultureInvariant);
 
     /// <summary>
     /// Returns null for null, blank or non-matching text; otherwise only the first match is used.

@@ -9,7 +9,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
 using System.Text;
-using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 #endregion

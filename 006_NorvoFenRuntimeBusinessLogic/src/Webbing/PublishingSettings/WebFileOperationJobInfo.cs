@@ -11,14 +11,9 @@ using System.Windows.Forms;
 
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
-using NorvoFen.RuntimeBase.Diagnostics;
-using NorvoFen.RuntimeBase.IO;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.RuntimeLib;
-using NorvoFen.RuntimeBusinessLogic.Webbing.RuntimeLib.SiteData;
-using NorvoFen.RuntimeBusinessLogic.Webbing.TemplateSystem;
 using Newtonsoft.Json;
 
 using static NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings.WebFileOperationJobInfo;

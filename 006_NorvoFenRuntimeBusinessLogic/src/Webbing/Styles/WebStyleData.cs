@@ -1,7 +1,6 @@
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.Localization;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Accessor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 {

@@ -19,8 +19,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 

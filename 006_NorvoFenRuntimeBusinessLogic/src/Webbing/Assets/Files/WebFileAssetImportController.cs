@@ -7,7 +7,6 @@ using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 using ZetaShortPaths;

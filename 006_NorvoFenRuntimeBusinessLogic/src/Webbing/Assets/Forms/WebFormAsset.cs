@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
-using NorvoFen.RuntimeBase.Resources;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using System.Data;

@@ -1,6 +1,5 @@
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Security;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 

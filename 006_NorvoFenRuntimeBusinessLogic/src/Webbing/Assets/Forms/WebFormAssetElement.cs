@@ -174,14 +174,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			set { _orderPosition = value; }
 		}
 
-		public void StoreOrderPosition(object threadPoolManager, object postExecuteCallback, ZetaAsync.AsynchronousMode asynchronousMode, object outputInformation)
+		public void StoreOrderPosition(ZetaAsync.OrderPositionStoreInformation information)
 		{
-			// The store runs through OrderPositionHelper, and outputInformation is passed on to
+			// The store runs through OrderPositionHelper, and the store information is passed on to
 			// Store only when it is a StoreInformation, otherwise null.
-			RuntimeBase.Model.OrderPositionHelper.SafeStoreOrderPosition(threadPoolManager, postExecuteCallback, asynchronousMode, outputInformation,
+			RuntimeBase.Model.OrderPositionHelper.SafeStoreOrderPosition(information,
 				delegate()
 				{
-					this.Store(outputInformation as StoreInformation);
+					this.Store(information.StoreInformation as StoreInformation);
 				});
 		}
 

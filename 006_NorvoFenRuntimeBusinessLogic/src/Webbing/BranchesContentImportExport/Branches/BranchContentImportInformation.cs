@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.Header;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ReadWrite;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ReadWrite.Reading;
 using ZetaShortPaths;
 using FileInfo=System.IO.FileInfo;
 

@@ -295,7 +295,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override bool CanPerform(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, NorvoFen.RuntimeBusinessLogic.Webbing.Assets.WebAsset asset, NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.UserPagePermission permissions)
+		public override bool CanPerform(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base.WebAsset asset, NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.UserPagePermission permissions)
 		{
 			// For assets only Release is restricted. Every other permission set passes.
 			if ((permissions & UserPagePermission.Release) != 0)

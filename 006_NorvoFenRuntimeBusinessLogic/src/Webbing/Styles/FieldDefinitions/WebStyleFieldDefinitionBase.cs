@@ -8,7 +8,6 @@ using ZetaAsync;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
-using NorvoFen.RuntimeBusinessLogic.Licensing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;

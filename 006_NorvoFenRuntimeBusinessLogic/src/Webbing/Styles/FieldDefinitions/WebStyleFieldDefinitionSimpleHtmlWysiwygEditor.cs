@@ -1,6 +1,5 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Transformators;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions

@@ -6,7 +6,6 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
-using NorvoFen.RuntimeBusinessLogic.Rendering.UrlManagement;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Mergers;

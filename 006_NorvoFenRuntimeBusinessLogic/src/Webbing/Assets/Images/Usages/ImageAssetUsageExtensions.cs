@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Shop.ShopArticles;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages
 {
