@@ -203,7 +203,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
             }
         }
 
-        [return: NotNull]
+        [NotNull]
         private static string normalizeDatabaseFilePath([CanBeNull] string databaseFilePath)
         {
             if (string.IsNullOrWhiteSpace(databaseFilePath))

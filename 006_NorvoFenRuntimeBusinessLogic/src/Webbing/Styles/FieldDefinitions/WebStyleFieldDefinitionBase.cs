@@ -437,6 +437,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         /// Only synchronous calls are supported. The thread pool, callback and output arguments are
         /// ignored.
         /// </summary>
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(null, information.PostExecuteCallback, information.AsynchronousMode, information.StoreInformation);
+
         public void StoreOrderPosition(object threadPoolManager, object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
         {
             if (asynchronousMode != AsynchronousMode.NoThreading)
