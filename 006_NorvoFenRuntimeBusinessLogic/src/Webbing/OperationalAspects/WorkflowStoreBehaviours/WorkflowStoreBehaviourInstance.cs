@@ -1,10 +1,11 @@
 using System;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow;
-using NorvoFen.RuntimeBase.Code.Collections;
+using Ralvenor.EnterpriseLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.CommonInterfaces;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.WorkflowStoreBehaviours
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStoreBehaviours
 {
 	/// <summary>
 	/// One configured use of a workflow store behaviour: the class it points to by ClassID plus its
@@ -13,8 +14,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 	public class WorkflowStoreBehaviourInstance: ICloneable
 	{
 		#region ctor
-		public WorkflowStoreBehaviourInstance(WorkflowStoreBehaviourInstanceCollection parent)
+		public WorkflowStoreBehaviourInstance(WebProject webProject, WorkflowStoreBehaviourInstanceCollection parent)
 		{
+			this._webProject = webProject;
 			this._parent = parent;
 		}
 		#endregion ctor
@@ -25,6 +27,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		/// </summary>
 		public void CopyFrom(WorkflowStoreBehaviourInstance source)
 		{
+			this._webProject = source._webProject;
 			this._parent = source._parent;
             this._settings = (StringStringDictionary) source._settings.Clone();
 			this._instanceID = source._instanceID;
@@ -74,7 +77,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 			}
 			
 			WorkflowStoreBehaviourBase result = (WorkflowStoreBehaviourBase) Activator.CreateInstance(instance.GetType ());
-			result.WebProject = Code.AppHost.Host.Current.WebProject;
+			result.WebProject = _webProject;
 			result.Initialize(this, entity);
 			return result;
 		}
@@ -95,7 +98,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		{
 			get
 			{
-                IWorkflowStoreBehaviourVisualInformation[] allBehaviourTypes = Code.AppHost.Host.Current.WebProject.WorkflowManager.StoreBehaviourFactory.AllAvailableTypes;
+                IWorkflowStoreBehaviourVisualInformation[] allBehaviourTypes = _webProject.WorkflowManager.StoreBehaviourFactory.AllAvailableTypes;
 				if(null == allBehaviourTypes)
 				{
 					return null;
@@ -118,7 +121,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		/// <summary>
 		/// An empty or null category falls back to the default user category.
 		/// </summary>
-		public string CategoryName { get { return string.IsNullOrEmpty(_categoryName) ? Code.Webbing.UserManagement.WebUserManager.DefaultCategoryName : _categoryName; } set { this._categoryName = value; } }
+		public string CategoryName { get { return string.IsNullOrEmpty(_categoryName) ? UserManagement.WebUserManager.DefaultCategoryName : _categoryName; } set { this._categoryName = value; } }
 		#endregion Properties
 
 		#region internal methods
@@ -187,7 +190,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 
 		public object Clone()
 		{
-			WorkflowStoreBehaviourInstance result = new WorkflowStoreBehaviourInstance(this._parent);
+			WorkflowStoreBehaviourInstance result = new WorkflowStoreBehaviourInstance(this._webProject, this._parent);
 			result.CopyFrom(this);
 			return result;
 		}
@@ -195,6 +198,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		#endregion
 
 		#region Fields
+	    private WebProject _webProject;
 	    private WorkflowStoreBehaviourInstanceCollection _parent;
 	    private Guid _instanceID = Guid.NewGuid();
 		private Guid _classID;

@@ -1,8 +1,8 @@
-using NorvoFen.RuntimeBase.Code.Localization;
+using NorvoFen.RuntimeBase.Localization;
 using Resources=NorvoFen.RuntimeBusinessLogic.Properties.Resources;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
 {
     /// <summary>
     /// Descriptions come from localized resources by key, so renaming a key breaks the text.

@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using System.Data;
-using Zeta.EnterpriseLibrary;
-using Zeta.EnterpriseLibrary.Common;
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Caching;
-using NorvoFen.RuntimeBase.Code.Model;
-using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBase.Model;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 {
 	/// <summary>
 	/// The workflow history of one entity, stored as WorkflowHistoryItem rows keyed by the entity's
@@ -29,11 +26,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		/// Stamps the item with the inspected entity's key before storing it, so it always belongs
 		/// to this history.
 		/// </summary>
-		internal void Add(WebWorkflowHistoryItem hitem)
+		internal void Add(WebWorkflowHistoryItem hitem, OutputInformation outputInformation)
 		{
 			hitem.TableID = this.InspectedObject.ID;
 			hitem.TableName = this.InspectedObject.TableName;
-			hitem.Store();
+			hitem.Store(outputInformation);
 		}
 
 		/// <summary>
@@ -66,7 +63,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		/// </summary>
 		public void Clear()
 		{
-			if (!DBObjectBase.IsNullOrEmpty(this._inspectedObject))
+			if (!EmptyHelper.IsNullOrEmpty(this._inspectedObject))
 			{
 				this.WebProject.DataQuerier.ExecuteNonQuery(@"DELETE
 					FROM [WorkflowHistoryItem]
@@ -77,9 +74,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		/// <summary>
 		/// Invalidates both cache keys because stack queries also depend on history rows.
 		/// </summary>
-		public static void FlushDatabaseCache()
+		public static void FlushDatabaseCache(WebProject webProject)
 		{
-			AppHost.Host.Current.WebProject.DataQuerier.CacheManager.InvalidateData(new string[] { "WorkflowHistoryItem", "WorkflowStackItem" });
+			webProject.DataQuerier.CacheManager.InvalidateData(new string[] { "WorkflowHistoryItem", "WorkflowStackItem" });
 		}
 		#endregion
 
@@ -100,7 +97,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		{
 			get
 			{
-				if (DBObjectBase.IsNullOrEmpty(this._inspectedObject))
+				if (EmptyHelper.IsNullOrEmpty(this._inspectedObject))
 				{
 					return null;
 				}
@@ -135,7 +132,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 		{
 			get
 			{
-				if (DBObjectBase.IsNullOrEmpty(this._inspectedObject))
+				if (EmptyHelper.IsNullOrEmpty(this._inspectedObject))
 				{
 					return null;
 				}
