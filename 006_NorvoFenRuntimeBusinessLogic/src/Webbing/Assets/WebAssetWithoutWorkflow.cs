@@ -24,7 +24,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
         /// <summary>
         /// Gibt die aktuelle WorkflowStorebehaviourBase der Page aus.
         /// </summary>
-        public override OperationalAspects.WorkflowStoreBehaviours.WorkflowStoreBehaviourBase GetWorkflowClass(OutputInformation outputInformation)
+        public override OperationalAspects.WorkflowStoreBehaviours.WorkflowStoreBehaviourBase GetWorkflowClass(StoreInformation outputInformation)
         {
             OperationalAspects.WorkflowStoreBehaviours.WorkflowStoreBehaviourInstance wf = WebProject.WorkflowManager.GetPrimaryWorkflowInstance(outputInformation);
             if (wf != null)

@@ -50,7 +50,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
             }
         }
 
-        public override void Store(OutputInformation outputInformation)
+        public override void Store(StoreInformation outputInformation)
         {
             base.Store(outputInformation);
 
@@ -80,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
         /// The ID column is not written here; it is assigned through the Update call in the other
         /// Store overload.
         /// </summary>
-        public override void Store(DataRow row, OutputInformation outputInformation)
+        protected override void Store(DataRow row, StoreInformation outputInformation)
         {
             base.Store(row, outputInformation);
 
@@ -91,7 +91,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
             row["tableName"] = DBHelper.WriteField(_tableName);
         }
 
-        public override void Delete(OutputInformation outputInformation)
+        public override void Delete(StoreInformation outputInformation)
         {
             base.Delete(outputInformation);
 
@@ -105,7 +105,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
                 new DataCacheInformation(new[] { "ChangeLog" }));
         }
 
-        public override void CopyFrom(WebObjectBase source, OutputInformation outputInformation)
+        public override void CopyFrom(WebObjectBase source, StoreInformation outputInformation)
         {
             base.CopyFrom(source, outputInformation);
 
@@ -174,7 +174,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 
         #region ICloneableExtended Member
 
-        public object Clone(OutputInformation outputInformation)
+        public object Clone(StoreInformation outputInformation)
         {
             // The clone shares this item's project.
             WebChangeLogItem result = new WebChangeLogItem(WebProject);

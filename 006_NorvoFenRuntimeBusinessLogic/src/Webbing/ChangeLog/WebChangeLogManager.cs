@@ -29,7 +29,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 			_cacheForUseChangeLog = WebProject.Settings.UseChangeLog;
 		}
 
-		public void StoreChange(IWebChangeLogProvider changedObject, WebChangeLogOperationType operationType, OutputInformation outputInformation)
+		public void StoreChange(IWebChangeLogProvider changedObject, WebChangeLogOperationType operationType, StoreInformation outputInformation)
 		{
 			// When change logging is off, nothing is built or queued and the call returns at once.
 			if (_cacheForUseChangeLog)
@@ -108,7 +108,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 		{
 			#region Properties
 			public WebChangeLogItem ChangeLogItem { get; set; }
-			public OutputInformation OutputInformation { get; set; }
+			public StoreInformation OutputInformation { get; set; }
 			#endregion
 		}
 	}

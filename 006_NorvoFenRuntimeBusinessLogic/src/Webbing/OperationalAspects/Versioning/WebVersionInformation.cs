@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
             DBHelper.ReadField(out this._releasedComment, row["VersionReleasedComment"]);
         }
 
-        public override void Store(OutputInformation outputInformation)
+        public override void Store(StoreInformation outputInformation)
         {
             base.Store(outputInformation);
 
@@ -98,7 +98,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
             }
         }
 
-        public override void Store(DataRow row, OutputInformation outputInformation)
+        protected override void Store(DataRow row, StoreInformation outputInformation)
         {
             base.Store(row, outputInformation);
 
@@ -123,7 +123,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
         /// Every field, the project and the associated type included, is copied so a clone can be
         /// stored against the same table; a source of another type copies only the base part.
         /// </summary>
-        public override void CopyFrom(WebObjectBase source, OutputInformation outputInformation)
+        public override void CopyFrom(WebObjectBase source, StoreInformation outputInformation)
         {
             base.CopyFrom(source, outputInformation);
 
@@ -320,7 +320,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning
 
         #region ICloneableExtended Members
 
-        public object Clone(OutputInformation outputInformation)
+        public object Clone(StoreInformation outputInformation)
         {
             WebVersionInformation clone = new WebVersionInformation(WebProject, AssociatedType);
             clone.CopyFrom(this, outputInformation);

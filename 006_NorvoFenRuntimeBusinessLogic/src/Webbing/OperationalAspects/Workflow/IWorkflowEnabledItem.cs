@@ -43,6 +43,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Gets the workflow control instance responsible for this item.
 		/// </summary>
 		/// <param name="outputInformation">The output flavor.</param>
-		WorkflowStoreBehaviourInstance GetWorkflowInstance(OutputInformation outputInformation);
+		WorkflowStoreBehaviourInstance GetWorkflowInstance(StoreInformation outputInformation);
 	}
 }

@@ -26,7 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Stamps the item with the inspected entity's key before storing it, so it always belongs
 		/// to this history.
 		/// </summary>
-		internal void Add(WebWorkflowHistoryItem hitem, OutputInformation outputInformation)
+		internal void Add(WebWorkflowHistoryItem hitem, StoreInformation outputInformation)
 		{
 			hitem.TableID = this.InspectedObject.ID;
 			hitem.TableName = this.InspectedObject.TableName;

@@ -68,7 +68,7 @@ public class WebWorkflowHistoryItem : WebEntityBase, IDumpable {
 	/// <summary>
 	/// ID is not written here; it is assigned by the updater when the row is saved.
 	/// </summary>
-	public override void Store(DataRow row, OutputInformation outputInformation) {
+	protected override void Store(DataRow row, StoreInformation outputInformation) {
 		base.Store(row, outputInformation);
 
 		row["Date"] = DBHelper.WriteField(this._date);
@@ -87,7 +87,7 @@ public class WebWorkflowHistoryItem : WebEntityBase, IDumpable {
 	}
 
 
-	public override void Store(OutputInformation outputInformation) {
+	public override void Store(StoreInformation outputInformation) {
 		base.Store(outputInformation);
 
 		using (IAdoNetUpdater updater = this.WebProject.DataQuerier.CreateUpdater()) {
@@ -107,7 +107,7 @@ public class WebWorkflowHistoryItem : WebEntityBase, IDumpable {
 	}
 
 
-	public override void Delete(OutputInformation outputInformation) {
+	public override void Delete(StoreInformation outputInformation) {
 		base.Delete(outputInformation);
 
 		this.WebProject.DataQuerier.ExecuteNonQuery(@"DELETE FROM [WorkflowHistoryItem] 

@@ -47,7 +47,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Linear search over the cached instances; with returnPrimaryAsDefault set, an unknown ID
 		/// falls back to the primary instance, which may create and store one.
 		/// </summary>
-		public WorkflowStoreBehaviourInstance GetStoreBehaviourInstanceByUniqueID(Guid workflowInstanceUniqueID, bool returnPrimaryAsDefault, OutputInformation outputInformation)
+		public WorkflowStoreBehaviourInstance GetStoreBehaviourInstanceByUniqueID(Guid workflowInstanceUniqueID, bool returnPrimaryAsDefault, StoreInformation outputInformation)
 		{
 			WorkflowStoreBehaviourInstanceCollection workflowInstances = this.StoreBehaviourInstances;
 			foreach (WorkflowStoreBehaviourInstance instance in workflowInstances)
@@ -67,7 +67,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 			return null;
 		}
 
-		public WorkflowStoreBehaviourInstance GetPrimaryWorkflowInstance(OutputInformation outputInformation)
+		public WorkflowStoreBehaviourInstance GetPrimaryWorkflowInstance(StoreInformation outputInformation)
 		{
 			WorkflowStoreBehaviourInstanceCollection workflowInstances = this.StoreBehaviourInstances;
 			foreach (WorkflowStoreBehaviourInstance instance in workflowInstances)
@@ -306,7 +306,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <param name="reason">After execution it returns the reason why access is granted or not.</param>
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
-		public bool CanPerform(WebPageItem pageItem, UserPagePermission permissions, OutputInformation outputInformation, out WorkflowPerformReason reason)
+		public bool CanPerform(WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
 			return CanPerform(WebProject.Settings.CurrentUser, pageItem, permissions, outputInformation, out reason);
 		}
@@ -321,7 +321,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <param name="reason">After execution it returns the reason why access is granted or not.</param>
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
-		public bool CanPerform(WebUser user, WebPageItem pageItem, UserPagePermission permissions, OutputInformation outputInformation, out WorkflowPerformReason reason)
+		public bool CanPerform(WebUser user, WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
 			// Check general permissions (user access rights).
 			if (this.WebProject.PermissionManager.UserHasPermission(user, pageItem, permissions))
@@ -347,7 +347,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="permissions">User permissions to be checked.</param>
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
-		public void CheckPerform(WebPageItem pageItem, UserPagePermission permissions, OutputInformation outputInformation)
+		public void CheckPerform(WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation)
 		{
 			CheckPerform(WebProject.Settings.CurrentUser, pageItem, permissions, outputInformation);
 		}
@@ -360,7 +360,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="permissions">User permissions to be checked.</param>
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
-		public void CheckPerform(WebUser user, WebPageItem pageItem, UserPagePermission permissions, OutputInformation outputInformation)
+		public void CheckPerform(WebUser user, WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation)
 		{
 			WorkflowPerformReason reason;
 			if (CanPerform(user, pageItem, permissions, outputInformation, out reason) == false)
@@ -378,7 +378,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <param name="reason">After execution it returns the reason why access is granted or not.</param>
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
-		public bool CanPerform(WebAsset asset, UserPagePermission permissions, OutputInformation outputInformation, out WorkflowPerformReason reason)
+		public bool CanPerform(WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
 			return CanPerform(WebProject.Settings.CurrentUser, asset, permissions, outputInformation, out reason);
 		}
@@ -393,7 +393,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <param name="reason">After execution it returns the reason why access is granted or not.</param>
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
-		public bool CanPerform(WebUser user, WebAsset asset, UserPagePermission permissions, OutputInformation outputInformation, out WorkflowPerformReason reason)
+		public bool CanPerform(WebUser user, WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
 			// Check general permissions (user access rights).
 			if (this.WebProject.PermissionManager.UserHasPermission(user, asset, permissions))
@@ -436,7 +436,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="permissions">User permissions to be checked.</param>
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
-		public void CheckPerform(WebAsset asset, UserPagePermission permissions, OutputInformation outputInformation)
+		public void CheckPerform(WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation)
 		{
 			CheckPerform(WebProject.Settings.CurrentUser, asset, permissions, outputInformation);
 		}
@@ -449,7 +449,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="permissions">User permissions to be checked.</param>
 		/// <param name="outputInformation">Information about the output under which the action is performed.</param>
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
-		public void CheckPerform(WebUser user, WebAsset asset, UserPagePermission permissions, OutputInformation outputInformation)
+		public void CheckPerform(WebUser user, WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation)
 		{
 			WorkflowPerformReason reason;
 			if (CanPerform(user, asset, permissions, outputInformation, out reason) == false)
@@ -476,7 +476,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// </summary>
 		/// <returns>A reference to the stored primary <see cref="WorkflowStoreBehaviourInstance"/></returns>
 		/// <remarks>This is may be required if the workflow stack behaviour never have been saved to database.</remarks>
-		private WorkflowStoreBehaviourInstance createAndStoreDefaultPrimaryWorkflowInstance(OutputInformation outputInformation)
+		private WorkflowStoreBehaviourInstance createAndStoreDefaultPrimaryWorkflowInstance(StoreInformation outputInformation)
 		{
 			// create default primary workflow
 			WorkflowStoreBehaviourInstance instance =

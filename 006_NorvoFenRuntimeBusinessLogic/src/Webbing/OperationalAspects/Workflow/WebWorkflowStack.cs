@@ -36,7 +36,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <summary>
 		/// The history item is stored first so its ID exists before the stack item references it.
 		/// </summary>
-		public WebWorkflowStackItem Push(WebWorkflowStackItem stackItem, OutputInformation outputInformation)
+		public WebWorkflowStackItem Push(WebWorkflowStackItem stackItem, StoreInformation outputInformation)
 		{
 			stackItem.WorkflowHistoryItem.TableID = this._inspectedObject.ID;
 			stackItem.WorkflowHistoryItem.TableName = this._inspectedObject.TableName;
@@ -62,7 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Stores the history item only when it has not been saved yet, then wraps it in a new
 		/// stack item.
 		/// </summary>
-		public WebWorkflowStackItem Push(WebWorkflowHistoryItem historyItem, OutputInformation outputInformation)
+		public WebWorkflowStackItem Push(WebWorkflowHistoryItem historyItem, StoreInformation outputInformation)
 		{
 			if (historyItem.IsEmpty)
 			{

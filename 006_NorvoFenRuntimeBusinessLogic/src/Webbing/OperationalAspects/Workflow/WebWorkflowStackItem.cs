@@ -89,7 +89,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <param name="row">Reference to the data row.</param>
 		/// <param name="outputInformation">Information about where original modifications come from.</param>
 		/// <exception cref="ArgumentNullException">Thrown if <paramref name="row"/> is null.</exception>
-		public override void Store(DataRow row, OutputInformation outputInformation)
+		protected override void Store(DataRow row, StoreInformation outputInformation)
 		{
 			base.Store(row, outputInformation);
 			
@@ -103,7 +103,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Stores this object in the database.
 		/// </summary>
 		/// <param name="outputInformation">Information about where original modifications come from.</param>
-		public override void Store(OutputInformation outputInformation)
+		public override void Store(StoreInformation outputInformation)
 		{
 			base.Store(outputInformation);
 			
@@ -132,7 +132,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// Deletes this object in the database.
 		/// </summary>
 		/// <param name="outputInformation">Information about where original modifications come from.</param>
-		public override void Delete(OutputInformation outputInformation)
+		public override void Delete(StoreInformation outputInformation)
 		{
 			base.Delete(outputInformation);
 

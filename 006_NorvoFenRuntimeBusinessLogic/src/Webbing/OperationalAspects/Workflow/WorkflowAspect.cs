@@ -20,11 +20,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
         /// <summary>
         /// The store actions do nothing here; each one is a no-op until a subclass overrides it.
         /// </summary>
-        public virtual void StoreAndForward(string forwardComment,IDictionary workflowData,Rendering.Flavoring.OutputInformation outputInformation)  {}
-        public virtual void StoreAndReject(string rejectComment,IDictionary workflowData, Rendering.Flavoring.OutputInformation outputInformation) {}
-        public virtual void StoreAndRelease(string releaseComment,IDictionary workflowData, Rendering.Flavoring.OutputInformation outputInformation) {}
-        public virtual void StoreAndStay(string stayComment,IDictionary workflowData, Rendering.Flavoring.OutputInformation outputInformation) {}
-        public virtual void SimpleStore(Rendering.Flavoring.OutputInformation outputInformation) {}
+        public virtual void StoreAndForward(string forwardComment,IDictionary workflowData,Rendering.Flavoring.StoreInformation outputInformation)  {}
+        public virtual void StoreAndReject(string rejectComment,IDictionary workflowData, Rendering.Flavoring.StoreInformation outputInformation) {}
+        public virtual void StoreAndRelease(string releaseComment,IDictionary workflowData, Rendering.Flavoring.StoreInformation outputInformation) {}
+        public virtual void StoreAndStay(string stayComment,IDictionary workflowData, Rendering.Flavoring.StoreInformation outputInformation) {}
+        public virtual void SimpleStore(Rendering.Flavoring.StoreInformation outputInformation) {}
         #endregion
 
         #region Properties
@@ -70,7 +70,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
         /// </summary>
         public WebWorkflowHistoryItem TopWorkflowHistoryItem { get { return WorkflowHistory.GetItemByID(TopWorkflowHistoryItemID); } }
         public abstract int TopWorkflowHistoryItemID { get; set; }
-        public abstract WorkflowStoreBehaviours.WorkflowStoreBehaviourInstance GetWorkflowInstance(Rendering.Flavoring.OutputInformation outputInformation);
+        public abstract WorkflowStoreBehaviours.WorkflowStoreBehaviourInstance GetWorkflowInstance(Rendering.Flavoring.StoreInformation outputInformation);
         public abstract WorkflowState WorkflowState { get; set; }
         public abstract string WorkflowStateName { get; }
         public abstract WorkflowState InitialWorkflowState { get; }

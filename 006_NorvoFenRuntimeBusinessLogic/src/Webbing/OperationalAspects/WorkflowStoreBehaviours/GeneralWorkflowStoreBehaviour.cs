@@ -26,7 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 		{
 		}
 
-		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndStay(string stayComment, IDictionary workflowData, OutputInformation outputInformation)
+		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndStay(string stayComment, IDictionary workflowData, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and stay."));
@@ -52,7 +52,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override void NotifyAfterStoreAndStay(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
+		public override void NotifyAfterStoreAndStay(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and stay."));
@@ -64,7 +64,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndForward(string forwardComment, IDictionary workflowData, OutputInformation outputInformation)
+		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndForward(string forwardComment, IDictionary workflowData, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and forward."));
@@ -83,7 +83,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override void NotifyAfterStoreAndForward(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
+		public override void NotifyAfterStoreAndForward(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and forward."));
@@ -106,7 +106,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndReject(string rejectComment, IDictionary workflowData, OutputInformation outputInformation)
+		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndReject(string rejectComment, IDictionary workflowData, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and reject."));
@@ -133,7 +133,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override void NotifyAfterStoreAndReject(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
+		public override void NotifyAfterStoreAndReject(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation)
         {
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and reject."));
@@ -190,7 +190,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndRelease(string releaseComment, IDictionary workflowData, OutputInformation outputInformation)
+		public override WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndRelease(string releaseComment, IDictionary workflowData, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying before store and release."));
@@ -223,7 +223,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override void NotifyAfterStoreAndRelease(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation)
+		public override void NotifyAfterStoreAndRelease(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Notifying after store and release."));
@@ -325,7 +325,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override WebPageItemCollection GetPageItemsWithWorkflowState(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, WorkflowState workflowState, OutputInformation outputInformation)
+		public override WebPageItemCollection GetPageItemsWithWorkflowState(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, WorkflowState workflowState, StoreInformation outputInformation)
 		{
 			// Only Forwarded, Rejected and Editing can be listed. Released or any other state
 			// throws.
@@ -435,7 +435,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		public override WebAssetCollection GetAssetsWithWorkflowState(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, AssetType assetType, WorkflowState workflowState, OutputInformation outputInformation)
+		public override WebAssetCollection GetAssetsWithWorkflowState(NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement.WebUser user, AssetType assetType, WorkflowState workflowState, StoreInformation outputInformation)
 		{
 			switch (workflowState)
 			{
@@ -637,19 +637,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			}
 		}
 
-		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, int userGroupIDGoesTo, OutputInformation outputInformation)
+		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, int userGroupIDGoesTo, StoreInformation outputInformation)
 		{
 			HelperPush(beforeResult, workflowStateToSetTo, null, userGroupIDGoesTo, null, outputInformation);
 		}
 
-		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, int userGroupIDGoesTo, OutputInformation outputInformation)
+		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, int userGroupIDGoesTo, StoreInformation outputInformation)
 		{
 			HelperPush(beforeResult, workflowStateToSetTo, userSamNameGoesTo, userGroupIDGoesTo, null, outputInformation);
 		}
 
 		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo)
 		{
-			// This overload passes a null OutputInformation to the full push.
+			// This overload passes a null StoreInformation to the full push.
 			HelperPush(beforeResult, workflowStateToSetTo, null, 0, null);
 		}
 
@@ -658,12 +658,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			HelperPush(beforeResult, workflowStateToSetTo, userSamNameGoesTo, 0, null);
 		}
 
-		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, string userDefinedInfo, OutputInformation outputInformation)
+		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, string userDefinedInfo, StoreInformation outputInformation)
 		{
 			HelperPush(beforeResult, workflowStateToSetTo, userSamNameGoesTo, 0, userDefinedInfo, outputInformation);
 		}
 
-		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, int userGroupIDGoesTo, string userDefinedInfo, OutputInformation outputInformation)
+		protected void HelperPush(WorkflowStoreBehaviourNotifyResult beforeResult, WorkflowState workflowStateToSetTo, string userSamNameGoesTo, int userGroupIDGoesTo, string userDefinedInfo, StoreInformation outputInformation)
 		{
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Helper push with state to set to '{0}', goes to user '{1}', group '{2}', info '{3}', result '{4}'.",

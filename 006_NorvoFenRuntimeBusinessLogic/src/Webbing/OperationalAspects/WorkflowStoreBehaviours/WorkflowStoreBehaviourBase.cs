@@ -57,24 +57,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
     /// <summary>
     /// Called before the inspected object gets stored.
     /// </summary>
-    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndStay(String stayComment, IDictionary workflowData, OutputInformation outputInformation);
+    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndStay(String stayComment, IDictionary workflowData, StoreInformation outputInformation);
 
     /// <summary>
     /// Called after all processors in workflow have finished processing and the object was stored.
     /// </summary>
-    public abstract void NotifyAfterStoreAndStay(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation);
+    public abstract void NotifyAfterStoreAndStay(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation);
 
-    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndForward(string forwardComment, IDictionary workflowData, OutputInformation outputInformation);
+    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndForward(string forwardComment, IDictionary workflowData, StoreInformation outputInformation);
 
-    public abstract void NotifyAfterStoreAndForward(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation);
+    public abstract void NotifyAfterStoreAndForward(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation);
 
-    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndReject(string rejectComment, IDictionary workflowData, OutputInformation outputInformation);
+    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndReject(string rejectComment, IDictionary workflowData, StoreInformation outputInformation);
 
-    public abstract void NotifyAfterStoreAndReject(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation);
+    public abstract void NotifyAfterStoreAndReject(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation);
 
-    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndRelease(string rejectComment, IDictionary workflowData, OutputInformation outputInformation);
+    public abstract WorkflowStoreBehaviourNotifyResult NotifyBeforeStoreAndRelease(string rejectComment, IDictionary workflowData, StoreInformation outputInformation);
 
-    public abstract void NotifyAfterStoreAndRelease(WorkflowStoreBehaviourNotifyResult beforeResult, OutputInformation outputInformation);
+    public abstract void NotifyAfterStoreAndRelease(WorkflowStoreBehaviourNotifyResult beforeResult, StoreInformation outputInformation);
 
     /// <summary>
     /// The permission check has two overloads, for page items and for assets. A subclass must
@@ -84,9 +84,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 
     public abstract bool CanPerform(WebUser user, WebAsset asset, UserPagePermission permissions);
 
-    public abstract WebPageItemCollection GetPageItemsWithWorkflowState(WebUser user, WorkflowState workflowState, OutputInformation outputInformation);
+    public abstract WebPageItemCollection GetPageItemsWithWorkflowState(WebUser user, WorkflowState workflowState, StoreInformation outputInformation);
 
-    public abstract WebAssetCollection GetAssetsWithWorkflowState(WebUser user, AssetType assetType, WorkflowState workflowState, OutputInformation outputInformation);
+    public abstract WebAssetCollection GetAssetsWithWorkflowState(WebUser user, AssetType assetType, WorkflowState workflowState, StoreInformation outputInformation);
 
     public abstract void RefreshVersionInfo(WorkflowStoreBehaviourNotifyResult beforeResult);  
 
