@@ -1038,19 +1038,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
       void IPublishingEventSink.OnUploadProgress(
         BasePublishingEngine sender,
-        PublishingEventSinkUploadProgressArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
 
       public void OnBatchUploadProgress(BasePublishingEngine engine,
-        PublishingEventSinkBatchUploadProgressArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
 
       void IPublishingEventSink.OnStartUpload(BasePublishingEngine sender,
-        PublishingEventSinkStartUploadArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
@@ -1133,8 +1133,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       }
 
       public bool OnProgressFolder(
-        ZlpDirectoryInfo sourceFolderPath,
-        ZlpDirectoryInfo destinationFolderPath)
+        DirectoryInfo sourceFolderPath,
+        DirectoryInfo destinationFolderPath)
       {
         this.pumpProgress();
 
@@ -1147,8 +1147,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       }
 
       public bool OnProgressFile(
-        ZlpFileInfo sourceFilePath,
-        ZlpFileInfo destinationFilePath)
+        FileInfo sourceFilePath,
+        FileInfo destinationFilePath)
       {
         this.pumpProgress();
 

@@ -68,7 +68,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 			root.SetAttribute("templateid", Convert.ToString(_templateProjectID));
 		}
 
-		public override void Delete(OutputInformation outputInformation)
+		public override void Delete(StoreInformation outputInformation)
 		{
 			WebProject.Settings.RemoveTemplateLink(this);
 			// The link is removed in memory first and then the whole settings are written, so the
@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 			WebProject.Settings.Store(outputInformation);
 		}
 
-		public override void CopyFrom(WebObjectBase source, OutputInformation outputInformation)
+		public override void CopyFrom(WebObjectBase source, StoreInformation outputInformation)
 		{
 			base.CopyFrom(source, outputInformation);
 

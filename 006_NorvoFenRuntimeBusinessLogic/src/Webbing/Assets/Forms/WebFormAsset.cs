@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			}
 		}
 		#region Visuals
-		public override string VisualPath
+		public string VisualPath
 		{
 			get
 			{
@@ -337,9 +337,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 		
 
 		#region Validation
-		public override void Validate()
+		public override bool Validate(bool throwOnInvalid = true)
 		{
-			base.Validate();
+			base.Validate(throwOnInvalid);
 
 			if (String.IsNullOrEmpty(this.Name))
 			{
@@ -369,6 +369,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			{
 				throw (new ValidationException(Resources.Str_WebFormAsset_SelectATemplate));
 			}
+			return true;
 		}
 		#endregion
 		#region Addition/Deletion of Elements

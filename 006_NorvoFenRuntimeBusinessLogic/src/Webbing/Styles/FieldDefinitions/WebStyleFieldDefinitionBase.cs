@@ -922,14 +922,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
             return r;
         }
 
-        public override void Validate()
+        public override bool Validate(bool throwOnInvalid = true)
         {
-            base.Validate();
+            base.Validate(throwOnInvalid);
 
             if (string.IsNullOrEmpty(_name))
             {
                 throw new ValidationException(Resources.Str_WebStyleFieldDefinitionBase_ANameMustBeProvidedForTheField);
             }
+            return true;
         }
 
         public void GenerateID()
