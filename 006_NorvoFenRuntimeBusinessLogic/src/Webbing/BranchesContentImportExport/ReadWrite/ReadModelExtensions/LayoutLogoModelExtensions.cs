@@ -13,6 +13,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.ReadModels;
+using LayoutLogoModel = NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.ReadModels.LayoutLogoModel;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 

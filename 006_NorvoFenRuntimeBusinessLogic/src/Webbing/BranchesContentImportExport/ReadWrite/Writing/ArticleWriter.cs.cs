@@ -27,7 +27,7 @@ internal static class ArticleWriter
         {
             // The hook receives the page wrapped in a reference so it can replace it, for example
             // with a symlink's target; the possibly replaced page is what gets written.
-            var articleRef = new Sys.Ref<WebArticle?>(article);
+            var articleRef = new RuntimeBase.Sys.Ref<WebArticle?>(article);
             if (!information.BeforeProcessingArticle(articleRef))
             {
                 return null;
@@ -40,7 +40,7 @@ internal static class ArticleWriter
                 AllowDefaultBeforeProcessingArticle: true,
             })
         {
-            var articleRef = new Sys.Ref<WebArticle?>(article);
+            var articleRef = new RuntimeBase.Sys.Ref<WebArticle?>(article);
             if (!ArticleWriterInformationHelper.DefaultBeforeProcessingArticle(articleRef))
             {
                 return null;
@@ -138,7 +138,7 @@ internal sealed class ArticleWriterInformation
 {
     public bool AllowDefaultBeforeProcessingArticle { get; set; } = true;
 
-    public Func<Sys.Ref<WebArticle?>, bool>? BeforeProcessingArticle { get; set; }
+    public Func<RuntimeBase.Sys.Ref<WebArticle?>, bool>? BeforeProcessingArticle { get; set; }
 
     public Action<WebArticle?, IList<WebAsset>>? AfterProcessedArticle { get; set; }
 }
@@ -151,7 +151,7 @@ internal static class ArticleWriterInformationHelper
     /// Default hook: it swaps a symlink page for its effective target so the target's content is
     /// written, and it never rejects a page.
     /// </summary>
-    public static Func<Sys.Ref<WebArticle?>, bool> DefaultBeforeProcessingArticle
+    public static Func<RuntimeBase.Sys.Ref<WebArticle?>, bool> DefaultBeforeProcessingArticle
     {
         get
         {
