@@ -1,8 +1,6 @@
 using System;
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
