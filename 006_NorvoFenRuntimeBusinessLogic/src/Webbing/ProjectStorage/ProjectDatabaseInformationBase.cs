@@ -1,5 +1,5 @@
 using System.IO;
-using NorvoFen.Data;
+using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Data;
