@@ -7,17 +7,13 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Actions;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.TemplateWebbing;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Template;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
-using NorvoFen.RuntimeBusinessLogic.Utils;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Template;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
@@ -36,6 +32,7 @@ using Ralvenor.EnterpriseLibrary.Common.IO.Compression;
 using Image = System.Drawing.Image;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using ZetaLongPaths;
+using NorvoFen.RuntimeBase.Files;
 
 // ReSharper disable StringLiteralTypo
 
@@ -1041,19 +1038,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
       void IPublishingEventSink.OnUploadProgress(
         BasePublishingEngine sender,
-        PublishingEventSinkUploadProgressArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
 
       public void OnBatchUploadProgress(BasePublishingEngine engine,
-        PublishingEventSinkBatchUploadProgressArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
 
       void IPublishingEventSink.OnStartUpload(BasePublishingEngine sender,
-        PublishingEventSinkStartUploadArgs args)
+        EventArgs args)
       {
         this.pumpProgress();
       }
@@ -1136,8 +1133,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       }
 
       public bool OnProgressFolder(
-        ZlpDirectoryInfo sourceFolderPath,
-        ZlpDirectoryInfo destinationFolderPath)
+        DirectoryInfo sourceFolderPath,
+        DirectoryInfo destinationFolderPath)
       {
         this.pumpProgress();
 
@@ -1150,8 +1147,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       }
 
       public bool OnProgressFile(
-        ZlpFileInfo sourceFilePath,
-        ZlpFileInfo destinationFilePath)
+        FileInfo sourceFilePath,
+        FileInfo destinationFilePath)
       {
         this.pumpProgress();
 

@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
-using NorvoFen.RuntimeBase.Resources;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using System.Data;
@@ -17,6 +16,8 @@ using NorvoFen.RuntimeBase.Sys;
 using Ralvenor.VoyagerLibrary.Tools;
 using System.Globalization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
+using Ralvenor.EnterpriseLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 {
@@ -65,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			}
 		}
 		#region Visuals
-		public override string VisualPath
+		public string VisualPath
 		{
 			get
 			{
@@ -336,9 +337,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 		
 
 		#region Validation
-		public override void Validate()
+		public override bool Validate(bool throwOnInvalid = true)
 		{
-			base.Validate();
+			base.Validate(throwOnInvalid);
 
 			if (String.IsNullOrEmpty(this.Name))
 			{
@@ -368,6 +369,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			{
 				throw (new ValidationException(Resources.Str_WebFormAsset_SelectATemplate));
 			}
+			return true;
 		}
 		#endregion
 		#region Addition/Deletion of Elements

@@ -8,13 +8,13 @@ using ZetaAsync;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
-using NorvoFen.RuntimeBusinessLogic.Licensing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
@@ -437,6 +437,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         /// Only synchronous calls are supported. The thread pool, callback and output arguments are
         /// ignored.
         /// </summary>
+        public void StoreOrderPosition(OrderPositionStoreInformation information) => StoreOrderPosition(null, information.PostExecuteCallback, information.AsynchronousMode, information.StoreInformation);
+
         public void StoreOrderPosition(object threadPoolManager, object postExecuteCallback, AsynchronousMode asynchronousMode, object outputInformation)
         {
             if (asynchronousMode != AsynchronousMode.NoThreading)
@@ -920,14 +922,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
             return r;
         }
 
-        public override void Validate()
+        public override bool Validate(bool throwOnInvalid = true)
         {
-            base.Validate();
+            base.Validate(throwOnInvalid);
 
             if (string.IsNullOrEmpty(_name))
             {
                 throw new ValidationException(Resources.Str_WebStyleFieldDefinitionBase_ANameMustBeProvidedForTheField);
             }
+            return true;
         }
 
         public void GenerateID()
