@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Code.Gui;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBusinessLogic.Gui;
 using System.Runtime.InteropServices;
 
 namespace NorvoFen.RuntimeGui.Code
@@ -153,7 +153,7 @@ namespace NorvoFen.RuntimeGui.Code
             ((IMessageBoxProvider)Host.Current).MessageBoxShow(
                 this,
                 exception.Message,
-                RuntimeBase.Code.RuntimeBaseConfiguration.ApplicationTitle,
+                RuntimeBase.Configuration.RuntimeBaseConfiguration.ApplicationTitle,
                 MessageBoxButtons.OK,
                 MessageBoxIcon.Error);
         }

@@ -1,11 +1,12 @@
 using DevExpress.XtraEditors;
-using NorvoFen.ExtendedControls.Core;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.SkinningConfiguration;
+using SolsaRel;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.SkinningConfiguration;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.WinForms.Common;
+using Ralvenor.EnterpriseLibrary.Windows.Common;
 
 namespace NorvoFen.RuntimeGui.ExtendedControls
 {

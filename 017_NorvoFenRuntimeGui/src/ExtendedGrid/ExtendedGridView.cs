@@ -8,7 +8,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base.ViewInfo;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomGrid;
+using SolsaRel.Skinning.CustomGrid;
 
 namespace NorvoFen.RuntimeGui.ExtendedGrid {
 	public class ExtendedGridView : MyGridView {

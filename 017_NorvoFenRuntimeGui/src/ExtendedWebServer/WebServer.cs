@@ -14,6 +14,7 @@ using HttpServer;
 using HttpServer.HttpModules;
 using ZetaLongPaths;
 using NorvoFen.RuntimeGui.ExtendedControls;
+using NorvoFen.RuntimeGui.ExtendedWebBrowser;
 using NorvoFen.RuntimeGui.Properties;
 using Ralvenor.VoyagerLibrary.Logging;
 
@@ -457,6 +458,10 @@ namespace NorvoFen.RuntimeGui.ExtendedWebServer
             return RealBaseLocalFilesFullAbsoluteUrl + key;
          }
       }
+
+      string IExternalWebServer.SetDocumentText(object sender, string html) => SetDocumentText(sender, html);
+
+      string IExternalWebServer.SetDocumentFile(object sender, string localFilePath) => SetLocalFile(sender, localFilePath);
 
       #endregion
       #region Von der alten WebServer-Klasse genommen und an die jetzige angepasst

@@ -3,8 +3,8 @@ namespace NorvoFen.RuntimeGui.MiscControls
     using System.Text.RegularExpressions;
     using System.Windows.Forms;
     using Resources = Properties.Resources;
-    using NorvoFen.ExtendedControls.Core;
-    using NorvoFen.ExtendedControls.Core.SkinningConfiguration;
+    using SolsaRel;
+    using SolsaRel.SkinningConfiguration;
     using NorvoFen.RuntimeGui.ExtendedControls;
 
     #region Using Directives

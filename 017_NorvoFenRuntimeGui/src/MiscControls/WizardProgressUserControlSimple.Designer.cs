@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
-using MyLabelControl = NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit.MyLabelControl;
-using MyLoadingLightBigPictureBox = NorvoFen.ExtendedControls.Core.Skinning.CustomPictureBox.MyLoadingLightBigPictureBox;
+using MyLabelControl = SolsaRel.Skinning.CustomLabelEdit.MyLabelControl;
+using MyLoadingLightBigPictureBox = SolsaRel.Skinning.CustomPictureBox.MyLoadingLightBigPictureBox;
 
 namespace NorvoFen.RuntimeGui.MiscControls;
 

@@ -2,10 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using NorvoFen.ExtendedControls.Core;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomPictureBox;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomUserControl;
+using SolsaRel;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.Skinning.CustomPictureBox;
+using SolsaRel.Skinning.CustomUserControl;
 
 namespace NorvoFen.RuntimeGui.MiscControls;
 

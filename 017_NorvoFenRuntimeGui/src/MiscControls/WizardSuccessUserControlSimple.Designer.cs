@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomPictureBox;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomUserControl;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.Skinning.CustomPictureBox;
+using SolsaRel.Skinning.CustomUserControl;
 
 namespace NorvoFen.RuntimeGui.MiscControls;
 
@@ -37,7 +37,7 @@ public partial class WizardSuccessUserControlSimple
     {
         var resources = new System.ComponentModel.ComponentResourceManager(typeof(WizardSuccessUserControlSimple));
         statusLabel = new MyLabelControl();
-        pictureBox1 = new NorvoFen.ExtendedControls.Core.Skinning.CustomPictureBox.MySimpleSvgPictureControl();
+        pictureBox1 = new SolsaRel.Skinning.CustomPictureBox.MySimpleSvgPictureControl();
         SuspendLayout();
         // 
         // statusLabel

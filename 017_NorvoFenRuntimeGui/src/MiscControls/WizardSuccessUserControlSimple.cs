@@ -3,9 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils;
-using NorvoFen.ExtendedControls.Core;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomUserControl;
+using SolsaRel;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.Skinning.CustomUserControl;
 
 namespace NorvoFen.RuntimeGui.MiscControls;
 

@@ -4,16 +4,16 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using NorvoFen.ExtendedControls.Core;
-using NorvoFen.ExtendedControls.Core.General.TextMeasurement;
-using NorvoFen.ExtendedControls.Core.General.UIUpdating;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomButton.Normal;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomForm;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomPanel;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomProgressBar.DarkerMarquee;
-using NorvoFen.ExtendedControls.Core.Specialized.MessageBox;
-using NorvoFen.ExtendedControls.Core.SkinningConfiguration;
+using SolsaRel;
+using SolsaRel.General.TextMeasurement;
+using SolsaRel.General.UIUpdating;
+using SolsaRel.Skinning.CustomButton.Normal;
+using SolsaRel.Skinning.CustomForm;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.Skinning.CustomPanel;
+using SolsaRel.Skinning.CustomProgressBar.DarkerMarquee;
+using SolsaRel.Specialized.MessageBox;
+using SolsaRel.SkinningConfiguration;
 using Resources = NorvoFen.RuntimeGui.Properties.Resources;
 
 namespace NorvoFen.RuntimeGui.Progress

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.WinForms.Common;
-using NorvoFen.ExtendedControls.Core.Specialized.MessageBox;
+using SolsaRel.Specialized.MessageBox;
 using System.ComponentModel;
 using System.Runtime.ExceptionServices;
 using NorvoFen.CommonInterfaces;

@@ -81,7 +81,7 @@ public class TaskBackgroundWorkerLongProgressGui<TIn, TOut> : IDisposable, IAsyn
     public ValueTask DisposeAsync()
     {
         Dispose();
-        return ValueTask.CompletedTask;
+        return default;
     }
 
     #endregion

@@ -5,4 +5,11 @@ namespace NorvoFen.RuntimeGui.Code.UserToolsMenu
     /// clicked entry's details.
     /// </summary>
     public delegate void UserToolsStripMenuClickedEventHandler(object sender, UserToolsStripMenuClickedEventArgs e);
+
+    /// <summary>
+    /// The event data of a clicked user tools menu entry (nothing reads a member of it yet).
+    /// </summary>
+    public class UserToolsStripMenuClickedEventArgs : System.EventArgs
+    {
+    }
 }

@@ -4,11 +4,9 @@ using System.ComponentModel.Design;
 
 using Ralvenor.EnterpriseLibrary.Common;
 
-using NorvoFen.RuntimeBase.Code;
-using NorvoFen.RuntimeGui.UI.Validation;
-using NorvoFen.RuntimeGui.UI.Validation.Rule;
+using NorvoFen.RuntimeBase;
 using Ralvenor.EnterpriseLibrary.Windows.Common;
-using NorvoFen.RuntimeBase.Code.Sys;
+using NorvoFen.RuntimeBase.Sys;
 
 namespace NorvoFen.RuntimeGui.UI.Extended
 {

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 
 namespace NorvoFen.RuntimeGui.UI.Extended
 {
