@@ -40,7 +40,7 @@ namespace NorvoFen.RuntimeGui.ExtendedControls
          Appearance.Options.UseTextOptions = true;
          // The background colour is taken from the current skin when this runs, so a later skin
          // change is not picked up by this step.
-         BackColor = SkinningConfiguration.ProducerSkinManager.Instance.CurrentSkin.DialogElementAppearanceInfos.DialogBackgroundColor;
+         BackColor = ProducerSkinManager.Instance.CurrentSkin.DialogElementAppearanceInfos.DialogBackgroundColor;
          Padding = new Padding(0, 0, 0, 0);
          Margin = new Padding(0, 0, 0, 0);
       }

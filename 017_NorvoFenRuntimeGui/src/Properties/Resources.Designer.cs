@@ -95,6 +95,15 @@ namespace NorvoFen.RuntimeGui.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to An error has occured during processing..
+        /// </summary>
+        internal static string ErrorDuringProcessing {
+            get {
+                return ResourceManager.GetString("ErrorDuringProcessing", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to No information found for URL &apos; {0} &apos;.
         /// </summary>
         internal static string File404 {

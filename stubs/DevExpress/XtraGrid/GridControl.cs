@@ -116,6 +116,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public GridColumnCollection Columns { get; }
         public GridColumnSortInfoCollection SortInfo { get; }
+        /// <summary>The view's filter in the suite's criteria text; the stand-in keeps it and does not filter rows by it.</summary>
+        public string ActiveFilterString { get; set; }
+        public bool ActiveFilterEnabled { get; set; } = true;
+        [Browsable(false)]
+        public object ActiveFilterCriteria { get; set; }
+        [Browsable(false)]
+        public List<object> ActiveFilter { get; } = new List<object>();
+        [Browsable(false)]
+        public List<object> MRUFilters { get; } = new List<object>();
+        public void ClearColumnsFilter() => ActiveFilterString = null;
         public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
         public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();

@@ -31,6 +31,11 @@ namespace SolsaRel.General.TextMeasurement {
       /// When set, the result also reports whether text was cropped.
       /// </summary>
       public int? MaxHeight { get; set; }
+
+      /// <summary>
+      /// Whether the text holds the label's HTML tags (017's progress forms pass their label's setting).
+      /// </summary>
+      public bool AllowHtmlString { get; set; }
  	}
 
 
