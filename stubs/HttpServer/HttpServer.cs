@@ -27,6 +27,11 @@ namespace HttpServer
         {
             _listener = new HttpListener();
             _listener.Prefixes.Add($"http://{(address.Equals(IPAddress.Any) ? "+" : address.ToString())}:{port}/");
+            if (IPAddress.IsLoopback(address))
+            {
+                // Callers may name the loopback address "localhost" (017's WebServer does).
+                _listener.Prefixes.Add($"http://localhost:{port}/");
+            }
             _listener.Start();
             _logWriter?.Write(this, LogPrio.Info, $"Listening on {address}:{port}.");
             new Thread(() => listen(_listener)) { IsBackground = true, Name = "HttpServer" }.Start();
