@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.XtraEditors.PanelControl and GroupControl: WinForms panels painted by a group object painter.
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
@@ -9,8 +10,10 @@ using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors
 {
-    public class PanelControl : Panel, IPanelControlOwner
+    public class PanelControl : Panel, IPanelControlOwner, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
         private UserLookAndFeel _lookAndFeel;
         private GroupObjectInfoArgs _viewInfo;
         private ObjectPainter _painter;

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Utils.Layout.TablePanel: a WinForms panel that lays its controls out in rows and columns (absolute, relative or auto-sized).
 using System;
+using System.ComponentModel;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
@@ -40,8 +41,10 @@ namespace DevExpress.Utils.Layout
         protected override void RemoveItem(int index) { base.RemoveItem(index); _owner.PerformLayout(); }
     }
 
-    public class TablePanel : Panel
+    public class TablePanel : Panel, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
         private readonly Dictionary<Control, Point> _cells = new Dictionary<Control, Point>();
 
         public TablePanel()
