@@ -48,9 +48,11 @@ namespace DevExpress.XtraEditors
 
         protected override void OnClick(EventArgs e)
         {
+            // The click handlers run first: Windows closes a modal form only after them, while Mono's
+            // DialogResult setter raises the closing events at once.
+            base.OnClick(e);
             var form = FindForm();
             if (form != null && DialogResult != DialogResult.None) form.DialogResult = DialogResult;
-            base.OnClick(e);
         }
 
         protected override void OnKeyUp(KeyEventArgs e)
