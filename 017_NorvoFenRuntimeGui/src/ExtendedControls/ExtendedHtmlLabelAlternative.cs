@@ -1,11 +1,12 @@
 using DevExpress.XtraEditors;
-using NorvoFen.ExtendedControls.Core;
-using NorvoFen.ExtendedControls.Core.Skinning.CustomLabelEdit;
-using NorvoFen.ExtendedControls.Core.SkinningConfiguration;
+using SolsaRel;
+using SolsaRel.Skinning.CustomLabelEdit;
+using SolsaRel.SkinningConfiguration;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.WinForms.Common;
+using Ralvenor.EnterpriseLibrary.Windows.Common;
 
 namespace NorvoFen.RuntimeGui.ExtendedControls
 {
@@ -39,7 +40,7 @@ namespace NorvoFen.RuntimeGui.ExtendedControls
          Appearance.Options.UseTextOptions = true;
          // The background colour is taken from the current skin when this runs, so a later skin
          // change is not picked up by this step.
-         BackColor = SkinningConfiguration.ProducerSkinManager.Instance.CurrentSkin.DialogElementAppearanceInfos.DialogBackgroundColor;
+         BackColor = ProducerSkinManager.Instance.CurrentSkin.DialogElementAppearanceInfos.DialogBackgroundColor;
          Padding = new Padding(0, 0, 0, 0);
          Margin = new Padding(0, 0, 0, 0);
       }
