@@ -943,7 +943,7 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
                 // main asset file
                 var f = WebImageAssetFileNameController
                         .GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation);
+                        ImageFileVersion.WorkingCopy, _storeInformation);
                 result.UnionWith(generateTodoJobCopy(f, info));
 
                 // thumbnails

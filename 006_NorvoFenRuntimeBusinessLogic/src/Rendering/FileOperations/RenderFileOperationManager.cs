@@ -816,18 +816,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Copy;
                     job.AbsolutePath1 =
-                        item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                        item.GetFilePath(ImageFileVersion.WorkingCopy);
                     job.AbsolutePath2 = fileInfo.FullName;
 					// SVG jobs carry an extra flag so the copy step can set the image size.
 					if (item.IsSvgImage)
 						job.DynamicSettings["want-set-svg-size"] = bool.TrueString;
                     job.ImageCompressionType = item.Compression;
-                    job.OriginalSubType = (int)ImageFileVersion1.WorkingCopy;
+                    job.OriginalSubType = (int)ImageFileVersion.WorkingCopy;
                     jobList.Add(job);
 
                     if (!onlyWorkingCopy)
@@ -835,14 +835,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         job = new RenderFileOperationJobInfo(WebProject, item.ID,
                             FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                         fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                            ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                            ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                         job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                         job.OperationType = RenderFileOperationType.Copy;
                         job.AbsolutePath1 =
-                            item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                            item.GetFilePath(ImageFileVersion.WorkingCopy);
                         job.AbsolutePath2 = fileInfo.FullName;
-                        job.OriginalSubType = (int)ImageFileVersion1.ContentCopy;
+                        job.OriginalSubType = (int)ImageFileVersion.ContentCopy;
                         job.ImageCompressionType = item.Compression;
                         jobList.Add(job);
                     }
@@ -926,7 +926,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;
@@ -935,7 +935,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;

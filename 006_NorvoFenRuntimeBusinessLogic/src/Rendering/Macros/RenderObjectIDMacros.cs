@@ -134,7 +134,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Macros
 								replaceString = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
 									imageAsset,
 									TemplateProject,
-									ImageFileVersion3.ContentCopy,
+									ImageFileVersion.ContentCopy,
 									WebPage);
 							}
 

@@ -229,14 +229,14 @@ public sealed partial class RenderingObjectIDMacrosNew
                         {
                             replacementUrl = ZetaShortPaths.ZspPathHelper.CombineVirtual(
                                 project?.SettingsGeneral.WwwAddressWithProtocol,
-                                ZetaShortPaths.ZspPathHelper.CombineVirtual("/media/images/", image.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)));
+                                ZetaShortPaths.ZspPathHelper.CombineVirtual("/media/images/", image.GetVisualOutputFileName(ImageFileVersion.ContentCopy)));
                         }
                         else
                         {
                             replacementUrl = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
                                 image,
                                 layout,
-                                ImageFileVersion3.ContentCopy,
+                                ImageFileVersion.ContentCopy,
                                 page);
                         }
 

@@ -174,7 +174,7 @@ public static class WebPageFullUrlGenerator
                         WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
                             imageAsset,
                             layout,
-                            ImageFileVersion3.ContentCopy,
+                            ImageFileVersion.ContentCopy,
                             fromPage);
 
                     if (UrlAbsoluter.IsAbsoluteUrl(imageUrl))

@@ -94,9 +94,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
       if (firstVariantModel is { })
       {
         var imageAsset = context.Project.AssetManager.GetImageAssetByObjectIDLazy(firstVariantModel.ImageOid); 
-        var variantImage = imageAsset?.GetImage(ImageFileVersion1.WorkingCopy);
+        var variantImage = imageAsset?.GetImage(ImageFileVersion.WorkingCopy);
         if (variantImage is { })
-          return new PreviewImageIntelligentResult { Image = variantImage, CanCallerDispose = true, ImageFilePath = imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy) };
+          return new PreviewImageIntelligentResult { Image = variantImage, CanCallerDispose = true, ImageFilePath = imageAsset.GetFilePath(ImageFileVersion.WorkingCopy) };
       }
 
       // 2.: Sonst Bild mit der kleinsten Position nehmen
@@ -111,9 +111,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
           if (!string.IsNullOrEmpty(imageModel?.ImageOid))
           {
             var imageAsset = context.Project.AssetManager.GetImageAssetByObjectIDLazy(imageModel.ImageOid);
-            var image = imageAsset?.GetImage(ImageFileVersion1.WorkingCopy);
+            var image = imageAsset?.GetImage(ImageFileVersion.WorkingCopy);
             if (image is { })
-              return new PreviewImageIntelligentResult { Image = image, CanCallerDispose = true, ImageFilePath = imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy) };
+              return new PreviewImageIntelligentResult { Image = image, CanCallerDispose = true, ImageFilePath = imageAsset.GetFilePath(ImageFileVersion.WorkingCopy) };
           }
         }
       }

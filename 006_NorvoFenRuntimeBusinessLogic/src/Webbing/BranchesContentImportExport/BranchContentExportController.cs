@@ -435,8 +435,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
             // Eigenschaften
 
             addAttribute(imageNode, "categoryName", image.CategoryName);
-            addAttribute(imageNode, "visualOutputFileName-contentCopy", image.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
-            addAttribute(imageNode, "visualOutputFileName-workingCopy", image.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
+            addAttribute(imageNode, "visualOutputFileName-contentCopy", image.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
+            addAttribute(imageNode, "visualOutputFileName-workingCopy", image.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
             addAttribute(imageNode, "objectID", image.ObjectID);
             addAttribute(imageNode, "orderPosition", image.OrderPosition.ToString(CultureInfo.InvariantCulture));
             addAttribute(imageNode, "type", image.Type.ToString());
@@ -446,9 +446,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
 
             // Datei "original"
 
-            if (image.DoesFileExist(ImageFileVersion1.Original))
+            if (image.DoesFileExist(ImageFileVersion.Original))
             {
-                ZlpFileInfo fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.Original));
+                ZlpFileInfo fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.Original));
                 // The folder is stored relative to the working-copy images folder, for both the
                 // original and the working copy.
                 if (fileInfo.Directory != null) addAttribute(imageNode, "folderPath-original", ZlpPathHelper.GetRelativePath(_project.SettingsGeneral.MediaWorkingCopyImagesFolder.FullName, fileInfo.Directory.FullName));
@@ -460,9 +460,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
 
             // Original and working copy are each optional; a missing file simply omits its
             // attributes and data element.
-            if (image.DoesFileExist(ImageFileVersion1.WorkingCopy))
+            if (image.DoesFileExist(ImageFileVersion.WorkingCopy))
             {
-                ZlpFileInfo fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.WorkingCopy));
+                ZlpFileInfo fileInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.WorkingCopy));
                 if (fileInfo.Directory != null) addAttribute(imageNode, "folderPath-workingCopy", ZlpPathHelper.GetRelativePath(_project.SettingsGeneral.MediaWorkingCopyImagesFolder.FullName, fileInfo.Directory.FullName));
                 addAttribute(imageNode, "fileName-workingCopy", fileInfo.Name);
                 addChildNode(imageNode, "data-workingCopy", Convert.ToBase64String(ZlpIOHelper.ReadAllBytes(fileInfo.FullName), Base64FormattingOptions.InsertLineBreaks));

@@ -274,8 +274,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 			var image = new WebImageAsset(_project) {
 				Category = checkGetCreateImageAssetCategory(readAttribute(imageNode, "categoryName"))
 			};
-			image.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, readAttribute(imageNode, "visualOutputFileName-contentCopy"));
-			image.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, readAttribute(imageNode, "visualOutputFileName-workingCopy"));
+			image.SetVisualOutputFileName(ImageFileVersion.ContentCopy, readAttribute(imageNode, "visualOutputFileName-contentCopy"));
+			image.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, readAttribute(imageNode, "visualOutputFileName-workingCopy"));
 			image.ObjectID = readAttribute(imageNode, "objectID");
 			image.OrderPosition = ConvertHelper.ToInt32(readAttribute(imageNode, "orderPosition"), CultureInfo.InvariantCulture);
 			image.UICategoryName = readAttribute(imageNode, "uiCategoryName");
@@ -303,7 +303,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 				// An existing file at the combined path is overwritten. Invalid base64 throws
 				// here, after the directory may already have been created.
 				ZlpIOHelper.WriteAllBytes(combinedValue, Convert.FromBase64String(imageDataOriginal));
-				image.SetFileName(ImageFileVersion2.Original, fileNameOriginal);
+				image.SetFileName(ImageFileVersion.Original, fileNameOriginal);
 			}
 
 			imageDataOriginal = readChildNode(imageNode, "data-workingCopy");
@@ -326,7 +326,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 				if (dirName != null && !ZlpIOHelper.DirectoryExists(dirName))
 					ZlpIOHelper.CreateDirectory(dirName);
 				ZlpIOHelper.WriteAllBytes(combinedValue, Convert.FromBase64String(imageDataOriginal));
-				image.SetFileName(ImageFileVersion2.WorkingCopy, fileNameOriginal);
+				image.SetFileName(ImageFileVersion.WorkingCopy, fileNameOriginal);
 			}
 
 			image.Store();

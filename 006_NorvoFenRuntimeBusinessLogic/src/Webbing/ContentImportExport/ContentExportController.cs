@@ -427,9 +427,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             addAttribute(imageNode, "categoryName", image.CategoryName);
             addAttribute(imageNode, "isNotDeletable", image.IsNotDeletable.ToString(CultureInfo.InvariantCulture));
             addAttribute(imageNode, "visualOutputFileName-contentCopy",
-                         image.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
+                         image.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
             addAttribute(imageNode, "visualOutputFileName-workingCopy",
-                         image.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
+                         image.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
             addAttribute(imageNode, "objectID", image.ObjectID);
             addAttribute(imageNode, "orderPosition", image.OrderPosition.ToString(CultureInfo.InvariantCulture));
             addAttribute(imageNode, "type", image.Type.ToString());
@@ -439,9 +439,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             // The original and working copy files are each embedded as base64 only if present on
             // disk. Their folders are stored relative to the working copy images folder so import
             // can rebuild the layout.
-            if (image.DoesFileExist(ImageFileVersion1.Original))
+            if (image.DoesFileExist(ImageFileVersion.Original))
             {
-                var filePathInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.Original));
+                var filePathInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.Original));
                 if (filePathInfo.Directory != null)
                 {
                     addAttribute(imageNode, "folderPath-original",
@@ -454,9 +454,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                                                     Base64FormattingOptions.InsertLineBreaks));
             }
 
-            if (image.DoesFileExist(ImageFileVersion1.WorkingCopy))
+            if (image.DoesFileExist(ImageFileVersion.WorkingCopy))
             {
-                var filePathInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.WorkingCopy));
+                var filePathInfo = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.WorkingCopy));
                 if (filePathInfo.Directory != null)
                 {
                     addAttribute(imageNode, "folderPath-workingCopy",

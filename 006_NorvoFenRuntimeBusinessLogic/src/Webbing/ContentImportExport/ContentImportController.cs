@@ -462,8 +462,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                 Category = checkGetCreateImageAssetCategory(readAttribute(imageNode, "categoryName")),
                 IsNotDeletable = ConvertHelper.ToBoolean(readAttribute(imageNode, "isNotDeletable"), CultureInfo.InvariantCulture)
             };
-            asset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, readAttribute(imageNode, "visualOutputFileName-contentCopy"));
-            asset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, readAttribute(imageNode, "visualOutputFileName-workingCopy"));
+            asset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, readAttribute(imageNode, "visualOutputFileName-contentCopy"));
+            asset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, readAttribute(imageNode, "visualOutputFileName-workingCopy"));
 
             asset.ObjectID = readAttribute(imageNode, "objectID");
             asset.OrderPosition = ConvertHelper.ToInt32(readAttribute(imageNode, "orderPosition"), CultureInfo.InvariantCulture);
@@ -496,7 +496,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                 ZL.ZlpIOHelper.WriteAllBytes(file, Convert.FromBase64String(data));
                 // Only the bare file name is recorded on the asset. The sub-folder from the export
                 // is used just for the disk location.
-                asset.SetFileName(ImageFileVersion2.Original, fileName);
+                asset.SetFileName(ImageFileVersion.Original, fileName);
             }
 
             data = readChildNode(imageNode, "data-workingCopy");
@@ -516,7 +516,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                     ZL.ZlpIOHelper.CreateDirectory(dir);
                 }
                 ZL.ZlpIOHelper.WriteAllBytes(file, Convert.FromBase64String(data));
-                asset.SetFileName(ImageFileVersion2.WorkingCopy, fileName);
+                asset.SetFileName(ImageFileVersion.WorkingCopy, fileName);
             }
 
             asset.Store();

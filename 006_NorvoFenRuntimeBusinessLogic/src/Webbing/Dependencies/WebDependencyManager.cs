@@ -626,7 +626,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                     if (DateTimeHelper.IsDateValid(activeBegin) || DateTimeHelper.IsDateValid(activeEnd))
                     {
                         bool currentActive = false;
-                        DBHelper.ReadField(ref currentActive, dataRow["Active"]);
+                        DBHelper.ReadField(out currentActive, dataRow["Active"]);
 
                         DBHelper.ReadField(out int id, dataRow["ID"]);
                         bool doAnyChange = false;
@@ -1327,7 +1327,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                     if (DateTimeHelper.IsDateValid(activeBegin) || DateTimeHelper.IsDateValid(activeEnd))
                     {
                         bool currentActive = false;
-                        DBHelper.ReadField(ref currentActive, dataRow["Active"]);
+                        DBHelper.ReadField(out currentActive, dataRow["Active"]);
 
                         if (WebHelper.IsActive(true, activeBegin, activeEnd))
                         {
@@ -1902,8 +1902,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                                 {
                                     checkPropagateImageAssetAltTextAndDescriptionBeforeStore(storedItem, item);
                                     PropagateObjectID(storedItem.BuildObjectIDString(), item.BuildObjectIDString(), true, storeInformation);
-                                    string oldName = storedItem.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion3.ContentCopy);
-                                    string newName = item.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion3.ContentCopy);
+                                    string oldName = storedItem.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.ContentCopy);
+                                    string newName = item.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.ContentCopy);
                                     if (oldName != newName)
                                     {
                                         rfom.AddTodoJobDeleteImageAsset(storedItem);

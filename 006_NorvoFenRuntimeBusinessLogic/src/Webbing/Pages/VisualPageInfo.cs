@@ -119,7 +119,7 @@ public class VisualPageInfo : IWebPage, IEmpty, IComparable, IComparable<VisualP
         bool.TryParse(Convert.ToString(row["Active"]), out _isActive);
         DBHelper.ReadField(out _activeBegin, row["ActiveBegin"]);
         DBHelper.ReadField(out _activeEnd, row["ActiveEnd"]);
-        DBHelper.ReadField(ref _hideInTree, row["HideInTree"]);
+        DBHelper.ReadField(out _hideInTree, row["HideInTree"]);
         bool.TryParse(Convert.ToString(row["Visible"]), out _isVisible);
 
         DBHelper.ReadField(out _name, row["Name"]);

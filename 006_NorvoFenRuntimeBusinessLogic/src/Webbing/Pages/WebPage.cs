@@ -908,11 +908,11 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         DBHelper.ReadField(out _creatorName, row["Creator"]);
         DBHelper.ReadField(out _lastEditorName, row["LastEditor"]);
         DBHelper.ReadField(out _currentEditorName, row["CurrentEditor"]);
-        DBHelper.ReadField(ref _isActive, row["Active"]);
+        DBHelper.ReadField(out _isActive, row["Active"]);
         DBHelper.ReadField(out _activeBegin, row["ActiveBegin"]);
         DBHelper.ReadField(out _activeEnd, row["ActiveEnd"]);
-        DBHelper.ReadField(ref _isVisible, row["Visible"]);
-        DBHelper.ReadField(ref _hideInTree, row["HideInTree"]);
+        DBHelper.ReadField(out _isVisible, row["Visible"]);
+        DBHelper.ReadField(out _hideInTree, row["HideInTree"]);
         DBHelper.ReadField(out _name, row["Name"]);
         DBHelper.ReadField(out _title, row["Title"]);
         DBHelper.ReadField(out _description, row["Description"]);
@@ -924,14 +924,14 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         DBHelper.ReadField(out _targetTarget, row["TargetTarget"]);
         DBHelper.ReadField(out _templateFile, row["Template"]);
         DBHelper.ReadField(out _projectFolderTemplatePageID, row["ProjectFolderTemplatePageID"]);
-        DBHelper.ReadField(ref _projectFolderAddNewArticleOnNewPage, row["ProjectFolderAddNewArticleOnNewPage"]);
-        DBHelper.ReadField(ref _alwaysBuild, row["AlwaysBuild"]);
+        DBHelper.ReadField(out _projectFolderAddNewArticleOnNewPage, row["ProjectFolderAddNewArticleOnNewPage"]);
+        DBHelper.ReadField(out _alwaysBuild, row["AlwaysBuild"]);
         DBHelper.ReadField(out _expirationDate, row["ExpirationDate"]);
         DBHelper.ReadField(out _responsibleUserSamName, row["ResponsibleUserSamName"]);
         DBHelper.ReadField(out _responsibleUserSamName2, row["ResponsibleUserSamName2"]);
         DBHelper.ReadField(out _remarks, row["Remarks"]);
         DBHelper.ReadField(out _seoKeywords, row["SeoKeywords"]);
-        DBHelper.ReadField(ref _sitemapFlag, row["SitemapFlag"]);
+        DBHelper.ReadField(out _sitemapFlag, row["SitemapFlag"]);
         if (row.Table.Columns.Contains("TreePath"))
         {
             DBHelper.ReadField(out _cacheForValueTreePath, row["TreePath"]);
@@ -948,7 +948,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
         if (row.Table.Columns.Contains("IsReferenced"))
         {
-            DBHelper.ReadField(ref _cacheForValueIsReferenced, row["IsReferenced"]);
+            DBHelper.ReadField(out _cacheForValueIsReferenced, row["IsReferenced"]);
             _cacheAvailableIsReferenced = true;
         }
 
@@ -1876,12 +1876,12 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 Description = sourceImageAsset.Description,
             }
         ;
-        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
-        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
-        destinationImageAsset.SetFileName(ImageFileVersion2.Original, sourceImageAsset.GetFileName(ImageFileVersion1.Original));
-        destinationImageAsset.SetFileName(ImageFileVersion2.WorkingCopy, sourceImageAsset.GetFileName(ImageFileVersion1.WorkingCopy));
-        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion1.Original), destinationImageAsset.GetFilePath(ImageFileVersion1.Original), overwrite: true);
-        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy), destinationImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy), overwrite: true);
+        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
+        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
+        destinationImageAsset.SetFileName(ImageFileVersion.Original, sourceImageAsset.GetFileName(ImageFileVersion.Original));
+        destinationImageAsset.SetFileName(ImageFileVersion.WorkingCopy, sourceImageAsset.GetFileName(ImageFileVersion.WorkingCopy));
+        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion.Original), destinationImageAsset.GetFilePath(ImageFileVersion.Original), overwrite: true);
+        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion.WorkingCopy), destinationImageAsset.GetFilePath(ImageFileVersion.WorkingCopy), overwrite: true);
         sourceImageAsset.DynamicSettings?.ForEach(cm => destinationImageAsset.DynamicSettings?[cm.Key] = cm.Value);
         destinationImageAsset.Store();
     }

@@ -1301,7 +1301,7 @@ WHERE
 				WebImageAsset imageAsset = WebProject.AssetManager.GetImageAssetByObjectID(imageObjectIDLazy);
 				if (imageAsset != null)
 				{
-					string pageImageAssetPath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, layout, ImageFileVersion3.ContentCopy, pageFrom) ?? string.Empty;
+					string pageImageAssetPath = WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(imageAsset, layout, ImageFileVersion.ContentCopy, pageFrom) ?? string.Empty;
 					if (!pageImageAssetPath.StartsWith("..") && !pageImageAssetPath.StartsWith("/"))
 					{
 						pageImageAssetPath = pageImageAssetPath.SetForwardSlashBegin();

@@ -275,12 +275,12 @@ public class WebPagePermission : WebEntityBase
 		DBHelper.ReadField(out this._id, row["ID"]);
 		DBHelper.ReadField(out this._userGroupID, row["UserGroupID"]);
 		DBHelper.ReadField(out this._pageID, row["PageID"]);
-		DBHelper.ReadField(ref this._canRead, row["P_Read"]);
-		DBHelper.ReadField(ref this._isAudience, row["P_Audience"]);
-		DBHelper.ReadField(ref this._canEditPage, row["P_EditPage"]);
-		DBHelper.ReadField(ref this._canEditPageItems, row["P_EditPageItem"]);
-		DBHelper.ReadField(ref this._canAddSubPages, row["P_AddSubPages"]);
-		DBHelper.ReadField(ref this._entail, row["Entail"]);
+		DBHelper.ReadField(out this._canRead, row["P_Read"]);
+		DBHelper.ReadField(out this._isAudience, row["P_Audience"]);
+		DBHelper.ReadField(out this._canEditPage, row["P_EditPage"]);
+		DBHelper.ReadField(out this._canEditPageItems, row["P_EditPageItem"]);
+		DBHelper.ReadField(out this._canAddSubPages, row["P_AddSubPages"]);
+		DBHelper.ReadField(out this._entail, row["Entail"]);
 		DBHelper.ReadField(out string dynamicSettingsString, row["DynamicSettings"]);
 		// The settings dictionary is replaced rather than merged, so entries set before loading
 		// are lost.

@@ -157,7 +157,7 @@ public class WebFileOperationJobInfo : ICloneable, IComparable, IComparable<WebF
 
     public virtual void Load(DataRow row)
     {
-        DBHelper.ReadField(ref _id, row["ID"]);
+        DBHelper.ReadField(out _id, row["ID"]);
         DBHelper.ReadField(out _templateID, row["TemplateID"]);
         DBHelper.ReadField(out _originalSubType, row["OriginalSubType"]);
         DBHelper.ReadField(out _originalID, row["OriginalID"]);
@@ -167,7 +167,7 @@ public class WebFileOperationJobInfo : ICloneable, IComparable, IComparable<WebF
         // Older tables may lack this column; the field then keeps its constructor value.
         if (row.Table.Columns.Contains("IsPublishingAsset"))
         {
-            DBHelper.ReadField(ref _isPublishingAsset, row["IsPublishingAsset"]);
+            DBHelper.ReadField(out _isPublishingAsset, row["IsPublishingAsset"]);
         }
 
         if (row.Table.Columns.Contains("ImageCompressionType"))

@@ -30,6 +30,8 @@ using NorvoFen.CommonInterfaces;
 using System.Linq;
 using Ralvenor.EnterpriseLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
+using XmlHelper = Ralvenor.VoyagerLibrary.Common.XmlHelper;
+using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 {

@@ -126,35 +126,35 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
                     if (permissions.HasFlag(UserPagePermission.EditPage))
                     {
                         var p_EditPage = false;
-                        DBHelper.ReadField(ref p_EditPage, row["P_EditPage"]);
+                        DBHelper.ReadField(out p_EditPage, row["P_EditPage"]);
                         if (p_EditPage) return true;
                     }
 
                     if (permissions.HasFlag(UserPagePermission.AddSubPages))
                     {
                         var p_AddSubPages = false;
-                        DBHelper.ReadField(ref p_AddSubPages, row["P_AddSubPages"]);
+                        DBHelper.ReadField(out p_AddSubPages, row["P_AddSubPages"]);
                         if (p_AddSubPages) return true;
                     }
 
                     if (permissions.HasFlag(UserPagePermission.EditArticles))
                     {
                         var p_EditPageItem = false;
-                        DBHelper.ReadField(ref p_EditPageItem, row["P_EditPageItem"]);
+                        DBHelper.ReadField(out p_EditPageItem, row["P_EditPageItem"]);
                         if (p_EditPageItem) return true;
                     }
 
                     if (permissions.HasFlag(UserPagePermission.Read))
                     {
                         var p_Read = false;
-                        DBHelper.ReadField(ref p_Read, row["P_Read"]);
+                        DBHelper.ReadField(out p_Read, row["P_Read"]);
                         if (p_Read) return true;
                     }
 
                     if (permissions.HasFlag(UserPagePermission.Audience))
                     {
                         var p_Audience = false;
-                        DBHelper.ReadField(ref p_Audience, row["P_Audience"]);
+                        DBHelper.ReadField(out p_Audience, row["P_Audience"]);
                         if (p_Audience) return true;
                     }
 

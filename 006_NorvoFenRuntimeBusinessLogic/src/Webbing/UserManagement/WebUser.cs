@@ -285,8 +285,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
             DBHelper.ReadField(out _email, row["EMail"]);
             DBHelper.ReadField(out _description, row["Description"]);
 			DBHelper.ReadField(out _categoryName, row["CategoryName"]);
-			DBHelper.ReadField(ref _isActive, row["Active"]);
-			DBHelper.ReadField(ref _isActiveDirectoryUser, row["IsActiveDirectoryUser"]);
+			DBHelper.ReadField(out _isActive, row["Active"]);
+			DBHelper.ReadField(out _isActiveDirectoryUser, row["IsActiveDirectoryUser"]);
 			DBHelper.ReadField(out _password, row["Password"]);
 
 			if (row.Table.Columns.Contains("DynamicSettings"))
@@ -297,11 +297,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 
 			if (row.Table.Columns.Contains("ImportSourceGuid"))
 			{
-				DBHelper.ReadField(ref _importSourceGuid, row["ImportSourceGuid"]);
+				DBHelper.ReadField(out _importSourceGuid, row["ImportSourceGuid"]);
 			}
 			if (row.Table.Columns.Contains("ImportConfigurationUniqueID"))
 			{
-				DBHelper.ReadField(ref _importConfigurationUniqueID, row["ImportConfigurationUniqueID"]);
+				DBHelper.ReadField(out _importConfigurationUniqueID, row["ImportConfigurationUniqueID"]);
 			}
 			if (row.Table.Columns.Contains("Name"))
 			{

@@ -55,25 +55,25 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom {
     public bool workingCopySourceFilePathExists { get { return File.Exists(workingCopySourceFilePath); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string foundationSourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion1.Foundation); } }
+    public string foundationSourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion.Foundation); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string originalSourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion1.Original); } }
+    public string originalSourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion.Original); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string workingCopySourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion1.WorkingCopy); } }
+    public string workingCopySourceFilePath { get { return _associatedObject.GetFilePath(ImageFileVersion.WorkingCopy); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string workingCopyOutputFullFilePath { get { return WebImageAssetFileNameController.GetImageAssetOutputFilePath(_associatedObject, ImageFileVersion3.WorkingCopy, RenderingContext?.Shared?.RenderingCentral?.StoreInformation).FullName; } }
+    public string workingCopyOutputFullFilePath { get { return WebImageAssetFileNameController.GetImageAssetOutputFilePath(_associatedObject, ImageFileVersion.WorkingCopy, RenderingContext?.Shared?.RenderingCentral?.StoreInformation).FullName; } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string contentCopyOutputFullFilePath { get { return WebImageAssetFileNameController.GetImageAssetOutputFilePath(_associatedObject, ImageFileVersion3.ContentCopy, RenderingContext?.Shared?.RenderingCentral?.StoreInformation).FullName; } }
+    public string contentCopyOutputFullFilePath { get { return WebImageAssetFileNameController.GetImageAssetOutputFilePath(_associatedObject, ImageFileVersion.ContentCopy, RenderingContext?.Shared?.RenderingCentral?.StoreInformation).FullName; } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string workingCopyPath { get { return WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(_associatedObject, _associatedObject.WebProject.GetLayout(), ImageFileVersion3.WorkingCopy, RenderingContext?.Page); } }
+    public string workingCopyPath { get { return WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(_associatedObject, _associatedObject.WebProject.GetLayout(), ImageFileVersion.WorkingCopy, RenderingContext?.Page); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
-    public string contentCopyPath { get { return WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(_associatedObject, _associatedObject.WebProject.GetLayout(), ImageFileVersion3.ContentCopy, RenderingContext?.Page); } }
+    public string contentCopyPath { get { return WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(_associatedObject, _associatedObject.WebProject.GetLayout(), ImageFileVersion.ContentCopy, RenderingContext?.Page); } }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE1006:Benennungsstile", Justification = "Ignore underscore in member name due to Scripting Host")]
     public int workingCopyWidth { get { return checkReadSize(ImageFileVersion.WorkingCopy).Width; } }

@@ -112,13 +112,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
             var constRelativeUrlContentCopy =
               imageAsset.GetImageAssetRelativeVirtualFilePath(
                 context.Project.GetLayout(),
-                ImageFileVersion3.ContentCopy,
+                ImageFileVersion.ContentCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
             var constRelativeUrlWorkingCopy =
               imageAsset.GetImageAssetRelativeVirtualFilePath(
                 context.Project.GetLayout(),
-                ImageFileVersion3.WorkingCopy,
+                ImageFileVersion.WorkingCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
             // The hash is computed once and shared by every language row of this image; the same
@@ -152,7 +152,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
                         LanguageCode = languageCode,
                         AltText = imageAsset.GetDynamicAltText(languageCode),
                         Description = imageAsset.GetDynamicDescription(languageCode),
-                        RawContentFileName = imageAsset.GetFileName(ImageFileVersion1.WorkingCopy),
+                        RawContentFileName = imageAsset.GetFileName(ImageFileVersion.WorkingCopy),
                     })
                 .ToList();
         }

@@ -355,7 +355,7 @@ public abstract class WebAsset : WebEntityBase, IOrderPosition, IComparable, ICo
         base.Load(row);
         // The unique ID is read through ref, so it seems to keep its old value when the row holds
         // none; the other fields are read through out.
-        DBHelper.ReadField(ref _uniqueID, row?["UniqueID"]);
+        DBHelper.ReadField(out _uniqueID, row?["UniqueID"]);
         DBHelper.ReadField(out _id, row?["ID"]);
         DBHelper.ReadField(out _name, row?["Name"]);
         DBHelper.ReadField( out _createDate, row?["DateCreated"]);

@@ -18,6 +18,8 @@ using System.Globalization;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using Ralvenor.EnterpriseLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+using XmlHelper = Ralvenor.VoyagerLibrary.Common.XmlHelper;
+using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 {

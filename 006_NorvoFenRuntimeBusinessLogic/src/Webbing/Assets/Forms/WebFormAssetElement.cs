@@ -12,6 +12,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 using Ralvenor.EnterpriseLibrary.Common;
+using XmlHelper = Ralvenor.VoyagerLibrary.Common.XmlHelper;
+using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 {

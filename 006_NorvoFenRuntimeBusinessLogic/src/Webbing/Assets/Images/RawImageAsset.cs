@@ -40,11 +40,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 		/// Each value is computed once and cached; later changes to the asset are not seen.
 		/// </summary>
 		public string UserReadableName => userReadableName ?? (userReadableName = ImageAsset.GetUserReadableName());
-		public string AbsolutePath1 => absolutePath1 ?? (absolutePath1 = ImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy));
+		public string AbsolutePath1 => absolutePath1 ?? (absolutePath1 = ImageAsset.GetFilePath(ImageFileVersion.WorkingCopy));
 		public string AbsolutePath2 {
 			get {
 				if (absolutePath2 == null) {
-					var p = WebImageAssetFileNameController.GetImageAssetOutputFilePath(ImageAsset, ImageFileVersion3.WorkingCopy, StoreInformation);
+					var p = WebImageAssetFileNameController.GetImageAssetOutputFilePath(ImageAsset, ImageFileVersion.WorkingCopy, StoreInformation);
 					absolutePath2 = p.FullName;
 				}
 				return absolutePath2;

@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 				// skips it.
 				if (storeInformation == null || storeInformation.MustCheckDependencies)
 					WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeDelete, storeInformation);
-				LogAndTraceHelper.LogInfo("Lösche Bild mit Content-Copy „" + GetVisualOutputFileName(ImageFileVersion3.ContentCopy) + "“.");
+				LogAndTraceHelper.LogInfo("Lösche Bild mit Content-Copy „" + GetVisualOutputFileName(ImageFileVersion.ContentCopy) + "“.");
 				base.Delete(storeInformation);
 				// Files are removed only after the base delete has succeeded.
 				DeleteAllFiles();

@@ -280,29 +280,29 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// The foundation is stored as a full path, so only its file name is cut out here. The
 		/// original and the working copy are stored as bare names.
 		/// </summary>
-		public string GetFileName(ImageFileVersion1 imageFileVersion)
+		public string GetFileName(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion1.Foundation:
+				case ImageFileVersion.Foundation:
 					return FoundationFilePath == null ? null : ZspPathHelper.GetFileNameFromFilePath(FoundationFilePath);
-				case ImageFileVersion1.Original:
+				case ImageFileVersion.Original:
 					return _originalFileName;
-				case ImageFileVersion1.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return _workingCopyFileName;
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
 			}
 		}
 
-		public void SetFileName(ImageFileVersion2 imageFileVersion, string fileName)
+		public void SetFileName(ImageFileVersion imageFileVersion, string fileName)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion2.Original:
+				case ImageFileVersion.Original:
 					OriginalFileName = fileName;
 					break;
-				case ImageFileVersion2.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					WorkingCopyFileName = fileName;
 					break;
 				default:
@@ -310,11 +310,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			}
 		}
 
-		public void SetFilePath(ImageFileVersion4 imageFileVersion, string filePath)
+		public void SetFilePath(ImageFileVersion imageFileVersion, string filePath)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion4.Foundation:
+				case ImageFileVersion.Foundation:
 					FoundationFilePath = filePath;
 					break;
 				default:
@@ -326,15 +326,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// The original and the working copy are joined with the project media folders. The
 		/// foundation path is returned as stored.
 		/// </summary>
-		public string GetFilePath(ImageFileVersion1 imageFileVersion)
+		public string GetFilePath(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion1.Foundation:
+				case ImageFileVersion.Foundation:
 					return FoundationFilePath;
-				case ImageFileVersion1.Original:
+				case ImageFileVersion.Original:
 					return OriginalFilePath;
-				case ImageFileVersion1.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return WorkingCopyFilePath;
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
@@ -346,17 +346,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// The prefix is added after cleaning, so the prefix itself is not passed through
 		/// MakeValidFileName.
 		/// </summary>
-		public string GetVisualOutputFileName(ImageFileVersion3 imageFileVersion)
+		public string GetVisualOutputFileName(ImageFileVersion imageFileVersion)
 		{
 			return checkAddOutputFileNamePrefix(GetVisualOutputFileNameWithoutPrefix(imageFileVersion));
 		}
-		public string GetVisualOutputFileNameWithoutPrefix(ImageFileVersion3 imageFileVersion)
+		public string GetVisualOutputFileNameWithoutPrefix(ImageFileVersion imageFileVersion)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion3.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					return _visualWorkingCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
-				case ImageFileVersion3.ContentCopy:
+				case ImageFileVersion.ContentCopy:
 					return _visualContentCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
@@ -376,14 +376,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// <summary>
 		/// Names are cleaned here and again when read. Case is kept.
 		/// </summary>
-		public void SetVisualOutputFileName(ImageFileVersion3 imageFileVersion, string fileName)
+		public void SetVisualOutputFileName(ImageFileVersion imageFileVersion, string fileName)
 		{
 			switch (imageFileVersion)
 			{
-				case ImageFileVersion3.WorkingCopy:
+				case ImageFileVersion.WorkingCopy:
 					_visualWorkingCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
-				case ImageFileVersion3.ContentCopy:
+				case ImageFileVersion.ContentCopy:
 					_visualContentCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
 				default:
@@ -394,7 +394,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// <summary>
 		/// With no path this returns 0 rather than touching the file system.
 		/// </summary>
-		public long GetFileSize(ImageFileVersion1 imageFileVersion)
+		public long GetFileSize(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			if (!string.IsNullOrEmpty(filePath))
@@ -407,7 +407,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// <summary>
 		/// With no path this returns DateTime.MinValue.
 		/// </summary>
-		public DateTime GetFileChangeDate(ImageFileVersion1 imageFileVersion)
+		public DateTime GetFileChangeDate(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			if (!string.IsNullOrEmpty(filePath))
@@ -417,7 +417,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			return DateTime.MinValue;
 		}
 
-		public bool DoesFileExist(ImageFileVersion1 imageFileVersion)
+		public bool DoesFileExist(ImageFileVersion imageFileVersion)
 		{
 			return ZspSafeFileOperations.SafeFileExists(GetFilePath(imageFileVersion));
 		}
@@ -425,7 +425,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// <summary>
 		/// Returns null when the file is missing or is a WebP file that cannot be processed.
 		/// </summary>
-		public Image GetImage(ImageFileVersion1 imageFileVersion)
+		public Image GetImage(ImageFileVersion imageFileVersion)
 		{
 			if (DoesFileExist(imageFileVersion) && !CheckIsUnprocessableWebPImage(imageFileVersion))
 			{
@@ -442,10 +442,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		{
 			get
 			{
-				return CheckIsAnimatedGif(ImageFileVersion1.Original);
+				return CheckIsAnimatedGif(ImageFileVersion.Original);
 			}
 		}
-		public bool CheckIsAnimatedGif(ImageFileVersion1 imageFileVersion)
+		public bool CheckIsAnimatedGif(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			return ZspSafeFileOperations.SafeFileExists(filePath) && GifHelper.IsAnimatedGif(filePath);
@@ -456,10 +456,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		{
 			get
 			{
-				return CheckIsSvgImage(ImageFileVersion1.Original);
+				return CheckIsSvgImage(ImageFileVersion.Original);
 			}
 		}
-		public bool CheckIsSvgImage(ImageFileVersion1 imageFileVersion)
+		public bool CheckIsSvgImage(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			return ZspSafeFileOperations.SafeFileExists(filePath) && SvgHelper.IsSvgImage(filePath);
@@ -473,7 +473,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		{
 			get
 			{
-				return CheckIsWebPImage(ImageFileVersion1.Original) || CheckIsWebPImage(ImageFileVersion1.WorkingCopy);
+				return CheckIsWebPImage(ImageFileVersion.Original) || CheckIsWebPImage(ImageFileVersion.WorkingCopy);
 			}
 		}
 
@@ -486,7 +486,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		{
 			get
 			{
-				return !IsWebPImage || CheckCanProcessWebPImage(ImageFileVersion1.Original) || CheckCanProcessWebPImage(ImageFileVersion1.WorkingCopy);
+				return !IsWebPImage || CheckCanProcessWebPImage(ImageFileVersion.Original) || CheckCanProcessWebPImage(ImageFileVersion.WorkingCopy);
 			}
 		}
 
@@ -495,27 +495,27 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		{
 			get
 			{
-				return CheckIsAnimatedWebPImage(ImageFileVersion1.Original) || CheckIsAnimatedWebPImage(ImageFileVersion1.WorkingCopy);
+				return CheckIsAnimatedWebPImage(ImageFileVersion.Original) || CheckIsAnimatedWebPImage(ImageFileVersion.WorkingCopy);
 			}
 		}
-		public bool CheckIsWebPImage(ImageFileVersion1 imageFileVersion)
+		public bool CheckIsWebPImage(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			return ZspSafeFileOperations.SafeFileExists(filePath) && ProducerImageHelper.IsWebPImageFilePath(filePath);
 		}
-		public bool CheckCanProcessWebPImage(ImageFileVersion1 imageFileVersion)
+		public bool CheckCanProcessWebPImage(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			return ZspSafeFileOperations.SafeFileExists(filePath) && ProducerImageHelper.CanProcessWebPImageFilePath(filePath);
 		}
-		public bool CheckIsAnimatedWebPImage(ImageFileVersion1 imageFileVersion)
+		public bool CheckIsAnimatedWebPImage(ImageFileVersion imageFileVersion)
 		{
 			string filePath = GetFilePath(imageFileVersion);
 			return ZspSafeFileOperations.SafeFileExists(filePath) && ProducerImageHelper.IsAnimatedWebPImageFilePath(filePath);
 		}
 
 
-		public bool CheckIsUnprocessableWebPImage(ImageFileVersion1 imageFileVersion)
+		public bool CheckIsUnprocessableWebPImage(ImageFileVersion imageFileVersion)
 		{
 			return CheckIsWebPImage(imageFileVersion) && !CheckCanProcessWebPImage(imageFileVersion);
 		}
@@ -541,7 +541,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 				{
 					// This cast relies on Original, Foundation and WorkingCopy having the same
 					// numeric values in both enums.
-					var version = (ImageFileVersion1)imageFileVersion;
+					var version = (ImageFileVersion)imageFileVersion;
 					
 					string filePath = this.GetFilePath(version);
 					var size = this.getImageSizeInPixel(version);
@@ -554,21 +554,21 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 					{
 						if (_contentCopySize.IsEmpty)
 						{
-							string filePath = this.GetFilePath(ImageFileVersion1.WorkingCopy);
-							var size = this.getImageSizeInPixel(ImageFileVersion1.WorkingCopy);
+							string filePath = this.GetFilePath(ImageFileVersion.WorkingCopy);
+							var size = this.getImageSizeInPixel(ImageFileVersion.WorkingCopy);
 							LogAndTraceHelper.LogInfo($"[GetImageSizeInPixel - B] getting image size {size.Width}x{size.Height} for working copy image „{filePath}“.");
 							return size;
 						}
 						else
 						{
-							LogAndTraceHelper.LogInfo($"[GetImageSizeInPixel - C] getting image size {_contentCopySize.Width}x{_contentCopySize.Height} for predefined content copy size (working copy image „{GetFilePath(ImageFileVersion1.WorkingCopy)}“).");
+							LogAndTraceHelper.LogInfo($"[GetImageSizeInPixel - C] getting image size {_contentCopySize.Width}x{_contentCopySize.Height} for predefined content copy size (working copy image „{GetFilePath(ImageFileVersion.WorkingCopy)}“).");
 							return _contentCopySize;
 						}
 					}
 					else
 					{
-						string filePath = this.GetFilePath(ImageFileVersion1.WorkingCopy);
-						var size = this.getImageSizeInPixel(ImageFileVersion1.WorkingCopy);
+						string filePath = this.GetFilePath(ImageFileVersion.WorkingCopy);
+						var size = this.getImageSizeInPixel(ImageFileVersion.WorkingCopy);
 						LogAndTraceHelper.LogInfo($"[GetImageSizeInPixel - B2] getting image size {size.Width}x{size.Height} for working copy image „{filePath}“ live from file.");
 						return size;
 					}
@@ -581,7 +581,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// Returns Size.Empty when the file is missing or disappears while it is being read. Other
 		/// exceptions pass to the caller.
 		/// </summary>
-		private Size getImageSizeInPixel(ImageFileVersion1 imageFileVersion)
+		private Size getImageSizeInPixel(ImageFileVersion imageFileVersion)
 		{
 			var filePath = GetFilePath(imageFileVersion);
 			if (!ZspSafeFileOperations.SafeFileExists(filePath))
@@ -699,8 +699,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 		/// </summary>
 		public void DeleteAllFiles()
 		{
-			ZspSafeFileOperations.SafeDeleteFile(this.GetFilePath(ImageFileVersion1.Original));
-			ZspSafeFileOperations.SafeDeleteFile(this.GetFilePath(ImageFileVersion1.WorkingCopy));
+			ZspSafeFileOperations.SafeDeleteFile(this.GetFilePath(ImageFileVersion.Original));
+			ZspSafeFileOperations.SafeDeleteFile(this.GetFilePath(ImageFileVersion.WorkingCopy));
 			this.DeleteThumbnails();
 		}
 

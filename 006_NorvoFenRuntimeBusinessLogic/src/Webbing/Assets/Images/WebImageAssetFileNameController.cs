@@ -86,7 +86,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         /// </summary>
         public static FileInfo GetImageAssetOutputFilePath(
             WebImageAsset imageAsset,
-            ImageFileVersion3 imageFileVersion,
+            ImageFileVersion imageFileVersion,
             StoreInformation storeInformation)
         {
             return new FileInfo(
@@ -100,7 +100,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         public static string GetImageAssetRelativeVirtualFilePath(
             WebImageAsset imageAsset,
             Layout layout,
-            ImageFileVersion3 imageFileVersion,
+            ImageFileVersion imageFileVersion,
             WebPage page)
         {
             WebProject webProject = imageAsset.WebProject;
@@ -188,19 +188,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         public static void SetContentCopyAndWorkingCopyOutputFileNames(WebImageAsset imageAsset, string contentCopySuggestedFileName, bool allowExtensionChange)
         {
             if (String.IsNullOrWhiteSpace(contentCopySuggestedFileName))
-                contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+                contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 
             // A suggestion without extension takes the current content copy extension.
             if (String.IsNullOrWhiteSpace(ZspPathHelper.GetExtension(contentCopySuggestedFileName)))
-                contentCopySuggestedFileName = contentCopySuggestedFileName?.Trim('.') + ZspPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
+                contentCopySuggestedFileName = contentCopySuggestedFileName?.Trim('.') + ZspPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
 
             // Without permission to change it, the current content copy extension is forced back
             // on.
             if (!allowExtensionChange)
-                contentCopySuggestedFileName = ZspPathHelper.ChangeExtension(contentCopySuggestedFileName, ZspPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)));
+                contentCopySuggestedFileName = ZspPathHelper.ChangeExtension(contentCopySuggestedFileName, ZspPathHelper.GetExtension(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)));
 
-            imageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, LookupUniqueVisualOutputFileName(imageAsset, contentCopySuggestedFileName));
-            imageAsset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, LookupUniqueVisualOutputFileName(imageAsset, FormatWorkingCopyOutputFileNameFromContentCopy(contentCopySuggestedFileName)));
+            imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, LookupUniqueVisualOutputFileName(imageAsset, contentCopySuggestedFileName));
+            imageAsset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, LookupUniqueVisualOutputFileName(imageAsset, FormatWorkingCopyOutputFileNameFromContentCopy(contentCopySuggestedFileName)));
         }
 
         /// <summary>
@@ -211,13 +211,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         {
             // Deletion comes first so the old file cannot block or collide with the unique
             // destination name.
-            ZspSafeFileOperations.SafeDeleteFile(imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy));
+            ZspSafeFileOperations.SafeDeleteFile(imageAsset.GetFilePath(ImageFileVersion.WorkingCopy));
 
             FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Automatic);
             ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile);
 
-            imageAsset.SetFileName(ImageFileVersion2.WorkingCopy, destFile.Name);
-            string contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+            imageAsset.SetFileName(ImageFileVersion.WorkingCopy, destFile.Name);
+            string contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
             string contentCopyExtension = ZspPathHelper.GetExtension(sourceFilePath);
             contentCopySuggestedFileName = ZspPathHelper.ChangeExtension(contentCopySuggestedFileName, contentCopyExtension);
 

@@ -41,7 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                 $"Vorlage „{layout.BaseFolderPath}“, Output „{storeInformation?.OutputFlavor}“.");
 
             reason = string.Empty;
-            string sourceFilePath = imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+            string sourceFilePath = imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
             FileInfo workingCopyFileInfo = new FileInfo(sourceFilePath);
             bool animatedWebPSourceFile = ProducerImageHelper.IsWebPImageFilePath(sourceFilePath);
             ProducerImageHelper.WebPImageInfo webPImageInfo = ProducerImageHelper.WebPImageInfo.Empty;
@@ -373,16 +373,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         private static FileInfo getImageAssetContentCopyOutputFilePath(WebImageAsset imageAsset, StoreInformation storeInformation)
         {
             WebProject webProject = imageAsset.WebProject;
-            if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)))
+            if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
             {
                 imageAsset.SetVisualOutputFileName(
-                    ImageFileVersion3.ContentCopy,
+                    ImageFileVersion.ContentCopy,
                         WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset,
-                            imageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy)));
+                            imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)));
             }
 
             string relativeContentCopyFolder = @"media\images";
-            string subPart = imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+            string subPart = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
             relativeContentCopyFolder = ZspPathHelper.Combine(relativeContentCopyFolder, subPart);
             relativeContentCopyFolder = ZspPathHelper.ConvertForwardSlashsToBackSlashs(relativeContentCopyFolder);
             relativeContentCopyFolder = ZspPathHelper.Combine(new FlavorManager(webProject).GetOutputOrPreviewBaseFolderPath(storeInformation).FullName, relativeContentCopyFolder);

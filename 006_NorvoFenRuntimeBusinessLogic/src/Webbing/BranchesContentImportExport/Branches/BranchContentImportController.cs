@@ -240,7 +240,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Bran
 				// Each image is stored one at a time as it is read, so a failure partway leaves
 				// the earlier images stored.
 				var imageAsset = imageAssetModel.ToImageAsset(project, false, null);
-				LogAndTraceHelper.LogInfo($"Importiere Bild mit Content-Copy „{imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)}“.");
+				LogAndTraceHelper.LogInfo($"Importiere Bild mit Content-Copy „{imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)}“.");
 				imageAsset.Store();
 			});
 		}

@@ -4,6 +4,8 @@ using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.CommonInterfaces;
+using XmlHelper = Ralvenor.VoyagerLibrary.Common.XmlHelper;
+using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStoreBehaviours
 {

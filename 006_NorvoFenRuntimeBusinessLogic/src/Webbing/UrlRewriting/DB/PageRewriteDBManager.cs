@@ -33,7 +33,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                     FROM [PageUrlRewriteInfo]
                     WHERE [PageID] = {pageID}", new DataCacheInformation
         (
-            cachedTableNames: "PageUrlRewriteInfo"));
+            "PageUrlRewriteInfo"));
 
         }
 
@@ -58,7 +58,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                             AND [WasLive] = $(true)
                             ORDER BY [ID]"
                     : throw new ArgumentOutOfRangeException(nameof(publicMode)), new DataCacheInformation(
-                        cachedTableNames: "PageUrlRewriteInfo"));
+                        "PageUrlRewriteInfo"));
             return doGetCollectionByTable(table);
         }
 
@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                         WHERE [WasLive] = $(true)
                         ORDER BY [ID]" : throw new ArgumentOutOfRangeException(nameof(publicMode)), new DataCacheInformation
                         (
-                            cachedTableNames: "PageUrlRewriteInfo"));
+                            "PageUrlRewriteInfo"));
             return doGetCollectionByTable(table);
         }
 
@@ -128,7 +128,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                             _project.DataQuerier.CreateParameter("@UrlOld", pageUrl)
                            )
                         , new DataCacheInformation(
-                            cachedTableNames: "PageUrlRewriteInfo")) : getMode == PageByUrlGetMode.New ?
+                            "PageUrlRewriteInfo")) : getMode == PageByUrlGetMode.New ?
                             _project.DataQuerier?.ExecuteTable(@"SELECT * 
                             FROM [PageUrlRewriteInfo]
                             WHERE [UrlNew] " + searchOp + @" @UrlNew
@@ -136,7 +136,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                             _project.DataQuerier.CreateParameter("@UrlNew", pageUrl)
                            ),
                 new DataCacheInformation(
-                    cachedTableNames: "PageUrlRewriteInfo")) : getMode == PageByUrlGetMode.Both ?
+                    "PageUrlRewriteInfo")) : getMode == PageByUrlGetMode.Both ?
                         _project.DataQuerier?.ExecuteTable($@"SELECT * 
                             FROM [PageUrlRewriteInfo]
                             WHERE [UrlOld] {searchOp} @UrlOld
@@ -145,7 +145,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                             _project.DataQuerier.CreateParameter("@UrlOld", pageUrl),
                             _project.DataQuerier.CreateParameter("@UrlNew", pageUrl)), new 
                             DataCacheInformation(
-                                cachedTableNames: "PageUrlRewriteInfo")) : throw new ArgumentOutOfRangeException(nameof(getMode));
+                                "PageUrlRewriteInfo")) : throw new ArgumentOutOfRangeException(nameof(getMode));
             return doGetCollectionByTable(table);
         }
 
@@ -155,7 +155,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
             // so when the page has several rewrites it does not pick by ID. Returns an empty
             // string instead of null.
             return ConvertHelper.ToString(_project.DataQuerier?.ExecuteValue($"SELECT [UrlNew] FROM [PageUrlRewriteInfo] WHERE [PageID] = {page.ID}", new DataCacheInformation(
-                cachedTableNames: "PageUrlRewriteInfo")), string.Empty) ?? string.Empty;
+                "PageUrlRewriteInfo")), string.Empty) ?? string.Empty;
         }
 
         public PageRewriteInfo GetNewestInfoForPage(WebPage page)
@@ -170,7 +170,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
         public PageRewriteInfo GetNewestInfoForPage(int pageID)
         {
             var row = _project.DataQuerier?.ExecuteRow($"SELECT * FROM [PageUrlRewriteInfo] WHERE [PageID] = {pageID}", new DataCacheInformation(
-                cachedTableNames: "PageUrlRewriteInfo"));
+                "PageUrlRewriteInfo"));
 
             if (row == null)
             {

@@ -119,7 +119,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
             {
                 upd?.Open(new DataCacheInformation
                 (
-                    cachedTableNames: "PageUrlRewriteInfo"), $@"SELECT *
+                    "PageUrlRewriteInfo"), $@"SELECT *
                     FROM [PageUrlRewriteInfo]
                     WHERE [ID]={_id}");
 
@@ -149,7 +149,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
                 WHERE [ID]=@ID", WebProject.DataQuerier.CreateParameterCollection(
                WebProject.DataQuerier.CreateParameter("@ID", _id)), new DataCacheInformation
                (
-                   cachedTableNames: "PageUrlRewriteInfo"));
+                   "PageUrlRewriteInfo"));
         }
 
         public override void Load(System.Data.DataRow row)
@@ -157,8 +157,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
             // Columns must exist under these names in the row, or the indexer throws.
             DBHelper.ReadField(out _id, row["ID"]);
             DBHelper.ReadField(out _pageID, row["PageID"]);
-            DBHelper.ReadField(ref _wasLive, row["WasLive"]);
-            DBHelper.ReadField(ref _pageActiveState, row["PageActiveState"]);
+            DBHelper.ReadField(out _wasLive, row["WasLive"]);
+            DBHelper.ReadField(out _pageActiveState, row["PageActiveState"]);
             DBHelper.ReadField(out _urlOld, row["UrlOld"]);
             DBHelper.ReadField(out _urlNew, row["UrlNew"]);
         }

@@ -43,7 +43,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 			// The raw Settings XML is read only when no foundation path exists; a missing root or
 			// base node leaves the path empty without error.
-			if (_imageAsset.GetFilePath(ImageFileVersion1.Foundation).IsEmpty())
+			if (_imageAsset.GetFilePath(ImageFileVersion.Foundation).IsEmpty())
 			{
 				string unparsedSettings = _imageAsset.GetRawRowValue("Settings") as string;
 				if (!String.IsNullOrEmpty(unparsedSettings))
@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 						{
 							string filePath;
 							XmlHelper.ReadAttribute(out filePath, docRootBase.Attributes["lastImportedFilepath"]);
-							_imageAsset.SetFilePath(ImageFileVersion4.Foundation, filePath);
+							_imageAsset.SetFilePath(ImageFileVersion.Foundation, filePath);
 							doStore = true;
 						}
 					}
@@ -69,12 +69,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 			CancelHelper.CheckThrowCancel(_cancelable);
 
-			if (_imageAsset.GetFileName(ImageFileVersion1.WorkingCopy).IsEmpty())
+			if (_imageAsset.GetFileName(ImageFileVersion.WorkingCopy).IsEmpty())
 			{
 				string theValue = _imageAsset.GetRawRowValue("Value") as string;
 				if (!String.IsNullOrEmpty(theValue))
 				{
-					_imageAsset.SetFileName(ImageFileVersion2.WorkingCopy, theValue);
+					_imageAsset.SetFileName(ImageFileVersion.WorkingCopy, theValue);
 					doStore = true;
 				}
 			}
@@ -84,14 +84,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 			// The original is a copy of the working-copy file under a fresh GUID name with the
 			// same extension, for example "3f2a…9c.png"; it is skipped if the working-copy file is
 			// not on disk.
-			if (_imageAsset.GetFileName(ImageFileVersion1.Original).IsEmpty())
+			if (_imageAsset.GetFileName(ImageFileVersion.Original).IsEmpty())
 			{
-				string filePath = _imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+				string filePath = _imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
 				if (filePath.SafeFileExists())
 				{
 					string newFileName = Guid.NewGuid().ToString("N") + ZlpPathHelper.GetExtension(filePath);
-					_imageAsset.SetFileName(ImageFileVersion2.Original, newFileName);
-					string newFileNamePath = _imageAsset.GetFilePath(ImageFileVersion1.Original);
+					_imageAsset.SetFileName(ImageFileVersion.Original, newFileName);
+					string newFileNamePath = _imageAsset.GetFilePath(ImageFileVersion.Original);
 					// The file name is set before the copy because the target path is derived from
 					// it.
 					filePath.SafeCopyFile(newFileNamePath, true);
@@ -101,13 +101,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 			CancelHelper.CheckThrowCancel(_cancelable);
 
-			if (_imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy).IsEmpty())
+			if (_imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy).IsEmpty())
 			{
 				string theOutputFileName = _imageAsset.GetRawRowValue("OutputFileName") as string;
 				if (!String.IsNullOrEmpty(theOutputFileName))
 				{
 					_imageAsset.SetVisualOutputFileName(
-						ImageFileVersion3.ContentCopy,
+						ImageFileVersion.ContentCopy,
 						WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset, theOutputFileName));
 					doStore = true;
 				}
@@ -115,11 +115,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				{
 					// Falls back to the working-copy file name when no OutputFileName column value
 					// exists.
-					theOutputFileName = _imageAsset.GetFileName(ImageFileVersion1.WorkingCopy);
+					theOutputFileName = _imageAsset.GetFileName(ImageFileVersion.WorkingCopy);
 					if (!String.IsNullOrEmpty(theOutputFileName))
 					{
 						_imageAsset.SetVisualOutputFileName(
-							ImageFileVersion3.ContentCopy,
+							ImageFileVersion.ContentCopy,
 							WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset, theOutputFileName));
 						doStore = true;
 					}
@@ -130,13 +130,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 			// Must run after the content-copy step, since the working-copy output name is derived
 			// from it.
-			if (_imageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy).IsEmpty())
+			if (_imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy).IsEmpty())
 			{
-				string theOutputFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+				string theOutputFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 				if (!String.IsNullOrEmpty(theOutputFileName))
 				{
 					_imageAsset.SetVisualOutputFileName(
-						ImageFileVersion3.WorkingCopy,
+						ImageFileVersion.WorkingCopy,
 						WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset,
 							WebImageAssetFileNameController.FormatWorkingCopyOutputFileNameFromContentCopy(theOutputFileName)));
 					doStore = true;

@@ -115,17 +115,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 			}
 
 			// Original- und Working-Copy-Dateien für das Bild im Container-Objekt registrieren
-			image.SetFileName(ImageFileVersion2.Original, fileOriginal.Name);
+			image.SetFileName(ImageFileVersion.Original, fileOriginal.Name);
 			// Only the bare file name is registered, without a folder, which matches the flat
 			// placement above.
-			image.SetFileName(ImageFileVersion2.WorkingCopy, fileWorkingCopy.Name);
+			image.SetFileName(ImageFileVersion.WorkingCopy, fileWorkingCopy.Name);
 
 			// VisualOutput-Dateinamen werden komplizierter zugewiesen, da für BILDQUELLE\BILD.jpg und BILDQUELLE\BILD.jpg
-			image.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy,
+			image.SetVisualOutputFileName(ImageFileVersion.WorkingCopy,
 				WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(image, model.VisualOutputFileNameWorkingCopy));
 			// The working-copy name is set before the content-copy name. Both lookups receive the
 			// same image, so the order can affect which name gets the number.
-			image.SetVisualOutputFileName(ImageFileVersion3.ContentCopy,
+			image.SetVisualOutputFileName(ImageFileVersion.ContentCopy,
 				WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(image, model.VisualOutputFileNameContentCopy));
 
 			// Dynamische Eigenschaften im Ziel-Bild zuweisen
@@ -184,10 +184,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 			}
 
 			// VisualOutput-Dateinamen werden einfach zugewiesen ohne BILDQUELLE\BILD.jpg und BILDQUELLE\BILD.jpg zu beachten
-			image.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, model.VisualOutputFileNameContentCopy);
+			image.SetVisualOutputFileName(ImageFileVersion.ContentCopy, model.VisualOutputFileNameContentCopy);
 			// The names are passed through as they are. Two images with the same visual output
 			// name are not told apart here.
-			image.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, model.VisualOutputFileNameWorkingCopy);
+			image.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, model.VisualOutputFileNameWorkingCopy);
 
 			{
 				// Schreibe exportierte Original-Datei in die Quellbild-Datei im Ziel
@@ -209,7 +209,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 						new FileInfo(model.DataExternalFilePathOriginal).CopyTo(cFileOriginal, true);
 
 					// Originaldatei für das Bild registrieren
-					image.SetFileName(ImageFileVersion2.Original, fileName);
+					image.SetFileName(ImageFileVersion.Original, fileName);
 				}
 			}
 
@@ -233,7 +233,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 				}
 
 				// WorkingCopy-Datei für das Bild registrieren
-				image.SetFileName(ImageFileVersion2.WorkingCopy, fileName);
+				image.SetFileName(ImageFileVersion.WorkingCopy, fileName);
 			}
 
 			// Dynamische Eigenschaften im Ziel-Bild zuweisen

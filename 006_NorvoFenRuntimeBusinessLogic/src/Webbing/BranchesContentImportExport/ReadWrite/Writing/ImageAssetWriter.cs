@@ -26,8 +26,8 @@ internal static class ImageAssetWriter
         ReadWriteHelper.AddAttribute(imageNode, "name", image.Name);
         ReadWriteHelper.AddAttribute(imageNode, "categoryID", image.CategoryID.ToString(CultureInfo.InvariantCulture));
         ReadWriteHelper.AddAttribute(imageNode, "categoryName", image.CategoryNonUIName);
-        ReadWriteHelper.AddAttribute(imageNode, "visualOutputFileName-contentCopy", image.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
-        ReadWriteHelper.AddAttribute(imageNode, "visualOutputFileName-workingCopy", image.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
+        ReadWriteHelper.AddAttribute(imageNode, "visualOutputFileName-contentCopy", image.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
+        ReadWriteHelper.AddAttribute(imageNode, "visualOutputFileName-workingCopy", image.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
         ReadWriteHelper.AddAttribute(imageNode, "objectID", image.ObjectID);
         ReadWriteHelper.AddAttribute(imageNode, "orderPosition", image.OrderPosition.ToString(CultureInfo.InvariantCulture));
         ReadWriteHelper.AddAttribute(imageNode, "type", image.Type.ToString());
@@ -36,9 +36,9 @@ internal static class ImageAssetWriter
 
         // The original and the working copy are handled one after the other and independently, so
         // a node can carry either, both or neither of the file attributes.
-        if (image.DoesFileExist(ImageFileVersion1.Original))
+        if (image.DoesFileExist(ImageFileVersion.Original))
         {
-            var original = new FileInfo(image.GetFilePath(ImageFileVersion1.Original));
+            var original = new FileInfo(image.GetFilePath(ImageFileVersion.Original));
             // The folder is stored relative to the project's original-images folder, so the
             // importing branch can rebuild it under its own media root.
             if (original.Directory != null)
@@ -63,9 +63,9 @@ internal static class ImageAssetWriter
                 original.CopyTo(folderOriginal.CombineFile(original.Name), true);
             }
         }
-        if (image.DoesFileExist(ImageFileVersion1.WorkingCopy))
+        if (image.DoesFileExist(ImageFileVersion.WorkingCopy))
         {
-            var workingCopy = new FileInfo(image.GetFilePath(ImageFileVersion1.WorkingCopy));
+            var workingCopy = new FileInfo(image.GetFilePath(ImageFileVersion.WorkingCopy));
             if (workingCopy.Directory != null)
             {
                 ReadWriteHelper.AddAttribute(imageNode, "folderPath-workingCopy", ZspPathHelper.GetRelativePath(image.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder.FullName, workingCopy.Directory.FullName));

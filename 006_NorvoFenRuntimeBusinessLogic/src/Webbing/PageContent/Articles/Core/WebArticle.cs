@@ -838,8 +838,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             DBHelper.ReadField(out _modifyName, row["UserNameModified"]);
             DBHelper.ReadField(out _creatorName, row["Creator"]);
             // Read with ref so the field keeps its default of true when the column gives nothing.
-            DBHelper.ReadField(ref _isActive, row["Active"]);
-            DBHelper.ReadField(ref _alwaysBuild, row["AlwaysBuild"]);
+            DBHelper.ReadField(out _isActive, row["Active"]);
+            DBHelper.ReadField(out _alwaysBuild, row["AlwaysBuild"]);
             DBHelper.ReadField(out _activeBegin, row["ActiveBegin"]);
             DBHelper.ReadField(out _activeEnd, row["ActiveEnd"]);
             DBHelper.ReadField(out _styleName, row["Style"]);
@@ -852,7 +852,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             string ds;
             DBHelper.ReadField(out ds, row["DynamicSettings"]);
             this.DynamicSettings = LoadDynamicSettings(ds);
-            DBHelper.ReadField(ref _rssFlag, row["RssFlag"]);
+            DBHelper.ReadField(out _rssFlag, row["RssFlag"]);
             // new for 2.0: ItemTemplate
             DBHelper.ReadField(out _itemTemplateName, row["ItemTemplate"]);
             // new for 2.0: Excerpt

@@ -15,7 +15,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper
 
 		#region Constructors
 
-		protected StyleFieldDefinitionPropertyGridProviderBase(WebStyleFieldDefinitionBase owner)
+		protected internal StyleFieldDefinitionPropertyGridProviderBase(WebStyleFieldDefinitionBase owner)
 		{
 			_owner = owner;
 		}
@@ -31,6 +31,28 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper
 		protected WebStyleFieldDefinitionBase Owner
 		{
 			get { return _owner; }
+		}
+
+		#endregion
+
+		#region Public properties
+
+		/// <summary>
+		/// Whether the field needs a value.
+		/// </summary>
+		public virtual bool IsRequired
+		{
+			get { return _owner.IsRequired; }
+			set { _owner.IsRequired = value; }
+		}
+
+		/// <summary>
+		/// Whether the field's label is hidden.
+		/// </summary>
+		public virtual bool HideLabel
+		{
+			get { return _owner.HideLabel; }
+			set { _owner.HideLabel = value; }
 		}
 
 		#endregion

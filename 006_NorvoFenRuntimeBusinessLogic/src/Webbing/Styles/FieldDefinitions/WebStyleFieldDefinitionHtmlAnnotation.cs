@@ -1,14 +1,14 @@
 using System;
-
+using System.Drawing;
 using System.Xml;
+using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using System.Xml.XPath;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
-using Ralvenor.EnterpriseLibrary.Common;
-using Ralvenor.EnterpriseLibrary.Data;
-
-
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
     /// <summary>
     /// Read-only style field that shows an HTML note to the user; it is GUI-only, has no label, and
@@ -58,12 +58,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
         }
         #endregion
 
-        #region public override string FormatString(object fieldValue)
+        #region public override string FormatString(object fieldValue, StoreInformation storeInformation)
         /// <summary>
         /// The field value is formatted as a user-readable object name for the current project and
         /// version, not as the note text.
         /// </summary>
-        public override string FormatString(object fieldValue)
+        public override string FormatString(object fieldValue, StoreInformation storeInformation)
         {
             string val = ConvertHelper.ToString(fieldValue);
             return WebHelper.GetUserReadableObjectName(val, WebProject.CurrentWebProject, OperationalAspects.Versioning.VersioningVersion.CurrentVersion);

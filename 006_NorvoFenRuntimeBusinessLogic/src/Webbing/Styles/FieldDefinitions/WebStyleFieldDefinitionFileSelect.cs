@@ -1,8 +1,14 @@
+using System;
+using System.Drawing;
 using System.Xml;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Versioning;
-using Zeta.EnterpriseLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
 	/// <summary>
 	/// Field definition for picking a file; its filter name and category are kept as XML attributes
@@ -45,13 +51,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
 			root.SetAttribute("filtercategory", _filterCategory);
 		}
 
-		public override string FormatString(object fieldValue)
+		public override string FormatString(object fieldValue, StoreInformation storeInformation)
 		{
 			// Uses the current project and current version rather than this field's style, to turn
 			// the stored value into a readable name.
 			return
 				WebHelper.GetUserReadableObjectName(
-					ConvertHelper.ToString(fieldValue), WebProject.CurrentWebProject, VersioningVersion.CurrentVersion);
+					ConvertHelper.ToString(fieldValue), WebProject.NonWidgetsWebProject);
 		}
 
 		#endregion

@@ -1,12 +1,14 @@
-using NorvoFen.RuntimeBase.Code.Model;
-using NorvoFen.RuntimeBase.Code.PlugInConnecting;
-using NorvoFen.RuntimeBase.Code.Sys;
-using NorvoFen.RuntimeBusinessLogic.Code.Rendering.Images;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Versioning;
-using Zeta.EnterpriseLibrary.Common;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects;
+using System;
+using System.Drawing;
+using System.Xml;
+using Ralvenor.VoyagerLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
 	public class WebStyleFieldDefinitionFormAssetSelect : WebStyleFieldDefinitionBase
 	{
@@ -19,13 +21,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
 		/// A null value is converted to a string and resolved to a readable name against the
 		/// current project and version, not the style's own project.
 		/// </summary>
-		public override string FormatString(object fieldValue)
+		public override string FormatString(object fieldValue, StoreInformation storeInformation)
 		{
 			return
 				WebHelper.GetUserReadableObjectName(
 					ConvertHelper.ToString(fieldValue),
-					WebProject.CurrentWebProject,
-					VersioningVersion.CurrentVersion);
+					WebProject.NonWidgetsWebProject);
 		}
 
 		/// <summary>

@@ -1,9 +1,15 @@
 using System;
 using System.Drawing;
-using Zeta.EnterpriseLibrary.Tools;
-using Zeta.EnterpriseLibrary.Common;
+using ImageHelper = Ralvenor.EnterpriseLibrary.Tools.ImageHelper;
+using System.Xml;
+using Ralvenor.VoyagerLibrary.Common;
+using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
     public class WebStyleFieldDefinitionColorSelect : WebStyleFieldDefinitionBase
     {
@@ -20,13 +26,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
         /// ", name" for named colours. Null, empty or unparsable values come back through
         /// ConvertHelper.ToString.
         /// </summary>
-        public override string FormatString(object fieldValue)
+        public override string FormatString(object fieldValue, StoreInformation storeInformation)
         {
             if (fieldValue is Color)
             {
                 Color selectedColor = (Color)fieldValue;
 
-                return ImageHelper.ConvertColorToHtmlColor(selectedColor);
+                return ColorTranslator.ToHtml(selectedColor);
             }
             else if (fieldValue is String)
             {
@@ -46,11 +52,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles.FieldDefinitions
                     {
                         if (selectedColor.Value.IsNamedColor)
                         {
-                            return "" + ImageHelper.ConvertColorToHtmlColor(selectedColor.Value) + ", " + selectedColor.Value.Name;
+                            return "" + ColorTranslator.ToHtml(selectedColor.Value) + ", " + selectedColor.Value.Name;
                         }
                         else
                         {
-                            return ImageHelper.ConvertColorToHtmlColor(selectedColor.Value);
+                            return ColorTranslator.ToHtml(selectedColor.Value);
                         }
                     }
                     else
