@@ -157,7 +157,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 					// wildcard characters would widen the match.
 					string searchPattern = String.Format(
 						"Backup - {0} - *.zip",
-						WebProject.Settings.Title
+						WebProject.SettingsGeneral.Title
 						);
 					// With the default frequency of 7 days and the factor of 4, archives last
 					// written more than 28 days ago are deleted. A frequency of zero makes the
@@ -221,12 +221,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 				{
 					var compressInfos = new CompressHeterogeneousInfos();
 
-					doCollectFiles(compressInfos, WebProject.Settings.WebFolder, includeMedia, progress);
+					doCollectFiles(compressInfos, WebProject.SettingsGeneral.WebFolder, includeMedia, progress);
 					doCollectDatabaseContent(compressInfos, progress);
 
 					if (includeOutputFolder)
 					{
-						doCollectFiles(compressInfos, WebProject.Settings.OutputBaseFolder, true, progress);
+						doCollectFiles(compressInfos, WebProject.SettingsOutput.GetOutputBaseFolder(), true, progress);
 					}
 
 					if (includeTemplates)
@@ -256,7 +256,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 					// so the name format and those must change together.
 					string zipFileName = String.Format(
 						"Backup - {0} - {1} - {2}.zpautobackup.zip",
-						WebProject.Settings.Title,
+						WebProject.SettingsGeneral.Title,
 						DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss"),
 						Guid.NewGuid().ToString("N")
 						);
@@ -315,7 +315,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
 					WebProject.Host.ReloadWebProjectOnFolderPathChange = originalConnectionReloadingSetting;
 
-					WebProject.Load(new FileOrDirectoryInfo(WebProject.Settings.BaseFolder));
+					WebProject.Load(new FileOrDirectoryInfo(WebProject.SettingsGeneral.BaseFolder));
 				}
 			}
 			finally
@@ -336,7 +336,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 		{
 			if (String.IsNullOrEmpty(destinationFolderPath))
 			{
-				destinationFolderPath = WebProject.Settings.BaseFolder.FullName;
+				destinationFolderPath = WebProject.SettingsGeneral.BaseFolder.FullName;
 			}
 
 			if (progress != null)
@@ -566,42 +566,42 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
 		public bool WantScheduledBackup
 		{
-			get { return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.WantScheduledBackup"], true); }
-			set { WebProject.Settings.DynamicSettings["CreateBackup.WantScheduledBackup"] = value; }
+			get { return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.WantScheduledBackup"], true); }
+			set { WebProject.SettingsDynamic["CreateBackup.WantScheduledBackup"] = value; }
 		}
 
 		public bool ScheduledBackupIncludeMedia
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeMedia"], true);
+				return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeMedia"], true);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeMedia"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeMedia"] = value; }
 		}
 
 		public bool ScheduledBackupIncludeTemplates
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeTemplates"], true);
+				return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeTemplates"], true);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeTemplates"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeTemplates"] = value; }
 		}
 
 		public bool ScheduledBackupIncludeOutputFolder
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeOutputFolder"], false);
+				return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeOutputFolder"], false);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupIncludeOutputFolder"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.ScheduledBackupIncludeOutputFolder"] = value; }
 		}
 
 		public DirectoryInfo DestinationFolderPath
 		{
 			get
 			{
-				var rawString = ConvertHelper.ToString(WebProject.Settings.DynamicSettings["CreateBackup.DestinationFolderPath"], WebProject.Host.BackupFolder.FullName);
+				var rawString = ConvertHelper.ToString(WebProject.SettingsDynamic["CreateBackup.DestinationFolderPath"], WebProject.Host.BackupFolder.FullName);
 				var pathString = PathHelper.GetAbsolutePath(rawString, WebProject.Host.BackupFolder.FullName);
 				var path = new DirectoryInfo(pathString);
 				// Reading this property creates the folder if it does not exist yet. The setter
@@ -611,7 +611,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 			set
 			{
 				var relativePath = PathHelper.GetRelativePath(WebProject.Host.BackupFolder.FullName, value.FullName);
-				WebProject.Settings.DynamicSettings["CreateBackup.DestinationFolderPath"] = relativePath;
+				WebProject.SettingsDynamic["CreateBackup.DestinationFolderPath"] = relativePath;
 			}
 		}
 
@@ -619,9 +619,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.PublishToFtp"], true);
+				return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.PublishToFtp"], true);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.PublishToFtp"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.PublishToFtp"] = value; }
 		}
 
 		public WebPublishingServer WebPublishingServer
@@ -630,7 +630,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 			{
 				// An unset or unknown server id falls back to the project's primary publishing
 				// server.
-				int id = ConvertHelper.ToInt32(WebProject.Settings.DynamicSettings["CreateBackup.WebPublishingServer"], 0);
+				int id = ConvertHelper.ToInt32(WebProject.SettingsDynamic["CreateBackup.WebPublishingServer"], 0);
 				var server = WebProject.Settings.GetPublishingServerByID(id);
 				if (server == null)
 				{
@@ -638,37 +638,37 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 				}
 				return server;
 			}
-			set { var x = value == null ? 0 : value.ID; WebProject.Settings.DynamicSettings["CreateBackup.WebPublishingServer"] = x; }
+			set { var x = value == null ? 0 : value.ID; WebProject.SettingsDynamic["CreateBackup.WebPublishingServer"] = x; }
 		}
 
 		public bool BackupCurrentLayoutFolder
 		{
-			get { return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.BackupCurrentLayoutFolder"], true); }
-			set { WebProject.Settings.DynamicSettings["CreateBackup.BackupCurrentLayoutFolder"] = value; }
+			get { return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.BackupCurrentLayoutFolder"], true); }
+			set { WebProject.SettingsDynamic["CreateBackup.BackupCurrentLayoutFolder"] = value; }
 		}
 
 		public int ScheduledBackupFrequencyDays
 		{
-			get { return ConvertHelper.ToInt32(WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupFrequencyDays"], 7); }
-			set { WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupFrequencyDays"] = value; }
+			get { return ConvertHelper.ToInt32(WebProject.SettingsDynamic["CreateBackup.ScheduledBackupFrequencyDays"], 7); }
+			set { WebProject.SettingsDynamic["CreateBackup.ScheduledBackupFrequencyDays"] = value; }
 		}
 
 		public bool ScheduledBackupDeleteOldBackups
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupDeleteOldBackups"], true);
+				return ConvertHelper.ToBoolean(WebProject.SettingsDynamic["CreateBackup.ScheduledBackupDeleteOldBackups"], true);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.ScheduledBackupDeleteOldBackups"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.ScheduledBackupDeleteOldBackups"] = value; }
 		}
 
 		public DateTime LastScheduledBackupDate
 		{
 			get
 			{
-				return ConvertHelper.ToDateTime(WebProject.Settings.DynamicSettings["CreateBackup.LastScheduledBackupDate"]);
+				return ConvertHelper.ToDateTime(WebProject.SettingsDynamic["CreateBackup.LastScheduledBackupDate"]);
 			}
-			set { WebProject.Settings.DynamicSettings["CreateBackup.LastScheduledBackupDate"] = value; }
+			set { WebProject.SettingsDynamic["CreateBackup.LastScheduledBackupDate"] = value; }
 		}
 
 		public void MarkScheduledBackupCreated()
@@ -745,7 +745,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 			{
 				string searchPattern = String.Format(
 						"Backup - {0} - *.zip",
-						WebProject.Settings.Title
+						WebProject.SettingsGeneral.Title
 						);
 				var files = DestinationFolderPath.GetFiles(searchPattern);
 				if (files.Length > 0)
@@ -795,7 +795,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 					continue;
 				}
 
-				var baseFolderString = WebProject.Settings.BaseFolder.FullName;
+				var baseFolderString = WebProject.SettingsGeneral.BaseFolder.FullName;
 				string folderPathString;
 				// Files under the project base folder are stored with paths relative to it, for
 				// example "C:\Proj\Web\a.css" becomes "Web\a.css", which restore then resolves

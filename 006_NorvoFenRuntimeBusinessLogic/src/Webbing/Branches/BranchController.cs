@@ -80,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
                 if (layouts.Length > 0)
                 {
                     webProject.Settings.Layout = layouts[0];
-                    webProject.Settings.Store(new OutputInformation());
+                    webProject.SettingsGeneral.Store(new OutputInformation());
                 }
             }
 

@@ -1,3 +1,4 @@
+using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;

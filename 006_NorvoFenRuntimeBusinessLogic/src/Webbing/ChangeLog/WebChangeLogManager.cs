@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 				                                 		OperationType = operationType,
 				                                 		TableID = changedObject.TableID,
 				                                 		TableName = changedObject.TableName,
-				                                 		UserSamName = WebProject.Settings.CurrentUserSamName
+				                                 		UserSamName = WebProject.SettingsGeneral.CurrentUserSamName
 				                                 	};
 
 				StoreChangeWorkItemCallbackParams storeChangeWorkItemCallbackParams = new StoreChangeWorkItemCallbackParams

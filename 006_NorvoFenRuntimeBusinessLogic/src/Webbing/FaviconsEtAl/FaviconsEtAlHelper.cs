@@ -1,3 +1,4 @@
+using ZetaShortPaths;
 using System.Drawing;
 using MoreLinq;
 using NorvoFen.RuntimeBase.Images;

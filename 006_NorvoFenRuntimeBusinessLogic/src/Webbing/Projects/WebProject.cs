@@ -127,6 +127,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
         private SymlinkContainerPropagationManager _symlinkContainerPropagationManager;
 
         private WebProjectSettingsConfigurationFile _settingsConfigFile;
+        private WebProject _widgetsWebProject;
 
         public DictionaryEx<string, object> LoadedLifetimeObjectStorage { get; } = new();
 
@@ -319,6 +320,90 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
         }
 
         public bool IsEmpty => !IsLoaded;
+
+        public bool IsReadOnly => ReadOnlyMode == ReadOnlyMode.ReadOnly;
+
+        /// <summary>
+        /// True when the project lies in the widgets folder (compared lower-case, without trailing
+        /// slashes); false for quick loads and while nothing is loaded.
+        /// </summary>
+        public bool IsWidgetWebProject
+        {
+            get
+            {
+                var widgetsFolder = Context.GlobalFolderEnvironment?.FolderStorageManager?.WidgetsFolder;
+                var baseFolder = BaseFolderPath;
+                if (IsQuickLoad || widgetsFolder == null || baseFolder == null || string.IsNullOrEmpty(baseFolder.FullName)) return false;
+
+                var widgetsFolderPath = widgetsFolder.FullName.TrimEnd('\\', '/').ToLowerInvariant();
+                var baseFolderPath = baseFolder.FullName.TrimEnd('\\', '/').ToLowerInvariant();
+                return widgetsFolderPath.StartsWith(baseFolderPath, StringComparison.Ordinal);
+            }
+        }
+
+        /// <summary>
+        /// Process-wide: while set, a widgets project hands this project on as its non-widgets project.
+        /// </summary>
+        public static WebProject TemporaryNonWidgetsWebProject { get; set; }
+
+        /// <summary>
+        /// A writable, fully loaded widgets project leads to the temporary project when one is set, else to
+        /// the environment's main project; every other project is its own non-widgets project.
+        /// </summary>
+        public WebProject NonWidgetsWebProject
+        {
+            get
+            {
+                if (!IsReadOnly && !IsQuickLoad && IsWidgetWebProject)
+                {
+                    return TemporaryNonWidgetsWebProject ?? Context.WebEnvironment?.Project ?? this;
+                }
+
+                return this;
+            }
+        }
+
+        /// <summary>
+        /// Null for quick loads, this project for a widgets project; else the project in the widgets folder,
+        /// loaded read-only on first access and kept until Clear().
+        /// </summary>
+        public WebProject WidgetsWebProject
+        {
+            get
+            {
+                if (IsQuickLoad) return null;
+                if (IsWidgetWebProject) return this;
+
+                if (_widgetsWebProject == null)
+                {
+                    var widgetsFolder = Context.GlobalFolderEnvironment?.FolderStorageManager?.WidgetsFolder;
+                    if (widgetsFolder == null || !widgetsFolder.Exists)
+                        throw new ZpRuntimeBusinessLogicException("Der Widgets-Ordner „" + widgetsFolder?.FullName + "“ wurde nicht gefunden.");
+
+                    var path = new ZspFileOrDirectoryInfo(widgetsFolder.FullName);
+                    if (!new WebProjectHelper().IsValidWebPath(path))
+                        throw new ZpRuntimeBusinessLogicException("Im Widgets-Ordner „" + widgetsFolder.FullName + "“ liegt kein Webprojekt.");
+
+                    var project = new WebProject(Context, ReadOnlyMode.ReadOnly);
+                    project.Load(path);
+                    _widgetsWebProject = project;
+                }
+
+                return _widgetsWebProject;
+            }
+        }
+
+        /// <summary>
+        /// A normal project leads to its widgets project; a widgets project and a quick load end the chain
+        /// with null. An empty project throws.
+        /// </summary>
+        public WebProject GetNextWebProjectInBubbleChain()
+        {
+            if (IsQuickLoad || IsWidgetWebProject) return null;
+            if (IsEmpty) throw new ZpRuntimeBusinessLogicException("Das Projekt ist nicht geladen.");
+
+            return WidgetsWebProject ?? throw new ZpRuntimeBusinessLogicException("Kein Widgets-Projekt vorhanden.");
+        }
 
         [DebuggerHidden]
         public WebArticleManager ArticleManager => _articleManager ??= new WebArticleManager(this);
@@ -1005,6 +1090,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
             _keepAliveManager = null;
             _cloudManager = null;
             _projectLockManager = null;
+            _widgetsWebProject = null;
             // The shop guard is closed but not set to null. EnsureShopConnectionPoolGuard replaces
             // it only when it reports being empty.
             ShopConnectionPoolGuard?.SafeClose(false);

@@ -73,7 +73,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 			WebProject.Settings.RemoveTemplateLink(this);
 			// The link is removed in memory first and then the whole settings are written, so the
 			// removal is saved at once.
-			WebProject.Settings.Store(outputInformation);
+			WebProject.SettingsGeneral.Store(outputInformation);
 		}
 
 		public override void CopyFrom(WebObjectBase source, StoreInformation outputInformation)
@@ -167,7 +167,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 				{
                     // With an empty raw folder, as on the primary link, this is the site's own
                     // output base folder.
-                    DirectoryInfo folder = new DirectoryInfo(WebProject.CompletePaths(PathHelper.Combine(WebProject.Settings.OutputBaseFolder.FullName, this.RawOutputBaseFolder)));
+                    DirectoryInfo folder = new DirectoryInfo(WebProject.CompletePaths(PathHelper.Combine(WebProject.SettingsOutput.GetOutputBaseFolder().FullName, this.RawOutputBaseFolder)));
 					ProducerFileHelper.CheckCreateFolder(folder);
 					this._cacheForOutputBaseFolder = folder;
 				}
@@ -177,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 			{
 				if (this._cacheForPreviewBaseFolder == null)
 				{
-                    DirectoryInfo folder = new DirectoryInfo(WebProject.CompletePaths(PathHelper.Combine(WebProject.Settings.PreviewBaseFolder.FullName, this.RawOutputBaseFolder)));
+                    DirectoryInfo folder = new DirectoryInfo(WebProject.CompletePaths(PathHelper.Combine(WebProject.SettingsOutput.GetPreviewBaseFolder().FullName, this.RawOutputBaseFolder)));
 					ProducerFileHelper.CheckCreateFolder(folder);
 					this._cacheForPreviewBaseFolder = folder;
 				}
@@ -195,7 +195,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 				{
 					// A relative raw folder is taken from the web folder; the folder is created
 					// when first asked for.
-					DirectoryInfo folder = new DirectoryInfo(PathHelper.GetAbsolutePath(this.RawTemplateFolder, WebProject.Settings.WebFolder.FullName));
+					DirectoryInfo folder = new DirectoryInfo(PathHelper.GetAbsolutePath(this.RawTemplateFolder, WebProject.SettingsGeneral.WebFolder.FullName));
 					ProducerFileHelper.CheckCreateFolder(folder);
 					this._cacheForTemplateFolder = folder;
 				}
@@ -262,7 +262,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
                     // The media folder sits under the site output base, not under
                     // GetOutputBaseFolder, though it already includes the raw sub-folder through
                     // OutputMediaRelativeFolder.
-                    string path = PathHelper.Combine(WebProject.CompletePaths(WebProject.Settings.OutputBaseFolder.FullName), this.OutputMediaRelativeFolder);
+                    string path = PathHelper.Combine(WebProject.CompletePaths(WebProject.SettingsOutput.GetOutputBaseFolder().FullName), this.OutputMediaRelativeFolder);
                     DirectoryInfo folder = new DirectoryInfo(path);
 
                     ProducerFileHelper.CheckCreateFolder(folder);
@@ -275,7 +275,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
             {
                 if (this._cacheForPreviewMediaFolder == null)
                 {
-                    string path = PathHelper.Combine(WebProject.CompletePaths(WebProject.Settings.PreviewBaseFolder.FullName), this.OutputMediaRelativeFolder);
+                    string path = PathHelper.Combine(WebProject.CompletePaths(WebProject.SettingsOutput.GetPreviewBaseFolder().FullName), this.OutputMediaRelativeFolder);
                     DirectoryInfo folder = new DirectoryInfo(path);
 
                     ProducerFileHelper.CheckCreateFolder(folder);
@@ -385,7 +385,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 				{
 					// Template media goes to "_media", kept apart from the page media folder
 					// "media" in the same base.
-					DirectoryInfo folder = new DirectoryInfo(PathHelper.Combine(WebProject.CompletePaths(WebProject.Settings.OutputBaseFolder.FullName), OutputTemplateMediaRelativeFolder));
+					DirectoryInfo folder = new DirectoryInfo(PathHelper.Combine(WebProject.CompletePaths(WebProject.SettingsOutput.GetOutputBaseFolder().FullName), OutputTemplateMediaRelativeFolder));
 					ProducerFileHelper.CheckCreateFolder(folder);
 					this._cacheForOutputTemplateMediaFolder = folder;
 				}
@@ -396,7 +396,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
 			{
 				if (this._cacheForPreviewTemplateMediaFolder == null)
 				{
-					DirectoryInfo folder = new DirectoryInfo(PathHelper.Combine(WebProject.CompletePaths(WebProject.Settings.PreviewBaseFolder.FullName), OutputTemplateMediaRelativeFolder));
+					DirectoryInfo folder = new DirectoryInfo(PathHelper.Combine(WebProject.CompletePaths(WebProject.SettingsOutput.GetPreviewBaseFolder().FullName), OutputTemplateMediaRelativeFolder));
 					ProducerFileHelper.CheckCreateFolder(folder);
 					this._cacheForPreviewTemplateMediaFolder = folder;
 				}

@@ -1,3 +1,4 @@
+using ZetaShortPaths;
 using System;
 using System.Collections.Generic;
 using System.Data;

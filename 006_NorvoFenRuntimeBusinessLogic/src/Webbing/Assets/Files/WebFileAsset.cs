@@ -211,7 +211,7 @@ public sealed class WebFileAsset : WebFileAssetBase
     public override void Delete(StoreInformation storeInformation)
     {
         // In a read-only project, Delete silently does nothing rather than throwing.
-        if (this.WebProject.ReadOnlyMode != ProjectReadOnlyMode.None)
+        if (this.WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
         {
             return;
         }

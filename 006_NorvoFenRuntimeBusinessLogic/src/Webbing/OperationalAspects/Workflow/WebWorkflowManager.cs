@@ -239,7 +239,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		public bool CanPerform(WebPage page, UserPagePermission permissions, out WorkflowPerformReason reason)
 		{
 			// Uses the current user from the project settings.
-			return CanPerform(this.WebProject.Settings.CurrentUser, page, permissions, out reason);
+			return CanPerform(this.WebProject.SettingsGeneral.CurrentUser, page, permissions, out reason);
 		}
 
 		/// <summary>
@@ -276,7 +276,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
 		public void CheckPerform(WebPage page, UserPagePermission permissions)
 		{
-			CheckPerform(this.WebProject.Settings.CurrentUser, page, permissions);
+			CheckPerform(this.WebProject.SettingsGeneral.CurrentUser, page, permissions);
 		}
 
 		/// <summary>
@@ -308,7 +308,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
 		public bool CanPerform(WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
-			return CanPerform(WebProject.Settings.CurrentUser, pageItem, permissions, outputInformation, out reason);
+			return CanPerform(WebProject.SettingsGeneral.CurrentUser, pageItem, permissions, outputInformation, out reason);
 		}
 
 		/// <summary>
@@ -349,7 +349,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
 		public void CheckPerform(WebPageItem pageItem, UserPagePermission permissions, StoreInformation outputInformation)
 		{
-			CheckPerform(WebProject.Settings.CurrentUser, pageItem, permissions, outputInformation);
+			CheckPerform(WebProject.SettingsGeneral.CurrentUser, pageItem, permissions, outputInformation);
 		}
 
 		/// <summary>
@@ -380,7 +380,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <returns>True in case the user can perform the action, otherwise false.</returns>
 		public bool CanPerform(WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation, out WorkflowPerformReason reason)
 		{
-			return CanPerform(WebProject.Settings.CurrentUser, asset, permissions, outputInformation, out reason);
+			return CanPerform(WebProject.SettingsGeneral.CurrentUser, asset, permissions, outputInformation, out reason);
 		}
 
 		/// <summary>
@@ -438,7 +438,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 		/// <exception cref="WorkflowException">Thrown if workflow doesn't allow this action or the user doesn't have sufficient permission.</exception>
 		public void CheckPerform(WebAsset asset, UserPagePermission permissions, StoreInformation outputInformation)
 		{
-			CheckPerform(WebProject.Settings.CurrentUser, asset, permissions, outputInformation);
+			CheckPerform(WebProject.SettingsGeneral.CurrentUser, asset, permissions, outputInformation);
 		}
 
 		/// <summary>
@@ -490,7 +490,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 			// The instance is stored before the settings, as both must be written for the new
 			// primary to be found later.
 			instance.Store();
-			this.WebProject.Settings.Store(outputInformation);
+			this.WebProject.SettingsGeneral.Store(outputInformation);
 
 			return instance;
 		}

@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			{
 				// The state recorded is whatever the object holds after the store. The before step
 				// asked for Editing.
-				HelperPush(beforeResult, InspectedObject.WorkflowState, WebProject.Settings.CurrentUserSamName);
+				HelperPush(beforeResult, InspectedObject.WorkflowState, WebProject.SettingsGeneral.CurrentUserSamName);
 			}
 		}
 
@@ -150,14 +150,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 				newHistoryItem.TableID = InspectedObject.ID;
 				newHistoryItem.TableName = InspectedObject.TableName;
 				newHistoryItem.Comment = beforeResult.Comment;
-				newHistoryItem.UserSamNameComesFrom = WebProject.Settings.CurrentUserSamName;
+				newHistoryItem.UserSamNameComesFrom = WebProject.SettingsGeneral.CurrentUserSamName;
 				// Unknown marks an object that had no earlier history entry. HelperPush uses the
 				// same convention.
 				newHistoryItem.StateComesFrom = (oldHistoryItem == null) ? WorkflowState.Unknown : oldHistoryItem.StateGoesTo;
 				// A reject goes back to whoever made the previous transition. That is normally the
 				// user who forwarded. Only when there is no earlier history does it go to the
 				// current user.
-				newHistoryItem.UserSamNameGoesTo = (oldHistoryItem == null) ? WebProject.Settings.CurrentUser.SamName : oldHistoryItem.UserSamNameComesFrom;
+				newHistoryItem.UserSamNameGoesTo = (oldHistoryItem == null) ? WebProject.SettingsGeneral.CurrentUser.SamName : oldHistoryItem.UserSamNameComesFrom;
 				newHistoryItem.StateGoesTo = WorkflowState.Rejected;
 				if (oldHistoryItem != null)
 				{
@@ -515,7 +515,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 		{
 			DateTime now = DateTime.Now;
 			// With no current user, the entries are stamped with an empty user name.
-			string userSamName = WebProject.Settings.CurrentUser == null ? string.Empty : WebProject.Settings.CurrentUser.SamName;
+			string userSamName = WebProject.SettingsGeneral.CurrentUser == null ? string.Empty : WebProject.SettingsGeneral.CurrentUser.SamName;
 			Ralvenor.EnterpriseLibrary.Logging.LogCentral.Current.LogInfo(
 				string.Format("[WF] General workflow store behaviour. Refreshing version info with user '{0}' and result '{1}'.",
 					userSamName, DumpBuilder.Dump(beforeResult, false)));
@@ -676,7 +676,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 			newHistoryItem.TableName = InspectedObject.TableName;
 			newHistoryItem.Comment = beforeResult.Comment;
 			newHistoryItem.UserDefinedInfo = userDefinedInfo;
-			newHistoryItem.UserSamNameComesFrom = WebProject.Settings.CurrentUserSamName;
+			newHistoryItem.UserSamNameComesFrom = WebProject.SettingsGeneral.CurrentUserSamName;
 			newHistoryItem.StateComesFrom = (oldHistoryItem == null) ? WorkflowState.Unknown : oldHistoryItem.StateGoesTo;
 			newHistoryItem.StateGoesTo = workflowStateToSetTo;
 			newHistoryItem.UserSamNameGoesTo = userSamNameGoesTo;

@@ -58,11 +58,11 @@ public class WorkflowStoreBehaviourInstanceCollection : System.Collections.Gener
 	internal void Initialize() {
 		// we haven't implemented a ItemStoringCompleted, because we
 		// want the changes to be stored first, so we store it in item storing.
-		this._workflowManager.WebProject.Settings.ItemStoring += (sender, e) => {
+		this._workflowManager.WebProject.SettingsGeneral.ItemStoring += (sender, e) => {
 			// Runs on ItemStoring so the serialized rules are in the settings before the settings
 			// themselves are written.
 			XmlDocument tmpDoc = this.StoreToXml();
-			this._workflowManager.WebProject.Settings.DynamicSettings["WorkflowStoreBehaviourInstanceCollection"] = tmpDoc.OuterXml;
+			this._workflowManager.WebProject.SettingsDynamic["WorkflowStoreBehaviourInstanceCollection"] = tmpDoc.OuterXml;
 		};
 	}
 
@@ -71,7 +71,7 @@ public class WorkflowStoreBehaviourInstanceCollection : System.Collections.Gener
 		this.Clear();
 
 		// A missing or empty setting leaves the collection empty instead of failing.
-		string workflowStoreBehavioursAsString = ConvertHelper.ToString(this._workflowManager.WebProject.Settings.DynamicSettings["WorkflowStoreBehaviourInstanceCollection"]);
+		string workflowStoreBehavioursAsString = ConvertHelper.ToString(this._workflowManager.WebProject.SettingsDynamic["WorkflowStoreBehaviourInstanceCollection"]);
 		if (string.IsNullOrEmpty(workflowStoreBehavioursAsString) == false) {
 			XmlDocument xml = new XmlDocument();
 			// No resolver, so external entities or DTDs in the stored string are not fetched.

@@ -414,7 +414,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
         {
             // In any read-only mode the call does nothing at all, with no exception, so callers
             // cannot tell that nothing was saved.
-            if (WebProject.ReadOnlyMode == ReadOnlyMode.None)
+            if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
             {
                 base.Store(storeInformation);
 
@@ -446,7 +446,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
         public override void Delete(StoreInformation storeInformation)
         {
             // As with Store, a read-only project makes this a silent no-op.
-            if (WebProject.ReadOnlyMode == ReadOnlyMode.None)
+            if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
             {
                 base.Delete(storeInformation);
 

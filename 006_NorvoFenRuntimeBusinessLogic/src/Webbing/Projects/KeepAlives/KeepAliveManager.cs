@@ -45,7 +45,7 @@ public class KeepAliveManager
 		get
 		{
 			WebProject webProject = _project;
-			if (webProject != null && webProject.ReadOnlyMode == WebProjectReadOnlyMode.None)
+			if (webProject != null && webProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				WebProjectSettingsGeneral settingsGeneral = webProject.SettingsGeneral;
 				if (settingsGeneral != null && !settingsGeneral.UserManagementDisabled && webProject.IsLoaded && IsKeepAliveActive && !_project.IsQuickLoad)
@@ -76,7 +76,7 @@ public class KeepAliveManager
 	public void ProcessKeepAlive()
 	{
 		// The read-only check repeats what WantUseKeepAlives already tests.
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}
@@ -109,7 +109,7 @@ public class KeepAliveManager
 	/// </summary>
 	public void CleanupKeepAlive()
 	{
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}

@@ -93,7 +93,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 		/// </summary>
 		public void Store()
 		{
-			if(this.ats.ReadOnlyMode == ReadOnlyMode.None)
+			if(this.ats.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				this.ats.SettingsDynamic["publishingSettings"] = this.storeToXml();
 				this.ats.SettingsDynamic.Flush();
@@ -110,7 +110,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 			// old value afterwards.
 			set
 			{
-				if(this.ats.ReadOnlyMode == ReadOnlyMode.None)
+				if(this.ats.ReadOnlyMode == ReadOnlyMode.Writable)
 				{
 					this.ats.SettingsDynamic["DidEverShowPublishDialogSuccessfully"] = value;
 					this.ats.SettingsDynamic.Flush();
@@ -172,7 +172,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 		/// </summary>
 		public void StoreServerRequirementsCheckResult(PublishingServerRequirementsCheckOutcome outcome, PublishingServerRequirementsCheckOrigin origin, DateTime checkedUtc, string fingerprint)
 		{
-			if(this.ats.ReadOnlyMode != ReadOnlyMode.None)
+			if(this.ats.ReadOnlyMode != ReadOnlyMode.Writable)
 			{
 				return;
 			}
@@ -188,7 +188,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 
 		public void ClearServerRequirementsCheckResult()
 		{
-			if(this.ats.ReadOnlyMode != ReadOnlyMode.None)
+			if(this.ats.ReadOnlyMode != ReadOnlyMode.Writable)
 			{
 				return;
 			}

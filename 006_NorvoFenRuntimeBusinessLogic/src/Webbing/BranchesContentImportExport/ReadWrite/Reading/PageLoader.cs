@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Common;
 using System;
 using System.Globalization;
 using System.Linq;

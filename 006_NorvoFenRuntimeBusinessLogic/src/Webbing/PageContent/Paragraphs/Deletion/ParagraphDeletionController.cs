@@ -37,7 +37,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                             Convert.ToInt32(
                                 webProject.DataQuerier?.ExecuteValue(
                                     @$"SELECT COUNT(*) FROM [PageItem] WHERE [ParagraphID]={paragraph.ID}",
-                                    new Data.Caching.DataCacheInformation("PageItem")
+                                    new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("PageItem")
                                 )
                             );
 
@@ -81,7 +81,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                 ))
                 AND [ParagraphColumn].[PageID] = {page.ID}
                 ",
-                new Data.Caching.DataCacheInformation("ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("ParagraphColumn", "PageItem")
             );
 
             // Paragraphs that still hold page items directly are kept, even with no columns.
@@ -100,7 +100,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                 )
                 AND [Paragraph].[PageID] = {page.ID}
                 ",
-                new Data.Caching.DataCacheInformation("Paragraph", "ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("Paragraph", "ParagraphColumn", "PageItem")
             );
 
             // Runs last. It sees paragraphs and columns already removed above, so containers
@@ -125,7 +125,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                 )
                 AND [Container].[PageID] = {page.ID}
                 ",
-                new Data.Caching.DataCacheInformation("Container", "Paragraph", "ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("Container", "Paragraph", "ParagraphColumn", "PageItem")
             );
         }
 
@@ -144,7 +144,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                     FROM [PageItem]
                     WHERE [PageItem].[ParagraphColumnID]=[ParagraphColumn].[ID]
                 ))",
-                new Data.Caching.DataCacheInformation("ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("ParagraphColumn", "PageItem")
             );
 
             webProject.DataQuerier?.ExecuteNonQuery(
@@ -160,7 +160,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                     SELECT [PageItem].[ID] FROM [PageItem]
                     WHERE [PageItem].[ParagraphID]=[Paragraph].[ID]
                 )",
-                new Data.Caching.DataCacheInformation("Paragraph", "ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("Paragraph", "ParagraphColumn", "PageItem")
             );
 
             webProject.DataQuerier?.ExecuteNonQuery(
@@ -181,7 +181,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Deletion
                     SELECT [PageItem].[ID] FROM [PageItem]
                     WHERE [PageItem].[ContainerID]=[Container].[ID]
                 )",
-                new Data.Caching.DataCacheInformation("Container", "Paragraph", "ParagraphColumn", "PageItem")
+                new Ralvenor.VoyagerLibrary.Data.Caching.DataCacheInformation("Container", "Paragraph", "ParagraphColumn", "PageItem")
             );
         }
 
