@@ -422,7 +422,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 	{
 		// Nothing is written unless the project is read-write; the call returns silently
 		// otherwise.
-		if (WebProject.ReadOnlyMode != NorvoFen.RuntimeBase.App.ReadOnlyMode.ReadWrite)
+		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
 		{
 			return;
 		}
@@ -452,7 +452,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 
 	public override void Delete(NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation storeInformation)
 	{
-		if (WebProject.ReadOnlyMode != NorvoFen.RuntimeBase.App.ReadOnlyMode.ReadWrite)
+		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
 		{
 			return;
 		}

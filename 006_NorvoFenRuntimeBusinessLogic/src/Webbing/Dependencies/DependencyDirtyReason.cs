@@ -70,7 +70,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
 		{
 			// In read-only mode the call does nothing, neither the base deletion nor the row
 			// delete.
-			if ( WebProject.ReadOnlyMode == false )
+			if ( WebProject.ReadOnlyMode == ReadOnlyMode.Writable )
 			{
 				base.Delete( storeInformation );
 				const string query = @"DELETE

@@ -495,7 +495,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                 return;
             }
             WebProject? webProject = WebProject;
-            if (webProject is { ReadOnlyMode: ReadOnlyMode.ReadWrite, IsQuickLoad: false })
+            if (webProject is { ReadOnlyMode: ReadOnlyMode.Writable, IsQuickLoad: false })
             {
                 WebProject.DataQuerier?.ExecuteNonQuery(
                     $@"UPDATE [Page] 

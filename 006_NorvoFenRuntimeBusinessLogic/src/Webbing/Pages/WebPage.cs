@@ -9,7 +9,6 @@ using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using ZetaAsync;
 using IProgress = Ralvenor.EnterpriseLibrary.Common.IO.IProgress;
-using NorvoFen.CommonDataStructures;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
@@ -17,13 +16,11 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using NorvoFen.Data.Foundation;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBase.Text;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
@@ -1422,7 +1419,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             return false;
         }
 
-        if (!string.IsNullOrEmpty(_objectID) && !_objectID.IsValidObjectID())
+        if (!string.IsNullOrEmpty(_objectID) && !ProducerStringHelper.IsValidObjectID(_objectID))
         {
             if (throwOnInvalid)
             {
@@ -1432,7 +1429,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             return false;
         }
 
-        if (!string.IsNullOrEmpty(FolderName) && !FolderName.IsValidDirectoryName('/'))
+        if (!string.IsNullOrEmpty(FolderName) && !ProducerStringHelper.IsValidDirectoryName(FolderName, '/'))
         {
             if (throwOnInvalid)
             {
@@ -1444,7 +1441,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
         if (!string.IsNullOrEmpty(FileName))
         {
-            if (!FileName.IsValidFileName())
+            if (!ProducerStringHelper.IsValidFileName(FileName))
             {
                 if (throwOnInvalid)
                 {

@@ -1,5 +1,4 @@
 using System;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Enumeration;
 using NorvoFen.RuntimeBase.Localization;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages

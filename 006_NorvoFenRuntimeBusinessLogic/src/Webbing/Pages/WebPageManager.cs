@@ -362,12 +362,12 @@ WHERE
 			// a clause, the query ends in "AND" after the parent condition and must not reach the
 			// database that way.
 			string finalQuery = query;
-			finalQuery = finalQuery.TrimEndWord("WHERE ");
-			finalQuery = finalQuery.TrimEndWord("WHERE");
-			finalQuery = finalQuery.TrimEndWord("AND ");
-			finalQuery = finalQuery.TrimEndWord("AND");
-			finalQuery = finalQuery.TrimEndWord("OR ");
-			finalQuery = finalQuery.TrimEndWord("OR");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "WHERE ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "WHERE");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "AND ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "AND");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "OR ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "OR");
 			IntCollection retval = new IntCollection();
 			retval.AddRange(WebObjectBase.LoadSimpleArrayFromTable<int>(WebProject.DataQuerier.ExecuteTable(finalQuery,
 				new DataCacheInformation("Page", "PageItem"))));
@@ -471,12 +471,12 @@ WHERE
 				query += @" ) AND ";
 			}
 			string finalQuery = query;
-			finalQuery = finalQuery.TrimEndWord("WHERE ");
-			finalQuery = finalQuery.TrimEndWord("WHERE");
-			finalQuery = finalQuery.TrimEndWord("AND ");
-			finalQuery = finalQuery.TrimEndWord("AND");
-			finalQuery = finalQuery.TrimEndWord("OR ");
-			finalQuery = finalQuery.TrimEndWord("OR");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "WHERE ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "WHERE");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "AND ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "AND");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "OR ");
+			finalQuery = ProducerStringHelper.TrimEndWord(finalQuery, "OR");
 			WebPageCollection retval = new WebPageCollection();
 			DataTable table = WebProject.DataQuerier.ExecuteTable(finalQuery,
 				new DataCacheInformation("Page", "PageItem"));
@@ -1362,7 +1362,7 @@ WHERE
 		/// <param name="ignoreID">The ignore ID.</param>
 		public string GeneratePageObjectID(string name, int ignoreID)
 		{
-			string objectIDCandidate = name.MakeValidObjectID("-");
+			string objectIDCandidate = ProducerStringHelper.MakeValidObjectID(name, "-");
 			if (string.IsNullOrEmpty(objectIDCandidate)) return Guid.NewGuid().ToString();
 			int count = 0;
 			while (true)
@@ -1396,7 +1396,7 @@ WHERE
 		/// <param name="pageFolderName">Name of the page folder. Needed to determine whether a page is located currently.</param>
 		public string GeneratePageFileName(string name, int ignoreID, string pageRootFolderName, string pageFolderName)
 		{
-			string objectIDCandidate = name.MakeValidObjectID("-");
+			string objectIDCandidate = ProducerStringHelper.MakeValidObjectID(name, "-");
 			if (string.IsNullOrEmpty(objectIDCandidate)) return Guid.NewGuid().ToString();
 			int count = 0;
 			while (true)

@@ -27,6 +27,8 @@ public abstract class ProjectDatabaseInformationBase
     /// </summary>
     public string? SafeConfigFilePath => ConfigurationFileSettings?.ConfigFilePath;
 
+    public bool ConfigurationFileExists => !string.IsNullOrEmpty(SafeConfigFilePath) && File.Exists(SafeConfigFilePath);
+
     public SmartConnectionString? ConnectionString { get; protected set; }
 
     public IDataQuerier? DataQuerier { get; protected set; }

@@ -267,9 +267,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
         public ProjectLockManager ProjectLockManager => _projectLockManager ??= new ProjectLockManager(this, BaseFolderPath);
         public WebLockManager LockManager => _lockManager ??= new WebLockManager(this);
         public WebAccessControlCentral AccessControlCentral => _accessControlCentral ??= new WebAccessControlCentral(this);
-        public WebProjectSettingsDynamic SettingsDynamic => _settingsGlobal ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.Global);
-        public WebProjectSettingsDynamic SettingsDynamicUser => _settingsUser ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.User);
-        private WebProjectSettingsDynamic SettingsDynamicUserMachine => _settingsMachine ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.Machine);
+        public WebProjectSettingsDynamic SettingsDynamic => _settingsGlobal ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.Global, true);
+        public WebProjectSettingsDynamic SettingsDynamicUser => _settingsUser ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.User, true);
+        private WebProjectSettingsDynamic SettingsDynamicUserMachine => _settingsMachine ??= new WebProjectSettingsDynamic(this, WebProjectSettingsDynamic.SettingsModes.Machine, true);
         /// <summary>
         /// The stored and loaded handlers are attached only when this getter creates the object
         /// outside a quick load.
@@ -1115,7 +1115,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
                 // The shared memory cache is invalidated only when a caching environment exists
                 // and the project is writable. Read-only and quick-loaded projects do not drop
                 // cached data.
-                if (Context?.CachingEnvironment != null && ReadOnlyMode == ReadOnlyMode.ReadWrite)
+                if (Context?.CachingEnvironment != null && ReadOnlyMode == ReadOnlyMode.Writable)
                 {
                     Context.CachingEnvironment?.MemCacheManager?.InvalidateData();
                 }
@@ -1223,7 +1223,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
                 ClearLifetimeStorages();
                 Events.NotifyLoaded(this, eventArgs);
 
-                if (Context?.CachingEnvironment != null && ReadOnlyMode == ReadOnlyMode.ReadWrite)
+                if (Context?.CachingEnvironment != null && ReadOnlyMode == ReadOnlyMode.Writable)
                 {
                     // The hosting information fetch starts only when a subdomain has been set. Its
                     // result comes back asynchronously.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NorvoFen.RuntimeBase.Caching;
-using NorvoFen.RuntimeBase.ErrorHandling;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
@@ -10,10 +9,8 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectDataAccess;
 using NorvoFen.RuntimeBusinessLogic.Preview;
 using NorvoFen.RuntimeBusinessLogic.Template;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectDataAccess.Invalidation;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
 {

@@ -396,7 +396,7 @@ public class WebParagraphColumn
 	public override void Store(StoreInformation storeInformation)
 	{
 		// Saving is skipped entirely unless the project is writable.
-		if (WebProject.ReadOnlyMode != ProjectReadOnlyMode.No)
+		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
 		{
 			return;
 		}
@@ -431,7 +431,7 @@ public class WebParagraphColumn
 	/// </summary>
 	public override void Delete(StoreInformation storeInformation)
 	{
-		if (WebProject.ReadOnlyMode != ProjectReadOnlyMode.No)
+		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
 		{
 			return;
 		}

@@ -13,7 +13,6 @@ using NorvoFen.CommonInterfaces;
 
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.App;
-using NorvoFen.RuntimeBase.Text;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
@@ -22,9 +21,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.FieldValueControlers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templating.Domain;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 #endregion

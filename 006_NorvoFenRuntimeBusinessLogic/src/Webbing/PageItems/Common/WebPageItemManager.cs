@@ -27,7 +27,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 	using Ralvenor.VoyagerLibrary.Data.Caching;
 
 	using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
-	using NorvoFen.RuntimeBusinessLogic.Template.Core.Services;
 
 	public class WebPageItemManager : WebManagerBase
 	{

@@ -10,18 +10,15 @@ using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Configuring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldValues;
 using NorvoFenHtmlCompressor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases

@@ -1,4 +1,3 @@
-using NorvoFen.RuntimeBase.Xml;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 {

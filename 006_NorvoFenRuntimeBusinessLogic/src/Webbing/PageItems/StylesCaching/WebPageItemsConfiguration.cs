@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using NorvoFen.RuntimeBase.VistaDBViewsCommon;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;

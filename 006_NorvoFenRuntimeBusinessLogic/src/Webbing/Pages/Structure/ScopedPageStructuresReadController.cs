@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts;
 
 using ZetaShortPaths;
 

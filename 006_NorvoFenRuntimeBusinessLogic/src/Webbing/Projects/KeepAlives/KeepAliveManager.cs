@@ -6,7 +6,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using NorvoFen.RuntimeBusinessLogic.Production;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;

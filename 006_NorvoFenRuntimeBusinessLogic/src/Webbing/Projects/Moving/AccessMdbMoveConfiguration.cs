@@ -1,8 +1,5 @@
-using NorvoFen.RuntimeBusinessLogic.Configuration.Common;
 using NorvoFen.RuntimeBusinessLogic.Common;
-using NorvoFen.RuntimeBusinessLogic.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectUpdating.MsAccess;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
-using NorvoFen.RuntimeBusinessLogic.Configuration.Common;
 using NorvoFen.RuntimeBase.Data.VistaDB;
 using NorvoFen.RuntimeBusinessLogic.Common;
-using NorvoFen.RuntimeBusinessLogic.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectUpdating.VistaDb;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using System;
 using System.Collections.Generic;

@@ -172,7 +172,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         /// </summary>
         public void Delete()
         {
-            if (OwningCollection.WebProject.ReadOnlyMode == false)
+            if (OwningCollection.WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
             {
                 var index = OwningCollection.FindIndex(o => o._uniqueID == _uniqueID);
                 if (index >= 0)

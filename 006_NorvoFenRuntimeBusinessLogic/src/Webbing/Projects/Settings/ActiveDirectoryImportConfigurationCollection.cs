@@ -88,7 +88,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 
         internal void Store()
         {
-            if (_project.ReadOnlyMode == false)
+            if (_project.ReadOnlyMode == ReadOnlyMode.Writable)
             {
                 // An empty list clears the setting instead of writing an empty configurations
                 // element; load reads a null setting as an empty list.

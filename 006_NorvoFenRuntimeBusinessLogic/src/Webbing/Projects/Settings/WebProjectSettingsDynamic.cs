@@ -15,7 +15,6 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using System.Data.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Layouts;
 using System.Collections.Concurrent;
 using ZetaShortPaths;
 

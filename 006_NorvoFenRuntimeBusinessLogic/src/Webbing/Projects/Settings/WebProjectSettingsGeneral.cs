@@ -465,7 +465,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         {
             // This is a silent no-op unless the project is read-write. No events are raised and
             // nothing is flushed.
-            if (_thisProject.ReadOnlyMode != ReadOnlyMode.ReadWrite)
+            if (_thisProject.ReadOnlyMode != ReadOnlyMode.Writable)
             {
                 return;
             }
@@ -503,7 +503,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         {
             // This uses the same read-write guard as Store. It flushes only the Active Directory
             // configurations and does not rebuild the XML.
-            if (_thisProject.ReadOnlyMode != ReadOnlyMode.ReadWrite)
+            if (_thisProject.ReadOnlyMode != ReadOnlyMode.Writable)
             {
                 return;
             }

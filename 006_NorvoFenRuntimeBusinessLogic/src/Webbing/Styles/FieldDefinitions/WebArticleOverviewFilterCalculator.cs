@@ -116,7 +116,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
                         // Every part ends in " OR ", so the trailing OR is cut before the group is
                         // closed.
-                        sqlPages = WebPageManager.TrimEndWord(sqlPages, "OR");
+                        sqlPages = ProducerStringHelper.TrimEndWord(sqlPages, "OR");
                         sqlPages += ") ";
 
                         // The group is added only if some entry was seen. A deep entry whose page
@@ -129,7 +129,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
                     // Each condition ends in " AND ", so the last one must be cut before the
                     // filter is used.
-                    sqlFilter = WebPageManager.TrimEndWord(sqlFilter, "AND");
+                    sqlFilter = ProducerStringHelper.TrimEndWord(sqlFilter, "AND");
 
                     if (!string.IsNullOrEmpty(additionalFilterCondition) && additionalFilterCondition.Trim().Length > 0)
                     {

@@ -997,7 +997,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                 return false;
             }
 
-            if (!string.IsNullOrEmpty(ObjectID) && !ObjectID.IsValidObjectID())
+            if (!string.IsNullOrEmpty(ObjectID) && !ProducerStringHelper.IsValidObjectID(ObjectID))
             {
                 if (throwOnInvalid)
                     throw new ValidationException(Resources.InvalidObjectID);

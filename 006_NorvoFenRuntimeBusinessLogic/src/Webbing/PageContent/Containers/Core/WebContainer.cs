@@ -29,7 +29,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.Help
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Sites.Permissions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 {
@@ -338,7 +337,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 		public override void Store(StoreInformation storeInformation)
 		{
 			// In any read-only mode, saving does nothing at all and does not report an error.
-			if (WebProject.ReadOnlyMode == ReadOnlyMode.NotReadOnly)
+			if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				base.Store(storeInformation);
 
@@ -386,7 +385,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 		public override void Delete(StoreInformation storeInformation)
 		{
 			// In read-only mode, deleting does nothing.
-			if (WebProject.ReadOnlyMode == ReadOnlyMode.NotReadOnly)
+			if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				base.Delete(storeInformation);
 

@@ -21,7 +21,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Content.Css;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Editing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
@@ -325,7 +324,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core
 		{
 			// In read-only mode nothing is written and no dependency checks run; the call silently
 			// does nothing.
-			if (WebProject.ReadOnlyMode == ReadOnlyMode.No)
+			if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				base.Store(storeInformation);
 				if ((storeInformation == null) || storeInformation.MustCheckDependencies)
@@ -354,7 +353,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core
 		/// </summary>
 		public override void Delete(StoreInformation storeInformation)
 		{
-			if (WebProject.ReadOnlyMode == ReadOnlyMode.No)
+			if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				base.Delete(storeInformation);
 				if ((storeInformation == null) || storeInformation.MustCheckDependencies)

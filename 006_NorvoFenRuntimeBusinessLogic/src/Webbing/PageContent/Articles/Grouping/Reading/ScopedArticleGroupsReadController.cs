@@ -6,7 +6,6 @@ using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
-using NorvoFen.RuntimeBusinessLogic.ProjectEditing.CriticalWarnings.Git;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping.ExportImport;
 using ZetaShortPaths;
 

@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images.Usages.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 

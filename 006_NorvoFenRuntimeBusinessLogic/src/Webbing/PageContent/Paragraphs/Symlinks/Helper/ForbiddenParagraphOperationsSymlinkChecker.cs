@@ -2,7 +2,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrit
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Core;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Exceptions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks.Helper
 {
