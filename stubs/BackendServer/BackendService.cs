@@ -7,18 +7,17 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json.Linq;
+
+using LoopbackHttp;
 
 namespace BackendServer
 {
-    public sealed class BackendService : IDisposable
+    public sealed class BackendService : LoopbackHttpService
     {
         private const string ApiPrefix = "/api/v1.0/";
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly ContentStore _store;
         private readonly HashSet<string> _tokens = new HashSet<string>();
         private readonly Dictionary<string, long> _aiTokenBalances = new Dictionary<string, long>();
@@ -29,20 +28,12 @@ namespace BackendServer
         /// Serves the content folder on 127.0.0.1 at the given port, or at a free one when it is 0.
         /// </summary>
         public BackendService(string contentFolderPath, int port)
+            : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
 
-            BaseUrl = "http://127.0.0.1:" + port;
+            BaseUrl = "http://127.0.0.1:" + Port;
             _store = new ContentStore(contentFolderPath, BaseUrl + "/downloads/");
-            _listener.Prefixes.Add(BaseUrl + "/");
-            _listener.Start();
-            new Thread(serve) { IsBackground = true }.Start();
+            Start(BaseUrl + "/");
         }
 
         /// <summary>
@@ -66,25 +57,7 @@ namespace BackendServer
             }
         }
 
-        private void serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
-                {
-                    return;
-                }
-
-                ThreadPool.QueueUserWorkItem(_ => answer(context));
-            }
-        }
-
-        private void answer(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             int status = 200;
             byte[] body;
@@ -348,10 +321,5 @@ namespace BackendServer
         }
 
         internal static bool flag(JObject o, string name) => (bool?)value(o, name) ?? false;
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
     }
 }

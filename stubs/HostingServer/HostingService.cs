@@ -6,78 +6,45 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Xml.Linq;
+
+using LoopbackHttp;
 
 namespace HostingServer
 {
-    public sealed class HostingService : IDisposable
+    public sealed class HostingService : LoopbackHttpService
     {
         private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         private static readonly XNamespace Ns = "http://services.tordalor.com/hosting";
         private static readonly Regex SubdomainPattern = new Regex("^[a-z0-9]([a-z0-9-]{0,61}[a-z0-9])?$", RegexOptions.IgnoreCase);
 
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private readonly Dictionary<string, Upload> _uploads = new Dictionary<string, Upload>();
         private readonly Dictionary<string, string> _subdomainOwners = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-        private readonly int _port;
 
         /// <summary>
         /// Listens on 127.0.0.1 at the given port, or at a free one when it is 0.
         /// </summary>
         public HostingService(string rootFolderPath, int port = 0)
+            : base(port)
         {
             RootFolderPath = Path.GetFullPath(rootFolderPath);
             Directory.CreateDirectory(RootFolderPath);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            _port = port;
-            BaseUrl = $"http://127.0.0.1:{port}/";
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(serve) { IsBackground = true }.Start();
+            BaseUrl = $"http://127.0.0.1:{Port}/";
+            Start(BaseUrl);
         }
 
         public string RootFolderPath { get; }
         public string BaseUrl { get; }
         public Uri ServiceUri => new Uri(BaseUrl + "Web/HostingCommunicationService.asmx");
 
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private void serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => handle(context));
-            }
-        }
-
         /// <summary>
         /// Reads the SOAP envelope, runs its operation and writes either the wrapped result or a
         /// fault worded as an ASMX service words it.
         /// </summary>
-        private void handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             XElement body;
             try
@@ -272,7 +239,7 @@ namespace HostingServer
             {
                 subdomain = _subdomainOwners.FirstOrDefault(owner => owner.Value == user).Key;
             }
-            var publicRootUrl = string.IsNullOrEmpty(subdomain) ? BaseUrl : $"http://{subdomain.ToLowerInvariant()}.localhost:{_port}/";
+            var publicRootUrl = string.IsNullOrEmpty(subdomain) ? BaseUrl : $"http://{subdomain.ToLowerInvariant()}.localhost:{Port}/";
             return new object[] { element("PublicRootUrl", publicRootUrl) };
         }
 

@@ -3,57 +3,28 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using System.Threading;
+
+using LoopbackHttp;
 
 namespace LicensingServer
 {
-    public sealed class LicensingService : IDisposable
+    public sealed class LicensingService : LoopbackHttpService
     {
-        private readonly HttpListener _listener = new HttpListener();
-
         /// <summary>
         /// Listens on 127.0.0.1 at the given port, or at a free one when it is 0.
         /// </summary>
         public LicensingService(int port)
+            : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-
-            ServiceUrl = "http://127.0.0.1:" + port + "/WebServices/LicensingAndActivationService.asmx";
-            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            _listener.Start();
-            new Thread(serve) { IsBackground = true }.Start();
+            ServiceUrl = "http://127.0.0.1:" + Port + "/WebServices/LicensingAndActivationService.asmx";
+            Start("http://127.0.0.1:" + Port + "/");
         }
 
         public string ServiceUrl { get; }
 
-        private void serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
-                {
-                    return;
-                }
-
-                refuse(context);
-            }
-        }
-
-        private static void refuse(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             using (var reader = new StreamReader(context.Request.InputStream))
             {
@@ -76,11 +47,5 @@ namespace LicensingServer
             context.Response.ContentLength64 = body.Length;
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-    }
+        }    }
 }

@@ -5,65 +5,34 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
+
+using LoopbackHttp;
 
 namespace PhpFileTransferServer
 {
-    public sealed class PhpFileTransferService : IDisposable
+    public sealed class PhpFileTransferService : LoopbackHttpService
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly string _apiKey;
 
         /// <summary>
         /// Listens on 127.0.0.1 at the given port, or at a free one when it is 0.
         /// </summary>
         public PhpFileTransferService(string rootFolderPath, string apiKey, int port = 0)
+            : base(port)
         {
             RootFolderPath = Path.GetFullPath(rootFolderPath);
             Directory.CreateDirectory(RootFolderPath);
             _apiKey = apiKey;
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            ScriptUri = new Uri($"http://127.0.0.1:{port}/_zppft/");
-            _listener.Prefixes.Add(ScriptUri.ToString());
-            _listener.Start();
-            new Thread(serve) { IsBackground = true }.Start();
+            ScriptUri = new Uri($"http://127.0.0.1:{Port}/_zppft/");
+            Start(ScriptUri.ToString());
         }
 
         public string RootFolderPath { get; }
         public Uri ScriptUri { get; }
 
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
-        private void serve()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => handle(context));
-            }
-        }
-
-        private void handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             var response = context.Response;
             try
