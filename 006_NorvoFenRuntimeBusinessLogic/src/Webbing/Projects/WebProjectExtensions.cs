@@ -30,9 +30,9 @@ public static class WebProjectExtensions
       = new(WebProjectContextExtensions.Clone(webProject.Context), ReadOnlyMode.ReadOnly);
 
     // This handler always approves the open check, so QuickLoad is not refused.
-    result.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+    result.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 
-    result.QuickLoad(new ZspFileOrDirectoryInfo(webProject.BaseFolderPath));
+    result.QuickLoad(new ZspFileOrDirectoryInfo(webProject.BaseFolderPath.FullName));
 
     return result;
   }

@@ -310,7 +310,7 @@ public sealed class WebProjectHelper
           {
             foreach (DirectoryInfo item in dirs)
             {
-              doGetOpenableWebProjectsPaths(new ZspFileOrDirectoryInfo(item), result, currentDepth+1, maxDepth);
+              doGetOpenableWebProjectsPaths(new ZspFileOrDirectoryInfo(item.FullName), result, currentDepth+1, maxDepth);
             }
           }
         }

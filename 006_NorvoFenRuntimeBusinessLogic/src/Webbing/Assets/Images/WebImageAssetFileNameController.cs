@@ -214,7 +214,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             ZspSafeFileOperations.SafeDeleteFile(imageAsset.GetFilePath(ImageFileVersion.WorkingCopy));
 
             FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Automatic);
-            ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile);
+            ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile.FullName);
 
             imageAsset.SetFileName(ImageFileVersion.WorkingCopy, destFile.Name);
             string contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);

@@ -244,7 +244,7 @@ public class WebsiteImportController {
     _webProject = new WebProject(_information.Context, ReadOnlyMode.Writable);
 
     // Every open check on this project reports success, so loading is not blocked by those checks.
-    _webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+    _webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 
     _webProject.Load(new ZspFileOrDirectoryInfo(createResult.ProjectFileOrFolderPath));
 

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Data.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.KeepAlives;
 
@@ -85,7 +86,7 @@ public class KeepAliveManager
 		if (now - _lastKeepAlive > _keepAliveInterval)
 		{
 			_lastKeepAlive = now;
-			using (IDataUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
+			using (IAdoNetUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
 			{
 				// Only the user name is quote-escaped; the machine name and handle go into the SQL
 				// as they are.

@@ -49,7 +49,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Preparing
             using WebProject webProject = new(preparationContext.Context, ReadOnlyMode.Writable);
             // The handler answers the open check with success for every project, so the load goes
             // ahead without the usual open check.
-            webProject.Events.CheckOpen.Add(targetWebProjectCheckOpen, true);
+            webProject.Events.CheckOpen.Add(targetWebProjectCheckOpen);
             webProject.Load(folder);
             processProject(webProject);
             // The handler is removed before closing, so it applies only to this project's load and

@@ -105,7 +105,7 @@ internal sealed class ProjectLockController
     /// </summary>
     private bool doIsLockedByOther(out int processId, out FileInfo? notExpiredFile)
     {
-        var files = ZspSafeFileOperations.SafeGetFiles(new DirectoryInfo(myLockFolderPath), "*" + LockFileExtension);
+        var files = ZspSafeFileOperations.SafeGetFiles(new DirectoryInfo(myLockFolderPath).FullName, "*" + LockFileExtension);
 
         if (files.Length == 0)
         {

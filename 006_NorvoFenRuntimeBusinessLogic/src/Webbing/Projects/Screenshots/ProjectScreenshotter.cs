@@ -180,7 +180,7 @@ public static class ProjectScreenshotter
                                                        $"(File exists?: '{result.ImageFilePath?.Exists ?? false}').");
 
                                 // ReSharper disable once RedundantNameQualifier
-                                if (ZetaShortPaths.ZspSafeFileOperations.SafeFileExists(result.ImageFilePath))
+                                if (ZetaShortPaths.ZspSafeFileOperations.SafeFileExists(result.ImageFilePath.FullName))
                                 {
                                     LogAndTraceHelper.LogInfo($"[SCRSHT {sw.Elapsed:g}] Skaliere Projekt-Screenshot nach '{filePath}'.");
 

@@ -63,7 +63,7 @@ public static class FileAssetModelExtensions
         {
             var dataExternalFile = new FileInfo(model.DataExternalFilePath!);
             // Overwrites the destination, which by now may carry the unique name chosen above.
-            dataExternalFile.CopyTo(file.SourceFilePath, true);
+            dataExternalFile.CopyTo(file.SourceFilePath.FullName, true);
         }
         model.DynamicSettings?.ForEach(cm => file.DynamicSettings[cm.Item1] = cm.Item2);
         return file;

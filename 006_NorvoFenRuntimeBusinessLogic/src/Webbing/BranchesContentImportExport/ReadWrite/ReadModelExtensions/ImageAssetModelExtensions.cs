@@ -102,7 +102,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 			if (model.DataOriginal?.Length > 0)
 				fileOriginal.WriteAllBytes(model.DataOriginal);
 			else
-				new FileInfo(model.DataExternalFilePathOriginal).CopyTo(fileOriginal, true);
+				new FileInfo(model.DataExternalFilePathOriginal).CopyTo(fileOriginal.FullName, true);
 
 			// Embedded bytes take precedence over the external path. An empty or null array falls
 			// back to copying the external file, and that copy overwrites the target.
@@ -111,7 +111,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 			else
 			{
 				new FileInfo(model.DataExternalFilePathWorkingCopy) //
-					.CopyTo(fileWorkingCopy, true);
+					.CopyTo(fileWorkingCopy.FullName, true);
 			}
 
 			// Original- und Working-Copy-Dateien für das Bild im Container-Objekt registrieren
@@ -206,7 +206,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 					if (model.DataOriginal?.Length > 0)
 						cFileOriginal.WriteAllBytes(model.DataOriginal);
 					else
-						new FileInfo(model.DataExternalFilePathOriginal).CopyTo(cFileOriginal, true);
+						new FileInfo(model.DataExternalFilePathOriginal).CopyTo(cFileOriginal.FullName, true);
 
 					// Originaldatei für das Bild registrieren
 					image.SetFileName(ImageFileVersion.Original, fileName);
@@ -229,7 +229,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 					if (model.DataWorkingCopy?.Length > 0)
 						cFileWorkingCopy.WriteAllBytes(model.DataWorkingCopy);
 					else
-						new FileInfo(model.DataExternalFilePathWorkingCopy).CopyTo(cFileWorkingCopy, true);
+						new FileInfo(model.DataExternalFilePathWorkingCopy).CopyTo(cFileWorkingCopy.FullName, true);
 				}
 
 				// WorkingCopy-Datei für das Bild registrieren

@@ -76,7 +76,7 @@ internal static class FileAssetWriter
                 // An existing file of the same name is overwritten.
                 file
                     .SourceFilePath
-                    .CopyTo(targetFolderMediaFiles.CombineFile(file.SourceFilePath.Name), true);
+                    .CopyTo(targetFolderMediaFiles.CombineFile(file.SourceFilePath.Name).FullName, true);
             }
         }
 

@@ -60,7 +60,7 @@ internal static class ImageAssetWriter
                 // Only the file name is kept in the flat "images-original" folder, so two
                 // originals with the same name in different subfolders overwrite each other; the
                 // relative folder path is kept only in the attribute.
-                original.CopyTo(folderOriginal.CombineFile(original.Name), true);
+                original.CopyTo(folderOriginal.CombineFile(original.Name).FullName, true);
             }
         }
         if (image.DoesFileExist(ImageFileVersion.WorkingCopy))
@@ -82,7 +82,7 @@ internal static class ImageAssetWriter
                 // name in the two versions do not collide.
                 var folderWorkingCopy = mediaFolderPath.CombineDirectory("images");
                 folderWorkingCopy.CheckCreate();
-                workingCopy.CopyTo(folderWorkingCopy.CombineFile(workingCopy.Name), true);
+                workingCopy.CopyTo(folderWorkingCopy.CombineFile(workingCopy.Name).FullName, true);
             }
         }
 

@@ -49,7 +49,7 @@ public static class LayoutLogoWriter
                 assetsLogoFiles.CheckCreate();
                 // The logo is copied straight into the assets folder with overwrite, so logos with
                 // the same file name replace each other.
-                logo.FilePath.CopyTo(assetsLogoFiles.CombineFile(logo.FilePath.Name), true);
+                logo.FilePath.CopyTo(assetsLogoFiles.CombineFile(logo.FilePath.Name).FullName, true);
             }
         }
     }

@@ -55,7 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping.Ex
                 if (information.PreviewImageFilePath.Extension.EndsWithAnyNoCase(".png"))
                 {
                     var newFile = destinationFolderPath.CombineFile("articlegroup" + information.PreviewImageFilePath.Extension);
-                    information.PreviewImageFilePath.CopyTo(newFile, true);
+                    information.PreviewImageFilePath.CopyTo(newFile.FullName, true);
                 }
                 else
                 {
