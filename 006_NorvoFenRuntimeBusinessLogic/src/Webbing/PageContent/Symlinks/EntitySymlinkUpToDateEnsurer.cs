@@ -50,7 +50,7 @@ public sealed class EntitySymlinkUpToDateEnsurer
 			{
 				// Runs inline when asked to, or when already on a background thread, so work isn't
 				// queued a second time.
-				if (enqueueInThreadPool == ThreadPoolUsage.NoThreadPool || Thread.CurrentThread.IsBackground == true)
+				if (enqueueInThreadPool == ThreadPoolUsage.CallDirectly || Thread.CurrentThread.IsBackground == true)
 				{
 					check();
 				}

@@ -312,7 +312,7 @@ public class WebsiteImportController {
     // The result is set only from this event; if it never fires or the JSON is invalid, doImport
     // returns null.
     processInfo.FinishedImporting += resultJson => {
-      result = resultJson.IsValidJson() ? JsonConvert.DeserializeObject<ImportedModel>(resultJson) : null;
+      result = NorvoFenJsonHelper.IsValidJson(resultJson) ? JsonConvert.DeserializeObject<ImportedModel>(resultJson) : null;
     };
 
     // The parser can ask for another download; the last such folder then becomes the base for

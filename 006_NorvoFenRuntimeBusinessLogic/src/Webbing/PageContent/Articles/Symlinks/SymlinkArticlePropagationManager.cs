@@ -85,7 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Symlinks
             {
                 return; /* abgeschaltet */
             }
-            if ((whatChanged == SymlinkWhatChanged.AnyTopLevelPropertiesAndTarget)
+            if ((whatChanged == SymlinkWhatChanged.Full)
                 && (changedArticle != null))
             {
                 // Store ist das Ziel oder der Artikel als ganzes wurde verändert.
@@ -177,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Symlinks
                 new EntitySymlinkUpToDateEnsurer(_project)
                     .EnsurePossibleSymlinksUpToDate(
                         storeInformation, changedArticle,
-                        ThreadPoolUsage.SynchronousNotImportant, true);
+                        ThreadPoolUsage.CallDirectly, true);
             }
         }
 

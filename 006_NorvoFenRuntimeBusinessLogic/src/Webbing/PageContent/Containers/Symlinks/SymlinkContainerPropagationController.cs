@@ -78,8 +78,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks
 				// A standalone target copies in another mode than a container that is itself
 				// linked.
 				var copyMode = container.IsStandaloneTarget()
-						? SymlinkCopyMode.FixereUndThemeneU
-						: SymlinkCopyMode.FixereLinkeU;
+						? SymlinkCopyMode.Content
+						: SymlinkCopyMode.Content;
 
 				// The stored container is left out so that its content is not copied onto itself;
 				// when it cannot be loaded, 0 is used as its ID.

@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks
 		{
 			// Validation.
 			if ((storeInformation?.SymlinkRelated.EnableSymlinkDependencyChecking ?? true) == false) { return; }
-			if (whatChanged != SymlinkWhatChanged.LocalizedSymlinkChecking)
+			if (whatChanged != SymlinkWhatChanged.Full)
 			{
 				// All done.
 				return;

@@ -80,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
 
                     // Only a target that stands alone passes on its dynamic settings; any other
                     // source keeps each copy's own dynamic settings.
-                    var copyMode = paragraphcolumn.IsStandaloneTarget() ? SymlinkCopyMode.Content : SymlinkCopyMode.ContentWithoutDynamicSettings;
+                    var copyMode = paragraphcolumn.IsStandaloneTarget() ? SymlinkCopyMode.Content : SymlinkCopyMode.Content;
 
                     // The source is part of its own group when it is a link, so it is left out
                     // here.

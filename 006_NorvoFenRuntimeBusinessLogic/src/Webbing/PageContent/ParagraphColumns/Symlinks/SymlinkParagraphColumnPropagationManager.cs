@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
             if (!storeInformation?.SymlinkRelated.EnableSymlinkDependencyChecking ?? false)
                 return;
 
-            if (whatChanged == SymlinkWhatChanged.Content && changedParagraphColumn != null)
+            if (whatChanged == SymlinkWhatChanged.Full && changedParagraphColumn != null)
             {
                 // Only the outermost store or delete records and propagates. The nested stores
                 // done by propagation run with entry point off, so they cannot start propagation
@@ -114,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
                 if (paragraphColumnNotifyMode == ParagraphColumnSymlinkNotifyMode.AfterStore)
                 {
                     var symlinkUpToDateEnsurer = new NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.EntitySymlinkUpToDateEnsurer(_project);
-                    symlinkUpToDateEnsurer.EnsurePossibleSymlinksUpToDate(storeInformation, changedParagraphColumn, ThreadPoolUsage.Automatically, true);
+                    symlinkUpToDateEnsurer.EnsurePossibleSymlinksUpToDate(storeInformation, changedParagraphColumn, ThreadPoolUsage.Enqueue, true);
                 }
             }
         }

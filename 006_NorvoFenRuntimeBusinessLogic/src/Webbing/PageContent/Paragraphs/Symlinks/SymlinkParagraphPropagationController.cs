@@ -80,8 +80,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks
                     // A standalone target pushes its content out to the copies. Otherwise the
                     // edited copy's content is pushed to the others.
                     SymlinkCopyMode copyMode = isStandaloneTarget
-                        ? SymlinkCopyMode.TargetContentToLink
-                        : SymlinkCopyMode.LinkContentToTarget;
+                        ? SymlinkCopyMode.Content
+                        : SymlinkCopyMode.Content;
 
                     sourceParagraphs.Where(a => a.ID != paragraph.ID).ForEach(a =>
                     {

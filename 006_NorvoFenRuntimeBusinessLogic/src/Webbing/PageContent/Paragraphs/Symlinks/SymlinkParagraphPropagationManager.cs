@@ -48,7 +48,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks
             bool isChangesPropagationEnabled = storeInformation?.SymlinkRelated.EnableSymlinkDependencyChecking ?? true;
             if (isChangesPropagationEnabled)
             {
-                bool whatChangedIsEverything = whatChanged == SymlinkWhatChanged.Everything;
+                bool whatChangedIsEverything = whatChanged == SymlinkWhatChanged.Full;
                 if (whatChangedIsEverything)
                 {
                     if (changedParagraph != null)
@@ -146,7 +146,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks
                         // symlink or target with modified ordering position (container is not handled, because above is the case paragraph wasn't moved)
                         //   must have a clone with a new ordering position after the original store
                         new EntitySymlinkUpToDateEnsurer(this._project).EnsurePossibleSymlinksUpToDate(storeInformation,
-                            changedParagraph, ThreadPoolUsage.SingleThreaded, true);
+                            changedParagraph, ThreadPoolUsage.CallDirectly, true);
                     }
                 }
             }

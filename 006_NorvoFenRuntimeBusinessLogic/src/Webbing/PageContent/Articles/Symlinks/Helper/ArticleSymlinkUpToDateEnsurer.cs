@@ -32,8 +32,8 @@ public static class ArticleSymlinkUpToDateEnsurer
 		bool isStandaloneCopy = symlinkTargetArticle.IsStandaloneTarget();
 
 		var copyMode = isStandaloneCopy
-			? SymlinkCopyMode.ContentsOnly
-			: SymlinkCopyMode.ContentsOnlyExceptTitleAndLabel;
+			? SymlinkCopyMode.Everything
+			: SymlinkCopyMode.Content;
 		
 		// The copy list is built without the source, and this filter guards again against touching
 		// it.

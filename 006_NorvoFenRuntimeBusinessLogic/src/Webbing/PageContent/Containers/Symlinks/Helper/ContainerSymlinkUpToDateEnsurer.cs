@@ -29,7 +29,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.
             // processed-container bookkeeping stays on the caller's storeInformation.
             StoreInformation si = storeInformation.CloneAsEntryPoint(copyCollection: false);
             si.ConfigureForMassSymlinkOperations(storeInformation.SymlinkRelated.IsOrderPositionOrVisibilityOnly);
-            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OnlyOrderPositionVisibility : SymlinkCopyMode.Everything;
+            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OrderPositionAndCo : SymlinkCopyMode.Everything;
             // Do
             containersThatPointToOriginality.ForEach(symlinkContainer =>
                 {
@@ -39,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.
                         return; // C# lambda-continue
                     storeInformation.SymlinkRelated.MarkContainerAsProcessed(symlinkContainer.ID);
                     // Copy container content
-                    SymlinkCopyMode containerCopyMode = allowChangeCopyMode ? copyMode & ~SymlinkCopyMode.OnlyOrderPositionVisibility : copyMode;
+                    SymlinkCopyMode containerCopyMode = allowChangeCopyMode ? copyMode & ~SymlinkCopyMode.OrderPositionAndCo : copyMode;
                     ContainerSymlinkContentCopier.CopyContent(
                         si,
                         symlinkContainer,

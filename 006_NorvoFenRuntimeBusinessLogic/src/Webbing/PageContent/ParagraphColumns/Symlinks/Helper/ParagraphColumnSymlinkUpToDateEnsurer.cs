@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
             si.ConfigureForMassSymlinkOperations(storeInformation.SymlinkRelated.IsOrderPositionOrVisibilityOnly);
             // When only order or visibility changed, only order positions are copied; otherwise
             // all contents.
-            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OnlyOrderPositions : SymlinkCopyMode.AllContents;
+            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OrderPositionAndCo : SymlinkCopyMode.Everything;
 
             symlinks.ForEach(symlinkColumn =>
             {
@@ -51,7 +51,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
                 // When allowChangeCopyMode is set, the referencing-contents properties flag is
                 // cleared for the column copy only; the article copies below still use the full
                 // copyMode.
-                var effectiveCopyMode = allowChangeCopyMode ? copyMode & ~SymlinkCopyMode.CopyReferencingContentsProperties : copyMode;
+                var effectiveCopyMode = allowChangeCopyMode ? copyMode & ~SymlinkCopyMode.OrderPositionAndCo : copyMode;
 
                 ParagraphColumnSymlinkContentCopier.CopyContent(si, symlinkColumn, symlinkTargetParagraphColumn, effectiveCopyMode);
 

@@ -33,7 +33,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks.
             si.ConfigureForMassSymlinkOperations(storeInformation.SymlinkRelated.IsOrderPositionOrVisibilityOnly);
             // When a change is limited to order position or visibility, only those fields are
             // copied, and everything else is copied in full.
-            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OrderPositionAndCo : SymlinkCopyMode.All;
+            SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OrderPositionAndCo : SymlinkCopyMode.Everything;
 
             symlinkParagraphs.ForEach(new System.Action<WebParagraph>(delegate (WebParagraph symlinkParagraph)
             {
