@@ -191,7 +191,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 			}
 
 			// this might also modify the SourceFileName property, by either using the unique name if availabe or appending a unique suff8ix
-			FileInfo dstFile = ProducerFileHelper.GenerateUniqueDstFilePath(_fa.SourceFilePath, destFileAssetTo.SourceFilePath?.Directory);
+			FileInfo dstFile = ProducerFileHelper.GenerateUniqueDstFilePath(_fa.SourceFilePath, destFileAssetTo.SourceFilePath?.Directory, FileUniqueMode.RealLookup);
 			// The physical file name comes from the unique path in the destination folder, not
 			// from the source name.
 			destFileAssetTo.SourceFileName = dstFile.Name;

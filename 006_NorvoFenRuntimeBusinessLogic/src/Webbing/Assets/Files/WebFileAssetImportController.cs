@@ -114,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 
 			// Picks a unique name in the destination folder so an existing file is not
 			// overwritten.
-			FileInfo dstFile = ProducerFileHelper.GenerateUniqueDstFilePath(copyFromFilePath, destFolder);
+			FileInfo dstFile = ProducerFileHelper.GenerateUniqueDstFilePath(copyFromFilePath, destFolder, FileUniqueMode.RealLookup);
 
 			copyFromFilePath.CopyToExact(dstFile);
 			if (dstFile.Exists)

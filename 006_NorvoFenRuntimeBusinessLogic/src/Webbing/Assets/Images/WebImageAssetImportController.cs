@@ -50,8 +50,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             destinationImageAsset.ResetUnique();
             // Unique paths in the destination project's folders keep the copy from overwriting
             // existing media files.
-            FileInfo dstOriginalImagePath = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(destinationImageAsset.GetFilePath(ImageFileVersion.Original)), destinationImageAsset.WebProject.SettingsGeneral.MediaOriginalImagesFolder);
-            FileInfo dstWorkingCopyImagePath = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(destinationImageAsset.GetFilePath(ImageFileVersion.WorkingCopy)), destinationImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder);
+            FileInfo dstOriginalImagePath = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(destinationImageAsset.GetFilePath(ImageFileVersion.Original)), destinationImageAsset.WebProject.SettingsGeneral.MediaOriginalImagesFolder, FileUniqueMode.RealLookup);
+            FileInfo dstWorkingCopyImagePath = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(destinationImageAsset.GetFilePath(ImageFileVersion.WorkingCopy)), destinationImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
             dstOriginalImagePath.Directory.CheckCreate();
             dstWorkingCopyImagePath.Directory.CheckCreate();
             new FileInfo(sourceImageAsset.GetFilePath(ImageFileVersion.Original)).CopyToExact(dstOriginalImagePath, true);
@@ -98,8 +98,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         {
             destinationImageAsset.DeleteAllFiles();
             destinationImageAsset.Compression = ImageAssetHelper.ResolveImportedImageCompression(destinationImageAsset.Compression, sourceFilePath);
-            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(sourceFilePath, destinationImageAsset.WebProject.SettingsGeneral.MediaOriginalImagesFolder);
-            FileInfo dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(sourceFilePath, destinationImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder);
+            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(sourceFilePath, destinationImageAsset.WebProject.SettingsGeneral.MediaOriginalImagesFolder, FileUniqueMode.RealLookup);
+            FileInfo dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(sourceFilePath, destinationImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
             // The original is scaled down to the project's maximum original width while it is
             // copied. The working copy below is an exact copy of that scaled file, not of the
             // source.
@@ -199,9 +199,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // before any name is derived from it.
             suggestedFileName = importFormat.CalculateDestinationFileName(suggestedFileName);
             importIntoImageAsset.Compression = ImageAssetHelper.ResolveImportedImageCompression(importIntoImageAsset.Compression, importFromFilePathOriginal);
-            FileInfo importOriginalDstFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePathOriginal, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory);
+            FileInfo importOriginalDstFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePathOriginal, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory, FileUniqueMode.RealLookup);
             importIntoImageAsset.SetFileName(ImageFileVersion.Original, ZspPathHelper.GetNameWithExtension(importOriginalDstFilePath.FullName));
-            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePathOriginal, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory);
+            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePathOriginal, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory, FileUniqueMode.RealLookup);
             WebImageAssetFileHelper.CopyAndScaleImage(importFromFilePathOriginal,
                 dstImagePathOriginal,
                 importIntoImageAsset.WebProject.SettingsImages.MaxOriginalImageWidth,
@@ -209,7 +209,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                 importIntoImageAsset.Compression);
             // The working copy comes from the separate cropped file, not from the original, and it
             // is named after the suggested file name.
-            FileInfo dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(workingCopyImportFromFilePath, importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName);
+            FileInfo dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(workingCopyImportFromFilePath, importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName, FileUniqueMode.RealLookup);
             dstImagePathWorkingCopy.Directory.CheckCreate();
             workingCopyImportFromFilePath.CopyToExact(dstImagePathWorkingCopy, true);
             importIntoImageAsset.ImportFormat = importFormat;
@@ -311,8 +311,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             suggestedFileName = importFormat.CalculateDestinationFileName(suggestedFileName);
             // The unique original name is set first, so the directory used for the next path
             // belongs to the asset's original folder.
-            importIntoImageAsset.SetFileName(ImageFileVersion.Original, ZspPathHelper.GetNameWithExtension(ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory).FullName));
-            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory);
+            importIntoImageAsset.SetFileName(ImageFileVersion.Original, ZspPathHelper.GetNameWithExtension(ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory, FileUniqueMode.RealLookup).FullName));
+            FileInfo dstImagePathOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, new FileInfo(importIntoImageAsset.GetFilePath(ImageFileVersion.Original)).Directory, FileUniqueMode.RealLookup);
             WebImageAssetFileHelper.CopyAndScaleImage(importFromFilePath,
                 dstImagePathOriginal,
                 importIntoImageAsset.WebProject.SettingsImages.MaxOriginalImageWidth,
@@ -325,7 +325,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             if (isSvgSourcePath || isWebPSourcePath || isAnimatedGif ||
                 (importFormat.DstType == ImageImportDestinationFormat.LeaveIt && importFormat != null && !importFormat.SetMaxHeight && !importFormat.SetMaxWidth))
             {
-                dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName);
+                dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(importFromFilePath, importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName, FileUniqueMode.RealLookup);
                 dstImagePathWorkingCopy.Directory.CheckCreate();
                 importFromFilePath.CopyToExact(dstImagePathWorkingCopy, true);
                 if (dstImagePathWorkingCopy.Exists)
@@ -385,7 +385,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                         // example .png becoming .jpg. Its unique path is built from that changed
                         // name inside the working copy folder.
                         string targetExtension = WebImageImportFormat.CalculateDestinationFilePath(new FileInfo(importFromFilePath.Name), importFormat.DstType).Extension;
-                        dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(ZspPathHelper.ChangeExtension(importFromFilePath.FullName, targetExtension)), importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName);
+                        dstImagePathWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(ZspPathHelper.ChangeExtension(importFromFilePath.FullName, targetExtension)), importIntoImageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, suggestedFileName, FileUniqueMode.RealLookup);
                         // No resize was needed, but the target format differs from the source
                         // extension. The full-size image is then still saved, so the working copy
                         // really has the new format and not just a renamed file.
