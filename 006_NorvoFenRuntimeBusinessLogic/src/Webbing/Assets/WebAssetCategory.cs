@@ -403,8 +403,8 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             throw new ZpRuntimeBusinessLogicException(
                 string.Format(
                     Resources.Str_WebAssetCategory_TheCategoryMustBeOfType,
-                    AssetType.File.GetEnumDescription(),
-                    Type.GetEnumDescription()));
+                    Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(AssetType.File),
+                    Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(Type)));
         }
     }
     public void ResetID()

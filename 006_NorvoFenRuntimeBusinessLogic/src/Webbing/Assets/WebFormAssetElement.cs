@@ -61,7 +61,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 				if (base.IsEmpty)
 				{
 					this.Form.AddElement(this);
-					this._id = RandomHelper.GetNextRandomNumber();
+					this._id = RandomHelper.GetNextRandomNumberInt();
 				}
 			}
 		}
@@ -118,7 +118,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 			// attribute.
 			if (this._id <= 0)
 			{
-				this._id = RandomHelper.GetNextRandomNumber();
+				this._id = RandomHelper.GetNextRandomNumberInt();
 			}
 			root.SetAttribute("id", Convert.ToString(this._id));
 			root.SetAttribute("name", this._name);

@@ -28,7 +28,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             {
                 return ZlpPathHelper.Combine(
                     DestinationFolderPath,
-                    Name.MakeValidFileName(new ValidFileOrFolderNameParameters() { AdditionalValidChars = new[] { '-' } }) + ".xml");
+                    ProducerStringHelper.MakeValidFileName(Name, new ValidFileOrFolderNameParameters() { AdditionalValidChars = new[] { '-' } }) + ".xml");
             }
         }      
 

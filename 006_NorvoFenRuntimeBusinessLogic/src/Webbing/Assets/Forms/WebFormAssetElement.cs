@@ -212,7 +212,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 
 				// The ID is a random number rather than a sequence, so it is only unique as far as
 				// RandomHelper makes it.
-				_id = RandomHelper.GetNextRandomNumber();
+				_id = RandomHelper.GetNextRandomNumberInt();
 			}
 		}
 
@@ -279,7 +279,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 			// Writing an element that has no ID yet gives it a random one, which changes this
 			// object as a side effect of saving.
 			if (_id <= 0)
-				_id = RandomHelper.GetNextRandomNumber();
+				_id = RandomHelper.GetNextRandomNumberInt();
 
 			root.SetAttribute("id", Convert.ToString(_id));
 			root.SetAttribute("name", _name);

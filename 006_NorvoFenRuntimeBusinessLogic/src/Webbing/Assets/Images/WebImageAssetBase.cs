@@ -355,9 +355,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			switch (imageFileVersion)
 			{
 				case ImageFileVersion.WorkingCopy:
-					return _visualWorkingCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					return ProducerStringHelper.MakeValidFileName(_visualWorkingCopyOutputFileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 				case ImageFileVersion.ContentCopy:
-					return _visualContentCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					return ProducerStringHelper.MakeValidFileName(_visualContentCopyOutputFileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
 			}
@@ -381,10 +381,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			switch (imageFileVersion)
 			{
 				case ImageFileVersion.WorkingCopy:
-					_visualWorkingCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					_visualWorkingCopyOutputFileName = ProducerStringHelper.MakeValidFileName(fileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
 				case ImageFileVersion.ContentCopy:
-					_visualContentCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					_visualContentCopyOutputFileName = ProducerStringHelper.MakeValidFileName(fileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);

@@ -56,7 +56,7 @@ public static class BranchContentExportInformationExtensions
     /// </summary>
     public static string? GetValidName(this BranchContentExportInformation i)
     {
-        return i.Name.MakeValidFileName(new ValidFileOrFolderNameParameters
+        return ProducerStringHelper.MakeValidFileName(i.Name, new ValidFileOrFolderNameParameters
         {
             AdditionalValidChars = ['-'],
         });

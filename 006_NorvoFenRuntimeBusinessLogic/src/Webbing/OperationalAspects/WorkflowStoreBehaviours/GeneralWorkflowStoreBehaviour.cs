@@ -259,7 +259,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 		{
 			// Edit permission is tested before Release. A user holding both is judged by the edit
 			// rules, and forwarded items then still need Release on that page.
-			if ((permissions & UserPagePermission.EditPageItems) != 0)
+			if ((permissions & UserPagePermission.EditArticles) != 0)
 			{
 				switch (pageItem.WorkflowState)
 				{
@@ -342,10 +342,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 							permission = UserPagePermission.Release;
 							break;
 						case WorkflowState.Rejected:
-							permission = UserPagePermission.EditPageItems;
+							permission = UserPagePermission.EditArticles;
 							break;
 						case WorkflowState.Editing:
-							permission = UserPagePermission.EditPageItems;
+							permission = UserPagePermission.EditArticles;
 							break;
 						default:
 							throw new ApplicationException(
@@ -453,7 +453,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 				case WorkflowState.Rejected:
 					// User can view data
 					if (!NorvoFen.RuntimeBase.Model.EmptyHelper.IsNullOrEmpty(user)
-						&& !user.HasPermissionsOnAnyPage(Webbing.UserManagement.UserPagePermission.EditPage | Webbing.UserManagement.UserPagePermission.EditPageItems))
+						&& !user.HasPermissionsOnAnyPage(Webbing.UserManagement.UserPagePermission.EditPage | Webbing.UserManagement.UserPagePermission.EditArticles))
 					{
 						return new WebAssetCollection();
 					}
@@ -461,7 +461,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.WorkflowStore
 				case WorkflowState.Editing:
 					// User can view data
 					if (!NorvoFen.RuntimeBase.Model.EmptyHelper.IsNullOrEmpty(user)
-						&& !user.HasPermissionsOnAnyPage(Webbing.UserManagement.UserPagePermission.EditPage | Webbing.UserManagement.UserPagePermission.EditPageItems))
+						&& !user.HasPermissionsOnAnyPage(Webbing.UserManagement.UserPagePermission.EditPage | Webbing.UserManagement.UserPagePermission.EditArticles))
 					{
 						return new WebAssetCollection();
 					}

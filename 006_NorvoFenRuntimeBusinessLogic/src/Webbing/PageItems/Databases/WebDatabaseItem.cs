@@ -205,7 +205,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases
             if (IsEmpty)
             {
                 Database.AddItem(this);
-                _id = RandomHelper.GetNextRandomNumber();
+                _id = RandomHelper.GetNextRandomNumberInt();
             }
         }
 
@@ -409,7 +409,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases
             // item.
             if (_id <= 0)
             {
-                _id = RandomHelper.GetNextRandomNumber();
+                _id = RandomHelper.GetNextRandomNumberInt();
             }
 
             root.SetAttribute("id", ID.ToString(CultureInfo.InvariantCulture));

@@ -667,7 +667,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
             if (_id <= 0)
             {
-                _id = RandomHelper.GetNextRandomNumber();
+                _id = RandomHelper.GetNextRandomNumberInt();
             }
 
             if (root.Attributes != null)
@@ -745,7 +745,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
             // positive ID in the XML. This also changes the in-memory ID.
             if (_id <= 0)
             {
-                _id = RandomHelper.GetNextRandomNumber();
+                _id = RandomHelper.GetNextRandomNumberInt();
             }
 
             root.SetAttribute("id", _id.ToString(CultureInfo.InvariantCulture));
@@ -935,7 +935,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
         public void GenerateID()
         {
-            _id = RandomHelper.GetNextRandomNumber();
+            _id = RandomHelper.GetNextRandomNumberInt();
         }
 
         /// <summary>

@@ -234,10 +234,10 @@ public class ArticleGroup : IOnPageInsertable
         // Replacement is on the raw XML text before parsing, so values are escaped to keep the
         // document well-formed. Matching ignores case, so "{Page.Name}" is replaced too.
         return text
-            .Replace("{page.name}", escapeXmlAttributeValue(page?.Name) ?? string.Empty, StringComparison.OrdinalIgnoreCase)
-            .Replace("{page.title}", escapeXmlAttributeValue(page?.Title) ?? string.Empty, StringComparison.OrdinalIgnoreCase)
-            .Replace("{page.titleorname}", escapeXmlAttributeValue(page?.TitleOrName) ?? string.Empty, StringComparison.OrdinalIgnoreCase)
-            .Replace("{page.id}", escapeXmlAttributeValue(page != null ? page.ID.ToString() : null), StringComparison.OrdinalIgnoreCase);
+            .ReplaceNoCase("{page.name}", escapeXmlAttributeValue(page?.Name) ?? string.Empty)
+            .ReplaceNoCase("{page.title}", escapeXmlAttributeValue(page?.Title) ?? string.Empty)
+            .ReplaceNoCase("{page.titleorname}", escapeXmlAttributeValue(page?.TitleOrName) ?? string.Empty)
+            .ReplaceNoCase("{page.id}", escapeXmlAttributeValue(page != null ? page.ID.ToString() : null));
     }
 
     private static string? escapeXmlAttributeValue(string? value)

@@ -208,7 +208,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Recycler.Controllers.Serializing
         {
             // Falls back to the enum's description only when there is no first article; an article
             // with blank texts still yields a non-null name.
-            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? DeletedItemType.Column.GetEnumDescription(true);
+            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(DeletedItemType.Column, true);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Recycler.Controllers.Serializing
         {
             // Falls back to the container type's description when the container has no first
             // article.
-            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? DeletedItemType.Container.GetEnumDescription(true);
+            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(DeletedItemType.Container, true);
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Recycler.Controllers.Serializing
         {
             // Falls back to the paragraph type's description when the paragraph has no first
             // article.
-            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? DeletedItemType.Paragraph.GetEnumDescription(true);
+            return getUserReadableNameIntelli(itemToDelete.GetFirstArticle()) ?? Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(DeletedItemType.Paragraph, true);
         }
     }
 }
