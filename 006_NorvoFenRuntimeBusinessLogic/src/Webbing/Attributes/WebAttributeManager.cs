@@ -1,26 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using System.Data;
-using System.Data.Common;
-using System.Windows.Forms;
+using Ralvenor.VoyagerLibrary.Data;
+using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Common;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes.Provider;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
-using Zeta.EnterpriseLibrary.Data;
-using Zeta.EnterpriseLibrary.Data.Base;
-using Zeta.EnterpriseLibrary.Data.Caching;
-using Zeta.EnterpriseLibrary.Data.Common;
-using Zeta.EnterpriseLibrary.Tools;
-using Zeta.EnterpriseLibrary.Tools.Tracing;
-using Zeta.EnterpriseLibrary.Tools.Tracing.Base;
-
-using NorvoFen.RuntimeBusinessLogic.Exceptions;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes.Provider;
-
-using NorvoFen.RuntimeBase.Code.Caching;
-using NorvoFen.RuntimeBase.Code.Model;
-using NorvoFen.RuntimeBusinessLogic.Code.AppHost;
-
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 {
 	/// <summary>
 	/// Manages named attributes (settings) of a web project, stored in the Attribute table either
@@ -28,7 +18,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 	/// attributes are also held in an in-memory list, rebuilt whenever the project's settings store
 	/// an item.
 	/// </summary>
-	public class WebAttributeManager: Managers.WebManagerBase, IActivatableCache, IDataCacheManagerNotification, IDisposable
+	public class WebAttributeManager: WebManagerBase, IDataCacheManagerNotification, IDisposable
 	{
 		#region "Fields"
 
@@ -48,20 +38,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 
 		#region Constructor
 
-		public WebAttributeManager(Projects.WebProject webProject)
+		public WebAttributeManager(WebProject webProject)
 			: base(webProject)
 		{
 			// Subscribing here means the project's settings hold a reference to this manager until
 			// the handler is removed.
-			WebProject.Settings.ItemStored += new EventHandler(settings_ItemStored);
+			WebProject.SettingsGeneral.ItemStored.Add(settings_ItemStored);
 
 			_queryProvider = new AttributeOleDBQueryProvider(WebProject);
 
 			// The cache constructor calls GetAttributes on this manager at once, so WebProject has
 			// to be usable by this point.
 			_cacheForGlobalAttributes = new WebGlobalAttributeManagerCache(this);
-
-			Host.Current.ApplicationCacheManager.RegisterCache(this);
 		}
 
 		/// <summary>
@@ -86,7 +74,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 
 		private void doDispose()
 		{
-			NorvoFen.RuntimeBase.Code.AppHost.Host.SafeUnregisterCache(this);
+			WebProject.SettingsGeneral.ItemStored.Remove(settings_ItemStored);
 		}
 
 		#endregion
@@ -180,7 +168,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return items.ToArray();
 		}
 
-		public string[] GetDistinctCumulatedEffectiveCategories(Pages.WebPage page)
+		public string[] GetDistinctCumulatedEffectiveCategories(WebPage page)
 		{
 			List<string> result = new List<string>();
 
@@ -194,7 +182,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// (null page). Duplicates are dropped regardless of case, and the first spelling found is
 		/// the one kept.
 		/// </summary>
-		private void doGetDistinctCumulatedEffectiveCategories(List<string> result, Pages.WebPage page)
+		private void doGetDistinctCumulatedEffectiveCategories(List<string> result, WebPage page)
 		{
 			string[] names = (null == page) ? GetDistinctCategories() : GetDistinctCategories(page);
 
@@ -220,7 +208,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 
 		#endregion
 
-		public string[] GetDistinctCategories(Pages.WebPage page)
+		public string[] GetDistinctCategories(WebPage page)
 		{
 			DataTable dt = WebProject.DataQuerier.ExecuteTable(@"SELECT DISTINCT ([Category])
 				FROM [Attribute] 
@@ -303,12 +291,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return _queryProvider.GetAttributeByName(name);
 		}
 
-		public WebAttributeCollection GetNonInheritedAttributesByNames(ICollection<string> attributeNames, Pages.WebPage page)
+		public WebAttributeCollection GetNonInheritedAttributesByNames(ICollection<string> attributeNames, WebPage page)
 		{
 			return _queryProvider.GetNonInheritedAttributesByNames(attributeNames, page);
 		}
 
-		public WebAttribute GetAttributeByName(string name, Pages.WebPage page)
+		public WebAttribute GetAttributeByName(string name, WebPage page)
 		{
 			if (string.IsNullOrEmpty(name))
 			{
@@ -346,7 +334,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		
 
 
-		public WebAttributeCollection GetAttributes(Pages.WebPage page)
+		public WebAttributeCollection GetAttributes(WebPage page)
 		{
 			DataTable dt = WebProject.DataQuerier.ExecuteTable(@"SELECT *
 				FROM [Attribute] 
@@ -408,7 +396,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return result;
 		}
 
-		public WebAttributeCollection GetAttributesByCategory(string category, Pages.WebPage page)
+		public WebAttributeCollection GetAttributesByCategory(string category, WebPage page)
 		{
 			DataTable dt = WebProject.DataQuerier.ExecuteTable(@"SELECT *
 				FROM [Attribute] 
@@ -437,7 +425,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		}
 
 
-		public WebAttribute GetAttributeByName(Pages.WebPage page, string name, AttributeSearchMode searchMode)
+		public WebAttribute GetAttributeByName(WebPage page, string name, AttributeSearchMode searchMode)
 		{
 			switch (searchMode)
 			{
@@ -476,7 +464,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		}
 
 
-		public string GetPageAttribute(Pages.WebPage page, string name)
+		public string GetPageAttribute(WebPage page, string name)
 		{
 			WebAttribute attribute = GetAttributeByName(name, page);
 
@@ -489,6 +477,45 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		}
 
 	
+		/// <summary>
+		/// The global attribute's value, or the fall-back when it is missing or empty.
+		/// </summary>
+		public string GetGlobalAttribute(string name, string fallBack)
+		{
+			var value = GetGlobalAttribute(name);
+			return string.IsNullOrEmpty(value) ? fallBack : value;
+		}
+
+		/// <summary>
+		/// The value of the (global) attribute of that name; null when there is none.
+		/// </summary>
+		public string GetAttributeValueByName(string name)
+		{
+			return GetAttributeByName(name)?.Value;
+		}
+
+		/// <summary>
+		/// Writes the global attribute only when its stored value differs.
+		/// </summary>
+		public void SetGlobalAttributeIfModified(string name, string value, string categoryName = null)
+		{
+			if (GetGlobalAttribute(name) != (value ?? string.Empty))
+			{
+				SetGlobalAttribute(name, value, categoryName);
+			}
+		}
+
+		/// <summary>
+		/// Writes the page's attribute only when its stored value differs.
+		/// </summary>
+		public void SetPageAttributeIfModified(WebPage page, string name, string value, string categoryName = null)
+		{
+			if (GetPageAttribute(page, name) != (value ?? string.Empty))
+			{
+				SetPageAttribute(page, name, value, categoryName);
+			}
+		}
+
 		public void SetGlobalAttribute(string name, string value)
 		{	
 			SetGlobalAttribute(name, value, null);
@@ -529,7 +556,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			}
 		}
 
-		public void SetPageAttribute(Pages.WebPage page, string name, string value)
+		public void SetPageAttribute(WebPage page, string name, string value)
 		{
 			SetPageAttribute(page, name, value, null);
 		}
@@ -538,7 +565,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// Works like SetGlobalAttribute but scoped to page.ID, which goes into the SQL as a
 		/// number.
 		/// </summary>
-		public void SetPageAttribute(Pages.WebPage page, string name, string value, string categoryName)
+		public void SetPageAttribute(WebPage page, string name, string value, string categoryName)
 		{
 			using (IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
 			{
@@ -577,7 +604,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// Attributes from the page chain go in first; global attributes are added afterwards and
 		/// only when entailed.
 		/// </summary>
-		public WebAttributeCollection GetAllAttributesDeep(Pages.WebPage webPage)
+		public WebAttributeCollection GetAllAttributesDeep(WebPage webPage)
 		{
 			Dictionary<int, WebAttribute> attributes = new Dictionary<int, WebAttribute>();
 
@@ -596,7 +623,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return new WebAttributeCollection(attributes.Values);
 		}
 
-		public WebAttributeCollection GetAllAttributesByCategoryDeep(string category, Pages.WebPage webPage)
+		public WebAttributeCollection GetAllAttributesByCategoryDeep(string category, WebPage webPage)
 		{
 			Dictionary<int, WebAttribute> attributes = new Dictionary<int, WebAttribute>();
 
@@ -620,18 +647,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		}
 
 
-		#region IActivatableCache
+		#region Cache activation
 
 		/// <summary>
 		/// Turning the cache on or off also swaps the query provider: DataTable when active, OleDB
 		/// when inactive. Setting the value it already has does nothing.
 		/// </summary>
-		bool IActivatableCache.IsCacheActive
+		public bool IsCacheActive
 		{
 			get { return _isCacheActive; }
 			set 
 			{
-				if (((IActivatableCache)this).IsCacheActive != value)
+				if (IsCacheActive != value)
 				{
 					if (value)
 					{
@@ -653,11 +680,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// The global list is cleared only while the cache is active; the query provider is reset
 		/// in every case, outside the lock.
 		/// </summary>
-		void IActivatableCache.ClearCache()
+		public void ClearCache()
 		{
 			lock (_cacheLock)
 			{
-				if (((IActivatableCache)this).IsCacheActive)
+				if (IsCacheActive)
 				{
 					_cacheForGlobalAttributes.Clear();
 				}
@@ -666,7 +693,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			_queryProvider.Reset();
 		}
 
-		DataCacheManagerStatusInformation IActivatableCache.StatusInformation
+		public DataCacheManagerStatusInformation StatusInformation
 		{
 			get
 			{
@@ -695,9 +722,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// once per level. Only the starting page adds non-entailed attributes; every ancestor
 		/// passes onlyInherited as true.
 		/// </summary>
-		private static void doGetAllAttributesDeep(ref Dictionary<int, WebAttribute> attributes, Pages.WebPage webPage, bool onlyInherited)
+		private static void doGetAllAttributesDeep(ref Dictionary<int, WebAttribute> attributes, WebPage webPage, bool onlyInherited)
 		{
-			WebAttributeCollection atts = webPage.Attributes;
+			var atts = webPage.Attributes;
 
 			foreach(WebAttribute attribute in atts)
 			{
@@ -717,9 +744,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			}
 		}
 
-		private static void doGetAllAttributesByCategoryDeep(ref Dictionary<int, WebAttribute> attributes, string category, Pages.WebPage webPage, bool onlyInherited)
+		private static void doGetAllAttributesByCategoryDeep(ref Dictionary<int, WebAttribute> attributes, string category, WebPage webPage, bool onlyInherited)
 		{
-			WebAttributeCollection atts = webPage.Attributes;
+			var atts = webPage.Attributes;
 
 			foreach (WebAttribute attribute in atts)
 			{
@@ -749,11 +776,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// page is null or empty, or has no parent ID above zero, the global attribute is returned,
 		/// or null if there is none.
 		/// </summary>
-		private WebAttribute doGetAttributeByNameWithInheritance(Pages.WebPage page, string name, int nestingLevel)
+		private WebAttribute doGetAttributeByNameWithInheritance(WebPage page, string name, int nestingLevel)
 		{
 			WebAttribute attribute;
 
-			if (DBObjectBase.IsNullOrEmpty(page))
+			if ((page == null || page.IsEmpty))
 			{
 				attribute = null;
 			}
@@ -762,15 +789,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 				attribute = GetAttributeByName(name, page);
 			}
 
-			if (DBObjectBase.IsNullOrEmpty(attribute))
+			if ((attribute == null || attribute.IsEmpty))
 			{
 				// A ParentPageID of zero or less marks a top-level page, so the next step is the
 				// global scope rather than a parent page.
-				if (DBObjectBase.IsNullOrEmpty(page) || page.ParentPageID <= 0)
+				if ((page == null || page.IsEmpty) || page.ParentPageID <= 0)
 				{
 					WebAttribute attributeFound = GetAttributeByName(name);
 
-					if (DBObjectBase.IsNullOrEmpty(attributeFound))
+					if ((attributeFound == null || attributeFound.IsEmpty))
 					{
 						return null;
 					}
@@ -821,7 +848,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		{
 			if((_lastScavengeTime+_scavengeDelta) < DateTime.Now)
 			{
-				((IActivatableCache)this).ClearCache();
+				ClearCache();
 
 				_lastScavengeTime = DateTime.Now;
 
@@ -836,17 +863,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// entailed attribute whose name matches case-insensitively wins, with global attributes
 		/// checked last.
 		/// </summary>
-		public WebAttribute GetSimilarEntailedAttributeForPage(Pages.WebPage page, WebAttribute attribute)
+		public WebAttribute GetSimilarEntailedAttributeForPage(WebPage page, WebAttribute attribute)
 		{
 			page = page.ParentPageOrProjectFolder;
 
 			while (null != page)
 			{
-				WebAttributeCollection wac = page.Attributes;
+				var wac = page.Attributes;
 
 				if (wac != null)
 				{
-					List<WebAttribute> list = new List<WebAttribute>(wac.ToArray(typeof(WebAttribute)) as WebAttribute[]);
+					List<WebAttribute> list = new List<WebAttribute>(wac);
 
 					WebAttribute result = list.Find(delegate(WebAttribute a)
 					{
@@ -868,7 +895,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 
 				if (wac != null)
 				{
-					List<WebAttribute> list = new List<WebAttribute>(wac.ToArray(typeof(WebAttribute)) as WebAttribute[]);
+					List<WebAttribute> list = new List<WebAttribute>(wac);
 
 					WebAttribute result = list.Find(delegate(WebAttribute a)
 					{
@@ -887,7 +914,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return null;
 		}
 
-		public WebAttributeCollection GetAllCumulatedEffectiveAttributes(Pages.WebPage page)
+		public WebAttributeCollection GetAllCumulatedEffectiveAttributes(WebPage page)
 		{
 			List<WebAttribute> result = new List<WebAttribute>();
 
@@ -902,7 +929,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		/// the same name further up. A null page means global scope, and the recursion stops after
 		/// it.
 		/// </summary>
-		private void doGetAllCumulatedEffectiveAttributes(int level, List<WebAttribute> result, Pages.WebPage page)
+		private void doGetAllCumulatedEffectiveAttributes(int level, List<WebAttribute> result, WebPage page)
 		{
 			// GetAttributes(page) and GetAttributes() both return an empty collection rather than
 			// null when the query fails, so the null check below is never hit by them.
@@ -931,7 +958,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			}
 		}
 
-		public WebAttributeCollection GetAllCumulatedEffectiveAttributesByCategory(string categoryName, Pages.WebPage page)
+		public WebAttributeCollection GetAllCumulatedEffectiveAttributesByCategory(string categoryName, WebPage page)
 		{
 			List<WebAttribute> result = new List<WebAttribute>();
 
@@ -940,7 +967,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 			return new WebAttributeCollection((WebAttribute[])result.ToArray());
 		}
 
-		private void doGetAllCumulatedEffectiveAttributesByCategory(int level, List<WebAttribute> result, string categoryName, Pages.WebPage page)
+		private void doGetAllCumulatedEffectiveAttributesByCategory(int level, List<WebAttribute> result, string categoryName, WebPage page)
 		{
 			WebAttributeCollection attributes = (null == page) ? GetAttributesByCategory(categoryName) : GetAttributesByCategory(categoryName, page);
 
