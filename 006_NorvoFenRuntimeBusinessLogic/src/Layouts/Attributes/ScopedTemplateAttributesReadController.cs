@@ -7,7 +7,6 @@ using ZetaShortPaths;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Builders.Injectors;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
@@ -122,7 +121,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Attributes
             var result = new List<WebAttribute>();
             foreach (var f in folders.Folders.SelectMany(f => f.Folders).Where(f => f.Exists))
             {
-                if (LayoutFileHelper.IsValidLayoutPath(new ZspFileOrDirectoryInfo(f)))
+                if (LayoutFileHelper.IsValidLayoutPath(new ZspFileOrDirectoryInfo(f.FullName)))
                 {
                     var layout = new Layout(f);
                     result.AddRange(layout.Configuration.Attributes);

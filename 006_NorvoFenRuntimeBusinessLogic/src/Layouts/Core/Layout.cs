@@ -6,7 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using System.Diagnostics.CodeAnalysis;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
 using ZetaShortPaths;
-using RalvenorColorTools;
+using ZetaColorTools;
 using System.Drawing;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 

@@ -1,11 +1,8 @@
-using System.Threading.Tasks.Dataflow;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Rendering;
 using NorvoFen.Upgrading.ClientLibrary;
 using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;

@@ -65,6 +65,6 @@ public sealed class InlineLayoutEditingJsonValueExpander
 
 	private object getValue(string name)
 	{
-		return CollectionExtensions.GetValueOrDefault(_allValues, name);
+		return _allValues.TryGetValue(name, out var value) ? value : null;
 	}
 }

@@ -5,7 +5,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration.Validation;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;

@@ -6,8 +6,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Stocks;
 using ZetaShortPaths;
-using NorvoFen.RuntimeBusinessLogic.Shop.Flat;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.PictureHandling;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Logo;

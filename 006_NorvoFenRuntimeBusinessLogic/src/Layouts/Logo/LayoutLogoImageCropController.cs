@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.CropPan;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Logo;

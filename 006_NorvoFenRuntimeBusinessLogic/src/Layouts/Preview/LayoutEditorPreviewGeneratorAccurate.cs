@@ -16,15 +16,10 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Renderers.Preparation;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Commands;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Operations.Editing;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Operations;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common.IO;
-using NorvoFen.RuntimeBusinessLogic.Layouts.PreCompileMacros;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Preview;

@@ -8,7 +8,6 @@ using System.Linq;
 using ZetaAsync;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
-using NorvoFen.Zugriff.Interfaces;
 
 #endregion
 

@@ -81,7 +81,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
 			{
 				// Only directories recognised as a valid layout are loaded; others are ignored
 				// silently.
-				if (RuntimeBusinessLogic.Layouts.Core.LayoutFileHelper.IsValidLayoutPath(new ZetaShortPaths.ZspFileOrDirectoryInfo(possibleLayout)))
+				if (RuntimeBusinessLogic.Layouts.Core.LayoutFileHelper.IsValidLayoutPath(new ZetaShortPaths.ZspFileOrDirectoryInfo(possibleLayout.FullName)))
 				{
 					RuntimeBusinessLogic.Layouts.Core.Layout layout = new RuntimeBusinessLogic.Layouts.Core.Layout(possibleLayout);
 					alreadyKnownBundles.AddRange(layout.Configuration.Assets);

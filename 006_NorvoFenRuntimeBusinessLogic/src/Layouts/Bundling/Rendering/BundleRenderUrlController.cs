@@ -25,7 +25,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
         public string CreateBundleHtmlCode(BundleMode bundleMode, ContentMode contentMode, WebPage pageFrom, OutputFlavor @outputFlavor)
         {
             var bundleSourceInfos = new BundleRenderSourceCollectionController(_searchContext).
-                GetBundles().Where(b => b.BundleMode == bundleMode).ToArray();
+                GetBundles(null).Where(b => b.BundleMode == bundleMode).ToArray();
             if (bundleSourceInfos.Length == 0)
             {
                 return string.Empty;

@@ -79,7 +79,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
             var fullFilePath = ZspPathHelper.Combine(info.BaseFolderPath, ZspPathHelper.ConvertForwardSlashsToBackSlashs(info.OriginalRelativeFilePath));
             var directory = ZspPathHelper.GetDirectoryPathNameFromFilePath(fullFilePath);
             var fileName = ZspPathHelper.GetFileNameFromFilePath(fullFilePath);
-            var files = Directory.Exists(directory) ? ZspSafeFileOperations.SafeGetFiles(new DirectoryInfo(directory), fileName, fileName?.IndexOfAny(['?', '*']) >= 0 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly) : Array.Empty<FileInfo>();
+            var files = Directory.Exists(directory) ? ZspSafeFileOperations.SafeGetFiles(directory, fileName, fileName?.IndexOfAny(['?', '*']) >= 0 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly) : Array.Empty<FileInfo>();
             if (files.Length != 0 && info.Ignores is { Length: > 0 })
             {
                 files = removeIgnores(files, info.Ignores);

@@ -1,8 +1,6 @@
 using NorvoFen.CommonInterfaces;
-using NorvoFen.Data.MainDatabase;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;
-using NorvoFenHtmlAgilityPackExtensions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 

@@ -2,17 +2,8 @@ using System;
 using System.Collections.Generic;
 using ZetaShortPaths;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.RuntimeBase.Backend.Communication;
-using NorvoFen.RuntimeBase.ClientInfo;
-using NorvoFen.RuntimeBase.ClientInfo.IO;
-using NorvoFen.RuntimeBase.Helpers;
-using NorvoFen.RuntimeBase.WebCommunication;
-using NorvoFen.RuntimeBusinessLogic.Licensing;
-using NorvoFen.RuntimeBusinessLogic.Licensing.PerformanceLimitations;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFenCompression;
-using NorvoFenExtensions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
 

@@ -6,7 +6,6 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBase.Xml;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;

@@ -4,7 +4,6 @@ using AngleSharp.Css.Parser;
 
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Definition.DataModels;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;

@@ -33,8 +33,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Functions
                 Guard.ExpectNumber(arguments[3], this);
             }
 
-            RgbColor r1 = arguments.Length > 1 ? arguments[1].ToColor() : new RgbColor(255, 255, 255, 1);
-            RgbColor r2 = arguments.Length > 2 ? arguments[2].ToColor() : new RgbColor(0, 0, 0, 1);
+            RgbColor r1 = arguments.Length > 1 ? arguments[1].ToColor() : new RgbColor(255d, 255, 255, 1);
+            RgbColor r2 = arguments.Length > 2 ? arguments[2].ToColor() : new RgbColor(0d, 0, 0, 1);
             double l = arguments.Length > 3 ? arguments[3].ToNumber().ToNumber(1) : .50d;
 
             // Lightness is rounded to two places first, so 0.495 becomes 0.50 and is not below the

@@ -30,7 +30,7 @@ public static class ColorTools
 
             case Color color:
                 rgbColor = new RgbColor(
-                    color.R,
+                    (double)color.R,
                     color.G,
                     color.B,
                     color.A);
@@ -109,7 +109,7 @@ public static class ColorTools
         return rgbColor != null ? ColorTranslator.ToHtml(rgbColor) : string.Empty;
     }
 
-    public static RgbColor? ToColor(object o)
+    public static RgbColor? ToColor(this object o)
     {
         return TryParseColor(out var color, o) ? color : null;
     }

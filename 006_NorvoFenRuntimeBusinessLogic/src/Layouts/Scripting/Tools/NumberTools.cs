@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
          return false;
       }
 
-      public static Number[] ToNumbers(object[] o)
+      public static Number[] ToNumbers(this object[] o)
       {
          if (o == null || o.Length <= 0)
             return Array.Empty<Number>();
@@ -73,7 +73,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
          return numbers.ToArray();
       }
 
-      public static Number ToNumber(object o)
+      public static Number ToNumber(this object o)
       {
          return TryParseNumber(out var n, o) ? n : null;
       }
@@ -82,7 +82,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
       /// This keeps the value and relabels the unit without converting it. For example 10pt asked
       /// as Pixel becomes 10px.
       /// </summary>
-      public static Number ToNumber(object o, UnitType defaultType)
+      public static Number ToNumber(this object o, UnitType defaultType)
       {
          if (TryParseNumber(out var n, o) && n != null)
          {

@@ -15,7 +15,6 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using Version = System.Version;
 using NorvoFen.RuntimeBase;
-using NorvoFen.RuntimeBase.Assets;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBase.Sys.Json;

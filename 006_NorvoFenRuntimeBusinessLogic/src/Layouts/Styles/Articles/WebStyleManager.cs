@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using NorvoFen.Data.Extensions;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;

@@ -13,7 +13,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesReading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
-using NorvoFen.RuntimeBusinessLogic.Utilities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using ZetaShortPaths;

@@ -6,7 +6,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesReading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
-using NorvoFen.RuntimeBusinessLogic.Utilities;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 

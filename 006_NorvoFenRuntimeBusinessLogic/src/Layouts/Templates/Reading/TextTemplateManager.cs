@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Linq;
-using NorvoFen.RuntimeBusinessLogic.Utilities;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 

@@ -10,7 +10,7 @@ internal static class WebArticleScriptObjectTypeHelper
     /// succeeds, so "5" comes back as an int and never as a double. Null and empty strings come
     /// back unchanged.
     /// </summary>
-    public static object GetAsRealType(object value)
+    public static object GetAsRealType(this object value)
     {
         if (value == null)
         {
@@ -124,7 +124,7 @@ internal static class WebArticleScriptObjectTypeHelper
     /// Turns a value into script-facing text. Null and Missing.Value both give null, and numbers
     /// use the invariant culture, so 1.5 is always "1.5" whatever the thread culture.
     /// </summary>
-    public static string ToStringIntelligent(object value)
+    public static string ToStringIntelligent(this object value)
     {
         if (value == null)
         {

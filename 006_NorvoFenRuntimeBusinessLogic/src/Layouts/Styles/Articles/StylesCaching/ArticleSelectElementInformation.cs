@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using NorvoFen.RuntimeBase.Images;
-using NorvoFen.RuntimeBusinessLogic.Images.ImageResultHolders;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping;
 
 

@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Devices.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;

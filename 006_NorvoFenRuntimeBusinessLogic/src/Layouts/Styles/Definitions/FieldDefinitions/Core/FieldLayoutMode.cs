@@ -1,5 +1,3 @@
-using NorvoFenExtensions;
-using NorvoFen.RuntimeBusinessLogic.Widgeting.Configuration;
 
 
 

@@ -1,16 +1,10 @@
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBusinessLogic.Layouts.ParameterSites;
-using NorvoFen.RuntimeBusinessLogic.Layouts.ProjectLayoutPreview;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Base;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
-using NorvoFen.RuntimeBusinessLogic.Model.Files;
-using NorvoFen.RuntimeBusinessLogic.Model.FileSystem.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Definitions.ScriptCall;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Trees;
 using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls

@@ -11,10 +11,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsG
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Building.Core;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.SiblingLists;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout.ValueHelpers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls

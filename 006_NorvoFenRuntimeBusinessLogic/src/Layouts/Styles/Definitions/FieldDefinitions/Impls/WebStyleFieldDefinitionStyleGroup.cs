@@ -8,8 +8,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsG
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout.ValueHelpers;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls
 {

@@ -12,8 +12,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Base;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 using NorvoFen.RuntimeBusinessLogic.Properties;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.StylesAndLayout.ValueHelpers;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls

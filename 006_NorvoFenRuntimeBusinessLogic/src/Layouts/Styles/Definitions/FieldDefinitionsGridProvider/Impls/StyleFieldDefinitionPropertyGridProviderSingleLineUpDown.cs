@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.DataAccessLayer.Data;
 using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Impls;
