@@ -95,6 +95,25 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 
 		public ZlpDirectoryInfo ImageCompressionFolder => ApplicationsFolder.CombineDirectory("ImageCompression");
 
+		// The global and user places that the layout scopes search (Layouts/Scopes/FolderScopeController).
+		public ZlpDirectoryInfo GlobalProjectTemplatesFolder => StationaryFolder.CombineDirectory("ProjectTemplates");
+
+		public ZlpDirectoryInfo ShopWidgetsInactiveFolder => ShopFilesFolder.CombineDirectory("WidgetsInactive");
+
+		public ZlpDirectoryInfo ArticleGroupsFolder => StationaryFolder.CombineDirectory("ArticleGroups");
+
+		public ZlpDirectoryInfo BoilerplateFolder => StationaryFolder.CombineDirectory("Boilerplates");
+
+		public ZlpDirectoryInfo InjectedLayoutFolder => StationaryFolder.CombineDirectory("InjectedLayouts");
+
+		public ZlpDirectoryInfo UserProjectTemplatesFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ProjectTemplates");
+
+		public ZlpDirectoryInfo UserWidgetsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("Widgets");
+
+		public ZlpDirectoryInfo UserArticleGroupsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ArticleGroups");
+
+		public ZlpDirectoryInfo UserInjectedLayoutFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("InjectedLayouts");
+
 		#endregion
 
 		/// <summary>

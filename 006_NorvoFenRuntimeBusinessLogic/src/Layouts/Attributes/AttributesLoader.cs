@@ -7,6 +7,7 @@ using ZetaShortPaths;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
+using StyleCompatibilityAdapters = NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Attributes
 {
@@ -47,7 +48,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Attributes
             {
                 foreach (JObject jattribute in attributes)
                 {
-                    var attribute = new WebAttribute(null) { IsTemplateAttribute = true };
+                    var attribute = new WebAttribute((Webbing.Projects.WebProject)null) { IsTemplateAttribute = true };
                     attribute.Name = jattribute["name"]?.Value<string>();
                     attribute.CategoryName = jattribute["category"].ValueLazy<string>();
                     attribute.Value = jattribute["value"].ValueLazy<string>();
@@ -82,7 +83,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Attributes
             {
                 foreach (JObject jattribute in attributes)
                 {
-                    var attribute = new WebAttribute(null);
+                    var attribute = new WebAttribute((Webbing.Projects.WebProject)null);
                     attribute.Name = jattribute["name"]?.Value<string>();
                     attribute.Value = jattribute["value"].ValueLazy<string>();
                     attribute.Entail = jattribute["entail"].ValueLazy(true);

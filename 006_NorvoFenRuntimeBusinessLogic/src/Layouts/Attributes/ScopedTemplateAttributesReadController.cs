@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
+using StyleCompatibilityAdapters = NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Attributes
 {

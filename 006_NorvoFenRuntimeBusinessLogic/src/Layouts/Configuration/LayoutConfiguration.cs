@@ -509,7 +509,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
             return GetCategories(visibility, null).Any(c => c.HasItemsWithVisibility(visibility));
         }
 
-        public IEnumerable<LayoutConfigurationItem> GetAllItems(LayoutElementVisibility visibility, bool resolveLinks, IList<string>? ignoreLayoutItemUniqueIDs = null)
+        public IEnumerable<LayoutConfigurationItem> GetAllItems(LayoutElementVisibility visibility = LayoutElementVisibility.All, bool resolveLinks = false, IList<string>? ignoreLayoutItemUniqueIDs = null)
         {
             var items = new List<LayoutConfigurationItem>();
 

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
+using JetBrains.Annotations;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 {
@@ -92,7 +93,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
                 foreach (var item in items)
                 {
                     var itemConfiguration = new LayoutConfigurationItem(Category.Layout, this);
-                    itemConfiguration.Load((JObject)item);
+                    itemConfiguration.Load((JObject)item, null, false);
                     _items.Add(itemConfiguration);
                 }
             }

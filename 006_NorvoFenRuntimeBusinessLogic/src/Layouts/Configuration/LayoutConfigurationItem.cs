@@ -479,7 +479,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 			if (!string.IsNullOrEmpty(_minValue)) ret.Add(new JProperty("minValue", _minValue));
 			if (!string.IsNullOrEmpty(_maxValue)) ret.Add(new JProperty("maxValue", _maxValue));
 
-			if (DefaultValue != null) ret.Add(new JProperty("defaultValue", ConvertHelper.ToString(DefaultValue, CultureInfo.InvariantCulture)));
+			if (DefaultValue != null) ret.Add(new JProperty("defaultValue", ConvertHelper.ToString(DefaultValue, null, CultureInfo.InvariantCulture)));
 
 			if (_listEntries.Count > 0)
 			{
@@ -499,7 +499,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 						var key = entryValue;
 						var value = entryName;
 
-						arr.Add(new JObject(new JProperty(key, value.GetRealTypedForJson())));
+						arr.Add(new JObject(new JProperty(key, NorvoFenJsonHelper.GetRealTypedForJson(value))));
 					}
 
 					ret.Add(new JProperty("listEntries", arr));
@@ -510,7 +510,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 			{
 				// Explicitly written properties take precedence over additional properties with
 				// the same key, compared case-insensitively.
-				if (!ret.Properties().Any(p => p.Name.EqualsNoCase(key))) ret.Add(new JProperty(key, value.GetRealTypedForJson()));
+				if (!ret.Properties().Any(p => p.Name.EqualsNoCase(key))) ret.Add(new JProperty(key, NorvoFenJsonHelper.GetRealTypedForJson(value)));
 			}
 
 			return ret;

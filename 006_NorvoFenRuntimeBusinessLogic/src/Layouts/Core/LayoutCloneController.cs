@@ -18,7 +18,7 @@ public static class LayoutCloneController
 			Cancelable? cancelable = null, int recursionDepth = 0)
 		{
 			// Copying a folder onto itself is a no-op; a null source copies nothing.
-			if (sourceFolderPath == null || sourceFolderPath.IsSame(destinationFolderPath))
+			if (sourceFolderPath == null || sourceFolderPath.EqualsNoCase(destinationFolderPath))
 				return;
 
 			// Refresh first so existence is checked against the disk, not stale cached state; the

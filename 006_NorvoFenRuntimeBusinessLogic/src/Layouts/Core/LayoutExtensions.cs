@@ -46,7 +46,7 @@ public static class LayoutExtensions
 			return layout.BaseFolderPath.SafeGetFiles("preview.*").FirstOrDefault();
 		}
 
-		public static void CalculateFormulas(Layout? layout, LayoutVariant variant)
+		public static void CalculateFormulas(this Layout? layout, LayoutVariant variant)
 		{
 			// One scripting controller is shared for all formulas and cleaned up once at the end.
 			var jsc = new LayoutScriptingController(layout, variant, null);
@@ -72,7 +72,7 @@ public static class LayoutExtensions
 			jsc.Cleanup();
 		}
 
-		public static void CalculateFormula(Layout? layout, LayoutConfigurationItem configurationItem, LayoutVariant variant, string filePath)
+		public static void CalculateFormula(this Layout? layout, LayoutConfigurationItem configurationItem, LayoutVariant variant, string filePath)
 		{
 			// Items without a formula leave the value untouched; unlike CalculateFormulas, a
 			// controller is created per call only when a value is recomputed.

@@ -1,6 +1,7 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 
 internal static class LayoutHelper

@@ -45,7 +45,7 @@ public static class LayoutToLocalProjectCopyController
 
         // Skipping the copy when source and target are the same stops a folder from being copied
         // onto itself.
-        if (layout != null && layout.BaseFolderPath.IsSame(folder) == false)
+        if (layout != null && layout.BaseFolderPath.EqualsNoCase(folder) == false)
         {
             LayoutCloneController.CopyFolderContent(layout.BaseFolderPath, folder, null);
         }

@@ -512,7 +512,7 @@ public sealed class LayoutVariant : IComparable, IComparable<LayoutVariant>
                     UniqueID = info.ItemUniqueID,
                     Value = value == null
                         ? null
-                        : ConvertHelper.ToString(value, CultureInfo.InvariantCulture)
+                        : ConvertHelper.ToString(value, null, CultureInfo.InvariantCulture)
                 };
 
                 _variantValues.Add(layoutVariantValue);

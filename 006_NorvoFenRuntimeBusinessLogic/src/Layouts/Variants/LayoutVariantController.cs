@@ -66,9 +66,9 @@ public static class LayoutVariantController
         ArgumentNullException.ThrowIfNull(destinationBaseFolderPath);
 
         var destinationPath = destinationBaseFolderPath.CombineDirectory(layout.FolderNameIntelligent,
-            "variants", newVariantName.RemoveIllegalPathCharacters());
+            "variants", newVariantName.RemoveIllegalPathCharacters('_'));
 
-        if (!destinationPath.IsSame(variantToCopyFrom.BaseFolderPath))
+        if (!destinationPath.EqualsNoCase(variantToCopyFrom.BaseFolderPath))
         {
             destinationPath?.Create();
             // Clearing the target first keeps files from an earlier variant with the same name

@@ -92,7 +92,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Variants
 								      return new TextTemplate
 								      {
 									      Name = v.UniqueID,
-									      Value = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(v.DefaultValue, CultureInfo.InvariantCulture)
+									      Value = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(v.DefaultValue, null, CultureInfo.InvariantCulture)
 								      };
 							      }
 

@@ -213,7 +213,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
 
             // If the key is empty (e.g., URL consists only of slashes), hash the original string instead.
             var keyRepl = false;
-            if (key.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(key))
             {
                 keyRepl = true;
                 key = originalKey;

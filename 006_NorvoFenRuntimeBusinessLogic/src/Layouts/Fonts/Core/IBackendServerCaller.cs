@@ -15,7 +15,7 @@ public interface IBackendServerCaller
     /// <summary>
     /// allowOffline indicates whether the call may proceed when IsOnline is false.
     /// </summary>
-    IEnumerable<Tuple<string,object>> CallServer(IEnumerable<Tuple<string, object>> information, bool allowOffline);
+    IEnumerable<Tuple<string,object>> CallServer(IEnumerable<Tuple<string, object>> information, bool allowOffline = false);
     
     bool IsOnline { get; }
 

@@ -119,14 +119,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
 
       string fullKey = key;
 
-      var index = key.LastIndexOfNoCase("/");
+      var index = ZetaShortPaths.ZspExtensions.LastIndexOfNoCase(key, "/");
       if (index >= 0) key = key.Substring(index);
 
       // This only applies when the key itself is empty. The hash of a string is not stable across
       // processes, so such a key may not be found again after a restart.
       if (string.IsNullOrEmpty(key)) key = Math.Abs(fullKey.GetHashCode()).ToString();
 
-      return key.MakeValidFileName();
+      return ZetaShortPaths.ZspExtensions.MakeValidFileName(key);
     }
   }
 }

@@ -23,7 +23,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
     /// Loads the font catalogue and font files. Reads go through the disk cache, and missing font
     /// files are downloaded in the background.
     /// </summary>
-    public sealed class WebFontsBusinessController
+    public sealed class WebFontsBusinessController : IWebFontsProvider
     {
         #region fields
 
@@ -181,7 +181,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
             // parsed even if it is still empty.
             var jsonStr = file.ReadAllText(Encoding.UTF8);
             if (
-                jsonStr.IsNullOrWhiteSpace()
+                string.IsNullOrWhiteSpace(jsonStr)
                 && _backendServerCaller.IsOnline)
             {
                 // Try to load it again once, if null was returned AND the
@@ -341,6 +341,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
 
             return fonts;
         }
+
+        #endregion
+
+        #region IBackendServerCaller (the render jobs download font files through the provider)
+
+        public IEnumerable<Tuple<string, object>> CallServer(IEnumerable<Tuple<string, object>> information, bool allowOffline = false)
+            => _backendServerCaller.CallServer(information, allowOffline);
+
+        public bool IsOnline => _backendServerCaller.IsOnline;
+
+        public byte[] DirectDownloadData(string url, string userAgent) => _backendServerCaller.DirectDownloadData(url, userAgent);
 
         #endregion
     }

@@ -16,14 +16,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
         /// </summary>
         public static string ExtractPrimaryFamily(string families)
         {
-            if (families.IsNullOrWhiteSpace())
+            if (string.IsNullOrWhiteSpace(families))
             {
                 return string.Empty;
             }
 
             // Normalize quotes and split CSV: assume first item is primary.
             var fixedList = EnsureQuotes(families).Trim();
-            if (fixedList.IsNullOrWhiteSpace())
+            if (string.IsNullOrWhiteSpace(fixedList))
             {
                 return string.Empty;
             }

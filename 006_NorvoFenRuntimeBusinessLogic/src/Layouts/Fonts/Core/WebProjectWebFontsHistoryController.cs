@@ -71,6 +71,18 @@ public sealed partial class WebProjectWebFontsHistoryController
     families = x;
   }
 
+  /// <summary>
+  /// Drops the family from the list, compared with the same quoting as stored and ignoring case.
+  /// </summary>
+  public void RemoveFontFamily(string family)
+  {
+    if (string.IsNullOrEmpty(family))
+      return;
+
+    var quoted = WebFontsQuotationHelper.EnsureQuotes(family);
+    families = families.Where(f => !string.Equals(f, quoted, StringComparison.OrdinalIgnoreCase)).ToList();
+  }
+
   public void RemoveAllFontFamilies()
   {
       families = [];

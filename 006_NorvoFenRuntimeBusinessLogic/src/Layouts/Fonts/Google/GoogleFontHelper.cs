@@ -20,9 +20,9 @@ public static class GoogleFontHelper
     {
         get
         {
-            var value = PersistanceHelper
-                .RestoreValue("GoogleFonts.BaseUrl", "//fonts.googleapis.com/css?family=")
-                .ToString("//fonts.googleapis.com/css?family=");
+            var value = ConvertHelper.ToString(PersistanceHelper
+                .RestoreValue("GoogleFonts.BaseUrl", "//fonts.googleapis.com/css?family="),
+                "//fonts.googleapis.com/css?family=");
             return string.IsNullOrEmpty(value) ? "//fonts.googleapis.com/css?family=" : value;
         }
     }

@@ -17,6 +17,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.CssGradient.Parsing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
+using CssParserWrapper = NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer.CssParserWrapper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;
 

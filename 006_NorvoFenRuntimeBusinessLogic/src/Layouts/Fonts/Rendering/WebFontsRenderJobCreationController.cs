@@ -91,7 +91,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 			// Group blocks are separated by two blank lines. The trailing Trim drops the final
 			// newline, so an empty model list writes an empty stylesheet rather than skipping the
 			// file.
-			string newCssText = string.Join(new string(Environment.NewLine + Environment.NewLine + Environment.NewLine), tmpCssList).Trim();
+			string newCssText = string.Join(Environment.NewLine + Environment.NewLine + Environment.NewLine, tmpCssList).Trim();
 
 			filePath.WriteAllText(newCssText);
 
@@ -105,7 +105,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 			foreach(FileInfo fi in ofp.SafeGetFiles().Where(f => !f.Name.EqualsNoCase("zp-webfonts.css")).ToList()) {
 				cancelable.CheckThrowCancel();
 
-				RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
+				RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, Webbing.PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
 					OperationType = RenderFileOperationType.Delete,
 					AbsolutePath1 = fi.FullName,
 					IsWebFontJob = true
@@ -136,7 +136,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 							// them gets a copy job.
 							FileInfo targetFilePath = ofp.CombineFile(sourceFilePath.Name);
 
-							RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
+							RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, Webbing.PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
 								OperationType = RenderFileOperationType.Copy,
 								StoreInformation = _storeInformation,
 								AbsolutePath1 = sourceFilePath.FullName,
@@ -208,7 +208,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 				cancelable.CheckThrowCancel();
 				cancellationToken.ThrowIfCancellationRequested();
 
-				RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
+				RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, Webbing.PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
 					OperationType = RenderFileOperationType.Delete,
 					AbsolutePath1 = fi.FullName,
 					IsWebFontJob = true
@@ -235,7 +235,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering {
 						if(!result.JobsToCopy.Any(j => j.OperationType == RenderFileOperationType.Copy && j.AbsolutePath1.EqualsNoCase(sourceFilePath.FullName))) {
 							FileInfo targetFilePath = ofp.CombineFile(sourceFilePath.Name);
 
-							RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
+							RenderFileOperationJobInfo renderFileOperationJobInfo = new RenderFileOperationJobInfo(_project, Webbing.PublishingSettings.FileOperationOriginalType.PlainFileOperation) {
 								OperationType = RenderFileOperationType.Copy,
 								StoreInformation = _storeInformation,
 								AbsolutePath1 = sourceFilePath.FullName,

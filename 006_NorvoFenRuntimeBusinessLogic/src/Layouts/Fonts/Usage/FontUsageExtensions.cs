@@ -17,7 +17,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage
         /// Writes one font element per usage under a fonts root. The ID is written with the
         /// invariant culture so it reads back the same on any machine.
         /// </summary>
-        public static string SerializeToXml(IEnumerable<FontUsage> models)
+        public static string SerializeToXml(this IEnumerable<FontUsage> models)
         {
             var rootNode = ReadWriteHelper.CreateNode("fonts");
 

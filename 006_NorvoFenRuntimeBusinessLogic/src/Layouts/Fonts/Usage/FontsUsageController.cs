@@ -35,8 +35,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Usage
             // Union removes duplicates only by reference unless FontUsage overrides equality,
             // which the shown class does not, so the same family can appear twice.
             List<FontUsage> currentWebFonts = Enumerable.Union(
-                actualUsed.GetAllWebFontsThatNeedToBeIncluded(parallel: false),
-                temporaryUsed.GetAllWebFontsThatNeedToBeIncluded(parallel: false)).ToList();
+                actualUsed.GetAllWebFontsThatNeedToBeIncluded(),
+                temporaryUsed.GetAllWebFontsThatNeedToBeIncluded()).ToList();
             var previousWebFonts = getPreviousWebFonts().ToList();
             // The comparison runs even when force is set, so the return value always reports a
             // real change, never the forced one.

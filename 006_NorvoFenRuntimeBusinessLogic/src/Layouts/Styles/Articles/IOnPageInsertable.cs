@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using NorvoFen.RuntimeBase.Images;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
@@ -14,8 +16,6 @@ public interface IOnPageInsertable
     byte[] GetBitmapImageBytes();
     byte[] GetSvgImageBytes();
     
-    bool IsAllowedForArea(string areaName);
-
     string[] AllowedAreaNames { get; }
 
     bool IsExplicitInlineEditingStyle { get; }
@@ -26,4 +26,20 @@ public interface IOnPageInsertable
     int MaxInstanceCountPerAreaPerPage { get; }
     
     string StyleName { get; }
+}
+
+/// <summary>
+/// The area check that every insertable item shares (net48 runs no default interface members).
+/// </summary>
+public static class OnPageInsertableExtensions
+{
+    /// <summary>
+    /// An empty allowed list means every area is allowed; matching ignores case.
+    /// </summary>
+    public static bool IsAllowedForArea(this IOnPageInsertable item, string areaName)
+    {
+        var allowedAreaNames = item.AllowedAreaNames;
+        return allowedAreaNames == null || allowedAreaNames.Length <= 0 ||
+               allowedAreaNames.Any(a => string.Equals(areaName, a, StringComparison.InvariantCultureIgnoreCase));
+    }
 }

@@ -140,7 +140,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            var strValue = this.DynamicSettings["version"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("version"));
+            var strValue = ConvertHelper.ToString(this.DynamicSettings["version"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("version"));
             if (!string.IsNullOrEmpty(strValue))
             {
                 // Version.Parse throws on a malformed value. MinAppVersion uses TryParse instead
@@ -164,7 +164,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            var strValue = this.DynamicSettings["minAppVersion"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("minAppVersion"));
+            var strValue = ConvertHelper.ToString(this.DynamicSettings["minAppVersion"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("minAppVersion"));
             if (!string.IsNullOrEmpty(strValue))
             {
                 return Version.TryParse(strValue, out var version) ? version : new Version();
@@ -187,7 +187,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     public string GetStyleValue(string name)
     {
         var obj = this.DynamicSettings[name];
-        var retVal = obj.ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>(name));
+        var retVal = ConvertHelper.ToString(obj, WebArticleStyleJsonDefaults.GetDefaultForSettings<string>(name));
         return retVal ?? string.Empty;
     }
 
@@ -203,7 +203,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            return this.DynamicSettings["mainCategory"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("mainCategory"));
+            return ConvertHelper.ToString(this.DynamicSettings["mainCategory"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("mainCategory"));
         }
 
         set
@@ -217,7 +217,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     /// </summary>
     public string ChildCategoryInternalName
     {
-        get { return this.DynamicSettings["category"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("category")); }
+        get { return ConvertHelper.ToString(this.DynamicSettings["category"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("category")); }
         set { this.DynamicSettings["category"] = value; }
     }
 
@@ -228,7 +228,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            return this.DynamicSettings["uiName"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("uiName"));
+            return ConvertHelper.ToString(this.DynamicSettings["uiName"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("uiName"));
         }
 
         set
@@ -242,7 +242,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     /// </summary>
     public string Description
     {
-        get { return this.DynamicSettings["description"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("description")); }
+        get { return ConvertHelper.ToString(this.DynamicSettings["description"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("description")); }
         set { this.DynamicSettings["description"] = value; }
     }
 
@@ -250,12 +250,12 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     /// Die zul‰ssigen Areas, in die diese Textbausteinvorlage hineinkopiert
     /// werden kann.
     /// </summary>
-    public string[] AllowedAreaNames => ArticleStyleHelper.SplitAreaNames(this.DynamicSettings["allowedAreas"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("allowedAreas")));
+    public string[] AllowedAreaNames => ArticleStyleHelper.SplitAreaNames(ConvertHelper.ToString(this.DynamicSettings["allowedAreas"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("allowedAreas")));
 
     /// <summary>
     /// Gets dependent widget names.
     /// </summary>
-    public string[] DepdendentWidgets => ArticleStyleHelper.SplitAreaNames(this.DynamicSettings["depdendentWidgets"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("depdendentWidgets")));
+    public string[] DepdendentWidgets => ArticleStyleHelper.SplitAreaNames(ConvertHelper.ToString(this.DynamicSettings["depdendentWidgets"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("depdendentWidgets")));
 
     /// <summary>
     /// Display-/UI-Name mit Fall-Back-Internal, in case UIName empty.
@@ -345,7 +345,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            return this.DynamicSettings["defaultItemTemplate"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("defaultItemTemplate"));
+            return ConvertHelper.ToString(this.DynamicSettings["defaultItemTemplate"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("defaultItemTemplate"));
         }
 
         set
@@ -362,7 +362,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            return ArticleEditorTypeDetailsAttributeExtensions.FromJsonValue(this.DynamicSettings["editorType"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("editorType")));
+            return ArticleEditorTypeDetailsAttributeExtensions.FromJsonValue(ConvertHelper.ToString(this.DynamicSettings["editorType"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("editorType")));
         }
 
         set
@@ -681,7 +681,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
     {
         get
         {
-            return this.DynamicSettings["defaults"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("defaults"));
+            return ConvertHelper.ToString(this.DynamicSettings["defaults"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("defaults"));
         }
 
         set
@@ -1518,7 +1518,7 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
             {
                 // Wir schreiben nur geŠnderte Werte in den Style. Defaults werden nicht explizit verewigt.
                 // Betrifft also nur noch Keys, deren Value von den Defaults abweicht.
-                jStyle.Add(new JProperty(key.MakeCamelCase(), this.DynamicSettings[key].GetRealTypedForJson()));
+                jStyle.Add(new JProperty(key.MakeCamelCase(), NorvoFenJsonHelper.GetRealTypedForJson(this.DynamicSettings[key])));
             }
         }
 

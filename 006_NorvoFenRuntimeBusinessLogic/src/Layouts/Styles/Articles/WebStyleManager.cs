@@ -128,7 +128,7 @@ public class WebStyleManager : WebManagerBase
 		_categories = GetCategories();
 		_categories.Clear();
 		_categories.AddRange(categories);
-		IList<WebStyleRootCategoryCollectionExtensions.ScopeInfo>? scopeInfos =
+		IEnumerable<WebStyleRootCategoryCollectionExtensions.ScopeInfo>? scopeInfos =
 			_categories.GetScopeInfos(_context.SearchContext ?? throw new Exception("Suchkontext ist NULL."));
 		// One categories file is written per scope, holding only that scope's categories and
 		// version.
@@ -319,7 +319,7 @@ public class WebStyleManager : WebManagerBase
 	/// enthält.
 	/// </returns>
 	public IEnumerable<WebArticleStyle> GetValidArticleStylesIntelli(
-		string? categoryName, string[]? validStyleNames)
+		string? categoryName, string[]? validStyleNames = null)
 	{
 		// A null or empty name list means all style names are checked, with duplicates removed.
 		if ((validStyleNames == null) || (validStyleNames.Length <= 0))
@@ -378,7 +378,7 @@ public class WebStyleManager : WebManagerBase
 	/// enthält.
 	/// </returns>
 	public IEnumerable<ArticleGroup> GetValidArticleGroupsIntelli(
-		string? categoryName, string[]? validStyleNames)
+		string? categoryName, string[]? validStyleNames = null)
 	{
 		// Same filtering as for styles, but over article group names.
 		if ((validStyleNames == null) || (validStyleNames.Length <= 0))

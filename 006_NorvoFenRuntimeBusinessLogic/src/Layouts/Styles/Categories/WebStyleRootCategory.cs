@@ -83,7 +83,7 @@ public class WebStyleRootCategory : IComparable, IComparable<WebStyleRootCategor
 
     public FileInfo? LoadedFromJsonFilePath { get; set; }
 
-    public FolderScope Scope { get; set; } = null!;
+    public FolderScope Scope { get; set; }
 
     public Version? Version { get; set; }
 

@@ -19,7 +19,7 @@ public static class StyleDefaultHelper
 		var lst = new List<StyleDefault>();
 		if (!string.IsNullOrEmpty(rawJson))
 		{
-			if (rawJson.IsValidJson())
+			if (NorvoFenJsonHelper.IsValidJson(rawJson))
 			{
 				var jsonObject = JObject.Parse(rawJson);
 				foreach (var jProperty in jsonObject.Properties())

@@ -16,7 +16,7 @@ internal static class PaddingHelper
 			return null;
 		}
 
-		var arr = raw.Trim().Split([' '], StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+		var arr = raw.Trim().Split([' '], StringSplitOptions.RemoveEmptyEntries);
 		// The Padding constructor takes left, top, right, bottom. So "5 10" gives top and bottom
 		// 5, left and right 10, and "1 2 3" makes left equal to right.
 		Padding? padding = arr.Length switch

@@ -18,6 +18,7 @@ using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBase.Collections;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
 {
@@ -432,7 +433,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
                 // mergeStyle then falls back to the shared file's page style.
                 if (element is JValue jv)
                 {
-                    var path = jv.ToStringOrDefault();
+                    var path = jv.ToString();
                     return null;
                 }
 
@@ -459,7 +460,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
             if (element == null && sharedJ != null)
             {
                 var name = j.Property("name").GetString();
-                if (sharedJ.SelectToken($"$.areas[?(@.name == '{name.EscapeForJsonPath()}')].containerStyle") is JObject o)
+                if (sharedJ.SelectToken($"$.areas[?(@.name == '{NorvoFenJsonHelper.EscapeForJsonPath(name)}')].containerStyle") is JObject o)
                 {
                     element = o;
                     loadedFromJsonFilePath = loadedFromSharedJsonFilePath;
@@ -473,7 +474,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
                 // after all areas are loaded.
                 if (element is JValue jv)
                 {
-                    var path = jv.ToStringOrDefault();
+                    var path = jv.ToString();
                     refAreaName = path;
                     return null;
                 }
@@ -502,7 +503,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
             if (element == null && sharedJ != null)
             {
                 var name = j.Property("name").GetString();
-                if (sharedJ.SelectToken($"$.areas[?(@.name == '{name.EscapeForJsonPath()}')].paragraphStyle") is JObject o)
+                if (sharedJ.SelectToken($"$.areas[?(@.name == '{NorvoFenJsonHelper.EscapeForJsonPath(name)}')].paragraphStyle") is JObject o)
                 {
                     element = o;
                     loadedFromJsonFilePath = loadedFromSharedJsonFilePath;
@@ -513,7 +514,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
             {
                 if (element is JValue jv)
                 {
-                    var path = jv.ToStringOrDefault();
+                    var path = jv.ToString();
                     refAreaName = path;
                     return null;
                 }
@@ -542,7 +543,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
             if (element == null && sharedJ != null)
             {
                 var name = j.Property("name").GetString();
-                if (sharedJ.SelectToken($"$.areas[?(@.name == '{name.EscapeForJsonPath()}')].paragraphColumnStyle") is JObject o)
+                if (sharedJ.SelectToken($"$.areas[?(@.name == '{NorvoFenJsonHelper.EscapeForJsonPath(name)}')].paragraphColumnStyle") is JObject o)
                 {
                     element = o;
                     loadedFromJsonFilePath = loadedFromSharedJsonFilePath;
@@ -553,7 +554,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
             {
                 if (element is JValue jv)
                 {
-                    var path = jv.ToStringOrDefault();
+                    var path = jv.ToString();
                     refAreaName = path;
                     return null;
                 }

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Linq;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 

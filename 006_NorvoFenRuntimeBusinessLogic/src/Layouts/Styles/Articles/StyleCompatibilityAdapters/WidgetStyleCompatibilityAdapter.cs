@@ -68,7 +68,7 @@ internal sealed class WidgetStyleCompatibilityAdapter
             // that one may fill the remaining height.
             bool isLast = fieldDefinitions.Last() == fd;
             bool isMultiLine = fd is WebStyleFieldDefinitionBaseMultiLine;
-            int row = addRow(parent, (isLast && isMultiLine) ? TablePanelColumnOrRowStyle.Fill : TablePanelColumnOrRowStyle.AutoSize);
+            int row = addRow(parent, (isLast && isMultiLine) ? TablePanelColumnOrRowStyle.Relative : TablePanelColumnOrRowStyle.AutoSize);
             int column = 0;
             int columnSpan = 2;
             bool isLine = false;
@@ -282,7 +282,7 @@ internal sealed class WidgetStyleCompatibilityAdapter
     private int addRow(WebStyleFieldDefinitionTablePanel tablePanel, TablePanelColumnOrRowStyle style)
     {
         int newRow = tablePanel.Rows.Count;
-        // Height 100 has an effect only on Fill rows; AutoSize rows size to their content.
+        // Height 100 has an effect only on Relative rows (100 %, filling the rest); AutoSize rows size to their content.
         tablePanel.Rows.Add(new TablePanelRow { Height = 100, Style = style });
         return newRow;
     }

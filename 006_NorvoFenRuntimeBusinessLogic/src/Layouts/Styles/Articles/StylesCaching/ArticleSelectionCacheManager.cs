@@ -13,6 +13,7 @@ using NorvoFen.LicensingV125;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesCaching
 {

@@ -34,7 +34,7 @@ public sealed class ScopedStylesReadController
     public ReadArticleStyleInformation ReadAllArticleStyles(bool allowDuplicates, bool allowShared,
         bool onlyGlobal = false,
         LegacyInMemoryAdapterBehavior wantRunLegacyInMemoryAdapter = LegacyInMemoryAdapterBehavior.Run,
-        bool allowCache = true, IReadOnlySet<string>? onlyWidgetFolderNames = null)
+        bool allowCache = true, ISet<string>? onlyWidgetFolderNames = null)
     {
         // The name filter is sorted case-insensitively before joining, so the same set of names in
         // any order maps to one cache key; no filter gives an empty segment.
@@ -108,7 +108,7 @@ public sealed class ScopedStylesReadController
         OneSearchFolderInfo? folder, IList<ReadArticleStyle> resultUnique,
         ICollection<ReadArticleStyle> resultAll,
         LegacyInMemoryAdapterBehavior wantRunLegacyInMemoryAdapter, bool allowCache,
-        IReadOnlySet<string>? onlyWidgetFolderNames)
+        ISet<string>? onlyWidgetFolderNames)
     {
         // "_deprecated" is always excluded here since it is walked separately; "_shared" only when
         // allowShared is false. The name filter compares exactly as the set's own comparer does.

@@ -42,7 +42,7 @@ internal sealed class StylesReadFromScopeFilesProvider
             _widgetDownloader);
         // Restricting the read to the one requested name (case-insensitive) avoids loading every
         // style just to pick one.
-        var dict = scopedController.ReadAllArticleStyles(false, false, false, LegacyInMemoryAdapterBehavior.Run, true, onlyStylesWithTheseNames: new HashSet<string>([name], StringComparer.OrdinalIgnoreCase))
+        var dict = scopedController.ReadAllArticleStyles(false, false, false, LegacyInMemoryAdapterBehavior.Run, true, onlyWidgetFolderNames: new HashSet<string>([name], StringComparer.OrdinalIgnoreCase))
             .UniqueStyles;
         if (dict is null)
             return null;

@@ -859,13 +859,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
             if (!string.IsNullOrEmpty(valuesRaw))
             {
                 JArray arr = new();
-                foreach (string val in valuesRaw.SplitRemoveEmpty(ValuesDefaultHelper.PairsSeparator))
+                foreach (string val in valuesRaw.Split([ValuesDefaultHelper.PairsSeparator], StringSplitOptions.RemoveEmptyEntries))
                 {
                     // Entries with a "|" but not exactly two parts, such as "a|b|c", are dropped
                     // when saving.
                     if (val.Contains("|"))
                     {
-                        string[] parts = val.SplitRemoveNone("|");
+                        string[] parts = val.Split(["|"], StringSplitOptions.None);
                         if (parts.Length == 2)
                         {
                             arr.Add(new JObject(new JProperty(parts[0].Trim(), parts[1].Trim())));

@@ -20,7 +20,7 @@ public class WebStyleFieldDefinitionAdvancedHtmlWysiwygEditor : WebStyleFieldDef
     /// </summary>
     /// <param name="style">Style</param>
     public WebStyleFieldDefinitionAdvancedHtmlWysiwygEditor(Layouts.Styles.Articles.IArticleStyleLike style)
-        : base(StyleFieldType.AdvancedHtmlWysiwygEditor, style)
+        : base(StyleFieldType.HtmlWysiwygEditor, style)
     {
     }
 

@@ -91,9 +91,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
          {
             return ConvertHelper.ToDouble(
                DynamicSettings["InitialHeight"],
-               1d,
+               NumberStyles.Float | NumberStyles.AllowTrailingSign | NumberStyles.AllowThousands,
                CultureInfo.InvariantCulture,
-               NumberStyles.Float | NumberStyles.AllowTrailingSign | NumberStyles.AllowThousands);
+               1d);
          }
          set
          {

@@ -126,8 +126,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
             {
                 // Exponent notation is accepted because doubles written with the invariant culture
                 // may come out as something like "1E-05"; absent or unparsable values give 4.
-                return ConvertHelper.ToDouble(DynamicSettings["ExpandedHeight"], 4, CultureInfo.InvariantCulture,
-                    NumberStyles.Number | NumberStyles.AllowExponent);
+                return ConvertHelper.ToDouble(DynamicSettings["ExpandedHeight"],
+                    NumberStyles.Number | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, 4);
             }
             set { DynamicSettings["ExpandedHeight"] = value.ToString(CultureInfo.InvariantCulture); }
         }

@@ -30,7 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectNoUrl"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectNoUrl"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectPages"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectPages"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -54,7 +54,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectPageItems"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectPageItems"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectFileAssets"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectFileAssets"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -78,7 +78,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectLinkAssets"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectLinkAssets"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -90,7 +90,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectImageAssets"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanSelectImageAssets"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -106,7 +106,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["canselectgenericurl"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["canselectgenericurl"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{
@@ -118,7 +118,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		{
 			get
 			{
-				return ConvertHelper.ToBoolean(base.DynamicSettings["CanEnterLinkTarget"], defaultValue: true, CultureInfo.InvariantCulture);
+				return ConvertHelper.ToBoolean(base.DynamicSettings["CanEnterLinkTarget"], true, CultureInfo.InvariantCulture);
 			}
 			set
 			{

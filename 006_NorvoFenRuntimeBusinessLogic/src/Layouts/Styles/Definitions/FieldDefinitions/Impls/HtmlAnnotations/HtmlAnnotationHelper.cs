@@ -112,7 +112,7 @@ public static class HtmlAnnotationHelper
 			IsTemporaryInMemoryOnly = true,
 			FolderName = "/",
 			ProjectFolder = contextPage.ProjectFolder
-		}, contextPage, contextPage.WebProject?.GetLayout(false), new StoreInformation(OutputFlavor.Output), runtimeLinkValue: false, omitExtension);
+		}, contextPage, contextPage.WebProject?.GetLayout(false), new StoreInformation(OutputFlavor.Output), wantExpandInternalUrls: false, omitExtension);
 		if (UrlAbsoluter.IsAbsoluteUrl(relativeVirtualPageUrlFromTo))
 		{
 			return relativeVirtualPageUrlFromTo;
