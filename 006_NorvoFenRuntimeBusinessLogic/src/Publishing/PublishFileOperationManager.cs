@@ -1036,7 +1036,7 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
     /// Type of the image compression.
     /// </param>
     public void AddTodoJobCopy(FileInfo filePath,
-        ImageCompressionType? imageCompressionType)
+        ImageCompressionType? imageCompressionType = null)
     {
         if (!isActive)
         {

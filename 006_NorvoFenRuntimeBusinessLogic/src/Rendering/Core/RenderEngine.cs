@@ -9,7 +9,6 @@ using Ralvenor.VoyagerLibrary.Data.Caching;
 using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV12;
-using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBase.Sys;
@@ -25,6 +24,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Sitemaps;
 using NorvoFen.RuntimeBusinessLogic.Rendering.RobotsTxt;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core.Interpreter;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
@@ -688,7 +689,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			rFingerPrintPageHtml = rFingerPrintPageHtml.Replace("{fingerprint}", Guid.NewGuid().ToString("N"));
 			rFingerPrintPageHtml = rFingerPrintPageHtml.Replace("{licensehash}", this._host.LicenseManager.LicenseKeyHash);
 			rFingerPrintPageHtml = rFingerPrintPageHtml.Replace("{version}", this._host.ApplicationBuildVersion.ToString());
-			UnicodeString.WriteTextFile(rFilePath, rFingerPrintPageHtml, UnicodeString.DetectHtmlEncoding(rFingerPrintPageHtml), this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+			UnicodeString.WriteTextFile(rFilePath, rFingerPrintPageHtml, UnicodeString.DetectHtmlEncoding(rFingerPrintPageHtml), this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 			this._publishManager.AddTodoJobCopy(rFilePath);
 		}
 
@@ -772,12 +773,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					if ((job.StoreInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
 					{
 						string rPreviewHtml = rHtml;
-						UnicodeString.WriteTextFile(rTargetFile, rPreviewHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+						UnicodeString.WriteTextFile(rTargetFile, rPreviewHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					}
 					if ((job.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
 					{
 						string rOutputHtml = rProcessor.CheckCompress(rHtml);
-						UnicodeString.WriteTextFile(rTargetFile, rOutputHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+						UnicodeString.WriteTextFile(rTargetFile, rOutputHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					}
 
 					return true;
@@ -828,7 +829,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 						// unencoded text editable region code
 						rPreviewHtml = new PreviewManager(this._host).ExpandInlineEditingPlaceholdersExtended(rPreviewHtml, true);
 				
-						UnicodeString.WriteTextFile(rTargetFile, rPreviewHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+						UnicodeString.WriteTextFile(rTargetFile, rPreviewHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					}
 
 					// Output
@@ -841,7 +842,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 						rOutputHtml = PreviewManager.RemoveInlineEditingPlaceholders(rOutputHtml, false);
 
 						rOutputHtml = rProcessor.CheckCompress(rOutputHtml);
-						UnicodeString.WriteTextFile(rTargetFile, rOutputHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+						UnicodeString.WriteTextFile(rTargetFile, rOutputHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					}
 
 					// Reset to None so any later read outside a render pass throws instead of
@@ -860,7 +861,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					Encoding rEncoding;
 					string rHtml = UnicodeString.ReadTextFile(new ZlpFileInfo(job.AbsolutePath1), out rEncoding);
 					string rAddCompressedHtml = rCompressionProcessor.CheckCompress(rHtml);
-					UnicodeString.WriteTextFile(rTargetFile, rAddCompressedHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.DontChange);
+					UnicodeString.WriteTextFile(rTargetFile, rAddCompressedHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					return true;
 				}
 				else

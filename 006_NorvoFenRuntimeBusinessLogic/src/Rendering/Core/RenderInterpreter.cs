@@ -13,7 +13,6 @@ using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Common;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Items;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 #endregion

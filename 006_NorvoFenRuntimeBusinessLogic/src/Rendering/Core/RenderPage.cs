@@ -240,7 +240,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
             // go through compression.
             if(outputFlavor == OutputFlavor.PreviewFlavor)
             {
-                UnicodeString.WriteTextFile(destinationFilePath, FileOperations.ScriptRemover.RemoveScripts(renderedText), encoding, useBomIfApplicable, UnicodeString.HtmlCharSetChange.SetNoChange);
+                UnicodeString.WriteTextFile(destinationFilePath, FileOperations.ScriptRemover.RemoveScripts(renderedText), encoding, useBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
             }
             else
             {
@@ -255,7 +255,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
                 // this page.
                 string renderedTextWithComprresionApplied = ep.HasAnythingToCompress ? ep.CheckCompress(renderedText) : renderedText;
                 UnicodeString.WriteTextFile(destinationFilePath, renderedTextWithComprresionApplied, encoding, useBomIfApplicable,
-                    UnicodeString.HtmlCharSetChange.SetNoChange);
+                    UnicodeString.HtmlCharSetChange.Leave);
             }
         }
 

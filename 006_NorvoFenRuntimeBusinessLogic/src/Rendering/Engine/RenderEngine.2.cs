@@ -4,8 +4,6 @@ using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Logging;
-using NorvoFen.RuntimeBusinessLogic.Data.Caching;
-using NorvoFen.RuntimeBusinessLogic.Data.Settings;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering;
@@ -18,16 +16,10 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
-using NorvoFen.RuntimeBusinessLogic.Search.Controllers;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering;
-using NorvoFen.RuntimeBusinessLogic.Settings.Controllers;
-using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Administration.WebUserGroups;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
-using NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Tools;
-using NorvoFen.RuntimeBusinessLogic.Shop.ValidationAndCorrection;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files.Citation;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
@@ -51,18 +43,18 @@ public partial class RenderEngine
         // ends up present.
         if (jobsToDelete.Any() || jobsToCopy.Any())
         {
-            using (RenderFileOperationManager fileOperationManager = new(bca.GlobalFolderEnvironment, bca.WebProject, _publishManager, parameterInfo?.StoreInformation))
+            using (RenderFileOperationManager fileOperationManager = new(_context.GlobalFolderEnvironment, _context.WebProject, _publishManager, parameterInfo?.StoreInformation))
             {
                 fileOperationManager.NotifySink = this;
                 fileOperationManager.Implementation = this;
-                fileOperationManager.GuiServices = bca.GuiServices;
-                fileOperationManager.RenderGui = bca.Gui;
+                fileOperationManager.GuiServices = _context.GuiServices;
+                fileOperationManager.RenderGui = _context.Gui;
                 // The page count is one more than the job count. With 4 delete jobs the progress
                 // bar gets 5 steps.
                 if (jobsToDelete.Any())
                 {
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
-                    (bca.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
+                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
                     foreach (RenderFileOperationJobInfo fileOperationJob in jobsToDelete)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -83,8 +75,8 @@ public partial class RenderEngine
 
                 if (jobsToCopy.Any())
                 {
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
-                    (bca.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
+                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
                     // Copy log lines are collected between reset and flush. The finally block
                     // makes sure the collected lines are still written when a copy throws or the
                     // run is cancelled.
@@ -109,9 +101,9 @@ public partial class RenderEngine
                     }
                 }
 
-                (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                (bca.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
-                BundleRenderCacheDirtyController bundleRenderCacheDirtyController = bca.WebProject.GetBundleRenderCacheDirtyController();
+                (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                (_context.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
+                BundleRenderCacheDirtyController bundleRenderCacheDirtyController = _context.WebProject.GetBundleRenderCacheDirtyController();
                 // Without store information the dirty check and the created mark cover every
                 // output flavor.
                 OutputFlavor outputFlavor = parameterInfo?.StoreInformation?.OutputFlavor ?? OutputFlavor.All;
@@ -178,16 +170,16 @@ public partial class RenderEngine
         List<NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.RenderFileOperationJobInfo> jobsToCopy = parameterInfo?.JobsToCopy.ToList() ?? [];
         if (jobsToDelete.Any() || jobsToCopy.Any())
         {
-            using (RenderFileOperationManager fileOperationManager = new(bca.GlobalFolderEnvironment, bca.WebProject, _publishManager, parameterInfo?.StoreInformation))
+            using (RenderFileOperationManager fileOperationManager = new(_context.GlobalFolderEnvironment, _context.WebProject, _publishManager, parameterInfo?.StoreInformation))
             {
                 fileOperationManager.NotifySink = this;
                 fileOperationManager.Implementation = this;
-                fileOperationManager.GuiServices = bca.GuiServices;
-                fileOperationManager.RenderGui = bca.Gui;
+                fileOperationManager.GuiServices = _context.GuiServices;
+                fileOperationManager.RenderGui = _context.Gui;
                 if (jobsToDelete.Any())
                 {
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
-                    (bca.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
+                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
                     foreach (RenderFileOperationJobInfo fileOperationJob in jobsToDelete)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -203,8 +195,8 @@ public partial class RenderEngine
 
                 if (jobsToCopy.Any())
                 {
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
-                    (bca.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
+                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
                     resetCopyFileLogAggregation();
                     try
                     {
@@ -226,9 +218,9 @@ public partial class RenderEngine
                     }
                 }
 
-                (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                (bca.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
-                BundleRenderCacheDirtyController bundleRenderCacheDirtyController = bca.WebProject.GetBundleRenderCacheDirtyController();
+                (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                (_context.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
+                BundleRenderCacheDirtyController bundleRenderCacheDirtyController = _context.WebProject.GetBundleRenderCacheDirtyController();
                 OutputFlavor outputFlavor = parameterInfo?.StoreInformation?.OutputFlavor ?? OutputFlavor.All;
                 if (parameterInfo?.AllowOnDemandBundleCreation == true)
                 {
@@ -284,8 +276,8 @@ public partial class RenderEngine
         int pageCount = Math.Max(parameterInfo?.PageIDs?.Count ?? 0, parameterInfo?.Pages.Count ?? 0);
         if (pageCount > 0)
         {
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
-            (bca.Gui as IRenderGui)?.SetPageCount(pageCount);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
+            (_context.Gui as IRenderGui)?.SetPageCount(pageCount);
             WebPageCollection pages = parameterInfo?.Pages;
             if (pages != null && pages.Count > 0)
             {
@@ -309,7 +301,7 @@ public partial class RenderEngine
                 int i = 0;
                 // IDs are resolved lazily while the loop runs, so each lookup happens just before
                 // that page is rendered.
-                IEnumerable<WebPage> listOfPages = parameterInfo?.PageIDs?.Select(id => bca.WebProject.PageManager.GetPageByID(id)) ?? [];
+                IEnumerable<WebPage> listOfPages = parameterInfo?.PageIDs?.Select(id => _context.WebProject.PageManager.GetPageByID(id)) ?? [];
                 foreach (WebPage page in listOfPages)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
@@ -323,7 +315,7 @@ public partial class RenderEngine
             }
 
             // ReSharper disable once AssignNullToNotNullAttribute
-            WebProjectFolder webProjectFolder = bca.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First())?.ProjectFolder;
+            WebProjectFolder webProjectFolder = _context.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First())?.ProjectFolder;
             webProjectFolder?.BuildStateModified = false;
         }
     }
@@ -337,8 +329,8 @@ public partial class RenderEngine
         int pageCount = Math.Max(parameterInfo?.PageIDs?.Count ?? 0, parameterInfo?.Pages.Count ?? 0);
         if (pageCount > 0)
         {
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
-            (bca.Gui as IRenderGui)?.SetPageCount(pageCount);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
+            (_context.Gui as IRenderGui)?.SetPageCount(pageCount);
             WebPageCollection pages = parameterInfo?.Pages;
             if (pages != null && pages.Count > 0)
             {
@@ -357,7 +349,7 @@ public partial class RenderEngine
             else
             {
                 int i = 0;
-                IEnumerable<WebPage> listOfPages = parameterInfo?.PageIDs?.Select(id => bca.WebProject.PageManager.GetPageByID(id)) ?? [];
+                IEnumerable<WebPage> listOfPages = parameterInfo?.PageIDs?.Select(id => _context.WebProject.PageManager.GetPageByID(id)) ?? [];
                 foreach (WebPage page in listOfPages)
                 {
                     cancellationToken.ThrowIfCancellationRequested();
@@ -371,7 +363,7 @@ public partial class RenderEngine
             }
 
             // ReSharper disable once AssignNullToNotNullAttribute
-            WebProjectFolder webProjectFolder = bca.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First())?.ProjectFolder;
+            WebProjectFolder webProjectFolder = _context.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First())?.ProjectFolder;
             webProjectFolder?.BuildStateModified = false;
         }
     }
@@ -385,29 +377,29 @@ public partial class RenderEngine
     {
         if (parameterInfo?.GenerateWebFontFilesIfApplicable == true)
         {
-            (bca.Gui as IRenderGui)?.SetPageCount(-1);
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
-            (bca.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
+            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
+            (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
             // nur für params.OutputFlavor; hier müssen auch Output und Preview-Dateien erzeugt werden!!!
             foreach (OutputFlavor outputFlavorItem in (parameterInfo.StoreInformation?.OutputFlavorArray ?? StoreInformation.All.OutputFlavorArray))
             {
                 StoreInformation storeInformation = new StoreInformation(parameterInfo?.StoreInformation ?? StoreInformation.All, outputFlavorItem);
-                WebFontsGenerator generator = new(null, this, storeInformation, parameterInfo!, bca.WebProject.GetLayout());
+                WebFontsGenerator generator = new(null, this, storeInformation, parameterInfo!, _context.WebProject.GetLayout());
                 FileInfo[] files = generator.CheckGenerate();
                 // Only Output-flavor files are queued for upload, and only they advance the page
                 // count. Other flavors are generated and marked as built locally.
                 if (outputFlavorItem.HasFlag(OutputFlavor.Output))
                 {
                     files.ForEach(file => _publishManager.AddTodoJobCopy(file));
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
 
                 // The flavor is marked as built even when CheckGenerate returned no files.
                 generator.MarkAsBuilt(outputFlavorItem);
             }
 
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts erstellen beendet");
-            (bca.Gui as ILogTarget)?.Log("Web-Fonts erstellen beendet");
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts erstellen beendet");
+            (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen beendet");
         }
     }
 
@@ -420,27 +412,27 @@ public partial class RenderEngine
         cancellationToken.ThrowIfCancellationRequested();
         if (parameterInfo?.GenerateWebFontFilesIfApplicable ?? false)
         {
-            (bca.Gui as IRenderGui)?.SetPageCount(-1);
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
-            (bca.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
+            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
+            (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
             // nur für params.OutputFlavor; hier müssen auch Output und Preview-Dateien erzeugt werden!!!
             foreach (OutputFlavor outputFlavorItem in (parameterInfo.StoreInformation?.OutputFlavorArray ?? StoreInformation.All.OutputFlavorArray))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 StoreInformation storeInformation = new StoreInformation(parameterInfo?.StoreInformation ?? StoreInformation.All, outputFlavorItem);
-                WebFontsGenerator generator = new(null, this, storeInformation, parameterInfo!, bca.WebProject.GetLayout());
+                WebFontsGenerator generator = new(null, this, storeInformation, parameterInfo!, _context.WebProject.GetLayout());
                 FileInfo[] files = await generator.CheckGenerateAsync(cancellationToken).ConfigureAwait(false);
                 if (outputFlavorItem.HasFlag(OutputFlavor.Output))
                 {
                     files.ForEach(file => _publishManager.AddTodoJobCopy(file));
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
 
                 generator.MarkAsBuilt(outputFlavorItem);
             }
 
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts erstellen beendet");
-            (bca.Gui as ILogTarget)?.Log("Web-Fonts erstellen beendet");
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts erstellen beendet");
+            (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen beendet");
         }
     }
 
@@ -453,16 +445,16 @@ public partial class RenderEngine
     {
         if (parameterInfo?.GenerateShopFilesIfApplicable == true)
         {
-            bool wantOnlineShop = new ShopSettingsController(bca.ShopContext).WantOnlineShop;
+            bool wantOnlineShop = new ShopSettingsController(_context.ShopContext).WantOnlineShop;
             if (wantOnlineShop)
             {
-                bool anyShopDirty = new ShopDirtyController(bca.ShopContext, parameterInfo.IsRebuild).IsAnythingDirty(parameterInfo.StoreInformation?.OutputFlavor ?? OutputFlavor.All);
+                bool anyShopDirty = new ShopDirtyController(_context.ShopContext, parameterInfo.IsRebuild).IsAnythingDirty(parameterInfo.StoreInformation?.OutputFlavor ?? OutputFlavor.All);
                 if (anyShopDirty)
                 {
-                    (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Shop");
-                    (bca.Gui as ILogTarget)?.Log("Shop wird erstellt");
-                    bca.ShopValidation?.Invoke();
+                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Shop");
+                    (_context.Gui as ILogTarget)?.Log("Shop wird erstellt");
+                    _context.ShopValidation?.Invoke();
                     foreach (OutputFlavor outputFlavorItem in parameterInfo.StoreInformation?.OutputFlavorArray ?? StoreInformation.All.OutputFlavorArray)
                     {
                         ShopGenerator generator = new(this, outputFlavorItem, parameterInfo);
@@ -486,15 +478,15 @@ public partial class RenderEngine
         {
             if (_parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                ServerBackendDirtyController serverBackendDirtyController = new ServerBackendDirtyController(bca.WebProject, parameterInfo.IsRebuild);
+                ServerBackendDirtyController serverBackendDirtyController = new ServerBackendDirtyController(_context.WebProject, parameterInfo.IsRebuild);
                 bool anyServerBackendDirty = serverBackendDirtyController.IsAnythingDirty(parameterInfo.StoreInformation?.OutputFlavor ?? OutputFlavor.All);
                 if (anyServerBackendDirty)
                 {
-                    (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText("Server-Backend");
-                    (bca.Gui as ILogTarget)?.Log("Server-Backend wird erstellt");
+                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText("Server-Backend");
+                    (_context.Gui as ILogTarget)?.Log("Server-Backend wird erstellt");
                     // The same shop validation hook runs before the backend is generated.
-                    bca.ShopValidation?.Invoke();
+                    _context.ShopValidation?.Invoke();
                     foreach (OutputFlavor outputFlavorItem in parameterInfo.StoreInformation?.OutputFlavorArray ?? StoreInformation.All.OutputFlavorArray)
                     {
                         ServerBackendGenerator generator = new(this, outputFlavorItem, parameterInfo);
@@ -513,29 +505,29 @@ public partial class RenderEngine
     {
         if (parameterInfo?.GenerateRssIfApplicable == true && _parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
         {
-            LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, bca.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, bca.WebProject.SettingsGeneral.RssGenerationOption, bca.WebProject.BuildDate, bca.WebProject.BuildStateModified);
-            (bca.Gui as IRenderGui)?.SetPageCount(-1);
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("RSS");
+            LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, _context.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, _context.WebProject.SettingsGeneral.RssGenerationOption, _context.WebProject.BuildDate, _context.WebProject.BuildStateModified);
+            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
             // When RSS is turned off, or nothing needs generating, control falls through to the
             // delete check.
-            if (bca.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
+            if (_context.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
             {
-                if (bca.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
+                if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {
-                    (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
-                    (bca.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
-                    bca.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);
+                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
+                    (_context.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
+                    _context.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);
                     return;
                 }
             }
 
             // The delete request is reset before any deletion happens, so a failure during
             // deletion does not cause a retry.
-            if (RssHelper.GetWantDeleteRss(bca.WebProject))
+            if (RssHelper.GetWantDeleteRss(_context.WebProject))
             {
-                RssHelper.SetWantDeleteRss(bca.WebProject, false);
-                List<WebPage> rssPages = bca.WebProject.RssManager.GetAllRssRelevantPages().ToList();
+                RssHelper.SetWantDeleteRss(_context.WebProject, false);
+                List<WebPage> rssPages = _context.WebProject.RssManager.GetAllRssRelevantPages().ToList();
                 if (rssPages.Count > 0)
                 {
                     rssPages.ForEach(deleteRss);
@@ -544,8 +536,8 @@ public partial class RenderEngine
 
                 // When no page is RSS-relevant, the first global page of the first project folder
                 // is used so that a leftover feed can still be removed.
-                WebProjectFolder rootFolderRoot = bca.WebProject.PageManager.GetFirstProjectFolder();
-                WebPage webPage = bca.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
+                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder();
+                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
                 if (webPage != null)
                 {
                     deleteRss(webPage);
@@ -562,34 +554,34 @@ public partial class RenderEngine
     {
         if (parameterInfo?.GenerateRssIfApplicable == true && _parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
         {
-            LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, bca.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, bca.WebProject.SettingsGeneral.RssGenerationOption, bca.WebProject.BuildDate, bca.WebProject.BuildStateModified);
+            LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, _context.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, _context.WebProject.SettingsGeneral.RssGenerationOption, _context.WebProject.BuildDate, _context.WebProject.BuildStateModified);
             cancellationToken.ThrowIfCancellationRequested();
-            (bca.Gui as IRenderGui)?.SetPageCount(-1);
-            (bca.Gui as IProgressLogTarget)?.SetProgressText("RSS");
-            if (bca.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
+            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
+            if (_context.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
             {
-                if (bca.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
+                if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {
-                    (bca.Gui as IRenderGui)?.SetPageCount(-1);
-                    (bca.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
-                    (bca.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
-                    bca.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);
+                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    (_context.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
+                    (_context.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
+                    _context.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);
                     return;
                 }
             }
 
-            if (RssHelper.GetWantDeleteRss(bca.WebProject))
+            if (RssHelper.GetWantDeleteRss(_context.WebProject))
             {
-                RssHelper.SetWantDeleteRss(bca.WebProject, false);
-                List<WebPage> rssPages = bca.WebProject.RssManager.GetAllRssRelevantPages().ToList();
+                RssHelper.SetWantDeleteRss(_context.WebProject, false);
+                List<WebPage> rssPages = _context.WebProject.RssManager.GetAllRssRelevantPages().ToList();
                 if (rssPages.Count > 0)
                 {
                     rssPages.ForEach(deleteRss);
                     return;
                 }
 
-                WebProjectFolder rootFolderRoot = bca.WebProject.PageManager.GetFirstProjectFolder();
-                WebPage webPage = bca.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
+                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder();
+                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
                 if (webPage != null)
                 {
                     deleteRss(webPage);

@@ -9,17 +9,11 @@ using System.Threading.Tasks;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBusinessLogic.BlogProject;
-using NorvoFen.RuntimeBusinessLogic.Generation.Musouzu;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Projects.Assets;
-using NorvoFen.RuntimeBusinessLogic.Projects.Project;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Publishing.ModifyingInformation;
-using NorvoFen.RuntimeBusinessLogic.PublishingControl.FolderEnvironment;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Definitions;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FaviconsEtAl;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -59,22 +53,22 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     // Page count -1 comes before the label on every extra; the count is unknown
                     // here, and the same call starts the favicons, robots.txt, URL rewrite and
                     // fingerprint steps.
-                    this.bca.Gui?.SetPageCount(-1);
-                    this.bca.Gui?.SetProgressText("Sitemap");
+                    _context.Gui?.SetPageCount(-1);
+                    _context.Gui?.SetProgressText("Sitemap");
                     // The option None counts as a request to remove a sitemap built earlier, not
                     // as a no-op. The delete branch below runs only while the controller still
                     // reports WantDeleteSitemap.
-                    if (bca.WebProject.SettingsGeneral.SitemapGenerationOption !=
+                    if (_context.WebProject.SettingsGeneral.SitemapGenerationOption !=
                                                           SitemapGenerationOption.None)
                     {
-                        SitemapController sitemapController = new SitemapController(bca.WebProject);
+                        SitemapController sitemapController = new SitemapController(_context.WebProject);
                         // Forcing bypasses the controller's own up-to-date check but still depends
                         // on generation being switched on above.
                         if (sitemapController.NeedGenerateSitemap || parameterInfo.ForceSitemapGeneration)
                         {
-                            this.bca.Gui?.SetPageCount(-1);
-                            this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingSitemap);
-                            this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingSitemap2);
+                            _context.Gui?.SetPageCount(-1);
+                            _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingSitemap);
+                            _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingSitemap2);
 
                             WebPageCollection wpcSitemapRelevantPages = sitemapController.GetAllSitemapRelevantPages();
 
@@ -92,7 +86,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     }
                     else
                     {
-                        SitemapController sitemapController = new SitemapController(bca.WebProject);
+                        SitemapController sitemapController = new SitemapController(_context.WebProject);
                         if (sitemapController.WantDeleteSitemap)
                         {
                             // The generator is built only to read the sitemap path; no page is
@@ -104,8 +98,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
                             FileInfo siteMapFileInfo = siteMapGenerator.SitemapFilePath;
 
-                            RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(bca.GlobalFolderEnvironment,
-                                                                                                             bca.WebProject,
+                            RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(_context.GlobalFolderEnvironment,
+                                                                                                             _context.WebProject,
                                                                                                              parameterInfo.StoreInformation);
 
                             fileOperationManager.AddTodoJobDeletePlainFile(siteMapFileInfo);
@@ -116,14 +110,14 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                             if (parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) ?? true)
                             {
                                 this._publishManager.AddTodoJobDelete(siteMapFileInfo);
-                                this.bca.Gui?.IncPage();
+                                _context.Gui?.IncPage();
                             }
 
                             // The flag is cleared through a new controller. This works only if the
                             // controller keeps the flag in the project, not in the instance.
                             // Clearing it last means a throw above leaves the deletion pending for
                             // the next run.
-                            new SitemapController(bca.WebProject).WantDeleteSitemap = false;
+                            new SitemapController(_context.WebProject).WantDeleteSitemap = false;
                         }
                     }
                 }
@@ -144,17 +138,17 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             {
                 if (_parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
                 {
-                    this.bca.Gui?.SetPageCount(-1);
-                    this.bca.Gui?.SetProgressText("Sitemap");
-                    if (bca.WebProject.SettingsGeneral.SitemapGenerationOption !=
+                    _context.Gui?.SetPageCount(-1);
+                    _context.Gui?.SetProgressText("Sitemap");
+                    if (_context.WebProject.SettingsGeneral.SitemapGenerationOption !=
                         SitemapGenerationOption.None)
                     {
-                        SitemapController sitemapController = new SitemapController(bca.WebProject);
+                        SitemapController sitemapController = new SitemapController(_context.WebProject);
                         if (sitemapController.NeedGenerateSitemap || parameterInfo.ForceSitemapGeneration)
                         {
-                            this.bca.Gui?.SetPageCount(-1);
-                            this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingSitemap);
-                            this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingSitemap2);
+                            _context.Gui?.SetPageCount(-1);
+                            _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingSitemap);
+                            _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingSitemap2);
 
                             WebPageCollection? wpcSitemapRelevantPages = sitemapController.GetAllSitemapRelevantPages();
 
@@ -177,7 +171,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     }
                     else
                     {
-                        SitemapController sitemapController = new SitemapController(bca.WebProject);
+                        SitemapController sitemapController = new SitemapController(_context.WebProject);
                         if (sitemapController.WantDeleteSitemap)
                         {
                             SitemapGenerator siteMapGenerator = new SitemapGenerator(this,
@@ -186,8 +180,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
                             FileInfo siteMapFileInfo = siteMapGenerator.SitemapFilePath;
 
-                            RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(bca.GlobalFolderEnvironment,
-                                                                                                             bca.WebProject,
+                            RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(_context.GlobalFolderEnvironment,
+                                                                                                             _context.WebProject,
                                                                                                              parameterInfo.StoreInformation);
 
                             fileOperationManager.AddTodoJobDeletePlainFile(siteMapFileInfo);
@@ -196,10 +190,10 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                             if (parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) ?? true)
                             {
                                 this._publishManager.AddTodoJobDelete(siteMapFileInfo);
-                                this.bca.Gui?.IncPage();
+                                _context.Gui?.IncPage();
                             }
 
-                            new SitemapController(bca.WebProject).WantDeleteSitemap = false;
+                            new SitemapController(_context.WebProject).WantDeleteSitemap = false;
                         }
                     }
                 }
@@ -217,19 +211,19 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (_parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                if (new UrlRewritingSettings(bca.WebProject).IsActive)
+                if (new UrlRewritingSettings(_context.WebProject).IsActive)
                 {
-                    this.bca.Gui?.SetPageCount(-1);
-                    this.bca.Gui?.SetProgressText("URL-Rewrite");
-                    UrlRewritingRenderingGenerator urlRewritingRenderingGenerator = new UrlRewritingRenderingGenerator(bca.WebProject, null, parameterInfo?.StoreInformation, bca.WebProject.GetLayout());
+                    _context.Gui?.SetPageCount(-1);
+                    _context.Gui?.SetProgressText("URL-Rewrite");
+                    UrlRewritingRenderingGenerator urlRewritingRenderingGenerator = new UrlRewritingRenderingGenerator(_context.WebProject, null, parameterInfo?.StoreInformation, _context.WebProject.GetLayout());
 
                     // Forcing does not bypass the IsActive check above; an inactive rewrite setup
                     // is never written.
                     if (urlRewritingRenderingGenerator.NeedGenerateUrlRewrite || parameterInfo?.ForceUrlRewriteGeneration == true)
                     {
-                        this.bca.Gui?.SetPageCount(-1);
-                        this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite);
-                        this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite2);
+                        _context.Gui?.SetPageCount(-1);
+                        _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite);
+                        _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite2);
                         this.createUrlRewrite(urlRewritingRenderingGenerator);
                     }
                 }
@@ -247,17 +241,17 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (_parameterInfo != null && _parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                if (new UrlRewritingSettings(bca.WebProject).IsActive)
+                if (new UrlRewritingSettings(_context.WebProject).IsActive)
                 {
-                    this.bca.Gui?.SetPageCount(-1);
-                    this.bca.Gui?.SetProgressText("URL-Rewrite");
-                    UrlRewritingRenderingGenerator urlRewritingRenderingGenerator = new UrlRewritingRenderingGenerator(bca.WebProject, null, parameterInfo?.StoreInformation, bca.WebProject.GetLayout(false));
+                    _context.Gui?.SetPageCount(-1);
+                    _context.Gui?.SetProgressText("URL-Rewrite");
+                    UrlRewritingRenderingGenerator urlRewritingRenderingGenerator = new UrlRewritingRenderingGenerator(_context.WebProject, null, parameterInfo?.StoreInformation, _context.WebProject.GetLayout(false));
 
                     if (urlRewritingRenderingGenerator.NeedGenerateUrlRewrite || parameterInfo?.ForceUrlRewriteGeneration == true)
                     {
-                        this.bca.Gui?.SetPageCount(-1);
-                        this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite);
-                        this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite2);
+                        _context.Gui?.SetPageCount(-1);
+                        _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite);
+                        _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingUrlRewrite2);
                         await this.createUrlRewriteAsync(urlRewritingRenderingGenerator, cancellationToken);
                     }
                 }
@@ -273,17 +267,17 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
     {
         if (parameterInfo?.GenerateFaviconsEtAlIfApplicable == true)
         {
-            this.bca.Gui?.SetPageCount(-1);
-            this.bca.Gui?.SetProgressText("Favicons");
-            FaviconsEtAlController faviconsEtAlController = new FaviconsEtAlController(bca.WebProject);
+            _context.Gui?.SetPageCount(-1);
+            _context.Gui?.SetProgressText("Favicons");
+            FaviconsEtAlController faviconsEtAlController = new FaviconsEtAlController(_context.WebProject);
 
             if (faviconsEtAlController.NeedGenerateFaviconsEtAl || parameterInfo.ForceFaviconsEtAlGeneration)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl);
-                this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl2);
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl);
+                _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl2);
 
-                this.createFaviconsEtAl(null, parameterInfo.StoreInformation, bca.WebProject.GetLayout());
+                this.createFaviconsEtAl(null, parameterInfo.StoreInformation, _context.WebProject.GetLayout());
             }
         }
     }
@@ -295,19 +289,19 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
         if (parameterInfo?.GenerateFaviconsEtAlIfApplicable ?? false)
         {
-            this.bca.Gui?.SetPageCount(-1);
-            this.bca.Gui?.SetProgressText("Favicons");
-            FaviconsEtAlController faviconsEtAlController = new FaviconsEtAlController(bca.WebProject);
+            _context.Gui?.SetPageCount(-1);
+            _context.Gui?.SetProgressText("Favicons");
+            FaviconsEtAlController faviconsEtAlController = new FaviconsEtAlController(_context.WebProject);
 
             if (faviconsEtAlController.NeedGenerateFaviconsEtAl || parameterInfo.ForceFaviconsEtAlGeneration)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl);
-                this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl2);
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl);
+                _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingFaviconsEtAl2);
 
                 // With ConfigureAwait(false) the rest of this method may resume off the UI thread.
                 // Any GUI calls added after this await run there too.
-                await this.createFaviconsEtAlAsync(null, parameterInfo.StoreInformation, bca.WebProject.GetLayout(), cancellationToken).ConfigureAwait(false);
+                await this.createFaviconsEtAlAsync(null, parameterInfo.StoreInformation, _context.WebProject.GetLayout(), cancellationToken).ConfigureAwait(false);
             }
         }
     }
@@ -318,34 +312,34 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (_parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText("robots.txt");
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText("robots.txt");
                 // When robots.txt is switched off, a file written earlier is removed locally and
                 // queued for deletion on the server. This happens once, as long as
                 // WantDeleteRobotsTxt is set.
-                if (bca.WebProject.SettingsGeneral.WantGenerateRobotsTxt)
+                if (_context.WebProject.SettingsGeneral.WantGenerateRobotsTxt)
                 {
-                    RobotsTxtController robotsTxtController = new RobotsTxtController(bca.WebProject);
+                    RobotsTxtController robotsTxtController = new RobotsTxtController(_context.WebProject);
 
                     if (robotsTxtController.NeedGenerateRobotsTxt || parameterInfo.ForceRobotsTxtGeneration)
                     {
-                        this.bca.Gui?.SetPageCount(-1);
-                        this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt);
-                        this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt2);
+                        _context.Gui?.SetPageCount(-1);
+                        _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt);
+                        _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt2);
 
-                        this.createRobotsTxt(null, parameterInfo.StoreInformation, bca.WebProject.GetLayout());
+                        this.createRobotsTxt(null, parameterInfo.StoreInformation, _context.WebProject.GetLayout());
                     }
                 }
                 else
                 {
-                    RobotsTxtController robotsTxtController = new RobotsTxtController(bca.WebProject);
+                    RobotsTxtController robotsTxtController = new RobotsTxtController(_context.WebProject);
                     if (robotsTxtController.WantDeleteRobotsTxt)
                     {
-                        RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(this, bca.WebProject, null, parameterInfo.StoreInformation, bca.WebProject.GetLayout());
+                        RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(this, _context.WebProject, null, parameterInfo.StoreInformation, _context.WebProject.GetLayout());
                         FileInfo robotsTxtFileInfo = robotsTxtGenerator.RobotsTxtFilePath;
 
-                        RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(bca.GlobalFolderEnvironment,
-                                                                                                         bca.WebProject,
+                        RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(_context.GlobalFolderEnvironment,
+                                                                                                         _context.WebProject,
                                                                                                          parameterInfo.StoreInformation);
 
                         fileOperationManager.AddTodoJobDeletePlainFile(robotsTxtFileInfo);
@@ -354,12 +348,12 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                         if (parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) ?? true)
                         {
                             this._publishManager.AddTodoJobDelete(robotsTxtFileInfo);
-                            this.bca.Gui?.IncPage();
+                            _context.Gui?.IncPage();
                         }
 
                         // The flag is cleared only after both deletes are queued, so a failure
                         // before this point retries on the next run.
-                        new RobotsTxtController(bca.WebProject).WantDeleteRobotsTxt = false;
+                        new RobotsTxtController(_context.WebProject).WantDeleteRobotsTxt = false;
                     }
                 }
             }
@@ -372,33 +366,33 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (_parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText("robots.txt");
-                if (bca.WebProject.SettingsGeneral.WantGenerateRobotsTxt)
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText("robots.txt");
+                if (_context.WebProject.SettingsGeneral.WantGenerateRobotsTxt)
                 {
-                    RobotsTxtController robotsTxtController = new RobotsTxtController(bca.WebProject);
+                    RobotsTxtController robotsTxtController = new RobotsTxtController(_context.WebProject);
 
                     if (robotsTxtController.NeedGenerateRobotsTxt || parameterInfo.ForceRobotsTxtGeneration)
                     {
-                        this.bca.Gui?.SetPageCount(-1);
-                        this.bca.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt);
-                        this.bca.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt2);
+                        _context.Gui?.SetPageCount(-1);
+                        _context.Gui?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt);
+                        _context.Gui?.Log(Resources.SR_RenderEngine_Process_GeneratingRobotsTxt2);
 
                         // The robots.txt step stays synchronous in the async path; it cannot be
                         // cancelled once it starts.
-                        this.createRobotsTxt(null, parameterInfo.StoreInformation, bca.WebProject.GetLayout(false));
+                        this.createRobotsTxt(null, parameterInfo.StoreInformation, _context.WebProject.GetLayout(false));
                     }
                 }
                 else
                 {
-                    RobotsTxtController robotsTxtController = new RobotsTxtController(bca.WebProject);
+                    RobotsTxtController robotsTxtController = new RobotsTxtController(_context.WebProject);
                     if (robotsTxtController.WantDeleteRobotsTxt)
                     {
-                        RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(this, bca.WebProject, null, parameterInfo.StoreInformation, bca.WebProject.GetLayout(false));
+                        RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(this, _context.WebProject, null, parameterInfo.StoreInformation, _context.WebProject.GetLayout(false));
                         FileInfo robotsTxtFileInfo = robotsTxtGenerator.RobotsTxtFilePath;
 
-                        RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(bca.GlobalFolderEnvironment,
-                                                                                                         bca.WebProject,
+                        RenderFileOperationManager fileOperationManager = new RenderFileOperationManager(_context.GlobalFolderEnvironment,
+                                                                                                         _context.WebProject,
                                                                                                          parameterInfo.StoreInformation);
 
                         fileOperationManager.AddTodoJobDeletePlainFile(robotsTxtFileInfo);
@@ -407,10 +401,10 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                         if (parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) ?? true)
                         {
                             this._publishManager.AddTodoJobDelete(robotsTxtFileInfo);
-                            this.bca.Gui?.IncPage();
+                            _context.Gui?.IncPage();
                         }
 
-                        new RobotsTxtController(bca.WebProject).WantDeleteRobotsTxt = false;
+                        new RobotsTxtController(_context.WebProject).WantDeleteRobotsTxt = false;
                     }
                 }
             }
@@ -440,7 +434,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     ModifyServerFileInformationUrlRewriteConfiguration.FillJob(jobInfo.First(), contentInMemory);
                     this._publishManager.AddTodoJobs(jobInfo);
 
-                    this.bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
             }
         }
@@ -466,7 +460,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     ModifyServerFileInformationUrlRewriteConfiguration.FillJob(jobInfo.First(), contentInMemory);
                     this._publishManager.AddTodoJobs(jobInfo);
 
-                    this.bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
             }
         }
@@ -484,8 +478,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
     {
         if (page != null && page.IsProjectFolder == false)
         {
-            this.bca.Gui?.SetProgressText("Seiten erstellen:");
-            this.bca.Gui?.Log(string.Format(Resources.Str_RenderEngine_BuildingPage, page.Name));
+            _context.Gui?.SetProgressText("Seiten erstellen:");
+            _context.Gui?.Log(string.Format(Resources.Str_RenderEngine_BuildingPage, page.Name));
 
             RenderPageNew renderer = new RenderPageNew(this, page);
             renderer.CreatePage();
@@ -496,7 +490,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
             // Stopping here, after rendering and before queuing, leaves a page built locally but
             // not scheduled for upload.
-            this.bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
 
             if (this._parameterInfo != null)
             {
@@ -507,7 +501,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     {
                         this._publishManager.AddTodoJobCopyPage(page);
 
-                        this.bca.Gui?.IncPage();
+                        _context.Gui?.IncPage();
                     }
                 }
             }
@@ -522,14 +516,14 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
     {
         if (page != null && page.IsProjectFolder == false)
         {
-            this.bca.Gui?.SetProgressText("Seiten erstellen:");
-            this.bca.Gui?.Log(string.Format(Resources.Str_RenderEngine_BuildingPage, page.Name));
+            _context.Gui?.SetProgressText("Seiten erstellen:");
+            _context.Gui?.Log(string.Format(Resources.Str_RenderEngine_BuildingPage, page.Name));
 
             await RenderPageNew.CreatePageAsync(this, page, null, cancellationToken).ConfigureAwait(false);
 
             pageBuiltStateHolder.Add(page);
 
-            this.bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
 
             if (this._parameterInfo != null)
             {
@@ -540,7 +534,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     {
                         this._publishManager.AddTodoJobCopyPage(page);
 
-                        this.bca.Gui?.IncPage();
+                        _context.Gui?.IncPage();
                     }
                 }
             }
@@ -557,8 +551,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (this._parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText("Dateien");
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText("Dateien");
 
                 // The info is cloned so the flavor change below never touches the engine's stored
                 // parameters. An All flavor is narrowed to Output so that exactly one output path
@@ -570,7 +564,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 // A throwaway in-memory page is built only so the page manager can map it to an
                 // output path. The page takes the first active, visible project folder as its
                 // parent.
-                FileInfo? fi = this.bca.WebProject?.PageManager.GetAbsolutePageOutputFilePath(new WebPage(bca.WebProject.PageManager)
+                FileInfo? fi = _context.WebProject?.PageManager.GetAbsolutePageOutputFilePath(new WebPage(_context.WebProject.PageManager)
                 {
                     DebugInfo = "fingerprint",
                     IsTemporaryInMemoryOnly = true,
@@ -579,7 +573,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     FileName = "index",
                     FileType = ".html",
 
-                    ProjectFolder = bca.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible)
+                    ProjectFolder = _context.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible)
                 }, layout, go);
 
                 var content = Resources.SR_BacklinkPageHtml;
@@ -588,7 +582,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 // A null path is skipped silently; no file is written and nothing is queued.
                 if (fi != null)
                 {
-                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), bca.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
+                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
                     this._publishManager.AddTodoJobCopy(fi);
                 }
             }
@@ -603,14 +597,14 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         {
             if (this._parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
             {
-                this.bca.Gui?.SetPageCount(-1);
-                this.bca.Gui?.SetProgressText("Dateien");
+                _context.Gui?.SetPageCount(-1);
+                _context.Gui?.SetProgressText("Dateien");
 
                 StoreInformation go = _parameterInfo.StoreInformation?.Clone();
                 if (go != null && go.OutputFlavor == OutputFlavor.All)
                     go = go.CloneAsOutputFlavor(OutputFlavor.Output);
 
-                FileInfo? fi = this.bca.WebProject?.PageManager.GetAbsolutePageOutputFilePath(new WebPage(bca.WebProject.PageManager)
+                FileInfo? fi = _context.WebProject?.PageManager.GetAbsolutePageOutputFilePath(new WebPage(_context.WebProject.PageManager)
                 {
                     DebugInfo = "fingerprint",
                     IsTemporaryInMemoryOnly = true,
@@ -619,7 +613,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     FileName = "index",
                     FileType = ".html",
 
-                    ProjectFolder = bca.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible)
+                    ProjectFolder = _context.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible)
                 }, layout, go);
 
                 var content = Resources.SR_BacklinkPageHtml;
@@ -627,7 +621,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
                 if (fi != null)
                 {
-                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), bca.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
+                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
                     this._publishManager.AddTodoJobCopy(fi);
                 }
             }
@@ -650,7 +644,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 if (stagingRssFileInfo != null)
                 {
                     this._publishManager.AddTodoJobCopy(stagingRssFileInfo);
-                    this.bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
                 else
                 {
@@ -667,7 +661,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                                 v.Delete();
 
                                 this._publishManager.AddTodoJobDelete(v);
-                                this.bca.Gui?.IncPage();
+                                _context.Gui?.IncPage();
                             }
                         }
                     }
@@ -678,7 +672,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 }
 
                 // The build date is stamped whether a feed was written, deleted or neither.
-                this.bca.WebProject.RssManager.LatestBuildDate = DateTime.Now;
+                _context.WebProject.RssManager.LatestBuildDate = DateTime.Now;
             }
         }
     }
@@ -694,7 +688,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 if (stagingRssFileInfo != null)
                 {
                     this._publishManager.AddTodoJobCopy(stagingRssFileInfo);
-                    this.bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
                 else
                 {
@@ -708,7 +702,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                                 v.Delete();
 
                                 this._publishManager.AddTodoJobDelete(v);
-                                this.bca.Gui?.IncPage();
+                                _context.Gui?.IncPage();
                             }
                         }
                     }
@@ -718,7 +712,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     }
                 }
 
-                this.bca.WebProject.RssManager.LatestBuildDate = DateTime.Now;
+                _context.WebProject.RssManager.LatestBuildDate = DateTime.Now;
             }
         }
     }
@@ -741,7 +735,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     p.Delete();
                 }
                 this._publishManager.AddTodoJobDelete(p);
-                this.bca.Gui?.IncPage();
+                _context.Gui?.IncPage();
             }
         }
     }

@@ -13,6 +13,7 @@ using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
+using TemplateFileProcessor = NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing.TemplateFileProcessor;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -39,12 +40,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 if (_parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) != false)
                 {
                     _publishManager.AddTodoJobCopy(xml);
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
             }
             // The instance is created only so the LatestBuildDate setter runs, and the object is
             // then dropped. This happens even when no sitemap file was produced or queued.
-            new SitemapController(bca.WebProject) { LatestBuildDate = DateTime.Now };
+            new SitemapController(_context.WebProject) { LatestBuildDate = DateTime.Now };
         }
 
         private async Task createSitemapAsync(
@@ -60,12 +61,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 if (_parameterInfo.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) != false)
                 {
                     _publishManager.AddTodoJobCopy(xml);
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
             }
             // The instance exists only for the LatestBuildDate setter, which runs whether or not a
             // file was queued.
-            new SitemapController(bca.WebProject) { LatestBuildDate = DateTime.Now };
+            new SitemapController(_context.WebProject) { LatestBuildDate = DateTime.Now };
         }
 
         private void createFaviconsEtAl(
@@ -83,7 +84,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 FaviconsEtAlGenerator faviconsEtAlGenerator =
                     new FaviconsEtAlGenerator(
                         this,
-                        bca.WebProject,
+                        _context.WebProject,
                         page,
                         new StoreInformation(
                             storeInformation ?? StoreInformation.All,
@@ -100,13 +101,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                         {
                             _publishManager.AddTodoJobCopy(file);
                         });
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
                 // The build date is recorded only for the Output flavor, even when that pass
                 // produced no files.
                 if (outputFlavor.HasFlag(OutputFlavor.Output))
                 {
-                    new FaviconsEtAlController(bca.WebProject)
+                    new FaviconsEtAlController(_context.WebProject)
                     { LatestBuildDate = DateTime.Now };
                 }
             }
@@ -129,7 +130,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 FaviconsEtAlGenerator faviconsEtAlGenerator =
                     new FaviconsEtAlGenerator(
                         this,
-                        bca.WebProject,
+                        _context.WebProject,
                         page,
                         new StoreInformation(
                             storeInformation ?? StoreInformation.All,
@@ -146,11 +147,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                         {
                             _publishManager.AddTodoJobCopy(file);
                         });
-                    bca.Gui?.IncPage();
+                    _context.Gui?.IncPage();
                 }
                 if (outputFlavor.HasFlag(OutputFlavor.Output))
                 {
-                    new FaviconsEtAlController(bca.WebProject)
+                    new FaviconsEtAlController(_context.WebProject)
                     { LatestBuildDate = DateTime.Now };
                 }
             }
@@ -163,7 +164,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
         {
             RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(
                 this,
-                bca.WebProject,
+                _context.WebProject,
                 page,
                 storeInformation,
                 layout);
@@ -176,10 +177,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 .HasFlag(OutputFlavor.Output) != false))
             {
                 _publishManager.AddTodoJobCopy(txt);
-                bca.Gui?.IncPage();
+                _context.Gui?.IncPage();
             }
             // The setter runs even when robots.txt was not produced or not queued.
-            new RobotsTxtController(bca.WebProject) { LatestBuildDate = DateTime.Now };
+            new RobotsTxtController(_context.WebProject) { LatestBuildDate = DateTime.Now };
         }
 
         private async Task createRobotsTxtAsync(
@@ -190,7 +191,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
         {
             RobotsTxtGenerator robotsTxtGenerator = new RobotsTxtGenerator(
                 this,
-                bca.WebProject,
+                _context.WebProject,
                 page,
                 storeInformation,
                 layout);
@@ -202,9 +203,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 .HasFlag(OutputFlavor.Output) != false))
             {
                 _publishManager.AddTodoJobCopy(txt);
-                bca.Gui?.IncPage();
+                _context.Gui?.IncPage();
             }
-            new RobotsTxtController(bca.WebProject) { LatestBuildDate = DateTime.Now };
+            new RobotsTxtController(_context.WebProject) { LatestBuildDate = DateTime.Now };
         }
 
         /// <summary>
@@ -269,7 +270,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
             }
             // This stop check comes after the copy, so a stop request still leaves the current
             // file fully written.
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
             if (copied) // wurde neu kopiert.
             {
                 // zusätzliche Nachbearbeitung:
@@ -347,7 +348,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
             // A cancel arriving during the copy throws here, before SVG post-processing and the
             // after-copy processor.
             cancellationToken.ThrowIfCancellationRequested();
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
             if (copied) // wurde neu kopiert.
             {
                 // zusätzliche Nachbearbeitung:
@@ -427,21 +428,21 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
         Cancelable? IRenderFileOperationManagerNotifySink.Cancelable
         {
             // Null when no GUI is attached.
-            get { return bca.Gui?.Cancelable; }
+            get { return _context.Gui?.Cancelable; }
         }
 
         void IRenderFileOperationManagerNotifySink.OnProcessDelete(RenderFileOperationJobInfo job)
         {
             // Only the file name and the flavor are logged, not the full path.
-            bca.Gui?.Log($"Datei \"{new FileInfo(job.AbsolutePath1).Name}\" " +
+            _context.Gui?.Log($"Datei \"{new FileInfo(job.AbsolutePath1).Name}\" " +
                 $"im Ausgabeordner wird gelöscht ({job.StoreInformation?.OutputFlavor}).");
-            bca.Gui?.IncPage();
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.IncPage();
+            _context.Gui?.CheckAsyncStopProcessing();
         }
 
         void IRenderFileOperationManagerNotifySink.OnProcessedDelete(RenderFileOperationJobInfo job)
         {
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
         }
 
         void IRenderFileOperationManagerNotifySink.OnProcessCopy(
@@ -454,19 +455,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
             }
             else if (sourceBytes >= DetailedCopyCheckLogThresholdBytes)
             {
-                bca.Gui?.Log("Prüfe auf zu kopierende Datei " +
+                _context.Gui?.Log("Prüfe auf zu kopierende Datei " +
                     $"\"{new FileInfo(job.AbsolutePath2).Name}\" " +
                     $"({job.StoreInformation?.OutputFlavor})."); /// Anzeige des Fortschitts.
             }
-            bca.Gui?.IncPage(); /// Fortschrittsanzeige erhöhen.
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.IncPage(); /// Fortschrittsanzeige erhöhen.
+            _context.Gui?.CheckAsyncStopProcessing();
         }
 
         void IRenderFileOperationManagerNotifySink.OnProcessedCopy(RenderFileOperationJobInfo job)
         {
-            bca.Gui?.Log($"Datei \"{new FileInfo(job.AbsolutePath2).Name}\" " +
+            _context.Gui?.Log($"Datei \"{new FileInfo(job.AbsolutePath2).Name}\" " +
                 $"wurde kopiert ({job.StoreInformation?.OutputFlavor}).");
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
         }
 
         void IRenderFileOperationManagerNotifySink.OnSkippedUnchangedCopyFile(
@@ -476,10 +477,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
             // bytes accumulate until flushCopyFileLogAggregation writes them out.
             _skippedUnchangedCopyFileBytes += Math.Max(0, sourceBytes);
             _skippedUnchangedCopyFileCount++;
-            bca.Gui?.CheckAsyncStopProcessing();
+            _context.Gui?.CheckAsyncStopProcessing();
         }
 
-        ILogTarget? IRenderFileOperationManagerNotifySink.LogTarget { get { return bca.Gui; } }
+        ILogTarget? IRenderFileOperationManagerNotifySink.LogTarget { get { return _context.Gui; } }
 
         TemplateFileProcessor processor
         {
@@ -501,7 +502,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
             {
                 return;
             }
-            bca.Gui?.Log($"{_skippedUnchangedCopyFileCount} Dateien wurden nicht kopiert, " +
+            _context.Gui?.Log($"{_skippedUnchangedCopyFileCount} Dateien wurden nicht kopiert, " +
                 $"weil sie nicht geändert wurden " +
                 $"({formatFileSize(_skippedUnchangedCopyFileBytes)} geprüft).");
             resetCopyFileLogAggregation();
@@ -512,6 +513,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
         /// bytes up are shown in KB, and anything below is shown in bytes. Examples: 1536 gives
         /// "1.5 KB"; 3221225472 gives "3.0 GB". The decimal separator follows the current culture.
         /// </summary>
+        /// <summary>
+        /// The copy helpers' before-copy hook, called right before a source file is read. The
+        /// source paths of the jobs are final when the jobs are made, so nothing is left to do.
+        /// </summary>
+        private static void PrepareSourceCopyFilePath()
+        {
+        }
+
         private static string formatFileSize(long bytes)
         {
             if (bytes >= DetailedCopyCheckLogThresholdBytes)

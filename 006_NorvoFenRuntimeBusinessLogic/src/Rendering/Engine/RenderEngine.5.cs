@@ -4,54 +4,34 @@ using System.Linq;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 
-using NorvoFen.RuntimeBase.IO;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
+using TemplateFileProcessor = NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing.TemplateFileProcessor;
+using CompressionProcessor = NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing.CompressionProcessor;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Languages;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Virtualization;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.MenuCaching;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.Imaging.Resizing;
 using NorvoFen.RuntimeBase;
-using NorvoFen.RuntimeBusinessLogic.Webbing.DataContext;
-using NorvoFen.RuntimeBusinessLogic.Rendering.DynamicQuerying;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Presenting.Control;
-using NorvoFen.RuntimeBusinessLogic.Clouding.Metering;
-using NorvoFen.RuntimeBusinessLogic.Rendering.DynamicListing;
 using Newtonsoft.Json.Serialization;
-using NorvoFen.RuntimeBusinessLogic.Webbing.JavaScripting;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.JavaScripts;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.WebFonts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing;
 using System.Threading;
-using NorvoFen.RuntimeBase.Processing;
-using NorvoFen.RuntimeBusinessLogic.Rendering.FileSearching;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Search;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Presenting.Interaction;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Rebuilding;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Presenting.Cultures;
 using System.Threading.Tasks;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Stability;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Meta;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using System.Security;
-using NorvoFen.RuntimeBusinessLogic.Clouding.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Did;
 
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
@@ -76,13 +56,13 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         FileInfo sourceFilePath = new(job.AbsolutePath1);
         FileInfo destinationFilePath = new(job.AbsolutePath2);
 
-        var projectSettingsGeneral = bca.WebProject.SettingsGeneral;
+        var projectSettingsGeneral = _context.WebProject.SettingsGeneral;
 
         var writeEncoding = projectSettingsGeneral.WrittenTextFileEncoding;
         var writeBom = projectSettingsGeneral.WriteTextFilesWithBomIfApplicable;
         // The charset declaration in written HTML is left as it was found, whatever encoding is
         // used to write the file.
-        var parametrizeHtmlCharSetChange = UnicodeString.HtmlCharSetChange.KeepAsSeen;
+        var parametrizeHtmlCharSetChange = UnicodeString.HtmlCharSetChange.Leave;
 
         if (processor.IsProcessableJob(destinationFilePath)) {
 
@@ -108,7 +88,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             if ((job.StoreInformation?.OutputFlavor ?? OutputFlavor.All).HasFlag(OutputFlavor.Preview)) {
                 string renderedTemplatePreview = processor.Process(templateText, sourceFilePath, destinationFilePath, OutputFlavor.Preview);
 
-                var previewManager = new PreviewManager(bca.GlobalFolderEnvironment, bca.PreviewOutputWebServerEnvironment);
+                var previewManager = new PreviewManager(_context.GlobalFolderEnvironment, _context.PreviewOutputWebServerEnvironment);
                 // Layout editing placeholders are expanded first and inline editing placeholders
                 // second, so inline expansion sees text that has already been through the layout
                 // step. Inline placeholders are kept only when this is not the layout editor.
@@ -136,7 +116,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     CompressCssInline = projectSettingsGeneral.CompressCssInline,
                     HtmlEncoding = writeEncoding,
                 };
-                CompressionProcessor compressionProcessor = new(compressionConfiguration, bca.Gui);
+                CompressionProcessor compressionProcessor = new(compressionConfiguration, _context.Gui);
                 // Compression runs only on the Output flavor and only after placeholders are gone,
                 // so the compressor never sees editing markup.
                 renderedTemplateOutput = compressionProcessor.CheckCompress(renderedTemplateOutput);
@@ -155,7 +135,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     CompressCssInline = projectSettingsGeneral.CompressCssInline,
                     HtmlEncoding = writeEncoding,
                 };
-                CompressionProcessor compressionProcessor = new(compressionConfiguration, bca.Gui);
+                CompressionProcessor compressionProcessor = new(compressionConfiguration, _context.Gui);
                 // A file that is not processable is rewritten only when some compression setting
                 // is on. Returning false otherwise lets the caller handle the file another way,
                 // such as a plain copy.
@@ -191,7 +171,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
         // A fresh manager is built for the given store information, so the regenerated jobs carry
         // that store's flavor rather than the engine's current one.
-        RenderFileOperationManager fileOperationManager = new(bca.GlobalFolderEnvironment, bca.WebProject, storeInformation);
+        RenderFileOperationManager fileOperationManager = new(_context.GlobalFolderEnvironment, _context.WebProject, storeInformation);
         var newJobs = fileOperationManager.GenerateTodoJobCopyImageAsset(imageAsset, true);
         
         if (newJobs.Any()) {
@@ -209,22 +189,22 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
     /// The search context is created lazily on first use and then reused. It captures the layout
     /// and variant as they were at that moment.
     /// </summary>
-    FolderScopeSearchContext IRenderingCentral.FolderScopeSearchContext => bcb ?? (bcb = new FolderScopeSearchContext(bca.GlobalFolderEnvironment, bca.CachingEnvironment, bca.PersistanceEnvironment, bca.WebProject, bca.WebProject.GetLayout(false), bca.WebProject.GetVariant(true)));
+    FolderScopeSearchContext IRenderingCentral.FolderScopeSearchContext => _folderScopeSearchContext ?? (_folderScopeSearchContext = new FolderScopeSearchContext(_context.GlobalFolderEnvironment, _context.CachingEnvironment, _context.PersistanceEnvironment, _context.WebProject, _context.WebProject.GetLayout(false), _context.WebProject.GetVariant(true)));
 
     private WebPage? getPageById(int id) {
-        return bca.WebProject.PageManager.GetPageByID(id);
+        return _context.WebProject.PageManager.GetPageByID(id);
     }
 
     private WebPage? getParentPageById(int id) {
-        return bca.WebProject.PageManager.GetPageByID(id);
+        return _context.WebProject.PageManager.GetPageByID(id);
     }
 
     IRenderingInputOutputContexts? IRenderingCentral.RenderingInputOutputContexts => this._parameterInfo?.RenderingInputOutputContexts;
-    RenderEngineContext IRenderingCentral.RenderEngineContext => bca;
+    RenderEngineContext IRenderingCentral.RenderEngineContext => _context;
     /// <summary>
     /// Each access builds a new controller, but they all share the cached folder search context.
     /// </summary>
-    ScopedTemplateContentReadController IRenderingCentral.ContentProvider => new(((IRenderingCentral)this).FolderScopeSearchContext, bca.WebProject?.Context?.WidgetDownloader);
+    ScopedTemplateContentReadController IRenderingCentral.ContentProvider => new(((IRenderingCentral)this).FolderScopeSearchContext, _context.WebProject?.Context?.WidgetDownloader);
 
     StoreInformation? IRenderingCentral.StoreInformation => this._parameterInfo?.StoreInformation;
 
@@ -235,19 +215,19 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
     ScopedLifetimeRenderStorage IRenderingCentral.RenderLifetimeRenderStorage { get; }
 
-    WebMenuCacheController IRenderingCentral.MenuCacheController => bcc ?? (bcc = new WebMenuCacheController(bca.WebProject));
+    WebMenuCacheController IRenderingCentral.MenuCacheController => _webMenuCacheController ?? (_webMenuCacheController = new WebMenuCacheController(_context.WebProject));
 
-    WebProjectCacheController IRenderingCentral.ProjectCacheController => bcd ?? (bcd = new WebProjectCacheController(bca.WebProject));
+    WebProjectCacheController IRenderingCentral.ProjectCacheController => _webProjectCacheController ?? (_webProjectCacheController = new WebProjectCacheController(_context.WebProject));
 
-    SystemCache IRenderingCentral.SystemCacheController => bce ?? (bce = new SystemCache(bca.GlobalFolderEnvironment));
+    SystemCache IRenderingCentral.SystemCacheController => _systemCache ?? (_systemCache = new SystemCache(_context.GlobalFolderEnvironment));
 
     private async Task createPagesAsync(RenderEngineParameterInfo parameterInfo, PageBuiltStateHolder pageBuiltStateHolder, CancellationToken cancellationToken) {
         // The larger of the two counts is used because either the page objects or the page IDs may
         // be filled. For example, 0 pages and 12 IDs gives 12 for the progress display.
         int totalPagesCount = Math.Max(parameterInfo?.PageIDs?.Count ?? default, parameterInfo?.Pages.Count ?? default);
         if (totalPagesCount > default(int)) {
-            bca.Gui?.SetProgressText("Seiten erstellen:");
-            bca.Gui?.SetPageCount(totalPagesCount);
+            _context.Gui?.SetProgressText("Seiten erstellen:");
+            _context.Gui?.SetPageCount(totalPagesCount);
 
             // Page objects take priority. The ID list is used only when no page objects are
             // supplied.
@@ -268,7 +248,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 }
             } else {
                 int cnt = 0;
-                foreach (var page in (parameterInfo?.PageIDs?.Select(id => bca.WebProject.PageManager.GetPageByID(id)) ?? Array.Empty<WebPage>())) {
+                foreach (var page in (parameterInfo?.PageIDs?.Select(id => _context.WebProject.PageManager.GetPageByID(id)) ?? Array.Empty<WebPage>())) {
                     cancellationToken.ThrowIfCancellationRequested();
                     await this.createPageAsync(page, pageBuiltStateHolder, cancellationToken).ConfigureAwait(false);
                     ++cnt;
@@ -280,7 +260,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
             // After all pages are built, the build-modified flag is cleared on the project folder
             // of the first listed page.
-            var firstPage = bca.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First());
+            var firstPage = _context.WebProject.PageManager.GetPageByID(parameterInfo?.PageIDs?.First());
             if (firstPage?.ProjectFolder is { } folder) {
                 folder.BuildStateModified = false;
             }

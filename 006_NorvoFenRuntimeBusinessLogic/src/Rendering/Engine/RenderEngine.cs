@@ -13,6 +13,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
+using TemplateFileProcessor = NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing.TemplateFileProcessor;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
@@ -46,6 +47,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine {
 		SystemCache _systemCache;
 
 		#endregion members
+
+		public RenderEngine(RenderEngineContext context) {
+			_context = context;
+		}
 
 		#region Process
 

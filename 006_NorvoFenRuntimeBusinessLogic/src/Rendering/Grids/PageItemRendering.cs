@@ -13,8 +13,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids {
 	using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 	using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 	using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-	using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStructure;
-	using NorvoFen.RuntimeBusinessLogic.Webbing.Webservices;
 
 	using HtmlAgilityPack;
 	using Ralvenor.VoyagerLibrary.Common;

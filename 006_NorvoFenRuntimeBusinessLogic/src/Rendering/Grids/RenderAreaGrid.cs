@@ -7,7 +7,6 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Status;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;

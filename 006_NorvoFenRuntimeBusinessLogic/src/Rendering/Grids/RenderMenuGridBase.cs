@@ -1,10 +1,7 @@
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Manager;
-using NorvoFen.RuntimeBusinessLogic.UserStatistics;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
-using NorvoFen.RuntimeBusinessLogic.Rendering.TagSupport;
 using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 

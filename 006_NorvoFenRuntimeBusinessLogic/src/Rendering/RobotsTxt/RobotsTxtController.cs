@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBusinessLogic.Rendering.RenderInfos;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.RobotsTxt;

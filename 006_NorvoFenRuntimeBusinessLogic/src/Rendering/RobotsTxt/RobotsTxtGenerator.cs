@@ -8,7 +8,6 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Sitemaps;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
-using NorvoFen.RuntimeBusinessLogic.Rendering.RenderInfos;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.RobotsTxt;

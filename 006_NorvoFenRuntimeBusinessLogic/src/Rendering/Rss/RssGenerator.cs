@@ -45,6 +45,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
 
         #endregion
 
+        public RssGenerator(IRenderingCentral renderingCentral, WebPage scopePage, OutputFlavor outputFlavor)
+            : base(renderingCentral.RenderEngineContext.WebProject, scopePage, new StoreInformation(outputFlavor))
+        {
+            _renderingCentral = renderingCentral;
+        }
+
         #region Private methods
 
         #region GenerateRss
@@ -554,7 +560,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                 xml,
                 UnicodeString.DetectHtmlEncoding(xml),
                 _renderingCentral.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
-                UnicodeString.HtmlCharSetChange.DontTouch);
+                UnicodeString.HtmlCharSetChange.Leave);
         }
 
         private System.Threading.Tasks.Task writeCodeAsync(string xml, FileInfo filePath, CancellationToken cancellationToken)
@@ -564,7 +570,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                 xml,
                 UnicodeString.DetectHtmlEncoding(xml),
                 _renderingCentral.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
-                UnicodeString.HtmlCharSetChange.DontTouch,
+                UnicodeString.HtmlCharSetChange.Leave,
                 cancellationToken);
         }
 

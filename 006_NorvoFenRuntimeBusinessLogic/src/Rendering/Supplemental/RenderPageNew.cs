@@ -25,7 +25,6 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Websites;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;

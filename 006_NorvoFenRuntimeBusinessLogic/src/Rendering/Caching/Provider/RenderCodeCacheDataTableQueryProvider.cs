@@ -10,7 +10,6 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.EnterpriseLibrary.Logging;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider.SqlServer;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning;

@@ -3,8 +3,6 @@ using System.Drawing;
 using System.IO;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.ImageEditing.Core.Bag;
-using NorvoFen.ImageEditing.Core.Executions;
 using NorvoFen.ImageEditing.Core.ImageOperations;
 using NorvoFen.ImageEditing.Core.Store;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;

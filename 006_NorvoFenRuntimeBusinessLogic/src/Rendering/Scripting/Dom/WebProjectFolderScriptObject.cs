@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Stores;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 

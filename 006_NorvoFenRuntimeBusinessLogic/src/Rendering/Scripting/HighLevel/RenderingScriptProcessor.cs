@@ -1,7 +1,6 @@
 using System.Text;
 using MoreLinq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dispatching;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Engine;
 

@@ -7,6 +7,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
+using RenderEngineParameterInfo = NorvoFen.RuntimeBusinessLogic.Rendering.Engine.RenderEngineParameterInfo;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
