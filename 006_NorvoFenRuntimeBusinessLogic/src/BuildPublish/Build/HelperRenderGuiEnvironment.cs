@@ -10,7 +10,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
     /// A GUI with no display. Progress and upload notifications are discarded, log output is sent
     /// to the application log, and cancellation is taken from the given Cancelable.
     /// </summary>
-    internal class HelperRenderGuiEnvironment : IRenderGui
+    internal class HelperRenderGuiEnvironment : IRenderGui, IGuiServices
     {
         private Cancelable _cancelable;
 

@@ -32,7 +32,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Publish
 
             switch (listFillMode)
             {
-                case ListFillMode.Predefined:
+                case ListFillMode.FillLists:
                     PageJobsToCopy = GetPredefinedDirtyPageCopyJobs(StoreInformation);
                     NonPageJobsToCopy = GetPredefinedDirtyNonPageCopyJobs(StoreInformation);
                     break;
@@ -52,7 +52,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Publish
 
             switch (listFillMode)
             {
-                case ListFillMode.Predefined:
+                case ListFillMode.FillLists:
                     PageJobsToCopy = GetPredefinedAllPageCopyJobs(StoreInformation);
                     NonPageJobsToCopy = GetPredefinedAllNonPageCopyJobs(StoreInformation);
                     break;

@@ -46,7 +46,7 @@ public static class LayoutExtensions
 			return layout.BaseFolderPath.SafeGetFiles("preview.*").FirstOrDefault();
 		}
 
-		public static void CalculateFormulas(Layout? layout, LayoutVariant variant)
+		public static void CalculateFormulas(this Layout? layout, LayoutVariant variant)
 		{
 			// One scripting controller is shared for all formulas and cleaned up once at the end.
 			var jsc = new LayoutScriptingController(layout, variant, null);

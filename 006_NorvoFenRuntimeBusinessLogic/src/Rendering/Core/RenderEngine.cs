@@ -119,7 +119,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			{
 				// Reading the flavour outside a render pass throws, which makes a missing
 				// assignment show up at once.
-				if (this._currentlyRenderedOutputFlavor == OutputFlavor.NoneFlavor)
+				if (this._currentlyRenderedOutputFlavor == OutputFlavor.None)
 				{
 					throw new Exception(Resources.RenderEngine_CurrentlyRenderedOutputFlavor_Output_flavor_not_yet_set_);
 				}
@@ -327,7 +327,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					// Create RSS?
 					if (parameterInfo.GenerateRssIfApplicable)
 					{
-						if (this.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.Never)
+						if (this.WebProject.SettingsGeneral.RssGenerationOption != ProjectRssGenerationOption.DoNotGenerateRssFeed)
 						{
 							TemplateWebbingConnection.WebSettingsTemplateLink rTemplateLink = RenderEngine.getPrimaryTemplateLink(this._templateLinks);
 							if (rTemplateLink == null || rTemplateLink.IsEmpty)
@@ -369,7 +369,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					// Create Sitemap?
 					if (parameterInfo.GenerateSitemapIfApplicable)
 					{
-						if (this.WebProject.SettingsGeneral.SitemapGenerationOption != SitemapGenerationOption.Never)
+						if (this.WebProject.SettingsGeneral.SitemapGenerationOption != ProjectSitemapGenerationOption.DoNotGenerateSitemap)
 						{
 							TemplateWebbingConnection.WebSettingsTemplateLink rTemplateLink = RenderEngine.getPrimaryTemplateLink(this._templateLinks);
 							if (rTemplateLink == null || rTemplateLink.IsEmpty)
@@ -554,9 +554,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			if (ConvertHelper.ToBoolean(ConfigurationManager.AppSettings["rendering.onlyPreview"]))
 			{
 				// prevent render OutputFlavor output flavor files!
-				parameterInfo.StoreInformation.OutputFlavor &= ~(OutputFlavor.OutputFlavor);
+				parameterInfo.StoreInformation.OutputFlavor &= ~(OutputFlavor.Output);
 
-				parameterInfo.JobsToCopy.RemoveAll(job => job.StoreInformation.OutputFlavor.HasFlag(OutputFlavor.OutputFlavor));
+				parameterInfo.JobsToCopy.RemoveAll(job => job.StoreInformation.OutputFlavor.HasFlag(OutputFlavor.Output));
 			}
 		}
 
@@ -570,7 +570,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			ZlpFileInfo rCreatedFilePath = rc.Create();
 			// The rewrite file is queued for publishing only when generation produced both content
 			// and a file and the run includes the output flavour.
-			if (!string.IsNullOrEmpty(rHtmlCode) && rCreatedFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if (!string.IsNullOrEmpty(rHtmlCode) && rCreatedFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				PublishFileOperationJobInfoCollection rJobs = this._publishManager.GenerateTodoJobModify(rCreatedFilePath);
 				// we normally only expect one job when using .htaccess files
@@ -651,7 +651,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 
 				// A page is queued for publishing only when the run has the output flavour, the
 				// contexts allow adding rendered pages and the page is active.
-				if ((this.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0 && this.InputOutputContexts.AllAddRenderedPagesToBeAddedToPublishing && page.IsActive)
+				if ((this.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0 && this.InputOutputContexts.AllAddRenderedPagesToBeAddedToPublishing && page.IsActive)
 				{
 					this._publishManager.AddTodoJobCopyPage(page);
 					if (this.Gui != null)
@@ -667,9 +667,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			StoreInformation rStoreInformation = this.StoreInformation.Clone();
 			// When all flavours are requested, the fingerprint file is written for the output
 			// flavour only.
-			if (rStoreInformation.OutputFlavor == OutputFlavor.AllFlavors)
+			if (rStoreInformation.OutputFlavor == OutputFlavor.All)
 			{
-				rStoreInformation.OutputFlavor = OutputFlavor.OutputFlavor;
+				rStoreInformation.OutputFlavor = OutputFlavor.Output;
 			}
 			// A temporary in-memory page under /_media named index.html in the first active
 			// visible project folder gives the output path of the fingerprint file.
@@ -697,14 +697,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 		{
 			// RSS is generated only for the output flavour; CurrentlyRenderedOutputFlavor is set
 			// for the generator and reset to None afterwards.
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
-				this.CurrentlyRenderedOutputFlavor = OutputFlavor.OutputFlavor;
+				this.CurrentlyRenderedOutputFlavor = OutputFlavor.Output;
 				RssGenerator rRssGenerator = new RssGenerator(this._host, this.WebProject, page, storeInformation, templateProject, this.Gui, this, new RenderingContext(), this._inputOutputContexts);
 				ZlpFileInfo rFilePath = rRssGenerator.CreateRss();
 				// The parameter store information decides generation, while the engine's clone
 				// decides publishing; both carry the same flavours unless changed in between.
-				if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
 					this._publishManager.AddTodoJobCopy(rFilePath);
 					if (this.Gui != null)
@@ -714,7 +714,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 				}
 
 				this.WebProject.RssManager.LatestBuildDate = DateTime.Now;
-				this.CurrentlyRenderedOutputFlavor = OutputFlavor.NoneFlavor;
+				this.CurrentlyRenderedOutputFlavor = OutputFlavor.None;
 			}
 		}
 
@@ -723,7 +723,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			SitemapGenerator rSitemapGenerator = new SitemapGenerator(this._host, this.WebProject, page, storeInformation, templateProject, this.Gui, this);
 			ZlpFileInfo rFilePath = rSitemapGenerator.CreateSitemap();
 			// Publish 
-			if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				this._publishManager.AddTodoJobCopy(rFilePath);
 				if (this.Gui != null)
@@ -743,7 +743,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			RobotsTxtGenerator rGenerator = new RobotsTxtGenerator(this._host, this.WebProject, page, storeInformation, templateProject);
 			ZlpFileInfo rFilePath = rGenerator.CreateRobotsTxt();
 			// Publish 
-			if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if (rFilePath!=null && (this.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				this._publishManager.AddTodoJobCopy(rFilePath);
 				if (this.Gui != null)
@@ -770,12 +770,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					// Preview gets the source text unchanged and output gets the compressed text;
 					// when both flavours are set, both writes go to the same target file and the
 					// compressed one is written last.
-					if ((job.StoreInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((job.StoreInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 						string rPreviewHtml = rHtml;
 						UnicodeString.WriteTextFile(rTargetFile, rPreviewHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
 					}
-					if ((job.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((job.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 						string rOutputHtml = rProcessor.CheckCompress(rHtml);
 						UnicodeString.WriteTextFile(rTargetFile, rOutputHtml, this._host.WrittenTextFileEncoding, this._host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
@@ -818,12 +818,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					Encoding rEncoding;
 					string rHtml = UnicodeString.ReadTextFile(new ZlpFileInfo(job.AbsolutePath1), out rEncoding);
 					//  Preview
-					if ((job.StoreInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((job.StoreInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 						// The flavour is set before each Process call because the processor and
 						// interpreter read it through CurrentlyRenderedOutputFlavor, which throws
 						// while it is None.
-						this.CurrentlyRenderedOutputFlavor = OutputFlavor.PreviewFlavor;
+						this.CurrentlyRenderedOutputFlavor = OutputFlavor.Preview;
 						string rPreviewHtml = this._processor.Process(rHtml, rTargetFile);
 
 						// unencoded text editable region code
@@ -833,9 +833,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					}
 
 					// Output
-					if ((job.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((job.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
-						this.CurrentlyRenderedOutputFlavor = OutputFlavor.OutputFlavor;
+						this.CurrentlyRenderedOutputFlavor = OutputFlavor.Output;
 						string rOutputHtml = this._processor.Process(rHtml, rTargetFile);
 						
 						// remove text editable placeholders
@@ -847,7 +847,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 
 					// Reset to None so any later read outside a render pass throws instead of
 					// using a stale flavour.
-					this.CurrentlyRenderedOutputFlavor = OutputFlavor.NoneFlavor;
+					this.CurrentlyRenderedOutputFlavor = OutputFlavor.None;
 				}
 
 				return true;

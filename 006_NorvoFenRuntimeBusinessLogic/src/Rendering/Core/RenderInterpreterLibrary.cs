@@ -11,6 +11,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using NorvoFen.RuntimeBusinessLogic.Gui;
 using Ralvenor.EnterpriseLibrary.Common;
 

@@ -174,26 +174,26 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 
             // Preview-Flavor.
             string somethingToStore = renderText;
-            if((_engine.StoreInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+            if((_engine.StoreInformation.OutputFlavor & OutputFlavor.Preview) != 0)
             {
                 // Set before rendering so template code can tell which flavor it is producing;
                 // reset to none when both passes are done.
-                _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.PreviewFlavor;
+                _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.Preview;
                 renderText = renderCode(renderText);
-                writeCode(new PreviewManager(_host).ExpandInlineEditingPlaceholdersExtended(renderText, true), _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, OutputFlavor.PreviewFlavor);
+                writeCode(new PreviewManager(_host).ExpandInlineEditingPlaceholdersExtended(renderText, true), _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, OutputFlavor.Preview);
             }
 
             // Output-Flavor.
-            if((_engine.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+            if((_engine.StoreInformation.OutputFlavor & OutputFlavor.Output) != 0)
             {
-                _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.OutputFlavor;
+                _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.Output;
                 somethingToStore = renderCode(somethingToStore);
                 // Published output loses the inline-editing placeholders that the preview expands,
                 // and only then are URLs made absolute.
-                writeCode(checkMakeAbsoluteUrls(PreviewManager.RemoveInlineEditingPlaceholders(somethingToStore, false)), _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, OutputFlavor.OutputFlavor);
+                writeCode(checkMakeAbsoluteUrls(PreviewManager.RemoveInlineEditingPlaceholders(somethingToStore, false)), _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, OutputFlavor.Output);
             }
 
-            _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.NoneFlavor;
+            _engine.CurrentlyRenderedOutputFlavor = OutputFlavor.None;
             Engine.SetPageBuilt(_page);
         }
 
@@ -238,7 +238,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 
             // Previews have their scripts removed and are never compressed; only published files
             // go through compression.
-            if(outputFlavor == OutputFlavor.PreviewFlavor)
+            if(outputFlavor == OutputFlavor.Preview)
             {
                 UnicodeString.WriteTextFile(destinationFilePath, FileOperations.ScriptRemover.RemoveScripts(renderedText), encoding, useBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
             }

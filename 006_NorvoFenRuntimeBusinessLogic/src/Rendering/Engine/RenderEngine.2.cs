@@ -510,7 +510,7 @@ public partial class RenderEngine
             (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
             // When RSS is turned off, or nothing needs generating, control falls through to the
             // delete check.
-            if (_context.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
+            if (_context.WebProject.SettingsGeneral.RssGenerationOption != ProjectRssGenerationOption.DoNotGenerateRssFeed)
             {
                 if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {
@@ -558,7 +558,7 @@ public partial class RenderEngine
             cancellationToken.ThrowIfCancellationRequested();
             (_context.Gui as IRenderGui)?.SetPageCount(-1);
             (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
-            if (_context.WebProject.SettingsGeneral.RssGenerationOption != RssGenerationOption.TurnedOff)
+            if (_context.WebProject.SettingsGeneral.RssGenerationOption != ProjectRssGenerationOption.DoNotGenerateRssFeed)
             {
                 if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {

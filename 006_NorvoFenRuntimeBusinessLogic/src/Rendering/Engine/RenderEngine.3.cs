@@ -59,7 +59,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     // as a no-op. The delete branch below runs only while the controller still
                     // reports WantDeleteSitemap.
                     if (_context.WebProject.SettingsGeneral.SitemapGenerationOption !=
-                                                          SitemapGenerationOption.None)
+                                                          ProjectSitemapGenerationOption.DoNotGenerateSitemap)
                     {
                         SitemapController sitemapController = new SitemapController(_context.WebProject);
                         // Forcing bypasses the controller's own up-to-date check but still depends
@@ -80,7 +80,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                             }
                             else
                             {
-                                this.createSitemap();
+                                this.createSitemap(null);
                             }
                         }
                     }
@@ -141,7 +141,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                     _context.Gui?.SetPageCount(-1);
                     _context.Gui?.SetProgressText("Sitemap");
                     if (_context.WebProject.SettingsGeneral.SitemapGenerationOption !=
-                        SitemapGenerationOption.None)
+                        ProjectSitemapGenerationOption.DoNotGenerateSitemap)
                     {
                         SitemapController sitemapController = new SitemapController(_context.WebProject);
                         if (sitemapController.NeedGenerateSitemap || parameterInfo.ForceSitemapGeneration)
@@ -165,7 +165,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                             }
                             else
                             {
-                                this.createSitemap();
+                                this.createSitemap(null);
                             }
                         }
                     }

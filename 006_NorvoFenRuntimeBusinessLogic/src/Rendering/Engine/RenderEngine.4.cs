@@ -246,8 +246,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 ProducerFileHelper.CopyFile(
                     sourceFilePath,
                     destinationFilePath,
-                    copyFileEventsSink: null,
-                    useSafeCopy: true,
+                    sink: null,
+                    allowCopyProtect: true,
                     job.GarbageCollectBeforeCopy,
                     PrepareSourceCopyFilePath,
                     _parameterInfo is { IsLayoutEditor: false });
@@ -262,7 +262,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                     && ProducerFileHelper.CopySourceFileIfNewerThanDestinationFile(
                         sourceFilePath,
                         destinationFilePath,
-                        copyFileEventsSink: null,
+                        sink: null,
                         job.GarbageCollectBeforeCopy,
                         PrepareSourceCopyFilePath,
                         !_parameterInfo.IsLayoutEditor,
@@ -323,8 +323,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                 await ProducerFileHelper.CopyFileAsync(
                     sourceFilePath,
                     destinationFilePath,
-                    copyFileEventsSink: null,
-                    useSafeCopy: true,
+                    sink: null,
+                    allowCopyProtect: true,
                     job.GarbageCollectBeforeCopy,
                     PrepareSourceCopyFilePath,
                     _parameterInfo is { IsLayoutEditor: false },
@@ -338,7 +338,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Engine
                     .CopySourceFileIfNewerThanDestinationFileAsync(
                         sourceFilePath,
                         destinationFilePath,
-                        copyFileEventsSink: null,
+                        sink: null,
                         job.GarbageCollectBeforeCopy,
                         PrepareSourceCopyFilePath,
                         !_parameterInfo.IsLayoutEditor,

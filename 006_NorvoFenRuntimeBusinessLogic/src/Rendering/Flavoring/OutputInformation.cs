@@ -13,7 +13,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring
 		/// </summary>
 		public static readonly OutputInformation All = new OutputInformation()
 		{
-			OutputFlavor = OutputFlavor.AllFlavors
+			OutputFlavor = OutputFlavor.All
 		};
 		public IEnumerable<OutputFlavor> OutputFlavorArray
 		{
@@ -23,10 +23,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring
 
 				// Flags are tested in a fixed order, final before preview; a value with neither
 				// flag yields an empty array.
-				if ((this.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
-					result.Add(OutputFlavor.OutputFlavor);
-				if ((this.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
-					result.Add(OutputFlavor.PreviewFlavor);
+				if ((this.OutputFlavor & OutputFlavor.Output) != 0)
+					result.Add(OutputFlavor.Output);
+				if ((this.OutputFlavor & OutputFlavor.Preview) != 0)
+					result.Add(OutputFlavor.Preview);
 
 				return result.ToArray();
 			}
@@ -55,7 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring
 		/// </summary>
 		private OutputInformation()
 		{
-			OutputFlavor = OutputFlavor.OutputFlavor;
+			OutputFlavor = OutputFlavor.Output;
 		}
 		public OutputInformation(OutputInformation other)
 		{

@@ -84,14 +84,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids {
 		internal static PageItemRetrieveActiveMode CalculateActiveMode(
 			OutputFlavor currentlyRenderedOutputFlavor, WebProject webProject) {
 			switch (currentlyRenderedOutputFlavor) {
-				case OutputFlavor.PreviewFlavor:
+				case OutputFlavor.Preview:
 					// Inactive items appear in preview only when this project's global attribute
 					// is true; published output always gets only active items.
 					bool result = isAttributeTrue("preview_show_inactive_articles", webProject);
 					return result
 							? PageItemRetrieveActiveMode.ActiveAndInactive
 							: PageItemRetrieveActiveMode.OnlyActive;
-				case OutputFlavor.OutputFlavor:
+				case OutputFlavor.Output:
 					return PageItemRetrieveActiveMode.OnlyActive;
 				default:
 					// Any other flavor is rejected rather than defaulting to a mode.

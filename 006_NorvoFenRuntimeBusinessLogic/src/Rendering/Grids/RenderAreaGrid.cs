@@ -163,7 +163,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
             // Otherwise null is returned and the caller must skip it.
             if (PageItemID > 0
                 || WebPageItemManager.IsItemActive(pageItem)
-                || (Dispatcher.Page.Engine.CurrentlyRenderedOutputFlavor == OutputFlavor.PreviewFlavor
+                || (Dispatcher.Page.Engine.CurrentlyRenderedOutputFlavor == OutputFlavor.Preview
                     && IsAttributeTrue("preview_show_inactive_articles")))
             {
                 RenderGridItemValues info = GetPageItemMacros(pageItem);

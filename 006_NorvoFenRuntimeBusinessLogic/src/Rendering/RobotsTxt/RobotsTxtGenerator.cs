@@ -46,7 +46,7 @@ public sealed class RobotsTxtGenerator : RobotsTxtGeneratorBase
                 stringBuilder.AppendLine();
             }
 
-            if (Project.SettingsGeneral.SitemapGenerationOption != SitemapGenerationOption.None)
+            if (Project.SettingsGeneral.SitemapGenerationOption != ProjectSitemapGenerationOption.DoNotGenerateSitemap)
             {
                 // Without a scope page, a temporary in-memory root page ("/") is used as the scope
                 // for collecting sitemaps.
@@ -133,11 +133,11 @@ public sealed class RobotsTxtGenerator : RobotsTxtGeneratorBase
 
     private static void writeCode(string xml, FileInfo filePath)
     {
-        UnicodeString.WriteTextFile(filePath, xml, Encoding.UTF8);
+        UnicodeString.WriteTextFile(filePath, xml, Encoding.UTF8, false, UnicodeString.HtmlCharSetChange.Leave);
     }
 
     private static Task writeCodeAsync(string xml, FileInfo filePath, CancellationToken cancellationToken)
     {
-        return UnicodeString.WriteTextFileAsync(filePath, xml, Encoding.UTF8, cancellationToken: cancellationToken);
+        return UnicodeString.WriteTextFileAsync(filePath, xml, Encoding.UTF8, false, UnicodeString.HtmlCharSetChange.Leave, cancellationToken);
     }
 }

@@ -259,7 +259,7 @@ internal sealed class RenderPageNew
             {
                 await UnicodeString.WriteTextFileAsync(fileInfo, renderedText?.Trim(), encoding,
                     useBomIfApplicable,
-                    UnicodeString.HtmlCharSetChange.ReplaceKnownCharSets, cancellationToken).ConfigureAwait(false);
+                    UnicodeString.HtmlCharSetChange.Change, cancellationToken).ConfigureAwait(false);
                 return;
             }
 
@@ -296,7 +296,7 @@ internal sealed class RenderPageNew
             // declarations in the HTML are replaced to match the encoding.
             await UnicodeString.WriteTextFileAsync(fileInfo, stringToWrite?.Trim(), encoding,
                 useBomIfApplicable,
-                UnicodeString.HtmlCharSetChange.ReplaceKnownCharSets, cancellationToken).ConfigureAwait(false);
+                UnicodeString.HtmlCharSetChange.Change, cancellationToken).ConfigureAwait(false);
         }
         finally
         {
@@ -322,7 +322,7 @@ internal sealed class RenderPageNew
             {
                 UnicodeString.WriteTextFile(fileInfo, renderedText?.Trim(), encoding,
                     useBomIfApplicable,
-                    UnicodeString.HtmlCharSetChange.ReplaceKnownCharSets);
+                    UnicodeString.HtmlCharSetChange.Change);
                 return;
             }
 
@@ -351,7 +351,7 @@ internal sealed class RenderPageNew
                 : renderedText;
 
             UnicodeString.WriteTextFile(fileInfo, stringToWrite?.Trim(), encoding,
-                useBomIfApplicable, UnicodeString.HtmlCharSetChange.ReplaceKnownCharSets);
+                useBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
         }
         finally
         {

@@ -223,39 +223,39 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.Default)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1}", (int)type, pageItemID);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [OutputFlavor]={2}", (int)type, pageItemID, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [OutputFlavor]={2}", (int)type, pageItemID, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [OutputFlavor]={2}", (int)type, pageItemID, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [OutputFlavor]={2}", (int)type, pageItemID, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
 			else
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [Version]={2}", (int)type, pageItemID, (int)outputInformation.VersioningVersion);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageItemID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageItemID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageItemID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("[Type]={0} AND [PageItemID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageItemID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
@@ -269,39 +269,39 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 		{
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.Default)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0}", (int)type);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [OutputFlavor]={1}", (int)type, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [OutputFlavor]={1}", (int)type, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [OutputFlavor]={1}", (int)type, (int)OutputFlavor.OutputFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [OutputFlavor]={1}", (int)type, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
 			else
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0} AND [Version]={1}", (int)type, (int)outputInformation.VersioningVersion);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [Version]={1} AND [OutputFlavor]={2}", (int)type, (int)outputInformation.VersioningVersion, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [Version]={1} AND [OutputFlavor]={2}", (int)type, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [Version]={1} AND [OutputFlavor]={2}", (int)type, (int)outputInformation.VersioningVersion, (int)OutputFlavor.OutputFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [Version]={1} AND [OutputFlavor]={2}", (int)type, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
@@ -324,39 +324,39 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 		{
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.Default)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0} AND [PageID]={1}", (int)type, pageID);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [OutputFlavor]={2}", (int)type, pageID, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [OutputFlavor]={2}", (int)type, pageID, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [OutputFlavor]={2}", (int)type, pageID, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [OutputFlavor]={2}", (int)type, pageID, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
 			else
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [Version]={2}", (int)type, pageID, (int)outputInformation.VersioningVersion);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("[Type]={0} AND [PageID]={1} AND [Version]={2} AND [OutputFlavor]={3}", (int)type, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
@@ -369,39 +369,39 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 		{
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.Default)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2}", (int)type1, (int)type2, pageID);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [OutputFlavor]={3}", (int)type1, (int)type2, pageID, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [OutputFlavor]={3}", (int)type1, (int)type2, pageID, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [OutputFlavor]={3}", (int)type1, (int)type2, pageID, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [OutputFlavor]={3}", (int)type1, (int)type2, pageID, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}
 			else
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.AllFlavors)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [Version]={3}", (int)type1, (int)type2, pageID, (int)outputInformation.VersioningVersion);
 					deleteByFilterExpression(filterExpression);
 					return;
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 				{
-					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [Version]={3} AND [OutputFlavor]={4}", (int)type1, (int)type2, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.PreviewFlavor);
+					string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [Version]={3} AND [OutputFlavor]={4}", (int)type1, (int)type2, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Preview);
 					deleteByFilterExpression(filterExpression);
 				}
-				if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+				if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 				{
-                    string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [Version]={3} AND [OutputFlavor]={4}", (int)type1, (int)type2, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.OutputFlavor);
+                    string filterExpression = string.Format("([Type]={0} OR [Type]={1}) AND [PageID]={2} AND [Version]={3} AND [OutputFlavor]={4}", (int)type1, (int)type2, pageID, (int)outputInformation.VersioningVersion, (int)OutputFlavor.Output);
 					deleteByFilterExpression(filterExpression);
 				}
 			}

@@ -121,7 +121,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			{
 				// Normal flavor adds no flavor filter and removes rows of every flavor in one
 				// statement.
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -141,7 +141,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 					// Other flavors are treated as bit flags. Each set bit deletes the rows stored
 					// under its own flavor value. When both bits are set, two statements run; when
 					// neither is set, nothing is deleted.
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -159,7 +159,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 					}
 					// This check is independent of the Preview one above, so it still runs after a
 					// Preview delete.
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -170,7 +170,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						(
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageItemID),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -180,7 +180,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			else
 			{
 				// A specific version is matched through its integer value in the Version column.
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -198,7 +198,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				}
 				else
 				{
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -215,7 +215,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -227,7 +227,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageItemID),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -245,7 +245,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			// AllVersions and None both leave Version out of the filter.
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.None)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -263,7 +263,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				{
 					// Each flavor bit that is set runs its own delete; with no bits set, no rows
 					// are removed.
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -278,7 +278,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -288,7 +288,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						this.WebProject.DataQuerier.CreateParameterCollection
 						(
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -298,7 +298,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			else
 			{
 				// Here the version filter applies; Normal flavor still spans all flavors.
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -315,7 +315,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				}
 				else
 				{
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -331,7 +331,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -342,7 +342,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						(
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -379,7 +379,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			// AllVersions and None both mean the Version column is not compared.
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.None)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -398,7 +398,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				{
 					// With any flavor other than Normal, the Preview and OutputFlavor bits each
 					// run their own delete.
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -414,7 +414,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -425,7 +425,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						(
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -435,7 +435,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			else
 			{
 				// A single statement covers all flavors for this version.
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -453,7 +453,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				}
 				else
 				{
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -470,7 +470,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -482,7 +482,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type", (int)type),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -496,7 +496,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			// AllVersions and None both mean the Version column is not compared.
 			if (outputInformation.VersioningVersion == VersioningVersion.AllVersions || outputInformation.VersioningVersion == VersioningVersion.None)
 			{
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -516,7 +516,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				{
 					// The parentheses around the OR keep the PageID and flavor conditions applied
 					// to both types.
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -533,7 +533,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -545,7 +545,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);
@@ -555,7 +555,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 			else
 			{
 				// A specific version is compared together with both types and the page.
-				if (outputInformation.OutputFlavor == OutputFlavor.Normal)
+				if (outputInformation.OutputFlavor == OutputFlavor.All)
 				{
 				this.WebProject.DataQuerier.ExecuteNonQuery
 				(
@@ -574,7 +574,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				}
 				else
 				{
-					if ((outputInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -592,7 +592,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						new DataCacheInformation("Caching")
 					);
 					}
-					if ((outputInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+					if ((outputInformation.OutputFlavor & OutputFlavor.Output) != 0)
 					{
 					this.WebProject.DataQuerier.ExecuteNonQuery
 					(
@@ -605,7 +605,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
-					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.OutputFlavor)
+					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
 						new DataCacheInformation("Caching")
 					);

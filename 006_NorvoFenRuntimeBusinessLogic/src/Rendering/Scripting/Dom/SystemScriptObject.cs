@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using CommonMark;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -55,7 +54,7 @@ public class SystemScriptObject : BaseScriptObject
 
     public string markdown(string? md)
     {
-        return string.IsNullOrWhiteSpace(md) ? string.Empty : CommonMarkConverter.Convert(md)!;
+        return string.IsNullOrWhiteSpace(md) ? string.Empty : Markdig.Markdown.ToHtml(md);
     }
 
     public string texturize(string? html, string? language)

@@ -64,7 +64,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       get
       {
         return _webProject.PageManager.GetAbsolutePageOutputFilePath(_pageToRender, _templateProject,
-          new StoreInformation(OutputFlavor.OutputFlavor));
+          new StoreInformation(OutputFlavor.Output));
       }
     }
 
@@ -75,7 +75,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       {
         var flavorManager = new FlavorManager(_pageToRender.WebProject);
 
-        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.OutputFlavor));
+        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.Output));
         return result;
       }
     }
@@ -176,7 +176,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       _layout.CalculateFormulas();
       _layout.UserItemDefinitions.Store();
 
-      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.OutputFlavor), null)
+      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.Output), null)
       {
         GenerateRssIfApplicable = false,
         ForceRssGeneration = false,
@@ -185,7 +185,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 
       // All template assets are queued for copying, so the preview folder gets the stylesheets and
       // images the rendered page refers to.
-      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.OutputFlavor)))
+      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.Output)))
       {
         parameter.JobsToCopy.AddRange(ifoManager.GenerateTodoJobCopyAllTemplateAssets());
       }
