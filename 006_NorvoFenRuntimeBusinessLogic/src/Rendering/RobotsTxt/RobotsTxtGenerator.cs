@@ -8,7 +8,6 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Sitemaps;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
-using NorvoFen.RuntimeBusinessLogic.Rendering.RenderInfos;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.RobotsTxt;
@@ -47,7 +46,7 @@ public sealed class RobotsTxtGenerator : RobotsTxtGeneratorBase
                 stringBuilder.AppendLine();
             }
 
-            if (Project.SettingsGeneral.SitemapGenerationOption != SitemapGenerationOption.None)
+            if (Project.SettingsGeneral.SitemapGenerationOption != ProjectSitemapGenerationOption.DoNotGenerateSitemap)
             {
                 // Without a scope page, a temporary in-memory root page ("/") is used as the scope
                 // for collecting sitemaps.
@@ -134,11 +133,11 @@ public sealed class RobotsTxtGenerator : RobotsTxtGeneratorBase
 
     private static void writeCode(string xml, FileInfo filePath)
     {
-        UnicodeString.WriteTextFile(filePath, xml, Encoding.UTF8);
+        UnicodeString.WriteTextFile(filePath, xml, Encoding.UTF8, false, UnicodeString.HtmlCharSetChange.Leave);
     }
 
     private static Task writeCodeAsync(string xml, FileInfo filePath, CancellationToken cancellationToken)
     {
-        return UnicodeString.WriteTextFileAsync(filePath, xml, Encoding.UTF8, cancellationToken: cancellationToken);
+        return UnicodeString.WriteTextFileAsync(filePath, xml, Encoding.UTF8, false, UnicodeString.HtmlCharSetChange.Leave, cancellationToken);
     }
 }
