@@ -42,7 +42,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.UnitsOfWork;
 using NorvoFen.RuntimeBusinessLogic.RenderReport;
 using NorvoFen.RuntimeBusinessLogic.Scanning;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;

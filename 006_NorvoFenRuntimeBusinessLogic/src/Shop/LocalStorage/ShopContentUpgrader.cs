@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using NorvoFen.Data.Entities;
 using ZetaShortPaths;
 using Array=System.Array;
 using MoreLinq;

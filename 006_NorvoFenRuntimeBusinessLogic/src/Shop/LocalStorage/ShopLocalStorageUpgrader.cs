@@ -11,14 +11,12 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Shop.FileSystem;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.ManyToMany;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Prepared;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
-using NorvoFen.RuntimeBusinessLogic.Shop.Settings;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage
 {

@@ -12,7 +12,6 @@ using Shop.Models.Optimized;
 using Shop.Models.Primary;
 using Shop.ViewModels;
 using Models.MultiLanguage;
-using Models.Join;
 using Upgrading;
 using ZetaShortPaths;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ZetaShortPaths;
-using NorvoFen.RuntimeBusinessLogic.Helpers;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;

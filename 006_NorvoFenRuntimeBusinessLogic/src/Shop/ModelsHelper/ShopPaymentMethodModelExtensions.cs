@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
-using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.ResultObjects;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Helper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;

@@ -1,6 +1,5 @@
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
-using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Helper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Tools.Text;
-using NorvoFen.RuntimeBusinessLogic.Helpers;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Templates.Active.Templates.Data.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;

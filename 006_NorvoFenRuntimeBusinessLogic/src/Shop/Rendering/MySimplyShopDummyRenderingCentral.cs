@@ -1,4 +1,3 @@
-using NorvoFen.RuntimeBusinessLogic.Layouts.Parsing;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
@@ -11,9 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Installations;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using ZetaAsync;
 using NorvoFen.RuntimeBase.Model;
-using NorvoFen.RuntimeBusinessLogic.Shop.Controllers;
+using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.ManyToMany;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 

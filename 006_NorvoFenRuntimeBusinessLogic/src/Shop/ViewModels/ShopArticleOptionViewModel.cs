@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using NorvoFen.RuntimeBase.Model;
-using NorvoFen.RuntimeBusinessLogic.Shop.Builders.Verification;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Cart;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Verification;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaAsync;

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.ViewModels
 {

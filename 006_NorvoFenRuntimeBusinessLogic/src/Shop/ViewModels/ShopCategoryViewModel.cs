@@ -1,4 +1,4 @@
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.ViewModels
 {

@@ -18,6 +18,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     {
         protected ShopContext Context { get; }
 
+        protected LocalBaseController(ShopContext context, bool recursiveSelect, bool recursiveDelete, bool autoMarkDbAsDirty = true)
+        {
+            Context = context;
+            RecursiveSelect = recursiveSelect;
+            RecursiveDelete = recursiveDelete;
+            AutoMarkDbAsDirty = autoMarkDbAsDirty;
+        }
+
         /// <summary>
         /// Opens a transaction only when none is active, so nested calls join the outer one and
         /// only the outermost commits. If the action throws, nothing is committed or rolled back

@@ -12,7 +12,6 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Articles;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Categories;
-using NorvoFen.RuntimeBusinessLogic.Utilities;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
 {

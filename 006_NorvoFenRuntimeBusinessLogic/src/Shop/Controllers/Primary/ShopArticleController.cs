@@ -140,9 +140,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         /// </summary>
         public void StoreForAutomation(ShopArticleModel model)
         {
-            StoreCore(
+            Store(
                 model: model,
-                verifyImagesCount: true,
                 wantRender: false
             );
         }

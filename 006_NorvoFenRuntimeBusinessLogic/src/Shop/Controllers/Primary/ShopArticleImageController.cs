@@ -7,7 +7,6 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Models.Optimized;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.ManyToMany;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 

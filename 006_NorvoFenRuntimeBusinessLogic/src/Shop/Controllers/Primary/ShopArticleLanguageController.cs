@@ -6,7 +6,6 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Optimized;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.ManyToMany;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Models;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
 {

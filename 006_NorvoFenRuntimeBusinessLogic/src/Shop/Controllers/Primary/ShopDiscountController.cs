@@ -1,5 +1,4 @@
 using Ralvenor.VoyagerLibrary.Common.IO;
-using NorvoFen.RuntimeBusinessLogic.Alm;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using System.Collections.Generic;

@@ -33,48 +33,17 @@ using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.CoreUiFacility.FormGeneration;
-using NorvoFen.RuntimeBase.Layouts.Formatting.Html;
-using NorvoFen.RuntimeBasePresentation.Taggables;
 using NorvoFen.RuntimeBusinessLogic;
-using NorvoFen.RuntimeBusinessLogic.Cms.Pages;
-using NorvoFen.RuntimeBusinessLogic.Downloading.Lazy;
-using NorvoFen.RuntimeBusinessLogic.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Internal.Html;
-using NorvoFen.RuntimeBusinessLogic.Internal.ResponsiveImages;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Color;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.State;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Fields.State;
-using NorvoFen.RuntimeBusinessLogic.Multilinguality;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Jobs;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Bookings;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.CheckoutOptions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Offerings;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Polymorphic;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Category;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.CouponAndTransaction;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Regions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Support;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Tickets;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
-using NorvoFen.RuntimeBusinessLogic.Shop.Services;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Categories;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Payments;
-using NorvoFen.RuntimeBusinessLogic.Widgets;
-using NorvoFen.RuntimeBusinessLogic.Widgets.Indexing.Analysis;
-using NorvoFen.RuntimeBusinessLogic.Widgets.Tags;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Videos;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts.Templates;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using ZetaShortPaths;
 
@@ -87,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     public sealed class ShopLegalEntityController : LocalBaseController<ShopLegalEntityModel>
     {
         public ShopLegalEntityController(ShopContext context)
-            : base(context)       
+            : base(context, true, true, true)
         {
         }
 
@@ -126,9 +95,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         public void StoreForAutomation(ShopLegalEntityModel model)
         {
             SetIndependentGuaranteeDefaults(model);
-            // Automation writes skip history and force an update, and unlike Store they do not run
+            // Automation writes store recursively without marking the database dirty, and unlike Store they do not run
             // the preparer.
-            StoreCore(model, forceUpdate: true, recordHistory: false);
+            StoreCore(model, true, false);
         }
 
         private static void SetIndependentGuaranteeDefaults(ShopLegalEntityModel model)
@@ -145,9 +114,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         /// <param name="model"></param>
         public void DeleteForAutomation(ShopLegalEntityModel model)
         {
-            // Forced delete without history; ensureLegalEntitiesPresent may recreate the record on
+            // Recursive delete without marking the database dirty; ensureLegalEntitiesPresent may recreate the record on
             // the next GetAll if its language is still in the project.
-            DeleteCore(model, forceDelete: true, recordHistory: false);
+            DeleteCore(model, true, false);
         }
 
         /// <summary>

@@ -32,50 +32,20 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase;
-using NorvoFen.RuntimeBase.CoreUiFacility.FormGeneration;
-using NorvoFen.RuntimeBase.Layouts.Formatting.Html;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBasePresentation.Taggables;
-using NorvoFen.RuntimeBusinessLogic.Cms.Pages;
-using NorvoFen.RuntimeBusinessLogic.Downloading.Lazy;
-using NorvoFen.RuntimeBusinessLogic.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Internal.Html;
-using NorvoFen.RuntimeBusinessLogic.Internal.ResponsiveImages;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Color;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.State;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Fields.State;
-using NorvoFen.RuntimeBusinessLogic.Multilinguality;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Jobs;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Bookings;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.CheckoutOptions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Offerings;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Polymorphic;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Category;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.CouponAndTransaction;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Regions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Support;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Tickets;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
-using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Multi;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
-using NorvoFen.RuntimeBusinessLogic.Shop.Services;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Categories;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Payments;
 using NorvoFen.RuntimeBusinessLogic.Shop.ViewModels;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.General;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Videos;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts.Templates;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using ZetaShortPaths;
 
@@ -88,7 +58,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     public sealed class ShopOptionValueController : LocalBaseController<ShopOptionValueModel>
     {
         public ShopOptionValueController(ShopContext context)
-            : base(context)
+            : base(context, true, true, true)
         {
         }
 
@@ -99,7 +69,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         /// <param name="model"></param>
         public void StoreForAutomation(ShopOptionValueModel model)
         {
-            StoreCore(model, forceUpdate: true, recordHistory: false);
+            StoreCore(model, true, false);
         }
 
         public ShopOptionValueViewModel[] GetAllOptionValues(bool? recursiveSelectOverride = null)

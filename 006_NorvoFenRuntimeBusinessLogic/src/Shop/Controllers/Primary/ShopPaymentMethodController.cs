@@ -27,47 +27,16 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase;
-using NorvoFen.RuntimeBase.CoreUiFacility.FormGeneration;
-using NorvoFen.RuntimeBase.Layouts.Formatting.Html;
-using NorvoFen.RuntimeBasePresentation.Taggables;
-using NorvoFen.RuntimeBusinessLogic.Cms.Pages;
-using NorvoFen.RuntimeBusinessLogic.Downloading.Lazy;
-using NorvoFen.RuntimeBusinessLogic.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Internal.Html;
-using NorvoFen.RuntimeBusinessLogic.Internal.ResponsiveImages;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Color;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.State;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Fields.State;
-using NorvoFen.RuntimeBusinessLogic.Multilinguality;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Jobs;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Bookings;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.CheckoutOptions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Offerings;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.OptionValues;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Polymorphic;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Category;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.CouponAndTransaction;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Regions;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Support;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.Tickets;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Preparation.Single;
-using NorvoFen.RuntimeBusinessLogic.Shop.Services;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Categories;
-using NorvoFen.RuntimeBusinessLogic.Shop.UiEvents.EventArgsObjects.Payments;
-using NorvoFen.RuntimeBusinessLogic.Widgets;
-using NorvoFen.RuntimeBusinessLogic.Widgets.Indexing.Analysis;
-using NorvoFen.RuntimeBusinessLogic.Widgets.Tags;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Videos;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts.Templates;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using ZetaShortPaths;
 
@@ -79,7 +48,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
     public sealed class ShopPaymentMethodController : LocalBaseController<ShopPaymentMethodModel>
     {
         public ShopPaymentMethodController(ShopContext context)
-            : base(context)
+            : base(context, true, true, true)
         {
         }
 
@@ -89,8 +58,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         /// <param name="model"></param>
         public void StoreForAutomation(ShopPaymentMethodModel model)
         {
-            // Forces the update and skips history, so automation changes leave no history entries.
-            StoreCore(model, forceUpdate: true, recordHistory: false);
+            // Stores recursively without marking the database dirty.
+            StoreCore(model, true, false);
         }
         /// <summary>
         /// #since 17.1.1
@@ -98,8 +67,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
         /// <param name="model"></param>
         public void DeleteForAutomation(ShopPaymentMethodModel model)
         {
-            // Forces the delete and skips history.
-            DeleteCore(model, forceDelete: true, recordHistory: false);
+            // Deletes recursively without marking the database dirty.
+            DeleteCore(model, true, false);
         }
 
         /// <summary>

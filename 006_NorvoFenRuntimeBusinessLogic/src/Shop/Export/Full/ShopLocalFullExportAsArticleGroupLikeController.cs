@@ -9,7 +9,6 @@ using Newtonsoft.Json.Linq;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.AppVersion;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.Extensions;
 using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
