@@ -51,6 +51,16 @@ namespace SQLiteNetExtensions.Extensions
             foreach (var element in elements.Cast<object>().ToList()) conn.Delete(element, recursive);
         }
 
+        /// <summary>Deletes the rows of T with these primary keys (their relationships are left as they are).</summary>
+        public static void DeleteAllIds<T>(this SQLiteConnection conn, IEnumerable<object> primaryKeyValues)
+        {
+            var mapping = conn.GetMapping(typeof(T));
+            foreach (var key in primaryKeyValues.ToList())
+            {
+                conn.Execute($"DELETE FROM \"{mapping.TableName}\" WHERE \"{mapping.PK.Name}\" = ?", key);
+            }
+        }
+
         private static void write(SQLiteConnection conn, object element, bool replace, bool recursive, HashSet<object> written)
         {
             if (element == null || !written.Add(element)) return;

@@ -37,7 +37,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Dependencies
             using (var l = GetDbConnection())
             {
                 var conn = l.Conn;
-                var tableColumnData = conn.GetAllTables("Orders");
+                var tableColumnData = conn.GetAllTables(new[] { "Orders" });
                 // All changes are collected first and written afterwards, so no table is modified
                 // while it is still being read.
                 var updates = new List<UpdateInfo>();

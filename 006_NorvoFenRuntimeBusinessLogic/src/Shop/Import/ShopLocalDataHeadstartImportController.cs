@@ -151,7 +151,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Import
                 DecimalSeparator = ConvertHelper.ToString(context.Project?.SettingsDynamic["shop-default-decimal-separator"], ",") ?? ","
             };
             entity.SetVatFactors(
-                ConvertHelper.ToDecimal(context.Project?.SettingsDynamic["shop-default-vat-factor-1"], 0.19m));
+                new[] { ConvertHelper.ToDecimal(context.Project?.SettingsDynamic["shop-default-vat-factor-1"], 0.19m) });
             controller.StoreForAutomation(entity);
             return entity;
         }
@@ -160,7 +160,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Import
         private static void importModel(ImportContextData importContextData, StoreInformation storeInformation, ShopLocalDataHeadstartImportInformation information, ArticleInOneRowModel sourceModel, ImportContextInformation ici, InitializationHelperInformation ihi)
         {
             var article = new ShopArticleModel().Initialize(information.ShopContext, ihi);
-            var desA = article.GetLanguage(ihi.DefaultLegalEntity.LanguageCode, information.ShopContext, createIfNotExists: true);
+            var desA = article.GetLanguage(ihi.DefaultLegalEntity.LanguageCode, information.ShopContext, ihi);
             article.Number = sourceModel.Number;
             desA.Name = sourceModel.Name;
             desA.ShortDescription = sourceModel.ShortDescription;

@@ -12,7 +12,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure
         public const string WidgetNameArticleDetails = "articledetails";
 
 
-        public static string FormatCurrency(decimal currency)
+        public static string FormatCurrency(this decimal currency)
         {
             // N2 uses the current culture, so separators follow the thread culture. For example,
             // 1234.5 becomes "1,234.50" in en-US.
@@ -20,13 +20,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure
         }
 
 
-        public static string FormatPercentage(decimal percentage)
+        public static string FormatPercentage(this decimal percentage)
         {
             return trimEndZeros(percentage.ToString("N2"));
         }
 
 
-        public static string FormatWeight(decimal weight)
+        public static string FormatWeight(this decimal weight)
         {
             return trimEndZeros(weight.ToString("N2"));
         }

@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Common;
 using System;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Tools.Text;

@@ -64,12 +64,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
             // A model with null Languages yields an empty group.
             model.Languages?.ForEach(l =>
             {
-                textGroup[nameof(ShopCategoryModel.Name)][l.LanguageCode].Text = l.Name;
-                textGroup[nameof(ShopCategoryModel.ArticleListTemplate)][l.LanguageCode].Text = l.ArticleListTemplate;
-                textGroup[nameof(ShopCategoryModel.ArticleDetailsTemplate)][l.LanguageCode].Text = l.ArticleDetailsTemplate;
-                textGroup[nameof(ShopCategoryModel.Description)][l.LanguageCode].Text = l.Description;
-                textGroup[nameof(ShopCategoryModel.SeoName)][l.LanguageCode].Text = l.SeoName;
-                textGroup[nameof(ShopCategoryModel.SeoDescription)][l.LanguageCode].Text = l.SeoDescription;
+                textGroup[nameof(ShopCategoryLanguageModel.Name)][l.LanguageCode].Text = l.Name;
+                textGroup[nameof(ShopCategoryLanguageModel.ArticleListTemplate)][l.LanguageCode].Text = l.ArticleListTemplate;
+                textGroup[nameof(ShopCategoryLanguageModel.ArticleDetailsTemplate)][l.LanguageCode].Text = l.ArticleDetailsTemplate;
+                textGroup[nameof(ShopCategoryLanguageModel.Description)][l.LanguageCode].Text = l.Description;
+                textGroup[nameof(ShopCategoryLanguageModel.SeoName)][l.LanguageCode].Text = l.SeoName;
+                textGroup[nameof(ShopCategoryLanguageModel.SeoDescription)][l.LanguageCode].Text = l.SeoDescription;
             });
             return textGroup;
         }
@@ -84,22 +84,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
                     var l = model.GetLanguage(item.LanguageCode, context);
                     switch (text.Key)
                     {
-                        case nameof(ShopCategoryModel.Name):
+                        case nameof(ShopCategoryLanguageModel.Name):
                             l.Name = item.Text;
                             break;
-                        case nameof(ShopCategoryModel.ArticleListTemplate):
+                        case nameof(ShopCategoryLanguageModel.ArticleListTemplate):
                             l.ArticleListTemplate = item.Text;
                             break;
-                        case nameof(ShopCategoryModel.ArticleDetailsTemplate):
+                        case nameof(ShopCategoryLanguageModel.ArticleDetailsTemplate):
                             l.ArticleDetailsTemplate = item.Text;
                             break;
-                        case nameof(ShopCategoryModel.Description):
+                        case nameof(ShopCategoryLanguageModel.Description):
                             l.Description = item.Text;
                             break;
-                        case nameof(ShopCategoryModel.SeoName):
+                        case nameof(ShopCategoryLanguageModel.SeoName):
                             l.SeoName = item.Text;
                             break;
-                        case nameof(ShopCategoryModel.SeoDescription):
+                        case nameof(ShopCategoryLanguageModel.SeoDescription):
                             l.SeoDescription = item.Text;
                             break;
                         // Any text key not mapped above throws, so a new form field needs a

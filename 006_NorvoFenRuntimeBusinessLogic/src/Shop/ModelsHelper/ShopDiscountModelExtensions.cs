@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
             var currencySymbol = legalEntity.CurrencyCode;
             // Fixed amounts show the currency code after the number, e.g. "10 EUR" style;
             // percentage mode shows the number followed by "%".
-            viewModel.AmountIntelli = model.AmountMode == ShopAmountMode.Fixed ? ShopHelper.FormatCurrency(languageModel?.Amount ?? 0) + " " + currencySymbol : ShopHelper.FormatCurrency(languageModel?.Amount ?? 0) + "%";
+            viewModel.AmountIntelli = model.AmountMode == ShopAmountMode.Absolute ? ShopHelper.FormatCurrency(languageModel?.Amount ?? 0) + " " + currencySymbol : ShopHelper.FormatCurrency(languageModel?.Amount ?? 0) + "%";
 
             return viewModel;
         }
@@ -86,7 +86,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
             var textGroup = new MultiLanguageTextGroup();
             model.Languages?.ForEach(l =>
             {
-                textGroup[nameof(ShopDiscountModel.Amount)][l.LanguageCode].SetDecimal(l.Amount);
+                textGroup[nameof(ShopDiscountLanguageModel.Amount)][l.LanguageCode].SetDecimal(l.Amount);
             });
             return textGroup;
         }
@@ -99,7 +99,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
                     var l = model.GetLanguage(item.LanguageCode, context);
                     switch (text.Key)
                     {
-                        case nameof(ShopDiscountModel.Amount):
+                        case nameof(ShopDiscountLanguageModel.Amount):
                             l.Amount = item.GetDecimal();
                             break;
                         default:

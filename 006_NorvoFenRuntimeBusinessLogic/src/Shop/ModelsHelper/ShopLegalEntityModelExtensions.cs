@@ -62,7 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
                 // "1.9E1" still parses.
                 return model.VatFactorsRaw.Split(';')
                                         .Where(v => !string.IsNullOrWhiteSpace(v))
-                                        .Select(v => v.Trim().ToDecimal(CultureInfo.InvariantCulture,
+                                        .Select(v => ConvertHelper.ToDecimal(v.Trim(), CultureInfo.InvariantCulture,
                                                                         NumberStyles.AllowLeadingWhite |
                                                                         NumberStyles.AllowTrailingWhite |
                                                                         NumberStyles.AllowLeadingSign |

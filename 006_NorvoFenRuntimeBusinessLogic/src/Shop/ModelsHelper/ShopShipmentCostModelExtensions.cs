@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -13,14 +13,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
         /// </summary>
         public static bool IsShopStyle(WebProject webProject, string styleName)
         {
-            return webProject.Context.GlobalFolderEnvironment
-                .FolderStorageManager.ShopWidgetsFolder
+            return ((DirectoryInfo)webProject.Context.GlobalFolderEnvironment
+                .FolderStorageManager.ShopWidgetsFolder)
                 .SafeGetDirectories().Any(d => d.Name.EqualsNoCase(styleName));
         }
-        public static string[] GetShopStyleNames(WebProject webProject)
+        public static string[] GetShopStyleNames(this WebProject webProject)
         {
-            return webProject.Context.GlobalFolderEnvironment
-                .FolderStorageManager.ShopWidgetsFolder
+            return ((DirectoryInfo)webProject.Context.GlobalFolderEnvironment
+                .FolderStorageManager.ShopWidgetsFolder)
                 .SafeGetDirectories().Select(d => d.Name).ToArray();
         }
     }

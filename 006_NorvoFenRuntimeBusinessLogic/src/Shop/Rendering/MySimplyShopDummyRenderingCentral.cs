@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
+using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 
@@ -19,6 +20,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 /// </summary>
 public sealed class MySimplyShopDummyRenderingCentral : IRenderingCentral
 {
+    /// <summary>
+    /// Renders the shop's texts of one project in one output flavor, outside a render engine run.
+    /// </summary>
+    public MySimplyShopDummyRenderingCentral(ShopContext context, OutputFlavor outputFlavor)
+    {
+        var project = context.Project;
+        FolderScopeSearchContext = new FolderScopeSearchContext(project.Context.GlobalFolderEnvironment,
+            project.Context.CachingEnvironment, project.Context.PersistanceEnvironment, project);
+    }
+
     /// <inheritdoc />
     public RenderEngineContext RenderEngineContext { get; }
 

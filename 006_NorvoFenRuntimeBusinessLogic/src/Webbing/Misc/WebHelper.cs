@@ -135,7 +135,7 @@ public static class WebHelper
     }
 
 
-    public static ObjectType DetectObjectType(string objectID)
+    public static ObjectType DetectObjectType(this string objectID)
     {
         if (string.IsNullOrEmpty(objectID))
         {

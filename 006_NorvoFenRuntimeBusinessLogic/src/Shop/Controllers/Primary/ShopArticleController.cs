@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MoreLinq;
-using MoreLinq.Extensions;
 using SQLiteNetExtensions.Extensions;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBase.ThreadPooling;
@@ -286,8 +285,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                         .Where(b => b.CategoryId == category.Id.GetValueOrDefault())
                         .ForEach(b => acc.Delete(b));
 
-                    articles
-                        .Index()
+                    MoreEnumerable.Index(articles)
                         .ForEach(delegate (KeyValuePair<int, ShopArticleModel> a)
                         {
                             // Unsaved articles are stored here so that each link row gets a real
@@ -347,8 +345,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                         .Where(b => b.CategoryId == category.Id.GetValueOrDefault())
                         .ForEach(b => acc.Delete(b));
 
-                    articles
-                        .Index()
+                    MoreEnumerable.Index(articles)
                         .ForEach(delegate (KeyValuePair<int, int> a)
                         {
                             if (a.Value <= 0) throw new Exception("Ungespeicherter Artikel.");
@@ -429,8 +426,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                             }
                         });
 
-                    categories
-                        .Index()
+                    MoreEnumerable.Index(categories)
                         .ForEach(delegate (KeyValuePair<int, ShopCategoryModel> a)
                         {
                             if (a.Value.Id.GetValueOrDefault() <= 0)

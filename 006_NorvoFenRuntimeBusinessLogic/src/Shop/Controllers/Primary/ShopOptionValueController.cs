@@ -131,7 +131,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                     valActual = known.DefaultValue;
                 }
 
-                var textPlain = valActual.MakePureTextFromHtmlForExcerpts();
+                var textPlain = ProducerStringHelper.MakePureTextFromHtmlForExcerpts(valActual);
                 var taggableDefaults = known.DefaultValue;
 
                 switch (known.Kind)

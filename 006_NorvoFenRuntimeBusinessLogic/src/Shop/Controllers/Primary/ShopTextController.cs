@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
 
                 // The excerpt and search string use plain text with HTML removed; the full value
                 // keeps markup.
-                string valueClean = value.MakePureTextFromHtmlForExcerpts();
+                string valueClean = NorvoFen.RuntimeBase.Sys.ProducerStringHelper.MakePureTextFromHtmlForExcerpts(value);
 
                 ret.Add(new ShopTextViewModel()
                 {

@@ -26,7 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Export.Full {
 				var sourceDbFilePath = ssCtrl.GetDbFilePath();
 				var destDbFilePath = information.DestinationFolderPath.CombineFile(sourceDbFilePath.Name);
 				// Overwrites an existing database file of the same name in the destination folder.
-				sourceDbFilePath.CopyTo(destDbFilePath, true);
+				sourceDbFilePath.CopyTo(destDbFilePath.FullName, true);
 
 				// Each collector checks Cancelable and throws on cancellation, leaving any files
 				// already copied in place.

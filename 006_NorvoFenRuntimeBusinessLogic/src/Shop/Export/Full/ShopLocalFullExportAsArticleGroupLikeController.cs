@@ -122,20 +122,20 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Export.Full
           AfterProcessedPage = (_, list) => assetsToExport.AddRange(list),
           ContainerhWriterInformation = new ContainerWriterInformation
           {
-            AfterProcessedContainer = (_, list) => assetsToExport.AddRange(list)
-          },
-          ParagraphWriterInformation = new ParagraphWriterInformation
-          {
-            AfterProcessedParagraph = (_, list) => assetsToExport.AddRange(list),
-            ParagraphColumnWriterInformation = new ParagraphColumnWriterInformation
+            AfterProcessedContainer = (_, list) => assetsToExport.AddRange(list),
+            ParagraphWriterInformation = new ParagraphWriterInformation
             {
-              AfterProcessedParagraphColumn = (_, list) => assetsToExport.AddRange(list)
+              AfterProcessedParagraph = (_, list) => assetsToExport.AddRange(list),
+              ParagraphColumnWriterInformation = new ParagraphColumnWriterInformation
+              {
+                AfterProcessedParagraphColumn = (_, list) => assetsToExport.AddRange(list),
+                ArticleWriterInformation = new ArticleWriterInformation
+                {
+                  AllowDefaultBeforeProcessingArticle = false,
+                  AfterProcessedArticle = (_, list) => assetsToExport.AddRange(list)
+                }
+              }
             }
-          },
-          ArticleWriterInformation = new ArticleWriterInformation
-          {
-            AllowDefaultBeforeProcessingArticle = false,
-            AfterProcessedArticle = (_, list) => assetsToExport.AddRange(list)
           }
         }));
       }

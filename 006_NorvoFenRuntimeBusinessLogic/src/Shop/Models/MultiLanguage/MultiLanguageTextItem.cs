@@ -18,5 +18,5 @@ public sealed class MultiLanguageTextItem
     /// <summary>
     /// Throws when Text is null, unless SubstringIntelligent handles null.
     /// </summary>
-    internal string InfoForDebuggerDisplay => $"{this.LanguageCode} → {this.Text.SubstringIntelligent(0, 20, "…")}";
+    internal string InfoForDebuggerDisplay => $"{this.LanguageCode} → {this.Text.SubstringIntelligent(20, "…")}";
 }

@@ -43,7 +43,7 @@ public static class KnownShopTextHelper
 
             json = jsonFile.ReadAllText();
 
-            jsonFile.Protect(json ?? string.Empty, () =>
+            JsonReadProtector.Protect(jsonFile, json ?? string.Empty, () =>
             {
                 var doc = JObject.Parse(json ?? string.Empty);
                 // A missing "texts" node falls back to an empty string, which yields no entries.

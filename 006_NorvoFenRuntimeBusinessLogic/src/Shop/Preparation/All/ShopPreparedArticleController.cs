@@ -37,7 +37,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
         #region Constructors
 
         public ShopPreparedArticleController([NotNull] ShopContext context)
-            : base(context, multithreaded: true, createTempControlled: false, clusterDb: true)
+            : base(context, true, false, true)
         {
         }
 
@@ -108,7 +108,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
             // before each article, so nothing is stored if the run is cancelled.
             oids.Where(oid => !string.IsNullOrEmpty(oid)).ForEach(oid =>
             {
-                CheckThrowCancel(cancelable);
+                cancelable.CheckThrowCancel();
                 var one = PepareOneArticle(Context, oid);
                 if (one != null)
                 {
@@ -118,7 +118,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
 
             // The table is cleared and rewritten with the complete set, so entries for articles no
             // longer referenced disappear.
-            StoreAll(toStore, clear: true);
+            StoreAll(toStore, true);
         }
 
         /// <summary>

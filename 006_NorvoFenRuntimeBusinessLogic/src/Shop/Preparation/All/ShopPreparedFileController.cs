@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
         #region Constructors
 
         public ShopPreparedFileController([NotNull] ShopContext context)
-            : base(context, multithreaded: true, createTempControlled: false, clusterDb: true)
+            : base(context, true, false, true)
         {
         }
 
@@ -99,7 +99,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
             // files are prepared.
             oids.Where(oid => !string.IsNullOrEmpty(oid)).ForEach(oid =>
             {
-                CheckThrowCancel(cancelable);
+                cancelable.CheckThrowCancel();
                 var one = PrepareOneFile(Context, oid);
                 if (one != null)
                 {
@@ -108,7 +108,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
             });
 
             // Replaces the whole table, removing files that are no longer referenced.
-            StoreAll(toStore, clear: true);
+            StoreAll(toStore, true);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
                 .Distinct(System.StringComparer.OrdinalIgnoreCase)
                 .ToList();
             DeleteAllByOids(normalizedOids);
-            StoreAll(normalizedOids.Select(oid => PrepareOneFile(Context, oid)).Where(model => model != null).ToList(), clear: false);
+            StoreAll(normalizedOids.Select(oid => PrepareOneFile(Context, oid)).Where(model => model != null).ToList(), false);
         }
 
         /// <summary>

@@ -110,14 +110,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
                 return null;
 
             var constRelativeUrlContentCopy =
-              imageAsset.GetImageAssetRelativeVirtualFilePath(
-                context.Project.GetLayout(),
+              WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
+                imageAsset, context.Project.GetLayout(),
                 ImageFileVersion3.ContentCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
             var constRelativeUrlWorkingCopy =
-              imageAsset.GetImageAssetRelativeVirtualFilePath(
-                context.Project.GetLayout(),
+              WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
+                imageAsset, context.Project.GetLayout(),
                 ImageFileVersion3.WorkingCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
