@@ -22,7 +22,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Dependencies
         {
             // Names are escaped because they are spliced into the SQL text as quoted literals.
             var allShopStyleNames = from name in dm.WebProject.GetShopStyleNames()
-                                    select name.EscapeSql();
+                                    select DBHelper.EscapeSql(name);
 
             // With no shop styles the IN list becomes a single empty literal. Without a data
             // querier the update is skipped, but the project flags below are still set.

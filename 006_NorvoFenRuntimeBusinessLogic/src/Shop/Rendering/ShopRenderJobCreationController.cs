@@ -93,7 +93,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering
             {
                 // Example: base "content", file "content/a/b.php" gives "a/b.php", which lands at
                 // the publishing root joined with the server code folder, then "a/b.php".
-                var relativePath = file.MakeRelativeTo(baseSourceFolder);
+                var relativePath = ZspPathHelper.GetRelativePath(baseSourceFolder.FullName, file.FullName);
                 var destinationFile = basePublishingRootFolder.CombineFile(relativePath);
                 var job = new RenderFileOperationJobInfo(_shopContext.Project, FileOperationOriginalType.Template)
                 {

@@ -58,7 +58,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Articles
         /// </summary>
         private string doCheckRender(string text, string currentText, ref bool modified)
         {
-            if (text.DoesContainDispatchableCode())
+            if (RenderingDispatcherHelper.DoesContainDispatchableCode(text))
             {
                 var result = this.coreRenderText(text);
                 // Ordinal comparison; a null current text against non-null output counts as a
@@ -76,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Articles
         /// </summary>
         private string coreRenderText(string textToProcess)
         {
-            if (textToProcess.DoesContainDispatchableCode())
+            if (RenderingDispatcherHelper.DoesContainDispatchableCode(textToProcess))
             {
                 var tpage = WebPageRootHelper.CreateInMemoryTemporaryRootPage(this._shopContext.Project);
                 {

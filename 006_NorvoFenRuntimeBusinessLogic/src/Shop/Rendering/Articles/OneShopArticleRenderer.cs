@@ -5,9 +5,9 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
-using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
+using NorvoFen.RuntimeBusinessLogic.Shop.Controllers;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Articles

@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Categories
         /// </summary>
         private string doCheckRender(string text, string currentText, ref bool modified)
         {
-            if (text.DoesContainDispatchableCode())
+            if (RenderingDispatcherHelper.DoesContainDispatchableCode(text))
             {
                 var result = this.coreRenderText(text);
                 // Ordinal comparison; a null current text against non-null output counts as a
@@ -74,7 +74,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering.Categories
         /// </summary>
         private string coreRenderText(string textToProcess)
         {
-            if (textToProcess.DoesContainDispatchableCode())
+            if (RenderingDispatcherHelper.DoesContainDispatchableCode(textToProcess))
             {
                 var tpage = WebPageRootHelper.CreateInMemoryTemporaryRootPage(this._shopContext.Project);
                 {
