@@ -110,14 +110,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Preparation.All
                 return null;
 
             var constRelativeUrlContentCopy =
-              imageAsset.GetImageAssetRelativeVirtualFilePath(
-                context.Project.GetLayout(),
+              WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
+                imageAsset, context.Project.GetLayout(),
                 ImageFileVersion.ContentCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
             var constRelativeUrlWorkingCopy =
-              imageAsset.GetImageAssetRelativeVirtualFilePath(
-                context.Project.GetLayout(),
+              WebImageAssetFileNameController.GetImageAssetRelativeVirtualFilePath(
+                imageAsset, context.Project.GetLayout(),
                 ImageFileVersion.WorkingCopy,
                 WebPageRootHelper.CreateInMemoryTemporaryRootPage(context.Project));
 
