@@ -75,7 +75,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading
                      };
 
       WebProjectCloseAndOpenController.FullyCloseWebProject(upgradeInformation.Host, upgradeInformation.WebProject);
-      WebProject webProject = upgradeInformation.Host.ManufactureNewWebProject(false);
+      Webbing.Projects.WebProject webProject = upgradeInformation.Host.ManufactureNewWebProject(false);
       // Forces the open check to succeed so the load cannot be refused while the project is still
       // in its old format.
       webProject.Events.CheckOpen.Add((sender, e) => { e.Success = true; });
@@ -323,7 +323,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading
       return result;
     }
 
-    private static void checkEnsureLayoutDownloaded(WebProject webProject, UpgradeInformation upgradeInformation)
+    private static void checkEnsureLayoutDownloaded(Webbing.Projects.WebProject webProject, UpgradeInformation upgradeInformation)
     {
       // Downloading is attempted only when a downloader is supplied, the project is not a widget
       // project, and a defined, existing layout is not a local one.
@@ -353,7 +353,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading
           {
             // The project is loaded fresh from the final path, with the open check forced, because
             // the moved project has no open instance.
-            WebProject webProject = host.ManufactureNewWebProject(false);
+            Webbing.Projects.WebProject webProject = host.ManufactureNewWebProject(false);
             webProject.Events.CheckOpen.Add((sender, e) => { e.Success = true; });
             webProject.Load(new ZlpFileOrDirectoryInfo(projectBasePath));
             FullRebuildAllController fullRebuildAllController =

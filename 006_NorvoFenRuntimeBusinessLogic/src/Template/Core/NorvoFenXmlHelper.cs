@@ -52,7 +52,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core
 			/// <summary>
 			/// Read as a CDataSection.
 			/// </summary>
-			ReadCdataSection
+			ReadCdataSection,
+			// The names that the template entities read with: a field of the template XML is an attribute
+			// (name, type) or a CDATA section (code, text), as the older entities read the same file.
+			ReadOuterXml = ReadAttributeValue,
+			RequiredLegacyFallback = ReadAttributeValue,
+			ReadInnerXml = ReadCdataSection,
+			OptionalLegacyFallback = ReadCdataSection
 			}
 
 		private static void ReadNode(out string readValue, XmlNode node)

@@ -16,6 +16,7 @@ using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Core
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// When available, encapsulates logic to backup prior to any web application upgrade
     /// </summary>

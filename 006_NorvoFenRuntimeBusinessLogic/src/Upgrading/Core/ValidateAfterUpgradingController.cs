@@ -9,6 +9,7 @@ using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Core
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	class ValidateAfterUpgradingController
 	{
 		/// <summary>

@@ -26,6 +26,7 @@ using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Input for CheckUpdate. Only the folder path and the online command URL callback are passed
     /// on to the checker.

@@ -2,7 +2,7 @@ using System;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 {

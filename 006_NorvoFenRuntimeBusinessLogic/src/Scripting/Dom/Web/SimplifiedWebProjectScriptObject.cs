@@ -11,7 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Seo;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Tags;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web

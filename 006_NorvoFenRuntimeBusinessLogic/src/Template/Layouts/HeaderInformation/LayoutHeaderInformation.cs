@@ -241,7 +241,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
         {
             System.Xml.XmlNode root;
             string h;
-            NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Tools.RgbColor color;
+            NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools.RgbColor color;
 
             root = doc.SelectSingleNode("/layout");
 
@@ -281,7 +281,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
                 
                 Ralvenor.VoyagerLibrary.Common.XmlHelper.ReadAttribute(out h, root.Attributes["guiColor"]);
 
-                color = NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Tools.ColorTools.ToColor(h);
+                color = NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools.ColorTools.ToColor(h);
 
                 // Unparseable colour text gives Color.Empty. A parsed colour is always fully
                 // opaque because FromArgb with three components sets alpha to 255.

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
-using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Functions;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Functions;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.UserItems;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting

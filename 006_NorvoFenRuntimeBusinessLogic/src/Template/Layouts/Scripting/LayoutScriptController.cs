@@ -5,7 +5,7 @@ using System.Threading;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
-using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting.Tools;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting

@@ -56,6 +56,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	#region WebProjectUpgradeConverter
 
 	/// <summary>

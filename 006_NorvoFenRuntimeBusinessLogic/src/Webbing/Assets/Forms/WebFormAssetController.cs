@@ -1,6 +1,6 @@
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms

@@ -23,6 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Helper for upgrading a web project from version 9; each check method only adds what is
 	/// missing, so running it again leaves existing data alone.

@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV10
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	internal sealed class WebProjectUpgradeHelper
 	{
 		private readonly WebProject _webProject;

@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Upgrade step that gives every article a value for each field its widget article style
     /// defines, using that field's default.

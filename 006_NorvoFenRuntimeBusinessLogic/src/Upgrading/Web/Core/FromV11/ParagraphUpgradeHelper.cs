@@ -15,6 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 		/// <summary>
 		/// Upgrades the schema of one web project so page items can sit in paragraphs and paragraph
 		/// columns, then wraps existing articles and databases in them. Every schema step first

@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Upgrade step that deletes article styles whose fields match the same-named widget article
     /// style, counting how many were removed.

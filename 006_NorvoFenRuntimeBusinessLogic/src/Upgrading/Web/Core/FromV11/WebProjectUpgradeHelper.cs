@@ -35,10 +35,11 @@ using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Utilities for upgrading the structure a <see cref="WebProject"/>.
 	/// </summary>

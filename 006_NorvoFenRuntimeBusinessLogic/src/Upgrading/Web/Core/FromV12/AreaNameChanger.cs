@@ -15,6 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 		/// <summary>
 		/// Renames the area names of page items, paragraphs and paragraph columns so they match the
 		/// area names reported by the primary template project.

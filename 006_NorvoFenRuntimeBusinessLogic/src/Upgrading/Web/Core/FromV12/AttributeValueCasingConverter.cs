@@ -8,6 +8,7 @@ using Ralvenor.VoyagerLibrary.Data.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Lowercases the values of two placement attributes, for example "Top_Left" becomes
     /// "top_left", because later comparisons of these values are case sensitive.

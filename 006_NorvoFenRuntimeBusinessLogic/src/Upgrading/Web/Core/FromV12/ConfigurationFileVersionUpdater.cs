@@ -5,6 +5,7 @@ using System;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Raises the configuration file's version to "&lt;host major&gt;.0" when the version is
     /// missing, cannot be parsed, or has a lower major number.

@@ -5,6 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	#region ImageDeleter
 	public static class ImageDeleter
 	{

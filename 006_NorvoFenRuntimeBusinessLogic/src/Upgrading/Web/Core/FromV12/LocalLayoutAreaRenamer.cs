@@ -9,6 +9,7 @@ using System;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Renames old numbered layout area names in local layout and linked template HTML files; runs
 	/// on every call, so a second run finds nothing left to rename.

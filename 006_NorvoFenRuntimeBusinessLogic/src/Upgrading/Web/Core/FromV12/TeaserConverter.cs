@@ -29,6 +29,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Migrates Attributes with Renderer #html (V10 and below) to Articles.
 	/// </summary>

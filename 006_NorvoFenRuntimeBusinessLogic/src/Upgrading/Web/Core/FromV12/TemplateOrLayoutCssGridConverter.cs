@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	public class TemplateOrLayoutCssGridConverter
 	{
 		private readonly IRuntimeBusinessLogicHost _host;

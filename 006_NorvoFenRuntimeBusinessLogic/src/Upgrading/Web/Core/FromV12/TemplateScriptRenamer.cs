@@ -16,6 +16,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Rewrites the imageAsset.VirtualPathRelative property into a GetVirtualPathRelative("cc")
 	/// call in all html templates.

@@ -2,7 +2,7 @@ using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Templates;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaLongPaths;
 using Ralvenor.VoyagerLibrary.Common;
@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	internal sealed class WebProjectAttributFlagsChanger
 	{
 		private readonly IRuntimeBusinessLogicHost _host;

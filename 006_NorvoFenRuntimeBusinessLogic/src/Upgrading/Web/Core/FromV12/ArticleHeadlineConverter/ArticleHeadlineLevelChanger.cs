@@ -11,6 +11,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.ArticleHeadlineConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Sets the headline level on page items of the Standard area that have none yet; items that
     /// already carry a level are left as they are.

@@ -12,6 +12,7 @@ using Cancelable = Ralvenor.VoyagerLibrary.Common.IO.Cancelable;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlForHeadersConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Base class for converters that rewrite layout files. Each file is passed to the subclass at
     /// most once for each storage scope.

@@ -10,6 +10,7 @@ using ZetaLongPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlForHeadersConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     class DiscreteItemAdjusterInfoBlueAndGreen : DiscreteItemAdjusterBase
     {
 

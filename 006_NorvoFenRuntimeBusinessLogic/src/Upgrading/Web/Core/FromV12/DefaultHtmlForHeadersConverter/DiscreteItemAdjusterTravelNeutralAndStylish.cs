@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlForHeadersConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
   /// <summary>
   /// Rewrites the template files shared by the "Travel Neutral" and "Travel Stylish" layouts to the
   /// slideshow header format. Each method runs a fixed series of literal replacements and returns

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DiscreteArticleConverters
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Moves articles of the old "Standard" style to the "Text" style with the "Standard" item
 	/// template, keeping the "Text" value.

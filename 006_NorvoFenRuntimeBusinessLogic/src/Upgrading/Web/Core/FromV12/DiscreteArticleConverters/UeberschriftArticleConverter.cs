@@ -13,6 +13,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DiscreteArticleConverters
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Converts articles in the old heading style by setting their heading level from the item
 	/// template name.

@@ -8,6 +8,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
   internal static class HeaderImageFromLayoutLocator
   {
     /// <summary>

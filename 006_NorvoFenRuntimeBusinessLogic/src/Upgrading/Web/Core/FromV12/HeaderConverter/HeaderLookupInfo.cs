@@ -10,6 +10,7 @@ using ZetaLongPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
   internal sealed class HeaderLookupInfo
   {
     /// <summary>

@@ -13,6 +13,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
   internal class MainHeaderArticleConverter
   {
     private readonly IRuntimeBusinessLogicHost _host;

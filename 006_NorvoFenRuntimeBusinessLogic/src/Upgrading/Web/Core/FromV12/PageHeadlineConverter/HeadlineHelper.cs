@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	internal static class HeadlineHelper
 	{
 		/// <summary>

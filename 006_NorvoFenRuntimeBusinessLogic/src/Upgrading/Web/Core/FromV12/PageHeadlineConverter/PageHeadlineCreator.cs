@@ -19,6 +19,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Turns the inherited "show_pagetitle" flag into a headline article of the "Text" style placed
 	/// first in each page's "Standard" area, then clears the flag.
