@@ -1,7 +1,9 @@
 using System;
 using System.IO;
-
-using NorvoFen.RuntimeBusinessLogic.Template.Entities;
+using ZetaLongPaths;
+using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template
 {
@@ -67,6 +69,43 @@ namespace NorvoFen.RuntimeBusinessLogic.Template
             }
 
             return ItemTemplateType.Unknown;
+        }
+
+        /// <summary>
+        /// The template file of a page: the page's own template name, else its project folder's, else
+        /// "default"; any extension. Throws a TemplateException when no file of the project matches.
+        /// </summary>
+        public static ZlpFileInfo GetPageTemplateFilePath(WebPage page, TemplateProject templateProject)
+        {
+            var templateFileName = page == null ? string.Empty : page.TemplateFile;
+
+            if (string.IsNullOrEmpty(templateFileName) && page?.ProjectFolder != null)
+            {
+                templateFileName = page.ProjectFolder.TemplateFile;
+            }
+
+            string templateFileNameMask;
+            if (string.IsNullOrEmpty(templateFileName))
+            {
+                if (templateProject == null)
+                {
+                    throw new TemplateException(Resources.Str_TemplateProjectsManager_NoTemplateInTheProject);
+                }
+                templateFileNameMask = "default.*";
+            }
+            else
+            {
+                templateFileNameMask = templateFileName + ".*";
+            }
+
+            var allTemplateFilePaths = templateProject.TemplateFileManager.GetFilePaths(templateFileNameMask);
+            if (allTemplateFilePaths.Length > 0)
+            {
+                return allTemplateFilePaths[0];
+            }
+
+            throw new TemplateException(
+                string.Format(Resources.Str_TemplateProjectsManager_TemplateFileNotFound, templateFileNameMask));
         }
     }
 } 

@@ -104,7 +104,7 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 					// A relative raw folder is resolved against the web folder. Reading this
 					// property creates the folder on disk if it is missing.
 					ZlpDirectoryInfo folder = new ZlpDirectoryInfo(ZlpPathHelper.GetAbsolutePath(RawTemplateFolder, _webProject.SettingsGeneral.WebFolder.FullName));
-					ProducerFileHelper.CheckCreateFolder(folder);
+					folder.CheckCreate();
 					_cacheForTemplateFolder = folder;
 					// The template project was looked up by the old folder path, so it must be
 					// looked up again.
@@ -317,7 +317,7 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 		/// </summary>
 		public ZlpDirectoryInfo GetOutputBaseFolder(StoreInformation storeInformation)
 		{
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				if (_cacheForOutputBaseFolder == null)
 				{
@@ -326,19 +326,19 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 					// folder itself.
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(_webProject.CompletePaths(ZlpPathHelper.Combine(
 						_webProject.SettingsOutput.GetOutputBaseFolder().FullName, RawOutputBaseFolder)));
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForOutputBaseFolder = d;
 				}
 				return _cacheForOutputBaseFolder;
 			}
 
-			if ((storeInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 			{
 				if (_cacheForPreviewBaseFolder == null)
 				{
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(_webProject.CompletePaths(ZlpPathHelper.Combine(
 						_webProject.SettingsOutput.GetPreviewBaseFolder().FullName, RawOutputBaseFolder)));
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForPreviewBaseFolder = d;
 				}
 				return _cacheForPreviewBaseFolder;
@@ -349,7 +349,7 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 
 		public ZlpDirectoryInfo GetOutputMediaFolder(StoreInformation storeInformation)
 		{
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				if (_cacheForOutputMediaFolder == null)
 				{
@@ -359,20 +359,20 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 					string mediaFolder = _webProject.CompletePaths(_webProject.SettingsOutput.GetOutputBaseFolder().FullName);
 					String p = ZlpPathHelper.Combine(mediaFolder, outputMediaRelativeFolder);
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(p);
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForOutputMediaFolder = d;
 				}
 				return _cacheForOutputMediaFolder;
 			}
 
-			if ((storeInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 			{
 				if (_cacheForPreviewMediaFolder == null)
 				{
 					string mediaFolder = _webProject.CompletePaths(_webProject.SettingsOutput.GetPreviewBaseFolder().FullName);
 					String p = ZlpPathHelper.Combine(mediaFolder, outputMediaRelativeFolder);
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(p);
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForPreviewMediaFolder = d;
 				}
 				return _cacheForPreviewMediaFolder;
@@ -383,25 +383,25 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 
 		public ZlpDirectoryInfo GetOutputMediaImagesFolder(StoreInformation storeInformation)
 		{
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				if (_cacheForOutputMediaImagesFolder == null)
 				{
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(ZlpPathHelper.Combine(
 						GetOutputMediaFolder(storeInformation).FullName, "images"));
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForOutputMediaImagesFolder = d;
 				}
 				return _cacheForOutputMediaImagesFolder;
 			}
 
-			if ((storeInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 			{
 				if (_cacheForPreviewMediaImagesFolder == null)
 				{
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(ZlpPathHelper.Combine(
 						GetOutputMediaFolder(storeInformation).FullName, "images"));
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForPreviewMediaImagesFolder = d;
 				}
 				return _cacheForPreviewMediaImagesFolder;
@@ -412,7 +412,7 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 
 		public ZlpDirectoryInfo GetOutputMediaFilesFolder(StoreInformation storeInformation)
 		{
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				if (_cacheForOutputMediaFilesFolder == null)
 				{
@@ -425,7 +425,7 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 				return _cacheForOutputMediaFilesFolder;
 			}
 
-			if ((storeInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 			{
 				if (_cacheForPreviewMediaFilesFolder == null)
 				{
@@ -441,26 +441,26 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 
 		public ZlpDirectoryInfo GetOutputTemplateMediaFolder(StoreInformation storeInformation)
 		{
-			if ((storeInformation.OutputFlavor & OutputFlavor.OutputFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Output) != 0)
 			{
 				if (_cacheForOutputTemplateMediaFolder == null)
 				{
 					string mediaFolder = _webProject.CompletePaths(_webProject.SettingsOutput.GetOutputBaseFolder().FullName);
 					String p = ZlpPathHelper.Combine(mediaFolder, outputTemplateMediaRelativeFolder);
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(p);
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForOutputTemplateMediaFolder = d;
 				}
 				return _cacheForOutputTemplateMediaFolder;
 			}
-			if ((storeInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != 0)
+			if ((storeInformation.OutputFlavor & OutputFlavor.Preview) != 0)
 			{
 				if (_cacheForPreviewTemplateMediaFolder == null)
 				{
 					string mediaFolder = _webProject.CompletePaths(_webProject.SettingsOutput.GetPreviewBaseFolder().FullName);
 					String p = ZlpPathHelper.Combine(mediaFolder, outputTemplateMediaRelativeFolder);
 					ZlpDirectoryInfo d = new ZlpDirectoryInfo(p);
-					ProducerFileHelper.CheckCreateFolder(d);
+					d.CheckCreate();
 					_cacheForPreviewTemplateMediaFolder = d;
 				}
 				return _cacheForPreviewTemplateMediaFolder;

@@ -17,6 +17,7 @@ using ZetaLongPaths;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading
 {
@@ -360,7 +361,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading
               new FullRebuildAllController(
                 host,
                 webProject,
-                OutputFlavor.Live,
+                OutputFlavor.Output,
                 false,
                 null,
                 OverrideAllowApplyLayout.AllowApplyLayout,

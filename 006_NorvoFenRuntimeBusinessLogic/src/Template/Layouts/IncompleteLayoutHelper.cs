@@ -2,6 +2,7 @@ using System.Linq;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 {

@@ -152,7 +152,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
         folder = new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, @"_media\stock-images"));
         // Reading this property creates the folder if it is missing, so even a plain query can
         // write to disk.
-        return ProducerFileHelper.CheckCreateFolder(folder);
+        return folder.CheckCreate();
       }
     }
 
@@ -165,7 +165,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
       get {
         ZlpDirectoryInfo folder;
         folder = new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, @"_media\stock-files"));
-        return ProducerFileHelper.CheckCreateFolder(folder);
+        return folder.CheckCreate();
       }
     }
 

@@ -94,7 +94,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
             // Refresh ensures Exists and Attributes reflect the disk, not values cached when the
             // info object was created.
             destinationFolderPath.Refresh();
-            ProducerFileHelper.CheckCreateFolder(destinationFolderPath);
+            destinationFolderPath.CheckCreate();
 
             sourceFolderPath.Refresh();
 

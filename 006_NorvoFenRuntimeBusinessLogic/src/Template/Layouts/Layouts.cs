@@ -24,6 +24,7 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
+using NorvoFen.RuntimeBase.Files;
 
 #endregion
 
@@ -167,9 +168,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 							ProducerFileHelper.SafeDeleteDirectoryContents(templateLink.TemplateFolder,
 								new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.SafeDeleteDirectoryContents(
-								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.PreviewFlavor)), new LayoutDeleteDirectoryContentsHelper());
+								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.Preview)), new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.SafeDeleteDirectoryContents(
-								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.OutputFlavor)), new LayoutDeleteDirectoryContentsHelper());
+								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.Output)), new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.CopyFolderTree(layoutFolder, templateLink.TemplateFolder,
 																			  new LayoutCopyFolderTreeHelper());
 

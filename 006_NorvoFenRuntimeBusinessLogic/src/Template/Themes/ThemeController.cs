@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 {

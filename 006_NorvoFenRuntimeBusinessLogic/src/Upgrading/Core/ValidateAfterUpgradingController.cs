@@ -18,7 +18,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Core
 		/// </summary>
 		public void Validate(IRuntimeBusinessLogicHost host, WebProject webProject, bool force, Ralvenor.VoyagerLibrary.Common.IO.Cancelable progress, bool isMajorUpgrade, bool reallyAnythingUpgraded)
 		{
-			FullRebuildAllController frbc = new FullRebuildAllController(host, webProject, OutputFlavor.OutputFlavor, false, null, OverrideAllowApplyLayout.ForceAllow, new FileOperationOriginalType[0]);
+			FullRebuildAllController frbc = new FullRebuildAllController(host, webProject, OutputFlavor.Output, false, null, OverrideAllowApplyLayout.ForceAllow, new FileOperationOriginalType[0]);
 			// A null progress means the rebuild is never cancelled; otherwise the progress
 			// callback decides the cancel mode.
 			frbc.Run(new Cancelable(delegate(object state) { return progress == null ? CancelMode.None : progress.Invoke(null); }));

@@ -29,12 +29,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Common
 
         public bool IsPreview
         {
-            get { return _scriptContext.CurrentlyRenderedOutput == OutputFlavor.PreviewFlavor; }
+            get { return _scriptContext.CurrentlyRenderedOutput == OutputFlavor.Preview; }
         }
 
         public bool IsOutput
         {
-            get { return _scriptContext.CurrentlyRenderedOutput == OutputFlavor.OutputFlavor; }
+            get { return _scriptContext.CurrentlyRenderedOutput == OutputFlavor.Output; }
         }
     }
 }

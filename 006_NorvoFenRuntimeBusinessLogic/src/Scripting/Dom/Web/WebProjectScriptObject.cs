@@ -472,7 +472,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
             ZlpFileOrDirectoryInfo folder = _associatedObject.AssetManager.MakeRelativeFileAssetFolderAbsolute(folderRelative);
             // Creates the folder on disk only if it is missing; existing folders are left as they
             // are.
-            ProducerFileHelper.CheckCreateFolder(folder.Directory);
+            folder.Directory.CheckCreate();
         }
 
         public string GetAbsoluteFileAssetFolder(string folderRelative)

@@ -151,7 +151,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 			{
 				// Each access checks the folder and creates it if needed.
 				ZlpDirectoryInfo stockImagesFolderPath = new ZlpDirectoryInfo(ZlpPathHelper.Combine(ProjectFolderPath.FullName, "_media\\stock-images"));
-				return ProducerFileHelper.CheckCreateFolder(stockImagesFolderPath);
+				return stockImagesFolderPath.CheckCreate();
 			}
 		}
 

@@ -4,6 +4,7 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 {

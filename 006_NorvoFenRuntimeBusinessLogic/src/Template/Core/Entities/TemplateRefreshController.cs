@@ -58,7 +58,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
             // The file operation manager covers all output flavors, so assets are marked modified
             // for every flavor, and it is disposed right after marking.
             using (var fileOperationManager =
-                new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.AllFlavors)))
+                new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.All)))
             {
                 fileOperationManager.DetectAndMarkModifiedTemplateAssets();
             }

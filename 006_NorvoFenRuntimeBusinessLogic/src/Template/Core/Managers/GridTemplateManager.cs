@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers

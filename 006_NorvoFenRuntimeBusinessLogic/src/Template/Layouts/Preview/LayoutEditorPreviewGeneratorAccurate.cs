@@ -16,6 +16,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 {
@@ -62,7 +63,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       get
       {
         return _webProject.PageManager.GetAbsolutePageOutputFilePath(_pageToRender, _templateProject,
-          new StoreInformation(OutputFlavor.OutputFlavor));
+          new StoreInformation(OutputFlavor.Output));
       }
     }
 
@@ -73,7 +74,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       {
         var flavorManager = new FlavorManager(_pageToRender.WebProject);
 
-        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.OutputFlavor));
+        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.Output));
         return result;
       }
     }
@@ -174,7 +175,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       _layout.CalculateFormulas();
       _layout.UserItemDefinitions.Store();
 
-      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.OutputFlavor), null)
+      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.Output), null)
       {
         GenerateRssIfApplicable = false,
         ForceRssGeneration = false,
@@ -183,7 +184,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 
       // All template assets are queued for copying, so the preview folder gets the stylesheets and
       // images the rendered page refers to.
-      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.OutputFlavor)))
+      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.Output)))
       {
         parameter.JobsToCopy.AddRange(ifoManager.GenerateTodoJobCopyAllTemplateAssets());
       }

@@ -16,6 +16,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using NorvoFen.RuntimeBase.Branding;
 using NorvoFen.RuntimeBase.Progress;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots
 {

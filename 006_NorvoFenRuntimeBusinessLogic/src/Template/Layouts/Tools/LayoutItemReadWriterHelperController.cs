@@ -5,6 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.UserItems;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 #endregion
 

@@ -23,6 +23,7 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV11;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV09;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 
 

@@ -30,7 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 				string templateXmlFilePath = ZlpPathHelper.Combine(templateFolderPath.FullName, "template.xml");
 				// Either a "template.xml" file or any "*.zptpl" file counts. A folder that also
 				// holds "template.mdb" is therefore reported as both formats.
-				return ZlpIOHelper.FileExists(templateXmlFilePath) || ProducerFileHelper.FileWildcardExists(templateFolderPath.FullName, @"*.zptpl");
+				return ZlpIOHelper.FileExists(templateXmlFilePath) || templateFolderPath.GetFiles(@"*.zptpl").Length > 0;
 			}
 			return false;
 		}

@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Grouping.ExportImport;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV11 {
     internal sealed class TemplateProjectUpgradeHelper {

@@ -20,6 +20,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
+using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 {

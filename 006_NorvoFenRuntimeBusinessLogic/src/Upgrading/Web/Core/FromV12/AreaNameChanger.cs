@@ -8,6 +8,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 
 // ReSharper disable RedundantStatementsDelimeter

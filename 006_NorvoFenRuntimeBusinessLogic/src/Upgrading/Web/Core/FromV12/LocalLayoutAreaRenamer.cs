@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaLongPaths;
 using System;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {

@@ -6,6 +6,7 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 #endregion
 

@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {

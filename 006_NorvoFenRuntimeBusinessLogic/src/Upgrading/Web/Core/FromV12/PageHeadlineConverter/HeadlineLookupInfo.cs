@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 #endregion
 
