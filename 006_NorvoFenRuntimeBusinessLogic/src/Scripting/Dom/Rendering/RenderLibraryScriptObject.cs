@@ -544,7 +544,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Rendering
 			filePath = _environment.WebProject.CompletePaths(filePath);
 
 			// this saves as binary file...
-			UnicodeString.WriteTextFile(new ZlpFileInfo(filePath), content ?? string.Empty, Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.DoNotChange);
+			UnicodeString.WriteTextFile(new ZlpFileInfo(filePath), content ?? string.Empty, Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.Leave);
 		}
 
 		/// <summary>

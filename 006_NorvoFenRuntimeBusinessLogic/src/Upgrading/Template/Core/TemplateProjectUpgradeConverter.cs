@@ -13,9 +13,6 @@ using System.Globalization;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Web;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Web.Core.Entities;
-using NorvoFen.RuntimeBusinessLogic.Web.Core.Upgrading;
-using NorvoFen.RuntimeBusinessLogic.Web;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using ZetaLongPaths;
@@ -595,7 +592,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core
 					// A file is rewritten only when its content changed. Written files use the
 					// host encoding and BOM setting, and the meta charset is set to UTF-8.
 					if (fileNewContent != fileOldContent)
-					{ UnicodeString.WriteTextFile(fi, fileNewContent, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.SetHtmlMetaCharSetUtf8); }
+					{ UnicodeString.WriteTextFile(fi, fileNewContent, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change); }
 				}
 			}
 		}
@@ -615,7 +612,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core
 					string fileOldContent = UnicodeString.ReadTextFile(fi, out fileEncoding);
 					string fileNewContent = FromV11.TemplateProjectUpgradeHelper.ChangeNewsArea(fileOldContent);
 					if (fileNewContent != fileOldContent)
-					{ UnicodeString.WriteTextFile(fi, fileNewContent, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.SetHtmlMetaCharSetUtf8); }
+					{ UnicodeString.WriteTextFile(fi, fileNewContent, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change); }
 				}
 			}
 		}
@@ -825,7 +822,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core
 							@"</head>",
 							string.Format("{0}{1}</head>", @"<link rel=""stylesheet"" type=""text/css"" href=""#page(path_to_root)media/Scripting/ThickBox/thickbox.css"" media=""screen"">", Environment.NewLine));
 						if (fileNewContent != fileOldContent)
-						{ UnicodeString.WriteTextFile(fi, fileNewContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.SetHtmlMetaCharSetUtf8); }
+						{ UnicodeString.WriteTextFile(fi, fileNewContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.Change); }
 					}
 				}
 			}

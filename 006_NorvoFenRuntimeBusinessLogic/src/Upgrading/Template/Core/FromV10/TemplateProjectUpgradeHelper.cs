@@ -48,7 +48,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
                     // including their original encoding.
                     if ( newHtmlContent != htmlContent )
                     {
-                        UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.ChangeTagToUtf8 );
+                        UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.Change );
                     }
                 }
             }
@@ -99,7 +99,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
                 string newHtmlContent = ReplaceScriptSyntax( htmlContent );
                 if ( newHtmlContent != htmlContent )
                 {
-                    UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.ChangeTagToUtf8 );
+                    UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.Change );
                 }
             }
         }
@@ -349,7 +349,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             	newText = checkInsertAndModifyV10TemplateContent03(newText);
                 if( text != newText )
                 {
-                	UnicodeString.WriteTextFile( filePath, newText, encoding, true, UnicodeString.HtmlCharSetChange.ChangeHtmlMetaTag );
+                	UnicodeString.WriteTextFile( filePath, newText, encoding, true, UnicodeString.HtmlCharSetChange.Change );
                 }	
             }
         }
