@@ -1,5 +1,6 @@
 using System;
 using JetBrains.Annotations;
+using System.IO;
 using System.Net;
 using System.Text;
 using NorvoFen.LicensingV12;
@@ -9,6 +10,9 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.PlugIns;
+using NorvoFen.RuntimeBusinessLogic.Template.Themes;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using ZetaLongPaths;
@@ -36,6 +40,27 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
         LayoutManager LayoutManager { get;}
 
         FolderStorageManager FolderStorageManager { get;}
+
+        WebProject WebProject { get; }
+
+        WebProject ManufactureNewWebProject(bool isReadOnly);
+
+        PlugInManager PlugInManager { get; }
+
+        Boolean WantDisablePlugIns { get; }
+
+        ThemeManager ThemeManager { get; }
+
+        ZlpDirectoryInfo BackupFolder { get; }
+
+        ZlpDirectoryInfo BranchesFolder { get; }
+
+        /// <summary>
+        /// The loaded project's local layouts folder (when it exists) first, then the global one.
+        /// </summary>
+        DirectoryInfo[] LayoutsFolders { get; }
+
+        DirectoryInfo[] ThemesFolders { get; }
 
         /// <summary>
         /// Folder properties return long-path-aware directory objects, so paths beyond the classic

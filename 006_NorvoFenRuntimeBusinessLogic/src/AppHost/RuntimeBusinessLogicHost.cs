@@ -17,6 +17,8 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.PlugIns;
+using NorvoFen.RuntimeBusinessLogic.Template.Themes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
@@ -54,6 +56,10 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		private bool _reloadWebProjectOnFolderPathChange = true;
 
 		private WebProject _webProject;
+
+		private PlugInManager _plugInManager;
+
+		private ThemeManager _themeManager;
 
 		#endregion
 
@@ -290,6 +296,52 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 			get { return GlobalLayoutsFolder; }
 		}
 
+		public ZlpDirectoryInfo BranchesFolder
+		{
+			get { return _folderStorageManager.GlobalBranchesFolder; }
+		}
+
+		public DirectoryInfo[] LayoutsFolders
+		{
+			get
+			{
+				var result = new List<DirectoryInfo>();
+
+				var webProject = _webProject;
+				if (webProject != null && webProject.IsLoaded)
+				{
+					var localLayoutsFolder = webProject.SettingsGeneral.LocalLayoutsFolder;
+					if (localLayoutsFolder != null && localLayoutsFolder.Exists)
+					{
+						result.Add(localLayoutsFolder);
+					}
+				}
+
+				result.Add(GlobalLayoutsFolder);
+				return result.ToArray();
+			}
+		}
+
+		public DirectoryInfo[] ThemesFolders
+		{
+			get { return new DirectoryInfo[] { StationaryFolder.CombineDirectory("Themes") }; }
+		}
+
+		public PlugInManager PlugInManager
+		{
+			get { return _plugInManager ??= new PlugInManager(this); }
+		}
+
+		public bool WantDisablePlugIns
+		{
+			get { return ProducerCommandLineInfo.Current.WantDisablePlugIns; }
+		}
+
+		public ThemeManager ThemeManager
+		{
+			get { return _themeManager ??= new ThemeManager(this); }
+		}
+
 		#endregion
 
 		#region public virtual properties
@@ -310,6 +362,11 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		/// Lazily creates the project on first access and wires the loaded, closed and closing
 		/// handlers only at that moment.
 		/// </summary>
+		WebProject IWebEnvironment.Project
+		{
+			get { return WebProject; }
+		}
+
 		public WebProject WebProject
 		{
 			get

@@ -289,6 +289,8 @@ public sealed class ProducerCommandLineInfo
 
     public bool WantCreateDatabaseViews { get; private set; }
 
+    public bool WantDisablePlugIns { get; private set; }
+
     /// <summary>
     /// The command line can only turn portable mode on (-portable=true); otherwise the "portable"
     /// app setting decides.
@@ -562,6 +564,10 @@ public sealed class ProducerCommandLineInfo
                         case "ui-test":
                         case "uitest":
                             WantUiTestMode = true;
+                            break;
+
+                        case "disableplugins":
+                            WantDisablePlugIns = true;
                             break;
 
                         case "macro":

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
+using System.IO.Compression;
 using System.Net;
 using MoreLinq;
 using Newtonsoft.Json;
@@ -16,6 +18,7 @@ using NorvoFen.RuntimeBase.Sys.Json;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
+using ZetaLongPaths;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
@@ -63,6 +66,218 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
             return model;
         }
 
+        public ServerBackendRemoteWebApiPingResultModel Ping(ServerBackendRemoteWebApiPingInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "ping" }, { "pingAction", input.Action }, { "threadId", input.ThreadId },
+                    { "databaseVersion", input.DatabaseVersion }, { "projectToken", input.ProjectToken },
+                    { "remarks", input.Remarks }, { "values", input.Values }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiPingResultModel>());
+        }
+
+        public ServerBackendRemoteWebNotifyResultModel Notify(ServerBackendRemoteWebNotifyInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "notify" }, { "notifyAction", input.NotifyAction },
+                    { "projectToken", input.ProjectToken }, { "values", input.Values }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebNotifyResultModel>());
+        }
+
+        public ServerBackendRemoteWebNotifyRawResultModel NotifyRaw(ServerBackendRemoteWebNotifyRawInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "notify-raw" }, { "notifyAction", input.NotifyAction },
+                    { "projectToken", input.ProjectToken }, { "values", input.Values }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebNotifyRawResultModel>());
+        }
+
+        public ServerBackendRemoteWebApiIsSameProjectTokenResultModel IsSameClient(ServerBackendRemoteWebApiIsSameClientInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "is-same-client" }, { "projectToken", input.ProjectToken },
+                    { "clientToken", input.ClientToken }, { "instanceToken", input.InstanceToken }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiIsSameProjectTokenResultModel>());
+        }
+
+        public ServerBackendRemoteWebApiStartUploadProjectResultModel StartUploadProject(ServerBackendRemoteWebApiStartUploadProjectInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "start-upload-project" }, { "fullUpload", input.FullUpload },
+                    { "projectToken", input.ProjectToken }, { "databaseVersion", input.DatabaseVersion },
+                    { "revision", input.Revision }, { "remarks", input.Remarks },
+                    { "buildListOnServer", input.BuildListOnServer }, { "markAsCheckedIn", input.MarkAsCheckedIn },
+                    { "projectName", input.ProjectName }, { "force", input.Force },
+                    { "forceMessage", input.ForceMessage }, { "primaryEMail", input.PrimaryEMail }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiStartUploadProjectResultModel>());
+        }
+
+        public ServerBackendRemoteWebApiDoUploadDeleteProjectFilesResultModel DoUploadDeleteProjectFiles(ServerBackendRemoteWebApiDoUploadDeleteProjectFilesInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "do-upload-delete-project-files" }, { "projectToken", input.ProjectToken },
+                    { "relativePaths", input.RelativePaths }
+                },
+                (j) => new ServerBackendRemoteWebApiDoUploadDeleteProjectFilesResultModel());
+        }
+
+        /// <summary>
+        /// The files travel as one ZIP archive (paths relative to the base folder), Base64-encoded in
+        /// the JSON body; the result holds the archive's size.
+        /// </summary>
+        public ServerBackendRemoteWebApiDoUploadProjectFilesResultModel DoUploadProjectFiles(ServerBackendRemoteWebApiDoUploadProjectFilesInputModel input)
+        {
+            byte[] zip;
+            using (var memory = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(memory, ZipArchiveMode.Create, true))
+                {
+                    foreach (var file in input.FilesToUpload)
+                    {
+                        var relativePath = ZlpPathHelper.GetRelativePath(input.BaseFolderPath.FullName, file.FullName).Replace('\\', '/');
+                        var entry = archive.CreateEntry(relativePath, CompressionLevel.Optimal);
+                        entry.LastWriteTime = file.LastWriteTime;
+                        using (var entryStream = entry.Open())
+                        {
+                            var bytes = file.ReadAllBytes();
+                            entryStream.Write(bytes, 0, bytes.Length);
+                        }
+                    }
+                }
+
+                zip = memory.ToArray();
+            }
+
+            this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "do-upload-project-files" }, { "projectToken", input.ProjectToken },
+                    { "zipData", Convert.ToBase64String(zip) }
+                },
+                (j) => new ServerBackendRemoteWebApiDoUploadProjectFilesResultModel());
+
+            return new ServerBackendRemoteWebApiDoUploadProjectFilesResultModel { CompressedSize = zip.Length };
+        }
+
+        public ServerBackendRemoteWebApiFinishUploadProjectResultModel FinishUploadProject(ServerBackendRemoteWebApiFinishUploadProjectInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "finish-upload-project" }, { "projectToken", input.ProjectToken },
+                    { "projectName", input.ProjectName }, { "databaseVersion", input.DatabaseVersion },
+                    { "markAsCheckedIn", input.MarkAsCheckedIn }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiFinishUploadProjectResultModel>());
+        }
+
+        public ServerBackendRemoteWebApiGetCurrentServerStoredRevisionResultModel GetCurrentServerStoredRevision(ServerBackendRemoteWebApiGetCurrentServerStoredRevisionInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "get-current-server-stored-revision" }, { "projectToken", input.ProjectToken },
+                    { "force", input.Force }, { "forceMessage", input.ForceMessage }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiGetCurrentServerStoredRevisionResultModel>());
+        }
+
+        /// <summary>
+        /// The server compares the local file list with its own and names what was modified and removed.
+        /// </summary>
+        public ServerBackendRemoteWebApiStartDownloadProjectResultModel StartDownloadProject(ServerBackendRemoteWebApiStartDownloadProjectInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "start-download-project" }, { "projectToken", input.ProjectToken },
+                    { "fileList", input.FileList }, { "revision", input.Revision },
+                    { "force", input.Force }, { "forceMessage", input.ForceMessage }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiStartDownloadProjectResultModel>());
+        }
+
+        /// <summary>
+        /// The server answers with one ZIP archive of the asked files (Base64 in "zipData"); it is
+        /// unpacked below the destination folder, keeping each file's date.
+        /// </summary>
+        public ServerBackendRemoteWebApiDoDownloadProjectFilesResultModel DoDownloadProjectFiles(ServerBackendRemoteWebApiDoDownloadProjectFilesInputModel input)
+        {
+            var zipData = this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "do-download-project-files" }, { "projectToken", input.ProjectToken },
+                    { "relativePaths", input.RelativePaths }, { "isCompressed", input.IsCompressed }
+                },
+                (j) => new JObjectHolder { Value = j?.GetString("zipData") }).Value;
+
+            using (var archive = new ZipArchive(new MemoryStream(Convert.FromBase64String(zipData ?? string.Empty)), ZipArchiveMode.Read))
+            {
+                foreach (var entry in archive.Entries)
+                {
+                    var filePath = input.DestinationBaseFolderPath.CombineFile(entry.FullName);
+                    filePath.Directory.CheckCreate();
+                    using (var entryStream = entry.Open())
+                    using (var memory = new MemoryStream())
+                    {
+                        entryStream.CopyTo(memory);
+                        filePath.WriteAllBytes(memory.ToArray());
+                    }
+
+                    filePath.LastWriteTime = entry.LastWriteTime.DateTime;
+                }
+            }
+
+            return new ServerBackendRemoteWebApiDoDownloadProjectFilesResultModel();
+        }
+
+        public ServerBackendRemoteWebApiFinishDownloadProjectResultModel FinishDownloadProject(ServerBackendRemoteWebApiFinishDownloadProjectInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object> { { "action", "finish-download-project" }, { "projectToken", input.ProjectToken } },
+                (j) => j.ToObject<ServerBackendRemoteWebApiFinishDownloadProjectResultModel>());
+        }
+
+        public ServerBackendRemoteWebApiPreVerifyDownloadCredentialsResultModel PreVerifyDownloadCredentials(ServerBackendRemoteWebApiPreVerifyDownloadCredentialsInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "pre-verify-download-credentials" }, { "password", input.Password },
+                    { "downloadToken", input.DownloadToken }
+                },
+                (j) => j?.ToObject<ServerBackendRemoteWebApiPreVerifyDownloadCredentialsResultModel>() ?? new ServerBackendRemoteWebApiPreVerifyDownloadCredentialsResultModel(),
+                throwUponNotSuccess: input.ThrowUponNotSuccess);
+        }
+
+        public ServerBackendRemoteWebApiVerifyDownloadCredentialsResultModel VerifyDownloadCredentials(ServerBackendRemoteWebApiVerifyDownloadCredentialsInputModel input)
+        {
+            return this.callApiJsonPost(
+                new Dictionary<string, object>
+                {
+                    { "action", "verify-download-credentials" }, { "password", input.Password },
+                    { "downloadToken", input.DownloadToken }, { "force", input.Force },
+                    { "forceMessage", input.ForceMessage }
+                },
+                (j) => j.ToObject<ServerBackendRemoteWebApiVerifyDownloadCredentialsResultModel>());
+        }
+
         #endregion
 
         #region constructor and destructor region
@@ -81,6 +296,11 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
         /// or invalid and the call did not throw.
         /// </summary>
         private delegate T Deserialize<out T>(JObject j) where T : new();
+
+        private sealed class JObjectHolder
+        {
+            public string Value { get; set; }
+        }
 
         private T callApiJsonPost<T>(
             IDictionary<string, object> input, Deserialize<T> needDeserialize,

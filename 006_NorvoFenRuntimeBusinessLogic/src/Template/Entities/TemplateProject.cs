@@ -39,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
             // cache is not registered in the constructor.
             if (_textTemplateManager != null)
             {
-                templateProjectsManager.WebProject.Host.ApplicationCacheManager.RegisterCache(this);
+                templateProjectsManager.WebProject.Host.AppCacheManager.RegisterCache(this);
             }
         }
         ~TemplateProject()

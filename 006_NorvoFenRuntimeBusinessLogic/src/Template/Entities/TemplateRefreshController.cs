@@ -70,7 +70,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
             }
 
             // The caches are cleared last, so anything cached during the steps above is discarded.
-            _host.ApplicationCacheManager.ClearAll();
+            _host.AppCacheManager.ClearAll();
         }
         #endregion Public methods
 

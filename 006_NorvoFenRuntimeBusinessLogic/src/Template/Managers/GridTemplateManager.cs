@@ -36,7 +36,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 
 			if (base.TemplateProject.TemplateProjectsManager != null)
             {
-                var applicationCacheManager = TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager;
+                var applicationCacheManager = TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager;
                 applicationCacheManager.RegisterCache(this);
 			}
 		}
@@ -185,7 +185,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			{
 				// Active only when the memory provider is in use and the host's application-level
 				// caching is switched on.
-				return _currentReadProvider != null && _currentReadProvider.GetType() == typeof(ReadFromMemoryProvider) && TemplateProject.TemplateProjectsManager != null && TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching;
+				return _currentReadProvider != null && _currentReadProvider.GetType() == typeof(ReadFromMemoryProvider) && TemplateProject.TemplateProjectsManager != null && TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 			}
 			set
 			{

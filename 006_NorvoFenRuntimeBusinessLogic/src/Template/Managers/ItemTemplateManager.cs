@@ -30,7 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 				((IActivatableCache)this).IsCacheActive = ((IActivatableCache)this).IsCacheActive;
 				if (TemplateProject.TemplateProjectsManager != null)
 				{
-					TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.RegisterCache((IActivatableCache)this);
+					TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.RegisterCache((IActivatableCache)this);
 				}
 			}
 
@@ -146,7 +146,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			{
 				get
 				{
-					return TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching;
+					return TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 
 				}
 				set

@@ -96,7 +96,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 
 			if (TemplateProject.TemplateProjectsManager != null)
 			{
-				TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.RegisterCache(this);
+				TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.RegisterCache(this);
 			}
 		}
 
@@ -164,7 +164,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 				// Also reads the host through TemplateProjectsManager without a null check.
 				return _currentReadProvider != null &&
 					_currentReadProvider.GetType() == typeof(ReadFromMemoryProvider) &&
-					TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching;
+					TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 			}
 			set
 			{

@@ -37,7 +37,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			{
 				_currentReadProvider = new ReadFromMemoryProvider(this);
 				((IActivatableCache)this).IsCacheActive = ((IActivatableCache)this).IsCacheActive;
-				TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.RegisterCache((IActivatableCache)this);
+				TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.RegisterCache((IActivatableCache)this);
 
 			}
 
@@ -247,7 +247,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 				{
 					// Active only while the memory provider is in use and the host allows
 					// application level caching.
-					return (_currentReadProvider != null) && (_currentReadProvider.GetType() == typeof(ReadFromMemoryProvider)) && TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching;
+					return (_currentReadProvider != null) && (_currentReadProvider.GetType() == typeof(ReadFromMemoryProvider)) && TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 				}
 				set
 				{

@@ -80,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers {
 			if (TemplateProject.TemplateProjectsManager != null) {
 				// Registers with the host so scavenge notifications reach OnScavenged; Dispose and
 				// the finalizer undo this.
-				TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.RegisterCache(this);
+				TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.RegisterCache(this);
 			}
 		}
 
@@ -155,7 +155,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers {
 			get {
 				return TemplateProject.TemplateProjectsManager == null ? 
 					_currentReadProvider != null && _currentReadProvider.GetType() == typeof(ReadFromMemoryProvider) : 
-					_currentReadProvider != null && _currentReadProvider.GetType() == typeof (ReadFromMemoryProvider) && TemplateProject.TemplateProjectsManager.WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching;
+					_currentReadProvider != null && _currentReadProvider.GetType() == typeof (ReadFromMemoryProvider) && TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 			}
 			set {
 				if (value)

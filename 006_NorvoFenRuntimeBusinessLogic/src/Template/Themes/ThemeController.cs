@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             webProject.Settings.ThemeFolderName = theme.FolderName;
             webProject.Settings.Store(new OutputInformation());
 
-            _host.ApplicationCacheManager.ClearAll();
+            _host.AppCacheManager.ClearAll();
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             // on dispose or finalization.
             var me = (IActivatableCache) this;
             me.IsCacheActive = me.IsCacheActive;
-            _host.ApplicationCacheManager.RegisterCache(me);
+            _host.AppCacheManager.RegisterCache(me);
         }
 
         ~ThemeManager()

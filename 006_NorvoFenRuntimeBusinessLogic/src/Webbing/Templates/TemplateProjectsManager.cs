@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
         public TemplateProjectsManager(WebProject webProject)
             : base(webProject)
         {
-            WebProject.Host.ApplicationCacheManager.RegisterCache(this);
+            WebProject.Host.AppCacheManager.RegisterCache(this);
         }
         #endregion
 
@@ -547,7 +547,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
         bool IActivatableCache.IsCacheActive
         {
             // Caching is active only when both this flag and application-level caching are on.
-            get { return _isCacheActive && WebProject.Host.ApplicationCacheManager.UseApplicationLevelCaching; }
+            get { return _isCacheActive && WebProject.Host.AppCacheManager.UseApplicationLevelCaching; }
             set
             {
                 // The flag is passed on only to the projects cached right now; projects loaded
