@@ -17,6 +17,8 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Persistance;
+using NorvoFen.RuntimeBusinessLogic.Preview;
 using NorvoFen.RuntimeBusinessLogic.PlugIns;
 using NorvoFen.RuntimeBusinessLogic.Template.Themes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
@@ -37,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 	/// per-user settings storages, the license manager and the lazily created web project.
 	/// </summary>
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-	public abstract class RuntimeBusinessLogicHost : RuntimeBaseHost, IRuntimeBusinessLogicHost, IWebEnvironment, ILicensingAppHostConnector, IBackupEnvironment
+	public abstract class RuntimeBusinessLogicHost : RuntimeBaseHost, IRuntimeBusinessLogicHost, IFolderStorageEnvironment, IWebEnvironment, ILicensingAppHostConnector, IBackupEnvironment
 	{
 		#region local instance variables
 
@@ -359,6 +361,14 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		public abstract string ExpandCommonUrlParameters(string url);
 
 		/// <summary>
+		/// Null: the folder storage manager takes its default place for the kind.
+		/// </summary>
+		public virtual DirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind)
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// Lazily creates the project on first access and wires the loaded, closed and closing
 		/// handlers only at that moment.
 		/// </summary>
@@ -424,7 +434,17 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 
 		public WebProject ManufactureNewWebProject(bool isReadOnly)
 		{
-			WebProject webProject = new WebProject(this, isReadOnly);
+			// The context hands on the environments that this host (or its subclass) provides.
+			var context = new WebProjectContext
+			{
+				WebEnvironment = this,
+				CachingEnvironment = this as ICachingEnvironment,
+				PersistanceEnvironment = this as IPersistanceEnvironment,
+				GlobalFolderEnvironment = this as IGlobalFolderEnvironment,
+				PreviewOutputWebServerEnvironment = this as IPreviewOutputWebServerEnvironment,
+				WebNotificationEnvironment = this as IWebNotificationEnvironment
+			};
+			WebProject webProject = new WebProject(context, isReadOnly ? ReadOnlyMode.ReadOnly : ReadOnlyMode.Writable);
 
 			return webProject;
 		}

@@ -27,7 +27,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Database
 			bool enable,
 			DataCacheManager cacheManager,
 			WebProject project,
-			bool closeWebProject)
+			bool closeWebProject = false)
 		{
 			_enable = enable;
 
@@ -99,7 +99,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Database
 
 					// The project is reloaded from its base folder to pick up whatever changed
 					// while it was closed.
-					_project.Load(new ZspFileOrDirectoryInfo(_project.SettingsGeneral.BaseFolder));
+					_project.Load(new ZspFileOrDirectoryInfo(_project.SettingsGeneral.BaseFolder.FullName));
 				}
 
 				if (_cacheManager != null && _active)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using System.Reflection;
 using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;

@@ -512,6 +512,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			NumberOfQueriesFromDatabase++;
 			var result = runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteNonQuery());
 			InvalidateData(cacheInformation);
+			OnNonQueryExecuted(sql);
 			return result;
 		}
 
@@ -524,7 +525,17 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection((DbConnection)connection, null, sql, parameters, command => command.ExecuteNonQuery());
+			var result = runWithConnection((DbConnection)connection, null, sql, parameters, command => command.ExecuteNonQuery());
+			OnNonQueryExecuted(sql);
+			return result;
+		}
+
+		/// <summary>
+		/// Called after each statement that ExecuteNonQuery ran, so that a querier can tell others
+		/// that the data changed.
+		/// </summary>
+		protected virtual void OnNonQueryExecuted(string sql)
+		{
 		}
 
 		/// <summary>Runs the statements one after another on one connection.</summary>

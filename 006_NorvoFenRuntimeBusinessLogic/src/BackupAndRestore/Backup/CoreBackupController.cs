@@ -8,6 +8,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
+using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -125,7 +126,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
         foreach (var folder in sourceFolderPath.SafeGetDirectories())
         {
           // Any subfolder under an excluded path is skipped together with its whole subtree.
-          if (excludeFolderPaths != null && excludeFolderPaths.Any(folder.StartsWith))
+          if (excludeFolderPaths != null && excludeFolderPaths.Any(excluded => excluded != null && folder.FullName.StartsWithNoCase(excluded.FullName)))
           {
             // Skip directory
             continue;
@@ -135,6 +136,74 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
           // again.
           var innerRelativeRelativeFolderPath = string.IsNullOrEmpty(relativeFolderPath) ? null : ZspPathHelper.Combine(relativeFolderPath, folder.Name);
           await doCollectFilesAsync(backupTargetWriter, folder, true, progress, cancellationToken, innerRelativeRelativeFolderPath, excludeFolderPaths).ConfigureAwait(false);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Writes the project's files to the target (the whole root tree, or the project without the
+    /// parts the information leaves out), with the data downloaded from the web server when asked,
+    /// while the database cache scavenging is paused; then hands the finished ZIP file on to the
+    /// web server and the local cloud locations that the information names.
+    /// </summary>
+    private async Task<CoreBackupResult> createBackupAsync(CoreBackupInformation information, Cancelable progress, CancellationToken cancellationToken)
+    {
+      var baseFolder = _project.SettingsGeneral.BaseFolder;
+      await _targetWriter.StartBackupAsync(information.BackupDestinationFolderPath?.FullName, cancellationToken).ConfigureAwait(false);
+      var finished = false;
+      try
+      {
+        using (new DBCacheScavengingPauser(!information.DisableDbScaveningPauser, _cachingEnvironment?.SqlCacheManager, _project, information.ReopenProjectAfterBackup))
+        {
+          var excludeFolderPaths = new List<DirectoryInfo>();
+          if (!information.CopyWholeProjectRootTree)
+          {
+            if (!information.IncludeMedia)
+            {
+              excludeFolderPaths.Add(_project.SettingsGeneral.MediaFolder);
+            }
+            if (!information.IncludeCurrentLayout)
+            {
+              excludeFolderPaths.Add(_project.SettingsGeneral.LocalLayoutsFolder);
+            }
+            if (!information.IncludeTemplates)
+            {
+              excludeFolderPaths.Add(_project.SettingsGeneral.LocalWidgetsFolder);
+              excludeFolderPaths.Add(_project.SettingsGeneral.LocalHtmlFragmentsFolder);
+            }
+          }
+
+          await doCollectFilesAsync(_targetWriter, baseFolder, true, progress, cancellationToken, null, excludeFolderPaths).ConfigureAwait(false);
+
+          if (information.DownloadOnlineData)
+          {
+            var onlineDataFolderPath = await new DownloadOnlineDataFromServerController(_project).FetchBackupAsync(progress, cancellationToken).ConfigureAwait(false);
+            if (!string.IsNullOrEmpty(onlineDataFolderPath))
+            {
+              await doCollectFilesAsync(_targetWriter, new DirectoryInfo(onlineDataFolderPath), true, progress, cancellationToken, "OnlineData").ConfigureAwait(false);
+            }
+          }
+        }
+
+        var resultPath = await _targetWriter.FinishAsync(progress, cancellationToken).ConfigureAwait(false);
+        finished = true;
+
+        if (information.WantPublishToWebServer && _targetWriter.CanPublishToWebserver)
+        {
+          await new OnlineBackupController(_project).DoOnlineBackupAsync(progress, resultPath, cancellationToken).ConfigureAwait(false);
+        }
+        if (information.CloudLocationUniqueNames is { Length: > 0 } && _targetWriter.CanPublishToWebserver)
+        {
+          await new LocalCloudBackupController(_project).DoLocalCloudBackupAsync(progress, information.CloudLocationUniqueNames, resultPath, cancellationToken).ConfigureAwait(false);
+        }
+
+        return new CoreBackupResult { ResultingFileOrFolderPath = resultPath };
+      }
+      finally
+      {
+        if (!finished)
+        {
+          _targetWriter.Cleanup();
         }
       }
     }
@@ -181,9 +250,9 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
       }
 
       // Use FileOptions.Asynchronous for true async file I/O and a reasonably large buffer.
-      await using var sourceStream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read, FileShare.Read, bufferSize: 128 * 1024, FileOptions.Asynchronous | FileOptions.SequentialScan);
+      using var sourceStream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read, FileShare.Read, bufferSize: 128 * 1024, FileOptions.Asynchronous | FileOptions.SequentialScan);
       // FileShare.None keeps other writers off the destination while it is copied.
-      await using var destinationStream = new FileStream(destinationFilePath, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write, FileShare.None, bufferSize: 128 * 1024, FileOptions.Asynchronous | FileOptions.SequentialScan);
+      using var destinationStream = new FileStream(destinationFilePath, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write, FileShare.None, bufferSize: 128 * 1024, FileOptions.Asynchronous | FileOptions.SequentialScan);
 
       await sourceStream.CopyToAsync(destinationStream, bufferSize: 128 * 1024, cancellationToken).ConfigureAwait(false);
     }

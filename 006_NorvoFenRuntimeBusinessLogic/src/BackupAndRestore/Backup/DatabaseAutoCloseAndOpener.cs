@@ -36,7 +36,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
         {
           LogAndTraceHelper.LogInfo($"[{nameof(DatabaseAutoCloseAndOpener)}.{nameof(DatabaseAutoCloseAndOpener)}] Before Closing SQL CE.");
           // The read-only flag must match how the database was opened for the close to find it.
-          SqlCeHelper.CloseSqlCe(_project.DatabaseInformation.DatabaseFilePath.FullName, readOnly: project?.ReadOnlyMode == ReadOnlyMode.ReadOnly);
+          SqlCeHelper.CloseSqlCe(_project.DatabaseInformation.DatabaseFilePath.FullName, isReadOnly: project?.ReadOnlyMode == ReadOnlyMode.ReadOnly);
           ConnectionPoolGuardingSqlCeConnection.CloseAllSimilar(_project.DatabaseInformation.ConnectionString);
           LogAndTraceHelper.LogInfo($"[{nameof(DatabaseAutoCloseAndOpener)}.{nameof(DatabaseAutoCloseAndOpener)}] Finished closing SQL CE.");
         }

@@ -98,14 +98,14 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
 
             // FileMode.Create overwrites an existing copy of the same name, and a cancelled copy
             // can leave a truncated file behind.
-            await using (var sourceStream = new System.IO.FileStream(
+            using (var sourceStream = new System.IO.FileStream(
                 zipFilePath.FullName,
                 System.IO.FileMode.Open,
                 System.IO.FileAccess.Read,
                 System.IO.FileShare.Read,
                 bufferSize: 128 * 1024,
                 options: System.IO.FileOptions.Asynchronous | System.IO.FileOptions.SequentialScan))
-            await using (var destinationStream = new System.IO.FileStream(
+            using (var destinationStream = new System.IO.FileStream(
                 destinationFilePath.FullName,
                 System.IO.FileMode.Create,
                 System.IO.FileAccess.Write,
@@ -165,7 +165,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
             // factor of 3 and 7 days, files older than 21 days are deleted.
             var olderThan = DateTime.Now.AddDays(
                 -ProjectBackupController.KeepOldBackupsFrequencyFactor
-                * new ProjectBackupSettings(this.project).ScheduledBackupFrequencyDays);
+                * new ProjectBackupSettings(this.project, null).ScheduledBackupFrequencyDays);
 
             // Hinweis: Hier tatsächlich auch nach allen Backups schauen, nicht nur die eigenem. Also
             // altmodische Backup-Dateien werden auch weggeputzt.

@@ -49,10 +49,10 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
             // without a marker.
             string type = args.Direction switch
             {
-                LoggingEventArgs.DirectionType.Cmd => "[FTP-C]",
-                LoggingEventArgs.DirectionType.Response => "[FTP-S]",
-                LoggingEventArgs.DirectionType.Information => "[FTP-I]",
-                LoggingEventArgs.DirectionType.OnDemand => "[FTP-O]",
+                LoggingEventArgs.DirectionType.FromClient => "[FTP-C]",
+                LoggingEventArgs.DirectionType.FromServer => "[FTP-S]",
+                LoggingEventArgs.DirectionType.Informative => "[FTP-I]",
+                LoggingEventArgs.DirectionType.Other => "[FTP-O]",
                 _ => "[FTP-?]"
             };
 

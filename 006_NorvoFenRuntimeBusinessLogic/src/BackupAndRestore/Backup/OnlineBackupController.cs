@@ -131,7 +131,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
 
             DateTime deleteOlderThanDate = DateTime.Now.AddDays(
                 -ProjectBackupController.KeepOldBackupsFrequencyFactor
-                * new ProjectBackupSettings(this.project).ScheduledBackupFrequencyDays);
+                * new ProjectBackupSettings(this.project, null).ScheduledBackupFrequencyDays);
 
             var mgr = new OnlineBackupHistoryManager(this.project);
 

@@ -96,7 +96,7 @@ public sealed class ProjectBackupSettings
                 this.project.SettingsDynamic["CreateBackup.DestinationFolderPath"], 
                 this.backupEnvironment.FolderStorageManager.BackupFolder?.FullName), 
                 this.backupEnvironment.FolderStorageManager.BackupFolder?.FullName) ?? string.Empty)
-                .SafeCheckCreate();
+                .CheckCreate();
         set
         {
             // Saved relative to the backup folder so the setting survives moving that folder.

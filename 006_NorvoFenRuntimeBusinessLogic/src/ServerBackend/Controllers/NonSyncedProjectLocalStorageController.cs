@@ -17,8 +17,12 @@ public sealed class NonSyncedProjectLocalStorageController
     /// </summary>
     private const string FileName = "syncsettings.json";
 
+    private readonly FileInfo _filePath;
+    private JObject _values;
+
     public NonSyncedProjectLocalStorageController(DirectoryInfo projectBaseFolderPath)
     {
+        _filePath = projectBaseFolderPath?.CombineFile(FileName);
     }
 
     /// <summary>
@@ -30,4 +34,33 @@ public sealed class NonSyncedProjectLocalStorageController
         get;
         set;
     } = true;
+
+    /// <summary>
+    /// A value of the project's own sync state (kept in the project folder, not synced itself);
+    /// null when not set.
+    /// </summary>
+    public JToken this[string name]
+    {
+        get => values[name];
+        set
+        {
+            values[name] = value;
+            if (AutoPersist)
+            {
+                Persist();
+            }
+        }
+    }
+
+    public void Persist()
+    {
+        if (_filePath != null)
+        {
+            _filePath.Directory?.Create();
+            File.WriteAllText(_filePath.FullName, values.ToString(Formatting.Indented));
+        }
+    }
+
+    private JObject values =>
+        _values ??= _filePath != null && _filePath.Exists ? JObject.Parse(File.ReadAllText(_filePath.FullName)) : new JObject();
 }

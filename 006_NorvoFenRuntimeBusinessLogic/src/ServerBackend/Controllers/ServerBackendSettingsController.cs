@@ -9,7 +9,9 @@ using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
 using System;
+using System.IO;
 using System.Text;
+using NorvoFen.CommonInterfaces;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
@@ -34,7 +36,7 @@ public sealed class ServerBackendSettingsController : BaseServerBackendControlle
         _localSettings = new NonSyncedProjectLocalStorageController(context.BaseFolderPath);
     }
 
-    private bool AutoPersist
+    public bool AutoPersist
     {
         get => _localSettings.AutoPersist;
         set => _localSettings.AutoPersist = value;
@@ -56,7 +58,7 @@ public sealed class ServerBackendSettingsController : BaseServerBackendControlle
             // unset fields.
             if (fiVersionJson.Exists)
             {
-                var json = fiVersionJson.ReadAllText(Encoding.UTF8);
+                var json = File.ReadAllText(fiVersionJson.FullName, Encoding.UTF8);
 
                 // Parsing runs inside the protector, so a malformed file is handled there rather
                 // than crashing the load.
@@ -86,7 +88,7 @@ public sealed class ServerBackendSettingsController : BaseServerBackendControlle
             var fiLegacyVersionJson = _globalFolderEnvironment.FolderStorageManager.ServerBackendFilesFolder.CombineFile("version.json");
             if (fiLegacyVersionJson.Exists)
             {
-                var json = fiLegacyVersionJson.ReadAllText(Encoding.UTF8);
+                var json = File.ReadAllText(fiLegacyVersionJson.FullName, Encoding.UTF8);
 
                 JsonReadProtector.Protect(fiLegacyVersionJson, json, () =>
                 {
@@ -131,6 +133,74 @@ public sealed class ServerBackendSettingsController : BaseServerBackendControlle
     /// <summary>
     /// Identifies the client machine through the license hardware ID.
     /// </summary>
+    /// <summary>
+    /// The token under which the server keeps this project; null until it was put on a server.
+    /// </summary>
+    public string MyProjectToken
+    {
+        get => (string)_localSettings[nameof(MyProjectToken)];
+        set => _localSettings[nameof(MyProjectToken)] = value;
+    }
+
+    /// <summary>
+    /// The server's revision of the last upload or download; 0 before the first.
+    /// </summary>
+    public int MyLastCommitRevision
+    {
+        get => (int?)_localSettings[nameof(MyLastCommitRevision)] ?? 0;
+        set => _localSettings[nameof(MyLastCommitRevision)] = value;
+    }
+
+    /// <summary>
+    /// The project's files as they were at the last sync; null before the first.
+    /// </summary>
+    public ServerBackendFileItemModel[] MyLastSyncedFileList
+    {
+        get => _localSettings[nameof(MyLastSyncedFileList)]?.ToObject<ServerBackendFileItemModel[]>();
+        set => _localSettings[nameof(MyLastSyncedFileList)] = value == null ? null : JArray.FromObject(value);
+    }
+
+    public DateTime? LastSyncedToServer
+    {
+        get => (DateTime?)_localSettings[nameof(LastSyncedToServer)];
+        set => _localSettings[nameof(LastSyncedToServer)] = value;
+    }
+
+    public DateTime? LastSyncedFromServer
+    {
+        get => (DateTime?)_localSettings[nameof(LastSyncedFromServer)];
+        set => _localSettings[nameof(LastSyncedFromServer)] = value;
+    }
+
+    /// <summary>
+    /// The project syncs with a server backend once it has a project token there; false when the
+    /// sync state can't be read.
+    /// </summary>
+    public bool SafeIsServerBackendMode
+    {
+        get
+        {
+            try
+            {
+                return !string.IsNullOrEmpty(MyProjectToken);
+            }
+            catch (Exception x)
+            {
+                x.LogWarn($"[{nameof(ServerBackendSettingsController)}] Sync state not readable.");
+                return false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Writes the sync state and the project's dynamic settings (needed where AutoPersist is off).
+    /// </summary>
+    public void Persist()
+    {
+        _localSettings.Persist();
+        Context.SettingsDynamic.Flush();
+    }
+
     public static string ClientToken => LicenseManager.Instance.CurrentHardwareID;
 
     /// <summary>

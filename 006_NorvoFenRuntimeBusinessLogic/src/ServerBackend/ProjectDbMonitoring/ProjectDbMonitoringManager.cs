@@ -78,19 +78,19 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.ProjectDbMonitoring
         }
 
         /// <summary>
-        /// Active only for a loaded project that is not SQL CE 3.5, is in server backend mode, and
+        /// Active only for a loaded project that is in server backend mode, and
         /// is allowed to sync by the global kill switch.
         /// </summary>
         private bool getIsActive()
         {
             if (this._project != null && this._project.IsLoaded)
             {
-                if (this._project.DatabaseInformation.DatabaseType != NorvoFen.Data.DataAccessServices.DatabaseTypes.SqlCe35)
+                // WebDatabaseType knows no older SQL CE 3.5 format that would be left out here.
                 {
                     var backendSettings1 = new ServerBackendSettingsController(this._project, this._project.Context.GlobalFolderEnvironment);
                     if (backendSettings1.SafeIsServerBackendMode)
                     {
-                        if (GlobalServerBackendKillSwitch.IsAllowedToUseServerSync)
+                        if (GlobalServerBackendKillSwitch.IsAllowedToUseServerBackend)
                         {
                             return true;
                         }

@@ -57,9 +57,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
                     this.project,
                     info.BackupEnvironment,
                     info.CachingEnvironment,
-                    info.PhpCheckEnvironment,
                     info.LayoutAndVariantLocator,
-                    new ZipFileBackupTargetWriter(info.GlobalFolderEnvironment, this.project, true));
+                    new ZipFileBackupTargetWriter(info.GlobalFolderEnvironment, this.project));
 
                 backupController.CreateBackup(
                     new CoreBackupInformation
@@ -138,7 +137,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
 
                 var sccreenshotController = new WebPageImageGenerationController(info.RenderingContext);
 
-                var imageGenerationResult = sccreenshotController.Print(
+                var imageGenerationResult = sccreenshotController.PrintAsync(
                     new WebPageImageGenerationInformation
                     {
                         ImageGenerationImplementation = info.ImageGenerationImplementation,
@@ -154,7 +153,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
                         SleepSeconds = this.getSleepSeconds(),
                         AllowBuild = true,
                         KeepTemporarySerializedFiles = ConvertHelper.ToBoolean(ConfigurationManager.AppSettings["printing.keepTemporarySerializedFiles"]),
-                    });
+                    }).GetAwaiter().GetResult();
 
                 LogCentral.SafeLogInfo($"[SCRSHT] Projekt-Screenshot ERFOLGREICH erstellt nach '{imageGenerationResult.ImageFilePath}' (File exists?: '{imageGenerationResult.ImageFilePath?.Exists ?? false}').");
 

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Helper;
+using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Packaging;
 using NorvoFen.RuntimeBusinessLogic.ProjectsManagement;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -135,7 +136,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 				// Scavenging of the SQL cache is paused for the whole switch, so cached data is
 				// not dropped while the layout files are half replaced.
 				using (DBCacheScavengingPauser pauser =
-					new DBCacheScavengingPauser(true, host, host.SqlCacheManager, webProject, false))
+					new DBCacheScavengingPauser(true, host.SqlCacheManager, webProject, false))
 				{
 					// Set
 					webProject.SettingsLayout.LayoutFolderName = layout.FolderNameIntelligent;

@@ -267,17 +267,17 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 		base.Load(row);
 		if (row != null)
 		{
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _id, row["ID"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _pageID, row["PageID"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _name, row["Name"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(ref _entail, row["Entail"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _categoryName, row["Category"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _uiName, row["UIName"]);
+			NorvoFen.Data.DBHelper.ReadField(out _id, row["ID"]);
+			NorvoFen.Data.DBHelper.ReadField(out _pageID, row["PageID"]);
+			NorvoFen.Data.DBHelper.ReadField(out _name, row["Name"]);
+			NorvoFen.Data.DBHelper.ReadField(ref _entail, row["Entail"]);
+			NorvoFen.Data.DBHelper.ReadField(out _categoryName, row["Category"]);
+			NorvoFen.Data.DBHelper.ReadField(out _uiName, row["UIName"]);
 			// Read through Value so it lands in the values dictionary rather than a separate
 			// field.
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out string value, row["Value"]);
+			NorvoFen.Data.DBHelper.ReadField(out string value, row["Value"]);
 			Value = value;
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _rawDynamicSettingsString, row["DynamicSettings"]);
+			NorvoFen.Data.DBHelper.ReadField(out _rawDynamicSettingsString, row["DynamicSettings"]);
 		}
 		_loadedFromDynamicSettings = false;
 	}
@@ -389,14 +389,14 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 		// included.
 		storeToDynamicSettings();
 		// A fresh GUID is written on every store, even when nothing else changed.
-		row["UniqueStoreID"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(System.Guid.NewGuid());
-		row["PageID"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteFieldInteger(num, 0, System.DBNull.Value);
-		row["Name"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_name);
-		row["Value"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(Value);
-		row["Entail"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_entail);
-		row["Category"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_categoryName);
-		row["UIName"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_uiName);
-		row["DynamicSettings"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(NorvoFen.RuntimeBusinessLogic.Webbing.Base.WebEntityBase.StoreDynamicSettings(_dynamicSettings));
+		row["UniqueStoreID"] = NorvoFen.Data.DBHelper.WriteField(System.Guid.NewGuid());
+		row["PageID"] = NorvoFen.Data.DBHelper.WriteFieldInteger(num, 0, System.DBNull.Value);
+		row["Name"] = NorvoFen.Data.DBHelper.WriteField(_name);
+		row["Value"] = NorvoFen.Data.DBHelper.WriteField(Value);
+		row["Entail"] = NorvoFen.Data.DBHelper.WriteField(_entail);
+		row["Category"] = NorvoFen.Data.DBHelper.WriteField(_categoryName);
+		row["UIName"] = NorvoFen.Data.DBHelper.WriteField(_uiName);
+		row["DynamicSettings"] = NorvoFen.Data.DBHelper.WriteField(NorvoFen.RuntimeBusinessLogic.Webbing.Base.WebEntityBase.StoreDynamicSettings(_dynamicSettings));
 	}
 
 	private void storeToDynamicSettings()

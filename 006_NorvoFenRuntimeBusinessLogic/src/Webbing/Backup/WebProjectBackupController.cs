@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -146,7 +147,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
         this._backupEnvironment.ReloadWebProjectOnFolderPathChange;
 
       using (var dbCacheScavengingPauser =
-        new DBCacheScavengingPauser(this._host,
+        new DBCacheScavengingPauser(true,
           this._host.SqlCacheManager, this._webProject, false))
       {
         try

@@ -235,46 +235,46 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 		public override void Load(DataRow row)
 		{
 			base.Load(row);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _id, row["ID"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _name, row["Name"]);
+			NorvoFen.Data.DBHelper.ReadField(out _id, row["ID"]);
+			NorvoFen.Data.DBHelper.ReadField(out _name, row["Name"]);
 			// Passed by ref so the field keeps its default of true when the column holds no value.
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(ref _isActive, row["Active"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _description, row["Description"]);
-			Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _categoryName, row["CategoryName"]);
+			NorvoFen.Data.DBHelper.ReadField(ref _isActive, row["Active"]);
+			NorvoFen.Data.DBHelper.ReadField(out _description, row["Description"]);
+			NorvoFen.Data.DBHelper.ReadField(out _categoryName, row["CategoryName"]);
 			{
 				int role;
-				Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out role, row["Role"]);
+				NorvoFen.Data.DBHelper.ReadField(out role, row["Role"]);
 				_role = (UserRole)role;
 			}
 			// The import columns are read only when the table has them, so rows without these
 			// columns still load.
 			if(row.Table.Columns.Contains("ImportSourceGuid"))
 			{
-				Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(ref _importSourceGuid, row["ImportSourceGuid"]);
+				NorvoFen.Data.DBHelper.ReadField(ref _importSourceGuid, row["ImportSourceGuid"]);
 			}
 			if(row.Table.Columns.Contains("ImportConfigurationUniqueID"))
 			{
-				Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(ref _importConfigurationUniqueID, row["ImportConfigurationUniqueID"]);
+				NorvoFen.Data.DBHelper.ReadField(ref _importConfigurationUniqueID, row["ImportConfigurationUniqueID"]);
 			}
 		}
 
 		protected override void Store(DataRow row, StoreInformation storeInformation)
 		{
 			base.Store(row, storeInformation);
-			row["Name"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_name);
-			row["Role"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField((int)_role);
-			row["Active"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_isActive);
-			row["Description"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_description);
+			row["Name"] = NorvoFen.Data.DBHelper.WriteField(_name);
+			row["Role"] = NorvoFen.Data.DBHelper.WriteField((int)_role);
+			row["Active"] = NorvoFen.Data.DBHelper.WriteField(_isActive);
+			row["Description"] = NorvoFen.Data.DBHelper.WriteField(_description);
 			// The raw field is written, not CategoryName, so an unset category stays empty in the
 			// database instead of storing the default name.
-			row["CategoryName"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_categoryName);
+			row["CategoryName"] = NorvoFen.Data.DBHelper.WriteField(_categoryName);
 			if(row.Table.Columns.Contains("ImportSourceGuid"))
 			{
-				row["ImportSourceGuid"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_importSourceGuid);
+				row["ImportSourceGuid"] = NorvoFen.Data.DBHelper.WriteField(_importSourceGuid);
 			}
 			if(row.Table.Columns.Contains("ImportConfigurationUniqueID"))
 			{
-				row["ImportConfigurationUniqueID"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_importConfigurationUniqueID);
+				row["ImportConfigurationUniqueID"] = NorvoFen.Data.DBHelper.WriteField(_importConfigurationUniqueID);
 			}
 		}
 

@@ -164,7 +164,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 			{
 				foreach(DataRow row in table.Rows)
 				{
-					Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
+					NorvoFen.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
 					if(!string.IsNullOrEmpty(name))
 					{
 						names.Add(name);
@@ -192,7 +192,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 			{
 				foreach(DataRow row in table.Rows)
 				{
-					Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
+					NorvoFen.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
 					if(!string.IsNullOrEmpty(name))
 					{
 						names.Add(name);
@@ -214,7 +214,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 			{
 				foreach(DataRow row in table.Rows)
 				{
-					Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
+					NorvoFen.Data.DBHelper.ReadField(out string name, row["CategoryName"]);
 					if(!string.IsNullOrEmpty(name))
 					{
 						names.Add(name);

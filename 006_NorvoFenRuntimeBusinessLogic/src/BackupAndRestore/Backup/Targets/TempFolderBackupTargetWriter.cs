@@ -4,7 +4,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaLongPaths;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBase.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets
@@ -19,7 +19,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets
 
 		private string _temporaryFolderPath;
 
-		public TempFolderBackupTargetWriter(WebProject webProject, IRuntimeBusinessLogicHost host, string alternativeBaseFolderPath = null) : base(webProject, host)
+		public TempFolderBackupTargetWriter(WebProject webProject, string alternativeBaseFolderPath = null) : base(webProject)
 		{
 			_temporaryFolderPath = alternativeBaseFolderPath;
 			// Only a self-created GUID folder under the temp path is deleted on cleanup. A folder
@@ -47,6 +47,14 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets
 		{
 			string destProcessedFilePath = ZlpPathHelper.Combine(_temporaryFolderPath, relativeFilePath);
 			ProducerFileHelper.CopyFile(new ZlpFileInfo(filePath), new ZlpFileInfo(destProcessedFilePath), new CopySink(progress));
+		}
+
+		/// <summary>
+		/// Removes a file that an earlier step of the same backup added.
+		/// </summary>
+		public override void RemoveFile(string relativeFilePath, Cancelable progress)
+		{
+			ZlpSafeFileOperations.SafeDeleteFile(ZlpPathHelper.Combine(_temporaryFolderPath, relativeFilePath));
 		}
 
 		private class CopySink : ICopyFileEventsSink

@@ -1,5 +1,6 @@
 // NorvoFen.Data (a product assembly that is not in the repository; only 006 uses it): the querier of a project's
 // SQL CE database file, on 018's AdoNetBaseQuerier and the System.Data.SqlServerCe provider.
+using NorvoFen.Data.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -18,6 +19,12 @@ namespace NorvoFen.Data.SqlCe
         public override object LockObject { get; set; } = new object();
 
         public IExternalConnectionProvider ExternalConnectionProvider { get; set; }
+
+        public event EventHandler<DataModifiedEventArgs> DatabaseDataModified;
+
+        protected override void OnNonQueryExecuted(string sql) => NotifyDataModified(sql);
+
+        internal void NotifyDataModified(string sql) => DatabaseDataModified?.Invoke(this, new DataModifiedEventArgs(sql));
 
         public override string QuotePrefix => "[";
 

@@ -13,9 +13,12 @@ namespace NorvoFen.Data.SqlCe
 {
     public sealed class DataSqlCeUpdater : AdoNetBaseUpdater<SqlCeCommand, SqlCeConnection, SqlCeDataAdapter, SqlCeParameter>
     {
+        private readonly IAdoNetQuerier _associatedQuerier;
+
         public DataSqlCeUpdater(IAdoNetQuerier associatedQuerier)
             : base(associatedQuerier)
         {
+            _associatedQuerier = associatedQuerier;
         }
 
         public override string QuotePrefix => "[";
@@ -56,6 +59,7 @@ namespace NorvoFen.Data.SqlCe
             DataAdapter.RowUpdated += (sender, e) =>
             {
                 HandleRowUpdated(e);
+                (_associatedQuerier as DataSqlCeQuerier)?.NotifyDataModified(e.Command.CommandText);
                 if (e.StatementType == StatementType.Insert)
                     LastIdentityValue = Convert.ToInt32(((DbParameter)e.Command.Parameters["@ID"]).Value, CultureInfo.InvariantCulture);
             };

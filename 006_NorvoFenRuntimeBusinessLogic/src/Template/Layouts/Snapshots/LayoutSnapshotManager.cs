@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBase.UrlHandling;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.Helper;
+using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
 using NorvoFen.RuntimeBusinessLogic.Template.ThemedCssControl.Archiving;
@@ -366,12 +367,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots
                 // Cache scavenging stays paused until the using block ends, so the whole apply
                 // runs against one cache state.
                 using (
-                    new DBCacheScavengingPauser(
-                        populateWithTemplateColors: true,
-                        host: host,
-                        sqlCacheManager: host.SqlCacheManager,
-                        webProject: webProject,
-                        addTranslationsByLanguage: false))
+                    new DBCacheScavengingPauser(true, host.SqlCacheManager, webProject, false))
                 {
                     // The variant file name is stored before anything is applied, so if a later
                     // step fails the setting already names the new variant.

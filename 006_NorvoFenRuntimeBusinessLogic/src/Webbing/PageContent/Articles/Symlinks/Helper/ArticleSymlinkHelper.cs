@@ -43,7 +43,7 @@ public static class ArticleSymlinkHelper
 		if (table != null)
 		{
 			ret.AddRange(from DataRow row in table.Rows
-						 select Ralvenor.VoyagerLibrary.Data.DBHelper.ReadFieldInteger(row["ID"]));
+						 select NorvoFen.Data.DBHelper.ReadFieldInteger(row["ID"]));
 		}
 
 		return ret.ToArray();

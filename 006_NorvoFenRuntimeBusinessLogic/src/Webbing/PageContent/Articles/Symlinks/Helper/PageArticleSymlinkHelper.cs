@@ -24,7 +24,7 @@ public static class PageArticleSymlinkHelper
 		if (table != null)
 		{
 			ret.AddRange(from DataRow row in table.Rows 
-						 select Ralvenor.VoyagerLibrary.Data.DBHelper.ReadFieldInteger(row["PageID"]));
+						 select NorvoFen.Data.DBHelper.ReadFieldInteger(row["PageID"]));
 		}
 
 		return ret.ToArray();
