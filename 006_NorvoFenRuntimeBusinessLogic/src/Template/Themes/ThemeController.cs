@@ -43,7 +43,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             webProject.Settings.ThemeFolderName = theme.FolderName;
             webProject.Settings.Store(new OutputInformation());
 
-            _host.ApplicationCacheManager.ClearAll();
+            _host.AppCacheManager.ClearAll();
         }
 
         /// <summary>
