@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 
 
 namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection

@@ -118,6 +118,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
 
 
     /// <summary>
+    /// Gets the folder of the layout's own themes.
+    /// </summary>
+    public ZlpDirectoryInfo LocalThemesFolder {
+      get { return new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, "themes")); }
+    }
+
+
+    /// <summary>
     /// Gets the folder for the meta content.
     /// </summary>
     /// <value>The meta content folder.</value>

@@ -9,7 +9,6 @@ using System.Threading;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBase.Xml;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
