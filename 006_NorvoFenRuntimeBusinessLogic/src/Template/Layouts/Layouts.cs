@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Helper;
+using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Packaging;
 using NorvoFen.RuntimeBusinessLogic.ProjectsManagement;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -24,6 +25,7 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
+using NorvoFen.RuntimeBase.Files;
 
 #endregion
 
@@ -135,7 +137,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 				// Scavenging of the SQL cache is paused for the whole switch, so cached data is
 				// not dropped while the layout files are half replaced.
 				using (DBCacheScavengingPauser pauser =
-					new DBCacheScavengingPauser(true, host, host.SqlCacheManager, webProject, false))
+					new DBCacheScavengingPauser(true, host.SqlCacheManager, webProject, false))
 				{
 					// Set
 					webProject.SettingsLayout.LayoutFolderName = layout.FolderNameIntelligent;
@@ -167,9 +169,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 							ProducerFileHelper.SafeDeleteDirectoryContents(templateLink.TemplateFolder,
 								new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.SafeDeleteDirectoryContents(
-								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.PreviewFlavor)), new LayoutDeleteDirectoryContentsHelper());
+								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.Preview)), new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.SafeDeleteDirectoryContents(
-								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.OutputFlavor)), new LayoutDeleteDirectoryContentsHelper());
+								templateLink.GetOutputTemplateMediaFolder(new StoreInformation(OutputFlavor.Output)), new LayoutDeleteDirectoryContentsHelper());
 							ProducerFileHelper.CopyFolderTree(layoutFolder, templateLink.TemplateFolder,
 																			  new LayoutCopyFolderTreeHelper());
 

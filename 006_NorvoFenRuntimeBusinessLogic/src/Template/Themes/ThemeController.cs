@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 {
@@ -42,7 +43,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             webProject.Settings.ThemeFolderName = theme.FolderName;
             webProject.Settings.Store(new OutputInformation());
 
-            _host.ApplicationCacheManager.ClearAll();
+            _host.AppCacheManager.ClearAll();
         }
 
         /// <summary>

@@ -7,9 +7,11 @@ using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	public class TemplateOrLayoutCssGridConverter
 	{
 		private readonly IRuntimeBusinessLogicHost _host;
