@@ -109,19 +109,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                         // For other styles all files go out in a single SendFileAsync batch, and
                         // the callback is invoked once with null instead of once per file.
                         string outputBaseFolder = _project.SettingsOutput.GetOutputBaseFolder().FullName;
-                        var info = new SendFileInformation() { CompressFilesIfAvailable = true };
+                        var info = new SendFileInformation();
                         foreach (var fp in fps) {
                             string remoteFolderPath = publishingServer.ServerFolder;
                             // The remote folder is the server folder plus the file's directory
                             // relative to the output base. For example, with base C:\out, file
                             // C:\out\img\a.png and server folder /www, the relative folder is
                             // "img" and the remote folder is /www/img.
-                            string relativeFolderPath = ZspPathHelper.GetRelativePath(outputBaseFolder, ZspPathHelper.SplitPath(fp).DriveOrShareAndDirectory);
+                            string relativeFolderPath = ZspPathHelper.GetRelativePath(outputBaseFolder, ZspPathHelper.SplitPath(fp.FullName).DriveOrShareAndDirectory);
                             remoteFolderPath = ZspPathHelper.CombineVirtual(remoteFolderPath, relativeFolderPath);
-                            // This relative file path is used only to order the files in the
-                            // batch. It is not the target path.
-                            string relativeFilePath = ZspPathHelper.Combine(relativeFolderPath, fp.Name);
-                            info.Files.Add(new SingleSendFileInformation() { LocalFilePath = fp.FullName, RemoteFolderPath = remoteFolderPath, RemoteRelativeFilePathForSorting = relativeFilePath });
+                            info.Files.Add(new SingleSendFileInformation() { LocalFilePath = fp.FullName, RemoteFolderPath = remoteFolderPath });
                         }
                         await engine.SendFileAsync(info, cancellationToken).ConfigureAwait(false);
                         processedOneFileAction?.Invoke(null);
@@ -182,7 +179,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
             var outputBaseFolderPath = _project.SettingsOutput.GetOutputBaseFolder().FullName;
             // The remote folder is built from the file's directory relative to the output base, in
             // the same way as in DoCopyFilesAsync.
-            string relativeFolderPath = ZspPathHelper.GetRelativePath(outputBaseFolderPath, ZspPathHelper.SplitPath(filePath).DriveOrShareAndDirectory);
+            string relativeFolderPath = ZspPathHelper.GetRelativePath(outputBaseFolderPath, ZspPathHelper.SplitPath(filePath.FullName).DriveOrShareAndDirectory);
             remoteFolderPath = ZspPathHelper.CombineVirtual(remoteFolderPath, relativeFolderPath);
 
             var engine = await GetPublishingEngineAsync(cancellationToken).ConfigureAwait(false);
@@ -198,9 +195,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                     await engine.SendFolderAsync(info, cancellationToken).ConfigureAwait(false);
                 }
                 else {
-                    var relativeFilePath = ZspPathHelper.Combine(relativeFolderPath, filePath.Name);
-                    var info = new SendFileInformation() { CompressFilesIfAvailable = true };
-                    info.Files.Add(new SingleSendFileInformation() { LocalFilePath = filePath.FullName, RemoteFolderPath = remoteFolderPath, RemoteRelativeFilePathForSorting = relativeFilePath });
+                    var info = new SendFileInformation();
+                    info.Files.Add(new SingleSendFileInformation() { LocalFilePath = filePath.FullName, RemoteFolderPath = remoteFolderPath });
                     await engine.SendFileAsync(info, cancellationToken).ConfigureAwait(false);
                 }
             }
@@ -286,21 +282,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
             if (_gui != null) {
                 // When no files are reported, the engine cached the request: nothing is counted as
                 // uploaded, but the page count still advances.
-                if (args?.Files != null && args.Files.Length > 0) {
-                    if (args.Files.Length == 1) {
-                        var file = args.Files[0];
-                        var size = file?.FileSize;
-                        var duration = args.TransferDuration;
-                        var fileName = file?.LocalFilePath?.Name;
-                        _gui.NotifyUploaded(size ?? 0, duration);
-                        _gui.Log(string.IsNullOrEmpty(fileName) ? Properties.Resources.FileUploaded : string.Format(Properties.Resources.FileUploadedStart, fileName));
-                    }
-                    else {
-                        var size = args.Files.Sum(f => f.FileSize);
-                        var duration = args.TransferDuration;
-                        _gui.NotifyUploaded(size, duration);
-                        _gui.Log(string.Format(Properties.Resources.MultipleFilesUploaded, args.Files.Length));
-                    }
+                if (args?.LocalFilePath != null) {
+                    var fileName = args.LocalFilePath.Name;
+                    _gui.NotifyUploaded(args.FileSize, args.TransferDuration);
+                    _gui.Log(string.IsNullOrEmpty(fileName) ? Properties.Resources.FileUploaded : string.Format(Properties.Resources.FileUploadedStart, fileName));
                 } // else: If the engine cached the transfer request, it's okay here
                 _gui.IncPage();
                 _gui.CheckAsyncStopProcessing();
@@ -321,10 +306,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
         void IPublishingEventSink.OnLog(BasePublishingEngine sender, PublishingEventSinkLogArgs args) {
             string typeDescr;
             switch (args.Direction) {
-                case LoggingEventArgs.DirectionType.Outbound: typeDescr = "[C]"; break;
-                case LoggingEventArgs.DirectionType.Inbound: typeDescr = "[S]"; break;
-                case LoggingEventArgs.DirectionType.Internal: typeDescr = "[I]"; break;
-                case LoggingEventArgs.DirectionType.Outer: typeDescr = "[O]"; break;
+                case LoggingEventArgs.DirectionType.FromClient: typeDescr = "[C]"; break;
+                case LoggingEventArgs.DirectionType.FromServer: typeDescr = "[S]"; break;
+                case LoggingEventArgs.DirectionType.Informative: typeDescr = "[I]"; break;
+                case LoggingEventArgs.DirectionType.Other: typeDescr = "[O]"; break;
                 default: typeDescr = "[?]"; break;
             }
             var msg = string.IsNullOrEmpty(typeDescr) ? args.Message : typeDescr + " " + args.Message;
@@ -412,7 +397,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                     // The concatenation order does not decide the final order; the sort by
                     // absolute path does.
                     var jobs = pageCopyJobsWithoutDuplicates.Concat(pageCopyJobs).ToList();
-                    jobs.Sort((x, y) => SendFileInformation.CompareForSorting(x.AbsolutePath, y.AbsolutePath));
+                    jobs.Sort((x, y) => string.Compare(x.AbsolutePath, y.AbsolutePath, StringComparison.OrdinalIgnoreCase));
                     await opm.ProcessCopyJobsAsync(jobs, cancellationToken).ConfigureAwait(false);
                     if (!isServerChangeJob) { isServerChangeJob = jobs.Any(j => j.IsServerBackendJob); }
                     jobs.ForEach(job => job.Delete());
@@ -431,7 +416,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                     _gui?.SetProgressText("Dateien veröffentlichen:");
                     _gui?.SetPageCount(pageNonCopyJobs.Count + nonPageNonCopyJobs.Count + 1);
                     var jobs = nonPageNonCopyJobs.Concat(pageNonCopyJobs).ToList();
-                    jobs.Sort((x, y) => SendFileInformation.CompareForSorting(x.AbsolutePath, y.AbsolutePath));
+                    jobs.Sort((x, y) => string.Compare(x.AbsolutePath, y.AbsolutePath, StringComparison.OrdinalIgnoreCase));
                     while (jobs.Count > 0) {
                         cancellationToken.ThrowIfCancellationRequested();
                         var job = jobs[0];

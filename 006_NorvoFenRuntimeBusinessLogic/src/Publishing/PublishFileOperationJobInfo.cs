@@ -250,7 +250,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
                         FROM [PublishFileOperationJob] 
                         WHERE [ID]=@ID", dataQuerier.CreateParameterCollection(new DbParameter[]
                 {
-                    ((IDataParameterCreator)WebProject.DataQuerier).CreateParameter("@ID", ID)
+                    ((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("@ID", ID)
                 }), new DataCacheInformation(new[] { "PublishFileOperationJob" }));
             }
         }

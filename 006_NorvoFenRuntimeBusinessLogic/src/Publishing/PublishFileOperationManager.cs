@@ -25,18 +25,11 @@ using SyvaZa.Runtime.Main;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Cache.Preparing;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Cache.Preparing.Settings;
-using NorvoFen.RuntimeBusinessLogic.Layouts.ScssProject;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Tasking;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Publishing.ModifyingInformation;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Single.Reusable;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Single;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Single.Modifying;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
@@ -47,14 +40,9 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting;
 
 using ZetaShortPaths;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Pages.Frames;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Rendering.Editing;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Rendering.Scoping;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Web;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 
 using Newtonsoft.Json.Converters;
-using NorvoFen.Data.Storage;
 using NorvoFen.RuntimeBase.Images;
 using System.Runtime.InteropServices;
 
@@ -137,7 +125,7 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
     /// returns null.
     /// </summary>
     private bool isActive =>
-            WebProject.ReadOnlyMode == ReadOnlyMode.Normal &&
+            WebProject.ReadOnlyMode == ReadOnlyMode.Writable &&
             (
                 _storeInformation == null ||
                 _storeInformation.OutputFlavor.HasFlag(OutputFlavor.Output)

@@ -1,9 +1,11 @@
 namespace NorvoFen.RuntimeBusinessLogic.Publishing
 {
+using System;
+using System.Configuration;
 using Common;
 using CommonInterfaces;
-using Configuration;
-using LicensingV17;
+using LicensingV125;
+using Ralvenor.VoyagerLibrary.Common;
 using Webbing.Projects;
 
 /// <summary>
@@ -44,8 +46,8 @@ public sealed class PublishForbiddenController
 
             throw new PublishForbiddenException(
                 "Veröffentlichen ist deaktiviert." +
-                ZetaStringConstants.VCrLf +
-                ZetaStringConstants.VCrLf +
+                "\r\n" +
+                "\r\n" +
                 "Bitte erwerben Sie eine kommerzielle Lizenz.",
                 this.webProject.SettingsDynamic["publishingDisabled.additionalJson"] as string);
         }

@@ -114,14 +114,10 @@ public sealed class PublishingEngineConfigFactory
 
     private ProducerHostingConfiguration GetProducerHostingConfiguration()
     {
-        // The current licence key, or an empty string if there is none, and the machine name are
-        // sent along with the hosting account.
         return new ProducerHostingConfiguration()
         {
             ProducerUserEMailAddress = this.publishingServer.ProducerHostingSettings.UserName,
             ProducerUserPassword = this.publishingServer.ProducerHostingSettings.Password,
-            ClientLicenseKey = LicensingV17.LicenseManager.Instance.CurrentKey ?? string.Empty,
-            ClientMachineName = Environment.MachineName,
             Proxy = this.publishingServer.ProducerHostingSettings.WebProxy,
             ServerWebServiceUri = "https://hostingupload.example/17.2/v1.0/hosting-communication/",
             ApiKey = "YOUR_API_KEY",
@@ -138,10 +134,6 @@ public sealed class PublishingEngineConfigFactory
             UserName = this.publishingServer.UserName,
             Password = this.publishingServer.Password,
             SftpSshSettings = this.publishingServer.SftpSshSettings,
-            DisableSftp4 = this.publishingServer.DisableSftp4,
-            IgnoreCloseErrors = this.publishingServer.IgnoreSftpCloseErrors,
-            // Workaround for old versions of Cerberus
-            EnableRedundantCreateTimeWorkaround = this.publishingServer.EnableRedundantCreateTimeWorkaround,
         };
 
         // The key comes either from text held in the settings or from a file path; None leaves
@@ -208,21 +200,9 @@ public sealed class PublishingEngineConfigFactory
             // Must be used when using OpcodeOnly (calling DataClose() / Abort())
             // and can be used if not using it normally.
             EnableImproperDataCloseWorkaround = this.publishingServer.EnableImproperDataCloseWorkaround,
-            // for e.g. 1&1 “access failed” trying to upload to removed IP,
-            // see also http://doc.filezilla-project.org/?page=howto_behind_vista_firewall:
-            IgnorePassiveModeAddress = this.publishingServer.IgnorePassiveModeAddress,
-            // Some FTP Servers (e.g. Cerberus FTP Server) don’t support "EPSV" so we have to 
-            // disable ExtendedPassiveMode  for compatibility.
-            ExtendedPassiveMode = this.publishingServer.ExtendedPassiveMode,
-            // Some FTP Servers (e.g. Microsoft-IIS/6.0) don’t support to connect on passive port
-            // before sending PORT/EPSV to server.
-            ConnectPassiveLater = this.publishingServer.ConnectPassiveLater,
             // Allows finding out if current folder (or an empty string) or a folder ""/""
             // does actually exist (instead of just returning false for that “folder”).
             AlternativeDirectoryDetection = this.publishingServer.AlternativeDirectoryDetection,
-            ForceExtendedDataChannelCommand = this.publishingServer.ForceExtendedDataChannelCommand,
-            PauseBeforeUploadClose = this.publishingServer.PauseBeforeUploadClose,
-            EnableBrokenShutdownWorkaround = this.publishingServer.EnableBrokenShutdownWorkaround,
         };
 
         // As for SFTP, the stored proxy only counts when UseProxy is on.

@@ -61,7 +61,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
                 if (publishingEngine?.Configuration?.SupportsDownloadingFromServer ?? false)
                 {
                     LogAndTraceHelper
-                        .LogInfo("Publish engine „" + publishingEngine.Configuration.Identifier + "“ does support downloading from server. Getting now.");
+                        .LogInfo("Publish engine „" + publishingEngine.Configuration.GetType().Name + "“ does support downloading from server. Getting now.");
 
                     await publishingEngine.OpenAsync(new OpenInformation(), cancellationToken).ConfigureAwait(false);
 
@@ -163,7 +163,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
                 else
                 {
                     LogAndTraceHelper
-                        .LogInfo("Publish engine „" + publishingEngine?.Configuration?.Identifier + "“ does NOT support downloading from server. Done.");
+                        .LogInfo("Publish engine „" + publishingEngine?.Configuration?.GetType().Name + "“ does NOT support downloading from server. Done.");
                     return null;
                 }
             }

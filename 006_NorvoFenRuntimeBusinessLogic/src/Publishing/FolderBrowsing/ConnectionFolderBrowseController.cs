@@ -8,7 +8,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Testing.PublishConnectionFacade.Impl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;
@@ -57,7 +56,7 @@ public sealed class ConnectionFolderBrowseController
 
                 try
                 {
-                    if (publishingEngine?.Configuration?.SupportsFolderBrowsing is true)
+                    if (publishingEngine?.Configuration is SyvaZa.Runtime.Protocols.FtpProtocol.FtpConfiguration)
                     {
                         return await doBrowseFtpAsync(startFolder, cancelable, allowRoot, cancellationToken).ConfigureAwait(false);
                     }
@@ -85,7 +84,7 @@ public sealed class ConnectionFolderBrowseController
         // Throws when the user cancelled, so long listings stop from inside the logging callback.
         CancelHelper.CheckThrowCancel(args.UserState as Cancelable);
 
-        if (args.Level is not (LoggingLevel.Information or LoggingLevel.MajorError))
+        if (args.Level is not (LoggingLevel.Info or LoggingLevel.Error))
         {
             return;
         }
@@ -93,19 +92,19 @@ public sealed class ConnectionFolderBrowseController
         string sLogMessage;
         switch (args.Direction)
         {
-            case DirectionType.Sent:
+            case DirectionType.FromClient:
                 sLogMessage = "[S]";
                 break;
 
-            case DirectionType.Received:
+            case DirectionType.FromServer:
                 sLogMessage = "[R]";
                 break;
 
-            case DirectionType.Incoming:
+            case DirectionType.Informative:
                 sLogMessage = "[I]";
                 break;
 
-            case DirectionType.Outgoing:
+            case DirectionType.Other:
                 sLogMessage = "[O]";
                 break;
 

@@ -117,7 +117,7 @@ sealed class ServerFileModifyProcessorUrlRewriteConfiguration : ServerFileModify
                 // The encoding read from the server file is reused for writing, so the merge does
                 // not change the file's encoding.
                 var content = checkInsertReplaceRewrites(UnicodeString.ReadTextFile(new FileInfo(localBackupFolderPath), out var encoding), (ModifyServerFileInformationUrlRewriteConfiguration)modifyInfo);
-                UnicodeString.WriteTextFile(new FileInfo(localBackupFolderPath), content, encoding, false, UnicodeString.HtmlCharSetChange.None);
+                UnicodeString.WriteTextFile(new FileInfo(localBackupFolderPath), content, encoding, false, UnicodeString.HtmlCharSetChange.Leave);
                 var sendFileInformation = new SendFileInformation();
                 sendFileInformation.Files.Add(
                     new SingleSendFileInformation

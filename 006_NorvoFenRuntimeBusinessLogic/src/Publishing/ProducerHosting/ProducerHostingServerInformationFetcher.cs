@@ -5,7 +5,6 @@ using ZetaAsync;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Testing.PublishConnectionFacade.Impl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using SyvaZa.Runtime.Main;

@@ -1,8 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using NorvoFen.RuntimeBase.DataClasses;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Testing.PublishConnectionFacade.Impl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.Base;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Layouts.Styles.Articles;
 using ServerBackend.Controllers;
-using ServerBackend.Model;
-using ServerBackend.Repositories;
 using Webbing.Projects;
 using Webbing.PublishingSettings;
 

@@ -131,7 +131,7 @@ public class WebServerRequirementsTestController
                 continue;
             }
             await createFolderByUploadingTemporaryFileAsync(serverFolder, publishingEngine, permission, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
-            if (!(publishingEngine?.Configuration?.SupportsChmodExecution ?? false))
+            if (!(publishingEngine?.Configuration?.SupportsCommandExecution ?? false))
             {
                 continue;
             }
@@ -245,7 +245,7 @@ public class WebServerRequirementsTestController
             result.PhpServerVersionRaw = match.Groups[1].Value.Trim();
             // Extensions are sorted, and an empty list is stored as null, which HasExtension
             // treats as every extension missing.
-            List<string> list = (from ext in Regex.Matches(content, "PHPEXTSTART_(.*?)_PHPEXTEND").Where((Match ext) => ext.Success)
+            List<string> list = (from ext in Regex.Matches(content, "PHPEXTSTART_(.*?)_PHPEXTEND").Cast<Match>().Where((Match ext) => ext.Success)
                                  select ext.Groups[1].Value.Trim()).ToList();
             list.Sort();
             result.PhpExtensions = ((list.Count > 0) ? list.ToArray() : null);

@@ -8,7 +8,6 @@ using Ralvenor.VoyagerLibrary.Logging;
 using Common;
 using CommonInterfaces;
 using FolderStorages;
-using LocalizationProviding;
 using Properties;
 using Requirements;
 using ZetaShortPaths;
@@ -262,24 +261,24 @@ public sealed class ConnectionTestController
     {
         CancelHelper.CheckThrowCancel(args.UserState as Cancelable, null);
 
-        if (args.Level != LoggingLevel.Debug && args.Level != LoggingLevel.Trace)
+        if (args.Level != LoggingLevel.Debug && args.Level != LoggingLevel.Verbose)
         {
             string directionStr;
             switch (args.Direction)
             {
-                case LoggingEventArgs.DirectionType.Sent:
+                case LoggingEventArgs.DirectionType.FromClient:
                     directionStr = "[S]";
                     break;
 
-                case LoggingEventArgs.DirectionType.Received:
+                case LoggingEventArgs.DirectionType.FromServer:
                     directionStr = "[R]";
                     break;
 
-                case LoggingEventArgs.DirectionType.Input:
+                case LoggingEventArgs.DirectionType.Informative:
                     directionStr = "[I]";
                     break;
 
-                case LoggingEventArgs.DirectionType.Output:
+                case LoggingEventArgs.DirectionType.Other:
                     directionStr = "[O]";
                     break;
 

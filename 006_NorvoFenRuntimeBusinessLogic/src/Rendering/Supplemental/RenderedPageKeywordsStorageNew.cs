@@ -57,7 +57,7 @@ public class RenderedPageKeywordsStorageNew : WebManagerBase
 			sb.Append(sanitizedKeyword);
 		}
 
-		using (IDataUpdater du = WebProject.DataQuerier?.CreateUpdater())
+		using (IAdoNetUpdater du = WebProject.DataQuerier?.CreateUpdater())
 		{
 			du?.Open(new("PageKeyword"), $@"SELECT * FROM [PageKeyword] WHERE [PageID]={_currentPageID}");
 			// Reuses the existing row for this page or adds one, so each page keeps at most one

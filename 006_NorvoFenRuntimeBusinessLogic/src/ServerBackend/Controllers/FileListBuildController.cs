@@ -10,6 +10,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Cloud;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.ProjectLocking;
 using ZetaLongPaths;
 using ZetaLongPaths.Native;
+using NorvoFen.RuntimeBase.Collections;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
 {

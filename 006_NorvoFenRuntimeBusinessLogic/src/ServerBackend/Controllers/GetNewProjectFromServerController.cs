@@ -106,7 +106,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
                     // skipped and never deleted.
                     if (!IsInsideFolder(subFolder, path))
                         return;
-                    path.SafeDelete();
+                    ZlpSafeFileOperations.SafeDeleteFile(path);
             });
             
             // First we must split all items into blocks
@@ -170,7 +170,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
             webProject.Events.CheckOpen.Add((sender, e) =>
             {
                 e.Success = true;
-            }, true);
+            });
 
             webProject.Load(new ZlpFileOrDirectoryInfo(subFolder));
 

@@ -1,9 +1,7 @@
 using System;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
-using NorvoFen.RuntimeBusinessLogic.Core.Embedding.Context;
 using NorvoFen.RuntimeBusinessLogic.Database;
-using NorvoFen.RuntimeBusinessLogic.PHX.Builder.Common;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;

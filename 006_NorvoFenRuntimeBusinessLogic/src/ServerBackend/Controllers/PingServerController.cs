@@ -1,5 +1,6 @@
 #region
 
+using NorvoFen.CommonInterfaces;
 using System;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -8,7 +9,6 @@ using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebsiteContexts;
 
 #endregion
 

@@ -1,5 +1,6 @@
 #region
 
+using NorvoFen.CommonInterfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,12 +8,10 @@ using System.Linq;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBusinessLogic.Helper;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Helper;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebsiteContexts;
 
 #pragma warning disable EX0012 // MessageBox.Show shall not be used within RuntimeBusinessLogic.
 
@@ -222,7 +221,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
       {
         BaseFolderPath = Context.BaseFolderPath,
         FilesToUpload = modifiedBlock.Select(
-                                             mb => Context.BaseFolderPath.CombineFile(mb.Path)
+                                             mb => new ZlpFileInfo(Context.BaseFolderPath.CombineFile(mb.Path).FullName)
                                             ).ToArray(),
         ProjectToken = projectToken
       };

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
-using NorvoFen.RuntimeBase.Diagnostics;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.Database;
@@ -16,6 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
 {
@@ -148,7 +148,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
             LogCentral.Current.Warn($"Zu löschende Datei „{removedItem.Path}“ liegt außerhalb des Projektordners und wird übersprungen.");
             return;
           }
-          projectFile.SafeDelete();
+          ZspSafeFileOperations.SafeDeleteFile(projectFile.FullName);
         });
 
 

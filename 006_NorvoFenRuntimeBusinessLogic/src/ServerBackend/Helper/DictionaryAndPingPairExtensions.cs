@@ -15,7 +15,7 @@ public static class DictionaryAndPingPairExtensions
     /// Returns the fallback only when the key is absent; a present key is passed through the cached
     /// converter for T, so a stored value must already be castable to T.
     /// </summary>
-    public static T? Value<T>(this Dictionary<string, string> dic, string key, T? fallback = default)
+    public static T? Value<T>(this Dictionary<string, object> dic, string key, T? fallback = default)
     {
         if (!dic.TryGetValue(key, out var v))
         {

@@ -58,9 +58,9 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
                 // The token is URL-encoded so that characters such as '+' or '&' do not break the
                 // query string.
                 model.Url = this.decideBaseUrl().CombineVirtual(settings.ServerCodeFolder,
-                    $"zps-backend/index.php?authToken={model.AuthToken.UrlEncode()}");
+                    $"zps-backend/index.php?authToken={PathHelper.UrlEncode(model.AuthToken)}");
                 model.DownloadCredentialsUrl = this.decideBaseUrl().CombineVirtual(settings.ServerCodeFolder,
-                    $"zps-backend/server-project-download-info.php?authToken={model.AuthToken.UrlEncode()}");
+                    $"zps-backend/server-project-download-info.php?authToken={PathHelper.UrlEncode(model.AuthToken)}");
             }
 
             return model;

@@ -150,7 +150,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
 
             foreach (var item in currentSourceFolder.SafeGetFiles())
             {
-                string relativePath = item.MakeRelativeTo(baseSourceFolder);
+                string relativePath = ZspPathHelper.GetRelativePath(baseSourceFolder.FullName, item.FullName);
                 FileInfo destination = storeServerBackendFilesFolder.CombineFile(relativePath);
 
                 var job = new RenderFileOperationJobInfo(_project, FileOperationOriginalType.Template)

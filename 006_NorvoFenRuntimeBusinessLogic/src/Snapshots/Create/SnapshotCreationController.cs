@@ -157,12 +157,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
 
                 LogCentral.SafeLogInfo($"[SCRSHT] Projekt-Screenshot ERFOLGREICH erstellt nach '{imageGenerationResult.ImageFilePath}' (File exists?: '{imageGenerationResult.ImageFilePath?.Exists ?? false}').");
 
-                if (imageGenerationResult.ImageFilePath != null && imageGenerationResult.ImageFilePath.SafeFileExists())
+                if (imageGenerationResult.ImageFilePath != null && imageGenerationResult.ImageFilePath.SafeExists())
                 {
                     LogCentral.SafeLogInfo($"[SCRSHT] Skaliere Snapshot-Screenshot nach '{screenshotFilePath}'.");
 
                     // Overwrites any existing preview file at the target path.
-                    imageGenerationResult.ImageFilePath.MoveTo(screenshotFilePath.FullName, true);
+                    screenshotFilePath.Refresh();
+                    if (screenshotFilePath.Exists)
+                    {
+                        screenshotFilePath.Delete();
+                    }
+                    imageGenerationResult.ImageFilePath.MoveTo(screenshotFilePath.FullName);
                 }
                 else
                 {

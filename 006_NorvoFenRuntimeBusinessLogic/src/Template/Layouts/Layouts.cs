@@ -9,7 +9,6 @@ using NorvoFen.LicensingV12;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Helper;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Packaging;
 using NorvoFen.RuntimeBusinessLogic.ProjectsManagement;

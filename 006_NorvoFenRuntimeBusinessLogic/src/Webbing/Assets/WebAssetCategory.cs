@@ -321,7 +321,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
         // This reads IsEmpty after the row is built but before Update assigns the new ID.
         bool isInsert = IsEmpty;
 
-        using (IDataUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
+        using (IAdoNetUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
         {
             dataUpdater?.Open(
                 new DataCacheInformation("AssetCategory"),
@@ -335,7 +335,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
         // For an update, the ObjectID is written again in a second pass using the same ID query.
         if (!isInsert)
         {
-            using (IDataUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
+            using (IAdoNetUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
             {
                 dataUpdater?.Open(
                     new DataCacheInformation("AssetCategory"),

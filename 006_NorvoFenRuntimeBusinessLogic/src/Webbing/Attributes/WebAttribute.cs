@@ -431,7 +431,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 		{
 			WebProject.DependencyManager.CheckDependencies(this, NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies.DependencyCheckMode.BeforeStore, storeInformation);
 		}
-		using (NorvoFen.Data.Abstract.IDataUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
+		using (Ralvenor.VoyagerLibrary.Data.Base.IAdoNetUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
 		{
 			// An ID of 0 matches no row, so a new row is added and Update writes the generated ID
 			// back into _id.

@@ -1160,7 +1160,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 }
             }
 
-            using (IDataUpdater up = WebProject.DataQuerier?.CreateUpdater())
+            using (IAdoNetUpdater up = WebProject.DataQuerier?.CreateUpdater())
             {
                 up?.Open(new DataCacheInformation("Page"), $"SELECT * FROM [Page] WHERE [ID]={_id}");
                 DataRow row = up?.CheckGetOrAddNewRow();
@@ -2004,7 +2004,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 HashSet<string> kwsToBeRemoved = _initialMetaKeywords.Except(_metaKeywords).ToHashSet();
                 if (kwsToBeAdded.Any() && containsNonEmptyKeywords(kwsToBeAdded))
                 {
-                    using (IDataUpdater up = WebProject.DataQuerier?.CreateUpdater())
+                    using (IAdoNetUpdater up = WebProject.DataQuerier?.CreateUpdater())
                     {
                         up?.Open(new DataCacheInformation("PageIndexKeyword"), "SELECT TOP 1 *\r\n                            FROM [PageIndexKeyword] ");
                         foreach (string keyword in kwsToBeAdded)

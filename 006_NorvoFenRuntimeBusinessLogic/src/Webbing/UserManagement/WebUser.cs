@@ -343,7 +343,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 			{
 				base.Store(storeInformation);
 
-				using IDataUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater();
+				using IAdoNetUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater();
 				dataUpdater?.Open(new DataCacheInformation(new[] { "User" }), "SELECT * FROM [User] WHERE [ID]=" + _id);
 				var row = dataUpdater?.CheckGetOrAddNewRow();
 

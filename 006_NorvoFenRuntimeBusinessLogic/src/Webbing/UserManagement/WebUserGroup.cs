@@ -287,7 +287,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 			if(WebProject.ReadOnlyMode != ReadOnlyMode.ReadOnly)
 			{
 				base.Store(storeInformation);
-				using(IDataUpdater du = WebProject.DataQuerier?.CreateUpdater())
+				using(IAdoNetUpdater du = WebProject.DataQuerier?.CreateUpdater())
 				{
 					du?.Open(new DataCacheInformation("UserGroup"), $@"SELECT * FROM [UserGroup] WHERE [ID]={_id}");
 					DataRow row = du?.CheckGetOrAddNewRow();

@@ -8,7 +8,6 @@ using NorvoFen.RuntimeBase.Serialization;
 using NorvoFen.RuntimeBase.UrlHandling;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
-using NorvoFen.RuntimeBusinessLogic.Helper;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;

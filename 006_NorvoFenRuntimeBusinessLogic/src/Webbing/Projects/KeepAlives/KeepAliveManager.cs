@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Data.Base;
 using System;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
@@ -86,7 +87,7 @@ public class KeepAliveManager
 		if (now - _lastKeepAlive > _keepAliveInterval)
 		{
 			_lastKeepAlive = now;
-			using (IDataUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
+			using (IAdoNetUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
 			{
 				// Only the user name is quote-escaped; the machine name and handle go into the SQL
 				// as they are.

@@ -355,7 +355,7 @@ public class ProjectMover : IDisposable
 
                                     // A new parameter collection is built for each row, and the
                                     // same INSERT text is reused.
-                                    IDataParameterCollection? list =
+                                    IAdoNetParameterCollection? list =
                                         destinationConfiguration.DataQuerier?.CreateParameterCollection();
 
                                     fieldIndex = 0;
