@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.ServerBackend.Helper;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
 #pragma warning disable EX0012 // MessageBox.Show shall not be used within RuntimeBusinessLogic.
 

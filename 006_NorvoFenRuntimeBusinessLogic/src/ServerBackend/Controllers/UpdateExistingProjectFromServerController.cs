@@ -15,7 +15,7 @@ using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApiModels;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
-using ZetaShortPaths;
+
 
 namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
 {
@@ -148,7 +148,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
             LogCentral.Current.Warn($"Zu löschende Datei „{removedItem.Path}“ liegt außerhalb des Projektordners und wird übersprungen.");
             return;
           }
-          ZspSafeFileOperations.SafeDeleteFile(projectFile.FullName);
+          ZetaShortPaths.ZspSafeFileOperations.SafeDeleteFile(projectFile.FullName);
         });
 
 

@@ -259,6 +259,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
 
         public KeepAliveManager KeepAliveManager => _keepAliveManager ??= new KeepAliveManager(this);
         public CloudManager CloudManager => _cloudManager ??= new CloudManager(this);
+        public NorvoFen.RuntimeBusinessLogic.ServerBackend.ProjectDbMonitoring.ProjectDbMonitoringManager ProjectDbMonitoringManager => _projectDbMonitoringManager ??= new(this);
+        private NorvoFen.RuntimeBusinessLogic.ServerBackend.ProjectDbMonitoring.ProjectDbMonitoringManager _projectDbMonitoringManager;
         /// <summary>
         /// The lock manager captures the folder at creation time. Clear drops it, so after a reload
         /// it is created again for the new folder.
