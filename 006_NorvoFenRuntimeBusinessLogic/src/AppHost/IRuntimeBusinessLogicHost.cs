@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBase.Logging;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.PlugIns;
+using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.RuntimeBusinessLogic.Template.Themes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
@@ -30,6 +31,8 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
         , IWebEnvironment
         , ILicensingAppHostConnector
         , IBackupEnvironment
+        , IGlobalFolderEnvironment
+        , IPhpCheckEnvironment
         {
         ILicenseCheckInformer LicenseCheckInformer { get; } 
 

@@ -3122,5 +3122,131 @@ namespace NorvoFen.RuntimeBusinessLogic.Properties {
                 return ResourceManager.GetString("WebProjectUpgradeConverter_checkNeedUpgradeDatabaseDueToProgram_TooOld", resourceCulture);
             }
         }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode1 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode1", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle1 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle1", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode2 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode2", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle2 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle2", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode3 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode3", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle3 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle3", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode4 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode4", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle4 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle4", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode5 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode5", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle5 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle5", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode6 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode6", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle6 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle6", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode7 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode7", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle7 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle7", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode8 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode8", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle8 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle8", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode9 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode9", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle9 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle9", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddCode10 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddCode10", resourceCulture);
+            }
+        }
+        
+        internal static string Str_RenderAreaGrid_FreewareVersionAddTitle10 {
+            get {
+                return ResourceManager.GetString("Str_RenderAreaGrid_FreewareVersionAddTitle10", resourceCulture);
+            }
+        }
+        
+        internal static string SR_ConnectionPoolGuardingConnection_DoDispose_FailedToRemoveAConnectionPoolGuardForTheConnectionString {
+            get {
+                return ResourceManager.GetString("SR_ConnectionPoolGuardingConnection_DoDispose_FailedToRemoveAConnectionPoolGuardForTheConnectionString", resourceCulture);
+            }
+        }
     }
 }
