@@ -14,6 +14,7 @@ namespace Sgml
         public bool IgnoreDtd { get; set; }
         public string DocType { get; set; }
         public TextReader InputStream { get; set; }
+        public TextWriter ErrorLog { get; set; }
 
         public void SetBaseUri(string uri) => _baseUri = uri ?? string.Empty;
 

@@ -89,6 +89,11 @@ namespace ZetaLongPaths
             File.Move(FullName, destination.FullName);
         }
 
+        public void CopyTo(string destinationFilePath, bool overwriteExisting)
+        {
+            File.Copy(FullName, destinationFilePath, overwriteExisting);
+        }
+
         public void Delete()
         {
             if (Exists) File.Delete(FullName);

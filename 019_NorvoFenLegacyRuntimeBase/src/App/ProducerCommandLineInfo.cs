@@ -23,6 +23,10 @@ namespace NorvoFen.LegacyRuntimeBase.App
 					// Keeps the first two characters, so en-US gives en.
 					Language2 = value.Length > 2 ? value.Substring(0, 2) : value;
 				}
+				else if (param.Length < arg.Length && string.Equals(param, "portable", StringComparison.OrdinalIgnoreCase))
+				{
+					IsPortable = true;
+				}
 			}
 		}
 
@@ -35,5 +39,10 @@ namespace NorvoFen.LegacyRuntimeBase.App
 		/// The language with two characters, like "en" or "de", or null.
 		/// </summary>
 		public string Language2 { get; private set; }
+
+		/// <summary>
+		/// Started with the -portable switch (a run from a removable drive).
+		/// </summary>
+		public bool IsPortable { get; private set; }
 	}
 }

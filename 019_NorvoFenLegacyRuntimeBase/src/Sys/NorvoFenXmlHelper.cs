@@ -102,6 +102,22 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
             }
 
             break;
+          case ReadType.Optional:
+          case ReadType.Required:
+          case ReadType.Mandatory:
+            // The template XML holds a field either as an attribute (type, name) or as a child
+            // element with text or CDATA (the other columns).
+            var attribute = nodeParent.Attributes?[fieldValueCarrier];
+            if (attribute != null)
+            {
+              readValue = attribute.Value;
+            }
+            else if (nodeParent.SelectSingleNode(fieldValueCarrier) is XmlElement element)
+            {
+              readValue = element.InnerText;
+            }
+
+            break;
         }
 
         if (readValue == null)
@@ -139,7 +155,16 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
       ReadAttributeValue,
 
       /// <summary>Read CDATA section value</summary>
-      ReadCdataSection
+      ReadCdataSection,
+
+      /// <summary>Read the attribute of that name, or else the text of the child element (a template XML field that may be missing)</summary>
+      Optional,
+
+      /// <summary>As Optional, for a field that the template XML always has</summary>
+      Required,
+
+      /// <summary>As Required</summary>
+      Mandatory
     }
   }
 }

@@ -113,7 +113,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
         /// A render GUI with no display: messages go to the central log, progress and paging calls
         /// are ignored, and the level argument does not affect which log method is used.
         /// </summary>
-        private class DummyPublishEnvironment : IRenderGui
+        private class DummyPublishEnvironment : IRenderGui, IPublishEvents
         {
 
             public void OnPublishing(PublishingEventArgs args)

@@ -1,3 +1,4 @@
+using ICloneableExtended = Ralvenor.EnterpriseLibrary.Common.ICloneableExtended;
 using System;
 using System.Xml;
 using ZetaLongPaths;

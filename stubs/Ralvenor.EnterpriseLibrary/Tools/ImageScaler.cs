@@ -43,10 +43,18 @@ namespace Ralvenor.EnterpriseLibrary.Tools
             return scale(image, Math.Min(1.0, (double)maxHeight / image.Height));
         }
 
+        public static Image ScaleImage(Image image, int newWidth, int newHeight)
+        {
+            return scale(image, Math.Max(1, newWidth), Math.Max(1, newHeight));
+        }
+
         private static Image scale(Image image, double factor)
         {
-            var width = Math.Max(1, (int)Math.Round(image.Width * factor));
-            var height = Math.Max(1, (int)Math.Round(image.Height * factor));
+            return scale(image, Math.Max(1, (int)Math.Round(image.Width * factor)), Math.Max(1, (int)Math.Round(image.Height * factor)));
+        }
+
+        private static Image scale(Image image, int width, int height)
+        {
             var result = new Bitmap(width, height);
             result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             using (var graphics = Graphics.FromImage(result))

@@ -180,9 +180,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build
 					#region Constructors 
 
 						/// <summary>
-						/// Passes no link creation test.
+						/// Uses the normal input and output contexts of the project.
 						/// </summary>
-						public RebuildAllBuildParameterInfo(WebProject webProject, StoreInformation storeInformation): base(webProject, storeInformation, (ILinkCreationTest)null)
+						public RebuildAllBuildParameterInfo(WebProject webProject, StoreInformation storeInformation): base(webProject, storeInformation)
 						{
 						}
 

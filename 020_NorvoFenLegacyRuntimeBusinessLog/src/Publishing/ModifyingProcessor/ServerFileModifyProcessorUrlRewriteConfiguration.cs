@@ -67,7 +67,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.ModifyingProcessor
                 // copy's encoding.
                 var content = UnicodeString.ReadTextFile(new ZlpFileInfo(localPath), out encoding);
                 var merged = checkInsertReplaceRewrites(content, (ModifyServerFileInformationUrlRewriteConfiguration)modifyInfo);
-                UnicodeString.WriteTextFile(new ZlpFileInfo(localPath), merged, encoding, false, UnicodeString.HtmlCharSetChange.None);
+                UnicodeString.WriteTextFile(new ZlpFileInfo(localPath), merged, encoding, false, UnicodeString.HtmlCharSetChange.Leave);
 
                 publishingEngine.SendFile(new SendFileInformation { Files = { new SingleSendFileInformation { LocalFilePath = localPath, RemoteFolderPath = rfolder } } });
                 ZlpSafeFileOperations.SafeDeleteDirectory(topDir);

@@ -100,7 +100,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 			{
 				// Any command type other than the two testable ones ends the whole run, skipping
 				// any configurations that follow it.
-				if (extCfg.CommandType != ExternalProcessCommandType.ExecuteCommand &&
+				if (extCfg.CommandType != ExternalProcessCommandType.SendFileCommand &&
 					extCfg.CommandType != ExternalProcessCommandType.SendFolderCommand)
 				{
 					return;
@@ -167,7 +167,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 							}
 						}
 
-						if (extCfg.CommandType == ExternalProcessCommandType.ExecuteCommand)
+						if (extCfg.CommandType == ExternalProcessCommandType.SendFileCommand)
 						{
 							// The root path lets the external program map the local file to a
 							// remote path.

@@ -90,8 +90,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
 			// otherwise the encrypted address goes into the form.
 			strBody = strBody.Replace("%EMAIL", _environment.WebProject.AttributeManager.LookupGlobalAttributeValue("disable-encrypted-form-email-address").ToBoolean() ? formAsset.EMailAddress : formAsset.EncryptedEMailAddress);
 
-			var successPageID = formAsset.SuccessPageUrl.ExtractObjectIDString(ObjectType.Page);
-			var errorPageID = formAsset.ErrorPageUrl.ExtractObjectIDString(ObjectType.Page);
+			var successPageID = WebHelper.ExtractObjectIDString(formAsset.SuccessPageUrl, ObjectType.Page);
+			var errorPageID = WebHelper.ExtractObjectIDString(formAsset.ErrorPageUrl, ObjectType.Page);
 
 			var successPage = _environment.WebProject.PageManager.GetPageByObjectID(successPageID);
 			var errorPage = _environment.WebProject.PageManager.GetPageByObjectID(errorPageID);

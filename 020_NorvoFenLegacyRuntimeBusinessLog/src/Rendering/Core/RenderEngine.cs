@@ -34,7 +34,7 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.RobotsTxt;
-using RenderingContext = NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Contexts.RenderingContext;
+using RenderingContext = NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.RenderingContext;
 using Entities = NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities;
 
 #endregion
@@ -594,7 +594,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                             }
                             finally
                             {
-                                if (renderPage != null) renderPage.Dispose();
+                                if (renderPage != null) ((IDisposable)renderPage).Dispose();
                             }
                         }
                     }
@@ -639,7 +639,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
             content = content.Replace("{fingerprint}", Guid.NewGuid().ToString("N"));
             content = content.Replace("{licensehash}", _host.LicenseManager.LicenseKeyHash);
             content = content.Replace("{version}", _host.ApplicationBuildVersion.ToString());
-            UnicodeString.WriteTextFile(filePath, content, UnicodeString.DetectHtmlEncoding(content), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+            UnicodeString.WriteTextFile(filePath, content, UnicodeString.DetectHtmlEncoding(content), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
             _publishManager.AddTodoJobCopy(filePath);
         }
 
@@ -722,13 +722,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                     if ((job.StoreInformation.OutputFlavor & OutputFlavor.PreviewFlavor) != OutputFlavor.NoneFlavor)
                     {
                         var output = textContent;
-                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
                     }
                     //// output part
                     if ((job.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != OutputFlavor.NoneFlavor)
                     {
                         string output = compressionProcessor.CheckCompress(textContent);
-                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
                     }
                     return true;
                 }
@@ -768,7 +768,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                         // Preview keeps inline-editing placeholders by expanding them; output
                         // removes them before compressing.
                         output = new PreviewManager(_host).ExpandInlineEditingPlaceholdersExtended(output, true);
-                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
                     }
                     //// output part
                     if ((job.StoreInformation.OutputFlavor & OutputFlavor.OutputFlavor) != OutputFlavor.NoneFlavor)
@@ -777,7 +777,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                         string output = _processor.Process(fileContent, renderedFilePath);
                         output = PreviewManager.RemoveInlineEditingPlaceholders(output, false);
                         output = compressionProcessor.CheckCompress(output);
-                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+                        UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
                     }
                     // Reset so that reading CurrentlyRenderedOutputFlavor outside a flavor pass
                     // throws. This is skipped if processing throws.
@@ -791,7 +791,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                 Encoding encoding;
                 string fileContent = UnicodeString.ReadTextFile(new ZlpFileInfo(job.AbsolutePath1), out encoding);
                 string output = compProc.CheckCompress(fileContent);
-                UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.ConvertUtf16toUtf8);
+                UnicodeString.WriteTextFile(renderedFilePath, output, _host.WrittenTextFileEncoding, _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
                 return true;
             }
             return false;
@@ -842,7 +842,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                 job.OperationType == RenderFileOperationType.Copy && job.OriginalType == FileOperationOriginalType.ImageAsset &&
                 job.OriginalID == imageAsset.ID && job.TemplateID == templateProject.ID &&
                 job.StoreInformation.OutputFlavor == storeInformation.OutputFlavor &&
-                job.OriginalSubType == FileOperationOriginalSubType.OutputLocation).ToList();
+                job.OriginalSubType == (int)ImageFileVersion.ContentCopy).ToList();
             if (renderFileOperationJobInfos.Count() > 1)
                 _parameterInfo.JobsToCopy.Remove(renderFileOperationJobInfos.First());
             var rfom = new RenderFileOperationManager(WebProject, storeInformation);

@@ -74,7 +74,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
                 case OutputFlavor.OutputFlavor:
                     return PageItemRetrieveActiveMode.OnlyActive;
 
-                case OutputFlavor.OutputFlavor:
                 default:
                     throw new ArgumentOutOfRangeException("currentlyRenderedOutputFlavor");
             }

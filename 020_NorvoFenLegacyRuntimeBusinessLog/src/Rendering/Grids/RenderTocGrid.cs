@@ -64,7 +64,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
         foreach (WebPageItem pageItem in relevantPageItems)
         {
           // Only the first active article marked as TOC counts; the loop stops there.
-          if (pageItem.IsItemActive())
+          if (WebPageItemManager.IsItemActive(pageItem))
           {
             RenderGridItemValues item = new RenderGridItemValues {PageItem = pageItem};
             if (item.PageItem.Type == PageItemType.Article)
@@ -91,7 +91,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
           // Items with blank names, inactive items and the TOC marker itself (not greater than its
           // own position) are skipped.
           if (!string.IsNullOrEmpty(pageItemName) && ((pageItem.GetPositionInfo() > tocItemPos) &&
-               pageItem.IsItemActive()))
+               WebPageItemManager.IsItemActive(pageItem)))
           {
             RenderGridItemValues item = GetPageItemMacros(pageItem);
             if (item.PageItem.Type == PageItemType.Article)

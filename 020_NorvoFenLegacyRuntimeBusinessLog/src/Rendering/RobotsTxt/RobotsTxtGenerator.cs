@@ -49,7 +49,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.RobotsTxt
         resultBuilder.AppendLine();
       }
 
-      if (WebProject.SettingsGeneral.SitemapGenerationOption != WebProject.SitemapGenerationOptionType.NoGeneration)
+      if (WebProject.SettingsGeneral.SitemapGenerationOption != ProjectSitemapGenerationOption.DoNotGenerateSitemap)
       {
         // Without a scope page, a temporary in-memory page at the root folder stands in so
         // sitemaps are looked up for the whole site.
@@ -88,9 +88,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.RobotsTxt
           FileType = ZlpPathHelper.GetExtension(relativeInputUrl),
           ProjectFolder = null
         },
-        sourceProject: TemplateProject,
-        targetProject: TemplateProject,
-        storeInformation: StoreInformation, allowProjectBase: false);
+        templateFrom: TemplateProject,
+        templateTo: TemplateProject,
+        storeInformation: StoreInformation);
 
       if (UrlAbsoluter.IsAbsoluteUrl(relativeVirtualPageUrl))
       {
@@ -120,7 +120,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.RobotsTxt
     {
       // The encoding is detected from the text itself; whether a BOM is written depends on the
       // host setting.
-      UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.NormalizeAsNecessary);
+      UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
     }
 
     #region Private

@@ -494,7 +494,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 			UnicodeString.WriteTextFile(filePath, xml,
 				UnicodeString.DetectHtmlEncoding(xml),
 				_host.WriteTextFilesWithBomIfApplicable,
-				UnicodeString.HtmlCharSetChange.Add);
+				UnicodeString.HtmlCharSetChange.Change);
 		}
 
 		#endregion

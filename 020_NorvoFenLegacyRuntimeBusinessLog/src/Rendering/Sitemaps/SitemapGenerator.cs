@@ -257,7 +257,7 @@ public sealed class SitemapGenerator : SitemapGeneratorBase, IRenderEnvironment 
 		return xml;
 	}
 	void writeCode (string xml, ZlpFileInfo filePath) {
-		UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Normalize);
+		UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
 	}
 	#endregion
 

@@ -1,3 +1,4 @@
+using NorvoFen.RuntimeBase.Sys.ShellLink;
 using System;
 using System.Collections.Generic;
 using System.IO;

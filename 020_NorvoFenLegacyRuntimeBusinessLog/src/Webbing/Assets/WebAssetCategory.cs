@@ -476,7 +476,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 			if (_type != AssetType.File)
 			{
 				throw new Exception(string.Format(Resources.Str_WebAssetCategory_TheCategoryMustBeOfType,
-				                                  AssetType.File.GetEnumDescription(), _type.GetEnumDescription()));
+				                                  StringHelper.GetEnumDescription(AssetType.File), StringHelper.GetEnumDescription(_type)));
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 		{
 			// Only branch categories own a source folder on disk; it is deleted with its contents
 			// before the category record.
-			if (category.Type == WebAssetCategoryType.Branch &&
+			if (category.Type == AssetType.File &&
 				category.SourceFolderAbsolute.Exists)
 			{
 				category.SourceFolderAbsolute.Delete(true);
@@ -71,7 +71,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 		/// after loopCount tries the original name is returned even if taken.
 		/// </summary>
 		public static string MakeUniqueNameOrGiveUp(
-			string myName, string[] otherNames,
+			this string myName, string[] otherNames,
 			int loopCount = 100)
 		{
 			string result = myName;

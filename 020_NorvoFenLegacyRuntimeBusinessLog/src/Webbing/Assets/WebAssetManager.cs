@@ -1169,7 +1169,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 					{
 						switch (excludeItem.MatchKind)
 						{
-							case FolderAssetIncludeExcludeItem.ValueMatchKind.Exact:
+							case FolderAssetIncludeExcludeItem.ValueMatchKind.Substring:
 								// An "Exact" item is a case-insensitive substring test on the full
 								// path, not a whole-path equality test.
 								if (file.FullName.IndexOf(excludeItem.Value, StringComparison.CurrentCultureIgnoreCase) == -1)
@@ -1216,7 +1216,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 							string value = includeItem.Value;
 							switch (includeItem.MatchKind)
 							{
-								case FolderAssetIncludeExcludeItem.ValueMatchKind.Exact:
+								case FolderAssetIncludeExcludeItem.ValueMatchKind.Substring:
 									if (file.FullName.IndexOf(value, StringComparison.CurrentCultureIgnoreCase) == -1)
 									{
 										continue;

@@ -354,7 +354,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport
                     article.Excerpt);
                 addAttribute(pageItemNode, "itemTemplateName",
                     article.ItemTemplateName);
-                foreach (DictionaryEntry entry in article.Values)
+                foreach (var entry in article.Values)
                 {
                     // Value text goes through ToString, so a null dictionary value throws here.
                     XmlElement valueNode = addChildNode(pageItemNode, "value",
@@ -373,7 +373,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport
                 {
                     XmlElement dynamicSettingsNode = pageItemNode.OwnerDocument.CreateElement("dynamicSettings");
                     pageItemNode.AppendChild(dynamicSettingsNode);
-                    foreach (DictionaryEntry entry in pageItem.DynamicSettings)
+                    foreach (var entry in pageItem.DynamicSettings)
                     {
                         XmlElement valueNode = addChildNode(dynamicSettingsNode, "value",
                             entry.Value.ToString());

@@ -165,7 +165,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 					}
 					DBHelper.ReadField(out DateTime activeBegin, row["ActiveBegin"]);
 					DBHelper.ReadField(out DateTime activeEnd, row["ActiveEnd"]);
-                    if (activeBegin.IsDateValid() || activeEnd.IsDateValid())
+                    if (DateTimeHelper.IsDateValid(activeBegin) || DateTimeHelper.IsDateValid(activeEnd))
                     {
                         DBHelper.ReadField(out bool active, row["Active"]);
                     
@@ -231,7 +231,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 					}
 					DBHelper.ReadField(out DateTime activeBegin, row["ActiveBegin"]);
 					DBHelper.ReadField(out DateTime activeEnd, row["ActiveEnd"]);
-                    if (activeBegin.IsDateValid() || activeEnd.IsDateValid())
+                    if (DateTimeHelper.IsDateValid(activeBegin) || DateTimeHelper.IsDateValid(activeEnd))
                     {
                         DBHelper.ReadField(out bool active, row["Active"]);
                         if (WebHelper.IsActive(true, activeBegin, activeEnd))
@@ -706,7 +706,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 				                                 	{
 				                                 		var parameter = (PropagateFieldToChildrenThreadQueueWorkItemCallbackParameters) parameters;
 				                                 		WebAttributeCollection attributes;
-				                                 		if (parameter.Attribute.Mode == WebAttributeMode.DataValue)
+				                                 		if (parameter.Attribute.Mode == AttributeMode.Global)
 				                                 		{
 				                                 			attributes = parameter.Attribute.WebProject.AttributeManager.
 				                                 				GetAllAttributesWithName(item.Name);

@@ -75,7 +75,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Locking
             // Locking a whole page fails with a LockException if any descendant page, or an
             // article or database on one, is already locked, before this page's own lock is
             // attempted.
-            if (depth == LockDepth.Page && !this.WebProject.SettingsGeneral.IsSingleUserMode)
+            if (depth == LockDepth.Deep && !this.WebProject.SettingsGeneral.IsSingleUserMode)
             {
                     this.checkForLockedSubPages(page);
             }

@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,7 +80,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
                             PageID = page.ID
                         };
 
-                        paragraph.Store();
+                        paragraph.Store(StoreInformation.All);
 
                         WebParagraphColumn paragraphColumn = new WebParagraphColumn(page.WebProject)
                         {
@@ -88,11 +89,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
                             PageID = page.ID
                         };
 
-                        paragraphColumn.Store();
+                        paragraphColumn.Store(StoreInformation.All);
 
                         article.ParagraphID = paragraph.ID;
                         article.ParagraphColumnID = paragraphColumn.ID;
-                        article.Store();
+                        article.Store(StoreInformation.All);
                     }
                 }
             }

@@ -10,6 +10,18 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects
 {
 	public sealed class WebProjectHelper
 	{
+		/// <summary>The name of a form article (meta info Form).</summary>
+		public const string MetaInfoFormName = "Form";
+
+		/// <summary>The article style of form articles.</summary>
+		public const string MetaInfoFormArticleStyleName = "Formular";
+
+		/// <summary>The field of the form article style that holds the form's object ID.</summary>
+		public const string MetaInfoFormStyleFieldName = "Formular";
+
+		/// <summary>The standard item template name.</summary>
+		public const string MetaInfoStandardName = "Standard";
+
 		/// <summary>
 		/// A path counts as a web project if it is a settings file (.zpweb or web.producer), or a
 		/// folder holding one, or holding the project database in itself or in its "web" folder

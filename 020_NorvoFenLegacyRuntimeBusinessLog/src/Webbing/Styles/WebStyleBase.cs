@@ -754,7 +754,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles
 								currentOrderPosition,
 								newOrderPosition));
 						fieldDef.OrderPosition = newOrderPosition;
-						CommitState = CommitState.Changed;
+						CommitState = CommitState.Modified;
 					}
 					lastUsedOrderPosition = newOrderPosition;
 				}

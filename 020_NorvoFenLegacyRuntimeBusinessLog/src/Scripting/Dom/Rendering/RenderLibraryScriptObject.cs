@@ -239,7 +239,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Rendering
 			// Dollar macros in the path are expanded first; null content is written as an empty
 			// file.
 			UnicodeString.WriteTextFile(new ZlpFileInfo(_environment.WebProject.CompletePaths(filePath)), content ?? string.Empty,
-			                            Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.None);
+			                            Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.Leave);
 		}
 
 		public void ThrowException(string message)

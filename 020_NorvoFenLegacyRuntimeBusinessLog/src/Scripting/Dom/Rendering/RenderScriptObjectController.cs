@@ -32,7 +32,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Rendering {
             // interpreter.
             IRenderPlugIn curPlugIn = this._environment.PlugIn;
             try {
-                this._environment.PlugIn = new Core.Interpreter.RenderInterpreter(this._host, _environment.WebProject);
+                this._environment.PlugIn = new NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter.RenderInterpreter(this._host, _environment.WebProject);
                 // When a rendering context exists, rendering continues within the current
                 // dispatcher; otherwise it starts from the environment's page alone.
                 if (this.hasRenderingContext) {

@@ -86,8 +86,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
                 return string.Empty;
             } // End if (string.IsNullOrWhiteSpace(markdown))
 
-            NorvoFen.LegacyRuntimeBase.Sys.Markdown.Markdown md = new NorvoFen.LegacyRuntimeBase.Sys.Markdown.Markdown();
-            string ret = md.Transform(markdown);
+            string ret = Markdig.Markdown.ToHtml(markdown);
 
             return ret;
         } // End Function TransformMarkdownToHtml

@@ -232,7 +232,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebPageCollectionScriptObject GetPagesBySqlQuery(string sql)
         {
-            return new WebPageCollectionScriptObject(Host, RealScriptContext, _associatedObject.PageManager.GetPagesBySql(sql));
+            return new WebPageCollectionScriptObject(Host, RealScriptContext, _associatedObject.PageManager.GetPagesBySql(sql, PageRetrieveActiveMode.ActiveAndInactive));
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
 
         public WebPageItemCollectionScriptObject GetArticlesBySqlQuery(string sql)
         {
-            return new WebPageItemCollectionScriptObject(Host, RealScriptContext, _associatedObject.PageItemManager.GetItemsBySql(sql));
+            return new WebPageItemCollectionScriptObject(Host, RealScriptContext, _associatedObject.PageItemManager.GetItemsBySql(sql, PageRetrieveActiveMode.ActiveAndInactive));
         }
 
 
@@ -421,7 +421,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
 
         public WebFormAssetScriptObject GetFormAssetByID(int id)
         {
-            var x = _associatedObject.AssetManager.GetFormAssetByID(id);
+            var x = _associatedObject.AssetManager.GetFormAssetByID(id, DataCacheUsage.Default);
             return x != null ? new WebFormAssetScriptObject(Host, RealScriptContext, x) : null;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using NorvoFen.LegacyRuntimeBase.Sys.Properties;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems;
 
@@ -17,11 +18,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 		//============================================================
 		//	Constructor
 		//============================================================
-		public LayoutConfigurationCategoryDesignerGridProvider(LayoutConfigurationCategory category)
+		public LayoutConfigurationCategoryDesignerGridProvider(LayoutConfigurationCategory category, LayoutElementVisibility visibility, string filter, bool hasUnicodeFont)
 		{
 			this._category = category;
 
-			LayoutConfigurationItem[] tmp = category.AllItems;
+			LayoutConfigurationItem[] tmp = category.GetAllItems(visibility, true)
+				.Where(item => string.IsNullOrEmpty(filter) || item.Name.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToArray();
 			if (tmp != null)
 			{
 				foreach (LayoutConfigurationItem item in tmp)
@@ -29,7 +31,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 					// The shown default is the list entry name, not the raw value, matching what
 					// OnGetValue hands the grid.
 					PropertySpec property = new PropertySpec(item.Name, item.Type, item.GroupName,
-						item.Description, item.TranslateListEntryFromValueToName(item.DefaultValue), item.EditorType, item.TypeConverter);
+						item.Description, item.TranslateListEntryFromValueToName(item.DefaultValue), item.EditorType, item.TypeConverter, item.UniqueID);
 
 					List<Attribute> attributeList;
 					if (property.Attributes != null && property.Attributes.Length > 0)
@@ -46,7 +48,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 
 					property.Attributes = attributeList.ToArray();
 		
-					Properties.Add(property);
+					this.Properties.Add(property);
 				}
 			}
 		}
@@ -126,7 +128,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 		//============================================================
 		private LayoutUserItemDefinition GetUserItemByPropertySpec(PropertySpec spec)
 		{
-			LayoutConfigurationItem configItem = _category.GetItemByGroupNameAndName(spec.Category, spec.Name);
+			LayoutConfigurationItem configItem = _category.GetItemByGroupNameAndName(spec.Category, spec.Name, LayoutElementVisibility.All);
 			LayoutUserItemDefinition userItem = _category.Configuration.Layout.UserItemDefinitions[configItem];
 
 			return userItem;

@@ -11,7 +11,10 @@ using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 	[DebuggerDisplay("Name = {_name}, unique ID = {_uniqueID}, type = {_type}")]
 	public class LayoutConfigurationItem {
+		private readonly Layout _layout;
 		private readonly LayoutConfigurationGroup _group;
+		private string _formula;
+		private string _linkToUniqueID;
 		private string _uniqueID;
 		private string _name;
 		private string _description;
@@ -22,7 +25,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 		private Type _typeConverter;
 		private readonly List<Pair<string, string>> _listEntries = new List<Pair<string, string>>();
 
-		public LayoutConfigurationItem(LayoutConfigurationGroup group) {
+		public LayoutConfigurationItem(Layout layout, LayoutConfigurationGroup group) {
+			this._layout = layout;
 			this._group = group;
 		}
 
@@ -91,13 +95,62 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			}
 		}
 
+		public string Formula { get { return this._formula ?? string.Empty; } }
+		public LayoutElementVisibility Visibility { get; private set; }
+		public string LogicalGroup { get; private set; }
+		public bool HasParent { get; private set; }
+
+		/// <summary>
+		/// The item itself, or, for an item that links to another, a clone of the linked item with this item's name and group.
+		/// </summary>
+		public LayoutConfigurationItem EffectiveItem {
+			get {
+				if (string.IsNullOrEmpty(this._linkToUniqueID)) return this;
+
+				var targetItem = this._layout.Configuration.GetItemByUniqueID(this._linkToUniqueID, false);
+				if (targetItem != null) {
+					targetItem = (LayoutConfigurationItem)targetItem.MemberwiseClone();
+					if (!string.IsNullOrEmpty(this._name)) targetItem._name = this._name;
+					targetItem = new LayoutConfigurationItem(targetItem, this._group);
+				}
+				return targetItem;
+			}
+		}
+
+		private LayoutConfigurationItem(LayoutConfigurationItem source, LayoutConfigurationGroup group) : this(source._layout, group) {
+			this._uniqueID = source._uniqueID;
+			this._name = source._name;
+			this._description = source._description;
+			this._editorTypeName = source._editorTypeName;
+			this._defaultValue = source._defaultValue;
+			this._type = source._type;
+			this._editorType = source._editorType;
+			this._typeConverter = source._typeConverter;
+			this._listEntries.AddRange(source._listEntries);
+			this._formula = source._formula;
+			this.Visibility = source.Visibility;
+			this.LogicalGroup = source.LogicalGroup;
+			this.HasParent = source.HasParent;
+		}
+
 		public Type Type { get { return this._type; } }
 		public Type EditorType { get { return this._editorType; } }
 		public Type TypeConverter { get { return this._typeConverter; } }
 
-		internal void Load(XmlNode itemNode) {
+		internal void Load(XmlNode itemNode, string logicalGroup, bool hasParent) {
+			this.HasParent = hasParent;
+			XmlHelper.ReadAttribute(out this._linkToUniqueID, itemNode.Attributes["linkToUniqueID"]);
 			XmlHelper.ReadAttribute(out this._uniqueID, itemNode.Attributes["uniqueID"]);
 			XmlHelper.ReadAttribute(out this._name, itemNode.Attributes["name"]);
+			XmlHelper.ReadAttribute(out this._formula, itemNode.Attributes["formula"]);
+			string visibility;
+			XmlHelper.ReadAttribute(out visibility, itemNode.Attributes["visibility"]);
+			this.Visibility = string.IsNullOrEmpty(visibility) ? this._group.Visibility : (LayoutElementVisibility)Enum.Parse(typeof(LayoutElementVisibility), visibility, true);
+			if (!string.IsNullOrEmpty(this._linkToUniqueID)) {
+				this._uniqueID = string.Format("linkTo.{0}.{1:N}", this._linkToUniqueID, Guid.NewGuid());
+				this.LogicalGroup = string.IsNullOrEmpty(logicalGroup) ? this._uniqueID : logicalGroup;
+				return;
+			}
 			XmlHelper.ReadAttribute(out this._editorTypeName, itemNode.Attributes["editorType"]);
 
 			string defaultValueString;
@@ -112,6 +165,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			if (String.IsNullOrEmpty(this._uniqueID)) {
 				this._uniqueID = Math.Abs(String.Format("{0}-{1}-{2}", this._group.Category.Name, this._group.Name, this._name).GetHashCode()).ToString();
 			}
+
+			this.LogicalGroup = string.IsNullOrEmpty(logicalGroup) ? this._uniqueID : logicalGroup;
 
 			XmlNode descNode = itemNode.SelectSingleNode("description");
 			if (descNode == null) {
@@ -150,6 +205,43 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			this.CalculateDefaultValueType();
 		}
 
+		internal void Store(XmlElement itemNode) {
+			var document = itemNode.OwnerDocument;
+			Action<string, string> add = (name, value) => {
+				if (string.IsNullOrEmpty(value)) return;
+				var attribute = document.CreateAttribute(name);
+				attribute.Value = value;
+				itemNode.Attributes.Append(attribute);
+			};
+
+			add("name", this._name);
+			if (!string.IsNullOrEmpty(this._linkToUniqueID)) {
+				add("linkToUniqueID", this._linkToUniqueID);
+				return;
+			}
+			add("uniqueID", this._uniqueID);
+			add("editorType", this._editorTypeName);
+			if (this.Visibility != this._group.Visibility) add("visibility", this.Visibility.ToString());
+			add("formula", this._formula);
+			if (this._defaultValue != null) add("defaultValue", ConvertHelper.ToString(this._defaultValue, CultureInfo.InvariantCulture));
+
+			if (!string.IsNullOrEmpty(this._description)) {
+				var descNode = document.CreateElement("description");
+				descNode.InnerText = this._description;
+				itemNode.AppendChild(descNode);
+			}
+			if (this._listEntries.Count > 0) {
+				var entriesNode = document.CreateElement("listEntries");
+				itemNode.AppendChild(entriesNode);
+				foreach (Pair<string, string> entry in this._listEntries) {
+					var entryNode = document.CreateElement("entry");
+					entryNode.SetAttribute("name", entry.Name);
+					entryNode.SetAttribute("value", entry.Value);
+					entriesNode.AppendChild(entryNode);
+				}
+			}
+		}
+
 		private void CalculateDefaultValueType() {
 			var defaultValue = this._defaultValue;
 
@@ -170,11 +262,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			this._defaultValue = defaultValue;
 		}
 
+		public static event EventHandler<ResolveEditorTypeEventArgs> ResolveEditorType;
+
 		private void CalculateTypes() {
 			var resolveArgs = new ResolveEditorTypeEventArgs(this);
-			// Resolution goes through the host's layout manager, so Load needs Host.Current to be
-			// set up.
-			Host.Current.LayoutManager.DoResolveEditorType(resolveArgs);
+			// The application that shows the editors answers; without one the types stay unset.
+			var handler = ResolveEditorType;
+			if (handler != null) handler(this, resolveArgs);
 
 			this._editorType = resolveArgs.EditorType;
 			this._type = resolveArgs.Type;

@@ -332,7 +332,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.HeaderInformation
 						RgbColor color = ColorTools.ToColor(val);
 
 						// Convert rgb tuple to color, make it color.empty if nothing
-						GuiColor = color == null ? Color.Empty : Color.FromArgb(color.R, color.G, color.B);
+						GuiColor = color == null ? Color.Empty : Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
 					}
 
 					XmlHelper.ReadAttribute(out val, firstNode.Attributes["category"]);

@@ -55,5 +55,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
             get;
             set;
         }
+
+        /// <summary>
+        /// Set when the user gave the value by hand; a formula then no longer overwrites it.
+        /// </summary>
+        public bool ManuallyModified { get; set; }
     }
 }

@@ -4,19 +4,20 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 {
     using System;
     using System.Collections.Generic;
-    using System.Data;
+    using System.Globalization;
     using System.IO;
+    using System.Linq;
+    using System.Xml;
     using Ralvenor.EnterpriseLibrary.Common.IO;
-    using Ralvenor.VoyagerLibrary.Data;
-    using Ralvenor.VoyagerLibrary.Data.Base;
-    using Ralvenor.VoyagerLibrary.Data.Caching;
 
     /// <summary>
-    /// User values for a layout's configuration items, stored as TextTemplate rows of type Layout.
+    /// User values for a layout's configuration items, stored as text templates of type Layout.
     /// Access to the list goes through a private lock.
     /// </summary>
     public class LayoutUserItemDefinitionCollection : List<LayoutUserItemDefinition>
     {
+        private const string TextTemplateType = "Layout";
+
         #region constructors
         #region LayoutItemDefinitionCollection(layout)
 
@@ -35,28 +36,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
         {
             lock (_thisLock)
             {
-                // Clearing first makes Load a full reload; rows added in memory but not stored are
+                // Clearing first makes Load a full reload; values added in memory but not stored are
                 // lost.
                 Clear();
 
-                DataTable dt = Layout.DataQuerier.ExecuteTable(
-                    @"SELECT *
-					FROM [TextTemplate]
-					WHERE [Type]='Layout'",
-                    new DataCacheInformation(new String[] {"TextTemplate"}));
-
-                if (dt != null)
+                foreach (var text in Layout.TemplateProject.TextTemplateManager.GetTextTemplatesByType(TextTemplateType))
                 {
-                    foreach (DataRow row in dt.Rows)
-                    {
-                        string uniqueID;
-                        DBHelper.ReadField(out uniqueID, row["ReferenceUniqueID"]);
-                        object value;
-                        DBHelper.ReadField(out value, row["Value"]);
-
-                        var item = new LayoutUserItemDefinition(Layout, uniqueID, value);
-                        Add(item);
-                    }
+                    Add(new LayoutUserItemDefinition(Layout, text.ReferenceUniqueID, text.Value) { ManuallyModified = text.ManuallyModified });
                 }
             }
         }
@@ -65,42 +51,50 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
 
         #region Store()
 
+        /// <summary>
+        /// Writes the values as the text templates of type Layout of the layout's template XML (as the
+        /// template conversion writes the table rows: type and name as attributes, the other fields as
+        /// CDATA elements) and saves the file.
+        /// </summary>
         public void Store()
         {
             lock (_thisLock)
             {
-                // Missing items get their default values before the delete, so every configuration
-                // item has a row after the rewrite.
+                // Missing items get their default values before the rewrite, so every configuration
+                // item has an entry after it.
                 FillMissingUserItemDefinitionsWithDefaultValues();
 
-                // All Layout rows are deleted and written again; a failure between this delete and
-                // Update leaves the table without Layout values.
-                Layout.DataQuerier.ExecuteNonQuery("DELETE\r\n\t\t\t\t\tFROM [TextTemplate]\r\n\t\t\t\t\tWHERE [Type]='Layout'",
-                                                   new DataCacheInformation(new String[] {"TextTemplate"}));
+                var templateProject = _layout.TemplateProject;
+                var document = templateProject.TemplateXmlDocument;
+                var textsNode = document.SelectSingleNode("template/texts") ??
+                                document.DocumentElement.AppendChild(document.CreateElement("texts"));
 
-                using (IAdoNetUpdater updater = _layout.DataQuerier.CreateUpdater())
+                foreach (var node in textsNode.ChildNodes.OfType<XmlElement>().Where(
+                    node => string.Compare(node.GetAttribute("type"), TextTemplateType, StringComparison.OrdinalIgnoreCase) == 0).ToList())
                 {
-                    // The random GUID name matches no row, so the updater starts empty and is used
-                    // only to add new rows.
-                    updater.Open(new DataCacheInformation(new String[] {"TextTemplate"}), string.Format(@"SELECT TOP 1 * 
-							FROM [TextTemplate] 
-							WHERE [Name]='{0}'", Guid.NewGuid()));
-
-                    foreach (LayoutUserItemDefinition item in this)
-                    {
-                        DataRow row = updater.AddNewRow();
-
-                        // Name and ReferenceUniqueID both hold the item ID; Load reads only
-                        // ReferenceUniqueID.
-                        row["Name"] = DBHelper.WriteField(item.ItemUniqueID);
-                        row["Type"] = DBHelper.WriteField("Layout");
-                        row["Value"] = DBHelper.WriteField(item.Value);
-                        row["ReferenceUniqueID"] = DBHelper.WriteField(item.ItemUniqueID);
-                    }
-
-                    updater.Update();
+                    textsNode.RemoveChild(node);
                 }
+
+                foreach (LayoutUserItemDefinition item in this)
+                {
+                    var textNode = document.CreateElement("text");
+                    textNode.SetAttribute("type", TextTemplateType);
+                    textNode.SetAttribute("name", item.ItemUniqueID);
+                    appendCData(textNode, "referenceuniqueid", item.ItemUniqueID);
+                    appendCData(textNode, "value", Convert.ToString(item.Value, CultureInfo.InvariantCulture));
+                    appendCData(textNode, "manuallyModified", item.ManuallyModified.ToString());
+                    textsNode.AppendChild(textNode);
+                }
+
+                templateProject.Store();
             }
+        }
+
+        private static void appendCData(XmlElement parent, string name, string value)
+        {
+            var node = parent.OwnerDocument.CreateElement(name);
+            node.AppendChild(parent.OwnerDocument.CreateCDataSection(value ?? string.Empty));
+            parent.AppendChild(node);
         }
 
         #endregion
@@ -111,7 +105,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.UserItems
         {
             lock (_thisLock)
             {
-                foreach (LayoutConfigurationItem configItem in _layout.Configuration.AllItems)
+                foreach (LayoutConfigurationItem configItem in _layout.Configuration.GetAllItems(LayoutElementVisibility.All, false))
                 {
                     // The indexer's get adds a default definition for any item not found; the
                     // result itself is not used.

@@ -582,7 +582,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core {
                     if (modified != fileText) {
                         UnicodeString.WriteTextFile(templateFile, modified, _host.WrittenTextFileEncoding,
                                                     _host.WriteTextFilesWithBomIfApplicable,
-                                                    UnicodeString.HtmlCharSetChange.Auto);
+                                                    UnicodeString.HtmlCharSetChange.Change);
                     }
                 }
             }
@@ -601,7 +601,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core {
                     if (modified != fileText) {
                         UnicodeString.WriteTextFile(templateFile, modified, _host.WrittenTextFileEncoding,
                                                     _host.WriteTextFilesWithBomIfApplicable,
-                                                    UnicodeString.HtmlCharSetChange.Auto);
+                                                    UnicodeString.HtmlCharSetChange.Change);
                     }
                 }
             }
@@ -712,7 +712,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core {
                             // This step always writes UTF-8 with a BOM, independent of the host
                             // settings.
                             UnicodeString.WriteTextFile(templateFile, modified, Encoding.UTF8, true,
-                                                        UnicodeString.HtmlCharSetChange.Auto);
+                                                        UnicodeString.HtmlCharSetChange.Change);
                         }
                     }
                 }

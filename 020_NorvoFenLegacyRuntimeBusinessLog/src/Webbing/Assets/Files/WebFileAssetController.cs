@@ -191,7 +191,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files {
 				// The copy path is chosen before Store so that the stored SourceFileName matches
 				// the file that is written. A source file that no longer exists still gets a
 				// record, but no file.
-				ZlpFileInfo dstFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(_fileAsset.SourceFilePath, fa.SourceFilePath.Directory, FileUniqueMode.Rename);
+				ZlpFileInfo dstFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(_fileAsset.SourceFilePath, fa.SourceFilePath.Directory, FileUniqueMode.RealLookup);
 				fa.SourceFileName = dstFilePath.Name;
 				fa.VisualOutputFileName = new WebFileAssetController(fa).LookupUniqueDestinationFileName(_fileAsset.VisualOutputFileName);
 				fa.Store(storeInformation);

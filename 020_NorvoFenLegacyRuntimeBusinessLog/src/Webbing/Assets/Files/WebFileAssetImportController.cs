@@ -63,7 +63,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files
                 var destinationFilePath =
                             ProducerFileHelper.GenerateUniqueDstFilePath(copyFromFilePath,
                                                                          destinationFolder,
-                                                                         FileUniqueMode.NumberExtension);
+                                                                         FileUniqueMode.RealLookup);
                 // The overwrite flag matters only if the generated path exists anyway.
                 copyFromFilePath.CopyTo(destinationFilePath.FullName, true);
 

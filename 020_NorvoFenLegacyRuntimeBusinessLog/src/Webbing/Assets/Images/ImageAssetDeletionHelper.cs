@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,12 +142,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			ImageAssetUsage[] usages = webProject.AssetManager.GetImageAssetsUsages(new WebImageAssetCollection{ image });
 			if (usages == null || usages.Length <= 0)
 			{
-				image.Delete();
+				image.Delete(StoreInformation.All);
 				return;
 			}
 			if (usages.Length == 1 && usages[0].PageItemID == articleID)
 			{
-				image.Delete();
+				image.Delete(StoreInformation.All);
 				return;
 			}
 			if (isEntailRootArticle)
@@ -156,7 +157,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				int[] children = PageItemInheritanceHelper.GetPageItemIDsThatInheritFromItem(webProject, articleID);
 				if (usages.All(usage => children.Contains(usage.PageItemID)))
 				{
-					image.Delete();
+					image.Delete(StoreInformation.All);
 				}
 			}
 		}
@@ -166,12 +167,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			ImageAssetCategoryUsage[] usages = webProject.AssetManager.GetImageAssetCategoryUsages(category);
 			if (usages == null || usages.Length <= 0)
 			{
-				category.Delete();
+				category.Delete(StoreInformation.All);
 				return;
 			}
 			if (usages.Length == 1 && usages[0].PageItemID == articleID)
 			{
-				category.Delete();
+				category.Delete(StoreInformation.All);
 				return;
 			}
 			if (isEntailRootArticle)
@@ -179,7 +180,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				int[] children = PageItemInheritanceHelper.GetPageItemIDsThatInheritFromItem(webProject, articleID);
 				if (usages.All(usage => children.Contains((usage.PageItemID))))
 				{
-					category.Delete();
+					category.Delete(StoreInformation.All);
 				}
 			}
 		}

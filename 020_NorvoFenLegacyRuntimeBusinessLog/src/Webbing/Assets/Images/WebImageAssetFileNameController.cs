@@ -264,7 +264,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 
 			// Bild in Pool verschieben, Dateinamen setzen
 			ZlpFileInfo targetFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(sourceFilePath),
-				imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Rename);
+				imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
 			ZlpSafeFileOperations.SafeMoveFile(sourceFilePath, targetFilePath);
 			imageAsset.SetFileName(ImageFileVersion.WorkingCopy, targetFilePath.Name);
 

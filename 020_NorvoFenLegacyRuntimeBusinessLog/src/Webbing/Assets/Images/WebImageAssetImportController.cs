@@ -69,7 +69,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
             // Different name
             destinationImageAsset.Name = string.Format(Resources.SR_CopyOf, destinationImageAsset.Name);
             // Marking the copy as new makes the following Store insert rather than update.
-            destinationImageAsset.CommitState = CommitState.New;
+            destinationImageAsset.CommitState = CommitState.Modified;
 
             // CategoryID
             if (newAssetCategoryID > 0)
@@ -326,7 +326,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
                             var resizeOp = new ResizeImageOperation(store);
                             // The resize is recorded from the unscaled image, so the stored
                             // transformation replays from the original size to the new size.
-                            resizeOp.Resize(image, newImage.Width, newImage.Height, ImageOperationApplyStoreBehaviour.StoreAndApply);
+                            resizeOp.Resize(image, newImage.Width, newImage.Height, ImageOperationApplyStoreBehaviour.StoreAndApply, false);
                             importIntoImageAsset.TransformationsXml = store.GetAllStoredImageOperationsXml();
                         }
                     }

@@ -124,7 +124,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles
             
             // Each entry of Values becomes a <value name="key"> element; a null value is written
             // as an empty element and restores as an empty string, not null.
-            foreach (System.Collections.DictionaryEntry kvPair in article.Values)
+            foreach (var kvPair in article.Values)
             {
                 var valueElement = addChildNode(articleNode, "value", (kvPair.Value == null ? String.Empty : kvPair.Value.ToString()));
                 addAttribute(valueElement, "name", kvPair.Key.ToString());

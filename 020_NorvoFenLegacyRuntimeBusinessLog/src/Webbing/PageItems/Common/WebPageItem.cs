@@ -243,7 +243,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 		{
 			get
 			{
-				return this._type.GetEnumDescription();
+				return StringHelper.GetEnumDescription(this._type);
 			}
 		}
 
@@ -847,7 +847,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 		{
 			if (withTypePrefix)
 			{
-				return String.Format("{0} '{1}'", this.Type.GetEnumDescription(), this.Name);
+				return String.Format("{0} '{1}'", StringHelper.GetEnumDescription(this.Type), this.Name);
 			}
 
 			return String.Format("{0}", this.Name);

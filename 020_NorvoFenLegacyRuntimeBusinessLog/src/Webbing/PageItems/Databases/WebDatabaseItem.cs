@@ -155,7 +155,18 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 		/// <summary>
 		/// See <see cref="NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc.IDynamicDialogPartProvider"/> for more information.
 		/// </summary>
-        public Styles.WebStyleBase ElementStyle
+        /// <summary>
+        /// The named settings of the database the item belongs to.
+        /// </summary>
+        public NorvoFen.LegacyRuntimeBase.Collections.StringStringDictionary DynamicSettings
+		{
+			get { return _database.DynamicSettings; }
+		}
+
+		/// <summary>
+		/// See <see cref="NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc.IDynamicDialogPartProvider"/> for more information.
+		/// </summary>
+        public NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.WebStyleBase ElementStyle
 		{
 			get { return _database.GetStyle(); }
 		}

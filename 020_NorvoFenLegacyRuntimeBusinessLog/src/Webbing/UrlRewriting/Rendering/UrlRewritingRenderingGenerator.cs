@@ -204,7 +204,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
 
         private void writeCode(string xml, ZlpFileInfo filePath)
         {
-            UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.OnlyChangeWhenMetaIsPresent);
+            UnicodeString.WriteTextFile(filePath, xml, UnicodeString.DetectHtmlEncoding(xml), _host.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Change);
             everCreatedRewriteFile = true;
         }
     }

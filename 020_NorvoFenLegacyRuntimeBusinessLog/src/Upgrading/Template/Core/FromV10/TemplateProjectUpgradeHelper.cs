@@ -47,7 +47,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
                     // including their original encoding.
                     if ( newHtmlContent != htmlContent )
                     {
-                        UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.ChangeTagToUtf8 );
+                        UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.Change );
                     }
                 }
             }
@@ -98,7 +98,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
                 string newHtmlContent = ReplaceScriptSyntax( htmlContent );
                 if ( newHtmlContent != htmlContent )
                 {
-                    UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.ChangeTagToUtf8 );
+                    UnicodeString.WriteTextFile( htmlFile, newHtmlContent, Encoding.UTF8, true, UnicodeString.HtmlCharSetChange.Change );
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             	newText = checkInsertAndModifyV10TemplateContent03(newText);
                 if( text != newText )
                 {
-                	UnicodeString.WriteTextFile( filePath, newText, encoding, true, UnicodeString.HtmlCharSetChange.ChangeHtmlMetaTag );
+                	UnicodeString.WriteTextFile( filePath, newText, encoding, true, UnicodeString.HtmlCharSetChange.Change );
                 }	
             }
         }

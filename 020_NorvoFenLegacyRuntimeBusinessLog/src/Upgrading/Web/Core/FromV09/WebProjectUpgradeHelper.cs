@@ -120,7 +120,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 				string content = UnicodeString.ReadTextFile( filePath, out encoding );
 				string newContent = checkInsertRss( content );
 				if( content!=newContent )
-					UnicodeString.WriteTextFile( filePath, newContent, encoding, true, UnicodeString.HtmlCharSetChange.NoChangeProperty );
+					UnicodeString.WriteTextFile( filePath, newContent, encoding, true, UnicodeString.HtmlCharSetChange.Leave );
 			}
 		}
 

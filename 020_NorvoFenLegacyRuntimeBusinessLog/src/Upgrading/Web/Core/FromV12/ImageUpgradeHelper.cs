@@ -46,9 +46,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
             // Cancellation is checked between steps, so a cancel can leave earlier steps applied
             // in memory but not stored.
             CancelHelper.CheckThrowCancel(_cancelable, null);
-            #region IF EMPTY: ImageFileVersion4.Foundation
+            #region IF EMPTY: ImageFileVersion.Foundation
             {
-                if (string.IsNullOrEmpty(_imageAsset.GetFilePath(ImageFileVersion1.Foundation)))
+                if (string.IsNullOrEmpty(_imageAsset.GetFilePath(ImageFileVersion.Foundation)))
                 {
                     var rawContent = _imageAsset.GetRawRowValue("Settings", null) as string;
                     if (!string.IsNullOrEmpty(rawContent))
@@ -72,7 +72,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
                                 // flagged even then.
                                 XmlHelper.ReadAttribute(out val, settingsNode.Attributes["lastImportedFilepath"]);
 
-                                _imageAsset.SetFilePath(ImageFileVersion4.Foundation, val);
+                                _imageAsset.SetFilePath(ImageFileVersion.Foundation, val);
                                 hasChanged = true;
                             }
                         }
@@ -82,14 +82,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
             #endregion
 
             CancelHelper.CheckThrowCancel(_cancelable, null);
-            #region IF EMPTY: ImageFileVersion2.WorkingCopy
+            #region IF EMPTY: ImageFileVersion.WorkingCopy
             {
-                if (string.IsNullOrEmpty(_imageAsset.GetFileName(ImageFileVersion1.WorkingCopy)))
+                if (string.IsNullOrEmpty(_imageAsset.GetFileName(ImageFileVersion.WorkingCopy)))
                 {
                     var oldFileName = _imageAsset.GetRawRowValue("Value", null) as string;
                     if (!string.IsNullOrEmpty(oldFileName))
                     {
-                        _imageAsset.SetFileName(ImageFileVersion2.WorkingCopy, oldFileName);
+                        _imageAsset.SetFileName(ImageFileVersion.WorkingCopy, oldFileName);
                         hasChanged = true;
                     }
                 }
@@ -97,24 +97,24 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
             #endregion
 
             CancelHelper.CheckThrowCancel(_cancelable, null);
-            #region IF EMPTY: ImageFileVersion2.Original
+            #region IF EMPTY: ImageFileVersion.Original
             {
                 // The original file gets a fresh random name and a copy of the working file, so
                 // later edits to the working copy leave the original untouched.
-                if (string.IsNullOrEmpty(_imageAsset.GetFileName(ImageFileVersion1.Original)))
+                if (string.IsNullOrEmpty(_imageAsset.GetFileName(ImageFileVersion.Original)))
                 {
                     // Hole WorkingCopy
-                    var workingCopyfilePath = _imageAsset.GetFilePath(ImageFileVersion1.WorkingCopy);
+                    var workingCopyfilePath = _imageAsset.GetFilePath(ImageFileVersion.WorkingCopy);
                     // Nothing is named or copied when the working file is missing on disk, so the
                     // Original name stays empty and this step is tried again next time.
                     if (ZlpSafeFileOperations.SafeFileExists(workingCopyfilePath))
                     {
                         // create mangled name
                         var newFileName = Guid.NewGuid().ToString("N") + ZlpPathHelper.GetExtension(workingCopyfilePath);
-                        _imageAsset.SetFileName(ImageFileVersion2.Original, newFileName);
+                        _imageAsset.SetFileName(ImageFileVersion.Original, newFileName);
 
                         // copy to mangled name
-                        var originalFilePath = _imageAsset.GetFilePath(ImageFileVersion1.Original);
+                        var originalFilePath = _imageAsset.GetFilePath(ImageFileVersion.Original);
                         // The overwrite flag is true, so a file already at the new path is
                         // replaced.
                         ZlpSafeFileOperations.SafeCopyFile(workingCopyfilePath, originalFilePath, true);
@@ -126,15 +126,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
             #endregion
 
             CancelHelper.CheckThrowCancel(_cancelable, null);
-            #region IF EMPTY: ImageFileVersion3.ContentCopy
+            #region IF EMPTY: ImageFileVersion.ContentCopy
             {
-                if (string.IsNullOrEmpty(_imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy)))
+                if (string.IsNullOrEmpty(_imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
                 {
                     var oldOutputFileName = _imageAsset.GetRawRowValue("OutputFileName", null) as string;
                     if (!string.IsNullOrEmpty(oldOutputFileName))
                     {
                         _imageAsset.SetVisualOutputFileName(
-                          ImageFileVersion3.ContentCopy,
+                          ImageFileVersion.ContentCopy,
                           WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset, oldOutputFileName)
                           );
                         hasChanged = true;
@@ -143,11 +143,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
                     {
                         // With no old output name, the working copy file name is used as the base
                         // instead.
-                        oldOutputFileName = _imageAsset.GetFileName(ImageFileVersion1.WorkingCopy);
+                        oldOutputFileName = _imageAsset.GetFileName(ImageFileVersion.WorkingCopy);
                         if (!string.IsNullOrEmpty(oldOutputFileName))
                         {
                             _imageAsset.SetVisualOutputFileName(
-                              ImageFileVersion3.ContentCopy,
+                              ImageFileVersion.ContentCopy,
                               WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset, oldOutputFileName)
                               );
                             hasChanged = true;
@@ -158,17 +158,17 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
             #endregion
 
             CancelHelper.CheckThrowCancel(_cancelable, null);
-            #region IF EMPTY: ImageFileVersion3.WorkingCopy
+            #region IF EMPTY: ImageFileVersion.WorkingCopy
             {
-                if (string.IsNullOrEmpty(_imageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy)))
+                if (string.IsNullOrEmpty(_imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)))
                 {
                     // This reads the value the step above may just have set, so the two steps must
                     // stay in this order.
-                    var currentContentCopyFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy);
+                    var currentContentCopyFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
                     if (!string.IsNullOrEmpty(currentContentCopyFileName))
                     {
                         _imageAsset.SetVisualOutputFileName(
-                          ImageFileVersion3.WorkingCopy,
+                          ImageFileVersion.WorkingCopy,
                           WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(_imageAsset, WebImageAssetFileNameController.FormatWorkingCopyOutputFileNameFromContentCopy(currentContentCopyFileName))
                           );
                         hasChanged = true;

@@ -66,7 +66,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
                     // The file is written back with the encoding it was read in, so the file keeps
                     // its encoding.
-                    UnicodeString.WriteTextFile(stylesFilePath, content, encoding, true, UnicodeString.HtmlCharSetChange.None);
+                    UnicodeString.WriteTextFile(stylesFilePath, content, encoding, true, UnicodeString.HtmlCharSetChange.Leave);
                     anything = true;
                 }
             }

@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;

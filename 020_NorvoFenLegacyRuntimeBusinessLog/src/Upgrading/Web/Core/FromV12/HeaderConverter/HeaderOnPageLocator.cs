@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using System.Linq;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Stocks;

@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
