@@ -612,7 +612,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids {
                     // Area page items are dispatched only in area grids, with the item set as the
                     // current page item. Other page items keep their text unexpanded here. Entries
                     // without a page item are always dispatched.
-                    if (CurrentGridItem.PageItem.Type == PageItemType.Area
+                    if (CurrentGridItem.PageItem.Type == PageItemType.Article
                         && GridType == GridTemplate.GridTemplateType.Area) {
                         RenderingContext ctx = context;
                         // ctx refers to the same context object as the caller's, so this also

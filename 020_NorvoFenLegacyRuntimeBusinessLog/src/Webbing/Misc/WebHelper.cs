@@ -268,7 +268,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
                         {
                             WebPage webPage = webPageItem.Page;
                             // Assumes every page item found has a non-null Page.
-                            result = string.Format(webPageItem.Type == PageItemOneToMany.Article ? Properties.Resources.Str_WebHelper_ArticlePage : Properties.Resources.Str_WebHelper_DatabasePage, webPageItem.Name, webPage.Name);                            
+                            result = string.Format(webPageItem.Type == PageItemType.Article ? Properties.Resources.Str_WebHelper_ArticlePage : Properties.Resources.Str_WebHelper_DatabasePage, webPageItem.Name, webPage.Name);                            
                         }
                         else
                         {

@@ -1075,7 +1075,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			else
 			{
 				if (storeInformation == null || storeInformation.MustCheckDependencies)
-					WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeStore, storeInformation);
+					WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeStore, storeInformation, null);
 			}
 			using (IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
 			{
@@ -1234,7 +1234,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 					else
 					{
 						if (storeInformation == null || storeInformation.MustCheckDependencies)
-							WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeDelete, storeInformation);
+							WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeDelete, storeInformation, null);
 					}
 					WebProject.DataQuerier.ExecuteNonQuery(string.Format(@"DELETE 
     					FROM [Page] 

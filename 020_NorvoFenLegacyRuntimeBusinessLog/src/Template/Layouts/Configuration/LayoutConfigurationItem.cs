@@ -223,7 +223,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			add("editorType", this._editorTypeName);
 			if (this.Visibility != this._group.Visibility) add("visibility", this.Visibility.ToString());
 			add("formula", this._formula);
-			if (this._defaultValue != null) add("defaultValue", ConvertHelper.ToString(this._defaultValue, CultureInfo.InvariantCulture));
+			if (this._defaultValue != null) add("defaultValue", Convert.ToString(this._defaultValue, CultureInfo.InvariantCulture));
 
 			if (!string.IsNullOrEmpty(this._description)) {
 				var descNode = document.CreateElement("description");

@@ -14,6 +14,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots
         /// </summary>
         public static readonly Color AutomaticColor = Color.Gray;
 
+        /// <summary>
+        /// The file name of a layout's default variant.
+        /// </summary>
+        public const string StandardName = "Standard.xml";
+
         private XmlElement _root;
 
         public LayoutSnapshot(ZlpFileInfo variantXmlFilePath)

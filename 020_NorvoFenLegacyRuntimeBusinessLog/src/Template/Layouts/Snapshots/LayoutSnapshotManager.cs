@@ -230,7 +230,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots
                 // The pauser holds cache scavenging off for the whole apply and resumes it on
                 // dispose, even when a step throws.
                 using (DBCacheScavengingPauser scavengingPauser = new DBCacheScavengingPauser(true, host, host.SqlCacheManager,
-                    webProject))
+                    webProject, false))
                 {
                     /*
                      * Important: These parts in this method must be equal to the two other apply layout
@@ -265,7 +265,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots
 
                     // The template cache is cleared after the overwrite so that loading the
                     // variant values reads the overwritten files and not cached content.
-                    temporaryLayout.TemplateProject.ClearCache();
+                    ((IActivatableCache)temporaryLayout.TemplateProject).ClearCache();
                     snapShotController.LoadVariantSnapShotValues(variant.VariantXmlFilePath.FullName);
 
                     // run the optionally provided implementation for providing variant data 
@@ -278,7 +278,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots
 
                     // set the layout to the web project
                     var layoutController = new LayoutController();
-                    bool result = layoutController.ApplyLayoutToWebProject(host, temporaryLayout, webProject,
+                    layoutController.ApplyLayoutToWebProject(host, temporaryLayout, webProject,
                         webProject.TemplateProjectsManager, overrideAllowApplyLayout);
 
                     // The folder name is taken from the source layout, not the temporary clone, so

@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.ArticleHeadlineConverter;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -688,7 +688,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				}
 			}
 
-			sourceFilePath.CopyTo(destinationFilePath, true);
+			sourceFilePath.CopyTo(destinationFilePath.FullName, true);
 		}
 	}
 

@@ -158,7 +158,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
         /// <summary>
         /// The named settings of the database the item belongs to.
         /// </summary>
-        public NorvoFen.LegacyRuntimeBase.Collections.StringStringDictionary DynamicSettings
+        public NorvoFen.CommonInterfaces.StringStringDictionary DynamicSettings
 		{
 			get { return _database.DynamicSettings; }
 		}

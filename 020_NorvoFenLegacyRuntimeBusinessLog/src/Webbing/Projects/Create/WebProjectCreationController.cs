@@ -1,8 +1,22 @@
-// Missing class of this part, written from its callers; so far only the members that backup and restore call (see notes i21 for the rest).
+// Missing class of this part, written from its callers: the members that backup and restore, the project preparation and the upgrade steps call.
 using System;
+using System.Linq;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Tools;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Core;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create
 {
@@ -38,6 +52,123 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create
 			}
 			while (existsProject(result));
 			return result;
+		}
+
+		/// <summary>
+		/// Brings a loaded project (its database, templates and layouts) up to the current version in
+		/// place, as the upgrade's first stage does on its temporary copy.
+		/// </summary>
+		public void UpgradeAndConvertWebProject(WebProject webProject, bool force = false)
+		{
+			var sink = new ProgressInfoSink(_progress);
+			new CoreUpgradeController().Upgrade(sink, _host, webProject, force, new UpgradeResult(),
+				webProject.ProjectFolderPath.FullName, null, null);
+		}
+
+		/// <summary>
+		/// A new, not yet stored article of the style on the page, in a new paragraph and column of the
+		/// area (both stored), with the style's item template.
+		/// </summary>
+		public static WebArticle CreateNewArticle(WebPage page, string areaName, WebStyleBase style, bool useInheritanceToChildren)
+		{
+			var project = page.WebProject;
+			var paragraph = new WebParagraph(project) { AreaName = areaName, PageID = page.ID };
+			paragraph.Store(StoreInformation.All);
+
+			var paragraphColumn = new WebParagraphColumn(project) { ParagraphID = paragraph.ID, AreaName = areaName, PageID = page.ID };
+			paragraphColumn.Store(StoreInformation.All);
+
+			var article = new WebArticle(project)
+			{
+				Page = page,
+				AreaName = areaName,
+				StyleName = style.Name,
+				ParagraphID = paragraph.ID,
+				ParagraphColumnID = paragraphColumn.ID,
+				UseInheritanceToChildren = useInheritanceToChildren
+			};
+			article.SetDefaultItemTemplate();
+			return article;
+		}
+
+		/// <summary>
+		/// The layout's stock image that a header of the style shows: the one its default value names,
+		/// else the layout's first; null if the layout has none.
+		/// </summary>
+		public static LayoutStockImage GetStockImage(IRuntimeBusinessLogicHost host, WebProject webProject, Layout layout, WebArticleStyle headerStyle)
+		{
+			if (layout == null) return null;
+
+			var stockImages = layout.StockImages.ToList();
+			var wantedFileName = headerStyle == null ? null : LayoutStockImage.ParseFileNameFromRelativeFilePath(headerStyle.GetDefault(HeaderImageFieldName));
+			return stockImages.FirstOrDefault(image => string.Equals(image.FileName, wantedFileName, StringComparison.OrdinalIgnoreCase)) ??
+				   stockImages.FirstOrDefault();
+		}
+
+		/// <summary>
+		/// Sets the header article's first image to the stock image.
+		/// </summary>
+		public static void FillArticle(WebArticle article, LayoutStockImage stockImage)
+		{
+			article.Values[HeaderImageFieldName] = stockImage.RelativeFilePath;
+		}
+
+		/// <summary>
+		/// A header article (style of the sliding page header) on the page showing the layout's stock
+		/// image, not yet stored; null when the project has no such style or the layout no stock image.
+		/// </summary>
+		public static Tuple<WebArticle, LayoutStockImage> CreateDefaultHeaderArticleFromLayoutOnPage(IRuntimeBusinessLogicHost host, WebPage page,
+			bool useInheritanceToChildren, Action<WebArticle> initializeArticle)
+		{
+			var project = page.WebProject;
+			var headerStyle = project.StyleManager.GetArticleStyleByMetaInfo(PageItemMetaInfo.SlidingPageHeader, WebStyleLookupKind.Bubble);
+			if (headerStyle == null || !project.SettingsLayout.ExistsLayout) return null;
+
+			var layout = project.SettingsLayout.Layout;
+			var stockImage = GetStockImage(host, project, layout, headerStyle);
+			if (stockImage == null) return null;
+
+			var layoutValues = new LayoutItemReadWriterHelperController(host, project, layout);
+			var areaName = ConvertHelper.ToString(layoutValues.GetItemFromTemplateOrLayout(headerStyle.GetDefault("_areaLookupUniqueID"))) ?? "Header";
+
+			var article = CreateNewArticle(page, areaName, headerStyle, useInheritanceToChildren);
+			WebPageItemManager.FillDefaultValuesFromStyle(article, headerStyle, WebStyleLookupKind.Bubble);
+			initializeArticle?.Invoke(article);
+			FillArticle(article, stockImage);
+			return Tuple.Create(article, stockImage);
+		}
+
+		private const string HeaderImageFieldName = "header-image-1";
+
+		/// <summary>
+		/// Hands the upgrade's messages to the progress callback and the log.
+		/// </summary>
+		private sealed class ProgressInfoSink : IUpgradeInfoSink
+		{
+			private readonly Action<string> _progress;
+
+			public ProgressInfoSink(Action<string> progress)
+			{
+				_progress = progress;
+			}
+
+			public void LogWarning(string message)
+			{
+				LogCentral.Current.LogWarn(message);
+				_progress?.Invoke(message);
+			}
+
+			public void LogInfo(string message)
+			{
+				LogCentral.Current.LogInfo(message);
+				_progress?.Invoke(message);
+			}
+
+			public void LogError(string message)
+			{
+				LogCentral.Current.LogError(message);
+				_progress?.Invoke(message);
+			}
 		}
 
 		private bool existsProject(string folderName)

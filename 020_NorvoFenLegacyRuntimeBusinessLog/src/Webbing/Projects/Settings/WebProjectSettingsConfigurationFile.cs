@@ -32,6 +32,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 
 		public bool IsValid { get; private set; }
 
+		/// <summary>
+		/// The program version the project was last saved with ("14.0").
+		/// </summary>
+		public string Version
+		{
+			get { return _version; }
+			set { _version = value; }
+		}
+
 		public string AlternativeTitle { get; internal set; }
 
 		/// <summary>

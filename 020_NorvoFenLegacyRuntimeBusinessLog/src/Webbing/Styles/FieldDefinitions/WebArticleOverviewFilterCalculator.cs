@@ -220,7 +220,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
 				// Direction defaults to descending when no value is stored, the same default
 				// GetSqlSortCode uses.
-				descending = ConvertHelper.ToBoolean(values[name + "SortDescending"], defaultValue: true);
+				descending = ConvertHelper.ToBoolean(values[name + "SortDescending"], true);
 				return sortField == "Position";
 			}
 			descending = false;
@@ -251,7 +251,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
 				// Doubling ']' keeps the sort field name inside its bracketed identifier.
 				var result = string.Format("[{0}]", sortField.Replace("]", "]]"));
-				bool descending = ConvertHelper.ToBoolean(values[name + "SortDescending"], defaultValue: true);
+				bool descending = ConvertHelper.ToBoolean(values[name + "SortDescending"], true);
 				if (descending)
 				{
 					result += " DESC ";
@@ -301,7 +301,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 					[MetaInfo]='0') AND (" + filter + ")";
 			}
 			// add type - really only normal items
-			query += string.Format(" AND [Type]={0} ", (int)PageItemType.NormalItem);
+			query += string.Format(" AND [Type]={0} ", (int)PageItemType.Article);
 
 			if (!string.IsNullOrEmpty(sort))
 			{

@@ -21,6 +21,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.Common.IO;
+using ZetaAsync;
 
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
@@ -312,7 +313,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 					// Count plus one places the paragraph behind every existing one, assuming the
 					// count already includes this new paragraph.
 					paragraph.OrderPosition = (count + 1);
-					paragraph.StoreOrderPosition();
+					paragraph.StoreOrderPosition(null, AsynchronousMode.Synchronously, null);
 				}
 			}
 			else
@@ -321,7 +322,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				{
 					// Position 0 puts the paragraph in front of the other paragraphs of the area.
 					paragraph.OrderPosition = 0;
-					paragraph.StoreOrderPosition();
+					paragraph.StoreOrderPosition(null, AsynchronousMode.Synchronously, null);
 				}
 			}
 

@@ -233,7 +233,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Data
         /// </summary>
         public static bool IsPageChildOfOtherPage(WebPage pageToCheck, WebPage potentialParentPage)
         {
-            var parentPath = pageToCheck.ParentHierarchyIDs;
+            var parentPath = ((IHierarchy)pageToCheck).ParentHierarchyIDs;
             var sToCheck = HierarchyHelper.MakeOneElement(potentialParentPage);
             if (parentPath.Contains(sToCheck))
             {

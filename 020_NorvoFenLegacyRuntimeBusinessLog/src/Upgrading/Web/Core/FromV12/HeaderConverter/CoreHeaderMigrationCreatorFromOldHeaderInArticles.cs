@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter
 {
     using System.Collections.Generic;
@@ -79,7 +80,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
 
                             // Style defaults are filled in first so that the copied header values
                             // below overwrite them rather than the other way round.
-                            newHeaderArticle.FillDefaultValuesFromStyle(newHeaderStyle, WebStyleLookupKind.Bubble);
+                            WebPageItemManager.FillDefaultValuesFromStyle(newHeaderArticle, newHeaderStyle, WebStyleLookupKind.Bubble);
 
                             var oldHeaderPageItems = oldHeaderArticles.Cast<WebPageItem>().ToArray();
 

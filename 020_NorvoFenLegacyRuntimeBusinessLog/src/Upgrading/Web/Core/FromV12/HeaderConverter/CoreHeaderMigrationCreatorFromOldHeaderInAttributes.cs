@@ -1,3 +1,4 @@
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConverter
 {
     using System;
@@ -62,7 +63,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
                         // article, and the header is later set to inherit so child pages share it.
                         var newHeaderArticle = WebProjectCreationController.CreateNewArticle(page, headerArticleUniqueID, newHeaderStyle, true);
 
-                        newHeaderArticle.FillDefaultValuesFromStyle(newHeaderStyle, WebStyleLookupKind.Bubble);
+                        WebPageItemManager.FillDefaultValuesFromStyle(newHeaderArticle, newHeaderStyle, WebStyleLookupKind.Bubble);
 
                         var imageAttribute = page.GetInheritedAttribute("header_image");
                         var titleAttribute = page.GetInheritedAttribute("header_title");
@@ -98,7 +99,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
                         // inheriting this header pick it up.
                         _project.InheritancePropagationManager.NotifyPageItemChanged(
                             newHeaderArticle,
-                            isHeaderNew ? InheritancePageItemNotifyMode.AfterStoreNewlyOnDisk : InheritancePageItemNotifyMode.AfterStoreExisting);
+                            isHeaderNew ? InheritancePageItemNotifyMode.AfterStoreNew : InheritancePageItemNotifyMode.AfterStoreExisting);
 
                         var oldCreatedPageItemValues = (StringObjectDictionary)newHeaderArticle.Values.Clone();
 
