@@ -161,7 +161,7 @@ internal static class Processor
 			if (!string.IsNullOrWhiteSpace(result)) { return result; }
 
 			string thisExeFilePath = Assembly.GetEntryAssembly().Location;
-			string binFolderPath = Path.GetDirectoryName(thisExeFilePath) + "\\MainConverter";
+			string binFolderPath = Path.Combine(Path.GetDirectoryName(thisExeFilePath), "MainConverter");
 			string converterExeFilePath = Path.Combine(binFolderPath, "zpupgrader.exe");
 
 			return converterExeFilePath;

@@ -6,6 +6,13 @@ namespace Ralvenor.VoyagerLibrary.Tools
 
     public static class StringHelper
     {
+        /// <summary>
+        /// Compares ordinally, ignoring case. The optional comparison makes ZetaShortPaths' and ZetaLongPaths'
+        /// EqualsNoCase(string, string), which compares the same way, the better match where a file imports one of them too.
+        /// </summary>
+        public static bool EqualsNoCase(this string one, string two, StringComparison comparison = StringComparison.OrdinalIgnoreCase) =>
+            string.Equals(one, two, comparison);
+
         public static bool IsValidEMailAddress(string text) => Text.StringHelper.IsValidEMailAddress(text);
 
         public static string EscapeRXPattern(string text) => Text.StringHelper.EscapeRXPattern(text);
@@ -18,15 +25,15 @@ namespace Ralvenor.VoyagerLibrary.Tools
 
         public static object DeserializeFromString(string text) => Text.StringHelper.DeserializeFromString(text);
 
-        public static string Left(string text, int length) => Text.StringHelper.Left(text, length);
+        public static string Left(this string text, int length) => Text.StringHelper.Left(text, length);
 
         public static string EscapeRXReplacement(string text, char[] charactersToKeep) => Text.StringHelper.EscapeRXReplacement(text, charactersToKeep);
 
         public static RegexOptions ConvertRXOptionsFromString(string options) => Text.StringHelper.ConvertRXOptionsFromString(options);
 
-        public static string GetEnumDescription(Enum value) => Text.StringHelper.GetEnumDescription(value);
+        public static string GetEnumDescription(this Enum value) => Text.StringHelper.GetEnumDescription(value);
 
-        public static string GetEnumDescription(Enum value, bool nameIfNoDescription) => Text.StringHelper.GetEnumDescription(value, nameIfNoDescription);
+        public static string GetEnumDescription(this Enum value, bool nameIfNoDescription) => Text.StringHelper.GetEnumDescription(value, nameIfNoDescription);
 
         public static string FormatFileSize(long size) => Text.StringHelper.FormatFileSize(size);
 

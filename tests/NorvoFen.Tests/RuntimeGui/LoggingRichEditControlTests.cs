@@ -8,7 +8,7 @@ namespace NorvoFen.Tests.RuntimeGui
     [Collection(UiThread.Collection)]
     public class LoggingRichEditControlTests
     {
-        [Fact(Skip = "Passes alone; a WinForms control made on this test's UI thread keeps a later test's BackgroundWorker completion from arriving under Mono (issue 23 notes)")]
+        [Fact]
         public void ShowsTheLinesAndCountsErrorsAndWarnings()
         {
             string text = null;

@@ -29,7 +29,7 @@ namespace NorvoFen.Tests.RuntimeGui
             });
         }
 
-        [Fact(Skip = "Passes alone; a later progress dialog in the same test run then never gets its worker's completion under Mono (issue 23 notes)")]
+        [Fact]
         public void CreateRunsTheWorkToItsEndAndReportsProgress()
         {
             var reported = new List<int>();

@@ -7,7 +7,9 @@ using SolsaRel.Skinning;
 namespace NorvoFen.Tests.SolsaRel
 {
     /// <summary>
-    /// Runs a test body on its own STA thread after the program's skin start-up, as a UI thread.
+    /// Runs test bodies on one long-lived STA thread with a message loop, after the program's skin start-up,
+    /// as a program's UI thread. (Under Mono, a completion posted to an ended UI thread never arrives, so all
+    /// WinForms tests share this one thread.)
     /// </summary>
     internal static class UiThread
     {
@@ -16,10 +18,32 @@ namespace NorvoFen.Tests.SolsaRel
         /// </summary>
         public const string Collection = "SolsaRel WinForms";
 
+        private static readonly Lazy<Control> loop = new Lazy<Control>(startLoop);
+
+        private static Control startLoop()
+        {
+            Control marshaller = null;
+            using (var ready = new ManualResetEventSlim())
+            {
+                var thread = new Thread(() =>
+                {
+                    marshaller = new Control();
+                    marshaller.CreateControl();
+                    ready.Set();
+                    Application.Run();
+                }) { IsBackground = true, Name = "WinForms test UI thread" };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.Wait();
+            }
+            return marshaller;
+        }
+
         public static void Run(Action body)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            loop.Value.BeginInvoke((Action)(() =>
             {
                 try
                 {
@@ -30,10 +54,12 @@ namespace NorvoFen.Tests.SolsaRel
                 {
                     failure = e;
                 }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            if (!thread.Join(TimeSpan.FromSeconds(60))) throw new TimeoutException("UI thread did not finish.");
+                finally
+                {
+                    done.Set();
+                }
+            }));
+            if (!done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("UI thread did not finish.");
             if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
         }
 

@@ -42,6 +42,13 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
             return text.Substring(0, keep) + cutMarker;
         }
 
+        /// <summary>The part of the text from startIndex, cut to at most length characters ending with the marker where it was cut.</summary>
+        public static string SubstringIntelligent(this string text, int startIndex, int length, string cutMarker)
+        {
+            if (text == null || startIndex >= text.Length) return text == null ? null : string.Empty;
+            return text.Substring(startIndex).SubstringIntelligent(length, cutMarker);
+        }
+
         /// <summary>Escapes "$" so that the text is taken literally as a Regex replacement.</summary>
         public static string EscapeRXReplacement(this string text) => text?.Replace("$", "$$");
 
@@ -49,7 +56,7 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
             charactersToKeep != null && charactersToKeep.Contains('$') ? text : EscapeRXReplacement(text);
 
         /// <summary>Reads RegexOptions from their names, separated by ",", "|", ";" or blanks (e.g. "IgnoreCase, Multiline").</summary>
-        public static RegexOptions ConvertRXOptionsFromString(string options)
+        public static RegexOptions ConvertRXOptionsFromString(this string options)
         {
             var result = RegexOptions.None;
             if (string.IsNullOrEmpty(options)) return result;
@@ -61,9 +68,9 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
         }
 
         /// <summary>The [Description] of an enum value; its name when it has none.</summary>
-        public static string GetEnumDescription(Enum value) => GetEnumDescription(value, true);
+        public static string GetEnumDescription(this Enum value) => GetEnumDescription(value, true);
 
-        public static string GetEnumDescription(Enum value, bool nameIfNoDescription)
+        public static string GetEnumDescription(this Enum value, bool nameIfNoDescription)
         {
             if (value == null) return null;
             var field = value.GetType().GetField(value.ToString());
@@ -72,7 +79,9 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
         }
 
         /// <summary>"512 Bytes", "1.5 KB", "3.2 MB", "1.1 GB" in the current culture.</summary>
-        public static string FormatFileSize(long size) => FormatFileSize(size, null);
+        public static string FormatFileSize(this long size) => FormatFileSize(size, null);
+
+        public static string FormatFileSize(this int size) => FormatFileSize(size, null);
 
         public static string FormatFileSize(ulong size) => FormatFileSize((long)Math.Min(size, long.MaxValue), null);
 
@@ -106,7 +115,7 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
             !string.IsNullOrWhiteSpace(text) && Regex.IsMatch(text.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
         /// <summary>Encrypts a value to be stored (a password); DecryptString gives it back.</summary>
-        public static string EncryptString(string text)
+        public static string EncryptString(this string text)
         {
             if (string.IsNullOrEmpty(text)) return text;
             using (var aes = createCipher())
@@ -121,10 +130,10 @@ namespace Ralvenor.VoyagerLibrary.Tools.Text
             }
         }
 
-        public static string DecryptString(string text) => DecryptString(text, true);
+        public static string DecryptString(this string text) => DecryptString(text, true);
 
         /// <summary>Gives back what EncryptString encrypted; text that isn't such a value is an error, or given back as it is.</summary>
-        public static string DecryptString(string text, bool throwOnError)
+        public static string DecryptString(this string text, bool throwOnError)
         {
             if (string.IsNullOrEmpty(text)) return text;
             try
