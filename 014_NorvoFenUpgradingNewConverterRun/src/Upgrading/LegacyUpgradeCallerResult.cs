@@ -1,4 +1,5 @@
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading;
 

@@ -5,6 +5,7 @@ using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web;
 using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Helper;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;

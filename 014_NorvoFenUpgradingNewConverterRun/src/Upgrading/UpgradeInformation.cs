@@ -5,6 +5,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Common.IO;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading

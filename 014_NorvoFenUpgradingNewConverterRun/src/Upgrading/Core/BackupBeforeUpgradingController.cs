@@ -4,6 +4,7 @@ using Microsoft.Data.SqlClient;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
+using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.RuntimeBusinessLogic.Publishing.Testing;
