@@ -29,14 +29,14 @@ namespace NorvoFen.Tests.RuntimeGui
                         Assert.Equal("Lese Dateien...", window.ProgressText);
 
                         var cancel = (Button)typeof(ProgressForm).GetField("_cancelButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-                        Assert.Throws<OperationCanceledException>(() =>
+                        Assert.Throws<OperationCanceledException>((Action)(() =>
                         {
                             while (true)
                             {
                                 progress.Step();
                                 if (++steps == 3) cancel.PerformClick();
                             }
-                        });
+                        }));
                     }
                     Assert.Equal(3, steps);
                     Assert.True(parent.Enabled);
