@@ -1,11 +1,8 @@
-using System.Threading.Tasks.Dataflow;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Rendering;
 using NorvoFen.Upgrading.ClientLibrary;
 using ZetaShortPaths;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
@@ -21,7 +18,7 @@ public static class LayoutCloneController
 			Cancelable? cancelable = null, int recursionDepth = 0)
 		{
 			// Copying a folder onto itself is a no-op; a null source copies nothing.
-			if (sourceFolderPath == null || sourceFolderPath.IsSame(destinationFolderPath))
+			if (sourceFolderPath == null || sourceFolderPath.EqualsNoCase(destinationFolderPath))
 				return;
 
 			// Refresh first so existence is checked against the disk, not stale cached state; the

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using CommonMark;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -16,7 +15,6 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Caching;
-using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Gui;
@@ -24,18 +22,13 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Partials;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Projects;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Texturizing;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Base;
-using NorvoFen.RuntimeBusinessLogic.Statistics;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.InlineEditing;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Search;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom;
@@ -61,7 +54,7 @@ public class SystemScriptObject : BaseScriptObject
 
     public string markdown(string? md)
     {
-        return string.IsNullOrWhiteSpace(md) ? string.Empty : CommonMarkConverter.Convert(md)!;
+        return string.IsNullOrWhiteSpace(md) ? string.Empty : Markdig.Markdown.ToHtml(md);
     }
 
     public string texturize(string? html, string? language)

@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Data.Base;
 using System;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;

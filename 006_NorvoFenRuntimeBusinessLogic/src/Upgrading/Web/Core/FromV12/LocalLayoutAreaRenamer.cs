@@ -6,9 +6,11 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaLongPaths;
 using System;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Renames old numbered layout area names in local layout and linked template HTML files; runs
 	/// on every call, so a second run finds nothing left to rename.

@@ -3,11 +3,13 @@
 using System;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 #endregion
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineConverter
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Lists the layouts whose page headlines are converted; names are compared case-insensitively.
 	/// </summary>
