@@ -508,7 +508,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
             }
         }
 
-        public void CheckDependencies(WebPage item, DependencyCheckMode checkMode, StoreInformation storeInformation, object data)
+        public void CheckDependencies(WebPage item, DependencyCheckMode checkMode, StoreInformation storeInformation, object data = null)
         {
             if (EverythingReallyDisabled)
             {

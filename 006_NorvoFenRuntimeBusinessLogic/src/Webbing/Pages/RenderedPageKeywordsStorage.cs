@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages
 {

@@ -60,7 +60,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 {
     public StringStringDictionary DynamicSettings { get; private set; } = new();
 
-    private int PrecalculatedChildCount { get; set; } = -1;
+    internal int PrecalculatedChildCount { get; set; } = -1;
 
     private WebPageManager _pageManager;
     private bool _isActive = true;

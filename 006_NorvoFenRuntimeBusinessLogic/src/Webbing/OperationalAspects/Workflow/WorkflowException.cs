@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.Serialization;
-using Zeta.EnterpriseLibrary.Data;
-using NorvoFen.RuntimeBase.Code.Model;
 
-namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
+namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow
 {
     /// <summary>
     /// Error raised by workflow operations; the protected constructor lets it be restored from
