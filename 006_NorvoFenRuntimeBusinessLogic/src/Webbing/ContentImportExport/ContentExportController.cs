@@ -103,7 +103,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         {
             // Inactive and invisible folders are included so the export keeps the complete tree,
             // not just what is published.
-            WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
+            var folders = _project.PageManager.GetAllProjectFolders(
                 PageActiveMode.All, PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)
             {

@@ -71,7 +71,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         private void importPages(ContentImportInformation information, XmlNode doc)
         {
             // Delete old pages
-            WebProjectFolderCollection folders = _project.PageManager.GetAllProjectFolders(
+            var folders = _project.PageManager.GetAllProjectFolders(
                 PageActiveMode.All,
                 PageVisibleMode.All);
             foreach (WebProjectFolder folder in folders)

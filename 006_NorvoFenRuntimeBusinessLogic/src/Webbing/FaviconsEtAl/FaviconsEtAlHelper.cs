@@ -132,7 +132,7 @@ public sealed class FaviconsEtAlHelper
 
         // SVG and WebP files are kept as is; other images larger than 1024 in either dimension are
         // scaled down.
-        if (!target.IsSvgImage() && !target?.FullName.IsWebPImageFilePath())
+        if (!target.IsSvgImage() && !ProducerImageHelper.IsWebPImageFilePath(target?.FullName))
         {
             var maxSize = new Size(1024, 1024);
             if (target is not null)

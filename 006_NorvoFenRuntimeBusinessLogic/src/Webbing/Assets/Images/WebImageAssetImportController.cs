@@ -269,9 +269,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                 return sourceFilePath;
             }
             var filePath = sourceFilePath?.FullName;
-            if (filePath.IsWebPImageFilePath())
+            if (ProducerImageHelper.IsWebPImageFilePath(filePath))
             {
-                if (!filePath.CanProcessWebPImageFilePath()) return sourceFilePath;
+                if (!ProducerImageHelper.CanProcessWebPImageFilePath(filePath)) return sourceFilePath;
             }
             if (sourceFilePath.IsAnimatedGif())
             {
@@ -306,7 +306,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             }
             bool isSvgSourcePath = importFromFilePath.IsSvgImage();
             var importFromFileFullName = importFromFilePath?.FullName;
-            bool isWebPSourcePath = importFromFileFullName.IsWebPImageFilePath() && !importFromFileFullName.CanProcessWebPImageFilePath();
+            bool isWebPSourcePath = ProducerImageHelper.IsWebPImageFilePath(importFromFileFullName) && !ProducerImageHelper.CanProcessWebPImageFilePath(importFromFileFullName);
             bool isAnimatedGif = importFromFilePath.IsAnimatedGif();
             suggestedFileName = importFormat.CalculateDestinationFileName(suggestedFileName);
             // The unique original name is set first, so the directory used for the next path

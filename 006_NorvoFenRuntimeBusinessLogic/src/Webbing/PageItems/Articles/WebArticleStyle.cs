@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
+using MemoryStreamImageHolder = NorvoFen.RuntimeBusinessLogic.Webbing.Styles.MemoryStreamImageHolder;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 {

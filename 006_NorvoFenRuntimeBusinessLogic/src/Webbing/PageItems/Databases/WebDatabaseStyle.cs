@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
+using MemoryStreamImageHolder = NorvoFen.RuntimeBusinessLogic.Webbing.Styles.MemoryStreamImageHolder;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases
 {

@@ -25,7 +25,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance {
 
         public void RealculateAll() {
             CancelHelper.CheckThrowCancel(_cancelable);
-            WebProjectFolderCollection allProjectFolders = _webProject.PageManager.GetAllProjectFolders(
+            var allProjectFolders = _webProject.PageManager.GetAllProjectFolders(
                 PageActiveMode.All, PageVisibleMode.All);
             foreach (WebProjectFolder wpf in allProjectFolders) {
                 processProjectFolder(wpf);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.ReadModels;
+using Ralvenor.VoyagerLibrary.Common;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.ReadWrite.Reading;
 

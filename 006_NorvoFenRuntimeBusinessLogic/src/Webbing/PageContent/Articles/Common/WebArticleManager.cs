@@ -78,7 +78,7 @@ public class WebArticleManager : WebManagerBase
     {
         // An empty area name matches rows whose Area is NULL or the empty string, since both mean
         // "no area".
-        if (areaName.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(areaName))
         {
             return Convert.ToInt32(WebProject.DataQuerier?.ExecuteValue(@"SELECT MAX([Position]) 
                         FROM [PageItem] 
@@ -144,7 +144,7 @@ public class WebArticleManager : WebManagerBase
     public List<WebArticle> GetArticlesByArticleStyleName(string styleName)
     {
         // An empty style name returns an empty list without querying.
-        if (styleName.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(styleName))
         {
             return new List<WebArticle>();
         }

@@ -142,8 +142,8 @@ public class ArticleGroup : IOnPageInsertable
         }
     }
 
-    public string RootCategoryInternalName => _dynamicSettings["mainCategory"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("mainCategory"));
-    public string ChildCategoryInternalName => _dynamicSettings["category"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("category"));
+    public string RootCategoryInternalName => ConvertHelper.ToString(_dynamicSettings["mainCategory"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("mainCategory"));
+    public string ChildCategoryInternalName => ConvertHelper.ToString(_dynamicSettings["category"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("category"));
     public string FilterAndSearchKeywords => ConvertHelper.ToString(_dynamicSettings["searchKeywords"]);
     public string? UIName => ConvertHelper.ToString(_dynamicSettings["uiName"]);
 
@@ -195,7 +195,7 @@ public class ArticleGroup : IOnPageInsertable
     string IOnPageInsertable.StyleName => Name;
     bool IOnPageInsertable.IsExplicitInlineEditingStyle => _dynamicSettings["onlyForInlineEditing"].ToBoolean(WebArticleStyleJsonDefaults.GetDefaultForSettings("onlyForInlineEditing", false));
 
-    public string[] AllowedAreaNames => ArticleStyleHelper.SplitAreaNames(_dynamicSettings["allowedAreas"].ToString(WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("allowedAreas")));
+    public string[] AllowedAreaNames => ArticleStyleHelper.SplitAreaNames(ConvertHelper.ToString(_dynamicSettings["allowedAreas"], WebArticleStyleJsonDefaults.GetDefaultForSettings<string>("allowedAreas")));
 
     internal ContainerModel[] ContentContainers
     {

@@ -104,7 +104,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
             {
                 // Matches "<field>-*" and the bare field name ignoring case. ToList takes a
                 // snapshot so keys can be removed while iterating.
-                values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(values.Remove);
+                values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(key => values.Remove(key));
             }
         }
 

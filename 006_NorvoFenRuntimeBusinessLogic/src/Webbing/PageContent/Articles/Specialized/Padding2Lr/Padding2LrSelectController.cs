@@ -51,7 +51,7 @@ public static class Padding2LrSelectController
     {
         // Keys are listed first so that removal does not change the dictionary while it is being
         // enumerated; matching ignores case.
-        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(values.Remove);
+        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(key => values.Remove(key));
     }
 
 

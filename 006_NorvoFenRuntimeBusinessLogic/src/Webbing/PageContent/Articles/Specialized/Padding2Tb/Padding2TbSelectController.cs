@@ -52,7 +52,7 @@ public static class Padding2TbSelectController
     /// </summary>
     public static void DeleteModel(StringObjectDictionary values, string fieldName)
     {
-        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(values.Remove);
+        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(key => values.Remove(key));
     }
 
 

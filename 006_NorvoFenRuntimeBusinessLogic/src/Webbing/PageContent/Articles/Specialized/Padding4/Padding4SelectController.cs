@@ -58,7 +58,7 @@ public static class Padding4SelectController
     {
         // Keys are collected into a list before removal, because removing while enumerating the
         // dictionary would throw. Matching ignores case.
-        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(values.Remove);
+        values.Select(pair => pair.Key).Where(key => key.StartsWithNoCase(fieldName + "-") || key.EqualsNoCase(fieldName)).ToList().ForEach(key => values.Remove(key));
     }
 
 
