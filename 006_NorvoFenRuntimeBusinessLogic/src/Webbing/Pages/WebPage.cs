@@ -558,7 +558,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
     public string Language2
     {
         // Falls back to the current culture's two-letter language when no language is set.
-        get { return _language2?.ToLowerInvariant().IfNullOrEmpty(calculateFallBackLanguage2()); }
+        get { return string.IsNullOrEmpty(_language2) ? calculateFallBackLanguage2() : _language2.ToLowerInvariant(); }
         set { _language2 = value?.ToLowerInvariant(); }
     }
 
@@ -2155,7 +2155,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
     private string getLanguageAsAttribute()
     {
-        return (GetAttributeByName(MetaContentLanguageAttributeName, AttributeSearchMode.DoNotSearchInheritance)?.Value.IfNullOrEmpty(string.Empty))
+        return (GetAttributeByName(MetaContentLanguageAttributeName, AttributeSearchMode.DoNotSearchInheritance)?.Value ?? string.Empty)
             .IfNullOrEmpty(calculateFallBackLanguage2());
     }
 

@@ -1725,7 +1725,8 @@ WHERE
 				new DataCacheInformation("Page"));
 			// The page is created through WebProject.PageManager, not this instance, so the owner
 			// is always the project's manager.
-			WebPage ret = row == null ? null : WebProject.PageManager.FactorNewPage().With(p => p.Load(row));
+			WebPage ret = row == null ? null : WebProject.PageManager.FactorNewPage();
+			ret?.Load(row);
 			if (RenderEngineState.IsRenderingActive)
 			{
 				WebProject.Context.CachingEnvironment?.MemCacheManager?.SetData(memCacheKey, ret);
@@ -2068,7 +2069,8 @@ WHERE
 					WebProject.DataQuerier.CreateParameter("@ID", id)
 				),
 				new DataCacheInformation("Page"));
-			WebProjectFolder ret = table == null ? null : WebProject.PageManager.FactorNewProjectFolder().With(p => p.Load(table));
+			WebProjectFolder ret = table == null ? null : WebProject.PageManager.FactorNewProjectFolder();
+			ret?.Load(table);
 			// A row that loads as an empty folder is treated as not found, and that null is also
 			// the value cached.
 			if (EmptyHelper.IsNullOrEmpty(ret))
@@ -2610,14 +2612,14 @@ ORDER BY [Position], [ID]",
 				query =
 					$@"SELECT *
                             FROM [Page]
-                            WHERE ([Page].[Type]={(int) PageType.StandardPage}) AND [Page].[Active]=$(true)
+                            WHERE ([Page].[Type]={(int) PageType.Page}) AND [Page].[Active]=$(true)
                             AND [Page].[SitemapFlag]={sitemapFlagS}";
 			}
 			else
 			{
 				query = $@"SELECT *
                             FROM [Page]
-                            WHERE ([Page].[Type]={(int) PageType.StandardPage})
+                            WHERE ([Page].[Type]={(int) PageType.Page})
                             AND [Page].[SitemapFlag]={sitemapFlagS}";
 			}
 			if (!EmptyHelper.IsNullOrEmpty(limitToPageAndChildPages))

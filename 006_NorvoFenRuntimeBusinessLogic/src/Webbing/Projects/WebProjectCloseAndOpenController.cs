@@ -93,7 +93,7 @@ public static class WebProjectCloseAndOpenController {
       webProject.DataQuerier?.CacheManager?.StopScavenge();
     }
 
-    webProject.Close(WaitFinishedInfo.MainGroup, waitFinish: false);
+    webProject.Close(WaitFinishedInfo.MainGroup);
 
     if(webProject.Context?.CachingEnvironment is var cachingEnvironment && cachingEnvironment != null)
     {
@@ -114,7 +114,7 @@ public static class WebProjectCloseAndOpenController {
 
 
     // Second close picks up whatever the cache invalidation and clearing left behind.
-    webProject.Close(WaitFinishedInfo.MainGroup, waitFinish: false);
+    webProject.Close(WaitFinishedInfo.MainGroup);
 
     GCHelper.SafeSimpleCollect(GCHelper.GCOptions.Aggressive);
 

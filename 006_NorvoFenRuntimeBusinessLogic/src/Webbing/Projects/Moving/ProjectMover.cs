@@ -617,7 +617,7 @@ public class ProjectMover : IDisposable
     {
         if (_sourceConfiguration != null)
         {
-            _sourceConfiguration.Dispose();
+            ((IDisposable)_sourceConfiguration).Dispose();
             _sourceConfiguration = null;
         }
 

@@ -14,6 +14,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 		}
 
 		/// <summary>
+		/// The image settings are read from and written to the dynamic settings directly; this writes those
+		/// still held in memory.
+		/// </summary>
+		public void Store()
+		{
+			_webProject.SettingsDynamic.Flush();
+		}
+
+		/// <summary>
 		/// Whether images are loaded with their embedded colour profile; off unless set.
 		/// </summary>
 		public bool LoadImagesWithColorProfile => ConvertHelper.ToBoolean(_webProject.SettingsDynamic[nameof(LoadImagesWithColorProfile)]);
