@@ -213,7 +213,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // destination name.
             ZspSafeFileOperations.SafeDeleteFile(imageAsset.GetFilePath(ImageFileVersion.WorkingCopy));
 
-            FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Automatic);
+            FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
             ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile.FullName);
 
             imageAsset.SetFileName(ImageFileVersion.WorkingCopy, destFile.Name);

@@ -73,6 +73,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
         #endregion
 
+        public override bool IsCapableOfBeingResizedInY => false;
+
         public override bool IsHtmlFieldType
         {
             get { return false; }

@@ -45,6 +45,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions {
 
 		}
 
+		public override bool IsCapableOfBeingResizedInY => false;
+
 		public override bool IsHtmlFieldType {
 			get { return false; }
 		}

@@ -32,6 +32,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 		/// <summary>
 		/// The formatted name is treated as plain text, not as HTML.
 		/// </summary>
+		public override bool IsCapableOfBeingResizedInY => false;
+
 		public override bool IsHtmlFieldType
 		{
 			get

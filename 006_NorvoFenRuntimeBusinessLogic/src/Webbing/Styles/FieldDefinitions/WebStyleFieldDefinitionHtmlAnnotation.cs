@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         public override string FormatString(object fieldValue, StoreInformation storeInformation)
         {
             string val = ConvertHelper.ToString(fieldValue);
-            return WebHelper.GetUserReadableObjectName(val, WebProject.CurrentWebProject, OperationalAspects.Versioning.VersioningVersion.CurrentVersion);
+            return WebHelper.GetUserReadableObjectName(val, WebProject.NonWidgetsWebProject);
         }
         #endregion
 
@@ -86,9 +86,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         }
         #endregion
 
-        #region public override bool HasListValues { get; }
+        #region public bool HasListValues { get; }
 
-        public override bool HasListValues
+        public bool HasListValues
         {
             get
             {

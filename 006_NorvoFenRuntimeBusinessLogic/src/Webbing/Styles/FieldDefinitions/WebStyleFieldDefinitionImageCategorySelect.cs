@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.GridProvider;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions.Helper;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 {
@@ -32,6 +33,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
 
 		/// <summary />
+		public override bool IsCapableOfBeingResizedInY => false;
+
 		public override bool IsHtmlFieldType
 		{
 			get { return false; }

@@ -46,7 +46,7 @@ public static class FileAssetModelExtensions
 
         // Renames the source file when the target name is already taken, so existing files are not
         // overwritten.
-        var checkedSourcefileName = ProducerFileHelper.GenerateUniqueDstFilePath(file.SourceFilePath, file.SourceFilePath.Directory!, FileUniqueMode.LegacyNameCollison);
+        var checkedSourcefileName = ProducerFileHelper.GenerateUniqueDstFilePath(file.SourceFilePath, file.SourceFilePath.Directory!, FileUniqueMode.JustUnique);
         file.SourceFileName = checkedSourcefileName.Name;
         // Falls back to the model name when the output file name is empty. Name then takes the
         // final unique output name, so model.Name is replaced.

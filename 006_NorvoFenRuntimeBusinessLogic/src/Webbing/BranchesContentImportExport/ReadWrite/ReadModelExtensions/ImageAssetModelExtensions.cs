@@ -85,9 +85,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 			// all originals go flat into the media folder. A name that is already taken gets a
 			// number appended instead of being overwritten.
 			var fileOriginal = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(model.FileNameOriginal),
-				project.SettingsGeneral.MediaOriginalImagesFolder, FileUniqueMode.AppendNumber);
+				project.SettingsGeneral.MediaOriginalImagesFolder, FileUniqueMode.RealLookup);
 			var fileWorkingCopy = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(model.FileNameWorkingCopy),
-				project.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.AppendNumber);
+				project.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
 
 			// The generated path is checked against the media folder before any directory is
 			// created or byte written, so a file name that leads outside the folder throws before
