@@ -367,7 +367,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             }
             base.Delete(storeInformation);
             WebProject.DataQuerier?.ExecuteNonQuery(
-                commandText: @"DELETE FROM [AssetCategory]
+                sql: @"DELETE FROM [AssetCategory]
                     WHERE [ID]=@ID",
                 parameters: WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", _id)),
                 cacheInformation: new DataCacheInformation("AssetCategory"));

@@ -593,7 +593,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 
 			// WebP dimensions are tried first. Other formats go through ImageAssetReader.
 			Size webPSize = default;
-			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, ref webPSize))
+			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, out webPSize))
 			{
 				return webPSize;
 			}

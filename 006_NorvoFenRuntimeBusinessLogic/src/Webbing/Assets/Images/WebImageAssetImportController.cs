@@ -65,7 +65,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // The name gets the localized "copy of" format, so the copy can be told apart from the
             // source in listings.
             destinationImageAsset.Name = string.Format(Resources.SR_CopyOf, destinationImageAsset.Name);
-            destinationImageAsset.CommitState = CommitState.Dirty;
+            destinationImageAsset.CommitState = CommitState.Modified;
             // Only a positive ID changes the category. The first overload passes -1, so the cloned
             // source category stays.
             if (newAssetCategoryID > 0)

@@ -19,6 +19,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using ImageHelper = Ralvenor.VoyagerLibrary.Tools.Imaging.ImageHelper;
 
 #endregion
 

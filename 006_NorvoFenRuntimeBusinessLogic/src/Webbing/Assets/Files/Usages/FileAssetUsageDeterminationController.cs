@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files.Usages
             {
                 // IDs are read once up front. An asset removed while the loop runs comes back null
                 // and is skipped.
-                int[] ids = webProject.AssetManager.GetAllFileAssetIDs();
+                var ids = webProject.AssetManager.GetAllFileAssetIDs();
                 foreach (int id in ids)
                 {
                     // Cancellation is checked before each asset. A cancel therefore stops between
