@@ -34,6 +34,7 @@ using Image = System.Drawing.Image;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Files;
+using NorvoFen.RuntimeBase.ThreadPooling;
 
 // ReSharper disable StringLiteralTypo
 
@@ -555,7 +556,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
       if (this._webProject != null)
       {
-        this._webProject.Close(false);
+        this._webProject.Close(WaitFinishedInfo.MainGroup, false);
       }
 
       try

@@ -13,6 +13,8 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Template;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
 {
@@ -48,7 +50,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
             if (webProject.IsLoaded)
             {
                 var databaseConnectionString = webProject.DatabaseInformation.ConnectionString;
-                webProject.Close();
+                webProject.Close(WaitFinishedInfo.MainGroup);
                 ConnectionPoolGuardingConnection.CloseAllSimilar(databaseConnectionString);
             }
 

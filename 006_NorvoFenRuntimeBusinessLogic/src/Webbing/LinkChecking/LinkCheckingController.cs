@@ -49,7 +49,7 @@ public sealed class LinkCheckingController
 		{
 			// The stored value may use semicolons, line breaks or spaces as separators, but the
 			// setter always writes semicolons; empty entries are dropped.
-			return (_project.AttributeManager.GetGlobalAttribute(ExcludeWildcardsKey, string.Empty) ?? string.Empty).Split([";", "\r", "\n", " "], StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+			return (_project.AttributeManager.GetGlobalAttribute(ExcludeWildcardsKey, string.Empty) ?? string.Empty).Split([";", "\r", "\n", " "], StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(s => s.Length > 0).ToArray();
 		}
 		set
 		{

@@ -340,7 +340,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 
 		public override void Store(StoreInformation storeInformation)
 		{
-			if (WebProject.ReadOnlyMode != WebReadOnlyMode.ReadOnly)
+			if (WebProject.ReadOnlyMode != ReadOnlyMode.ReadOnly)
 			{
 				base.Store(storeInformation);
 
@@ -357,7 +357,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
 
 		public override void Delete(StoreInformation storeInformation)
 		{
-			if (WebProject.ReadOnlyMode != WebReadOnlyMode.ReadOnly)
+			if (WebProject.ReadOnlyMode != ReadOnlyMode.ReadOnly)
 			{
 				base.Delete(storeInformation);
 
