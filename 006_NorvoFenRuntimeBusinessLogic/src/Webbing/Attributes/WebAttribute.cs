@@ -423,7 +423,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 	{
 		// Nothing is written unless the project is read-write; the call returns silently
 		// otherwise.
-		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
+		if (WebProject.ReadOnlyMode != Projects.ReadOnlyMode.Writable)
 		{
 			return;
 		}
@@ -453,7 +453,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 
 	public override void Delete(NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation storeInformation)
 	{
-		if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
+		if (WebProject.ReadOnlyMode != Projects.ReadOnlyMode.Writable)
 		{
 			return;
 		}

@@ -66,8 +66,7 @@ public sealed class FaviconsEtAlHelper
         {
             transferDirectory.SafeGetFiles($"{FileNameAlt32x32PngPrefix}.*").ForEach(f => f.SafeDelete());
 
-            var controller = new FaviconsEtAlController(_project);
-            controller.LatestImportDate = DateTime.Now;
+            new FaviconsEtAlController(_project).LatestImportDate = DateTime.Now;
 
             return;
         }

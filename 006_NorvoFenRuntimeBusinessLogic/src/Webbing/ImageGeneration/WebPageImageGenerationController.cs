@@ -40,7 +40,7 @@ public sealed class WebPageImageGenerationController
             var buildController = new SinglePageBuildController(
                 _renderEngineContext,
                 information.PageIDToPrint,
-                information.UsePreview ? OutputFlavor.Preview : OutputFlavor.Main);
+                information.UsePreview ? OutputFlavor.Preview : OutputFlavor.Output);
             // Preview flavor builds the preview output, otherwise the main output, matching the
             // URL chosen in getPageUrl.
             await buildController.RunAsync(information.Cancelable, false, cancellationToken).ConfigureAwait(false);
@@ -121,7 +121,7 @@ public sealed class WebPageImageGenerationController
         string? s = pageToPrint?.WebProject.CompletePaths(
             usePreview ? GeneralPreviewHelper.DefaultLocalPreviewUrlUnexpanded : GeneralPreviewHelper.DefaultLocalOutputUrlUnexpanded,
             pageToPrint,
-            new StoreInformation(usePreview ? OutputFlavor.Preview : OutputFlavor.Main));
+            new StoreInformation(usePreview ? OutputFlavor.Preview : OutputFlavor.Output));
 
         if (s is not null)
         {

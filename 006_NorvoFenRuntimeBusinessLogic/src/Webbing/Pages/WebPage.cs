@@ -558,7 +558,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
     public string Language2
     {
         // Falls back to the current culture's two-letter language when no language is set.
-        get { return string.IsNullOrEmpty(_language2) ? calculateFallBackLanguage2() : _language2.ToLowerInvariant(); }
+        get { return _language2 == null ? null : _language2.Length == 0 ? calculateFallBackLanguage2() : _language2.ToLowerInvariant(); }
         set { _language2 = value?.ToLowerInvariant(); }
     }
 
@@ -2155,8 +2155,8 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
     private string getLanguageAsAttribute()
     {
-        return (GetAttributeByName(MetaContentLanguageAttributeName, AttributeSearchMode.DoNotSearchInheritance)?.Value ?? string.Empty)
-            .IfNullOrEmpty(calculateFallBackLanguage2());
+        var value = GetAttributeByName(MetaContentLanguageAttributeName, AttributeSearchMode.DoNotSearchInheritance)?.Value;
+        return string.IsNullOrEmpty(value) ? calculateFallBackLanguage2() : value;
     }
 
     string ICssProps.CssClass

@@ -33,8 +33,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.TimePlanning.UserNotify
             bool r;
             switch (item.Type)
             {
-                case TimePlanningGeneralItemType.P:
-                case TimePlanningGeneralItemType.T:
+                case TimePlanningGeneralItemType.Page:
+                case TimePlanningGeneralItemType.Article:
                     r = (DateTimeHelper.IsDateValid(item.ValidFrom) || DateTimeHelper.IsDateValid(item.ValidTo)) && 
                         item.ValidFrom <= DateTime.Now && item.ValidTo >= DateTime.Now;
                     break;
