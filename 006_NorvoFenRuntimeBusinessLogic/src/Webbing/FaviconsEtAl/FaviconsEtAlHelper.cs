@@ -79,7 +79,7 @@ public sealed class FaviconsEtAlHelper
 
         FileInfo? target = transferDirectory.CombineFile($"{FileNameAlt32x32PngPrefix}.png");
         // Importing the file already at the target would delete it before copying.
-        if (target.EqualsNoCase(alt32x32PngFilePath))
+        if (target.FullName.EqualsNoCase(alt32x32PngFilePath))
         {
             return;
         }
@@ -114,7 +114,7 @@ public sealed class FaviconsEtAlHelper
         FileInfo? target = transferDirectory.CombineFile(fileName);
 
         // The self-import check runs before deletion, otherwise the source file would be removed.
-        if (target.EqualsNoCase(imageFilePath))
+        if (target.FullName.EqualsNoCase(imageFilePath))
         {
             return;
         }

@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.FileChange
 
 		private bool HasFileChanged(ZlpFileInfo filePath, string unique)
 		{
-			if (WebProject.SettingsGeneral.IsEmpty)
+			if (WebProject.IsEmpty)
 			{
 				return false;
 			}

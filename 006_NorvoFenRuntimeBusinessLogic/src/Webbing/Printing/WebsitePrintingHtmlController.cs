@@ -65,7 +65,7 @@ internal sealed class WebsitePrintingHtmlController
                 }
 
                 // The link element goes but its text and children stay in the page.
-                node.RemoveNodeKeepChildren();
+                node.ParentNode.RemoveChild(node, true);
             }
         }
 
@@ -83,7 +83,7 @@ internal sealed class WebsitePrintingHtmlController
                 }
 
                 // Unwraps the enclosing link of each image and keeps the image itself.
-                parentNode.RemoveNodeKeepChildren();
+                parentNode.ParentNode.RemoveChild(parentNode, true);
             }
         }
 
