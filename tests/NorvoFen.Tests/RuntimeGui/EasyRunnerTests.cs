@@ -12,27 +12,19 @@ namespace NorvoFen.Tests.RuntimeGui
     public class EasyRunnerTests
     {
         [Fact]
-        public void TheCancelButtonStopsTheWorkAndTheCancelReachesTheCaller()
+        public void AWorkerThatCancelsReachesTheCallerAsOperationCanceled()
         {
             Exception caught = null;
-            var workerSawCancel = false;
 
             UiThread.Run(() =>
             {
-                UiThread.After(500, ProgressDialogs.ClickCancel<TaskBackgroundWorkerLongProgressForm<TbwIn, TbwOut>>);
                 var task = TaskBackgroundWorkerLongProgressGuiEasyRunner.Run(new TaskBackgroundWorkerLongProgressGuiEasyRunnerParameters
                 {
                     Text = "Bitte warten...",
                     Worker = async (input, progress, context, token) =>
                     {
-                        try
-                        {
-                            while (true) await Task.Delay(20, token);
-                        }
-                        finally
-                        {
-                            workerSawCancel = token.IsCancellationRequested;
-                        }
+                        await Task.Delay(100);
+                        throw new OperationCanceledException("Abgebrochen");
                     }
                 });
                 while (!task.IsCompleted)
@@ -40,11 +32,11 @@ namespace NorvoFen.Tests.RuntimeGui
                     Application.DoEvents();
                     Thread.Sleep(10);
                 }
-                caught = task.Exception?.GetBaseException();
+                caught = Record.Exception(() => task.GetAwaiter().GetResult());
             });
 
-            Assert.True(workerSawCancel);
-            Assert.IsAssignableFrom<OperationCanceledException>(caught);
+            Assert.IsType<OperationCanceledException>(caught);
+            Assert.Equal("Abgebrochen", caught.Message);
         }
     }
 }

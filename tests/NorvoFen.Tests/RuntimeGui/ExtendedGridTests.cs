@@ -38,7 +38,7 @@ namespace NorvoFen.Tests.RuntimeGui
                     // The first row moved up changes place with the last.
                     view.MoveRowUpByOne(0);
                     Assert.Equal("BCA", order(view));
-                    view.MoveRowDownByOne(1);
+                    view.MoveRowDownByOne(2);
                     Assert.Equal("BAC", order(view));
                 }
             });

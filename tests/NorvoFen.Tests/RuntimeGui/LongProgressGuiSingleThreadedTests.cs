@@ -29,14 +29,16 @@ namespace NorvoFen.Tests.RuntimeGui
                         Assert.Equal("Lese Dateien...", window.ProgressText);
 
                         var cancel = (Button)typeof(ProgressForm).GetField("_cancelButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-                        Assert.Throws<OperationCanceledException>(() =>
+                        var stopped = Record.Exception((Action)(() =>
                         {
                             while (true)
                             {
                                 progress.Step();
                                 if (++steps == 3) cancel.PerformClick();
                             }
-                        });
+                        }));
+                        // Step runs the window's Step through Control.Invoke, which Mono wraps in a TargetInvocationException.
+                        Assert.IsType<OperationCanceledException>((stopped as TargetInvocationException)?.InnerException ?? stopped);
                     }
                     Assert.Equal(3, steps);
                     Assert.True(parent.Enabled);

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using NorvoFen.RuntimeGui.MiscControls;
@@ -43,8 +44,7 @@ namespace NorvoFen.Tests.RuntimeGui
                     Assert.Equal(top, image.Top);
 
                     var success = WizardSuccessUserControlSimple.PutInto(page, "  Ihr Projekt ist fertig.  ");
-                    Assert.Same(success, page.Controls[0]);
-                    Assert.Equal(1, page.Controls.Count);
+                    Assert.Same(success, Assert.Single(page.Controls.Cast<Control>()));
                     Assert.Equal("Ihr Projekt ist fertig.", success.Text);
                     Assert.True(field<Control>(success, "statusLabel").Visible);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -17,6 +18,8 @@ namespace NorvoFen.Tests.SolsaRel
         /// The WinForms tests share one collection, so they never run side by side.
         /// </summary>
         public const string Collection = "SolsaRel WinForms";
+
+        private static readonly List<System.Windows.Forms.Timer> timers = new List<System.Windows.Forms.Timer>();
 
         private static readonly Lazy<Control> loop = new Lazy<Control>(startLoop);
 
@@ -45,6 +48,9 @@ namespace NorvoFen.Tests.SolsaRel
             var done = new ManualResetEventSlim();
             loop.Value.BeginInvoke((Action)(() =>
             {
+                // A program's UI thread is a foreground thread (the progress dialogs look at it); between tests the
+                // thread is a background one, so that the test process can end.
+                Thread.CurrentThread.IsBackground = false;
                 try
                 {
                     SkinHelper.InitializeAll();
@@ -56,6 +62,9 @@ namespace NorvoFen.Tests.SolsaRel
                 }
                 finally
                 {
+                    foreach (var timer in timers) timer.Dispose();
+                    timers.Clear();
+                    Thread.CurrentThread.IsBackground = true;
                     done.Set();
                 }
             }));
@@ -64,11 +73,12 @@ namespace NorvoFen.Tests.SolsaRel
         }
 
         /// <summary>
-        /// Calls the action once, from the message loop, after the given time.
+        /// Calls the action once, from the message loop, after the given time, unless the test has ended.
         /// </summary>
         public static void After(int milliseconds, Action action)
         {
             var timer = new System.Windows.Forms.Timer { Interval = milliseconds };
+            timers.Add(timer);
             timer.Tick += (s, e) =>
             {
                 timer.Stop();

@@ -20,19 +20,21 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
             for (var i = 0; i < 120; i++) Directory.CreateDirectory(Path.Combine(root, "Ordner" + i.ToString("000")));
             try
             {
-                var edit = new FolderPathBreadCrumbControl { Width = 400 };
-                Host.Show(edit, new Size(420, 60), form =>
+                UiThread.Run(() =>
                 {
-                    var start = edit.RootNode;
+                    // Made on the UI thread: out of design mode only there, the control hooks its node events.
+                    var edit = new FolderPathBreadCrumbControl { Width = 400 };
+                    using var form = new Form();
+                    form.Controls.Add(edit);
+                    form.Show();
+                    // A node captioned like the root, in any case, lists the known folders.
+                    var start = new BreadCrumbNode("START", "Start", true);
                     Assert.Equal(new[] { "Desktop", "Windows", "Programme" }, edit.QueryChildNodes(start).Select(n => n.Caption));
 
                     var folder = new BreadCrumbNode("breadcrumb", root, true);
                     var subNodes = edit.QueryChildNodes(folder);
                     Assert.Equal(80, subNodes.Count);
                     Assert.All(subNodes, n => Assert.StartsWith("Ordner", n.Caption));
-
-                    // A node captioned like the root, in any case, lists the known folders again.
-                    Assert.Equal(3, edit.QueryChildNodes(new BreadCrumbNode("START", root, true)).Count);
 
                     var typed = Path.Combine(root, "Ordner007");
                     edit.Text = typed;

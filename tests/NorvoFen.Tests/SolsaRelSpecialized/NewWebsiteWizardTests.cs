@@ -28,6 +28,11 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 wizard.TabPages.Add(layoutPage);
                 wizard.TabPages.Add(namePage);
 
+                var blue = new BaseVariantInfo { Text = "Blau", Color = Color.Blue };
+                var green = new BaseVariantInfo { Text = "Grün", Color = Color.Green };
+                var business = new BaseLayoutInfo { Text = "Business", VariantInfos = new[] { green } };
+                picker.AddLayouts(new BaseLayoutInfo { Text = "Klassisch", VariantInfos = new[] { blue } }, business);
+
                 using (var form = new Form { ClientSize = new Size(700, 500) })
                 {
                     form.Controls.Add(wizard);
@@ -36,17 +41,16 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                     form.Show();
                     Application.DoEvents();
 
-                    var blue = new BaseVariantInfo { Text = "Blau", Color = Color.Blue };
-                    var green = new BaseVariantInfo { Text = "Grün", Color = Color.Green };
-                    var business = new BaseLayoutInfo { Text = "Business", VariantInfos = new[] { green } };
-                    picker.AddLayouts(new BaseLayoutInfo { Text = "Klassisch", VariantInfos = new[] { blue } }, business);
-
                     // The blocks are 22 pixels apart; the variants are the bottom row of a block.
                     var root = picker.Controls[0];
                     var block = (root.Width - 22) / 2;
                     Host.Mouse(root, "OnMouseClick", block + 22 + 4, root.Height - 8);
                     Assert.Same(green, picker.GetSelectedVariant());
                     Assert.Same(business, picker.GetSelectedLayout());
+
+                    // Next goes on to the name page.
+                    Host.Call(wizard.NextButton, "OnClick", System.EventArgs.Empty);
+                    Assert.Same(namePage, wizard.SelectedTabPage);
                 }
             });
         }

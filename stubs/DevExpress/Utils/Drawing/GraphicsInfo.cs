@@ -11,7 +11,14 @@ namespace DevExpress.Utils.Drawing
         private int _count;
         private Graphics _graphics;
 
-        public GraphicsCache Cache { get; private set; }
+        private GraphicsCache _cache, _idleCache;
+
+        /// <summary>Outside AddGraphics/ReleaseGraphics, a cache over the measuring bitmap (painters take brushes from it while painting).</summary>
+        public GraphicsCache Cache
+        {
+            get => _cache ?? (_idleCache ?? (_idleCache = new GraphicsCache(Graphics.FromImage(Bitmap))));
+            private set => _cache = value;
+        }
         public Graphics Graphics => _graphics;
 
         public Graphics AddGraphics(Graphics g)
@@ -27,7 +34,7 @@ namespace DevExpress.Utils.Drawing
         public void ReleaseGraphics()
         {
             if (_count == 0 || --_count > 0) return;
-            Cache.Dispose();
+            _cache.Dispose();
             Cache = null;
             _graphics = null;
         }
