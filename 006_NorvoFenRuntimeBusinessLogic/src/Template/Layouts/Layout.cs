@@ -118,6 +118,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
 
 
     /// <summary>
+    /// Gets the folder of the layout's own themes.
+    /// </summary>
+    public ZlpDirectoryInfo LocalThemesFolder {
+      get { return new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, "themes")); }
+    }
+
+
+    /// <summary>
     /// Gets the folder for the meta content.
     /// </summary>
     /// <value>The meta content folder.</value>
@@ -152,7 +160,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
         folder = new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, @"_media\stock-images"));
         // Reading this property creates the folder if it is missing, so even a plain query can
         // write to disk.
-        return ProducerFileHelper.CheckCreateFolder(folder);
+        return folder.CheckCreate();
       }
     }
 
@@ -165,7 +173,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
       get {
         ZlpDirectoryInfo folder;
         folder = new ZlpDirectoryInfo(ZlpPathHelper.Combine(BaseFolderPath.FullName, @"_media\stock-files"));
-        return ProducerFileHelper.CheckCreateFolder(folder);
+        return folder.CheckCreate();
       }
     }
 
