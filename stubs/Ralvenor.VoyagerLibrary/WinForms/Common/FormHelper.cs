@@ -22,6 +22,9 @@ namespace Ralvenor.VoyagerLibrary.WinForms.Common
             }
         }
 
+        /// <summary>Posts the action to the control's UI thread and returns at once, also on that thread.</summary>
+        public static void AsyncInvoke(this Control control, Delegate action) => control.BeginInvoke(action);
+
         public static void SyncInvoke(Control control, Action action) => SyncOrAsyncInvoke(control, AsyncMode.WaitForFinish, action);
 
         public static void InvokeBlockingOnUiThread(Control control, Action action) => SyncOrAsyncInvoke(control, AsyncMode.WaitForFinish, action);
