@@ -1,4 +1,5 @@
-// Missing class of this part, written from its callers: finds a layout by its folder name.
+// Missing class of this part, written from its callers: finds a layout by its folder name; asks the application for the editors of layout items.
+using System;
 using System.Collections.Generic;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
@@ -15,6 +16,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
         public LayoutManager(IRuntimeBusinessLogicHost host)
         {
             _host = host;
+        }
+
+        /// <summary>
+        /// The application tells the editor, value type and converter of a layout configuration item.
+        /// </summary>
+        public event EventHandler<ResolveEditorTypeEventArgs> ResolveEditorType;
+
+        public void DoResolveEditorType(ResolveEditorTypeEventArgs e)
+        {
+            ResolveEditorType?.Invoke(this, e);
         }
 
         public Layout GetLayoutByFolderName(string layoutFolderName, ZlpDirectoryInfo additionalFoldersPath, bool throwIfNotFound = true)

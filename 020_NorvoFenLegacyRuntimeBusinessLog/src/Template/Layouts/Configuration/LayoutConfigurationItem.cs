@@ -262,13 +262,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			this._defaultValue = defaultValue;
 		}
 
-		public static event EventHandler<ResolveEditorTypeEventArgs> ResolveEditorType;
-
 		private void CalculateTypes() {
 			var resolveArgs = new ResolveEditorTypeEventArgs(this);
-			// The application that shows the editors answers; without one the types stay unset.
-			var handler = ResolveEditorType;
-			if (handler != null) handler(this, resolveArgs);
+			// Resolution goes through the host's layout manager, so Load needs the layout's host to
+			// be set up.
+			this._layout.Host.LayoutManager.DoResolveEditorType(resolveArgs);
 
 			this._editorType = resolveArgs.EditorType;
 			this._type = resolveArgs.Type;

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using ZetaLongPaths;
+using Xunit;
+
+namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
+{
+    public class LegacyProjectTests
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "legacy-rbl-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void LegacyProjectOpensAndCloses()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 180);
+
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(projectFolder));
+
+            Assert.True(project.IsLoaded);
+            Assert.Equal("180", Convert.ToString(project.SettingsDynamic["DatabaseVersion"]));
+
+            project.Close();
+            Assert.False(project.IsLoaded);
+        }
+    }
+}
