@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using ZetaLongPaths;
 using Xunit;
 
@@ -24,6 +25,25 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
             project.Close();
             Assert.False(project.IsLoaded);
+        }
+    
+        [Fact]
+        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 193);
+
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(projectFolder));
+            var result = UpgradeController.UpgradeEverything(new UpgradeInformation { Host = host, WebProject = project, TotalSteps = 8 });
+
+            Assert.False(result.HasErrors, string.Join("\n", result.ErrorsAndWarnings));
+            Assert.NotEqual(projectFolder, result.TemporaryFolderPath);
+            var upgraded = host.ManufactureNewWebProject(false);
+            upgraded.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            upgraded.Load(new ZlpFileOrDirectoryInfo(result.TemporaryFolderPath));
+            Assert.Equal("194", Convert.ToString(upgraded.SettingsDynamic["DatabaseVersion"]));
         }
     }
 }
