@@ -9,7 +9,6 @@ using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using ZetaAsync;
 using IProgress = Ralvenor.EnterpriseLibrary.Common.IO.IProgress;
-using NorvoFen.CommonDataStructures;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
@@ -17,13 +16,11 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Data.Common;
-using NorvoFen.Data.Foundation;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBase.Text;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
@@ -908,11 +905,11 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         DBHelper.ReadField(out _creatorName, row["Creator"]);
         DBHelper.ReadField(out _lastEditorName, row["LastEditor"]);
         DBHelper.ReadField(out _currentEditorName, row["CurrentEditor"]);
-        DBHelper.ReadField(ref _isActive, row["Active"]);
+        DBHelper.ReadField(out _isActive, row["Active"]);
         DBHelper.ReadField(out _activeBegin, row["ActiveBegin"]);
         DBHelper.ReadField(out _activeEnd, row["ActiveEnd"]);
-        DBHelper.ReadField(ref _isVisible, row["Visible"]);
-        DBHelper.ReadField(ref _hideInTree, row["HideInTree"]);
+        DBHelper.ReadField(out _isVisible, row["Visible"]);
+        DBHelper.ReadField(out _hideInTree, row["HideInTree"]);
         DBHelper.ReadField(out _name, row["Name"]);
         DBHelper.ReadField(out _title, row["Title"]);
         DBHelper.ReadField(out _description, row["Description"]);
@@ -924,14 +921,14 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         DBHelper.ReadField(out _targetTarget, row["TargetTarget"]);
         DBHelper.ReadField(out _templateFile, row["Template"]);
         DBHelper.ReadField(out _projectFolderTemplatePageID, row["ProjectFolderTemplatePageID"]);
-        DBHelper.ReadField(ref _projectFolderAddNewArticleOnNewPage, row["ProjectFolderAddNewArticleOnNewPage"]);
-        DBHelper.ReadField(ref _alwaysBuild, row["AlwaysBuild"]);
+        DBHelper.ReadField(out _projectFolderAddNewArticleOnNewPage, row["ProjectFolderAddNewArticleOnNewPage"]);
+        DBHelper.ReadField(out _alwaysBuild, row["AlwaysBuild"]);
         DBHelper.ReadField(out _expirationDate, row["ExpirationDate"]);
         DBHelper.ReadField(out _responsibleUserSamName, row["ResponsibleUserSamName"]);
         DBHelper.ReadField(out _responsibleUserSamName2, row["ResponsibleUserSamName2"]);
         DBHelper.ReadField(out _remarks, row["Remarks"]);
         DBHelper.ReadField(out _seoKeywords, row["SeoKeywords"]);
-        DBHelper.ReadField(ref _sitemapFlag, row["SitemapFlag"]);
+        DBHelper.ReadField(out _sitemapFlag, row["SitemapFlag"]);
         if (row.Table.Columns.Contains("TreePath"))
         {
             DBHelper.ReadField(out _cacheForValueTreePath, row["TreePath"]);
@@ -948,7 +945,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
         if (row.Table.Columns.Contains("IsReferenced"))
         {
-            DBHelper.ReadField(ref _cacheForValueIsReferenced, row["IsReferenced"]);
+            DBHelper.ReadField(out _cacheForValueIsReferenced, row["IsReferenced"]);
             _cacheAvailableIsReferenced = true;
         }
 
@@ -1160,7 +1157,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 }
             }
 
-            using (IDataUpdater up = WebProject.DataQuerier?.CreateUpdater())
+            using (IAdoNetUpdater up = WebProject.DataQuerier?.CreateUpdater())
             {
                 up?.Open(new DataCacheInformation("Page"), $"SELECT * FROM [Page] WHERE [ID]={_id}");
                 DataRow row = up?.CheckGetOrAddNewRow();
@@ -1422,7 +1419,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             return false;
         }
 
-        if (!string.IsNullOrEmpty(_objectID) && !_objectID.IsValidObjectID())
+        if (!string.IsNullOrEmpty(_objectID) && !ProducerStringHelper.IsValidObjectID(_objectID))
         {
             if (throwOnInvalid)
             {
@@ -1432,7 +1429,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             return false;
         }
 
-        if (!string.IsNullOrEmpty(FolderName) && !FolderName.IsValidDirectoryName('/'))
+        if (!string.IsNullOrEmpty(FolderName) && !ProducerStringHelper.IsValidDirectoryName(FolderName, '/'))
         {
             if (throwOnInvalid)
             {
@@ -1444,7 +1441,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
 
         if (!string.IsNullOrEmpty(FileName))
         {
-            if (!FileName.IsValidFileName())
+            if (!ProducerStringHelper.IsValidFileName(FileName))
             {
                 if (throwOnInvalid)
                 {
@@ -1876,12 +1873,12 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 Description = sourceImageAsset.Description,
             }
         ;
-        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion3.ContentCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion3.ContentCopy));
-        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion3.WorkingCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion3.WorkingCopy));
-        destinationImageAsset.SetFileName(ImageFileVersion2.Original, sourceImageAsset.GetFileName(ImageFileVersion1.Original));
-        destinationImageAsset.SetFileName(ImageFileVersion2.WorkingCopy, sourceImageAsset.GetFileName(ImageFileVersion1.WorkingCopy));
-        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion1.Original), destinationImageAsset.GetFilePath(ImageFileVersion1.Original), overwrite: true);
-        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy), destinationImageAsset.GetFilePath(ImageFileVersion1.WorkingCopy), overwrite: true);
+        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy));
+        destinationImageAsset.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy));
+        destinationImageAsset.SetFileName(ImageFileVersion.Original, sourceImageAsset.GetFileName(ImageFileVersion.Original));
+        destinationImageAsset.SetFileName(ImageFileVersion.WorkingCopy, sourceImageAsset.GetFileName(ImageFileVersion.WorkingCopy));
+        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion.Original), destinationImageAsset.GetFilePath(ImageFileVersion.Original), overwrite: true);
+        File.Copy(sourceImageAsset.GetFilePath(ImageFileVersion.WorkingCopy), destinationImageAsset.GetFilePath(ImageFileVersion.WorkingCopy), overwrite: true);
         sourceImageAsset.DynamicSettings?.ForEach(cm => destinationImageAsset.DynamicSettings?[cm.Key] = cm.Value);
         destinationImageAsset.Store();
     }
@@ -2004,7 +2001,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 HashSet<string> kwsToBeRemoved = _initialMetaKeywords.Except(_metaKeywords).ToHashSet();
                 if (kwsToBeAdded.Any() && containsNonEmptyKeywords(kwsToBeAdded))
                 {
-                    using (IDataUpdater up = WebProject.DataQuerier?.CreateUpdater())
+                    using (IAdoNetUpdater up = WebProject.DataQuerier?.CreateUpdater())
                     {
                         up?.Open(new DataCacheInformation("PageIndexKeyword"), "SELECT TOP 1 *\r\n                            FROM [PageIndexKeyword] ");
                         foreach (string keyword in kwsToBeAdded)

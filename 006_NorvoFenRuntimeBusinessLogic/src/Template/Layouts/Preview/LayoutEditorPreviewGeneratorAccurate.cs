@@ -7,6 +7,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental;
+using RenderEngineParameterInfo = NorvoFen.RuntimeBusinessLogic.Rendering.Engine.RenderEngineParameterInfo;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
@@ -16,6 +18,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 {
@@ -62,7 +65,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       get
       {
         return _webProject.PageManager.GetAbsolutePageOutputFilePath(_pageToRender, _templateProject,
-          new StoreInformation(OutputFlavor.OutputFlavor));
+          new StoreInformation(OutputFlavor.Output));
       }
     }
 
@@ -73,7 +76,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       {
         var flavorManager = new FlavorManager(_pageToRender.WebProject);
 
-        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.OutputFlavor));
+        ZlpDirectoryInfo result = flavorManager.GetOutputBaseFolderPath(new StoreInformation(OutputFlavor.Output));
         return result;
       }
     }
@@ -174,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       _layout.CalculateFormulas();
       _layout.UserItemDefinitions.Store();
 
-      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.OutputFlavor), null)
+      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.Output), null)
       {
         GenerateRssIfApplicable = false,
         ForceRssGeneration = false,
@@ -183,7 +186,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 
       // All template assets are queued for copying, so the preview folder gets the stylesheets and
       // images the rendered page refers to.
-      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.OutputFlavor)))
+      using (var ifoManager = new RenderFileOperationManager(_webProject, new StoreInformation(OutputFlavor.Output)))
       {
         parameter.JobsToCopy.AddRange(ifoManager.GenerateTodoJobCopyAllTemplateAssets());
       }
