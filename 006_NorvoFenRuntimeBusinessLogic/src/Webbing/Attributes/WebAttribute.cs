@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Data.Base;
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
 
 /// <summary>

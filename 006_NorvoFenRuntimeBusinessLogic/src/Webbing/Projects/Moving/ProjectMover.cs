@@ -125,7 +125,7 @@ public class ProjectMover : IDisposable
                 }
                 args.Success = true;
             };
-            wp.Events.CheckOpen.Add(handler, false);
+            wp.Events.CheckOpen.Add(handler);
         }
         
         try
