@@ -74,11 +74,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
                         layoutItem.HasFormula ? LayoutConfigurationItem.AppendFormulaIndicator(name) : name,
                         layoutItem.Type,
                         hasUnicodeFont ? layoutItem.GroupNameWithOrder : layoutItem.GroupName,
-                        category: null,
-                        value: layoutItem.TranslateListEntryFromValueToName(value),
-                        editor: layoutItem.EditorType,
-                        converter: layoutItem.TypeConverter,
-                        unique: layoutItem.UniqueID)
+                        null,
+                        layoutItem.TranslateListEntryFromValueToName(value),
+                        layoutItem.EditorType,
+                        layoutItem.TypeConverter,
+                        layoutItem.UniqueID)
                     {
                         Tag = layoutItem
                     };
