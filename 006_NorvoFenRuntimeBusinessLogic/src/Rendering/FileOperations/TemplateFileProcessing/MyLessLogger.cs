@@ -2,6 +2,7 @@ using dotless.Core.Loggers;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using System.Diagnostics;
+using LogLevel = dotless.Core.Loggers.LogLevel;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing
 {

@@ -1,24 +1,8 @@
-using System;
-using System.Collections;
-using System.ComponentModel;
-using System.Globalization;
-using System.Linq;
-
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 
 /// <summary>
-/// Gives the collapsed caption of the table panel's columns in the property grid: each column as its
-/// own text, separated by semicolons.
+/// Gives the collapsed caption of the table panel's columns in the property grid, as the rows' converter does.
 /// </summary>
-public class TablePanelColumnArrayConverter : TypeConverter
+public class TablePanelColumnArrayConverter : TablePanelRowArrayConverter
 {
-    public override object? ConvertTo(ITypeDescriptorContext? context, CultureInfo? culture, object? value, Type destinationType)
-    {
-        if (destinationType == typeof(string) && value is IEnumerable items)
-        {
-            return string.Join("; ", items.Cast<object>());
-        }
-
-        return base.ConvertTo(context, culture, value, destinationType);
-    }
 }

@@ -7,8 +7,8 @@ using System.Linq;
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitionsGridProvider.Impls;
 
 /// <summary>
-/// Gives the collapsed caption of the table panel's rows in the property grid: each row as its
-/// own text, separated by semicolons.
+/// Gives the collapsed caption of the table panel's rows (and columns) in the property grid: each
+/// entry as its own text, separated by semicolons.
 /// </summary>
 public class TablePanelRowArrayConverter : TypeConverter
 {
