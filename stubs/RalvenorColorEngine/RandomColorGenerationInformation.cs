@@ -1,20 +1,12 @@
-// Stands in for the maker's colour engine (not served): what the random colour generator makes.
+// Stand-in for the maker's colour engine (not served): what RandomColorGenerator makes: Count colours, the first at MainAngle on the colour wheel, each next one DeltaAngle further, with the given saturation and lightness (percent).
 namespace RalvenorColorEngine
 {
     public class RandomColorGenerationInformation
     {
         public int Count { get; set; } = 1;
-
-        /// <summary>The hue of the first colour, in degrees.</summary>
-        public RandomColorGenerationRange MainAngle { get; } = new RandomColorGenerationRange(0, 360);
-
-        /// <summary>The step in degrees from one colour's hue to the next.</summary>
-        public RandomColorGenerationRange DeltaAngle { get; } = new RandomColorGenerationRange(15, 60);
-
-        /// <summary>Saturation in percent.</summary>
-        public RandomColorGenerationRange Saturation { get; } = new RandomColorGenerationRange(30, 90);
-
-        /// <summary>Lightness in percent.</summary>
-        public RandomColorGenerationRange Light { get; } = new RandomColorGenerationRange(30, 70);
+        public RandomColorGenerationRange MainAngle { get; } = new RandomColorGenerationRange(0, 360, 0);
+        public RandomColorGenerationRange DeltaAngle { get; } = new RandomColorGenerationRange(0, 180, 30);
+        public RandomColorGenerationRange Saturation { get; } = new RandomColorGenerationRange(20, 100, 60);
+        public RandomColorGenerationRange Light { get; } = new RandomColorGenerationRange(20, 80, 50);
     }
 }

@@ -1,17 +1,18 @@
-// Stands in for the maker's colour engine (not served): one channel's range for the random colour generator.
+// Stand-in for the maker's colour engine (not served): one channel of a random colour generation, a fixed value or a random one between Lower and Upper.
 namespace RalvenorColorEngine
 {
     public class RandomColorGenerationRange
     {
-        public RandomColorGenerationRange(int lower, int upper)
+        public RandomColorGenerationRange(int lower, int upper, int value)
         {
             Lower = lower;
             Upper = upper;
+            Value = value;
         }
 
-        /// <summary>With Randomize a value between Lower and Upper is drawn; else the middle of the two is taken.</summary>
         public bool Randomize { get; set; }
         public int Lower { get; set; }
         public int Upper { get; set; }
+        public int Value { get; set; }
     }
 }

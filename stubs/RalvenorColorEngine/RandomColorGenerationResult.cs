@@ -1,4 +1,4 @@
-// Stands in for the maker's colour engine (not served): the colours the random colour generator made.
+// Stand-in for the maker's colour engine (not served): the colours of one generation, in order.
 using System.Collections.Generic;
 using System.Drawing;
 

@@ -1,5 +1,4 @@
-// Stands in for the maker's colour engine (not served): makes a set of colours around the colour wheel,
-// hue after hue by the delta angle, each with a saturation and lightness from the given ranges.
+// Stand-in for the maker's colour engine (not served): makes a row of colours round the colour wheel (HSL), the channels that are to be randomized drawn between their bounds.
 using System;
 using RalvenorColorEngine.Colors;
 
@@ -12,18 +11,22 @@ namespace RalvenorColorEngine
         public RandomColorGenerationResult GenerateColors(RandomColorGenerationInformation information)
         {
             var result = new RandomColorGenerationResult();
-            var hue = pick(information.MainAngle);
-            var delta = pick(information.DeltaAngle);
+            var mainAngle = pick(information.MainAngle);
+            var deltaAngle = pick(information.DeltaAngle);
+            var saturation = pick(information.Saturation);
+            var light = pick(information.Light);
+
             for (var i = 0; i < information.Count; i++)
             {
-                var color = new HslColor((hue + i * delta) % 360, pick(information.Saturation), pick(information.Light));
-                result.Colors.Add(color.ToColor());
+                var hue = (mainAngle + i * deltaAngle) % 360;
+                result.Colors.Add(new HslColor(hue, saturation, light).ToColor());
             }
-
             return result;
         }
 
-        private int pick(RandomColorGenerationRange range) =>
-            range.Randomize ? _random.Next(Math.Min(range.Lower, range.Upper), Math.Max(range.Lower, range.Upper) + 1) : (range.Lower + range.Upper) / 2;
+        private int pick(RandomColorGenerationRange range)
+        {
+            return range.Randomize ? _random.Next(Math.Min(range.Lower, range.Upper), Math.Max(range.Lower, range.Upper) + 1) : range.Value;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using NorvoFen.RuntimeBusinessLogic.Layouts.Parsing;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
@@ -11,9 +10,8 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
-using NorvoFen.RuntimeBusinessLogic.Installations;
+using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 
@@ -22,6 +20,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 /// </summary>
 public sealed class MySimplyShopDummyRenderingCentral : IRenderingCentral
 {
+    /// <summary>
+    /// Renders the shop's texts of one project in one output flavor, outside a render engine run.
+    /// </summary>
+    public MySimplyShopDummyRenderingCentral(ShopContext context, OutputFlavor outputFlavor)
+    {
+        var project = context.Project;
+        FolderScopeSearchContext = new FolderScopeSearchContext(project.Context.GlobalFolderEnvironment,
+            project.Context.CachingEnvironment, project.Context.PersistanceEnvironment, project);
+    }
+
     /// <inheritdoc />
     public RenderEngineContext RenderEngineContext { get; }
 

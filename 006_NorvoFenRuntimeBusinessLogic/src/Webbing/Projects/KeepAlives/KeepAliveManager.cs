@@ -1,3 +1,4 @@
+using Ralvenor.VoyagerLibrary.Data.Base;
 using System;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
@@ -6,7 +7,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using NorvoFen.RuntimeBusinessLogic.Production;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -45,7 +45,7 @@ public class KeepAliveManager
 		get
 		{
 			WebProject webProject = _project;
-			if (webProject != null && webProject.ReadOnlyMode == WebProjectReadOnlyMode.None)
+			if (webProject != null && webProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				WebProjectSettingsGeneral settingsGeneral = webProject.SettingsGeneral;
 				if (settingsGeneral != null && !settingsGeneral.UserManagementDisabled && webProject.IsLoaded && IsKeepAliveActive && !_project.IsQuickLoad)
@@ -76,7 +76,7 @@ public class KeepAliveManager
 	public void ProcessKeepAlive()
 	{
 		// The read-only check repeats what WantUseKeepAlives already tests.
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}
@@ -86,7 +86,7 @@ public class KeepAliveManager
 		if (now - _lastKeepAlive > _keepAliveInterval)
 		{
 			_lastKeepAlive = now;
-			using (IDataUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
+			using (IAdoNetUpdater dataUpdater = _project.DataQuerier?.CreateUpdater())
 			{
 				// Only the user name is quote-escaped; the machine name and handle go into the SQL
 				// as they are.
@@ -109,7 +109,7 @@ public class KeepAliveManager
 	/// </summary>
 	public void CleanupKeepAlive()
 	{
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}
