@@ -199,7 +199,7 @@ public class LayoutEditorPreviewGeneratorAccurate
 		// Only the chosen page is rendered. RSS, shop and server backend files are skipped, web
 		// fonts and bundles are forced, and state is not written back to the database.
 		RenderEngineParameterInfo renderEngineParameters = new RenderEngineParameterInfo(_project, new StoreInformation(NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring.OutputFlavor.Preview),
-			doLogPreviewMutations: true)
+			isRebuild: true)
 		{
 			GenerateRssIfApplicable = false,
 			GenerateWebFontFilesIfApplicable = true,
