@@ -23,6 +23,14 @@ public sealed class FolderScopeSearchContext
 		PersistanceEnvironment = persistanceEnvironment;
 	}
 
+	/// <summary>
+	/// The project's own environments (its context's).
+	/// </summary>
+	public FolderScopeSearchContext(WebProject webProject)
+		: this(webProject.Context.GlobalFolderEnvironment, webProject.Context.CachingEnvironment, webProject.Context.PersistanceEnvironment, webProject)
+	{
+	}
+
 	public FolderScopeSearchContext(IGlobalFolderEnvironment globalFolderEnvironment, ICachingEnvironment cachingEnvironment,
 		IPersistanceEnvironment persistanceEnvironment, WebProject webProject)
 	{

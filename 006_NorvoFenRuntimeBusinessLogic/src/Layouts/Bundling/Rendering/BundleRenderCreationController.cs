@@ -7,10 +7,10 @@ using System.Text.RegularExpressions;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
-using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common.IO;
+using TemplateFileProcessor = NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing.TemplateFileProcessor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering;
 
