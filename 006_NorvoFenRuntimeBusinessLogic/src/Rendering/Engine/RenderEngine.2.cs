@@ -536,8 +536,8 @@ public partial class RenderEngine
 
                 // When no page is RSS-relevant, the first global page of the first project folder
                 // is used so that a leftover feed can still be removed.
-                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder();
-                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
+                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible);
+                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot, PageActiveMode.Active, PageVisibleMode.Visible);
                 if (webPage != null)
                 {
                     deleteRss(webPage);
@@ -580,8 +580,8 @@ public partial class RenderEngine
                     return;
                 }
 
-                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder();
-                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot);
+                WebProjectFolder rootFolderRoot = _context.WebProject.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible);
+                WebPage webPage = _context.WebProject.PageManager.GetFirstGlobalPage(rootFolderRoot, PageActiveMode.Active, PageVisibleMode.Visible);
                 if (webPage != null)
                 {
                     deleteRss(webPage);

@@ -158,7 +158,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                                 {
                                     // The stop check runs before each page, so a cancel leaves the
                                     // sitemap partly generated for the pages already done.
-                                    this.Gui?.CheckAsyncStopProcessing();
+                                    _context.Gui?.CheckAsyncStopProcessing();
 
                                     this.createSitemap(page);
                                 }
@@ -519,7 +519,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             _context.Gui?.SetProgressText("Seiten erstellen:");
             _context.Gui?.Log(string.Format(Resources.Str_RenderEngine_BuildingPage, page.Name));
 
-            await RenderPageNew.CreatePageAsync(this, page, null, cancellationToken).ConfigureAwait(false);
+            await new RenderPageNew(this, page).CreatePageAsync(cancellationToken).ConfigureAwait(false);
 
             pageBuiltStateHolder.Add(page);
 
@@ -582,7 +582,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 // A null path is skipped silently; no file is written and nothing is queued.
                 if (fi != null)
                 {
-                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
+                    UnicodeString.WriteTextFile(fi, content, UnicodeString.DetectHtmlEncoding(content), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
                     this._publishManager.AddTodoJobCopy(fi);
                 }
             }
@@ -621,7 +621,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
                 if (fi != null)
                 {
-                    fi.WriteTextFile(content, content.DetectHtmlEncoding(), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable);
+                    UnicodeString.WriteTextFile(fi, content, UnicodeString.DetectHtmlEncoding(content), _context.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable, UnicodeString.HtmlCharSetChange.Leave);
                     this._publishManager.AddTodoJobCopy(fi);
                 }
             }

@@ -1,5 +1,6 @@
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
