@@ -13,6 +13,7 @@ using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
+using Version = NorvoFen.LicensingV12.Version;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
