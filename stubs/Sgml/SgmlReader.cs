@@ -14,6 +14,8 @@ namespace Sgml
         public bool IgnoreDtd { get; set; }
         public string DocType { get; set; }
         public TextReader InputStream { get; set; }
+        /// <summary>Where the HTML parse errors are written, one a line.</summary>
+        public TextWriter ErrorLog { get; set; }
 
         public void SetBaseUri(string uri) => _baseUri = uri ?? string.Empty;
 
@@ -26,6 +28,8 @@ namespace Sgml
                 {
                     var html = new HtmlDocument { OptionOutputAsXml = true, OptionFixNestedTags = true };
                     html.LoadHtml(InputStream?.ReadToEnd() ?? string.Empty);
+                    foreach (var error in html.ParseErrors)
+                        ErrorLog?.WriteLine($"({error.Line},{error.LinePosition}): {error.Reason}");
                     var xml = new StringWriter();
                     html.Save(xml);
                     _inner = Create(new StringReader(xml.ToString()), new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore });

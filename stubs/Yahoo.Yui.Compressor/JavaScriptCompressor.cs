@@ -23,6 +23,18 @@ namespace Yahoo.Yui.Compressor
 
         public ErrorReporter ErrorReporter { get; set; }
 
+        /// <summary>Renames local variables and functions to short names.</summary>
+        public bool ObfuscateJavascript { get; set; } = true;
+
+        /// <summary>Leaves literals and unneeded code as written.</summary>
+        public bool DisableOptimizations { get; set; }
+
+        /// <summary>Keeps the semicolon at the end of every statement.</summary>
+        public bool PreserveAllSemicolons { get; set; }
+
+        /// <summary>Renames locals even in scopes that call eval.</summary>
+        public bool IgnoreEval { get; set; }
+
         public string Compress(string source)
         {
             if (CompressionType == CompressionType.None || string.IsNullOrEmpty(source)) return source;
@@ -31,7 +43,14 @@ namespace Yahoo.Yui.Compressor
             Thread.CurrentThread.CurrentCulture = ThreadCulture;
             try
             {
-                var settings = new CodeSettings();
+                var settings = new CodeSettings
+                {
+                    LocalRenaming = ObfuscateJavascript ? LocalRenaming.CrunchAll : LocalRenaming.KeepAll,
+                    CollapseToLiteral = !DisableOptimizations,
+                    RemoveUnneededCode = !DisableOptimizations,
+                    TermSemicolons = PreserveAllSemicolons,
+                    EvalTreatment = IgnoreEval ? EvalTreatment.Ignore : EvalTreatment.MakeAllSafe,
+                };
                 if (LineBreakPosition > 0)
                 {
                     settings.OutputMode = OutputMode.MultipleLines;

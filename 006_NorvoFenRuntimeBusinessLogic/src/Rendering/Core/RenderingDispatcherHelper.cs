@@ -7,7 +7,7 @@ public static class RenderingDispatcherHelper
     /// <summary>
     /// Always uncached; use the overload with a shared context to benefit from the cache.
     /// </summary>
-    public static bool DoesContainDispatchableCode(string textToProcess)
+    public static bool DoesContainDispatchableCode(this string textToProcess)
     {
         return DoesContainDispatchableCodeUncached(textToProcess);
     }

@@ -812,7 +812,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         job.AbsolutePath1 =
                             item.GetFilePath(ImageFileVersion1.WorkingCopy);
                         job.AbsolutePath2 = fileInfo.FullName;
-                        job.OriginalSubType = (int)ImageFileVersion1.ContentCopy;
+                        job.OriginalSubType = (int)ImageFileVersion3.ContentCopy;
                         job.ImageCompressionType = item.Compression;
                         jobList.Add(job);
                     }

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.CommonInterfaces;
+using NorvoFen.RuntimeBase.Html;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefinitions.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;

@@ -4,7 +4,7 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing.CoreCompression;
-using NorvoFenHtmlCompressor;
+using ZetaHtmlCompressor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing
 {

@@ -11,6 +11,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Text;
 using NorvoFen.CommonInterfaces;
+using NorvoFen.RuntimeBase.Html;
 using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using Version = NorvoFen.LicensingV12.Version;
