@@ -12,7 +12,7 @@ public static class RenderingDispatcherHelper
         return DoesContainDispatchableCodeUncached(textToProcess);
     }
 
-    public static bool DoesContainDispatchableCode(string textToProcess, RenderingContextShared shared)
+    public static bool DoesContainDispatchableCode(this string textToProcess, RenderingContextShared shared)
     {
         // Falls back to the uncached check when no shared context is available.
         return shared?.DoesContainDispatchableCode(textToProcess) ?? DoesContainDispatchableCodeUncached(textToProcess);

@@ -92,7 +92,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 // Layout editing placeholders are expanded first and inline editing placeholders
                 // second, so inline expansion sees text that has already been through the layout
                 // step. Inline placeholders are kept only when this is not the layout editor.
-                renderedTemplatePreview = previewManager.ExpandInlineEditingPlaceholdersExtended(isLayoutEditorMode, LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(isLayoutEditorMode, renderedTemplatePreview), !isLayoutEditorMode);
+                renderedTemplatePreview = previewManager.ExpandInlineEditingPlaceholdersExtended(LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(isLayoutEditorMode, renderedTemplatePreview), !isLayoutEditorMode);
 
                 // Preview and Output write to the same destination path. When both flavors are
                 // requested, the Output pass runs later and overwrites the preview file.

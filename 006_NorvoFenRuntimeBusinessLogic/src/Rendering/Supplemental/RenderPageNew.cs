@@ -100,7 +100,7 @@ internal sealed class RenderPageNew
                             _central.RenderEngineContext.PreviewOutputWebServerEnvironment)
                         .ExpandInlineEditingPlaceholdersExtended(
                             LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, renderTextPreview),
-                            expandLinkFixesPlaceholders: !_central.IsLayoutEditor),
+                            inlineEditingEnabled: !_central.IsLayoutEditor),
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WrittenTextFileEncoding,
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
                 OutputFlavor.Preview, cancellationToken).ConfigureAwait(false);
@@ -114,9 +114,8 @@ internal sealed class RenderPageNew
             // on the cleaned text.
             dispatchedText = doDispatch(dispatchedText, renderFilePath, OutputFlavor.Output, attributesCache);
             await writeCodeAsync(checkMakeAbsoluteUrls(
-                        LayoutPreviewManager.
-                            ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, dispatchedText)
-                            .RemoveInlineEditingPlaceholders(expandLinkFixesPlaceholders: false), attributesCache),
+                        PreviewManager.RemoveInlineEditingPlaceholders(LayoutPreviewManager.
+                            ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, dispatchedText)), attributesCache),
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WrittenTextFileEncoding,
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
                 OutputFlavor.Output, cancellationToken).ConfigureAwait(false);
@@ -149,7 +148,7 @@ internal sealed class RenderPageNew
                         _central.RenderEngineContext.PreviewOutputWebServerEnvironment)
                     .ExpandInlineEditingPlaceholdersExtended(
                         LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, renderTextPreview),
-                        expandLinkFixesPlaceholders: !_central.IsLayoutEditor),
+                        inlineEditingEnabled: !_central.IsLayoutEditor),
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WrittenTextFileEncoding,
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
                 OutputFlavor.Preview);
@@ -160,8 +159,7 @@ internal sealed class RenderPageNew
             dispatchedText = doDispatch(dispatchedText, renderFilePath, OutputFlavor.Output, attributesCache);
 
             writeCode(checkMakeAbsoluteUrls(
-                    LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, dispatchedText)
-                        .RemoveInlineEditingPlaceholders(expandLinkFixesPlaceholders: false),
+                    PreviewManager.RemoveInlineEditingPlaceholders(LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, dispatchedText)),
                     attributesCache),
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WrittenTextFileEncoding,
                 _central.RenderEngineContext.WebProject.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
@@ -238,7 +236,7 @@ internal sealed class RenderPageNew
             WebPageManager.GetVirtualRelativePageOutputFilePath(_page, _central.RenderEngineContext?.WebProject.GetLayout(), false,
                 false));
         // Any placeholders still present are stripped first, so they are not treated as URLs.
-        renderText = LayoutPreviewManager.RemoveLayoutEditingPlaceholders(!_central.IsLayoutEditor, renderText, false).RemoveInlineEditingPlaceholders(expandLinkFixesPlaceholders: false);
+        renderText = PreviewManager.RemoveInlineEditingPlaceholders(LayoutPreviewManager.RemoveLayoutEditingPlaceholders(!_central.IsLayoutEditor, renderText, false));
         
         return UrlAbsoluter.MakeUrlsAbsolute(renderText, pageAbsoluteUrl);
     }

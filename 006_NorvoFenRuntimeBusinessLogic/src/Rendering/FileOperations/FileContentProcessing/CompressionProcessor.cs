@@ -9,6 +9,9 @@ using System.Text;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing
 {
+    // The flat FileOperations.CompressionHelper (one namespace up) is the older engine's.
+    using CompressionHelper = CoreCompression.CompressionHelper;
+
     /// <summary>
     /// Decides once, from the destination file, which kind of compression applies, and then applies
     /// it to text.

@@ -8,6 +8,9 @@ using ZetaHtmlCompressor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing
 {
+    // The flat FileOperations.CompressionHelper (one namespace up) is the older engine's.
+    using CompressionHelper = CoreCompression.CompressionHelper;
+
     internal static class HtmlCompressor
     {
         public static string Compress(HtmlCompressionInformation information, ILogTarget logTarget)

@@ -1,4 +1,5 @@
 using dotless.Core.Loggers;
+using LogLevel = dotless.Core.Loggers.LogLevel;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using System.Diagnostics;
