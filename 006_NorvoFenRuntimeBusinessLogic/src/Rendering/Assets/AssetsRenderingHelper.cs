@@ -39,8 +39,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Assets
 			var copyJobs = bundleJobCreationController.GenerateJobs(null, storeInformation, assets.ToArray());
 			// No pages and no side outputs: only the bundle copy jobs run, and state is not
 			// written back to the database.
-			var buildParameters = new RenderEngineParameterInfo(_project, storeInformation, overrideIsLayoutEditor: true, null)
+			var buildParameters = new RenderEngineParameterInfo(_project, storeInformation, false, null)
 			{
+				IsLayoutEditor = true,
 				GenerateRssIfApplicable = false,
 				GenerateWebFontFilesIfApplicable = false,
 				GenerateShopFilesIfApplicable = false,

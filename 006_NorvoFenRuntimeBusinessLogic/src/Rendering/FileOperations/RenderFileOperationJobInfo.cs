@@ -457,7 +457,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                             throw new ZpRuntimeBusinessLogicException($"Unknown operation type „{_operationType}“.");
                     }
 
-                    using (IDataUpdater updater = WebProject.DataQuerier?.CreateUpdater())
+                    using (IAdoNetUpdater updater = WebProject.DataQuerier?.CreateUpdater())
                     {
                         updater?.Open(new DataCacheInformation("RenderFileOperationJob"), selectCommand);
 

@@ -318,9 +318,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                     new WebPage(article?.Page?.ProjectFolder) { IsTemporaryInMemoryOnly = true, FolderName = "/", ProjectFolder = article?.Page?.ProjectFolder },
                     article?.Page,
                     layout,
-                    _renderingCentral.StoreInformation,
-                    alsoReFlavor: false,
-                    makeAllRenderedUrlsAbsolute: false);
+                    _renderingCentral.StoreInformation);
             var anchor = RenderingHelper.MakeAnchor(article);
             // Relative URLs are joined to the site address with protocol; the article anchor is
             // appended either way.

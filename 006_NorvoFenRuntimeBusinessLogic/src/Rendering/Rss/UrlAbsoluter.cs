@@ -65,6 +65,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                     new LinkElement("xmp", "href")
                 };
 
+        /// <summary>
+        /// True for a URL with a scheme ("https:", "mailto:", …) or a protocol-relative one ("//host/…").
+        /// </summary>
+        public static bool IsAbsoluteUrl(string url)
+        {
+            return !string.IsNullOrEmpty(url) && (url.StartsWith("//") || Regex.IsMatch(url, @"^[a-zA-Z][a-zA-Z0-9+.\-]*:"));
+        }
+
         public static string MakeUrlsAbsolute(string html, string basePrefixUrl)
         {
             // Blank or whitespace-only input is returned unchanged.

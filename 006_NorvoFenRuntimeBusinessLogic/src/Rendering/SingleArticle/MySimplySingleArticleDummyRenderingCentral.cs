@@ -2,6 +2,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
@@ -19,6 +20,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.SingleArticle;
 public sealed class MySimplySingleArticleDummyRenderingCentral : IRenderingCentral
 #pragma warning restore CA1707 // Identifizierer dürfen keine Unterstriche enthalten
 {
+    public MySimplySingleArticleDummyRenderingCentral(WebProject project, OutputFlavor outputFlavor)
+    {
+        RenderEngineContext = new RenderEngineContext { WebProject = project };
+        RenderingInputOutputContexts = new NormalRenderingInputOutputContexts(project);
+        FolderScopeSearchContext = project.Context.GetFolderScopeSearchContext(project);
+        StoreInformation = new StoreInformation(outputFlavor);
+    }
+
     public RenderEngineContext RenderEngineContext { get; }
     public IRenderingInputOutputContexts RenderingInputOutputContexts { get; set; }
     public FolderScopeSearchContext FolderScopeSearchContext { get; }

@@ -23,7 +23,7 @@ public sealed class MySimplySingleFilesDummyRenderingCentral(WebProject project,
 
     public IRenderingInputOutputContexts RenderingInputOutputContexts { get; set; } = new BlankInputOutputContexts();
 
-    public FolderScopeSearchContext FolderScopeSearchContext { get; } = new(project);
+    public FolderScopeSearchContext FolderScopeSearchContext { get; } = project.Context.GetFolderScopeSearchContext(project);
 
     public ScopedTemplateContentReadController ContentProvider { get; }
 

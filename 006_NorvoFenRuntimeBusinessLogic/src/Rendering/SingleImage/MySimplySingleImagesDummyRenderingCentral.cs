@@ -24,7 +24,7 @@ internal sealed class MySimplySingleImagesDummyRenderingCentral(WebProject proje
 
     public IRenderingInputOutputContexts RenderingInputOutputContexts { get; set; } = new BlankInputOutputContexts();
 
-    public FolderScopeSearchContext FolderScopeSearchContext { get; } = new(project);
+    public FolderScopeSearchContext FolderScopeSearchContext { get; } = project.Context.GetFolderScopeSearchContext(project);
 
     public ScopedTemplateContentReadController ContentProvider { get; }
 

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
+using RenderEngine = NorvoFen.RuntimeBusinessLogic.Rendering.Engine.RenderEngine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.SingleContainer;
@@ -24,7 +25,7 @@ internal sealed class SingleImagesRenderer
         this._images = images;
         // The first image's project stands for all of them, so every image is assumed to belong to
         // one project and the array must not be empty.
-        this._central = new MySimplySingleContainerDummyRenderingCentral(this._images.First().WebProject!, outputFlavor);
+        this._central = new MySimplySingleImagesDummyRenderingCentral(this._images.First().WebProject!, outputFlavor);
     }
 
     /// <summary>
@@ -63,7 +64,7 @@ internal sealed class SingleImagesRenderer
         // Lazy query; the copy jobs are only built when AddRange enumerates them. copyIfNewer is
         // false, so the flag does not limit copying to newer files.
         var jobsImageAsset =
-            this._images.Select(i => mgr.GenerateTodoJobCopyImageAsset(i, copyIfNewer: false))
+            this._images.Select(i => mgr.GenerateTodoJobCopyImageAsset(i))
                 .SelectMany(c => c);
 
         RenderEngine engine = new RenderEngine(env);
@@ -72,8 +73,7 @@ internal sealed class SingleImagesRenderer
         RenderEngineParameterInfo para = new RenderEngineParameterInfo(
             proj,
             this._central.StoreInformation,
-            isRebuild: false,
-            progressPercentsPublisher: null
+            isRebuild: false
         )
         {
             WantProcessNonCopyJobs = false, GenerateWebFontFilesIfApplicable = false,

@@ -107,7 +107,7 @@ public sealed class ProjectUsedColors : WebManagerBase
         string query = $"SELECT * FROM [ProjectColor] WHERE [OwnerID]={article.ID} AND [OwnerType]='{escapeSqlString(article.TypeName)}'";
 
         // Opens the owner's row, adding one if none exists, so each article has at most one row.
-        using (IDataUpdater du = WebProject.DataQuerier?.CreateUpdater())
+        using (IAdoNetUpdater du = WebProject.DataQuerier?.CreateUpdater())
         {
             du?.Open(new DataCacheInformation("ProjectColor"), query);
 

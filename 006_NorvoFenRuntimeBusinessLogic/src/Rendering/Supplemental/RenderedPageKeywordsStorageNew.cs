@@ -6,6 +6,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.Data.Abstract;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
@@ -57,9 +58,9 @@ public class RenderedPageKeywordsStorageNew : WebManagerBase
 			sb.Append(sanitizedKeyword);
 		}
 
-		using (IDataUpdater du = WebProject.DataQuerier?.CreateUpdater())
+		using (IAdoNetUpdater du = WebProject.DataQuerier?.CreateUpdater())
 		{
-			du?.Open(new("PageKeyword"), $@"SELECT * FROM [PageKeyword] WHERE [PageID]={_currentPageID}");
+			du?.Open(new DataCacheInformation("PageKeyword"), $@"SELECT * FROM [PageKeyword] WHERE [PageID]={_currentPageID}");
 			// Reuses the existing row for this page or adds one, so each page keeps at most one
 			// keyword row.
 			DataRow dr = du?.CheckGetOrAddNewRow();
@@ -91,7 +92,7 @@ public class RenderedPageKeywordsStorageNew : WebManagerBase
                 FROM [PageKeyword]
                 WHERE [PageID]={page.ID}";
 		// A missing row or absent querier yields an empty string rather than null.
-		string result = ConvertHelper.ToString(WebProject.DataQuerier?.ExecuteValue(sql, new("PageKeyword")), string.Empty);
+		string result = ConvertHelper.ToString(WebProject.DataQuerier?.ExecuteValue(sql, new DataCacheInformation("PageKeyword")), string.Empty);
 		return result;
 	}
 }

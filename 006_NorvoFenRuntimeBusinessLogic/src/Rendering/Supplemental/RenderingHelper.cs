@@ -21,7 +21,7 @@ public static class RenderingHelper
 		}
 	}
 
-	public static string MakeAnchor(WebArticle article)
+	public static string MakeAnchor(this WebArticle article)
 	{
 		// Anchors take the form "#a" plus the article ID, e.g. ID 42 gives "#a42"; empty articles
 		// get null.

@@ -22,6 +22,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom
         /// Builds a new snapshot on every read. Scripts that loop should keep it in a variable.
         /// </summary>
         public RegexCaptureCollectionScriptObject captures
-            => new RegexCaptureCollectionScriptObject(RenderingContext, _group.Captures);
+            => new RegexCaptureCollectionScriptObject(RenderingContext, _group.Captures.Cast<Capture>());
     }
 }

@@ -138,7 +138,7 @@ public class SystemScriptObject : BaseScriptObject
     private void notifyFileCreated(string filePath)
     {
         RenderingContext?.Shared?.RenderingCentral?.RenderEngineContext?.WebProject?.DependencyManager
-            .NotifyFileCreated(new FileInfo(filePath),RenderingContext!.Shared!.RenderingCentral?.StoreInformation);
+            .NotifyFileCreated(new FileInfo(filePath),RenderingContext!.Shared!.RenderingCentral?.StoreInformation, null);
     }
 
     public void addFinishScript(string scriptText)
@@ -247,17 +247,17 @@ public class SystemScriptObject : BaseScriptObject
 
     public bool rxIsMatch(string input, string pattern, string? flags = null)
     {
-        return Regex.IsMatch(input, pattern, flags.ConvertRXOptionsFromString());
+        return Regex.IsMatch(input, pattern, Ralvenor.VoyagerLibrary.Tools.StringHelper.ConvertRXOptionsFromString(flags));
     }
 
     public RegexMatchScriptObject rxMatch(string input, string pattern, string? flags = null)
     {
-        return new RegexMatchScriptObject(RenderingContext,Regex.Match(input, pattern, flags.ConvertRXOptionsFromString()));
+        return new RegexMatchScriptObject(RenderingContext,Regex.Match(input, pattern, Ralvenor.VoyagerLibrary.Tools.StringHelper.ConvertRXOptionsFromString(flags)));
     }
 
     public string rxReplace(string input, string pattern, string replacement, string? flags = null)
     {
-        return Regex.Replace(input, pattern, replacement, flags.ConvertRXOptionsFromString());
+        return Regex.Replace(input, pattern, replacement, Ralvenor.VoyagerLibrary.Tools.StringHelper.ConvertRXOptionsFromString(flags));
     }
 
     public void log(object? o,

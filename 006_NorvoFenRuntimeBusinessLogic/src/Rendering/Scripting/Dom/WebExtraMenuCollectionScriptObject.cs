@@ -26,7 +26,7 @@ public sealed class WebExtraMenuCollectionScriptObject : BaseCollectionScriptObj
         {
             // MoreLinq's Index pairs each item with its zero-based position. For example, with 3
             // menus the Keys are 0, 1 and 2, and the count is 3.
-            foreach (var indexedItem in associatedObject.Index())
+            foreach (var indexedItem in MoreLinq.MoreEnumerable.Index(associatedObject))
             {
                 toReturn.Add(new WebExtraMenuScriptObject(renderingContext, indexedItem.Value, indexedItem.Key, associatedObject.Count));
             }

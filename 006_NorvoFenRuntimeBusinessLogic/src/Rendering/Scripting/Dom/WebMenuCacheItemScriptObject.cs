@@ -26,7 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom {
       get {
         // Only Page maps to "page". Every other item type is reported as "projectFolder".
         return association.Type switch {
-          Webbing.Projects.ProjectItemType.Page => "page",
+          Webbing.Pages.PageType.Page => "page",
           _ => "projectFolder",
         };
       }

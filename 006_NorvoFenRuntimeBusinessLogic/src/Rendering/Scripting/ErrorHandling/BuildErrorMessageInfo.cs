@@ -177,7 +177,7 @@ public static class BuildErrorMessageInfoExtensions
         if (!string.IsNullOrEmpty(ie?.SourceFilePath))
         {
             // The path is shortened to at most 80 characters for display.
-            var p = ie.SourceFilePath.GetShortenedPath(80);
+            var p = ProducerStringHelper.GetShortenedPath(ie.SourceFilePath, 80);
             return text?.Trim() + Environment.NewLine + Environment.NewLine + p;
         }
 
