@@ -41,7 +41,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Assets
 			// written back to the database.
 			var buildParameters = new RenderEngineParameterInfo(_project, storeInformation, false, null)
 			{
-				IsLayoutEditor = true,
 				GenerateRssIfApplicable = false,
 				GenerateWebFontFilesIfApplicable = false,
 				GenerateShopFilesIfApplicable = false,
