@@ -17,6 +17,10 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Persistance;
+using NorvoFen.RuntimeBusinessLogic.Preview;
+using NorvoFen.RuntimeBusinessLogic.PlugIns;
+using NorvoFen.RuntimeBusinessLogic.Template.Themes;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
@@ -35,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 	/// per-user settings storages, the license manager and the lazily created web project.
 	/// </summary>
 	[SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling")]
-	public abstract class RuntimeBusinessLogicHost : RuntimeBaseHost, IRuntimeBusinessLogicHost, IWebEnvironment, ILicensingAppHostConnector, IBackupEnvironment
+	public abstract class RuntimeBusinessLogicHost : RuntimeBaseHost, IRuntimeBusinessLogicHost, IFolderStorageEnvironment, IWebEnvironment, ILicensingAppHostConnector, IBackupEnvironment
 	{
 		#region local instance variables
 
@@ -54,6 +58,10 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		private bool _reloadWebProjectOnFolderPathChange = true;
 
 		private WebProject _webProject;
+
+		private PlugInManager _plugInManager;
+
+		private ThemeManager _themeManager;
 
 		#endregion
 
@@ -290,6 +298,52 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 			get { return GlobalLayoutsFolder; }
 		}
 
+		public ZlpDirectoryInfo BranchesFolder
+		{
+			get { return _folderStorageManager.GlobalBranchesFolder; }
+		}
+
+		public DirectoryInfo[] LayoutsFolders
+		{
+			get
+			{
+				var result = new List<DirectoryInfo>();
+
+				var webProject = _webProject;
+				if (webProject != null && webProject.IsLoaded)
+				{
+					var localLayoutsFolder = webProject.SettingsGeneral.LocalLayoutsFolder;
+					if (localLayoutsFolder != null && localLayoutsFolder.Exists)
+					{
+						result.Add(localLayoutsFolder);
+					}
+				}
+
+				result.Add(GlobalLayoutsFolder);
+				return result.ToArray();
+			}
+		}
+
+		public DirectoryInfo[] ThemesFolders
+		{
+			get { return new DirectoryInfo[] { StationaryFolder.CombineDirectory("Themes") }; }
+		}
+
+		public PlugInManager PlugInManager
+		{
+			get { return _plugInManager ??= new PlugInManager(this); }
+		}
+
+		public bool WantDisablePlugIns
+		{
+			get { return ProducerCommandLineInfo.Current.WantDisablePlugIns; }
+		}
+
+		public ThemeManager ThemeManager
+		{
+			get { return _themeManager ??= new ThemeManager(this); }
+		}
+
 		#endregion
 
 		#region public virtual properties
@@ -307,9 +361,22 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		public abstract string ExpandCommonUrlParameters(string url);
 
 		/// <summary>
+		/// Null: the folder storage manager takes its default place for the kind.
+		/// </summary>
+		public virtual DirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind)
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// Lazily creates the project on first access and wires the loaded, closed and closing
 		/// handlers only at that moment.
 		/// </summary>
+		WebProject IWebEnvironment.Project
+		{
+			get { return WebProject; }
+		}
+
 		public WebProject WebProject
 		{
 			get
@@ -367,7 +434,17 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 
 		public WebProject ManufactureNewWebProject(bool isReadOnly)
 		{
-			WebProject webProject = new WebProject(this, isReadOnly);
+			// The context hands on the environments that this host (or its subclass) provides.
+			var context = new WebProjectContext
+			{
+				WebEnvironment = this,
+				CachingEnvironment = this as ICachingEnvironment,
+				PersistanceEnvironment = this as IPersistanceEnvironment,
+				GlobalFolderEnvironment = this as IGlobalFolderEnvironment,
+				PreviewOutputWebServerEnvironment = this as IPreviewOutputWebServerEnvironment,
+				WebNotificationEnvironment = this as IWebNotificationEnvironment
+			};
+			WebProject webProject = new WebProject(context, isReadOnly ? ReadOnlyMode.ReadOnly : ReadOnlyMode.Writable);
 
 			return webProject;
 		}

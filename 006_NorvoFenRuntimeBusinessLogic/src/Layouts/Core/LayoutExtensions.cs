@@ -72,7 +72,7 @@ public static class LayoutExtensions
 			jsc.Cleanup();
 		}
 
-		public static void CalculateFormula(Layout? layout, LayoutConfigurationItem configurationItem, LayoutVariant variant, string filePath)
+		public static void CalculateFormula(this Layout? layout, LayoutConfigurationItem configurationItem, LayoutVariant variant, string filePath)
 		{
 			// Items without a formula leave the value untouched; unlike CalculateFormulas, a
 			// controller is created per call only when a value is recomputed.

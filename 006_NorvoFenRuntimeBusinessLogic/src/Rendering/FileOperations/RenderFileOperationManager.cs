@@ -25,7 +25,7 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
@@ -786,18 +786,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Copy;
                     job.AbsolutePath1 =
-                        item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                        item.GetFilePath(ImageFileVersion.WorkingCopy);
                     job.AbsolutePath2 = fileInfo.FullName;
 					// SVG jobs carry an extra flag so the copy step can set the image size.
 					if (item.IsSvgImage)
 						job.DynamicSettings["want-set-svg-size"] = bool.TrueString;
                     job.ImageCompressionType = item.Compression;
-                    job.OriginalSubType = (int)ImageFileVersion1.WorkingCopy;
+                    job.OriginalSubType = (int)ImageFileVersion.WorkingCopy;
                     jobList.Add(job);
 
                     if (!onlyWorkingCopy)
@@ -805,14 +805,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         job = new RenderFileOperationJobInfo(WebProject, item.ID,
                             FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                         fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                            ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                            ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                         job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                         job.OperationType = RenderFileOperationType.Copy;
                         job.AbsolutePath1 =
-                            item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                            item.GetFilePath(ImageFileVersion.WorkingCopy);
                         job.AbsolutePath2 = fileInfo.FullName;
-                        job.OriginalSubType = (int)ImageFileVersion3.ContentCopy;
+                        job.OriginalSubType = (int)ImageFileVersion.ContentCopy;
                         job.ImageCompressionType = item.Compression;
                         jobList.Add(job);
                     }
@@ -896,7 +896,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;
@@ -905,7 +905,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;

@@ -18,6 +18,7 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
 {

@@ -499,7 +499,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             var dataQuerier = WebProject.DataQuerier;
             if (dataQuerier != null)
             {
-                var parameters = dataQuerier.CreateParameterCollection(((IDataParameterCreator)dataQuerier).CreateParameter("@ID", _id));
+                var parameters = dataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)dataQuerier).CreateParameter("@ID", _id));
                 const string sql = "DELETE FROM [PageItem] WHERE [ID]=@ID";
                 dataQuerier.ExecuteNonQuery(sql, parameters, new DataCacheInformation("PageItem"));
             }
@@ -687,7 +687,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                 if (dataQuerier != null)
                 {
                     var parameters = dataQuerier.CreateParameterCollection(
-                        ((IDataParameterCreator)dataQuerier).CreateParameter("@U", Guid.NewGuid().ToString("N")));
+                        ((IAdoNetParameterCreator)dataQuerier).CreateParameter("@U", Guid.NewGuid().ToString("N")));
                     // _orderPosition and _id are ints, so putting them straight into the SQL text
                     // adds only digits.
                     string sql = $"UPDATE [PageItem] SET [UniqueStoreID]=@U, [Position]={_orderPosition} WHERE [ID]={_id}";
@@ -769,7 +769,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             var dataQuerier = WebProject.DataQuerier;
             var row =
                 dataQuerier?.ExecuteRow(sql,
-                dataQuerier.CreateParameterCollection(((IDataParameterCreator)dataQuerier).CreateParameter("@ID", _id)),
+                dataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)dataQuerier).CreateParameter("@ID", _id)),
                 new DataCacheInformation("PageItem"));
             // A null row from the query, or no querier at all, leaves the fields unchanged,
             // because Load returns early.
@@ -838,8 +838,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             DBHelper.ReadField(out _modifyName, row["UserNameModified"]);
             DBHelper.ReadField(out _creatorName, row["Creator"]);
             // Read with ref so the field keeps its default of true when the column gives nothing.
-            DBHelper.ReadField(ref _isActive, row["Active"]);
-            DBHelper.ReadField(ref _alwaysBuild, row["AlwaysBuild"]);
+            DBHelper.ReadField(out _isActive, row["Active"]);
+            DBHelper.ReadField(out _alwaysBuild, row["AlwaysBuild"]);
             DBHelper.ReadField(out _activeBegin, row["ActiveBegin"]);
             DBHelper.ReadField(out _activeEnd, row["ActiveEnd"]);
             DBHelper.ReadField(out _styleName, row["Style"]);
@@ -852,7 +852,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             string ds;
             DBHelper.ReadField(out ds, row["DynamicSettings"]);
             this.DynamicSettings = LoadDynamicSettings(ds);
-            DBHelper.ReadField(ref _rssFlag, row["RssFlag"]);
+            DBHelper.ReadField(out _rssFlag, row["RssFlag"]);
             // new for 2.0: ItemTemplate
             DBHelper.ReadField(out _itemTemplateName, row["ItemTemplate"]);
             // new for 2.0: Excerpt
@@ -997,7 +997,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                 return false;
             }
 
-            if (!string.IsNullOrEmpty(ObjectID) && !ObjectID.IsValidObjectID())
+            if (!string.IsNullOrEmpty(ObjectID) && !ProducerStringHelper.IsValidObjectID(ObjectID))
             {
                 if (throwOnInvalid)
                     throw new ValidationException(Resources.InvalidObjectID);
