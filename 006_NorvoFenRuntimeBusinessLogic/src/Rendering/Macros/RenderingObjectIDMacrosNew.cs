@@ -35,7 +35,7 @@ public sealed partial class RenderingObjectIDMacrosNew
     }
 
     /// <summary>
-    /// Built once per type from the source-generated regex, so every instance shares one compiled
+    /// Built once per type, so every instance shares one compiled
     /// matcher.
     /// </summary>
     private static readonly Regex OidRx = GetOidRegex();
@@ -457,6 +457,6 @@ public sealed partial class RenderingObjectIDMacrosNew
         return textToProcess;
     }
 
-    [GeneratedRegex(OidPattern)]
-    private static partial Regex GetOidRegex();
+    // [GeneratedRegex] needs .NET 7; on net48 the pattern is compiled at run time.
+    private static Regex GetOidRegex() => new Regex(OidPattern, RegexOptions.Compiled);
 }
