@@ -177,11 +177,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       _layout.CalculateFormulas();
       _layout.UserItemDefinitions.Store();
 
-      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.Output), null)
+      var parameter = new RenderEngineParameterInfo(_webProject, new StoreInformation(OutputFlavor.Output), false)
       {
         GenerateRssIfApplicable = false,
         ForceRssGeneration = false,
-        PageIDs = new IntCollection() { _pageToRender.ID },
+        PageIDs = new UniqueIntCollection() { _pageToRender.ID },
       };
 
       // All template assets are queued for copying, so the preview folder gets the stylesheets and
@@ -411,6 +411,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Preview
       }
 
       void IRenderGui.IncPage() { }
+
+      // Nothing to cancel from here and no upload to report: the preview is only rendered.
+      Cancelable IRenderGui.Cancelable => null;
+
+      void IRenderGui.NotifyUploaded(long fileSize, TimeSpan duration) { }
 
       #endregion
     }
