@@ -11,6 +11,13 @@ namespace SQLiteNetExtensions.Extensions
 {
     public static class ReadOperations
     {
+        /// <summary>The rows read in one call, by type and primary key, and those whose relationships were filled recursively.</summary>
+        private sealed class Loaded
+        {
+            public readonly Dictionary<Tuple<Type, object>, object> Rows = new Dictionary<Tuple<Type, object>, object>();
+            public readonly HashSet<object> FilledRecursively = new HashSet<object>(ReferenceComparer.Instance);
+        }
+
         /// <summary>
         /// The rows of T (those that match filter) with their relationships filled one level deep; with recursive, the
         /// relationships that cascade reads are followed further. A row met twice is the same object.
@@ -21,7 +28,7 @@ namespace SQLiteNetExtensions.Extensions
             var query = conn.Table<T>();
             var elements = (filter == null ? query : query.Where(filter)).ToList();
 
-            var loaded = new Dictionary<Tuple<Type, object>, object>();
+            var loaded = new Loaded();
             foreach (var element in elements) remember(conn, element, loaded);
             foreach (var element in elements) fillRelations(conn, element, recursive, loaded);
             return elements;
@@ -31,20 +38,23 @@ namespace SQLiteNetExtensions.Extensions
         public static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false) where T : new()
         {
             var element = conn.Get<T>(pk);
-            var loaded = new Dictionary<Tuple<Type, object>, object>();
+            var loaded = new Loaded();
             remember(conn, element, loaded);
             fillRelations(conn, element, recursive, loaded);
             return element;
         }
 
-        private static void remember(SQLiteConnection conn, object element, Dictionary<Tuple<Type, object>, object> loaded)
+        private static void remember(SQLiteConnection conn, object element, Loaded loaded)
         {
             var pk = Relation.PrimaryKey(conn, element);
-            if (pk != null) loaded[Tuple.Create(element.GetType(), pk)] = element;
+            if (pk != null) loaded.Rows[Tuple.Create(element.GetType(), pk)] = element;
         }
 
-        private static void fillRelations(SQLiteConnection conn, object element, bool recursive, Dictionary<Tuple<Type, object>, object> loaded)
+        private static void fillRelations(SQLiteConnection conn, object element, bool recursive, Loaded loaded)
         {
+            // A row already filled recursively is not filled again (rows that point at each other).
+            if (recursive && !loaded.FilledRecursively.Add(element)) return;
+
             var pk = Relation.PrimaryKey(conn, element);
             foreach (var relation in Relation.Of(element.GetType()))
             {
@@ -69,13 +79,14 @@ namespace SQLiteNetExtensions.Extensions
                             foreach (var row in conn.Query(conn.GetMapping(relation.TargetType), sql, pk))
                             {
                                 var key = Tuple.Create(relation.TargetType, Relation.PrimaryKey(conn, row));
-                                if (loaded.TryGetValue(key, out var known))
+                                if (loaded.Rows.TryGetValue(key, out var known))
                                 {
+                                    if (followOn) fillRelations(conn, known, true, loaded);
                                     children.Add(known);
                                     continue;
                                 }
 
-                                loaded[key] = row;
+                                loaded.Rows[key] = row;
                                 relation.Inverse?.SetValue(row, element);
                                 if (followOn) fillRelations(conn, row, true, loaded);
                                 children.Add(row);
@@ -102,15 +113,19 @@ namespace SQLiteNetExtensions.Extensions
             }
         }
 
-        private static object find(SQLiteConnection conn, Type type, object pk, bool withRelations, Dictionary<Tuple<Type, object>, object> loaded)
+        private static object find(SQLiteConnection conn, Type type, object pk, bool withRelations, Loaded loaded)
         {
             var key = Tuple.Create(type, pk);
-            if (loaded.TryGetValue(key, out var known)) return known;
+            if (loaded.Rows.TryGetValue(key, out var known))
+            {
+                if (withRelations) fillRelations(conn, known, true, loaded);
+                return known;
+            }
 
             var element = conn.Find(pk, conn.GetMapping(type));
             if (element == null) return null;
 
-            loaded[key] = element;
+            loaded.Rows[key] = element;
             if (withRelations) fillRelations(conn, element, true, loaded);
             return element;
         }

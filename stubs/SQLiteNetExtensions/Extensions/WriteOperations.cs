@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using SQLite;
 
@@ -18,18 +17,18 @@ namespace SQLiteNetExtensions.Extensions
         /// </summary>
         public static void InsertWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
         {
-            write(conn, element, false, recursive, new HashSet<object>(new IdentityComparer()));
+            write(conn, element, false, recursive, new HashSet<object>(ReferenceComparer.Instance));
         }
 
         /// <summary>As InsertWithChildren, but a row whose primary key is stored already is replaced.</summary>
         public static void InsertOrReplaceWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
         {
-            write(conn, element, true, recursive, new HashSet<object>(new IdentityComparer()));
+            write(conn, element, true, recursive, new HashSet<object>(ReferenceComparer.Instance));
         }
 
         public static void InsertOrReplaceAllWithChildren(this SQLiteConnection conn, IEnumerable elements, bool recursive = false)
         {
-            var written = new HashSet<object>(new IdentityComparer());
+            var written = new HashSet<object>(ReferenceComparer.Instance);
             foreach (var element in elements) write(conn, element, true, recursive, written);
         }
 
@@ -181,13 +180,6 @@ namespace SQLiteNetExtensions.Extensions
                         break;
                 }
             }
-        }
-
-        private sealed class IdentityComparer : IEqualityComparer<object>
-        {
-            bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
-
-            int IEqualityComparer<object>.GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
         }
     }
 }
