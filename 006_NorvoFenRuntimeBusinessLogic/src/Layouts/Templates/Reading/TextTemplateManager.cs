@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.Linq;
-using NorvoFen.RuntimeBusinessLogic.Utilities;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 

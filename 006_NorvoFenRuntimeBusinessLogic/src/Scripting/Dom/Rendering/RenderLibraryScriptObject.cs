@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Macros;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
@@ -544,7 +545,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Rendering
 			filePath = _environment.WebProject.CompletePaths(filePath);
 
 			// this saves as binary file...
-			UnicodeString.WriteTextFile(new ZlpFileInfo(filePath), content ?? string.Empty, Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.DoNotChange);
+			UnicodeString.WriteTextFile(new ZlpFileInfo(filePath), content ?? string.Empty, Encoding.UTF8, useBom, UnicodeString.HtmlCharSetChange.Leave);
 		}
 
 		/// <summary>

@@ -5,7 +5,6 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StyleCompatibilityAdapters;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Devices.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
@@ -43,7 +42,7 @@ internal sealed class StylesReadFromScopeFilesProvider
             _widgetDownloader);
         // Restricting the read to the one requested name (case-insensitive) avoids loading every
         // style just to pick one.
-        var dict = scopedController.ReadAllArticleStyles(false, false, false, LegacyInMemoryAdapterBehavior.Run, true, onlyStylesWithTheseNames: new HashSet<string>([name], StringComparer.OrdinalIgnoreCase))
+        var dict = scopedController.ReadAllArticleStyles(false, false, false, LegacyInMemoryAdapterBehavior.Run, true, onlyWidgetFolderNames: new HashSet<string>([name], StringComparer.OrdinalIgnoreCase))
             .UniqueStyles;
         if (dict is null)
             return null;

@@ -20,9 +20,11 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
+using NorvoFen.RuntimeBase.Files;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	/// <summary>
 	/// Helper for upgrading a web project from version 9; each check method only adds what is
 	/// missing, so running it again leaves existing data alone.

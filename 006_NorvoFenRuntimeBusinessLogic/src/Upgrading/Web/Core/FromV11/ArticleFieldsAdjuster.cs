@@ -6,9 +6,11 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
     /// <summary>
     /// Upgrade step that gives every article a value for each field its widget article style
     /// defines, using that field's default.

@@ -8,6 +8,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 
 // ReSharper disable RedundantStatementsDelimeter
@@ -15,6 +16,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 		/// <summary>
 		/// Renames the area names of page items, paragraphs and paragraph columns so they match the
 		/// area names reported by the primary template project.

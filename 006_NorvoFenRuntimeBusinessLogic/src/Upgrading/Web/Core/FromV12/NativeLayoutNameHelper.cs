@@ -6,11 +6,13 @@ using System.Xml;
 using Ralvenor.VoyagerLibrary.Common;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 #endregion
 
 namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 {
+	using WebProject = NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject;
 	internal static class NativeLayoutNameHelper
 	{
 		/// <summary>
