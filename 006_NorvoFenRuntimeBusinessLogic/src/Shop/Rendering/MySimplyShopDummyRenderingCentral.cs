@@ -12,6 +12,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.InputOutputContexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 
 namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 
@@ -28,6 +29,15 @@ public sealed class MySimplyShopDummyRenderingCentral : IRenderingCentral
         var project = context.Project;
         FolderScopeSearchContext = new FolderScopeSearchContext(project.Context.GlobalFolderEnvironment,
             project.Context.CachingEnvironment, project.Context.PersistanceEnvironment, project);
+        RenderEngineContext = new RenderEngineContext
+        {
+            WebProject = project,
+            GlobalFolderEnvironment = project.Context.GlobalFolderEnvironment,
+            CachingEnvironment = project.Context.CachingEnvironment,
+            PersistanceEnvironment = project.Context.PersistanceEnvironment,
+            LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(project)
+        };
+        StoreInformation = new StoreInformation(outputFlavor);
     }
 
     /// <inheritdoc />
