@@ -40,8 +40,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             foreach (ThemeItem item in theme.Configuration.AllItems)
                 applyItemToLayout(item, layout);
 
-            webProject.Settings.ThemeFolderName = theme.FolderName;
-            webProject.Settings.Store(new OutputInformation());
+            webProject.SettingsDynamic["ThemeFolderName"] = theme.FolderName;
 
             _host.AppCacheManager.ClearAll();
         }
@@ -244,7 +243,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
         private static string makeUniqueThemeFolderName(FileSystemInfo themeBaseFolder, string newName)
         {
-            string uniqueFolderPath = ProducerFileHelper.GetUniqueFolderNameInFolder(themeBaseFolder.FullName, ProducerStringHelper.MakeValidFileName(newName, new[] { ' ' }));
+            string uniqueFolderPath = ProducerFileHelper.GetUniqueFolderNameInFolder(themeBaseFolder.FullName, ProducerStringHelper.MakeValidFileName(newName, new ValidFileOrFolderNameParameters { AdditionalValidChars = new[] { ' ' } }));
             // The trailing backslash is removed so that the last path segment is the folder name.
             string folderName = PathHelper.GetNameWithExtension(uniqueFolderPath.TrimEnd('\\')); // remove backslash
             return folderName;

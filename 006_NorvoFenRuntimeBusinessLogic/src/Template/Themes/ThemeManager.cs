@@ -192,7 +192,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
         #region IActivatableCache implementation
 
-        DataCacheManagerStatusInformation IActivatableCache.StatusInformation
+        DataCacheManagerStatusInformation StatusInformation
         {
             get { return null; }
         }
@@ -258,7 +258,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
         private void doDispose()
         {
-            RuntimeBaseHost.SafeUnregisterCache(_host, this);
+            AppCacheManager.SafeUnregisterCache(_host, this);
         }
 
         #endregion IDisposable Members

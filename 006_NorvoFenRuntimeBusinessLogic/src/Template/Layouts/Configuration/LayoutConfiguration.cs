@@ -30,6 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
         private string _guiColorRaw;
         private bool _hasSimpleMode;
         private bool _hasHeader;
+        private bool _supportsTheming;
         private int _id;
         private bool _isProtected;
         /// <summary> backing field .</summary>
@@ -170,6 +171,19 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
         {
             get { return _hasHeader; }
             set { _hasHeader = value; }
+        }
+
+        /// <summary> Gets or sets a value indicating whether the layout's colours come from themes.</summary>
+        public bool SupportsTheming
+        {
+            get { return _supportsTheming; }
+            set { _supportsTheming = value; }
+        }
+
+        /// <summary> All items of all categories, links not resolved.</summary>
+        public IEnumerable<LayoutConfigurationItem> AllItems
+        {
+            get { return GetAllItems(LayoutElementVisibility.All, false); }
         }
 
         private static string DefaultLayoutCategory
@@ -361,6 +375,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
                             XmlHelper.ReadAttribute(out _layoutUrl, layoutNode.Attributes["url"]);
                             XmlHelper.ReadAttribute(out _hasSimpleMode, layoutNode.Attributes["hasSimpleMode"]);
                             XmlHelper.ReadAttribute(out _hasHeader, layoutNode.Attributes["hasHeader"]);
+                            XmlHelper.ReadAttribute(out _supportsTheming, layoutNode.Attributes["supportsTheming"]);
                             XmlHelper.ReadAttribute(out _guiColorRaw, layoutNode.Attributes["guiColor"]);
                             string minLic;
                             XmlHelper.ReadAttribute(out minLic, layoutNode.Attributes["minLic"]);
@@ -491,6 +506,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
 
             attribute = xmlDoc.CreateAttribute("hasHeader");
             attribute.InnerText = _hasHeader.ToString(CultureInfo.InvariantCulture);
+            rootNode.Attributes.Append(attribute);
+
+            attribute = xmlDoc.CreateAttribute("supportsTheming");
+            attribute.InnerText = _supportsTheming.ToString(CultureInfo.InvariantCulture);
             rootNode.Attributes.Append(attribute);
 
             attribute = xmlDoc.CreateAttribute("guiColor");
@@ -634,7 +653,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
         /// <param name="visibility"> The visibility .</param>
         /// <param name="resolveLinks"> The resolve links .</param>
         /// <returns> </returns>
-        public IEnumerable<LayoutConfigurationItem> GetAllItems(LayoutElementVisibility visibility, bool resolveLinks)
+        public IEnumerable<LayoutConfigurationItem> GetAllItems(LayoutElementVisibility visibility, bool resolveLinks = false)
         {
             var list = new List<LayoutConfigurationItem>();
 

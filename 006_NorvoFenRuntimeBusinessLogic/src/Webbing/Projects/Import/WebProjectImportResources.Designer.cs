@@ -151,6 +151,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Internal error: Nesting too deep in {0}. Maybe you defined a layout formula that calls itself by accident?.
+        /// </summary>
+        internal static string LayoutFormulaNestedTooDeep {
+            get {
+                return ResourceManager.GetString("LayoutFormulaNestedTooDeep", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Template project folder does NOT exist: {0}.
+        /// </summary>
+        internal static string TemplateProjectFolderDoesNotExist {
+            get {
+                return ResourceManager.GetString("TemplateProjectFolderDoesNotExist", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to just loose page (not found in menu).
         /// </summary>
         internal static string NoRootPage {
