@@ -12,7 +12,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
 		/// <summary>
 		/// Severity of the entry.
 		/// </summary>
-		public WebProjectUpgradePerformResult.EntryType Type
+		public WebProjectUpgradeResultEntryType Type
 		{
 			get;
 			set;

@@ -14,8 +14,6 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.Downloading;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
-using NorvoFen.RuntimeBusinessLogic.RootDirectories;
-using NorvoFen.RuntimeBusinessLogic.RootDirectories.Backup;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
@@ -322,17 +320,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject
                     // A rebuild is suggested when the shared layout, the project layout or the
                     // widgets were downloaded. If any of these applies, Rebuild overrides whatever
                     // the converter suggested.
-                    bool needShouldRebuild = false || (info.LayoutDownloader != null && info.LayoutDownloader.CheckDownloadSharedLayout(project));
+                    bool needShouldRebuild = false || (info.LayoutDownloader != null && info.LayoutDownloader.CheckDownloadSharedLayout(project, info.Progress));
 
                     // The layout is read from the database because cached data may predate the
                     // upgrade.
-                    var layout = project.GetLayout(fromDb: true);
-                    if (layout != null && info.LayoutDownloader != null && info.LayoutDownloader.CheckDownloadLayout(project, layout))
+                    var layout = project.GetLayout(allowNull: true);
+                    if (layout != null && info.LayoutDownloader != null && info.LayoutDownloader.CheckDownloadLayout(project, layout, info.Progress))
                     {
                         needShouldRebuild = true;
                     }
 
-                    if ((info.WidgetDownloader != null && info.WidgetDownloader.CheckDownloadWidgets(project)) || needShouldRebuild)
+                    if ((info.WidgetDownloader != null && info.WidgetDownloader.CheckDownloadWidgets(project, info.Progress)) || needShouldRebuild)
                     {
                         result.WebProjectUpgradeResultRebuildSuggestion = WebProjectUpgradeResultRebuildType.Rebuild;
                     }
