@@ -7,7 +7,6 @@ using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Status;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
@@ -164,7 +163,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
             // Otherwise null is returned and the caller must skip it.
             if (PageItemID > 0
                 || WebPageItemManager.IsItemActive(pageItem)
-                || (Dispatcher.Page.Engine.CurrentlyRenderedOutputFlavor == OutputFlavor.PreviewFlavor
+                || (Dispatcher.Page.Engine.CurrentlyRenderedOutputFlavor == OutputFlavor.Preview
                     && IsAttributeTrue("preview_show_inactive_articles")))
             {
                 RenderGridItemValues info = GetPageItemMacros(pageItem);

@@ -6,7 +6,6 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Sys;
-using NorvoFen.RuntimeBase.Xml;
 using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Google;
@@ -21,9 +20,9 @@ public static class GoogleFontHelper
     {
         get
         {
-            var value = PersistanceHelper
-                .RestoreValue("GoogleFonts.BaseUrl", "//fonts.googleapis.com/css?family=")
-                .ToString("//fonts.googleapis.com/css?family=");
+            var value = ConvertHelper.ToString(PersistanceHelper
+                .RestoreValue("GoogleFonts.BaseUrl", "//fonts.googleapis.com/css?family="),
+                "//fonts.googleapis.com/css?family=");
             return string.IsNullOrEmpty(value) ? "//fonts.googleapis.com/css?family=" : value;
         }
     }
