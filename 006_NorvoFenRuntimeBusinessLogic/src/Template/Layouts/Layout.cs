@@ -8,10 +8,7 @@ using NorvoFen.ImageEditing.Core.Helper;
 using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
-using NorvoFen.RuntimeBusinessLogic.Indexing.Core;
-using NorvoFen.RuntimeBusinessLogic.Template.Common.Presentation;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
-using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities.SourceFiles;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting;
@@ -508,7 +505,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts {
           if (string.IsNullOrEmpty(htmlColor))
             htmlColor = configItem.DefaultValue as string;
           if(!string.IsNullOrEmpty(htmlColor)) {
-            Color? color = htmlColor.ConvertHtmlColorToColor();
+            Color? color = Ralvenor.EnterpriseLibrary.Tools.ImageHelper.ConvertHtmlColorToColor(htmlColor);
             // A string that does not convert to a colour is recorded as Color.Empty, so every such
             // string collapses into that single entry.
             collection.Add(color ?? Color.Empty);

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Sys;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
+using NorvoFen.RuntimeBase.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 {
@@ -78,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
             
             layoutToOverwrite.Configuration.Store();
             // The manager cache is cleared last so the new ID and content are read on next access.
-            layoutToOverwrite.Host.LayoutManager.ClearCache();
+            ((IActivatableCache)layoutToOverwrite.Host.LayoutManager).ClearCache();
         }
 
         /// <summary>

@@ -10,11 +10,8 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Database;
-using NorvoFen.RuntimeBusinessLogic.Packaging;
-using NorvoFen.RuntimeBusinessLogic.ProjectsManagement;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
-using NorvoFen.RuntimeBusinessLogic.Template.Core.Helper;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots;
@@ -25,6 +22,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using NorvoFen.RuntimeBase.Files;
+using ZetaShortPaths;
 
 #endregion
 
@@ -44,16 +42,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 		/// </summary>
 		public Layout GetLayoutOfWebProject(IRuntimeBusinessLogicHost host, ZlpFileOrDirectoryInfo path)
 		{
-			ZlpFileOrDirectoryInfo pathResolved = new ZlpFileOrDirectoryInfo(new WebProjectHelper().NormalizeWebProjectPath(host, path));
+			ZlpFileOrDirectoryInfo pathResolved = new ZlpFileOrDirectoryInfo(WebProjectHelper.NormalizeWebProjectPath(new ZspFileOrDirectoryInfo(path.FullName)));
 
 			if (pathResolved.Exists)
 			{
 				// A fresh project instance is used so the host's current project is left
 				// untouched.
 				WebProject temp = host.ManufactureNewWebProject(true);
-				temp.QuickLoad(pathResolved);
+				temp.QuickLoad(new ZspFileOrDirectoryInfo(pathResolved.FullName));
 
-				return temp.SettingsLayout.Layout;
+				return host.LayoutManager.GetLayoutByFolderName(temp.SettingsLayout.LayoutFolderName, null, false);
 			}
 			throw new Exception(string.Format(WebProjectImportResources.LayoutController_GetLayoutOfWebProject_NotFound,
 				pathResolved.FullName));
@@ -185,7 +183,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 					// Upgrades the template copies just written, then marks every page dirty so
 					// the whole site is rebuilt with the new layout.
 					updateAllTemplateProjects(host, webProject, templateProjectsManager);
-					webProject.DependencyManager.SetAllPagesDirty();
+					webProject.DependencyManager.SetAllPagesDirty("layout applied");
 
 					webProject.BuildStateModified = true;
 					webProject.SettingsGeneral.Store();
@@ -206,7 +204,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 		/// </summary>
 		private class LayoutCopyFolderTreeHelper : ICopyFileEventsSink2
 		{
-			public bool OnProgressFolder(ZlpDirectoryInfo sourceFolderPath, ZlpDirectoryInfo destinationFolderPath)
+			public bool OnProgressFolder(DirectoryInfo sourceFolderPath, DirectoryInfo destinationFolderPath)
 			{
 				if ((sourceFolderPath.Attributes & FileAttributes.Hidden) == 0)
 				{
@@ -229,7 +227,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 				return false;
 			}
 
-			public bool OnProgressFile(ZlpFileInfo sourceFilePath, ZlpFileInfo destinationFilePath)
+			public bool OnProgressFile(FileInfo sourceFilePath, FileInfo destinationFilePath)
 			{
 				FileAttributes attributes = sourceFilePath.Attributes;
 				if ((attributes & FileAttributes.Hidden) != 0 || (attributes & FileAttributes.System) != 0)
@@ -257,13 +255,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 		/// </summary>
 		private class LayoutDeleteDirectoryContentsHelper : IDeleteDirectoryContentsEventsSink
 		{
-			public bool OnProgressFolder(ZlpDirectoryInfo sourceFolderPath)
+			public bool OnProgressFolder(DirectoryInfo sourceFolderPath)
 			{
 				FileAttributes attributes = sourceFolderPath.Attributes;
 				return ((attributes & FileAttributes.Hidden) == 0 && (attributes & FileAttributes.System) == 0);
 			}
 
-			public bool OnProgressFile(ZlpFileInfo sourceFilePath)
+			public bool OnProgressFile(FileInfo sourceFilePath)
 			{
 				FileAttributes attributes = sourceFilePath.Attributes;
 				return ((attributes & FileAttributes.Hidden) == 0 && (attributes & FileAttributes.System) == 0);
@@ -390,7 +388,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 			// applied.
 			if (webProject.SettingsLayout.ExistsLayout)
 			{
-				Layout layout = webProject.SettingsLayout.Layout;
+				Layout layout = host.LayoutManager.GetLayoutByFolderName(webProject.SettingsLayout.LayoutFolderName, null, false);
 				if (layout != null)
 				{
 					if (string.IsNullOrEmpty(webProject.SettingsLayout.VariantFileName))
@@ -400,7 +398,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 					}
 					else
 					{
-						LayoutSnapshot variant = webProject.SettingsLayout.Variant;
+						LayoutSnapshot variant = layout.GetAllVariants()?.FirstOrDefault(v => string.Equals(v.VariantFileName, webProject.SettingsLayout.VariantFileName, StringComparison.OrdinalIgnoreCase));
 						if (variant == null)
 						{
 							new LayoutController().ApplyLayoutToWebProject(host, layout,

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBase.Files;
+using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 {

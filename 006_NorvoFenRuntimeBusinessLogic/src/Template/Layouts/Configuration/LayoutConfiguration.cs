@@ -4,7 +4,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
 	using System.Collections.Generic;
 	using System.Text;
 	using System.Windows.Forms;
-	using Scripting.Tools;
+	using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
     using System.Drawing;
     using System.Drawing.Text;
     using System.Xml;

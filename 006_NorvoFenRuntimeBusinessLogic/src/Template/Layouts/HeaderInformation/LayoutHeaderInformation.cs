@@ -288,7 +288,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
                 if ( color == null )
                     GuiColor = System.Drawing.Color.Empty;
                 else
-                    GuiColor = System.Drawing.Color.FromArgb(color.R, color.G, color.B);
+                    GuiColor = System.Drawing.Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
 
 
                 Ralvenor.VoyagerLibrary.Common.XmlHelper.ReadAttribute(out h, root.Attributes["category"]);

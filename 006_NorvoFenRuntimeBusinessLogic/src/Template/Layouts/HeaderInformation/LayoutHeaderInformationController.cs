@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Template.Core.Entities;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
 {

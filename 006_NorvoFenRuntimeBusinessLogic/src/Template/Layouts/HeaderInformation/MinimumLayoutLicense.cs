@@ -1,4 +1,3 @@
-using NorvoFen.RuntimeBusinessLogic.Webbing.Json;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation

@@ -3,19 +3,13 @@ using System.Linq;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.AppHost;
 using NorvoFen.RuntimeBase.Caching;
-using NorvoFen.RuntimeBase.ProjectCore;
-using NorvoFen.RuntimeBase.Serialization;
-using NorvoFen.RuntimeBase.UrlHandling;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation;
-using NorvoFen.RuntimeBusinessLogic.Template.ThemedCssControl.Archiving;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
-using NorvoFen.RuntimeBase.Branding;
-using NorvoFen.RuntimeBase.Progress;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots

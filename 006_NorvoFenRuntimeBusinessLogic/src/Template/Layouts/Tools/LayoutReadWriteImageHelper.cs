@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Tools
 		public static Size LookupImageDimensions(IRuntimeBusinessLogicHost host, WebProject webProject,
 				string widthLookupUniqueID, string heightLookupUniqueID)
 	    {
-            Layout layout = webProject.SettingsLayout.Layout;
+            Layout layout = host.LayoutManager.GetLayoutByFolderName(webProject.SettingsLayout.LayoutFolderName, null, false);
             LayoutItemReadWriterHelperController rw = new LayoutItemReadWriterHelperController(host, webProject, layout);
             Size size = new Size(
 				ConvertHelper.ToInt32(rw.GetItemFromTemplateOrLayout(widthLookupUniqueID)),

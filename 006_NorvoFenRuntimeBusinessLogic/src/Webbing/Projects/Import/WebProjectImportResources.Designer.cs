@@ -151,6 +151,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The layout of the web project does not exist..
+        /// </summary>
+        internal static string LayoutController_GetLayoutOfWebProject_NotFound {
+            get {
+                return ResourceManager.GetString("LayoutController_GetLayoutOfWebProject_NotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Duplicate layout user item definition with unique ID '{0}'..
+        /// </summary>
+        internal static string LayoutUserItemDefinitionCollection_CheckForDuplicateLayoutUserItemDefinitions_Duplicate_layout_user_item_definition_with_unique_ID___0___ {
+            get {
+                return ResourceManager.GetString("LayoutUserItemDefinitionCollection_CheckForDuplicateLayoutUserItemDefinitions_Duplicate_layout_user_item_definition_with_unique_ID___0___", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Internal error: Nesting too deep in {0}. Maybe you defined a layout formula that calls itself by accident?.
         /// </summary>
         internal static string LayoutFormulaNestedTooDeep {
