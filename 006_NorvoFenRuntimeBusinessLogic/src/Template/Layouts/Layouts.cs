@@ -20,7 +20,7 @@ using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import;
-using FileAttributes = ZetaLongPaths.Native.FileAttributes;
+using FileAttributes = System.IO.FileAttributes;
 using NorvoFen.RuntimeBase.Files;
 using ZetaShortPaths;
 

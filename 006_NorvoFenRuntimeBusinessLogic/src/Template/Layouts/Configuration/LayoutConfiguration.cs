@@ -140,7 +140,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
                 RgbColor color = ColorTools.ToColor(_guiColorRaw);
                 if (color != null)
                 {
-                    return Color.FromArgb(color.R, color.G, color.B);
+                    return Color.FromArgb((int)color.R, (int)color.G, (int)color.B);
                 }
 
                 return Color.Empty;

@@ -121,7 +121,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
 			userItemDefinition.Value = configurationItem.TranslateListEntryFromNameToValue(e.Value);
 
 			// The old value is captured before assignment so listeners receive both.
-			_category.Configuration.Layout.UserItemDefinitions.NotifyValueChanged(userItemDefinition, oldValue);
+			_category.Configuration.Layout.UserItemDefinitions.NotifyValueChanged();
 		}
 
 		//============================================================

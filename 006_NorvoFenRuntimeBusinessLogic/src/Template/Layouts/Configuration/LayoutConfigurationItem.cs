@@ -15,6 +15,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 		private readonly Layout _layout;
 		private readonly LayoutConfigurationGroup _group;
 		private string _formula;
+		private string _themeItemUniqueID;
 		private string _linkToUniqueID;
 		private string _uniqueID;
 		private string _name;
@@ -97,6 +98,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 		}
 
 		public string Formula { get { return this._formula ?? string.Empty; } }
+		/// <summary>
+		/// The theme item (colour) whose value this item takes when a theme is applied; null when none.
+		/// </summary>
+		public string ThemeItemUniqueID { get { return this._themeItemUniqueID; } set { this._themeItemUniqueID = value; } }
 		public LayoutElementVisibility Visibility { get; private set; }
 		public string LogicalGroup { get; private set; }
 		public bool HasParent { get; private set; }
@@ -144,6 +149,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 			XmlHelper.ReadAttribute(out this._uniqueID, itemNode.Attributes["uniqueID"]);
 			XmlHelper.ReadAttribute(out this._name, itemNode.Attributes["name"]);
 			XmlHelper.ReadAttribute(out this._formula, itemNode.Attributes["formula"]);
+			XmlHelper.ReadAttribute(out this._themeItemUniqueID, itemNode.Attributes["themeItemUniqueID"]);
 			string visibility;
 			XmlHelper.ReadAttribute(out visibility, itemNode.Attributes["visibility"]);
 			this.Visibility = string.IsNullOrEmpty(visibility) ? this._group.Visibility : (LayoutElementVisibility)Enum.Parse(typeof(LayoutElementVisibility), visibility, true);
@@ -216,6 +222,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 			};
 
 			add("name", this._name);
+			add("themeItemUniqueID", this._themeItemUniqueID);
 			if (!string.IsNullOrEmpty(this._linkToUniqueID)) {
 				add("linkToUniqueID", this._linkToUniqueID);
 				return;

@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Scripting.Engine;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Functions;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts.UserItems;
+using NorvoFen.RuntimeBusinessLogic.Scripting;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting
 {
