@@ -31,7 +31,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.HeaderInformation
 
 		public LayoutHeaderInformationCollection GetAllLayoutHeaders()
 		{
-			return getAllLayoutHeaders(_host.LicenseManager.GetFeatureValue(NorvoFen.LicensingV12.FeatureTypes.MaxPageLayouts));
+			return getAllLayoutHeaders(_host.LicenseManager.GetFeatureValue(Licensing.FeatureTypes.MaxPageLayouts));
 		}
 
 		#endregion
