@@ -95,6 +95,29 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 
 		public ZlpDirectoryInfo ImageCompressionFolder => ApplicationsFolder.CombineDirectory("ImageCompression");
 
+		public ZlpDirectoryInfo BoilerplateFolder => StationaryFolder.CombineDirectory("Boilerplates");
+
+		public ZlpDirectoryInfo BoilerplateSatelliteFileTransferServerFilesFolder => BoilerplateFolder.CombineDirectory("SatelliteFileTransferServer");
+
+		public ZlpDirectoryInfo ShopWidgetsInactiveFolder => ShopFilesFolder.CombineDirectory("WidgetsInactive");
+
+		public ZlpDirectoryInfo GlobalProjectTemplatesFolder => StationaryFolder.CombineDirectory("ProjectTemplates");
+
+		public ZlpDirectoryInfo ArticleGroupsFolder => StationaryFolder.CombineDirectory("ArticleGroups");
+
+		/// <summary>
+		/// The shared part that is injected into every layout ("_shared", as a project's "layouts\_shared").
+		/// </summary>
+		public ZlpDirectoryInfo InjectedLayoutFolder => GlobalLayoutsFolder.CombineDirectory("_shared");
+
+		public ZlpDirectoryInfo UserProjectTemplatesFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ProjectTemplates");
+
+		public ZlpDirectoryInfo UserWidgetsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("Widgets");
+
+		public ZlpDirectoryInfo UserArticleGroupsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ArticleGroups");
+
+		public ZlpDirectoryInfo UserInjectedLayoutFolder => UserLayoutsFolder.CombineDirectory("_shared");
+
 		#endregion
 
 		/// <summary>

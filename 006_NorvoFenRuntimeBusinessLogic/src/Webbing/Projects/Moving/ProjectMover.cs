@@ -14,6 +14,7 @@ using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Sql;
+using NorvoFen.Data.Sql;
 using NorvoFen.Data.SqlCe;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Properties;

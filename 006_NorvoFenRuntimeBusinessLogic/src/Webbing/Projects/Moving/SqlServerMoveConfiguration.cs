@@ -6,6 +6,7 @@ using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Sql;
+using NorvoFen.Data.Sql;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage;
