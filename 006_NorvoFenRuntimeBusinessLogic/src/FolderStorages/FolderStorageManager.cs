@@ -95,20 +95,18 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 
 		public ZlpDirectoryInfo ImageCompressionFolder => ApplicationsFolder.CombineDirectory("ImageCompression");
 
-		public ZlpDirectoryInfo BoilerplateFolder => StationaryFolder.CombineDirectory("Boilerplates");
-
-		public ZlpDirectoryInfo BoilerplateSatelliteFileTransferServerFilesFolder => BoilerplateFolder.CombineDirectory("SatelliteFileTransferServer");
+		// The global and user places that the layout scopes search (Layouts/Scopes/FolderScopeController).
+		public ZlpDirectoryInfo GlobalProjectTemplatesFolder => StationaryFolder.CombineDirectory("ProjectTemplates");
 
 		public ZlpDirectoryInfo ShopWidgetsInactiveFolder => ShopFilesFolder.CombineDirectory("WidgetsInactive");
 
-		public ZlpDirectoryInfo GlobalProjectTemplatesFolder => StationaryFolder.CombineDirectory("ProjectTemplates");
-
 		public ZlpDirectoryInfo ArticleGroupsFolder => StationaryFolder.CombineDirectory("ArticleGroups");
 
-		/// <summary>
-		/// The shared part that is injected into every layout ("_shared", as a project's "layouts\_shared").
-		/// </summary>
-		public ZlpDirectoryInfo InjectedLayoutFolder => GlobalLayoutsFolder.CombineDirectory("_shared");
+		public ZlpDirectoryInfo BoilerplateFolder => StationaryFolder.CombineDirectory("Boilerplates");
+
+		public ZlpDirectoryInfo InjectedLayoutFolder => StationaryFolder.CombineDirectory("InjectedLayouts");
+
+		public ZlpDirectoryInfo BoilerplateSatelliteFileTransferServerFilesFolder => BoilerplateFolder.CombineDirectory("SatelliteFileTransferServer");
 
 		public ZlpDirectoryInfo UserProjectTemplatesFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ProjectTemplates");
 
@@ -116,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 
 		public ZlpDirectoryInfo UserArticleGroupsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ArticleGroups");
 
-		public ZlpDirectoryInfo UserInjectedLayoutFolder => UserLayoutsFolder.CombineDirectory("_shared");
+		public ZlpDirectoryInfo UserInjectedLayoutFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("InjectedLayouts");
 
 		#endregion
 

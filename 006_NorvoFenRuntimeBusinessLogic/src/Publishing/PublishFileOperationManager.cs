@@ -931,7 +931,7 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
                 // main asset file
                 var f = WebImageAssetFileNameController
                         .GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation);
+                        ImageFileVersion.WorkingCopy, _storeInformation);
                 result.UnionWith(generateTodoJobCopy(f, info));
 
                 // thumbnails
@@ -1024,7 +1024,7 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
     /// Type of the image compression.
     /// </param>
     public void AddTodoJobCopy(FileInfo filePath,
-        ImageCompressionType? imageCompressionType)
+        ImageCompressionType? imageCompressionType = null)
     {
         if (!isActive)
         {

@@ -16,55 +16,25 @@ using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.Model;
-using NorvoFen.RuntimeBase.Storing.Base;
 using NorvoFen.RuntimeBusinessLogic.Common;
-using NorvoFen.RuntimeBusinessLogic.FileSystem;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.RenderingHighLevel;
-using NorvoFen.RuntimeBusinessLogic.Layouts.FileFormats;
-using NorvoFen.RuntimeBusinessLogic.Layouts.FileFormats.WpfLocalization;
-using NorvoFen.RuntimeBusinessLogic.Layouts.ImageRendering;
-using NorvoFen.RuntimeBusinessLogic.Layouts.ImageRendering.ImageFormating.FormatColumns;
-using NorvoFen.RuntimeBusinessLogic.Layouts.OutputTransformation;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Layouts.VirtualFS;
-using NorvoFen.RuntimeBusinessLogic.Projects;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Generic;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Generic.UnitsOfWork;
-using NorvoFen.RuntimeBusinessLogic.Rendering.IO;
-using NorvoFen.RuntimeBusinessLogic.Rendering.UnitsOfWork;
-using NorvoFen.RuntimeBusinessLogic.RenderReport;
-using NorvoFen.RuntimeBusinessLogic.Scanning;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
-using NorvoFen.RuntimeBusinessLogic.Shop.Models;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.DirectoryNavigation;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Folders;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Folders.Base;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Folders.Files;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Folders.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages.RelativeLink;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Planning;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Restoring;
-using NorvoFen.RuntimeBusinessLogic.Webbing.RssFeeds;
-using NorvoFen.RuntimeBusinessLogic.Webbing.SearchEngines;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Topology;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Values;
-using NorvoFen.RuntimeBusinessLogic.Statistics;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using ZetaShortPaths;
 
@@ -816,18 +786,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Copy;
                     job.AbsolutePath1 =
-                        item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                        item.GetFilePath(ImageFileVersion.WorkingCopy);
                     job.AbsolutePath2 = fileInfo.FullName;
 					// SVG jobs carry an extra flag so the copy step can set the image size.
 					if (item.IsSvgImage)
 						job.DynamicSettings["want-set-svg-size"] = bool.TrueString;
                     job.ImageCompressionType = item.Compression;
-                    job.OriginalSubType = (int)ImageFileVersion1.WorkingCopy;
+                    job.OriginalSubType = (int)ImageFileVersion.WorkingCopy;
                     jobList.Add(job);
 
                     if (!onlyWorkingCopy)
@@ -835,14 +805,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         job = new RenderFileOperationJobInfo(WebProject, item.ID,
                             FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                         fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                            ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                            ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
 
                         job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                         job.OperationType = RenderFileOperationType.Copy;
                         job.AbsolutePath1 =
-                            item.GetFilePath(ImageFileVersion1.WorkingCopy);
+                            item.GetFilePath(ImageFileVersion.WorkingCopy);
                         job.AbsolutePath2 = fileInfo.FullName;
-                        job.OriginalSubType = (int)ImageFileVersion1.ContentCopy;
+                        job.OriginalSubType = (int)ImageFileVersion.ContentCopy;
                         job.ImageCompressionType = item.Compression;
                         jobList.Add(job);
                     }
@@ -926,7 +896,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     var job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     var fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.WorkingCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;
@@ -935,7 +905,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                     job = new RenderFileOperationJobInfo(WebProject, item.ID,
                         FileOperationOriginalType.ImageAsset, item.GetUserReadableName());
                     fileInfo = WebImageAssetFileNameController.GetImageAssetOutputFilePath(item,
-                        ImageFileVersion3.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
+                        ImageFileVersion.ContentCopy, _storeInformation?.CloneAsOutputFlavor(outputFlavor));
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
                     job.AbsolutePath1 = fileInfo.FullName;

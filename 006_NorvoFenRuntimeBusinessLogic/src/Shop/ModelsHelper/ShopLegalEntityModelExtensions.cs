@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Common;
-using NorvoFen.RuntimeBusinessLogic.BaseControls.DropDowns;
-using NorvoFen.RuntimeBusinessLogic.Globalization.Currencies.CodeProviders;
-using NorvoFen.RuntimeBusinessLogic.Globalization.Languages.CodeProviders;
-using NorvoFen.RuntimeBusinessLogic.Projects;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
@@ -66,7 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
                 // "1.9E1" still parses.
                 return model.VatFactorsRaw.Split(';')
                                         .Where(v => !string.IsNullOrWhiteSpace(v))
-                                        .Select(v => v.Trim().ToDecimal(CultureInfo.InvariantCulture,
+                                        .Select(v => ConvertHelper.ToDecimal(v.Trim(), CultureInfo.InvariantCulture,
                                                                         NumberStyles.AllowLeadingWhite |
                                                                         NumberStyles.AllowTrailingWhite |
                                                                         NumberStyles.AllowLeadingSign |

@@ -7,7 +7,6 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
-using NorvoFen.RuntimeBusinessLogic.Production;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -46,7 +45,7 @@ public class KeepAliveManager
 		get
 		{
 			WebProject webProject = _project;
-			if (webProject != null && webProject.ReadOnlyMode == WebProjectReadOnlyMode.None)
+			if (webProject != null && webProject.ReadOnlyMode == ReadOnlyMode.Writable)
 			{
 				WebProjectSettingsGeneral settingsGeneral = webProject.SettingsGeneral;
 				if (settingsGeneral != null && !settingsGeneral.UserManagementDisabled && webProject.IsLoaded && IsKeepAliveActive && !_project.IsQuickLoad)
@@ -77,7 +76,7 @@ public class KeepAliveManager
 	public void ProcessKeepAlive()
 	{
 		// The read-only check repeats what WantUseKeepAlives already tests.
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}
@@ -110,7 +109,7 @@ public class KeepAliveManager
 	/// </summary>
 	public void CleanupKeepAlive()
 	{
-		if (_project.ReadOnlyMode != WebProjectReadOnlyMode.None || !WantUseKeepAlives)
+		if (_project.ReadOnlyMode != ReadOnlyMode.Writable || !WantUseKeepAlives)
 		{
 			return;
 		}
