@@ -9,7 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using ZetaLongPaths;
-using NorvoFen.RuntimeBusinessLogic.Publishing.Requirements.Testing;
+using NorvoFen.RuntimeBusinessLogic.Publishing.Requirements;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
