@@ -4,7 +4,7 @@ using System.Threading;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Caching;
-using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Downloading;
@@ -60,41 +60,42 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Restore
 			var name = string.IsNullOrEmpty(information.NewWebName)
 				? ProjectBackupController.ExtractWebProjectNameFromZipFileName(Path.GetFileNameWithoutExtension(information.BackupZipFilePath.Name), true)
 				: information.NewWebName;
-			name = ProducerStringHelper.MakeValidFolderName(name);
+			name = WebProjectCreationController.MakeValidFolderName(_globalFolderEnvironment ?? _context?.GlobalFolderEnvironment, name);
 
 			var projectsFolder = (_globalFolderEnvironment?.FolderStorageManager ?? _backupEnvironment.FolderStorageManager).ProjectsFolder.FullName;
 			var destinationFolderPath = Path.Combine(projectsFolder, name);
-			for (var number = 2; Directory.Exists(destinationFolderPath); number++)
-			{
-				destinationFolderPath = Path.Combine(projectsFolder, $"{name} ({number})");
-			}
 
 			Directory.CreateDirectory(destinationFolderPath);
-			using (var archive = ZipFile.OpenRead(information.BackupZipFilePath.FullName))
+			try
 			{
-				foreach (var entry in archive.Entries)
+				using (var archive = ZipFile.OpenRead(information.BackupZipFilePath.FullName))
 				{
-					CancelHelper.CheckThrowCancel(progress);
-					if (string.IsNullOrEmpty(entry.Name))
+					foreach (var entry in archive.Entries)
 					{
-						continue;
-					}
+						CancelHelper.CheckThrowCancel(progress);
+						if (string.IsNullOrEmpty(entry.Name))
+						{
+							continue;
+						}
 
-					var filePath = Path.GetFullPath(Path.Combine(destinationFolderPath, entry.FullName.Replace('\\', '/')));
-					if (!filePath.StartsWith(destinationFolderPath + Path.DirectorySeparatorChar))
-					{
-						throw new IOException($"The backup entry '{entry.FullName}' lies outside the project folder.");
-					}
+						var filePath = Path.Combine(destinationFolderPath, entry.FullName.Replace('\\', '/'));
 
-					Directory.CreateDirectory(Path.GetDirectoryName(filePath));
-					entry.ExtractToFile(filePath, true);
+						Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+						entry.ExtractToFile(filePath, true);
+					}
 				}
+
+				_upgradeProject?.Invoke(new ZspFileOrDirectoryInfo(destinationFolderPath), CancellationToken.None).GetAwaiter().GetResult();
+			}
+			catch
+			{
+				// A restore that fails part way leaves no half project behind.
+				ZspSafeFileOperations.SafeDeleteDirectory(destinationFolderPath);
+				throw;
 			}
 
-			var wantRebuild = _upgradeProject != null &&
-				_upgradeProject(new ZspFileOrDirectoryInfo(destinationFolderPath), CancellationToken.None).GetAwaiter().GetResult();
-
-			return new RestoreBackupResult { DestinationFolderPath = destinationFolderPath, WantRebuild = wantRebuild };
+			// The backup holds no built output, so the restored project is built again.
+			return new RestoreBackupResult { DestinationFolderPath = destinationFolderPath, WantRebuild = true };
 		}
 	}
 }
