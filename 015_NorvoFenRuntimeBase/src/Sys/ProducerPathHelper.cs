@@ -105,5 +105,18 @@ namespace NorvoFen.RuntimeBase.Sys
             return filePath.Replace("/", "\\");
         }
 
+        /// <summary>
+        /// Whether two folder paths name the same folder: letter case and trailing separators are
+        /// ignored; a null or empty path never matches.
+        /// </summary>
+        public static bool AreSameFolders(string folder1, string folder2)
+        {
+            if (string.IsNullOrEmpty(folder1) || string.IsNullOrEmpty(folder2))
+            {
+                return false;
+            }
+
+            return string.Equals(folder1.TrimEnd('\\', '/'), folder2.TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase);
+        }
     }
 }
