@@ -258,7 +258,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
         private void doDispose()
         {
-            RuntimeBaseHost.SafeUnregisterCache(_host, this);
+            AppCacheManager.SafeUnregisterCache(_host, this);
         }
 
         #endregion IDisposable Members
