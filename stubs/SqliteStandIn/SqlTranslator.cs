@@ -18,7 +18,7 @@
 // - a column's [type] loses its brackets; text and GUID columns (nvarchar, nchar, ntext, varchar, char, text, memo,
 //   uniqueidentifier) get COLLATE NOCASE: "=" and ORDER BY ignore case;
 // - "SET @p = expr" (alone or appended to a statement) -> expr is read after the statement into output parameter @p;
-// - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS and VistaDB's [database schema] -> queries on sqlite_master.
+// - INFORMATION_SCHEMA.TABLES / COLUMNS / TABLE_CONSTRAINTS / INDEXES and VistaDB's [database schema] -> queries on sqlite_master.
 // String concatenation with + is not translated.
 
 using System;
@@ -52,6 +52,9 @@ namespace SqliteStandIn
             "CASE c.\"notnull\" WHEN 1 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
             "lower(replace(replace(CASE WHEN instr(c.type,'(') > 0 THEN substr(c.type,1,instr(c.type,'(')-1) ELSE c.type END,'[',''),']','')) AS DATA_TYPE " +
             "FROM sqlite_master m JOIN pragma_table_info(m.name) c WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%')";
+
+        private const string IndexesView =
+            "(SELECT m.name AS TABLE_NAME, i.name AS INDEX_NAME FROM sqlite_master m JOIN pragma_index_list(m.name) i WHERE m.type = 'table')";
 
         private const string ConstraintsView =
             "(SELECT m.name AS TABLE_NAME, i.name AS CONSTRAINT_NAME, CASE i.origin WHEN 'pk' THEN 'PRIMARY KEY' ELSE 'UNIQUE' END AS CONSTRAINT_TYPE " +
@@ -322,6 +325,7 @@ namespace SqliteStandIn
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.TABLES\b", TablesView, Options);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.COLUMNS\b", ColumnsView, Options);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.TABLE_CONSTRAINTS\b", ConstraintsView, Options);
+            sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.INDEXES\b", IndexesView, Options);
             sql = TranslateConvert(sql);
             return TranslateTop(sql);
         }
