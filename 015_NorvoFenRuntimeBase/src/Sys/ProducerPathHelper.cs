@@ -106,8 +106,8 @@ namespace NorvoFen.RuntimeBase.Sys
         }
 
         /// <summary>
-        /// Whether two folder paths name the same folder: trailing backslashes and letter case are ignored;
-        /// a null or empty path never matches.
+        /// Whether two folder paths name the same folder: letter case and trailing separators are
+        /// ignored; a null or empty path never matches.
         /// </summary>
         public static bool AreSameFolders(string folder1, string folder2)
         {
@@ -115,7 +115,8 @@ namespace NorvoFen.RuntimeBase.Sys
             {
                 return false;
             }
-            return string.Equals(folder1.TrimEnd('\\'), folder2.TrimEnd('\\'), StringComparison.OrdinalIgnoreCase);
+
+            return string.Equals(folder1.TrimEnd('\\', '/'), folder2.TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase);
         }
     }
 }
