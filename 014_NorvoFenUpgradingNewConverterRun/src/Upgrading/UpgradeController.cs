@@ -78,7 +78,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							ReadOnlyMode.ReadOnly);
 						// Forces the open check to pass so the project can be loaded read-only
 						// during the upgrade, whatever its version state.
-						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 						webProject.QuickLoad(new ZspFileOrDirectoryInfo(
 							upgradeInformation.CurrentProjectBaseFolderPath));
 					}
@@ -162,7 +162,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					WebProject webProject;
 					{
 						webProject = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.ReadOnly);
-						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 						webProject.QuickLoad(new ZspFileOrDirectoryInfo(
 							upgradeInformation.CurrentProjectBaseFolderPath));
 					}
@@ -214,7 +214,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 
 				LogAndTraceHelper.LogInfo($"[{objectName}.{methodName}] Vor Layout-Download.");
 				var webProjectNd = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.ReadOnly);
-				webProjectNd.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+				webProjectNd.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProjectNd.QuickLoad(new ZspFileOrDirectoryInfo(temporaryProjectBasePath));
 				checkEnsureLayoutDownloaded(webProjectNd, upgradeInformation);
 				LogAndTraceHelper.LogInfo($"[{objectName}.{methodName}] Nach Layout-Download.");
@@ -249,7 +249,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							"Fehler beim Aktualisieren des Projekts.",
 							ex)
 						{
-							Stage = UpgradeException.UpgradeStage.Converting,
+							Stage = UpgradeException.UpgradeStage.Upgrading,
 							Data =
 							{
 								{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -301,7 +301,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 								"Fehler beim Validieren des Projekts.",
 								ex)
 							{
-								Stage = UpgradeException.UpgradeStage.Validation,
+								Stage = UpgradeException.UpgradeStage.Validating,
 								Data =
 								{
 									{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -446,7 +446,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							"Fehler beim Verschieben des konvertierten Projekts.",
 							ex)
 						{
-							Stage = UpgradeException.UpgradeStage.Validation,
+							Stage = UpgradeException.UpgradeStage.Validating,
 							Data =
 							{
 								{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -624,7 +624,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 			WebProject webProject;
 			{
 				webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.ReadOnly);
-				webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+				webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProject.QuickLoad(new ZspFileOrDirectoryInfo(projectBasePath));
 			}
 			try
@@ -661,7 +661,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(webProject),
 							PreviewOutputWebServerEnvironment = context.PreviewOutputWebServerEnvironment
 						},
-						OutputFlavor.Final,
+						OutputFlavor.Output,
 						publishCombinedDatabaseToo: true,
 						null,
 						new[] { FileOperationOriginalType.Raw });

@@ -45,7 +45,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 				result.OutputPreparationIncomplete = true;
 				LogAndTraceHelper.LogWarn(ex, warning);
 			}
-			catch (UpgradeException uex) when (uex.Stage == UpgradeException.UpgradeStage.OutputPreparation)
+			catch (UpgradeException uex) when (uex.Stage == UpgradeException.UpgradeStage.PreparingOutput)
 			{
 				// An exception already tagged as OutputPreparation is rethrown unchanged, so it is
 				// never wrapped a second time.
@@ -59,7 +59,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					"Das Projekt wurde konvertiert. Fehler beim anschließenden Vorbereiten oder Erzeugen der Website.",
 					ex)
 				{
-					Stage = UpgradeException.UpgradeStage.OutputPreparation
+					Stage = UpgradeException.UpgradeStage.PreparingOutput
 				};
 			}
 		}

@@ -13,5 +13,8 @@ public enum WebDatabaseType
 	SqlServer, // 0
 
 	[Description( "Microsoft SQL Server CE" )]
-	SqlCe
+	SqlCe,
+
+	[Description( "Microsoft Access" )]
+	Jet
 }

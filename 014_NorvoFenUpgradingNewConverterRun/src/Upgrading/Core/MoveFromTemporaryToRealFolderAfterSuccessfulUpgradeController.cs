@@ -102,7 +102,7 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
                         var newfilename = $"old.{DateTime.Now.Ticks}.{filename}";
                         var dbRealFileNew = dbFolder.CombineFile(newfilename);
 
-                        dbRealFile.MoveTo(dbRealFileNew);
+                        dbRealFile.MoveTo(dbRealFileNew.FullName);
                     }
                 }
             }
@@ -122,13 +122,13 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
 
                 // The existing project at the real folder is opened only so that it can be backed
                 // up before it is overwritten.
-                var webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.None);
-                webProject.Events.CheckOpen += (_, e) =>
+                var webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.Writable);
+                webProject.Events.CheckOpen.Add((_, e) =>
                 {
                     // Force connection import
                     e.Success = true;
-                };
-                webProject.QuickLoad(realWebProjectBaseFolder);
+                });
+                webProject.QuickLoad(new ZspFileOrDirectoryInfo(realWebProjectBaseFolder));
                 // Holds the rewritten settings copies so they can be deleted even if the backup
                 // fails.
                 List<string> temporaryFilePaths = [];
@@ -222,15 +222,15 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
         });
 
         // 3. Open the project at the real folder once and close it again, then rebuild the output if anything was upgraded.
-        var webProjectBase = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.None);
-        webProjectBase.Events.CheckOpen += (_, e) =>
+        var webProjectBase = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.Writable);
+        webProjectBase.Events.CheckOpen.Add((_, e) =>
         {
             // Force connection import
             e.Success = true;
-        };
+        });
         // Opening once and closing again is expected to let the real-folder project import its
         // connection before any rebuild.
-        webProjectBase.QuickLoad(realWebProjectBaseFolder);
+        webProjectBase.QuickLoad(new ZspFileOrDirectoryInfo(realWebProjectBaseFolder));
         WebProjectCloseAndOpenController.FullyCloseWebProject(webProjectBase, new WebProjectCloseAndOpenController.CloseInfo
         {
             CloseSimilarDBs = false
@@ -251,13 +251,13 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
     /// </summary>
     private static void rebuildAfterMoving(WebProjectContext context, IGlobalFolderEnvironment globalFolderEnvironment, string realWebProjectBaseFolder, Action<string> additionalProgressInfoAction)
     {
-        var webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.None);
-        webProject.Events.CheckOpen += (_, e) =>
+        var webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.Writable);
+        webProject.Events.CheckOpen.Add((_, e) =>
         {
             // Force connection import
             e.Success = true;
-        };
-        webProject.QuickLoad(realWebProjectBaseFolder);
+        });
+        webProject.QuickLoad(new ZspFileOrDirectoryInfo(realWebProjectBaseFolder));
         try
         {
             // Cancellation is never requested here; only the cancel check inside the progress
@@ -281,7 +281,7 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
                 LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(webProject),
                 PreviewOutputWebServerEnvironment = context.PreviewOutputWebServerEnvironment
             },
-            OutputFlavor.StaticSite | OutputFlavor.OutputFlavoringMode_OutputDirectory, false, null);
+            OutputFlavor.Output, false, null);
             rebuildAll.Run(_ => CancelMode.None);
         }
         finally
@@ -363,7 +363,7 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
         var projectConfigs = ZspSafeFileOperations.SafeGetFiles(realWebProjectBaseFolder, "*.zpproject");
         foreach (var f in projectConfigs)
         {
-            ZspSafeFileOperations.SafeDeleteFile(f);
+            ZspSafeFileOperations.SafeDeleteFile(f.FullName);
         }
     }
 }

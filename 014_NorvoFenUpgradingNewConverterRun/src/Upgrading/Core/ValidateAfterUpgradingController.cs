@@ -39,7 +39,7 @@ internal static class ValidateAfterUpgradingController
                     LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(webProject),
                     PreviewOutputWebServerEnvironment = webProject.Context.PreviewOutputWebServerEnvironment
                 },
-                OutputFlavor.LocalBrowser, false, null);
+                OutputFlavor.Preview, false, null);
         // A null progress means the render is never cancelled.
         rebuildAll.Run(_ => progress?.Invoke(null) ?? CancelMode.None);
     }

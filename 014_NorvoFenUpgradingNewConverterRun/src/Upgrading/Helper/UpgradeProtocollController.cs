@@ -150,10 +150,10 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Helper
             if (logsDirectory != null && Directory.Exists(logsDirectory.FullName))
             {
                 resultList.AddRange(ZspSafeFileOperations.SafeGetFiles(logsDirectory?.FullName, "*.log")
-                    .Select(d => new FileInfo(d)));
+                    .Select(d => new FileInfo(d.FullName)));
                 // Also collects rotated logs such as "app.log.1", which "*.log" does not match.
                 resultList.AddRange(ZspSafeFileOperations.SafeGetFiles(logsDirectory?.FullName, "*.log.*")
-                    .Select(d => new FileInfo(d)));
+                    .Select(d => new FileInfo(d.FullName)));
             }
 
             return resultList.ToArray();

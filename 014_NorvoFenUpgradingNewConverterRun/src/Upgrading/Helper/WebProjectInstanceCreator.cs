@@ -6,7 +6,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Helper
     public static class WebProjectInstanceCreator
     {
         public static WebProject NewWebProject(WebProjectContext context,
-            ReadOnlyMode mode = ReadOnlyMode.NotReadOnly)
+            ReadOnlyMode mode = ReadOnlyMode.Writable)
         {
             // The locator must point back to this project instance; when the context has none, a
             // default locator is created for it.

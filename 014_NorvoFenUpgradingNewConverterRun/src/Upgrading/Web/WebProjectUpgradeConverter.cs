@@ -649,7 +649,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
 
         object performUpdateToVersion243()
         {
-            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.Everything))
+            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.All))
             {
                 bool changed = false;
 
@@ -779,7 +779,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
             // The old file stays in place.
             if (oldFile != null && oldFile.Exists && newFile != null && !newFile.Exists)
             {
-                oldFile.CopyTo(newFile, false);
+                oldFile.CopyTo(newFile.FullName, false);
             }
 
             TbUpgradeConverterHelper.NotifyNeedPostProcessMonitorOrUnmonitor(_webProject, true);

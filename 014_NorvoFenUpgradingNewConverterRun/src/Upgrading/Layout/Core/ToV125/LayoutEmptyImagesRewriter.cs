@@ -64,17 +64,17 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
             switch (variant.Scope)
             {
                 case FolderScope.Global: return false;
-                case FolderScope.Local:
+                case FolderScope.Layout:
                     switch (layout.Scope)
                     {
                         case FolderScope.Global: return false;
-                        case FolderScope.Local: return false;
-                        case FolderScope.Stage: return true;
-                        case FolderScope.Folder: return true;
+                        case FolderScope.Layout: return false;
+                        case FolderScope.User: return true;
+                        case FolderScope.Project: return true;
                         default: throw new ArgumentOutOfRangeException();
                     }
-                case FolderScope.Stage: return true;
-                case FolderScope.Folder: return true;
+                case FolderScope.User: return true;
+                case FolderScope.Project: return true;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

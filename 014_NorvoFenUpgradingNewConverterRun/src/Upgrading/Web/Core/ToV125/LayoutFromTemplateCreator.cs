@@ -133,12 +133,12 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125
 						var builder = new System.Data.OleDb.OleDbConnectionStringBuilder(webProject.DataQuerier.ConnectionString.ConnectionString);
 						return builder.DataSource;
 					}
-				case NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage.WebDatabaseType.VistaDB:
+				case NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage.WebDatabaseType.SqlCe:
 					{
 						var builder = new VistaDBConnectionStringBuilder(webProject.DataQuerier.ConnectionString.ConnectionString);
 						return builder.DataSource;
 					}
-				case NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage.WebDatabaseType.MsSql:
+				case NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage.WebDatabaseType.SqlServer:
 					{
 						return webProject.DataQuerier.ConnectionString.ConnectionString;
 					}

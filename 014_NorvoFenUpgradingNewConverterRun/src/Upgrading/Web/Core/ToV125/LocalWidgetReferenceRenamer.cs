@@ -58,7 +58,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125
 				return;
 			}
 
-			foreach (var article in _webProject.ArticleManager.GetAllArticles(NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common.ArticleActiveMode.AllArticles))
+			foreach (var article in _webProject.ArticleManager.GetAllArticles(NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common.ArticleActiveMode.All))
 			{
 				processOneArticle(article, newName, oldName);
 			}

@@ -122,7 +122,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125 {
         /// Covers both active and inactive articles, so inactive ones are renamed too.
         /// </summary>
         public void Rename() {
-            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.Both)) {
+            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.All)) {
                 processOneArticle(article);
             }
         }

@@ -24,13 +24,13 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125 {
         }
 
         public void Convert() {
-            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.Both)) {
+            foreach (var article in _webProject.ArticleManager.GetAllArticles(ArticleActiveMode.All)) {
                 convertArticle(article);
             }
 
             // Pages are fetched deep and in every state, so the conversion also reaches nested,
             // inactive and dirty pages.
-            foreach (var page in _webProject.PageManager.GetAllPagesDeep(PageActiveMode.Both, PageDirtyMode.All, StoreInformation.All)) {
+            foreach (var page in _webProject.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All)) {
                 convertPage(page);
 
                 foreach (var attribute in _webProject.AttributeManager.GetAttributes(page)) {

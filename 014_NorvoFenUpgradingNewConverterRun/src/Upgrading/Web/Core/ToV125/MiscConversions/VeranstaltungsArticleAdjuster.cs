@@ -26,7 +26,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.MiscC
 
 
         public static void AdjustAll(WebProject project) {
-            foreach (WebArticle article in project.ArticleManager.GetAllArticles(ArticleActiveMode.Both).Where(isVeranstaltungsArticle)) {
+            foreach (WebArticle article in project.ArticleManager.GetAllArticles(ArticleActiveMode.All).Where(isVeranstaltungsArticle)) {
                 doProcessArticle(article);
             }
         }
