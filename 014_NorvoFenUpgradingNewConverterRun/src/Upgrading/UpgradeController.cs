@@ -431,7 +431,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 						// stage, so they are rethrown unchanged instead of being wrapped a second
 						// time.
 						if (ex is UpgradeException ue &&
-							ue.Stage == UpgradeException.UpgradeStage.Rebuilding)
+							ue.Stage == UpgradeException.UpgradeStage.PreparingOutput)
 						{
 							throw;
 						}
@@ -558,7 +558,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 		{
 			var hasDownloader = upgradeInformation.LayoutDownloader != null;
 			var isLayoutDefined = webProject.SettingsLayout.IsLayoutDefined;
-			var globalLayout = !LayoutLocationHelper.IsLocalLayout(webProject, webProject.GetLayout(isPreview: false));
+			var globalLayout = !NorvoFen.RuntimeBusinessLogic.Template.Layouts.LocalLayoutHelper.IsLocalLayout(webProject);
 			// A download runs only for a defined, non-local layout and when a downloader was
 			// supplied. Its result is only logged and never stops the upgrade.
 			if (hasDownloader && isLayoutDefined && globalLayout)
@@ -566,7 +566,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 				LogAndTraceHelper.LogInfo("Downloading layout '" + webProject.SettingsLayout.LayoutFolderName + "' now.");
 				var success = upgradeInformation.LayoutDownloader?.CheckDownloadLayout(
 					webProject,
-					webProject.GetLayout(isPreview: false),
+					webProject.GetLayout(),
 					upgradeInformation.Progress);
 				LogAndTraceHelper.LogInfo($"Layout download of layout '{webProject.SettingsLayout.LayoutFolderName}' returned with '{success}'.");
 			}
@@ -662,9 +662,9 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							PreviewOutputWebServerEnvironment = context.PreviewOutputWebServerEnvironment
 						},
 						OutputFlavor.Output,
-						publishCombinedDatabaseToo: true,
+						noRebuildOnlyBuild: true,
 						null,
-						new[] { FileOperationOriginalType.Raw });
+						new[] { FileOperationOriginalType.PlainFileOperation });
 					// Missing images are reported only after a completed conversion, before the
 					// rebuild runs.
 					if (conversionCompleted)
@@ -673,7 +673,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					}
 					// Each rebuild progress call asks the caller's callback for a cancel decision.
 					// Without a callback, CancelMode.None lets it run on.
-					controller.Run(new Cancelable(_ => progress?.Invoke(null) ?? CancelMode.None), clear: false);
+					controller.Run(new Cancelable(_ => progress?.Invoke(null) ?? CancelMode.None));
 				}
 				return;
 			}
