@@ -1,6 +1,6 @@
 // Stand-in for the PHP backend that a user uploads to the own web server ({site}/{code folder}/web-api/zp-backend.php):
 // answers the JSON POST actions of 006's ServerBackendWebApiCaller (project sync, ping, notify) and ShopBackendWebApiCaller
-// (orders, accounts) on 127.0.0.1, and keeps projects, accounts and orders as files below a data folder.
+// (orders, accounts, the orders' Excel export) on 127.0.0.1, and keeps projects, accounts and orders as files below a data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -248,6 +248,8 @@ namespace PhpBackendServer
                     return new JObject { ["accounts"] = readList("accounts") };
                 case "get-account":
                     return new JObject { ["account"] = find(readList("accounts"), (int)input["id"]) };
+                case "do-excel-export":
+                    return new JObject { ["xlsxContent"] = Convert.ToBase64String(excelExport(readList("orders"))) };
                 case "add-order-event":
                 case "modify-order-state":
                 {
@@ -362,6 +364,54 @@ namespace PhpBackendServer
             {
                 ["projectToken"] = project["projectToken"], ["modifiedItems"] = new JArray(modified), ["removedItems"] = new JArray(removed)
             };
+        }
+
+        /// <summary>
+        /// The orders as an Excel workbook (one sheet "Orders": a header row of the order fields, then one
+        /// row an order), written as the plain Office Open XML parts.
+        /// </summary>
+        private static byte[] excelExport(JArray orders)
+        {
+            var rows = orders.Select(withoutDetails).ToList();
+            var columns = rows.SelectMany(r => r.Properties().Select(p => p.Name)).Distinct().ToList();
+            var sheet = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>");
+            var cells = new[] { columns }.Concat(rows.Select(r => columns.Select(c => (string)r[c] ?? string.Empty).ToList()));
+            foreach (var row in cells)
+            {
+                sheet.Append("<row>");
+                foreach (var value in row)
+                    sheet.Append("<c t=\"inlineStr\"><is><t>").Append(System.Security.SecurityElement.Escape(value)).Append("</t></is></c>");
+                sheet.Append("</row>");
+            }
+            sheet.Append("</sheetData></worksheet>");
+
+            var parts = new Dictionary<string, string>
+            {
+                ["[Content_Types].xml"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">" +
+                    "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>" +
+                    "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>" +
+                    "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>",
+                ["_rels/.rels"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" +
+                    "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>",
+                ["xl/workbook.xml"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" " +
+                    "xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Orders\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>",
+                ["xl/_rels/workbook.xml.rels"] = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">" +
+                    "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>",
+                ["xl/worksheets/sheet1.xml"] = sheet.ToString()
+            };
+
+            using (var memory = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(memory, ZipArchiveMode.Create, true))
+                {
+                    foreach (var part in parts)
+                    {
+                        using (var writer = new StreamWriter(archive.CreateEntry(part.Key).Open(), new UTF8Encoding(false)))
+                            writer.Write(part.Value);
+                    }
+                }
+                return memory.ToArray();
+            }
         }
 
         private JObject findByDownloadCredentials(JObject input)
