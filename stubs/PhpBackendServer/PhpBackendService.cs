@@ -158,7 +158,11 @@ namespace PhpBackendServer
             switch (action)
             {
                 case "authenticate-for-backend":
-                    return new JObject { ["authToken"] = Guid.NewGuid().ToString("N") };
+                {
+                    // The server backend reads "authToken", the shop "token".
+                    var token = Guid.NewGuid().ToString("N");
+                    return new JObject { ["authToken"] = token, ["token"] = token };
+                }
                 case "ping":
                     return new JObject
                     {
