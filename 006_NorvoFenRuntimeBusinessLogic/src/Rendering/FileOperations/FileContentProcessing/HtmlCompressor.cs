@@ -4,10 +4,13 @@ using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing.CoreCompression;
-using NorvoFenHtmlCompressor;
+using ZetaHtmlCompressor;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProcessing
 {
+    // The flat FileOperations.CompressionHelper (one namespace up) is the older engine's.
+    using CompressionHelper = CoreCompression.CompressionHelper;
+
     internal static class HtmlCompressor
     {
         public static string Compress(HtmlCompressionInformation information, ILogTarget logTarget)

@@ -1,7 +1,9 @@
 using dotless.Core.Loggers;
+using LogLevel = dotless.Core.Loggers.LogLevel;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using System.Diagnostics;
+using LogLevel = dotless.Core.Loggers.LogLevel;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing
 {
