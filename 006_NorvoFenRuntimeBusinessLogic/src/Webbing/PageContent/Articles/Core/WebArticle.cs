@@ -1225,7 +1225,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                                 // A field with no name attribute is stored under the empty key;
                                 // storeFieldValues skips that key, so it is not written back.
                                 _values[node.Attributes["name"]?.Value ?? string.Empty] =
-                                    node.InnerText.CheckUnescapeForNestedCDataSection();
+                                    ProducerStringHelper.CheckUnescapeForNestedCDataSection(node.InnerText);
                             }
                         }
                     }
@@ -1247,7 +1247,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                     element.SetAttribute("name", key);
                     // Each value goes in a CDATA section; nested CDATA end markers are escaped
                     // here and undone by CheckUnescapeForNestedCDataSection when loading.
-                    element.AppendChild(doc.CreateCDataSection(ConvertHelper.ToString(_values[key]).CheckEscapeForNestedCDataSection()));
+                    element.AppendChild(doc.CreateCDataSection(ProducerStringHelper.CheckEscapeForNestedCDataSection(ConvertHelper.ToString(_values[key]))));
                     root.AppendChild(element);
                 }
             }

@@ -130,7 +130,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 		/// This looks up the area without the flag that ArticleStyle passes as true, and it gives
 		/// null when the area is unknown.
 		/// </summary>
-		IArticleStyleLike IArticleLike.StyleSafe => Page.GetPageTemplateInfo()
+		IArticleStyleLike IArticleLike.StyleSafe => PageTemplateFileManager.GetPageTemplateInfo(Page)
 			.GetAreaInfo(_areaName, false)?.ContainerStyle;
 
 		public StringObjectDictionary Values
@@ -565,7 +565,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 		/// </summary>
 		public string UniqueStoreID => _uniqueStoreID;
 
-		IArticleStyleLike IDynamicDialogPartProvider.ArticleStyle => Page.GetPageTemplateInfo().GetAreaInfo(_areaName, true)?.ContainerStyle;
+		IArticleStyleLike IDynamicDialogPartProvider.ArticleStyle => PageTemplateFileManager.GetPageTemplateInfo(Page).GetAreaInfo(_areaName, true)?.ContainerStyle;
 
 		WebArticle IDynamicDialogPartProvider.Article => null;
 

@@ -6,6 +6,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
+using ZetaAsync;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Common
 {
