@@ -6,6 +6,7 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data.Common;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes.Provider;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -514,6 +515,31 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 			{
 				SetPageAttribute(page, name, value, categoryName);
 			}
+		}
+
+		/// <summary>
+		/// Every attribute of that name, on any page or global.
+		/// </summary>
+		public WebAttributeCollection GetAllAttributesWithName(string name)
+		{
+			return _queryProvider.GetAllAttributesWithName(name);
+		}
+
+		/// <summary>
+		/// The attributes of that name on the pages below the given page (all levels).
+		/// </summary>
+		public WebAttributeCollection GetAllChildAttributesWithName(int pageID, string name)
+		{
+			var childPageIDs = WebProject.PageManager.GetAllChildPageIDsDeep(pageID, PageActiveMode.All, PageDirtyMode.All, StoreInformation.All);
+			return _queryProvider.GetAllAttributesWithName(childPageIDs, name);
+		}
+
+		/// <summary>
+		/// Deletes the page's own attribute of that name, if it has one.
+		/// </summary>
+		public void DeletePageAttribute(WebPage page, string name)
+		{
+			GetAttributeByName(page, name, AttributeSearchMode.DoNotSearchInheritance)?.Delete(StoreInformation.All);
 		}
 
 		public void SetGlobalAttribute(string name, string value)
