@@ -822,7 +822,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             DBHelper.ReadField(out _orderPosition, row["Position"]);
             DBHelper.ReadField(out _name, row["Name"]);
             DBHelper.ReadField(out _objectID, row["ObjectID"]);
-            EditingMode = DBHelper.ReadFieldEnum(row["EditingMode"], EditingMode.Default);
+            EditingMode = DBHelper.ReadFieldEnum(row["EditingMode"], EditingMode.Normal);
             DBHelper.ReadField(out _previousSelf, row["PreviousSelf"]);
             DBHelper.ReadField(out _editingOwnerUnique, row["EditingOwnerUnique"]);
             DBHelper.ReadField(out _containerID, row["ContainerID"]);

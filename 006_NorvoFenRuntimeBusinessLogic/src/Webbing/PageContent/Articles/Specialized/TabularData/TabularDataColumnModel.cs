@@ -75,7 +75,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
             var list = new List<string>();
             if (!string.IsNullOrEmpty(model?.RawListValues))
             {
-                var strings = model.RawListValues.SplitRemoveEmpty(";");
+                var strings = (model.RawListValues ?? string.Empty).Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                 list.AddRange(strings.Select(s => s.Trim()).Where(t => !string.IsNullOrEmpty(t)));
             }
 
