@@ -29,7 +29,7 @@ internal sealed class BackupDatabaseToAndFromVistaDBController
     {
         switch (databaseType)
         {
-            case WebDatabaseType.AccessMdb:
+            case WebDatabaseType.Jet:
                 _sourceConfiguration = new AccessMdbMoveConfiguration().Initialize(connectionString);
                 break;
 

@@ -161,7 +161,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           var mdbConnStrList =
             new List<SmartConnectionString>();
           if (this._webProject.DatabaseInformation.DatabaseType ==
-              WebDatabaseType.MicrosoftJet)
+              WebDatabaseType.Jet)
           {
             var mdbConnStr =
               this._webProject.DatabaseInformation.ConnectionString;
@@ -366,7 +366,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           finally
           {
             if (this._webProject.DatabaseInformation.DatabaseType ==
-                WebDatabaseType.MicrosoftJet)
+                WebDatabaseType.Jet)
             {
               // let's open all similar database connections
               // and reset the timeout counter.

@@ -16,5 +16,8 @@ public enum WebDatabaseType
 	SqlCe,
 
 	[Description( "Microsoft Access" )]
-	Jet
+	Jet,
+
+	[Description( "VistaDB" )]
+	VistaDB
 }

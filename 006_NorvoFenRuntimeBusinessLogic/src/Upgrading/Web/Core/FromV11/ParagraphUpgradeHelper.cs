@@ -69,7 +69,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 												queryString = @"
                             CREATE TABLE [Paragraph] (
 	                            [ID] COUNTER,
@@ -181,7 +181,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 												queryString = @"
                             CREATE TABLE [ParagraphColumn] (
 	                            [ID] COUNTER,
@@ -313,7 +313,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								{
 										// The same ALTER text is used for all three database
 										// types. Any other type still throws.
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 
@@ -347,7 +347,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 
@@ -378,7 +378,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 												queryString = @"
@@ -401,7 +401,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 												queryString = @"
@@ -433,7 +433,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 
@@ -457,7 +457,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 
@@ -488,7 +488,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								string queryString = null;
 								switch (this._webProject.DatabaseInformation.DatabaseType)
 								{
-										case WebDatabaseType.AccessMdb:
+										case WebDatabaseType.Jet:
 										case WebDatabaseType.SqlServer:
 										case WebDatabaseType.VistaDB:
 												queryString = @"

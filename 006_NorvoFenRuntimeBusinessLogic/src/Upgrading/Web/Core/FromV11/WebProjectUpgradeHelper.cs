@@ -576,7 +576,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 				WebDatabaseType dt = _webProject.DatabaseInformation.DatabaseType;
 				switch (dt)
 				{
-					case WebDatabaseType.AccessMdb:
+					case WebDatabaseType.Jet:
 						sqlCreateTableTpl = @"
                         CREATE TABLE [PageUrlRewriteInfo] (
 	                        [ID] COUNTER,
