@@ -18,7 +18,8 @@ namespace ZetaLongPaths
 
         public static string Combine(params string[] paths)
         {
-            return paths.Where(p => !string.IsNullOrEmpty(p)).Aggregate(string.Empty, (a, p) => Path.Combine(a, normalize(p)));
+            // A later part is joined below the earlier ones even when it starts with a separator ("\\index.html").
+            return paths.Where(p => !string.IsNullOrEmpty(p)).Aggregate(string.Empty, (a, p) => a.Length == 0 ? normalize(p) : Path.Combine(a, normalize(p).TrimStart('/')));
         }
 
         public static ZlpFileInfo CombineFile(params string[] paths)

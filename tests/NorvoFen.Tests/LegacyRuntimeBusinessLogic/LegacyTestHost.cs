@@ -78,12 +78,12 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             var templateFolder = folder;
             File.WriteAllText(Path.Combine(templateFolder, "Template.zptpl"),
                 "<template><settings><general ID=\"0\" /><databaseversion>27</databaseversion></settings>" +
-                "<items><item name=\"Standard\" articlestyle=\"Text\" type=\"0\"><text><![CDATA[<div class=\"article\"><h2>#name#</h2>#value(Text)#</div>]]></text></item></items>" +
-                "<grids /><tags /><texts /></template>");
+                "<items><item name=\"Standard\" articlestyle=\"Text\" type=\"article\"><text><![CDATA[<div class=\"article\">#data(Text)</div>]]></text></item></items>" +
+                "<grids><grid name=\"Main\" type=\"area\"><start><![CDATA[<div id=\"main\">]]></start><end><![CDATA[</div>]]></end></grid></grids><tags /><texts /></template>");
             Directory.CreateDirectory(Path.Combine(templateFolder, "templates"));
             File.WriteAllText(Path.Combine(templateFolder, "templates", "default.html"),
-                "<html><head><title>#title#</title></head><body>" +
-                "<zp:grid type=\"area\"><zp:param name=\"area-name\" value=\"Standard\" /></zp:grid></body></html>");
+                "<html><head><title>#page(title)</title></head><body>" +
+                "<zp:grid type=\"area\">Main<zp:param name=\"grid-template\" value=\"Main\" /><zp:param name=\"area-name\" value=\"Standard\" /></zp:grid></body></html>");
             Directory.CreateDirectory(Path.Combine(templateFolder, "_media"));
             File.WriteAllText(Path.Combine(templateFolder, "_media", "site.css"), "body { margin: 0; }");
             var templateLinks = "<settings><link symbolicname=\"Main\" templatefolder=\"" + templateFolder + "\" primary=\"true\" /></settings>";
@@ -99,12 +99,14 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                 run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('WebSettingsXml', @Value)", "<settings><general RssGenerationOption=\"DoNotGenerateRssFeed\" /></settings>");
                 run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('templateLinkSettings', @Value)", templateLinks);
                 // The article styles: text and the page header; the project folder, one page in it and one
-                // text article on the page.
+                // text article in a paragraph of the page's area.
                 run(connection, "INSERT INTO [ArticleStyle] ([Name], [PageItemMetaInfo], [Type], [IsUserSelectable], [FieldDefs]) VALUES ('Text', 'Unknown', 0, 1, @Value)", "<styles><style id=\"1\" name=\"Text\" type=\"text-multiline\" position=\"1\" /></styles>");
                 run(connection, "INSERT INTO [ArticleStyle] ([Name], [PageItemMetaInfo], [Type], [IsUserSelectable], [FieldDefs]) VALUES ('Header', 'SlidingPageHeader', 0, 0, '<styles />')");
                 run(connection, "INSERT INTO [Page] ([Type], [Name], [Folder], [Active], [Visible], [Position]) VALUES (1, 'Web', '/', 1, 1, 0)");
-                run(connection, "INSERT INTO [Page] ([Type], [ProjectFolderID], [ParentPageID], [ParentPageIDs], [Name], [Title], [FileName], [FileType], [Folder], [Active], [Visible], [Position]) VALUES (0, 1, 1, '', 'Home', 'Home', 'index', '.html', '/', 1, 1, 0)");
-                run(connection, "INSERT INTO [PageItem] ([Type], [PageID], [Name], [Style], [ItemTemplate], [Area], [Active], [Position], [FieldValues]) VALUES (0, 2, 'Hello', 'Text', 'Standard', 'Standard', 1, 0, @Value)", "<values><value name=\"Text\">Hello legacy world.</value></values>");
+                run(connection, "INSERT INTO [Page] ([Type], [ProjectFolderID], [ParentPageID], [ParentPageIDs], [Name], [Title], [FileName], [FileType], [Folder], [Active], [Visible], [Position]) VALUES (0, 1, 1, '', 'Home', 'Home', 'index', '.html', '', 1, 1, 0)");
+                run(connection, "INSERT INTO [Paragraph] ([PageID], [AreaName], [OrderPosition]) VALUES (2, 'Standard', 0)");
+                run(connection, "INSERT INTO [ParagraphColumn] ([PageID], [ParagraphID], [AreaName], [OrderPosition]) VALUES (2, 1, 'Standard', 0)");
+                run(connection, "INSERT INTO [PageItem] ([Type], [PageID], [ParagraphID], [ParagraphColumnID], [Name], [Style], [ItemTemplate], [Area], [Active], [Position], [FieldValues]) VALUES (0, 2, 1, 1, 'Hello', 'Text', 'Standard', 'Standard', 1, 0, @Value)", "<fields><field name=\"Text\">Hello legacy world.</field></fields>");
             }
             return folder;
         }
