@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
+using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using ZetaLongPaths;
 using Xunit;
@@ -44,6 +48,26 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             upgraded.Events.CheckOpen.Add((sender, e) => e.Success = true);
             upgraded.Load(new ZlpFileOrDirectoryInfo(result.TemporaryFolderPath));
             Assert.Equal("194", Convert.ToString(upgraded.SettingsDynamic["DatabaseVersion"]));
+        }
+    
+        [Fact]
+        public void BackupWritesAZipOfTheProject()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var destination = Directory.CreateDirectory(Path.Combine(_folder, "Backups")).FullName;
+
+            var zipFilePath = new CoreBackupController(project, host, host, new ZipFileBackupTargetWriter(project, host)).CreateBackup(
+                new CoreBackupInformation { BackupDestinationFolderPath = new ZlpDirectoryInfo(destination), CopyWholeProjectRootTree = true, IncludeTemplates = true });
+
+            using (var zip = ZipFile.OpenRead(zipFilePath))
+            {
+                var entries = zip.Entries.Select(e => e.FullName.Replace('\\', '/')).ToList();
+                Assert.Contains(entries, e => e.EndsWith("web/web.vdb4"));
+                Assert.Contains(entries, e => e.EndsWith("Test.zpweb"));
+            }
         }
     }
 }
