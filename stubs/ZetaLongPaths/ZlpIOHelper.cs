@@ -104,9 +104,12 @@ namespace ZetaLongPaths
             var access = (fileAccess.HasFlag(Native.FileAccess.GenericRead) ? FileAccess.Read : 0)
                          | (fileAccess.HasFlag(Native.FileAccess.GenericWrite) ? FileAccess.Write : 0);
             var stream = new FileStream(filePath, mode, access, (FileShare)fileShare);
-            // The caller wraps the handle in a stream of its own, which closes it.
+            // The caller wraps the handle in a stream of its own, which closes it: the handle handed out
+            // owns the file (under Mono the stream's own handle does not, and the file stayed locked).
             GC.SuppressFinalize(stream);
-            return stream.SafeFileHandle;
+            var handle = stream.SafeFileHandle.DangerousGetHandle();
+            stream.SafeFileHandle.SetHandleAsInvalid();
+            return new SafeFileHandle(handle, true);
         }
     }
 }

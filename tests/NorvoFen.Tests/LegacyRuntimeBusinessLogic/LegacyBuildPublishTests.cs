@@ -1,7 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using NorvoFen.CommonInterfaces;
+using NorvoFen.LegacyRuntimeBase.Logging;
+using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish;
 using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build;
+using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Publish;
+using NorvoFen.LegacyRuntimeBusinessLogic.Publishing;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using ZetaLongPaths;
@@ -13,11 +19,14 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "legacy-build-" + Guid.NewGuid().ToString("N"));
 
-        private WebProject openProject(LegacyTestHost host)
+        private WebProject openProject(LegacyTestHost host, string publishingSettings = null)
         {
+            var folder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194);
+            if (publishingSettings != null)
+                LegacyTestHost.SetSetting(folder, "publishingSettings", publishingSettings);
             var project = host.ManufactureNewWebProject(false);
             project.Events.CheckOpen.Add((sender, e) => e.Success = true);
-            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            project.Load(new ZlpFileOrDirectoryInfo(folder));
             return project;
         }
 
@@ -39,6 +48,43 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             var html = File.ReadAllText(Path.Combine(_folder, "Test", "Output", "index.html"));
             Assert.Contains("<title>Home</title>", html);
             Assert.Contains("Hello legacy world.", html);
+        }
+    
+        [Fact]
+        public void PublishingWithTheFileEngineCopiesTheRenderedPagesToTheServerFolder()
+        {
+            var serverFolder = Directory.CreateDirectory(Path.Combine(_folder, "Server")).FullName;
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = openProject(host, "<settings><server id=\"1\" isPrimary=\"true\" visualName=\"Local\" folder=\"" + serverFolder + "\" name=\"local\" publishingProtocolType=\"3\" /></settings>");
+            new FullRebuildAllController(host, project, OutputFlavor.OutputFlavor).Run(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
+
+            var parameters = new PublishParameterInfo(project, new StoreInformation(OutputFlavor.OutputFlavor));
+            parameters.AutoConfigureForRepublish(ListFillMode.FillLists);
+            using (var manager = new PublishEngineManager(host, project, new SilentRenderGui(), null))
+            {
+                manager.Process(parameters);
+            }
+
+            Assert.Contains("Hello legacy world.", File.ReadAllText(Path.Combine(serverFolder, "index.html")));
+        }
+
+        private sealed class SilentRenderGui : IRenderGui
+        {
+            public int PageCount { set { } }
+            public void IncPage() { }
+            public IProgressLogTargetUser User { get; set; }
+            public void CheckAsyncStopProcessing() { }
+            public void SetProgressText(string text) { }
+            public void SetCompleteProgressText(string text) { }
+            public void Log(string text) { }
+            public void LogError(string text) { }
+            public void LogWarning(string text) { }
+            public void Log(LogLevel level, string text) { }
+            public void LogError(LogLevel level, string text) { }
+            public void LogWarning(LogLevel level, string text) { }
+            public void WriteLogToFile() { }
+            public bool AutoBreak { set { } }
+            public string GetPrevLogMessage(LogLevel level = LogLevel.Normal) => null;
         }
     }
 }

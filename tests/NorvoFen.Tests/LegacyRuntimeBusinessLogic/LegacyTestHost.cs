@@ -143,6 +143,18 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             "CREATE TABLE [DependencyDirtyReason] ([ID] int IDENTITY(1,1) PRIMARY KEY)"
         };
 
+        /// <summary>
+        /// Sets a value of the project's settings table.
+        /// </summary>
+        public static void SetSetting(string folder, string name, string value)
+        {
+            using (DbConnection connection = new VistaDBConnection("Data Source=" + Path.Combine(folder, "web", "web.vdb4")))
+            {
+                connection.Open();
+                run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('" + name + "', @Value)", value);
+            }
+        }
+
         private static void run(DbConnection connection, string sql, string value = null)
         {
             using (var command = connection.CreateCommand())
