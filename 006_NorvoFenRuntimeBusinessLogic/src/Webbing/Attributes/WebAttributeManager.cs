@@ -331,7 +331,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 			return result;
 		}
 
-		
+		/// <summary>
+		/// The attributes of all pages (the rows that belong to a page), as GetAttributes() gives the project's own.
+		/// </summary>
+		public WebAttributeCollection GetAllPageAttributes()
+		{
+			DataTable dt = WebProject.DataQuerier.ExecuteTable(@"SELECT * FROM [Attribute] WHERE [PageID] IS NOT NULL ORDER BY [Name]",
+				WebProject.DataQuerier.CreateParameterCollection(), new DataCacheInformation("Attribute"));
+
+			WebAttributeCollection result = new WebAttributeCollection();
+			foreach (DataRow dr in dt?.Rows.Cast<DataRow>() ?? [])
+			{
+				WebAttribute a = new WebAttribute(WebProject);
+				a.Load(dr);
+				result.Add(a);
+			}
+
+			return result;
+		}
 
 
 		public WebAttributeCollection GetAttributes(WebPage page)
