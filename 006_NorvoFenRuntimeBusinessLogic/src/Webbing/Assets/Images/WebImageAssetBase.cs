@@ -16,7 +16,6 @@ using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
