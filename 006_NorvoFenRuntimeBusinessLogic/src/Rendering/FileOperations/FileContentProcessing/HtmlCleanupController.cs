@@ -337,10 +337,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
                         }
                     }
 
-                    // if the editor is not a simple text field, the fields in question
+                    // if the style has an HTML field (not only plain text boxes), the fields in question
                     // could have been truncated to simple text! For these cases, we have to
                     // check all fields
-                    if (neStyle.EditorType != StyleEditorType.TextboxWithoutHtmlEditor)
+                    if (neStyle.FieldDefinitions.Any(fd => fd.IsHtmlFieldType))
                     {
                         // Keys are copied to an array because the loop writes to the dictionary
                         // while iterating it.
