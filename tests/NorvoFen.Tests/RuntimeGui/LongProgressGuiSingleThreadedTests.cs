@@ -29,7 +29,7 @@ namespace NorvoFen.Tests.RuntimeGui
                         Assert.Equal("Lese Dateien...", window.ProgressText);
 
                         var cancel = (Button)typeof(ProgressForm).GetField("_cancelButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
-                        Assert.Throws<OperationCanceledException>((Action)(() =>
+                        var stopped = Record.Exception((Action)(() =>
                         {
                             while (true)
                             {
@@ -37,6 +37,8 @@ namespace NorvoFen.Tests.RuntimeGui
                                 if (++steps == 3) cancel.PerformClick();
                             }
                         }));
+                        // Step runs the window's Step through Control.Invoke, which Mono wraps in a TargetInvocationException.
+                        Assert.IsType<OperationCanceledException>((stopped as TargetInvocationException)?.InnerException ?? stopped);
                     }
                     Assert.Equal(3, steps);
                     Assert.True(parent.Enabled);

@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBase.Files;
+using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 {
@@ -40,8 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             foreach (ThemeItem item in theme.Configuration.AllItems)
                 applyItemToLayout(item, layout);
 
-            webProject.Settings.ThemeFolderName = theme.FolderName;
-            webProject.Settings.Store(new OutputInformation());
+            webProject.SettingsDynamic["ThemeFolderName"] = theme.FolderName;
 
             _host.AppCacheManager.ClearAll();
         }
@@ -244,7 +244,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
         private static string makeUniqueThemeFolderName(FileSystemInfo themeBaseFolder, string newName)
         {
-            string uniqueFolderPath = ProducerFileHelper.GetUniqueFolderNameInFolder(themeBaseFolder.FullName, ProducerStringHelper.MakeValidFileName(newName, new[] { ' ' }));
+            string uniqueFolderPath = ProducerFileHelper.GetUniqueFolderNameInFolder(themeBaseFolder.FullName, ProducerStringHelper.MakeValidFileName(newName, new ValidFileOrFolderNameParameters { AdditionalValidChars = new[] { ' ' } }));
             // The trailing backslash is removed so that the last path segment is the folder name.
             string folderName = PathHelper.GetNameWithExtension(uniqueFolderPath.TrimEnd('\\')); // remove backslash
             return folderName;
