@@ -54,7 +54,7 @@ public class RobotsTxtGeneratorBase
     {
         var value = ScopePage != null
             ? ScopePage.GetInheritedAttributeValue(name)
-            : Project.AttributeManager.GetGlobalAttribute(name, "", true, true, false);
+            : Project.AttributeManager.GetGlobalAttribute(name);
         return string.IsNullOrEmpty(value) ? defaultValue : value;
     }
 }

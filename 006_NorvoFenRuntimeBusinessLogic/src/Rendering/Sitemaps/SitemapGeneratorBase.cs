@@ -102,7 +102,7 @@ public class SitemapGeneratorBase
         if (page == null)
         {
             return ScopePage == null
-                ? Project.AttributeManager.GetGlobalAttribute(name, "", true, true, false)
+                ? Project.AttributeManager.GetGlobalAttribute(name)
                 : ScopePage.GetInheritedAttributeValue(name);
         }
 

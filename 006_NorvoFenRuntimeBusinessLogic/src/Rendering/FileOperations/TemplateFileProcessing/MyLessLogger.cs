@@ -3,7 +3,6 @@ using LogLevel = dotless.Core.Loggers.LogLevel;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using System.Diagnostics;
-using LogLevel = dotless.Core.Loggers.LogLevel;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing
 {
