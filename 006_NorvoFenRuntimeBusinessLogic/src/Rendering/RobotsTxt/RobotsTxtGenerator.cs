@@ -32,7 +32,7 @@ public sealed class RobotsTxtGenerator : RobotsTxtGeneratorBase
         if (Project.SettingsGeneral.WantGenerateRobotsTxt)
         {
             var stringBuilder = new StringBuilder();
-            var ownGenerator = Project.AttributeManager.GetCachedGlobalAttribute("alternative_robots_generator", string.Empty, false, false);
+            var ownGenerator = Project.AttributeManager.GetGlobalAttribute("alternative_robots_generator", string.Empty);
 
             // A non-empty global attribute alternative_robots_generator replaces the default
             // header line.

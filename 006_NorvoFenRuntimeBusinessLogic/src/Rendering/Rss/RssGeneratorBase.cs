@@ -218,7 +218,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                 return ScopePage.GetInheritedAttributeValue(name);
             }
 
-            return _project.AttributeManager.GetGlobalAttribute(name, "", true, true, false);
+            return _project.AttributeManager.GetGlobalAttribute(name, "");
         }
 
         #endregion

@@ -64,7 +64,7 @@ public sealed class TexturizerHelper
 
         return new TexturizerValuesModel
         {
-            WantApply = mgr?.GetGlobalAttribute("typografische_zeichen", "", true, true, false)?.ToBoolean() == true
+            WantApply = mgr?.GetGlobalAttribute("typografische_zeichen", "")?.ToBoolean() == true
         };
     }
 
@@ -77,7 +77,7 @@ public sealed class TexturizerHelper
 
         var modelGlobal = new TexturizerValuesModel()
         {
-            WantApply = mgr?.GetAttributeByName(page, "typografische_zeichen", AttributeSearchMode.SearchInheritance, false)?.Value?.ToBoolean() == true
+            WantApply = mgr?.GetAttributeByName(page, "typografische_zeichen", AttributeSearchMode.SearchInheritance)?.Value?.ToBoolean() == true
         };
 
         return modelGlobal;

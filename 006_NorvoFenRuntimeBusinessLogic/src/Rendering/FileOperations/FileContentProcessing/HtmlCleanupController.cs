@@ -111,7 +111,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
             // Defaults to true, so escaped server tags are restored unless the global attribute
             // turns this off.
             var preserveServerTags = ConvertHelper.ToBoolean(bbl.AttributeManager.GetGlobalAttribute(
-                "htmleditor_preserveservertags", string.Empty, true, true), true);
+                "htmleditor_preserveservertags", string.Empty), true);
 
             if (preserveServerTags)
             {

@@ -43,7 +43,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
                 MemCacheManager memCacheManager = this._central.RenderEngineContext.CachingEnvironment?.MemCacheManager;
                 if (!(memCacheManager?.GetData(_key, null) is List<string> strs1))
                 {
-                    string globalAttribute = this._central.RenderEngineContext.WebProject.AttributeManager.GetGlobalAttribute("processable-template-file-extensions", "", true, true, false);
+                    string globalAttribute = this._central.RenderEngineContext.WebProject.AttributeManager.GetGlobalAttribute("processable-template-file-extensions", "");
                     List<string> strs2 = strs1 = new List<string>();
                     if (string.IsNullOrEmpty(globalAttribute))
                     {

@@ -224,7 +224,7 @@ public class SystemScriptObject : BaseScriptObject
     public bool isLayoutEditor => RenderingContext?.Shared?.RenderingCentral?.IsLayoutEditor ?? false;
 
     public string? generator
-        => RenderingContext?.Shared?.RenderingCentral?.RenderEngineContext?.WebProject?.AttributeManager.GetCachedGlobalAttribute("alternative_page_generator") is { Length: > 0} s
+        => RenderingContext?.Shared?.RenderingCentral?.RenderEngineContext?.WebProject?.AttributeManager.GetGlobalAttribute("alternative_page_generator") is { Length: > 0} s
             ? s
             : $"NorvoFen {ProducerAssemblyInformation.ApplicationBuildVersion}, {LicenseManager.Instance.ApplicationLicenseShortName}, {ProducerAssemblyInformation.ApplicationBuildDate}";
 

@@ -96,9 +96,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom
         /// <returns>Attribute value or optionally the fallback value.</returns>
         public object getAttribute(string attributeName, object fallBack = null)
         {
-            // Searches through inheritance without throwing. The fallback is only used when no
+            // Reads the global attribute without throwing. The fallback is only used when no
             // attribute exists at all, not when an existing attribute has an empty value.
-            var attribute = _associatedObject?.AttributeManager.GetAttributeByName(attributeName, AttributeSearchMode.SearchInheritance, throwException: false);
+            var attribute = _associatedObject?.AttributeManager.GetAttributeByName(attributeName);
             var value = WebArticleScriptObjectTypeHelper.GetAsRealType(attribute == null ? fallBack : attribute.Value);
             return value;
         }
