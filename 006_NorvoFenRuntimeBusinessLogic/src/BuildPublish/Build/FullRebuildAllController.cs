@@ -136,26 +136,5 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
 		}
 
 		#endregion
-
-		#region local helper classes
-
-		private sealed class HelperBuildParameterInfo : BuildParameterInfo
-		{
-			public HelperBuildParameterInfo(WebProject webProject, StoreInformation storeInformation, IRenderingInputOutputContexts inputOutputContexts, bool isRebuild)
-				: base(webProject, storeInformation, isRebuild, inputOutputContexts)
-			{
-			}
-
-			/// <summary>
-			/// Without a GUI there is nothing to report progress to, so the asynchronous path just
-			/// runs synchronously.
-			/// </summary>
-			protected override void DoAsyncCheckAndSetVisibilities(WebDependencyManager mgr, CheckAndSetVisibilityMode visibilityMode)
-			{
-				DoCheckAndSetVisibilities(mgr, visibilityMode);
-			}
-		}
-
-		#endregion
 	}
 }

@@ -97,19 +97,6 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
 			await engine.ProcessAsync(buildParameters, cancellationToken).ConfigureAwait(false);
 			}
 
-		sealed class HelperBuildParameterInfo : BuildParameterInfo
-			{
-			public HelperBuildParameterInfo(Webbing.Projects.WebProject webProject, StoreInformation storeInformation, IRenderingInputOutputContexts? inputOutputContexts, bool isRebuild)
-				: base(webProject, storeInformation, isRebuild, inputOutputContexts)
-				{
-				}
-
-			protected override void DoAsyncCheckAndSetVisibilities(WebDependencyManager mgr, CheckAndSetVisibilityMode visibilityMode)
-				{
-				DoCheckAndSetVisibilities(mgr, visibilityMode);
-				}
-			}
-
 		HelperBuildParameterInfo createBuildParameters()
 			{
 			// The rebuild flag is the inverse of noRebuildOnlyBuild.
