@@ -111,7 +111,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
             // Defaults to true, so escaped server tags are restored unless the global attribute
             // turns this off.
             var preserveServerTags = ConvertHelper.ToBoolean(bbl.AttributeManager.GetGlobalAttribute(
-                "htmleditor_preserveservertags", string.Empty, true, true), true);
+                "htmleditor_preserveservertags", string.Empty), true);
 
             if (preserveServerTags)
             {
@@ -337,10 +337,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
                         }
                     }
 
-                    // if the editor is not a simple text field, the fields in question
+                    // if the style has an HTML field (not only plain text boxes), the fields in question
                     // could have been truncated to simple text! For these cases, we have to
                     // check all fields
-                    if (neStyle.EditorType != StyleEditorType.TextboxWithoutHtmlEditor)
+                    if (neStyle.FieldDefinitions.Any(fd => fd.IsHtmlFieldType))
                     {
                         // Keys are copied to an array because the loop writes to the dictionary
                         // while iterating it.
