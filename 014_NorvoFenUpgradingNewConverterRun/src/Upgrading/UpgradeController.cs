@@ -78,7 +78,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							ReadOnlyMode.ReadOnly);
 						// Forces the open check to pass so the project can be loaded read-only
 						// during the upgrade, whatever its version state.
-						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 						webProject.QuickLoad(new ZspFileOrDirectoryInfo(
 							upgradeInformation.CurrentProjectBaseFolderPath));
 					}
@@ -162,7 +162,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					WebProject webProject;
 					{
 						webProject = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.ReadOnly);
-						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 						webProject.QuickLoad(new ZspFileOrDirectoryInfo(
 							upgradeInformation.CurrentProjectBaseFolderPath));
 					}
@@ -214,7 +214,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 
 				LogAndTraceHelper.LogInfo($"[{objectName}.{methodName}] Vor Layout-Download.");
 				var webProjectNd = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.ReadOnly);
-				webProjectNd.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+				webProjectNd.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProjectNd.QuickLoad(new ZspFileOrDirectoryInfo(temporaryProjectBasePath));
 				checkEnsureLayoutDownloaded(webProjectNd, upgradeInformation);
 				LogAndTraceHelper.LogInfo($"[{objectName}.{methodName}] Nach Layout-Download.");
@@ -249,7 +249,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							"Fehler beim Aktualisieren des Projekts.",
 							ex)
 						{
-							Stage = UpgradeException.UpgradeStage.Converting,
+							Stage = UpgradeException.UpgradeStage.Upgrading,
 							Data =
 							{
 								{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -301,7 +301,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 								"Fehler beim Validieren des Projekts.",
 								ex)
 							{
-								Stage = UpgradeException.UpgradeStage.Validation,
+								Stage = UpgradeException.UpgradeStage.Validating,
 								Data =
 								{
 									{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -431,7 +431,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 						// stage, so they are rethrown unchanged instead of being wrapped a second
 						// time.
 						if (ex is UpgradeException ue &&
-							ue.Stage == UpgradeException.UpgradeStage.Rebuilding)
+							ue.Stage == UpgradeException.UpgradeStage.PreparingOutput)
 						{
 							throw;
 						}
@@ -446,7 +446,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							"Fehler beim Verschieben des konvertierten Projekts.",
 							ex)
 						{
-							Stage = UpgradeException.UpgradeStage.Validation,
+							Stage = UpgradeException.UpgradeStage.Validating,
 							Data =
 							{
 								{ "TemporaryProjectOnErrorFolderPath", temporaryProjectBasePath },
@@ -558,7 +558,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 		{
 			var hasDownloader = upgradeInformation.LayoutDownloader != null;
 			var isLayoutDefined = webProject.SettingsLayout.IsLayoutDefined;
-			var globalLayout = !LayoutLocationHelper.IsLocalLayout(webProject, webProject.GetLayout(isPreview: false));
+			var globalLayout = !NorvoFen.RuntimeBusinessLogic.Template.Layouts.LocalLayoutHelper.IsLocalLayout(webProject);
 			// A download runs only for a defined, non-local layout and when a downloader was
 			// supplied. Its result is only logged and never stops the upgrade.
 			if (hasDownloader && isLayoutDefined && globalLayout)
@@ -566,7 +566,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 				LogAndTraceHelper.LogInfo("Downloading layout '" + webProject.SettingsLayout.LayoutFolderName + "' now.");
 				var success = upgradeInformation.LayoutDownloader?.CheckDownloadLayout(
 					webProject,
-					webProject.GetLayout(isPreview: false),
+					webProject.GetLayout(),
 					upgradeInformation.Progress);
 				LogAndTraceHelper.LogInfo($"Layout download of layout '{webProject.SettingsLayout.LayoutFolderName}' returned with '{success}'.");
 			}
@@ -624,7 +624,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 			WebProject webProject;
 			{
 				webProject = WebProjectInstanceCreator.NewWebProject(context, ReadOnlyMode.ReadOnly);
-				webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; }, true);
+				webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProject.QuickLoad(new ZspFileOrDirectoryInfo(projectBasePath));
 			}
 			try
@@ -661,10 +661,10 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 							LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(webProject),
 							PreviewOutputWebServerEnvironment = context.PreviewOutputWebServerEnvironment
 						},
-						OutputFlavor.Final,
-						publishCombinedDatabaseToo: true,
+						OutputFlavor.Output,
+						noRebuildOnlyBuild: true,
 						null,
-						new[] { FileOperationOriginalType.Raw });
+						new[] { FileOperationOriginalType.PlainFileOperation });
 					// Missing images are reported only after a completed conversion, before the
 					// rebuild runs.
 					if (conversionCompleted)
@@ -673,7 +673,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					}
 					// Each rebuild progress call asks the caller's callback for a cancel decision.
 					// Without a callback, CancelMode.None lets it run on.
-					controller.Run(new Cancelable(_ => progress?.Invoke(null) ?? CancelMode.None), clear: false);
+					controller.Run(new Cancelable(_ => progress?.Invoke(null) ?? CancelMode.None));
 				}
 				return;
 			}

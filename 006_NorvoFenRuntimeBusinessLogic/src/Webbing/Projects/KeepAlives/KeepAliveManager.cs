@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Data.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.KeepAlives;
 
