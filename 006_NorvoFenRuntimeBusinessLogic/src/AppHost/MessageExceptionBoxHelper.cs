@@ -24,6 +24,8 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 			exception.Data["messageBox.buttons"] = buttons; // <- no locaization
 		}
 
+		public static void MarkAsMustUpgradeManually(Exception exception) => exception.Data["upgrader.mustUpgradeManually"] = true;
+
 		public static bool IsMessageBoxPossible(Exception exception)
 		{
 			return exception != null && ConvertHelper.ToBoolean(exception.Data["messageBox.possible"]) // <- no locaization

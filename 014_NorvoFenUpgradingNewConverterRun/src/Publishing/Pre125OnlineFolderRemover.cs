@@ -61,7 +61,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Publishing
             using (var publishingEngineManager = new PublishEngineManager(project, publishEnvironment,
                 publishEnvironment, null))
             {
-                var publisher = publishingEngineManager.PublishingEngine;
+                var publisher = publishingEngineManager.GetPublishingEngineAsync().GetAwaiter().GetResult();
                 var configuration = publisher.Configuration;
                 // This is read before the moves on purpose. The old media/Scripting folder is
                 // deleted only when the engine can download, because only then could moveFolder
@@ -141,12 +141,11 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Publishing
                 if (file.FullName.ContainsNoCase(@"\assets\"))
                     continue;
                 LogCentral.Current.LogInfo("Beginne mit Lesen aus Datei '" + file.FullName + "'.");
-                // The encoding is passed by ref, so the encoding detected for one file is carried
-                // over as the starting value for the next file.
-                var oldContent = UnicodeString.ReadTextFile(file, ref encoding);
+                // The encoding detected in the file is the one it is written back with.
+                var oldContent = UnicodeString.ReadTextFile(file, out encoding);
                 var newContent = oldContent.Replace(oldText, newText);
                 if (oldContent != newContent)
-                    UnicodeString.WriteTextFile(file, newContent, encoding, false, UnicodeString.HtmlCharSetChange.DontTouch);
+                    UnicodeString.WriteTextFile(file, newContent, encoding, false, UnicodeString.HtmlCharSetChange.Leave);
             }
             foreach (var subFolder in folder.GetDirectories())
                 doReplacements(subFolder, oldText, newText);

@@ -1,6 +1,7 @@
 // The other half of the partial UpgradeController: the rebuild that the upgrade suggests, run after the project is moved back.
 using System;
 using NorvoFen.CommonInterfaces;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Preview;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;

@@ -78,7 +78,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 			// The project must not be null; only the result is checked for null.
 			foreach (WebImageAsset image in project.AssetManager.GetAllImageAssets())
 			{
-				string filePath = image.GetFilePath(ImageFileVersion1.Original);
+				string filePath = image.GetFilePath(ImageFileVersion.Original);
 				if (string.IsNullOrEmpty(filePath))
 				{
 					// Assets with no original file path are skipped, because there is no file to

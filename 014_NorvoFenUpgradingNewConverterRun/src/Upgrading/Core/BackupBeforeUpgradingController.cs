@@ -33,7 +33,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Core
             // Only SQL Server projects get a database copy; for other types the destination
             // connection string stays null.
             var sourceMoveConfig = originalWebProject.DatabaseInformation.DatabaseType == WebDatabaseType.SqlServer
-                ? new SqlServerMoveConfiguration()
+                ? (SqlServerMoveConfiguration)new SqlServerMoveConfiguration()
                     .Initialize(originalWebProject.SettingsConfigFile.AlternativeConnectionString)
                 : null;
 
@@ -92,7 +92,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Core
             }
 
             using (var moveController = new ProjectMover(sourceMoveConfig, destinationMoveConfig,
-                       fixConfigurationFilePath))
+                       null, fixConfigurationFilePath))
             {
                 // Checks for cancellation during each step of the move, so a user cancel stops the
                 // copy partway through.
@@ -120,7 +120,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Core
 
             var destination = new SqlServerMoveConfiguration();
             destination.Initialize(new SmartConnectionString(builder.ConnectionString,
-                ProjectDatabaseInformationSqlServer.ProviderName));
+                NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage.ProjectDatabaseInformationSqlServer.ProviderName));
 
             // The database is created over the source connection, so the new database ends up on
             // the same server.

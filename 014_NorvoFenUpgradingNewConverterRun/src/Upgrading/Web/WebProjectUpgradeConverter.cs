@@ -14,6 +14,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Gui;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
 using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 using SyvaZa.Runtime.Protocols.FtpProtocol;
@@ -128,7 +129,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
 						WebUpgradingResources.WebProjectTooOldByVersionNumber,
 						currentDatabaseVersion,
 						minimumAllowedDatabaseVersion));
-				MessageExceptionBoxHelper.MarkAsMessageBoxPossible(appEx, MessageBoxIcon.Warning);
+				MessageExceptionBoxHelper.MarkAsMessageBoxPossible(appEx, MessageBoxIcon.Warning, MessageBoxButtons.OK);
 
 				throw appEx;
 			}			
@@ -285,7 +286,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
 
 				ex.Data["File path"] = _webProject.SettingsGeneral.BaseFolder?.FullName;
 
-				MessageExceptionBoxHelper.MarkAsMessageBoxPossible(ex, MessageBoxIcon.Warning);
+				MessageExceptionBoxHelper.MarkAsMessageBoxPossible(ex, MessageBoxIcon.Warning, MessageBoxButtons.OK);
 
 				throw ex;
 			}
@@ -635,7 +636,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
             // FtpTlsSettings.
             if (_webProject.SettingsPublishing?.PublishingServer?.TlsSettings != null)
             {
-                ((FtpTlsSettings)_webProject.SettingsPublishing.PublishingServer.TlsSettings).TlsVersion = TlsVersion.Tls12;
+                ((FtpTlsSettings)_webProject.SettingsPublishing.PublishingServer.TlsSettings).TlsVersion = TlsVersion.TLS12;
 
                 _webProject.SettingsPublishing.Store();
                 _webProject.SettingsDynamic.Flush();

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Common;
 using NorvoFen.RuntimeBusinessLogic.Gui;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.BruteChecks
@@ -24,7 +25,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.BruteChecks
             if (!IsV09OrGreater())
             {
                 var ex = new ApplicationException(WebUpgradingResources.WebProjectTooOldByAdditionalChecks);
-                ex.MarkAsMessageBoxPossible(MessageBoxIcon.Warning, MessageBoxButtons.OK);
+                MessageExceptionBoxHelper.MarkAsMessageBoxPossible(ex, MessageBoxIcon.Warning, MessageBoxButtons.OK);
                 throw ex;
             }
         }

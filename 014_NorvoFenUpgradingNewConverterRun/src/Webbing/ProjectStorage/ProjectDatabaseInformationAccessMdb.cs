@@ -56,7 +56,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage
             DataQuerier = new AdoNetMsAccessQuerier();
             // The handler goes on before Initialize so that errors raised from then on reach it.
             DataQuerier.QueryErrorOccurred += dataQuerier_QueryErrorOccurred;
-            DataQuerier.Initialize();
+            DataQuerier.Initialize(null);
             DataQuerier.ConnectionString = ConnectionString;
         }
 

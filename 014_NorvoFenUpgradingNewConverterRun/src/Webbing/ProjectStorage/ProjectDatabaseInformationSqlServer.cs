@@ -27,7 +27,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage
             // not null on that path.
             ConnectionString = ConfigurationFileSettings.AlternativeConnectionString;
             DataQuerier = new AdoNetSqlQuerier();
-            DataQuerier.Initialize();
+            DataQuerier.Initialize(null);
             DataQuerier.ConnectionString = ConnectionString;
         }
     }

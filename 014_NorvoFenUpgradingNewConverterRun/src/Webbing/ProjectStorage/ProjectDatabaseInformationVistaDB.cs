@@ -53,7 +53,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing.ProjectStorage
                                ?? AdoNetVistaDBQuerier.GetVistaDBFilePathConnectionString(DatabaseFilePath.FullName);
 
             DataQuerier = new AdoNetVistaDBQuerier();
-            DataQuerier.Initialize();
+            DataQuerier.Initialize(null);
             DataQuerier.ConnectionString = ConnectionString;
         }
     }

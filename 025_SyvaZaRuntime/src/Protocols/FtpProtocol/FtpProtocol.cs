@@ -87,6 +87,11 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol {
     TLS11 = 1 << 2,
 
     /// <summary>
+    /// TLS1.2 protocol is supported (set by the project upgrade).
+    /// </summary>
+    TLS12 = 1 << 3,
+
+    /// <summary>
     /// Uses all possible TLS versions to initialize the connection, the protocol itself decides about the best between them according to the remote protocol support.
     /// </summary>
     [LocalizableDescription("SR_TlsVersion_Any", typeof(Resources))]

@@ -171,6 +171,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
             csNode.SetAttribute("useConnectionPoolGuard", _useConnectionPoolGuard.ToString());
         }
 
+        /// <summary>
+        /// Points the configuration file at another database and saves it.
+        /// </summary>
+        public static void SetAlternativeConnectionString(string configFilePath, SmartConnectionString connectionString)
+        {
+            new WebProjectSettingsConfigurationFile(configFilePath)
+            {
+                RawAlternativeConnectionString = connectionString?.ConnectionString,
+                AlternativeConnectionStringProviderName = connectionString?.ProviderName
+            }.Store();
+        }
+
         public void Store()
         {
             XmlDocument doc = XmlHelper.CreateDocument(Encoding.UTF8);

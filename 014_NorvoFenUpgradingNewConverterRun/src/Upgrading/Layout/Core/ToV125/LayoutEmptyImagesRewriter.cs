@@ -37,7 +37,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
                 return;
             }
 
-            var templateReadController = new ScopedVariantReadController(new FolderScopeSearchContext(webProject.Context.GlobalFolderEnvironment, webProject.Context.CachingEnvironment, webProject));
+            var templateReadController = new ScopedVariantReadController(new FolderScopeSearchContext(webProject.Context.GlobalFolderEnvironment, webProject.Context.CachingEnvironment, webProject.Context.PersistanceEnvironment, webProject));
             var variants = templateReadController.ReadAllVariants(layout);
             // A layout with no variants is left unchanged.
             if (!variants.Any())

@@ -120,7 +120,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
                     {
                         return value;
                     }
-                    var legacyFilePath = new ZlpFileInfo(asset.GetFilePath(ImageFileVersion1.Original));
+                    var legacyFilePath = new ZlpFileInfo(asset.GetFilePath(ImageFileVersion.Original));
                     if (!legacyFilePath.Exists)
                     {
                         return value;
@@ -130,7 +130,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
                     // a file of the same name, so a.png becomes "../assets/a.png".
                     var legacyNewFilePath = variantDestinationFolderPath.CombineFile("assets", legacyFilePath.Name);
                     legacyNewFilePath.Directory.Create();
-                    legacyFilePath.CopyTo(legacyNewFilePath, true);
+                    legacyFilePath.CopyTo(legacyNewFilePath.FullName, true);
 
                     return string.Format("../assets/{0}", legacyNewFilePath.Name);
                 });
@@ -176,23 +176,23 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
             });
             oldLayoutBaseFolder.GetFiles().ForEach(f =>
             {
-                f.MoveToRecycleBin();
+                new ZlpFileInfo(f.FullName).MoveToRecycleBin();
             });
 
             // Loose files directly in the variants folder are removed as well; variant subfolders
             // stay.
             variantsFolderPath.GetFiles().ForEach(f =>
             {
-                f.MoveToRecycleBin();
+                new ZlpFileInfo(f.FullName).MoveToRecycleBin();
             });
 
             // Style files in the new variant are converted to the new syntax and rewritten only
             // when the text changed.
-            variantDestinationFolderPath.GetFiles(SearchOption.AllDirectories)
+            variantDestinationFolderPath.GetFiles("*", SearchOption.AllDirectories)
                 .Where(f => f.Extension.EqualsNoCase(".less") || f.Extension.EqualsNoCase(".css"))
                 .ForEach(cf =>
                 {
-                    var text = cf.ReadAllText();
+                    var text = File.ReadAllText(cf.FullName);
                     var newText = SyntaxConverter.Convert(text, SyntaxConverterContext.LayoutStyle);
                     if (text != newText)
                     {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Gui;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125;
 using ZetaLongPaths;
 

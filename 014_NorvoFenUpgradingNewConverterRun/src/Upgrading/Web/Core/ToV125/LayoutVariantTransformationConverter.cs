@@ -106,7 +106,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125
 						{
 							// Umbenennung nach 5.1.3, weil wenn das Layout irgendwo verlinkt ist, dann kann sich die Backup-Datei nicht einlesen,
 							// da sie natürlich nicht existiert und es deswegen irgendwie verwirrt ist.
-							baseFolderPath.MoveTo(baseFolderPath.Parent.CombineDirectory("__old." + baseFolderPath.Name));
+							baseFolderPath.MoveTo(baseFolderPath.Parent.CombineDirectory("__old." + baseFolderPath.Name).FullName);
 						};
 					}
 				}
@@ -148,26 +148,26 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125
 				var variant = _webProject.Context.LayoutAndVariantLocator.GetVariantByFolderName(oldLayoutFolderName, variantname);
 				if (variant != null)
 				{
-					if (!variant.BaseFolderPath.StartsWith(layout.BaseFolderPath))
+					if (!variant.BaseFolderPath.FullName.StartsWithNoCase(layout.BaseFolderPath.FullName))
 					{
 						createDefaultVariant = true;
 					}
 				}
 
-				if (variant == null || variant.BaseFolderPath.Exists == false || variant.BaseFolderPath.IsEmpty)
+				if (variant == null || variant.BaseFolderPath.Exists == false || ZetaShortPaths.ZspExtensions.IsEmpty(variant.BaseFolderPath))
 				{
 					variant = _webProject.Context.LayoutAndVariantLocator.GetVariantByFolderName(layout.FolderNameIntelligent, variantname);
 				}
 
 				if (variant != null)
 				{
-					if (!variant.BaseFolderPath.StartsWith(layout.BaseFolderPath))
+					if (!variant.BaseFolderPath.FullName.StartsWithNoCase(layout.BaseFolderPath.FullName))
 					{
 						createDefaultVariant = true;
 					}
 				}
 
-				if (variant == null || variant.BaseFolderPath.Exists == false || variant.BaseFolderPath.IsEmpty)
+				if (variant == null || variant.BaseFolderPath.Exists == false || ZetaShortPaths.ZspExtensions.IsEmpty(variant.BaseFolderPath))
 				{
 					// variante nicht vorhanden
 					createDefaultVariant = true;

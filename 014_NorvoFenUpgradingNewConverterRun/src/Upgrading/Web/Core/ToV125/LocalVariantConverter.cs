@@ -137,7 +137,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125
 					return value;
 				}
 
-				var imagePath = new ZlpFileInfo(image.GetFilePath(ImageFileVersion1.Backup));
+				var imagePath = new ZlpFileInfo(image.GetFilePath(ImageFileVersion.Original));
 				if (imagePath.Exists == false)
 				{
 					return value;

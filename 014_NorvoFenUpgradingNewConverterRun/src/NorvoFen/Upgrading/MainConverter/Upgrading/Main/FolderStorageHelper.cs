@@ -5,7 +5,7 @@ using ZetaLongPaths.Native;
 
 namespace NorvoFen.Upgrading.MainConverter.Upgrading.Main
 {
-    internal static class FolderStorageHelper
+    public static class FolderStorageHelper
     {
         /// <summary>
         /// Based on where this assembly file is located, not on the working directory.
@@ -28,7 +28,7 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Main
         public static ZlpDirectoryInfo NewPackagingBaseFolderPath
         {
             // Subfolder of the assembly's folder holding the new packaging.
-            get { return exeBaseFolderPath.CombineDirectory("PackagingV14");  }
+            get { return exeBaseFolderPath.CombineDirectory("PackagingV125"); }
         }
     }
 }

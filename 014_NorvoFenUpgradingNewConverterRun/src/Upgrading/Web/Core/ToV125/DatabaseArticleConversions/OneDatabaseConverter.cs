@@ -58,7 +58,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.Datab
                 {
                     Index = index++,
                     Type = hasAnyHtmlInColumn(oldTable, column)
-                        ? TabularDataColumnType.Html.ToString()
+                        ? TabularDataColumnType.Wysiwyg.ToString()
                         : TabularDataColumnType.Text.ToString(),
                     Name = column.ColumnName,
                 });

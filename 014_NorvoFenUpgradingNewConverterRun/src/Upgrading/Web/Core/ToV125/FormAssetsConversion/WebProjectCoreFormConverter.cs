@@ -71,7 +71,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.FormA
             switch (legacy)
             {
                 case LegacyFormAssetElementType.TextField:
-                    return isMultiLine ? HtmlFormElementType.MultiLineTextField : HtmlFormElementType.TextField;
+                    return isMultiLine ? HtmlFormElementType.MemoField : HtmlFormElementType.TextField;
                 case LegacyFormAssetElementType.ComboField:
                     return HtmlFormElementType.ComboField;
                 case LegacyFormAssetElementType.RadioField:

@@ -70,14 +70,13 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.FormA
                     EditorType = textStyle.EditorType,
                     ParagraphID = article.ParagraphID,
                     ParagraphColumnID = article.ParagraphColumnID,
-                    UseInheritanceToChildren = false,
                     OrderPosition = article.OrderPosition + counter + 1,
                     Name = article.Name,
                     NameLevel = article.NameLevel,
                     NameAlign = article.NameAlign,
                 };
                 textArticle.SetDefaultItemTemplate();
-                textArticle.FillRssFlagFromStyle(textStyle.IncludeArticleInRssFeed);
+                textArticle.FillThingsFromStyle(textStyle);
 
                 // fill values (but use no overridden style as we have replaced it)
                 WebArticleManager.FillDefaultValuesFromStyle(textArticle, null);
@@ -117,11 +116,10 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.FormA
                 EditorType = formArticleStyle.EditorType,
                 ParagraphID = article.ParagraphID,
                 ParagraphColumnID = article.ParagraphColumnID,
-                UseInheritanceToChildren = false,
                 OrderPosition = article.OrderPosition + counter + 1,
             };
             formArticle.SetDefaultItemTemplate();
-            formArticle.FillRssFlagFromStyle(formArticleStyle.IncludeArticleInRssFeed);
+            formArticle.FillThingsFromStyle(formArticleStyle);
 
             // fill values (but use no overridden style as we have replaced it)
             WebArticleManager.FillDefaultValuesFromStyle(formArticle, null);
@@ -154,7 +152,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.FormA
         {
             // First throws if the project has no style with the Form editor type, which stops the
             // whole run.
-            var style = _webProject.StyleManager.GetAllArticleStyles().First(s=>s.EditorType == ArticleEditorType.Form);
+            var style = _webProject.StyleManager.GetAllArticleStyles().First(s=>s.EditorType == ArticleEditorType.HtmlForm);
             return style;
         }
 
@@ -162,7 +160,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.FormA
         {
             // Needs a Text style whose name is "text", compared without case; if none exists,
             // First throws.
-            var style = _webProject.StyleManager.GetAllArticleStyles().First(s => s.EditorType == ArticleEditorType.Text && s.Name.EqualsNoCase(@"text"));
+            var style = _webProject.StyleManager.GetAllArticleStyles().First(s => s.EditorType == ArticleEditorType.None && s.Name.EqualsNoCase(@"text"));
             return style;
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Data;
-using ZetaLongPaths;
+using ZetaShortPaths;
 
 namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125.DatabaseArticleConversions.Legacy
 {
