@@ -275,7 +275,7 @@ namespace NorvoFen.RuntimeApp.AppHost
             LicenseDiagnosticLog.Current.StorageSnapshot("exit-after-first-flush", "global", global?.FilePath);
             LicenseDiagnosticLog.Current.StorageSnapshot("exit-after-first-flush", "user", user?.FilePath);
             NotifyIsExiting();
-            ThreadPoolManager.Instance.Finish();
+            ThreadPoolManager.Instance.Finish(WaitFinishedInfo.None);
             RuntimeBaseConfiguration.Finish();
             TemporaryFileManager.Instance.Clear();
 
@@ -348,7 +348,7 @@ namespace NorvoFen.RuntimeApp.AppHost
 
             if (_mainCulture != null)
             {
-                _mainCulture.ApplyCultureToCurrentThread();
+                CultureHelper.ApplyCultureToCurrentThread(_mainCulture);
             }
         }
 
@@ -465,7 +465,7 @@ namespace NorvoFen.RuntimeApp.AppHost
                     cn = CultureHelper.GetMatchingCulture(CultureHelper.SupportedUICultures, Application.CurrentCulture);
                 }
 
-                cn.ApplyCultureToAllUIElements();
+                CultureHelper.ApplyCultureToAllUIElements(cn);
                 _mainCulture = cn;
             }
         }
@@ -485,7 +485,7 @@ namespace NorvoFen.RuntimeApp.AppHost
                         sb.Append('&');
                     }
 
-                    sb.AppendFormat("{0}={1}", pair.Key.UrlEncode(), pair.Value.UrlEncode());
+                    sb.AppendFormat("{0}={1}", PathHelper.UrlEncode(pair.Key), PathHelper.UrlEncode(pair.Value));
                 }
 
                 url = url.TrimEnd('&', '?');

@@ -114,7 +114,7 @@ public class SeoReleatedStatistics
 
     public long TotalUsageSeconds
     {
-        get => PersistanceHelper.RestoreValue("TotalUsageSeconds").ToInt64();
+        get => ConvertHelper.ToInt64(PersistanceHelper.RestoreValue("TotalUsageSeconds"));
 
         private set => PersistanceHelper.SaveValue("TotalUsageSeconds", value);
     }

@@ -29,10 +29,10 @@ namespace NorvoFen.RuntimeApp.ErrorHandling
             if (!helper.IsValidWebPath(path))
                 return;
 
-            var info = ProjectDatabaseInformationFactory.Create(Host, (WebProject)null, path);
+            var info = ProjectDatabaseInformationFactory.Create(Host, path, true);
 
             if (info == null
-                || info.DatabaseType != WebDatabaseType.Access
+                || info.DatabaseType != WebDatabaseType.Jet
                 || info.DatabaseFilePath == null
                 || !info.DatabaseFilePath.Exists)
                 return;
@@ -52,12 +52,12 @@ namespace NorvoFen.RuntimeApp.ErrorHandling
             }
         }
 
-        private static string makeAccessConnectionString(ZlpFileInfo databaseFilePath)
+        private static string makeAccessConnectionString(System.IO.FileInfo databaseFilePath)
         {
             return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + databaseFilePath.FullName;
         }
 
-        private void doHandleBrokenMdbException(Exception e, ZlpFileInfo databaseFilePath)
+        private void doHandleBrokenMdbException(Exception e, System.IO.FileInfo databaseFilePath)
         {
             Trace.TraceError("Exception occurred: " + e?.Message + ", " + e?.StackTrace);
             ((Logger)LogCentral.Current).LogError("Exception occurred.", e);

@@ -47,15 +47,15 @@ namespace NorvoFen.RuntimeApp.Upgrading
                     // The shared-layout check runs once, before conversion; its outcome is reused
                     // both for the layout rebuild suggestion and for the widget step after
                     // reopening.
-                    bool? didDownloadSharedLayout = info.LayoutDownloader?.CheckDownloadSharedLayout(projectNoLoad);
-                    RuntimeBusinessLogic.Layouts.Core.Layout? layout = projectNoLoad.GetLayout(ignoreIfWidgetIsDetected: true);
+                    bool? didDownloadSharedLayout = info.LayoutDownloader?.CheckDownloadSharedLayout(projectNoLoad, info.Progress);
+                    RuntimeBusinessLogic.Layouts.Core.Layout? layout = projectNoLoad.GetLayout(allowNull: true);
 
-                    var suggestedBehaviorOnLayout = WebProjectUpgradeResultRebuildType.NoNeedToRebuild;
+                    var suggestedBehaviorOnLayout = WebProjectUpgradeResultRebuildType.None;
                     // The && binds tighter than ||, so a downloaded shared layout forces a rebuild
                     // even when no layout was found.
-                    if (layout != null && (info.LayoutDownloader?.CheckDownloadLayout(projectNoLoad, layout) ?? false) || (didDownloadSharedLayout ?? false))
+                    if (layout != null && (info.LayoutDownloader?.CheckDownloadLayout(projectNoLoad, layout, info.Progress) ?? false) || (didDownloadSharedLayout ?? false))
                     {
-                        suggestedBehaviorOnLayout = WebProjectUpgradeResultRebuildType.ShouldRebuild;
+                        suggestedBehaviorOnLayout = WebProjectUpgradeResultRebuildType.Rebuild;
                     }
 
                     // Source and destination folders are the same, so the upgrade is in place; one
@@ -143,18 +143,18 @@ namespace NorvoFen.RuntimeApp.Upgrading
 
                     // The rebuild suggestion is left alone when output preparation is incomplete,
                     // so a rebuild is never suggested for a half-prepared output.
-                    if (suggestedBehaviorOnLayout != WebProjectUpgradeResultRebuildType.NoNeedToRebuild && !ur.OutputPreparationIncomplete)
+                    if (suggestedBehaviorOnLayout != WebProjectUpgradeResultRebuildType.None && !ur.OutputPreparationIncomplete)
                     {
                         result.WebProjectUpgradeResultRebuildSuggestion = suggestedBehaviorOnLayout;
                     }
 
                     // The widget check runs after reopening so it sees the converted project; its
                     // call is evaluated before the shared-layout flag.
-                    if ((info.WidgetDownloader?.CheckDownloadWidgets(projectNoLoad) ?? false) || (didDownloadSharedLayout ?? false))
+                    if ((info.WidgetDownloader?.CheckDownloadWidgets(projectNoLoad, info.Progress) ?? false) || (didDownloadSharedLayout ?? false))
                     {
                         if (!ur.OutputPreparationIncomplete)
                         {
-                            result.WebProjectUpgradeResultRebuildSuggestion = WebProjectUpgradeResultRebuildType.ShouldRebuild;
+                            result.WebProjectUpgradeResultRebuildSuggestion = WebProjectUpgradeResultRebuildType.Rebuild;
                         }
                     }
 
@@ -200,11 +200,11 @@ namespace NorvoFen.RuntimeApp.Upgrading
             switch (result.RebuildSuggestion)
             {
                 case Upgrading.UpgradeResult.RebuildType.None:
-                    return WebProjectUpgradeResultRebuildType.NoNeedToRebuild;
-                case Upgrading.UpgradeResult.RebuildType.RebuildStatic:
-                    return WebProjectUpgradeResultRebuildType.ShouldRebuildOnlyStatic;
-                case Upgrading.UpgradeResult.RebuildType.RebuildEverything:
-                    return WebProjectUpgradeResultRebuildType.ShouldRebuild;
+                    return WebProjectUpgradeResultRebuildType.None;
+                case Upgrading.UpgradeResult.RebuildType.Build:
+                    return WebProjectUpgradeResultRebuildType.Build;
+                case Upgrading.UpgradeResult.RebuildType.Rebuild:
+                    return WebProjectUpgradeResultRebuildType.Rebuild;
                 default:
                     // A new converter rebuild type must be mapped here, otherwise the whole result
                     // construction throws.
@@ -253,7 +253,7 @@ namespace NorvoFen.RuntimeApp.Upgrading
         {
             switch (type)
             {
-                case Upgrading.UpgradeResult.EntryType.Information:
+                case Upgrading.UpgradeResult.EntryType.Info:
                     return WebProjectUpgradeResultEntryType.Info;
                 case Upgrading.UpgradeResult.EntryType.Warning:
                     return WebProjectUpgradeResultEntryType.Warning;
