@@ -106,6 +106,8 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 
 		public ZlpDirectoryInfo InjectedLayoutFolder => StationaryFolder.CombineDirectory("InjectedLayouts");
 
+		public ZlpDirectoryInfo BoilerplateSatelliteFileTransferServerFilesFolder => BoilerplateFolder.CombineDirectory("SatelliteFileTransferServer");
+
 		public ZlpDirectoryInfo UserProjectTemplatesFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("ProjectTemplates");
 
 		public ZlpDirectoryInfo UserWidgetsFolder => CurrentUserStorageBaseFolderPath.CombineDirectory("Widgets");

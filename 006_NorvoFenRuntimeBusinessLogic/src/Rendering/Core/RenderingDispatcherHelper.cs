@@ -7,12 +7,12 @@ public static class RenderingDispatcherHelper
     /// <summary>
     /// Always uncached; use the overload with a shared context to benefit from the cache.
     /// </summary>
-    public static bool DoesContainDispatchableCode(string textToProcess)
+    public static bool DoesContainDispatchableCode(this string textToProcess)
     {
         return DoesContainDispatchableCodeUncached(textToProcess);
     }
 
-    public static bool DoesContainDispatchableCode(string textToProcess, RenderingContextShared shared)
+    public static bool DoesContainDispatchableCode(this string textToProcess, RenderingContextShared shared)
     {
         // Falls back to the uncached check when no shared context is available.
         return shared?.DoesContainDispatchableCode(textToProcess) ?? DoesContainDispatchableCodeUncached(textToProcess);

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
+using ZetaLongPaths;
+using Xunit;
+
+namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
+{
+    public class LegacyProjectTests
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "legacy-rbl-" + Guid.NewGuid().ToString("N"));
+
+        [Fact]
+        public void LegacyProjectOpensAndCloses()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 180);
+
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(projectFolder));
+
+            Assert.True(project.IsLoaded);
+            Assert.Equal("180", Convert.ToString(project.SettingsDynamic["DatabaseVersion"]));
+
+            project.Close();
+            Assert.False(project.IsLoaded);
+        }
+    
+        [Fact]
+        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 193);
+
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(projectFolder));
+            var result = UpgradeController.UpgradeEverything(new UpgradeInformation { Host = host, WebProject = project, TotalSteps = 8 });
+
+            Assert.False(result.HasErrors, string.Join("\n", result.ErrorsAndWarnings));
+            Assert.NotEqual(projectFolder, result.TemporaryFolderPath);
+            var upgraded = host.ManufactureNewWebProject(false);
+            upgraded.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            upgraded.Load(new ZlpFileOrDirectoryInfo(result.TemporaryFolderPath));
+            Assert.Equal("194", Convert.ToString(upgraded.SettingsDynamic["DatabaseVersion"]));
+        }
+    }
+}
