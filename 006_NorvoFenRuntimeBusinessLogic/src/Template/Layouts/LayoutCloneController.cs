@@ -88,7 +88,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
         /// entries. A null source copies nothing, but the destination is still created for a
         /// non-null source that is missing or hidden.
         /// </summary>
-        internal static void CopyFolderContent(ZlpDirectoryInfo sourceFolderPath, 
+        public static void CopyFolderContent(ZlpDirectoryInfo sourceFolderPath, 
                                                ZlpDirectoryInfo destinationFolderPath)
         {
             if (sourceFolderPath == null) return;
