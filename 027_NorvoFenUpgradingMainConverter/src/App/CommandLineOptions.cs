@@ -1,7 +1,4 @@
-using NorvoFen.Upgrading.MainConverter.Annotations;
-
 using CommandLine;
-using CommandLine.Text;
 
 namespace NorvoFen.Upgrading.MainConverter.App
 {
@@ -59,16 +56,9 @@ namespace NorvoFen.Upgrading.MainConverter.App
 		public bool IgnoreValidationErrors { get; set; }
 
 		/// <summary>
-		/// Gib die Usage raus.
+		/// Name des Skins (010 übergibt "light", wenn keiner gesetzt ist).
 		/// </summary>
-		[UsedImplicitly]
-		[HelpOption]
-		public string GetUsage()
-		{
-			// Builds the usage text, and the parsing-error handler adds any errors from the last
-			// parse to that text. The attribute lets the parser call this method, so it has no
-			// direct callers.
-			return HelpText.AutoBuild(this, (HelpText current) => HelpText.DefaultParsingErrorsHandler(this, current), false);
-		}
+		[Option("skin", Required = false, HelpText = "Name des Skins.")]
+		public string SkinName { get; set; }
 	}
 }

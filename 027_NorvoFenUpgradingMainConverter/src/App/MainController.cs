@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using CommandLine;
 using MoreLinq;
@@ -11,9 +12,8 @@ using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10;
 using NorvoFen.RuntimeGui.Progress;
-using NorvoFen.Upgrading.ClientLibrary.Converter.Core;
-using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
-using NorvoFen.Upgrading.MainConverter.Annotations;
+using NorvoFen.RuntimeBusinessLogic.Annotations;
+using NorvoFen.Upgrading.ClientLibrary.Converter.Shared;
 using NorvoFen.Upgrading.MainConverter.Tools;
 using NorvoFen.Upgrading.MainConverter.Upgrading.Global;
 using NorvoFen.Upgrading.MainConverter.Upgrading.Main;
@@ -41,12 +41,12 @@ namespace NorvoFen.Upgrading.MainConverter.App
       MainHost.Instance.CoreShutDown();
     }
 
-    PerformConvertResultParameter IClientInternalCommunication.Run(PerformConvertInputParameter input)
+    CoreProcessPerformConvertResultParameter IClientInternalCommunication.Run(CoreProcessPerformConvertInputParameter input, bool forwardExceptions)
     {
       // Nothing runs when no project path or version can be found; this counts as a cancel.
       if (!checkFillDefaults(input))
       {
-        return new PerformConvertResultParameter
+        return new CoreProcessPerformConvertResultParameter
         {
           Cancelled = true
         };
@@ -54,7 +54,8 @@ namespace NorvoFen.Upgrading.MainConverter.App
 
       using (var parentProcessExitPoller = new ParentProcessExitPoller(input.ParentProcessID))
       {
-        var result = new PerformConvertResultParameter();
+        var result = new CoreProcessPerformConvertResultParameter();
+        var progressFile = new ConverterProgressFile(input.ProgressFilePath);
         // Captured instead of rethrown, because with UI the worker runs on another thread. It is
         // added to the result only after the work has ended.
         Exception exception = null;
@@ -86,6 +87,7 @@ namespace NorvoFen.Upgrading.MainConverter.App
                 Validate = input.Validate,
                 DisableCheckForAllowedLayout = input.DisableCheckForAllowedLayout,
                 DestinationProjectBaseFolderPath = input.DestinationProjectBaseFolderPath,
+                RootInstallationFolderPath = input.RootInstallationFolderPath,
                 UseTemplateAsLayoutIfNoLayout = input.UseTemplateAsLayoutIfNoLayout,
                 NoCreateOrDeleteVariantIfNotPresent = input.NoCreateOrDeleteVariantIfNotPresent,
                 ForceStartBackup = input.ForceStartBackup,
@@ -97,7 +99,8 @@ namespace NorvoFen.Upgrading.MainConverter.App
                   userState =>
                   {
                     // Null states are not reported. Once cancel is pending, reports stop. Without
-                    // a worker (no UI), the work never cancels.
+                    // a worker (no UI), the work never cancels. Text states also go to 010's progress file.
+                    progressFile.Report(userState);
                     if (bw != null && !bw.CancellationPending)
                     {
                       if (userState != null)
@@ -237,6 +240,10 @@ namespace NorvoFen.Upgrading.MainConverter.App
           workerAction(null);
         }
 
+        if (exception != null && forwardExceptions)
+        {
+          ExceptionDispatchInfo.Capture(exception).Throw();
+        }
         if (exception != null)
         {
           result.Exceptions = result.Exceptions.AddElement(exception);
@@ -251,10 +258,10 @@ namespace NorvoFen.Upgrading.MainConverter.App
     /// file dialog. ShowUI becomes true only if it was still null when a fill step ran. Returns
     /// false when no project path or version remains.
     /// </summary>
-    private static bool checkFillDefaults(PerformConvertInputParameter input)
+    private static bool checkFillDefaults(CoreProcessPerformConvertInputParameter input)
     {
-      var commandLineOptions = new CommandLineOptions();
-      Parser.Default.ParseArguments(Environment.GetCommandLineArgs(), commandLineOptions);
+      var commandLineOptions = Parser.Default.ParseArguments<CommandLineOptions>(Environment.GetCommandLineArgs().Skip(1))
+        .MapResult(o => o, _ => new CommandLineOptions());
 
       // Project from command line
       if (string.IsNullOrWhiteSpace(input.WebProjectFileOrFolderPath))
@@ -320,7 +327,7 @@ namespace NorvoFen.Upgrading.MainConverter.App
       return string.Format("{0}{1}{1}{2}", initialText.Trim(), Environment.NewLine, add.Trim());
     }
 
-    private static void chooseWebProject(PerformConvertInputParameter input)
+    private static void chooseWebProject(CoreProcessPerformConvertInputParameter input)
     {
       using (var dlg = new OpenFileDialog())
       {

@@ -5,6 +5,7 @@ using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using ZetaLongPaths;
+using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeApp.AppHost;
 using NorvoFen.RuntimeBase.Caching;
