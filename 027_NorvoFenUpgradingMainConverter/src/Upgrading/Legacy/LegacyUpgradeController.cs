@@ -154,18 +154,18 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 		}
 
 		/// <summary>
-		/// Only a full server rebuild counts as a rebuild, and only a full staging rebuild counts
+		/// Only a suggested rebuild counts as a rebuild, and only a suggested build counts
 		/// as a build, so the two flags are never both true.
 		/// </summary>
 		private static bool getResultWantRebuild(UpgradeResult ur)
 		{
-			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.ServerCompletely;
+			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.Rebuild;
 			return result;
 		}
 
 		private static bool getResultWantBuild(UpgradeResult ur)
 		{
-			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.StagingCompletely;
+			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.Build;
 			return result;
 		}
 	}

@@ -7,6 +7,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
 using NorvoFen.LegacyRuntimeBusinessLogic.Gui;
 using NorvoFen.LicensingV12;
+using NorvoFen.LicensingV125;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
 using Ralvenor.VoyagerLibrary.Data.Common;
@@ -196,6 +197,14 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 		bool ILogTarget.AutoBreak
 		{
 			set { /*noop*/ }
+		}
+
+		/// <summary>
+		/// Log calls go straight to the log, so no previous message is kept here.
+		/// </summary>
+		string ILogTarget.GetPrevLogMessage(NorvoFen.CommonInterfaces.LogLevel level)
+		{
+			return null;
 		}
 
 		/// <summary>

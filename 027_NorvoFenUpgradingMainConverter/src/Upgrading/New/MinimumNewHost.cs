@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using Ralvenor.VoyagerLibrary.Common.InMemoryCaching;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -9,6 +10,7 @@ using NorvoFen.LicensingV12;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeApp.AppHost;
 using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
@@ -41,16 +43,16 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.New
       return LogCentral.ExpandFilePathMacros(url);
     }
 
-    public override ZlpDirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind) {
+    public override DirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind) {
       switch (kind) {
         case FolderStorageKind.PackagingBase:
           // An alternative packaging folder that is missing, empty or null falls back to
           // PackagingV125 beside the executable instead of failing.
           if (!ZlpSafeFileOperations.SafeDirectoryExists(_alternativePackagingBaseFolderPath))
-            return FolderStorageHelper.NewPackagingBaseFolderPath;
-          return new ZlpDirectoryInfo(_alternativePackagingBaseFolderPath);
+            return new DirectoryInfo(FolderStorageHelper.NewPackagingBaseFolderPath.FullName);
+          return new DirectoryInfo(_alternativePackagingBaseFolderPath);
         case FolderStorageKind.ResourceBase:
-          return new ZlpDirectoryInfo(_rootInstallationFolderPath);
+          return new DirectoryInfo(_rootInstallationFolderPath);
         default:
           // Only packaging and resource folders can be redirected; any other kind throws.
           throw new ArgumentOutOfRangeException("kind");
@@ -69,7 +71,7 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.New
       Process.Start(url);
     }
 
-    WebProject IWebEnvironment.WebProject {
+    WebProject IWebEnvironment.Project {
       get { return null; }
     }
 
@@ -86,6 +88,18 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.New
     }
 
     string IPreviewOutputWebServerEnvironment.PreviewWebServerInlineEditingBaseUrl {
+      get { return null; }
+    }
+
+    string IPreviewOutputWebServerEnvironment.ExternalPreviewBaseFullRootAbsoluteUrl {
+      get { return null; }
+    }
+
+    string IPreviewOutputWebServerEnvironment.ApacheInternalPreviewBaseFullAbsoluteUrl {
+      get { return null; }
+    }
+
+    string IPreviewOutputWebServerEnvironment.ApacheExternalPreviewBaseFullAbsoluteUrl {
       get { return null; }
     }
 
@@ -116,6 +130,11 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.New
     }
 
     bool IBackupEnvironment.ReloadWebProjectOnFolderPathChange { get; set; }
+
+    protected override void InitializeThreadPool() {
+      ThreadPoolManager.Instance.SetEnvironment(this);
+      ThreadPoolManager.Instance.Start();
+    }
 
     public void Initialize() {
       InitializeInstance();
