@@ -14,6 +14,7 @@ using NorvoFen.BackendRuntime.Helper;
 using NorvoFen.RuntimeBase.App;
 using NorvoFen.RuntimeBase.Configuration;
 using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Gui;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Locking;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Cloud;
@@ -247,7 +248,8 @@ namespace NorvoFen.Upgrading.MainConverter.App
 				MessageBoxIcon icon;
 				MessageBoxButtons buttons;
 				string text;
-				MessageExceptionBoxHelper.ExtractMessageBoxInfos(e, out icon, out buttons, out text);
+				MessageExceptionBoxHelper.ExtractMessageBoxInfos(e, out icon, out buttons);
+				text = e.Message;
 				MyMessageBox.MessageBoxShow(new MyMessageBoxInformation
 				                            {
 				                            	Owner = GetIntelligentActiveForm(),

@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using NorvoFen.LegacyRuntimeBusinessLogic.Project;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Xml.Manipulations;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Downloading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.Upgrading.MainConverter.App;
 using NorvoFen.Upgrading.MainConverter.Upgrading.Main;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Virtualization.ProjectVirtualizers;
 
 namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 {
