@@ -38,14 +38,14 @@ namespace NorvoFen.Upgrading.MainConverter.App
       {
         // 010 reads the error log, then the exception files beside this exe; it needs the result file too.
         var exeFilePath = Assembly.GetEntryAssembly().Location;
-        SerializationHelper.SerializeToFile(ex, Path.ChangeExtension(exeFilePath, ".exception.serialized"));
-        File.WriteAllText(Path.ChangeExtension(exeFilePath, ".exception.msgtxt"), ex.Message);
         if (!string.IsNullOrEmpty(input?.TempErrorLogFilePath))
         {
           File.AppendAllText(input.TempErrorLogFilePath, ex + Environment.NewLine);
         }
         Console.Error.WriteLine(ex);
+        File.WriteAllText(Path.ChangeExtension(exeFilePath, ".exception.msgtxt"), ex.Message);
         writeResult(options, new CoreProcessPerformConvertResultParameter { OriginalSourceProjectBasePath = input?.WebProjectFileOrFolderPath });
+        SerializationHelper.SerializeToFile(ex, Path.ChangeExtension(exeFilePath, ".exception.serialized"));
         return 1;
       }
       finally
