@@ -1,9 +1,8 @@
 // 027's layout download during the upgrade (missing from the part): asks the vendor backend (008's LayoutsRestApiManager,
-// at the URL that BackendHelper resolves, alternativeBackendBaseUrl here) for a newer copy of the layout, and unpacks it.
+// whose API URL BackendHelper resolves: alternativeBackendBaseUrl(ForApiCalls) points it at a stand-in) for a newer copy of the layout, and unpacks it.
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using NorvoFen.BackendRuntime.Helper;
 using NorvoFen.BackendRuntime.WebApiAccessor;
 using NorvoFen.BackendRuntime.WebApiAccessor.Models;
 using NorvoFen.BackendRuntime.WebApiAccessor.Models.Layouts;
@@ -27,7 +26,7 @@ namespace NorvoFen.Upgrading.MainConverter.WebAccess
         return false;
       }
 
-      var response = new LayoutsRestApiManager(new ServerInformation { BaseUrl = BackendHelper.BaseUrl }).CheckDownloadLayoutSync(
+      var response = new LayoutsRestApiManager(new ServerInformation()).CheckDownloadLayoutSync(
         new LayoutDownloadRequestApiModel
         {
           DownloadOnlyRequestedLayouts = true,

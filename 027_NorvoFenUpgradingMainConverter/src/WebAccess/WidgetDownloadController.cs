@@ -1,9 +1,8 @@
 // 027's widget download during the upgrade (missing from the part): asks the vendor backend (008's WidgetsRestApiManager,
-// at the URL that BackendHelper resolves, alternativeBackendBaseUrl here) for newer copies of the project's widgets.
+// whose API URL BackendHelper resolves: alternativeBackendBaseUrl(ForApiCalls) points it at a stand-in) for newer copies of the project's widgets.
 using System.IO;
 using System.Linq;
 using NorvoFen.BackendRuntime.Code;
-using NorvoFen.BackendRuntime.Helper;
 using NorvoFen.BackendRuntime.WebApiAccessor;
 using NorvoFen.BackendRuntime.WebApiAccessor.Models;
 using NorvoFen.BackendRuntime.WebApiAccessor.Models.Widgets;
@@ -42,7 +41,7 @@ namespace NorvoFen.Upgrading.MainConverter.WebAccess
         return false;
       }
 
-      var response = new WidgetsRestApiManager(new ServerInformation { BaseUrl = BackendHelper.BaseUrl })
+      var response = new WidgetsRestApiManager(new ServerInformation())
         .CheckDownloadWidgetsSync(new WidgetDownloadRequestApiModel { WidgetInfos = infos });
       var downloaded = false;
       foreach (var result in response.WidgetResults ?? new WidgetResultApiModel[0])
