@@ -57,7 +57,7 @@ namespace NorvoFen.Upgrading.MainConverter.App
         var result = new CoreProcessPerformConvertResultParameter();
         var progressFile = new ConverterProgressFile(input.ProgressFilePath);
         // Captured instead of rethrown, because with UI the worker runs on another thread. It is
-        // added to the result only after the work has ended.
+        // rethrown (forwardExceptions) or added to the result only after the work has ended.
         Exception exception = null;
 
         const string initialText = "Ihr Projekt wird konvertiert. Dies kann einige Minuten dauern.";
