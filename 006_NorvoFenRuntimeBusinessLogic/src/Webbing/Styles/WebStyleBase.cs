@@ -23,7 +23,6 @@ using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
-using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 using NorvoFen.CommonInterfaces;
@@ -757,7 +756,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
             // writing.
             if (string.IsNullOrEmpty(_childCategoryInternalName))
             {
-                _childCategoryInternalName = WebStyleManager.StandardCategoryName;
+                _childCategoryInternalName = Layouts.Styles.Articles.WebStyleManager.StandardCategoryName;
             }
 
 			string dynamicSettingsXml;
@@ -782,7 +781,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
             base.Store(row, storeInformation);
             if (String.IsNullOrEmpty(_childCategoryInternalName))
             {
-                _childCategoryInternalName = WebStyleManager.StandardCategoryName;
+                _childCategoryInternalName = Layouts.Styles.Articles.WebStyleManager.StandardCategoryName;
             }
             row["Name"] = DBHelper.WriteField(_name);
             // Every store writes a newly generated value, so this column changes on each save.
