@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Workflow;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.OperationalAspects.Versioning {
 

@@ -59,7 +59,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             set { _itemTemplateName = value; }
         }
 
-        public StringObjectDictionary Values
+        public override StringObjectDictionary Values
         {
             get
             {

@@ -478,22 +478,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 		#region Ugly Cross Language Interfaces
 
+		public abstract StringObjectDictionary Values { get; }
+
 		public int OrderPosition
 		{
 			get																						{ return _orderPosition; }
 			set																						{ _orderPosition = value; }
-		}
-
-		void IOrderPosition.StoreOrderPosition															(object					threadPoolManagerObj,
-																										 object					postExecuteCallbackObj,
-																										 AsynchronousMode		asynchronousMode,
-																										 object					outputInformation)
-		{
-			var threadPoolManager																		= (ThreadPoolManager)threadPoolManagerObj;
-			var postExecuteCallback																		= (ThreadQueueWorkItemCallbackParameters)postExecuteCallbackObj;
-			var storeInformationObj																		= (StoreInformation)outputInformation;
-
-			StoreOrderPosition(threadPoolManager, postExecuteCallback, asynchronousMode, storeInformationObj);
 		}
 
 		#endregion
@@ -981,14 +971,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 		/// <param name="postExecuteCallback"></param>
 		/// <param name="asynchronousMode"></param>
 		/// <param name="storeInformation"></param>
-		public virtual void StoreOrderPosition(ThreadPoolManager threadPoolManager, ThreadQueueWorkItemCallbackParameters postExecuteCallback, AsynchronousMode asynchronousMode, StoreInformation storeInformation)
+		public virtual void StoreOrderPosition(ZetaAsync.OrderPositionStoreInformation information)
 		{
+			var storeInformation = information.StoreInformation as StoreInformation;
 			checkAllowStore();
 
 			// Runs the position update through the order-position helper with the caller's thread
 			// pool, callback and mode, so it may complete asynchronously after this method
 			// returns.
-			OrderPositionHelper.SafeStoreOrderPosition(	threadPoolManager, postExecuteCallback, asynchronousMode, storeInformation,
+			OrderPositionHelper.SafeStoreOrderPosition(	information,
 															delegate
 															{
 																// The non-empty check throws first, so the Store

@@ -170,14 +170,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases
             set { _orderPosition = value; }
         }
 
-        public void StoreOrderPosition(object threadPoolManager, object postExecuteCallback,
-                                       AsynchronousMode asynchronousMode, object outputInformation)
+        public void StoreOrderPosition(ZetaAsync.OrderPositionStoreInformation information)
         {
-            OrderPositionHelper.SafeStoreOrderPosition(threadPoolManager, postExecuteCallback, asynchronousMode,
-                                                       outputInformation,
+            OrderPositionHelper.SafeStoreOrderPosition(information,
                                                        delegate
                                                            {
-                                                               Store((StoreInformation) outputInformation);
+                                                               Store(information.StoreInformation as StoreInformation);
                                                                return;
                                                            });
         }
