@@ -1140,7 +1140,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFolderPath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFolderPath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&
@@ -1154,7 +1154,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFilePath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFilePath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&

@@ -315,7 +315,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 
                 // Every value is scanned for image links, so any image referenced from article
                 // text ends up in the export.
-                foreach (System.Collections.DictionaryEntry entry in article.Values)
+                foreach (var entry in article.Values)
                 {
                     XmlElement valueNode = addChildNode(pageItemNode, "value", entry.Value.ToString());
                     addAttribute(valueNode, "name", entry.Key.ToString());
@@ -328,7 +328,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                 XmlElement dynamicSettingsNode = pageItemNode.OwnerDocument.CreateElement("dynamicSettings");
                 pageItemNode.AppendChild(dynamicSettingsNode);
 
-                foreach (System.Collections.DictionaryEntry entry in pageItem.DynamicSettings)
+                foreach (var entry in pageItem.DynamicSettings)
                 {
                     XmlElement valueNode = addChildNode(dynamicSettingsNode, "value", entry.Value.ToString());
                     addAttribute(valueNode, "name", entry.Key.ToString());
