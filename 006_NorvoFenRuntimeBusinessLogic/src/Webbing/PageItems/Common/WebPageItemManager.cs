@@ -582,7 +582,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			string sql;
 			switch (filter)
 			{
-				case PageItemRetrieveActiveMode.RetrieveAll:
+				case PageItemRetrieveActiveMode.ActiveAndInactive:
 				default:
 					sql = string.Format(
 					@"SELECT *
@@ -646,7 +646,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			string sql;
 			switch (filter)
 			{
-				case PageItemRetrieveActiveMode.RetrieveAll:
+				case PageItemRetrieveActiveMode.ActiveAndInactive:
 				default:
 					sql = string.Format(
 					@"SELECT *
@@ -723,7 +723,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			string sql;
 			switch (filter)
 			{
-				case PageItemRetrieveActiveMode.RetrieveAll:
+				case PageItemRetrieveActiveMode.ActiveAndInactive:
 				default:
 					sql = string.Format(
 					@"SELECT *
@@ -802,7 +802,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			string sql;
 			switch (filter)
 			{
-				case PageItemRetrieveActiveMode.RetrieveAll:
+				case PageItemRetrieveActiveMode.ActiveAndInactive:
 				default:
 					sql = string.Format(
 					@"SELECT *

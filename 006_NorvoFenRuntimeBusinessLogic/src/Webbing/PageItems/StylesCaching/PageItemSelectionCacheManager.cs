@@ -41,7 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         private long _insideFilling; // boolean
 
         private readonly object _thisLock = new object ();
-        private ManualResetEvent _allLoadedWait = new ManualResetEvent (false);
+        private ManualResetEventSlim _allLoadedWait = new ManualResetEventSlim (false);
 
         #endregion
 
@@ -94,7 +94,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
             // The event is closed, not reset. A later wait on it goes through SafeWaitOne, and
             // ensureFilled then refills synchronously because hasFilled is false. Refill replaces
             // the closed event with a new one.
-            _allLoadedWait.Close();
+            _allLoadedWait.Dispose();
             // hasFilled is cleared last, so the next getter that runs ensureFilled rebuilds every
             // list.
             hasFilled = false;
@@ -293,7 +293,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
             {
                 // A fresh unsignalled event is made for each refill, so readers block on the new
                 // fill rather than passing through the event the previous fill already set.
-                _allLoadedWait = new ManualResetEvent (false);
+                _allLoadedWait = new ManualResetEventSlim (false);
                 hasFilled = false;
 
                 // start initial fill as loading-thread
