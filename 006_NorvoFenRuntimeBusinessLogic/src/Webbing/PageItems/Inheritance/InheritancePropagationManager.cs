@@ -65,7 +65,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance {
                             }
                             // The lambda captures the snapshot, not the live folder. The worker
                             // reloads the folder by ID and does nothing if it is gone by then.
-                            _threadPoolManager.QueueWorkItem(state => { doPropagateProjectFolderChanges(beforeProjectFolderInfo); });
+                            _threadPoolManager.QueueWorkItem(nameof(InheritancePropagationManager), state => { doPropagateProjectFolderChanges(beforeProjectFolderInfo); });
                         }
                         break;
 
@@ -101,7 +101,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance {
                                 // page as just stored becomes the snapshot.
                                 beforePageInfo = rawCollectPageInfos(changedPage, clonedFromPage);
                             }
-                            _threadPoolManager.QueueWorkItem(state => { doPropagatePageChanges(beforePageInfo, pageNotifyMode); });
+                            _threadPoolManager.QueueWorkItem(nameof(InheritancePropagationManager), state => { doPropagatePageChanges(beforePageInfo, pageNotifyMode); });
                         }
                         break;
 
@@ -133,7 +133,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance {
                                 // deletion propagation still has the page and link IDs.
                                 beforePageItemInfo = rawCollectPageItemInfos(changedPageItem);
                             }
-                            _threadPoolManager.QueueWorkItem(state => { doPropagatePageItemChanges(beforePageItemInfo, pageItemNotifyMode); });
+                            _threadPoolManager.QueueWorkItem(nameof(InheritancePropagationManager), state => { doPropagatePageItemChanges(beforePageItemInfo, pageItemNotifyMode); });
                         }
                         break;
 

@@ -298,7 +298,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
                 // start initial fill as loading-thread
                 insideFilling = true;
-                _tpm.QueueWorkItem(param0 =>
+                _tpm.QueueWorkItem(nameof(PageItemSelectionCacheManager), param0 =>
                                        {
                                            // syncFill runs on a pool thread; the finally block
                                            // always signals the event, even when the fill throws,
