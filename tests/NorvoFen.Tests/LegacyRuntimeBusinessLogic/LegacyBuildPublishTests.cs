@@ -7,6 +7,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish;
 using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Publish;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing;
+using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
@@ -66,6 +67,29 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             }
 
             Assert.Contains("Hello legacy world.", File.ReadAllText(Path.Combine(serverFolder, "index.html")));
+        }
+
+        /// <summary>
+        /// Against the FTP server that .ci/run starts on 127.0.0.1 (the Publishing tests' variables and defaults).
+        /// </summary>
+        [Fact]
+        public void ConnectionTestLogsInToTheFtpServerAndNamesARefusedLogin()
+        {
+            string setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) ?? fallback;
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = openProject(host, "<settings><server id=\"1\" isPrimary=\"true\" visualName=\"FTP\" name=\"127.0.0.1\" port=\"" +
+                setting("NORVOFEN_TEST_FTP_PORT", "2121") + "\" username=\"" + setting("NORVOFEN_TEST_USER", "norvofentest") + "\" publishingProtocolType=\"0\" /></settings>");
+            var server = project.SettingsPublishing.PrimaryPublishingServer;
+
+            server.Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
+            var test = new ConnectionTestController(host, server, new SimpleWwwAddressHolder(string.Empty), null);
+            test.Test(null, true);
+            Assert.Null(test.FailedError);
+
+            server.Password = "wrong";
+            test = new ConnectionTestController(host, server, new SimpleWwwAddressHolder(string.Empty), null);
+            test.Test(null, true);
+            Assert.NotNull(test.FailedError);
         }
 
         private sealed class SilentRenderGui : IRenderGui
