@@ -161,7 +161,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           var mdbConnStrList =
             new List<SmartConnectionString>();
           if (this._webProject.DatabaseInformation.DatabaseType ==
-              WebDatabaseType.MicrosoftJet)
+              WebDatabaseType.Jet)
           {
             var mdbConnStr =
               this._webProject.DatabaseInformation.ConnectionString;
@@ -366,7 +366,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           finally
           {
             if (this._webProject.DatabaseInformation.DatabaseType ==
-                WebDatabaseType.MicrosoftJet)
+                WebDatabaseType.Jet)
             {
               // let's open all similar database connections
               // and reset the timeout counter.
@@ -1140,7 +1140,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFolderPath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFolderPath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&
@@ -1154,7 +1154,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFilePath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFilePath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&
