@@ -156,6 +156,15 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 		/// </summary>
 		internal Action<string> AdditionalProgressInfoAction { get; set; }
 		/// <summary>
+		/// Set by 027's caller with the rest of its upgrade options.
+		/// </summary>
+		public bool UseTemplateAsLayoutIfNoLayout { get; set; }
+
+		public bool CheckRenameLocalWidgetReferences { get; set; }
+
+		public Core.IExternalFunctionsProvider ExternalFunctionsProvider { get; set; }
+
+		/// <summary>
 		/// Delegate for a callback function for the legacy code.
 		/// Is nulled in case of call gracefully.
 		/// </summary>
