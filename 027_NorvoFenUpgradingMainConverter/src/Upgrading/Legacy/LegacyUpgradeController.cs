@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using NorvoFen.LegacyRuntimeBusinessLogic.Project;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
-using NorvoFen.LegacyRuntimeBusinessLogic.Xml.Manipulations;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Downloading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.Upgrading.MainConverter.App;
 using NorvoFen.Upgrading.MainConverter.Upgrading.Main;
-using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Virtualization.ProjectVirtualizers;
 
 namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 {
@@ -154,18 +151,18 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 		}
 
 		/// <summary>
-		/// Only a full server rebuild counts as a rebuild, and only a full staging rebuild counts
+		/// Only a suggested rebuild counts as a rebuild, and only a suggested build counts
 		/// as a build, so the two flags are never both true.
 		/// </summary>
 		private static bool getResultWantRebuild(UpgradeResult ur)
 		{
-			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.ServerCompletely;
+			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.Rebuild;
 			return result;
 		}
 
 		private static bool getResultWantBuild(UpgradeResult ur)
 		{
-			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.StagingCompletely;
+			var result = ur != null && ur.RebuildSuggestion == UpgradeResult.RebuildType.Build;
 			return result;
 		}
 	}

@@ -16,7 +16,6 @@ using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
@@ -593,7 +592,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 
 			// WebP dimensions are tried first. Other formats go through ImageAssetReader.
 			Size webPSize = default;
-			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, ref webPSize))
+			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, out webPSize))
 			{
 				return webPSize;
 			}
