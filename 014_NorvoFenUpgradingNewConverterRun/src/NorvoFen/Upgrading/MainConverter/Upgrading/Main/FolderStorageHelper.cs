@@ -5,7 +5,7 @@ using ZetaLongPaths.Native;
 
 namespace NorvoFen.Upgrading.MainConverter.Upgrading.Main
 {
-    public static class FolderStorageHelper
+    internal static class FolderStorageHelper
     {
         /// <summary>
         /// Based on where this assembly file is located, not on the working directory.
