@@ -34,7 +34,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
     /// </summary>
     public class WebArticle 
            : WebPageItem
-           , IDynamicDialogPartProvider
      {
         #region private declarations
         private string _excerpt;
@@ -178,9 +177,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
         /// Validates that all required data is available.
         /// </summary>
         /// <exception cref="ValidationException">Thrown when required data is not available.</exception>
-        public override void Validate()
+        public override bool Validate(bool throwOnInvalid = true)
         {
-            base.Validate();
+            base.Validate(throwOnInvalid);
 
             // The range is checked only when both dates are valid, so an open begin or end is
             // allowed.
@@ -204,6 +203,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             {
                 throw new ValidationException(Resources.Str_WebDatabase_TheSpecifiedObjectIDIsInvalid);
             }
+
+            return true;
         }
         #endregion
 

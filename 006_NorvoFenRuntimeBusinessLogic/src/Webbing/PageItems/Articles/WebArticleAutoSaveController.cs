@@ -67,7 +67,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles {
 
             // Each value becomes a value element whose name attribute holds the key; a null value
             // is written as empty text.
-            foreach (System.Collections.DictionaryEntry element in article.Values) {
+            foreach (var element in article.Values) {
                 XmlElement elementNode = addChildNode(node, "value", element.Value == null ? string.Empty : element.Value.ToString());
                 addAttribute(elementNode, "name", element.Key.ToString());
              

@@ -150,7 +150,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 
       protected override MemoryStreamImageHolder GetDefaultLargeImage()
       {
-         return new MemoryStreamImageHolder(ResourcesHolder.Img_LargeStyleArticle);
+         return new MemoryStreamImageHolder(ResourcesHolder.LargeStyleArticleImage);
       }
 
       #endregion

@@ -149,7 +149,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 		public WebParagraphColumn ParagraphColumn
 		{
-			get { return WebProject.ParagraphManager.GetParagraphColumnByID(_paragraphColumnID); }
+			get { return WebProject.ParagraphColumnManager.GetParagraphColumnByID(_paragraphColumnID); }
 			set { _paragraphColumnID = value == null ? 0 : value.ID; }
 		}
 

@@ -9,6 +9,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Databases;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
     public static class WebPageItemImageController {
@@ -54,7 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
                     } else if (mediaGroup == "file" && (assetGetMode & AssetGetMode.Files) == AssetGetMode.Files) {
                         asset = webProject.AssetManager.GetFileAssetByObjectID(objectID);
                     } else if (mediaGroup == "form" && (assetGetMode & AssetGetMode.Forms) == AssetGetMode.Forms) {
-                        asset = webProject.AssetManager.GetFormAssetByObjectID(objectID);
+                        asset = webProject.AssetManager.GetAssetByObjectID(objectID);
                         
                     } else {
                         asset = null;
@@ -89,7 +90,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
             Dictionary<string, string> imageIDLookUp = new Dictionary<string, string>();
             foreach (WebAsset webAsset in images) {
                 // An image referenced twice is copied twice; the lookup keeps the last copy's ID.
-                WebImageAsset newImageAsset = WebImageAssetImportController.Copy((WebImageAsset)webAsset);
+                WebImageAsset newImageAsset = WebImageAssetImportController.Copy(StoreInformation.All, (WebImageAsset)webAsset, copyToArticle.WebProject);
                 if (imageIDLookUp.ContainsKey(webAsset.ObjectID))
                 {
                     imageIDLookUp[webAsset.ObjectID] = newImageAsset.ObjectID;
