@@ -362,7 +362,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             string excerpt = base.CalcExcerpt();
             excerpt = excerpt + Index + " ";
 
-            return _values.Keys.Cast<object>().Aggregate(
+            return _values.Keys.Aggregate(
                     excerpt,
                     (current, key) => current + _values[key] + " "
                 );

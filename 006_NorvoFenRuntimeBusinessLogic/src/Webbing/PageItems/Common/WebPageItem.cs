@@ -832,7 +832,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 		/// </summary>
 		public int GetAbsoluteOutputSiblingIndex()
 		{
-			var pageItemIDs														= WebProject.PageManager.GetActivePageItemIDs(PageID);
+			var pageItemIDs														= WebProject.PageManager.GetActiveArticleIDs(PageID);
 
 			var index															= 0;
 			foreach (var pageItemID in pageItemIDs)
