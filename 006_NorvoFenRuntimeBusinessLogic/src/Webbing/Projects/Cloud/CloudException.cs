@@ -37,7 +37,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Cloud
         public enum ExceptionType
         {
             Unknown,
-            LockedByOther
+            LockedByOther,
+            RESTORED_SITE_NOT_FOUND_ON_CLOUD
         }
         #endregion
     }
