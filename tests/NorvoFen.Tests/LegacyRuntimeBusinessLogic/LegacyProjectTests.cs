@@ -5,6 +5,8 @@ using System.Linq;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using ZetaLongPaths;
 using Xunit;
 
@@ -68,6 +70,28 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                 Assert.Contains(entries, e => e.EndsWith("web/web.vdb4"));
                 Assert.Contains(entries, e => e.EndsWith("Test.zpweb"));
             }
+        }
+    
+        [Fact]
+        public void ExportedContentImportsIntoAnotherProject()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var source = host.ManufactureNewWebProject(false);
+            source.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            source.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Source"), 194)));
+            var target = host.ManufactureNewWebProject(false);
+            target.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            target.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Target"), 194)));
+
+            var exported = new ContentExportController(source).Export(new ContentExportInformation
+                { DestinationFolderPath = Directory.CreateDirectory(Path.Combine(_folder, "Export")).FullName, Name = "Content" });
+            new ContentImportController(target).Import(new ContentImportInformation { SourceFilePath = exported.ExportedFile.FilePath });
+
+            // The import replaces the target's pages: the article now stands on the newly imported page.
+            var articles = target.PageItemManager.GetAllArticles(PageItemRetrieveActiveMode.ActiveAndInactive).ToList();
+            var imported = Assert.Single(articles, a => a.PageID != 2);
+            Assert.Equal("Hello legacy world.", Convert.ToString(imported.Values["Text"]));
+            Assert.Equal("Home", imported.Page.Name);
         }
     }
 }
