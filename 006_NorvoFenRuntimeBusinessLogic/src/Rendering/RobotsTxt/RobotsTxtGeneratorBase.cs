@@ -1,5 +1,6 @@
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -53,7 +54,7 @@ public class RobotsTxtGeneratorBase
     {
         var value = ScopePage != null
             ? ScopePage.GetInheritedAttributeValue(name)
-            : Project.AttributeManager.GetGlobalAttribute(name, "", true, true, false);
+            : Project.AttributeManager.GetGlobalAttribute(name);
         return string.IsNullOrEmpty(value) ? defaultValue : value;
     }
 }

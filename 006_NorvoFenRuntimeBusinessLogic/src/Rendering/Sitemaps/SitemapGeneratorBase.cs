@@ -1,5 +1,6 @@
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
@@ -101,7 +102,7 @@ public class SitemapGeneratorBase
         if (page == null)
         {
             return ScopePage == null
-                ? Project.AttributeManager.GetGlobalAttribute(name, "", true, true, false)
+                ? Project.AttributeManager.GetGlobalAttribute(name)
                 : ScopePage.GetInheritedAttributeValue(name);
         }
 

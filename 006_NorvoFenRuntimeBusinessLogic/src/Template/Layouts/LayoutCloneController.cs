@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Sys;
+using FileAttributes = ZetaLongPaths.Native.FileAttributes;
+using NorvoFen.RuntimeBase.Caching;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 {
@@ -78,7 +80,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
             
             layoutToOverwrite.Configuration.Store();
             // The manager cache is cleared last so the new ID and content are read on next access.
-            layoutToOverwrite.Host.LayoutManager.ClearCache();
+            ((IActivatableCache)layoutToOverwrite.Host.LayoutManager).ClearCache();
         }
 
         /// <summary>
@@ -86,7 +88,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
         /// entries. A null source copies nothing, but the destination is still created for a
         /// non-null source that is missing or hidden.
         /// </summary>
-        internal static void CopyFolderContent(ZlpDirectoryInfo sourceFolderPath, 
+        public static void CopyFolderContent(ZlpDirectoryInfo sourceFolderPath, 
                                                ZlpDirectoryInfo destinationFolderPath)
         {
             if (sourceFolderPath == null) return;

@@ -247,7 +247,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
     {
         // Stores happen only when the project allows all operations; otherwise the call returns
         // silently.
-        if (WebProject.ReadOnlyMode != ProjectReadOnlyMode.NoOperationIsEnabled)
+        if (WebProject.ReadOnlyMode != ReadOnlyMode.ReadOnly)
         {
             return;
         }
@@ -352,7 +352,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
 
     public override void Delete(StoreInformation storeInformation)
     {
-        if (WebProject.ReadOnlyMode == ProjectReadOnlyMode.NoOperationIsEnabled)
+        if (WebProject.ReadOnlyMode == ReadOnlyMode.ReadOnly)
         {
             // A null storeInformation still runs the dependency checks, before and after the
             // delete.
@@ -367,7 +367,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             }
             base.Delete(storeInformation);
             WebProject.DataQuerier?.ExecuteNonQuery(
-                commandText: @"DELETE FROM [AssetCategory]
+                sql: @"DELETE FROM [AssetCategory]
                     WHERE [ID]=@ID",
                 parameters: WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", _id)),
                 cacheInformation: new DataCacheInformation("AssetCategory"));
@@ -403,8 +403,8 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             throw new ZpRuntimeBusinessLogicException(
                 string.Format(
                     Resources.Str_WebAssetCategory_TheCategoryMustBeOfType,
-                    AssetType.File.GetEnumDescription(),
-                    Type.GetEnumDescription()));
+                    Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(AssetType.File),
+                    Ralvenor.VoyagerLibrary.Tools.StringHelper.GetEnumDescription(Type)));
         }
     }
     public void ResetID()

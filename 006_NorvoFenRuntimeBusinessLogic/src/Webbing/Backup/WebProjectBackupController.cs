@@ -34,6 +34,7 @@ using Image = System.Drawing.Image;
 using FileAttributes = ZetaLongPaths.Native.FileAttributes;
 using ZetaLongPaths;
 using NorvoFen.RuntimeBase.Files;
+using NorvoFen.RuntimeBase.ThreadPooling;
 
 // ReSharper disable StringLiteralTypo
 
@@ -160,7 +161,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           var mdbConnStrList =
             new List<SmartConnectionString>();
           if (this._webProject.DatabaseInformation.DatabaseType ==
-              WebDatabaseType.MicrosoftJet)
+              WebDatabaseType.Jet)
           {
             var mdbConnStr =
               this._webProject.DatabaseInformation.ConnectionString;
@@ -365,7 +366,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           finally
           {
             if (this._webProject.DatabaseInformation.DatabaseType ==
-                WebDatabaseType.MicrosoftJet)
+                WebDatabaseType.Jet)
             {
               // let's open all similar database connections
               // and reset the timeout counter.
@@ -555,7 +556,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
       if (this._webProject != null)
       {
-        this._webProject.Close(false);
+        this._webProject.Close(WaitFinishedInfo.MainGroup, false);
       }
 
       try
@@ -1139,7 +1140,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFolderPath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFolderPath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&
@@ -1153,7 +1154,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
       {
         this.pumpProgress();
 
-        FileAttributes fileAttributes = sourceFilePath.Attributes;
+        FileAttributes fileAttributes = (FileAttributes)sourceFilePath.Attributes;
 
         return (
           ((fileAttributes & FileAttributes.Hidden) == 0) &&

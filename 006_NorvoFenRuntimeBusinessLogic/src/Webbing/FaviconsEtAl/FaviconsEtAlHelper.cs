@@ -66,8 +66,7 @@ public sealed class FaviconsEtAlHelper
         {
             transferDirectory.SafeGetFiles($"{FileNameAlt32x32PngPrefix}.*").ForEach(f => f.SafeDelete());
 
-            var controller = new FaviconsEtAlController(_project);
-            controller.LatestImportDate = DateTime.Now;
+            new FaviconsEtAlController(_project).LatestImportDate = DateTime.Now;
 
             return;
         }
@@ -80,7 +79,7 @@ public sealed class FaviconsEtAlHelper
 
         FileInfo? target = transferDirectory.CombineFile($"{FileNameAlt32x32PngPrefix}.png");
         // Importing the file already at the target would delete it before copying.
-        if (target.EqualsNoCase(alt32x32PngFilePath))
+        if (target.FullName.EqualsNoCase(alt32x32PngFilePath))
         {
             return;
         }
@@ -115,7 +114,7 @@ public sealed class FaviconsEtAlHelper
         FileInfo? target = transferDirectory.CombineFile(fileName);
 
         // The self-import check runs before deletion, otherwise the source file would be removed.
-        if (target.EqualsNoCase(imageFilePath))
+        if (target.FullName.EqualsNoCase(imageFilePath))
         {
             return;
         }
@@ -132,7 +131,7 @@ public sealed class FaviconsEtAlHelper
 
         // SVG and WebP files are kept as is; other images larger than 1024 in either dimension are
         // scaled down.
-        if (!target.IsSvgImage() && !target?.FullName.IsWebPImageFilePath())
+        if (!target.IsSvgImage() && !ProducerImageHelper.IsWebPImageFilePath(target?.FullName))
         {
             var maxSize = new Size(1024, 1024);
             if (target is not null)

@@ -16,7 +16,6 @@ using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBase.Images.Exif;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
-using NorvoFen.RuntimeBusinessLogic.Rendering.Contexts;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Attributes;
@@ -355,9 +354,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			switch (imageFileVersion)
 			{
 				case ImageFileVersion.WorkingCopy:
-					return _visualWorkingCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					return ProducerStringHelper.MakeValidFileName(_visualWorkingCopyOutputFileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 				case ImageFileVersion.ContentCopy:
-					return _visualContentCopyOutputFileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					return ProducerStringHelper.MakeValidFileName(_visualContentCopyOutputFileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
 			}
@@ -381,10 +380,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 			switch (imageFileVersion)
 			{
 				case ImageFileVersion.WorkingCopy:
-					_visualWorkingCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					_visualWorkingCopyOutputFileName = ProducerStringHelper.MakeValidFileName(fileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
 				case ImageFileVersion.ContentCopy:
-					_visualContentCopyOutputFileName = fileName.MakeValidFileName(new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
+					_visualContentCopyOutputFileName = ProducerStringHelper.MakeValidFileName(fileName, new ValidFileOrFolderNameParameters() { ForceLowerCase = false });
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("imageFileVersion", imageFileVersion, null);
@@ -593,7 +592,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 
 			// WebP dimensions are tried first. Other formats go through ImageAssetReader.
 			Size webPSize = default;
-			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, ref webPSize))
+			if (ProducerImageHelper.TryGetWebPImageDimensions(filePath, out webPSize))
 			{
 				return webPSize;
 			}

@@ -213,8 +213,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // destination name.
             ZspSafeFileOperations.SafeDeleteFile(imageAsset.GetFilePath(ImageFileVersion.WorkingCopy));
 
-            FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.Automatic);
-            ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile);
+            FileInfo destFile = ProducerFileHelper.GenerateUniqueDstFilePath(new FileInfo(sourceFilePath), imageAsset.WebProject.SettingsGeneral.MediaWorkingCopyImagesFolder, FileUniqueMode.RealLookup);
+            ZspSafeFileOperations.SafeMoveFile(sourceFilePath, destFile.FullName);
 
             imageAsset.SetFileName(ImageFileVersion.WorkingCopy, destFile.Name);
             string contentCopySuggestedFileName = imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);

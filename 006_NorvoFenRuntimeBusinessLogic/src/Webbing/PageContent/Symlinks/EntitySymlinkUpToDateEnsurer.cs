@@ -9,6 +9,10 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks.Help
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Symlinks.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Symlinks;
 
@@ -50,7 +54,7 @@ public sealed class EntitySymlinkUpToDateEnsurer
 			{
 				// Runs inline when asked to, or when already on a background thread, so work isn't
 				// queued a second time.
-				if (enqueueInThreadPool == ThreadPoolUsage.NoThreadPool || Thread.CurrentThread.IsBackground == true)
+				if (enqueueInThreadPool == ThreadPoolUsage.CallDirectly || Thread.CurrentThread.IsBackground == true)
 				{
 					check();
 				}

@@ -46,7 +46,7 @@ public static class FileAssetModelExtensions
 
         // Renames the source file when the target name is already taken, so existing files are not
         // overwritten.
-        var checkedSourcefileName = ProducerFileHelper.GenerateUniqueDstFilePath(file.SourceFilePath, file.SourceFilePath.Directory!, FileUniqueMode.LegacyNameCollison);
+        var checkedSourcefileName = ProducerFileHelper.GenerateUniqueDstFilePath(file.SourceFilePath, file.SourceFilePath.Directory!, FileUniqueMode.JustUnique);
         file.SourceFileName = checkedSourcefileName.Name;
         // Falls back to the model name when the output file name is empty. Name then takes the
         // final unique output name, so model.Name is replaced.
@@ -63,7 +63,7 @@ public static class FileAssetModelExtensions
         {
             var dataExternalFile = new FileInfo(model.DataExternalFilePath!);
             // Overwrites the destination, which by now may carry the unique name chosen above.
-            dataExternalFile.CopyTo(file.SourceFilePath, true);
+            dataExternalFile.CopyTo(file.SourceFilePath.FullName, true);
         }
         model.DynamicSettings?.ForEach(cm => file.DynamicSettings[cm.Item1] = cm.Item2);
         return file;

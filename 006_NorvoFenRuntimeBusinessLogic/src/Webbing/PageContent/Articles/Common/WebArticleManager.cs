@@ -19,6 +19,11 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Ralvenor.VoyagerLibrary.Logging;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
+using Ralvenor.VoyagerLibrary.Data;
 
 /// <summary>
 /// Dient der Datenbankkommunikation von WebArticle.
@@ -78,7 +83,7 @@ public class WebArticleManager : WebManagerBase
     {
         // An empty area name matches rows whose Area is NULL or the empty string, since both mean
         // "no area".
-        if (areaName.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(areaName))
         {
             return Convert.ToInt32(WebProject.DataQuerier?.ExecuteValue(@"SELECT MAX([Position]) 
                         FROM [PageItem] 
@@ -144,7 +149,7 @@ public class WebArticleManager : WebManagerBase
     public List<WebArticle> GetArticlesByArticleStyleName(string styleName)
     {
         // An empty style name returns an empty list without querying.
-        if (styleName.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(styleName))
         {
             return new List<WebArticle>();
         }

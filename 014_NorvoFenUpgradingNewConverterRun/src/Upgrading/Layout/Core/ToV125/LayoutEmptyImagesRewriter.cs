@@ -37,7 +37,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
                 return;
             }
 
-            var templateReadController = new ScopedVariantReadController(new FolderScopeSearchContext(webProject.Context.GlobalFolderEnvironment, webProject.Context.CachingEnvironment, webProject));
+            var templateReadController = new ScopedVariantReadController(new FolderScopeSearchContext(webProject.Context.GlobalFolderEnvironment, webProject.Context.CachingEnvironment, webProject.Context.PersistanceEnvironment, webProject));
             var variants = templateReadController.ReadAllVariants(layout);
             // A layout with no variants is left unchanged.
             if (!variants.Any())
@@ -64,17 +64,17 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
             switch (variant.Scope)
             {
                 case FolderScope.Global: return false;
-                case FolderScope.Local:
+                case FolderScope.Layout:
                     switch (layout.Scope)
                     {
                         case FolderScope.Global: return false;
-                        case FolderScope.Local: return false;
-                        case FolderScope.Stage: return true;
-                        case FolderScope.Folder: return true;
+                        case FolderScope.Layout: return false;
+                        case FolderScope.User: return true;
+                        case FolderScope.Project: return true;
                         default: throw new ArgumentOutOfRangeException();
                     }
-                case FolderScope.Stage: return true;
-                case FolderScope.Folder: return true;
+                case FolderScope.User: return true;
+                case FolderScope.Project: return true;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

@@ -28,7 +28,7 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Main
         public static ZlpDirectoryInfo NewPackagingBaseFolderPath
         {
             // Subfolder of the assembly's folder holding the new packaging.
-            get { return exeBaseFolderPath.CombineDirectory("PackagingV14");  }
+            get { return exeBaseFolderPath.CombineDirectory("PackagingV125"); }
         }
     }
 }
