@@ -24,6 +24,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 #endregion
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles

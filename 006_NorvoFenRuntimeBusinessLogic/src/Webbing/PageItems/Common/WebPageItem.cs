@@ -734,7 +734,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 				WebProject.InheritancePropagationManager.NotifyPageItemChanged	(this, InheritancePageItemNotifyMode.AfterDelete);
 
-				ParagraphDeletionController.CheckDeleteEmptyColumn			(paragraphColumn);
+				PageContent.ParagraphColumns.Deletion.ParagraphColumnDeletionController.CheckDeleteEmptyColumn			(paragraphColumn);
 			}
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using PageItemPositionInfo = NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common.ArticlePositionInfo;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
 
