@@ -195,7 +195,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             }
 
             // ID is passed so that this item's own ObjectID does not count as a clash.
-            if (!string.IsNullOrEmpty(ObjectID) && WebProject.PageItemManager.IsPageItemObjectIDInUse(ObjectID, ID))
+            if (!string.IsNullOrEmpty(ObjectID) && WebProject.ArticleManager.IsArticleObjectIDInUse(ObjectID, ID))
             {
                 throw new ValidationException(Resources.Str_WebDatabase_PleaseSpecifyAnotherObjectID);
             }

@@ -752,7 +752,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 			_pageID																	= newPage.ID;
 			_id																		= 0;
-			_objectID																= WebProject.PageItemManager.GeneratePageItemObjectID(_name, -1);
+			_objectID																= WebProject.ArticleManager.GenerateArticleObjectID(_name, -1);
 			_createDate																= DateTime.Now;
 			_creatorName															= WebProject.SettingsGeneral.CurrentUserSamName;
 
