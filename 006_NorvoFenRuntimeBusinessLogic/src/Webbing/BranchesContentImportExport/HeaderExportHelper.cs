@@ -25,7 +25,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
             // inactive, with the "SingleHeader" style.
             if (columns.Count != 1) return false;
 
-            var articles = columns[0].GetArticles(ArticleRetrieveActiveMode.ActiveAndInactive);
+            var articles = columns[0].GetArticles(ArticleActiveMode.All);
             if (articles.Count != 1) return false;
 
             return articles[0].StyleName.EqualsNoCase(HeaderStyleName);

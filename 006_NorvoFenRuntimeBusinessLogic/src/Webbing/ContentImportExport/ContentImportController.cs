@@ -79,7 +79,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
                 WebPageCollection pages = _project.PageManager.GetAllProjectFolderPagesDeep(
                     folder.ID,
                     PageActiveMode.All,
-                    PageRetrieveDirtyMode.DirtyAndClean,
+                    PageDirtyMode.All,
                     StoreInformation.All);
 
                 // Pages are deleted before their folder is deleted.
