@@ -6,6 +6,8 @@ namespace NorvoFen.RuntimeBusinessLogic.BatchProcessing
     /// </summary>
     public class BatchProcessingGuard
         {
+        public bool IsActive { get; set; }
+
         public bool IsProcessingFirstItem { get; set; }
 
         public bool IsProcessingLastItem { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using PageItemPositionInfo = NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common.ArticlePositionInfo;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
 
