@@ -31,7 +31,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
         }
 
         /// <summary>
-        /// Copies a page item into a column as a new item. Only article and database items can be
+        /// Copies a page item into a column as a new item. Only article items can be
         /// copied; any other type throws.
         /// </summary>
         public static void CopyPageItemToParagraphColumnIncludingAssets(
@@ -45,9 +45,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 		    {
 		    case PageItemType.Article:
 			    destinationPageItem = new WebArticle(webProject);
-			    break;
-		    case PageItemType.Database:
-			    destinationPageItem = new WebDatabase(webProject);
 			    break;
 		    default:
 			    throw new Exception(string.Format("Unknown source page item type '{0}'.",

@@ -216,7 +216,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
         /// </summary>
         public WebArticleStyle GetStyle(WebStyleLookupKind lookupKind = WebStyleLookupKind.Bubble)
         {
-            return _style ?? WebProject.StyleManager.GetArticleStyleByName(StyleName, lookupKind);
+            return _style ?? WebArticleStyle.GetArticleStyleByName(WebProject, StyleName, lookupKind);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 
             _excerpt = string.Empty;
             Index = string.Empty;
-            bool wantIncludeInIndex = WebDependencyManager.WantIncludeInIndex(this);
+            bool wantIncludeInIndex = GetStyle() is not { IncludeInSearchIndex: false };
             if (wantIncludeInIndex)
             {
                 // The item name always comes first in the index, followed by a space.
@@ -238,7 +238,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 
             // This looks up the style by name and does not use the assigned _style, unlike
             // GetStyle.
-            WebArticleStyle style = WebProject.StyleManager.GetArticleStyleByName(StyleName);
+            WebArticleStyle style = WebArticleStyle.GetArticleStyleByName(WebProject, StyleName);
 
             bool useFormatString = false;
 

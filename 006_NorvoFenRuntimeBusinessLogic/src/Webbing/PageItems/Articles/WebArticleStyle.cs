@@ -39,6 +39,30 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
 
       #endregion
 
+      #region public static WebArticleStyle GetArticleStyleByName(WebProject webProject, string name, WebStyleLookupKind lookupKind)
+
+      /// <summary>
+      /// Reads the style of the given name from [ArticleStyle]; a Bubble lookup asks the next
+      /// project of the bubble chain when this project has no row. The style is bound to the
+      /// project asked first.
+      /// </summary>
+      public static WebArticleStyle GetArticleStyleByName(WebProject webProject, string name, WebStyleLookupKind lookupKind = WebStyleLookupKind.Bubble)
+      {
+         DataRow row = webProject.DataQuerier.ExecuteRow(@"SELECT * FROM [ArticleStyle] WHERE [Name]=@Style",
+            webProject.DataQuerier.CreateParameterCollection(webProject.DataQuerier.CreateParameter("@Style", name)),
+            new DataCacheInformation("ArticleStyle"));
+         if (row == null)
+         {
+            WebProject next = lookupKind == WebStyleLookupKind.Bubble ? webProject.GetNextWebProjectInBubbleChain() : null;
+            return next == null ? null : GetArticleStyleByName(next, name, lookupKind);
+         }
+         WebArticleStyle retval = new WebArticleStyle(webProject);
+         retval.Load(row);
+         return retval;
+      }
+
+      #endregion
+
       #region public static string None
 
       public static string None

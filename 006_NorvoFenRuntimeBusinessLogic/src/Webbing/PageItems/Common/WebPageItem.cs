@@ -153,9 +153,37 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			set { _paragraphColumnID = value == null ? 0 : value.ID; }
 		}
 
+		/// <summary>
+		/// Loads the page item of the given ID from [PageItem]; only articles are built (the
+		/// database page item stands only in the older generation).
+		/// </summary>
+		private WebPageItem getPageItemByID(int id)
+		{
+			DataRow row = WebProject.DataQuerier.ExecuteRow(@"SELECT * FROM [PageItem] WHERE [ID]=@ID",
+				WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", id)),
+				new DataCacheInformation("PageItem"));
+			if (row == null || ConvertHelper.ToInt32(row["Type"]) != (int)PageItemType.Article)
+				return null;
+			var item = new Articles.WebArticle(WebProject);
+			item.Load(row);
+			return item;
+		}
+
+		/// <summary>
+		/// A changed, moved or deleted page item makes its page dirty (the dependency manager's
+		/// checks take the newer page content entities).
+		/// </summary>
+		private void checkDependencies(DependencyCheckMode checkMode, StoreInformation storeInformation)
+		{
+			var page = checkMode == DependencyCheckMode.AfterDelete ? null : Page;
+			if (page != null && checkMode != DependencyCheckMode.BeforeStore)
+				WebProject.DependencyManager.SetPageDirty(page, storeInformation,
+					"Page item " + ID + " " + checkMode + ".", WebDependencyManager.MenuCacheRelevance.DoesNotAffectMenuCache);
+		}
+
 		public WebPageItem InheritedFromPageItem
 		{
-			get																							{ return WebProject.PageItemManager.GetPageItemByID(_inheritedFromPageItemID); }
+			get																							{ return getPageItemByID(_inheritedFromPageItemID); }
 			set																							{ _inheritedFromPageItemID = value == null ? 0 : value.ID; }
 		}
 
@@ -511,7 +539,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				if (!IsBatchProcessing || BatchProcessingGuard.IsProcessingFirstItem)
 				{
 					if (storeInformation == null || storeInformation.MustCheckDependencies)
-						WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeStore, storeInformation);
+						checkDependencies(DependencyCheckMode.BeforeStore, storeInformation);
 				}
 
 				// Base Store()
@@ -535,7 +563,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				if (!IsBatchProcessing || BatchProcessingGuard.IsProcessingLastItem)
 				{
 					if (storeInformation == null || storeInformation.MustCheckDependencies)
-						WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.AfterStore, storeInformation);
+						checkDependencies(DependencyCheckMode.AfterStore, storeInformation);
 				}
 			}
 		}
@@ -715,7 +743,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 				// Dependency Check
 				if (storeInformation == null || storeInformation.MustCheckDependencies)
-					WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.BeforeDelete, storeInformation);
+					checkDependencies(DependencyCheckMode.BeforeDelete, storeInformation);
 
 				// Base Delete()
 				base.Delete(storeInformation);
@@ -730,9 +758,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 																						new DataCacheInformation("PageItem"));
 
 				if (storeInformation == null || storeInformation.MustCheckDependencies)
-					WebProject.DependencyManager.CheckDependencies(this, DependencyCheckMode.AfterDelete, storeInformation);
-
-				WebProject.InheritancePropagationManager.NotifyPageItemChanged	(this, InheritancePageItemNotifyMode.AfterDelete);
+					checkDependencies(DependencyCheckMode.AfterDelete, storeInformation);
 
 				PageContent.ParagraphColumns.Deletion.ParagraphColumnDeletionController.CheckDeleteEmptyColumn			(paragraphColumn);
 			}
@@ -997,7 +1023,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 																	// the dependency check, not the full BeforeStore
 																	// check done by Store.
 																	if (storeInformation == null || storeInformation.MustCheckDependencies)
-																		WebProject.DependencyManager.CheckDependenciesPosition(this, DependencyCheckMode.BeforeStore, storeInformation);
+																		checkDependencies(DependencyCheckMode.BeforeStore, storeInformation);
 
 																	using (var updater										= WebProject.DataQuerier.CreateUpdater())
 																	{
@@ -1015,7 +1041,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 																	}
 
 																	if (storeInformation == null || storeInformation.MustCheckDependencies)
-																		WebProject.DependencyManager.CheckDependenciesPosition(this, DependencyCheckMode.AfterStore, storeInformation);
+																		checkDependencies(DependencyCheckMode.AfterStore, storeInformation);
 																}
 															});
 		}

@@ -71,9 +71,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common {
 
       
 
-        public static void CopyDatabaseImages(WebDatabase copyFromDatabase, WebDatabase copyToDatabase) {
-        }
-
         /// <summary>
         /// Copies every image the source article references and rewrites the target's links to
         /// point at the copies.
