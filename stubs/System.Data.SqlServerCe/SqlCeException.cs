@@ -53,5 +53,6 @@ namespace System.Data.SqlServerCe
         internal SqlCeFlushFailureEventArgs(SqlCeErrorCollection errors) => Errors = errors;
 
         public SqlCeErrorCollection Errors { get; }
+        public string Message => Errors.Count > 0 ? Errors[0].Message : null;
     }
 }

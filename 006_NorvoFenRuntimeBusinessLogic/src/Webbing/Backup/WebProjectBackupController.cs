@@ -168,7 +168,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
             // Open Jet connections are closed so the .mdb file can be read; they are reopened in
             // the finally block from mdbConnStrList.
-            ConnectionPoolGuardingAccessMdbConnection.CloseAllSimilar(
+            ConnectionPoolGuardingConnection.CloseAllSimilar(
               mdbConnStr);
 
             mdbConnStrList.Add(mdbConnStr);
@@ -212,7 +212,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
             if (includeTemplates)
             {
-              WebSettingsTemplateLink[] templates =
+              var templates =
                 this._webProject.SettingsTemplateLink.TemplateLinks;
               if (templates != null)
               {
@@ -236,7 +236,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
             if (includeCurrentLayout)
             {
-              Layout layout =
+              var layout =
                 this._webProject.SettingsLayout.Layout;
               if (layout != null)
               {
@@ -281,7 +281,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
               compressInfos, progress, backupZipFilePath);
 
             WebPublishingServer server =
-              this._webProject.SettingsPublishing.PrimaryPublishingServer;
+              this._webProject.SettingsPublishing.PublishingServer;
 
             if (wantPublishToWebServer && (server != null))
             {
@@ -289,6 +289,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
               PublishingEngineConfigFactory engineConfigFactory =
                 new PublishingEngineConfigFactory(server,
+                  new Publishing.Testing.SimpleWwwAddressHolder(this._webProject.SettingsGeneral.WwwAddress),
                   new MinimalPublishingEventSink(progress));
 
               BasePublishingEngine basePuberEngine =
@@ -372,7 +373,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
               // and reset the timeout counter.
               foreach (var mdbConnStr in mdbConnStrList)
               {
-                ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(
+                ConnectionPoolGuardingConnection.OpenAllSimilar(
                   mdbConnStr);
               }
             }
@@ -617,8 +618,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
               if (directoryName != null)
               {
-                ProducerFileHelper.CheckCreateFolder(
-                  new ZlpDirectoryInfo(directoryName));
+                new ZlpDirectoryInfo(directoryName).CheckCreate();
               }
 
               // An existing file, such as one copied from the stationary folder, is overwritten by
@@ -805,7 +805,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
               "CreateBackup.DestinationFolderPath"], this._backupEnvironment.BackupFolder.FullName),
             this._backupEnvironment.BackupFolder.FullName));
 
-        return ProducerFileHelper.CheckCreateFolder(initialPath);
+        return initialPath.CheckCreate();
       }
       set
       {
@@ -1072,16 +1072,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
         switch (args.Direction)
         {
-          case LoggingEventArgs.DirectionType.Client:
+          case LoggingEventArgs.DirectionType.FromClient:
             extra = "[FTP-C]";
             break;
-          case LoggingEventArgs.DirectionType.Server:
+          case LoggingEventArgs.DirectionType.FromServer:
             extra = "[FTP-S]";
             break;
-          case LoggingEventArgs.DirectionType.InnerInfo:
+          case LoggingEventArgs.DirectionType.Informative:
             extra = "[FTP-I]";
             break;
-          case LoggingEventArgs.DirectionType.OtherClient:
+          case LoggingEventArgs.DirectionType.Other:
             extra = "[FTP-O]";
             break;
           default:

@@ -85,7 +85,7 @@ public class WebEntityBase : WebObjectBase
         var ret = new StringStringDictionary();
         if (!string.IsNullOrEmpty(values))
         {
-            if (values.IsValidXml("LoadDynamicSettings mit Kontext „" + context + "“."))
+            if (ProducerXmlExtensions.IsValidXml(values, "LoadDynamicSettings mit Kontext „" + context + "“."))
             {
                 var doc = new XmlDocument();
                 doc.LoadXml(NorvoFenXmlHelper.CleanInvalidXmlCharacters(values));

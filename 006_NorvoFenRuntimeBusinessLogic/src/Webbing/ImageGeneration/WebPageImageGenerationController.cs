@@ -105,7 +105,7 @@ public sealed class WebPageImageGenerationController
         {
             LogAndTraceHelper.LogInfo($@"[SCRSHT {information.Stopwatch?.Elapsed:g}] Temporärer Screenshot '{screenShotResult.TemporaryImageFilePath}' existiert nicht.");
             // An old print.png is removed so callers never see a stale image when capture fails.
-            result.ImageFilePath.SafeDeleteFile();
+            result.ImageFilePath.FullName.SafeDeleteFile();
         }
     }
 

@@ -140,4 +140,12 @@ public static class WebPageHierarchyHelper
         // A page is not its own child unless GetAllChildPageIDsDeep returns its own ID.
         return childIDs.Any(idOfAnyChildPage => idOfAnyChildPage == pageToCheck.ID);
     }
+
+    // System.Collections.Generic.ReferenceEqualityComparer is not public on net48.
+    private sealed class ReferenceEqualityComparer : IEqualityComparer<object?>
+    {
+        public static readonly ReferenceEqualityComparer Instance = new();
+        public new bool Equals(object? x, object? y) => ReferenceEquals(x, y);
+        public int GetHashCode(object? obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
+    }
 }

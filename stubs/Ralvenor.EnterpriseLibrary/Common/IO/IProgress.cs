@@ -3,5 +3,6 @@ namespace Ralvenor.EnterpriseLibrary.Common.IO
 {
     public interface IProgress
     {
+        void OnProgress(object sender, System.EventArgs e);
     }
 }

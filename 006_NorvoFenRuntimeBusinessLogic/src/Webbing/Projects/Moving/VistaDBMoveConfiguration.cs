@@ -129,7 +129,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 		{
 			// All pooled Access connections are closed first, so the file is not locked when it is
 			// renamed.
-			ConnectionPoolGuardingAccessMdbConnection.CloseAll();
+			ConnectionPoolGuardingConnection.CloseAll();
 			ProducerFileHelper.MakeOldFile(ZlpPathHelper.Combine(webProjectFolderPath, "content\\content.mdb"));
 		}
 		#endregion

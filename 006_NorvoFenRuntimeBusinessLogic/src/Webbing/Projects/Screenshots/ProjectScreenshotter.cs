@@ -260,7 +260,7 @@ public static class ProjectScreenshotter
             // then the method returns null.
             LogAndTraceHelper.LogWarn(
                 ex,
-                $"[SCRSHT {sw.Elapsed:g}] Fehler '{ex.GetMessageIntelligent()}' beim Projekt-Screenshot-Erstellen.");
+                $"[SCRSHT {sw.Elapsed:g}] Fehler '{ex.Message}' beim Projekt-Screenshot-Erstellen.");
 
             if (info == null || !info.IgnoreErrors)
                 throw;

@@ -35,8 +35,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.HtmlFragmen
          // one, and a user one wins over a project one.
          var dira = new[]
                        {
-                          ((IGlobalFolderEnvironment)_environment).FolderStorageManager.GlobalHtmlFragmentsFolder,
-                          ((IGlobalFolderEnvironment)_environment).FolderStorageManager.UserHtmlFragmentsFolder,
+                          new DirectoryInfo(((IGlobalFolderEnvironment)_environment).FolderStorageManager.GlobalHtmlFragmentsFolder.FullName),
+                          new DirectoryInfo(((IGlobalFolderEnvironment)_environment).FolderStorageManager.UserHtmlFragmentsFolder.FullName),
                           _project.SettingsGeneral.LocalHtmlFragmentsFolder
                        };
 

@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks
 			}
 
 			// Wenn nun der ursprüngliche Container gelöscht wurde, dann sollen auch alle Symlink-Container gelöscht werden
-			ContainerSymlinkHelper.GetContainerIDsThatPointToContainer(this.project, beforeContainerInfo.ContainerID, onlySymlinksForAllPages: false)
+			ContainerSymlinkHelper.GetContainerIDsThatPointToContainer(this.project, beforeContainerInfo.ContainerID, false)
 					.ForEach(symlinkContainerID =>
 					{
 						// A copy that can no longer be loaded is skipped.
@@ -73,7 +73,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks
 			if (relatedContainers.Any())
 			{
 				var container = this.project.ContainerManager.GetContainerByID(beforeContainerInfo.ContainerID);
-				var si = storeInformation.CloneAsEntryPoint(copyFilesIfNotExists: false);
+				var si = storeInformation.CloneAsEntryPoint(false);
 
 				// A standalone target copies in another mode than a container that is itself
 				// linked.

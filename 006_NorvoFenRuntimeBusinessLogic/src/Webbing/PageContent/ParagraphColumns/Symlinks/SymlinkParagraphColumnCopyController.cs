@@ -144,7 +144,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
             paragraphColumn.ContainerID=container.ID;
             paragraphColumn.ParagraphID=paragraph.ID;
 
-            ParagraphColumnCloneController.CopyAndStoreDeepIncludingAssets(paragraphColumn, paragraphColumnAsSymlinkTarget, pageToCopyTo, paragraph, storeInformation, deepCopy: true);
+            ParagraphColumnCloneController.CopyAndStoreDeepIncludingAssets(paragraphColumn, paragraphColumnAsSymlinkTarget, pageToCopyTo, paragraph, storeInformation, true);
             //Merken...
             var otherColumns = paragraph.Columns.Where(p => p.ID!=paragraphColumn.ID).ToList();
 

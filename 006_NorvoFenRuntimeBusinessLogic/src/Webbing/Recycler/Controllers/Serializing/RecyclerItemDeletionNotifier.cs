@@ -58,7 +58,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Recycler.Controllers.Serializing
                 // The target's own ID is filtered out so the recursion never notifies the target
                 // again; the symlinks themselves are not targets, so the recursion stops after one
                 // level.
-                ArticleSymlinkHelper.GetArticlesThatPointToArticle(itemToDelete)
+                ArticleSymlinkHelper.GetArticlesThatPointToArticle(itemToDelete, true)
                                     .Where(o => o.ID != id)
                                     .ForEach(other => this.NotifyAboutToDelete(other, false));
             }

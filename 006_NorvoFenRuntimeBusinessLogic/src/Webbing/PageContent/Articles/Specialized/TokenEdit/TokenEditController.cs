@@ -52,7 +52,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
         public static void PutModel(StringObjectDictionary values, string fieldName, TokenEditModel model)
         {
             values[fieldName + "-token-count"] = model.Tokens?.Length ?? 0;
-            (model.Tokens ?? Array.Empty<string>()).Index().ForEach(p =>
+            MoreLinq.MoreEnumerable.Index(model.Tokens ?? Array.Empty<string>()).ForEach(p =>
             {
                 values[fieldName + $"-token-{p.Key + 1}"] = p.Value;
             });                

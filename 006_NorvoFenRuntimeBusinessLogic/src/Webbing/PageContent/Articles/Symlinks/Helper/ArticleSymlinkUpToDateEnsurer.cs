@@ -22,7 +22,7 @@ public static class ArticleSymlinkUpToDateEnsurer
 
 		// The cloned entry point drops inherited symlink state so copies are stored as a mass
 		// operation, while the processed set stays on the caller's storeInformation.
-		var si = storeInformation.CloneAsEntryPoint(inheritSymlinkRelated: false);
+		var si = storeInformation.CloneAsEntryPoint(false);
 
 		si.ConfigureForMassSymlinkOperations(
 			storeInformation.SymlinkRelated.IsOrderPositionOrVisibilityOnly);

@@ -27,7 +27,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.
             var containersThatPointToOriginality = ContainerSymlinkHelper.GetContainersThatPointToContainer(symlinkTargetContainer.WebProject, symlinkTargetContainer.ID, false);
             // Work uses a cloned entry point with mass-symlink settings, while the
             // processed-container bookkeeping stays on the caller's storeInformation.
-            StoreInformation si = storeInformation.CloneAsEntryPoint(copyCollection: false);
+            StoreInformation si = storeInformation.CloneAsEntryPoint(false);
             si.ConfigureForMassSymlinkOperations(storeInformation.SymlinkRelated.IsOrderPositionOrVisibilityOnly);
             SymlinkCopyMode copyMode = si.SymlinkRelated.IsOrderPositionOrVisibilityOnly ? SymlinkCopyMode.OrderPositionAndCo : SymlinkCopyMode.Everything;
             // Do
