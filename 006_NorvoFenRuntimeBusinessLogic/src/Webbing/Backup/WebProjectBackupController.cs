@@ -355,7 +355,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
           {
             // Cancellation can also arrive wrapped in another exception; that is swallowed as well
             // and every other error is rethrown.
-            if (ExceptionHelper.IsCancelOperationException(ex))
+            if (ex.GetInnermostExceptionOfType(typeof(CancelOperationException)) is CancelOperationException)
             {
               // also ignore
             }
@@ -402,9 +402,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
     /// </summary>
     private string getTitleForFileName()
     {
-      return new WebProjectCreationController(
-        this._host, null).MakeValidFolderName(
-          this._webProject.SettingsGeneral.Title);
+      return WebProjectCreationController.MakeValidFolderName(
+        this._host, this._webProject.SettingsGeneral.Title);
     }
 
     /// <summary>
@@ -541,8 +540,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
       // The new name is made into a valid folder name first, so the returned path may differ from
       // newWebName.
-      var newWebFolderPathName = new WebProjectCreationController(
-        this._host, null).MakeValidFolderName(newWebName);
+      var newWebFolderPathName = WebProjectCreationController.MakeValidFolderName(
+        this._host, newWebName);
 
       var newWebFolderPath =
         PathHelper.Combine(this._host.ProjectsFolder.FullName,

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Common;
+using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.ThreadPooling;
@@ -26,7 +27,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 		public WebChangeLogManager(WebProject webProject)
 			: base(webProject)
 		{
-			_cacheForUseChangeLog = WebProject.Settings.UseChangeLog;
+			_cacheForUseChangeLog = ConvertHelper.ToBoolean(WebProject.SettingsDynamic["UseChangeLog"], false);
 		}
 
 		public void StoreChange(IWebChangeLogProvider changedObject, WebChangeLogOperationType operationType, StoreInformation outputInformation)
@@ -52,7 +53,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ChangeLog
 				                                                                      	};
 				// The write runs on the host thread pool; the caller does not wait for it and sees
 				// no error it raises.
-				WebProject.Host.ThreadPoolManager.QueueWorkItem(StoreChangeWorkItemCallback, storeChangeWorkItemCallbackParams);
+				ThreadPoolManager.Instance.QueueWorkItem("Storing change log item.", StoreChangeWorkItemCallback, storeChangeWorkItemCallbackParams);
 			}
 		}
 

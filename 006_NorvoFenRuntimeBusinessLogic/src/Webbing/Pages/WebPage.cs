@@ -2148,6 +2148,15 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         set { _projectFolderTemplatePageID = value; }
     }
 
+    /// <summary>
+    ///     Whether new pages inside the folder get a default article.
+    /// </summary>
+    public bool ProjectFolderAddNewArticleOnNewPage
+    {
+        get { return _projectFolderAddNewArticleOnNewPage; }
+        set { _projectFolderAddNewArticleOnNewPage = value; }
+    }
+
     private void setLanguageAsAttribute(string l2)
     {
         this.SetAttribute(MetaContentLanguageAttributeName, l2?.Trim().ToLowerInvariant() ?? string.Empty);

@@ -1,3 +1,5 @@
+using NorvoFen.Data.Abstract;
+using NorvoFen.Data.VistaDB;
 using NorvoFen.RuntimeBase.Data.VistaDB;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;
@@ -78,9 +80,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 		#region public SmartConnectionString ConnectionString { get; private set; }
 		public SmartConnectionString ConnectionString { get; private set; }
 		#endregion
-		#region public IAdoNetQuerier DataQuerier { get; private set; }
-		public IAdoNetQuerier DataQuerier { get; private set; }
+		#region public IDataQuerier DataQuerier { get; private set; }
+		public IDataQuerier DataQuerier { get; private set; }
 		#endregion
+
+		// Its view script is empty; the ID column is written like any other (no IDENTITY_INSERT).
+		public bool SupportsViews => false;
+
+		public bool SupportsIdentityInsert => false;
 
 		#region public void SetLegacyConverterMode(Boolean isLegacyConverterMode)
 		public void SetLegacyConverterMode(Boolean isLegacyConverterMode)
@@ -149,7 +156,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 			// stored in ConnectionString.
 			SmartConnectionString tmpConnectionString = new SmartConnectionString(connectionString);
 			//
-			AdoNetVistaDBQuerier querier = new AdoNetVistaDBQuerier();
+			DataVistaDBQuerier querier = new DataVistaDBQuerier();
 			DataQuerier = querier;
 			// Initialize must run before ConnectionString is assigned, because the order matters
 			// to the querier.

@@ -41,7 +41,7 @@ public static class WebArticleImageController
 
                 // The number of groups depends on whether the optional prefix matched, which
                 // decides where the class and the ID sit.
-                var matchGroups = GetEffectiveMatchGroups(match);
+                var matchGroups = match.GetEffectiveMatchGroups();
                 if (matchGroups.Count == 3)
                 {
                     // there is no application-, name- or magic value...

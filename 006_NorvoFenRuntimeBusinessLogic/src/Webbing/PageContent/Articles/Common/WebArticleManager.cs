@@ -7,6 +7,8 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBase.Collections;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBase.Sys.Json;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Reading;
 using NorvoFen.RuntimeBusinessLogic.Hierarchy;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions;
@@ -641,7 +643,7 @@ public class WebArticleManager : WebManagerBase
                  // page, so the LIKE below reaches all descendants, not just direct children.
                  parentPageIDs = $"{ConvertHelper.ToString(WebProject.DataQuerier?.ExecuteTable($@"SELECT [ParentPageIDs] 
                                     FROM [Page] 
-                                    WHERE [ID]={limitToPageAndChildPages.ID}", new DataCacheInformation("Page")))}-{limitToPageAndChildPages.ID}({limitToPageAndChildPages.HierarchyItemTypeName})-";
+                                    WHERE [ID]={limitToPageAndChildPages.ID}", new DataCacheInformation("Page")))}-{limitToPageAndChildPages.ID}({((IHierarchy)limitToPageAndChildPages).HierarchyItemTypeName})-";
                  
                  LogCentral.Current["RSS"].Info("RSS-Artikelabfrage: ParentPageIDs='{0}'", parentPageIDs);
 

@@ -42,7 +42,7 @@ public static class ImageSelectController
 					new List<WebImageAsset> { asset },
 					cancelable,
 					(text) => { },
-					isDemandOnlyOnCached: false);
+					false);
 
 				//
 				// Only remove image from disk if it is not used anywhere
