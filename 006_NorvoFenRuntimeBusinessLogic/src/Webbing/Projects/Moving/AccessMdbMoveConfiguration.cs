@@ -1,3 +1,5 @@
+using NorvoFen.Data.Abstract;
+using NorvoFen.Data.MsAccess;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
@@ -74,9 +76,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 		#region public SmartConnectionString ConnectionString { get; private set; }
 		public SmartConnectionString ConnectionString { get; private set; }
 		#endregion
-		#region public IAdoNetQuerier DataQuerier { get; private set; }
-		public IAdoNetQuerier DataQuerier { get; private set; }
+		#region public IDataQuerier DataQuerier { get; private set; }
+		public IDataQuerier DataQuerier { get; private set; }
 		#endregion
+
+		// Access runs its view script; the ID column is written like any other (no IDENTITY_INSERT).
+		public bool SupportsViews => true;
+
+		public bool SupportsIdentityInsert => false;
 
 		#region public void SetLegacyConverterMode(Boolean isLegacyConverterMode)
 		public void SetLegacyConverterMode(Boolean isLegacyConverterMode)
@@ -90,7 +97,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 		{
 			List<ForeignKeyInfos> infos = new List<ForeignKeyInfos>();
 			//
-			AdoNetMsAccessQuerier querier = (AdoNetMsAccessQuerier)DataQuerier;
+			DataMsAccessQuerier querier = (DataMsAccessQuerier)DataQuerier;
 			foreach (SchemaConstraintInfo constraintInfo in querier.GetConstraintInfos())
 			{
 				if (constraintInfo.ConstraintType == SchemaConstraintType.ForeignKey)
@@ -134,7 +141,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving
 		{
 			ConnectionString = connectionString;
 			//
-			AdoNetMsAccessQuerier querier = new AdoNetMsAccessQuerier();
+			DataMsAccessQuerier querier = new DataMsAccessQuerier();
 			DataQuerier = querier;
 			querier.Initialize(null);
 			// Unlike the VistaDB version, the querier shares the same connection string instance
