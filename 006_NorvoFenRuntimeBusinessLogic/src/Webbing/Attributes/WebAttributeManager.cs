@@ -505,6 +505,44 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 		}
 
 		/// <summary>
+		/// The newer callers' form: unless ignoreSubValues is set, a name the project lacks is
+		/// looked up in its widgets project (as the older two-argument form did). The two trailing
+		/// flags are passed by the callers but nothing tells what they select; they are not read.
+		/// </summary>
+		public string GetGlobalAttribute(string name, string fallBack, bool ignoreSubValues, bool flag2 = false, bool flag3 = false)
+		{
+			var value = GetGlobalAttribute(name);
+			if (string.IsNullOrEmpty(value) && !ignoreSubValues && !WebProject.IsWidgetWebProject)
+			{
+				value = WebProject.WidgetsWebProject.AttributeManager.GetGlobalAttribute(name);
+			}
+			return string.IsNullOrEmpty(value) ? fallBack : value;
+		}
+
+		/// <summary>
+		/// Global attribute; with SearchInheritance and without ignoreSubValues the widgets project's
+		/// attribute stands in for a missing one.
+		/// </summary>
+		public WebAttribute GetAttributeByName(string name, AttributeSearchMode searchMode, bool ignoreSubValues = false)
+		{
+			var attribute = GetAttributeByName(name);
+			if (attribute == null && searchMode == AttributeSearchMode.SearchInheritance && !ignoreSubValues && !WebProject.IsWidgetWebProject)
+			{
+				attribute = WebProject.WidgetsWebProject.AttributeManager.GetAttributeByName(name);
+			}
+			return attribute;
+		}
+
+		/// <summary>
+		/// The page's attribute by search mode; ignoreSubValues as in the global form.
+		/// </summary>
+		public WebAttribute GetAttributeByName(WebPage page, string name, AttributeSearchMode searchMode, bool ignoreSubValues)
+		{
+			var attribute = GetAttributeByName(page, name, searchMode);
+			return attribute ?? (page == null ? GetAttributeByName(name, searchMode, ignoreSubValues) : null);
+		}
+
+		/// <summary>
 		/// The value of the (global) attribute of that name; null when there is none.
 		/// </summary>
 		public string GetAttributeValueByName(string name)

@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport
         {
             var project = image.WebProject;
 
-            var usages = ImageAssetUsageDeterminationController.GetUsages(new WebImageAssetCollection {image}, false);
+            var usages = ImageAssetUsageDeterminationController.GetUsages(new WebImageAssetCollection {image}, null, _ => { }, false);
             // An unused image is not header-only, so it is still exported.
             if (usages.Length == 0) return false;
 

@@ -492,7 +492,7 @@ public sealed class LinkCheckingController
 		{
 			// Each wildcard is turned into a regex on every call, and the wildcards are reread
 			// from the project attribute for every URL.
-			var regex = wildcard.ConvertWildcardToRegex();
+			var regex = ProducerStringHelper.ConvertWildcardToRegex(wildcard);
 			if (Regex.IsMatch(url, regex, RegexOptions.IgnoreCase))
 			{
 				return true;
@@ -584,15 +584,10 @@ public sealed class LinkCheckingController
 								result = null;
 							}
 						}
-						catch (HttpRequestException httpEx) when (httpEx.StatusCode == HttpStatusCode.MethodNotAllowed)
+						catch (HttpRequestException)
 						{
-							// Einige Server geben MethodNotAllowed bei HEAD zurück, obwohl die Ressource verfügbar ist.
-							tryGetAfterHead = true;
-						}
-						catch (HttpRequestException httpEx) when (!httpEx.StatusCode.HasValue)
-						{
-							// Fallback: falls HttpClient aus irgendeinem Grund das StatusCode-Feld nicht setzt,
-							// den Fallback-GET versuchen.
+							// On net48 the exception carries no status code (a MethodNotAllowed answer to HEAD
+							// comes back as a response above): try the fallback GET.
 							tryGetAfterHead = true;
 						}
 					}
@@ -641,11 +636,8 @@ public sealed class LinkCheckingController
 		catch (HttpRequestException httpEx)
 		{
 			LogAndTraceHelper.LogWarn(httpEx);
-			// Failures with a status code get the same "URL: code text" format as a status
-			// response; others carry the exception message.
-			return httpEx.StatusCode is { } status
-				? buildHttpStatusMessage(absoluteUri, status, null)
-				: $"URL \"{absoluteUri.OriginalString}\": {httpEx.Message}";
+			// net48's HttpRequestException carries no status code: the message is reported.
+			return $"URL \"{absoluteUri.OriginalString}\": {httpEx.Message}";
 		}
 	}
 
@@ -710,7 +702,7 @@ public sealed class LinkCheckingController
 	/// </summary>
 	private static HttpClient CreateClient(IWebProxy? proxy)
 	{
-		var handler = new SocketsHttpHandler
+		var handler = new HttpClientHandler
 		{
 			AllowAutoRedirect = true,
 			MaxAutomaticRedirections = 50,

@@ -105,7 +105,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings
 			XmlHelper.ReadNode(out wpSer, node.SelectSingleNode("webProxy"));
 			// A proxy string that does not deserialize to a WebProxySerializator leaves no proxy
 			// set.
-			var wpSerDes = wpSer.DeserializeFromString() as WebProxySerializator;
+			var wpSerDes = StringHelper.DeserializeFromString(wpSer) as WebProxySerializator;
 			this._webProxy = wpSerDes == null ? null : wpSerDes.WebProxy;
 
 			LogCentral.Current.LogInfo(string.Format(
@@ -141,7 +141,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings
 				element.AppendChild(wp);
 				// Always writes a webProxy element, also when no proxy is set, so Load reads the
 				// same shape back.
-				wp.InnerText = new WebProxySerializator(this._webProxy).SerializeToString();
+				wp.InnerText = StringHelper.SerializeToString(new WebProxySerializator(this._webProxy as WebProxy));
 			}
 
 			le.LogInfo(

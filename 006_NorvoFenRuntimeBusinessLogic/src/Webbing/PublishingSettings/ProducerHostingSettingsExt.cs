@@ -79,7 +79,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings
 			appendChild(element, "password", _encryptedPassword);
 			appendChild(element, "desiredSubdomain", DesiredSubdomain);
 			appendChild(element, "expect100Continue", Expect100Continue.ToString());
-			appendChild(element, "webProxy", StringHelper.SerializeToString(new WebProxySerializator(WebProxy)));
+			appendChild(element, "webProxy", StringHelper.SerializeToString(new WebProxySerializator(WebProxy as WebProxy)));
 		}
 
 		static void appendChild(XmlElement element, string name, string text)

@@ -87,7 +87,9 @@ public class SatelliteFileTransferSettingsExt : ICloneable
 
         XmlHelper.ReadNode(out string? webProxyStr, node.SelectSingleNode("webProxy"));
         // An absent or unreadable proxy entry yields a null WebProxy.
-        var webProxySer = webProxyStr.DeserializeFromString<WebProxySerializator>(true);
+        WebProxySerializator? webProxySer;
+        try { webProxySer = StringHelper.DeserializeFromString(webProxyStr) as WebProxySerializator; }
+        catch (Exception) { webProxySer = null; }
         WebProxy = webProxySer?.WebProxy;
 
         LogCentral.SafeLogInfo($"[HC {GetHashCode()}]. Finished loading PhpFileTransferSettingsExt.");
@@ -134,10 +136,10 @@ public class SatelliteFileTransferSettingsExt : ICloneable
             {
                 var webProxyElem = doc.CreateElement("webProxy");
                 element.AppendChild(webProxyElem);
-                var webProxySer = new WebProxySerializator(WebProxy);
+                var webProxySer = new WebProxySerializator(WebProxy as WebProxy);
                 // The proxy is written as a serialized string inside the element text, the same
                 // form Load reads back.
-                webProxyElem.InnerText = webProxySer.SerializeToString();
+                webProxyElem.InnerText = StringHelper.SerializeToString(webProxySer);
             }
         }
 

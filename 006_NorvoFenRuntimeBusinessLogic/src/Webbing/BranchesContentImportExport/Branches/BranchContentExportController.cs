@@ -104,12 +104,12 @@ public static class BranchContentExportController
     {
         // An empty or null Name falls back to the sanitized file name, so the attribute is always
         // present.
-        rootNode.AddAttribute("name",
+        ReadWriteHelper.AddAttribute(rootNode, "name",
             string.IsNullOrEmpty(information.Name)
                 ? information.GetValidName().GetFileNameWithoutExtension()
                 : information.Name);
         // The reader parses this with Version.TryParse, so it must stay a dotted version string.
-        rootNode.AddAttribute("version", ProducerAssemblyInformation.ApplicationBuildVersion.ToString());
+        ReadWriteHelper.AddAttribute(rootNode, "version", ProducerAssemblyInformation.ApplicationBuildVersion.ToString());
 
         if (information.ListImage != null)
         {
@@ -124,7 +124,7 @@ public static class BranchContentExportController
             {
                 // Line breaks in the Base64 text are allowed, and the reader decodes the node's
                 // inner text.
-                rootNode.AddChildNode("branchImage",
+                ReadWriteHelper.AddChildNode(rootNode, "branchImage",
                     Convert.ToBase64String(information.ListImage.SaveToBytes(null) ?? [],
                         Base64FormattingOptions.InsertLineBreaks));
             }
@@ -147,22 +147,24 @@ public static class BranchContentExportController
                     folder, new PageWriterInformation
                     {
                         AfterProcessedPage = (_, list) => assetsToExport.AddRange(list),
+                        // Each level's writer settings hand on the next level's (container →
+                        // paragraph → column → article), as the writers read them.
                         ContainerhWriterInformation = new ContainerWriterInformation
                         {
                             AfterProcessedContainer = (_, list) => assetsToExport.AddRange(list),
-                        },
-                        ParagraphWriterInformation = new ParagraphWriterInformation()
-                        {
-                            AfterProcessedParagraph = (_, list) => assetsToExport.AddRange(list)
-                        },
-                        ParagraphColumnWriterInformation = new ParagraphColumnWriterInformation()
-                        {
-                            AfterProcessedParagraphColumn = (_, list) => assetsToExport.AddRange(list)
-                        },
-                        ArticleWriterInformation = new ArticleWriterInformation()
-                        {
-                            AllowDefaultBeforeProcessingArticle = false,
-                            AfterProcessedArticle = (pc, list) => assetsToExport.AddRange(list)
+                            ParagraphWriterInformation = new ParagraphWriterInformation()
+                            {
+                                AfterProcessedParagraph = (_, list) => assetsToExport.AddRange(list),
+                                ParagraphColumnWriterInformation = new ParagraphColumnWriterInformation()
+                                {
+                                    AfterProcessedParagraphColumn = (_, list) => assetsToExport.AddRange(list),
+                                    ArticleWriterInformation = new ArticleWriterInformation()
+                                    {
+                                        AllowDefaultBeforeProcessingArticle = false,
+                                        AfterProcessedArticle = (pc, list) => assetsToExport.AddRange(list)
+                                    }
+                                }
+                            }
                         }
                     }));
             }

@@ -233,7 +233,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
                 xml,
                 NorvoFen.RuntimeBase.Sys.UnicodeString.DetectHtmlEncoding(xml),
                 _project.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
-                NorvoFen.RuntimeBase.Sys.UnicodeString.HtmlCharSetChange.DontChange);
+                NorvoFen.RuntimeBase.Sys.UnicodeString.HtmlCharSetChange.Leave);
             everCreatedRewriteFile = true;
         }
 
@@ -244,7 +244,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
                 xml,
                 NorvoFen.RuntimeBase.Sys.UnicodeString.DetectHtmlEncoding(xml),
                 _project.SettingsGeneral.WriteTextFilesWithBomIfApplicable,
-                NorvoFen.RuntimeBase.Sys.UnicodeString.HtmlCharSetChange.DontChange,
+                NorvoFen.RuntimeBase.Sys.UnicodeString.HtmlCharSetChange.Leave,
                 cancellationToken).ConfigureAwait(false);
             everCreatedRewriteFile = true;
         }
