@@ -40,4 +40,31 @@ internal partial class AssetResources
             resourceCulture = value;
         }
     }
+
+    internal static global::System.Drawing.Bitmap Img_DefaultWidgetStyle
+    {
+        get
+        {
+            object obj = ResourceManager.GetObject("Img_DefaultWidgetStyle", resourceCulture);
+            return ((global::System.Drawing.Bitmap)(obj));
+        }
+    }
+
+    internal static global::System.Drawing.Bitmap Img_FormBlue32
+    {
+        get
+        {
+            object obj = ResourceManager.GetObject("Img_FormBlue32", resourceCulture);
+            return ((global::System.Drawing.Bitmap)(obj));
+        }
+    }
+
+    internal static global::System.Drawing.Bitmap Img_FormBlue16
+    {
+        get
+        {
+            object obj = ResourceManager.GetObject("Img_FormBlue16", resourceCulture);
+            return ((global::System.Drawing.Bitmap)(obj));
+        }
+    }
 }

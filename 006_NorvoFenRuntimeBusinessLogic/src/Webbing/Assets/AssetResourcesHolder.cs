@@ -17,6 +17,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
             get { return _i1 ?? (_i1 = AssetResources.Img_DefaultWidgetStyle); }
         }
 
+        public static Image ImgFormBlue32 => AssetResources.Img_FormBlue32;
+
+        public static Image ImgFormBlue16 => AssetResources.Img_FormBlue16;
+
         #endregion
     }
 }

@@ -272,13 +272,13 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
                     {
                         // The name is made unique with up to 100 tries; if that gives up, the
                         // clashing name is kept.
-                        string newUiName = uiName.MakeUniqueNameOrGiveUp(existingNames, 100);
+                        string newUiName = makeUniqueNameOrGiveUp(uiName, existingNames, 100);
                         if (!string.IsNullOrEmpty(newUiName) && newUiName != uiName)
                         {
                             // UIName is cleared before Name is set, because setting UIName would
                             // overwrite Name.
                             UIName = null;
-                            Name = uiName.MakeUniqueNameOrGiveUp(existingNames, 100);
+                            Name = makeUniqueNameOrGiveUp(uiName, existingNames, 100);
                         }
                     }
                 }
@@ -424,5 +424,20 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
     {
         UIName = uiName;
         Name = name;
+    }
+
+    /// <summary>
+    /// The first of "name (2)", "name (3)", … that none of the existing names has (case ignored);
+    /// null when maxTries candidates are all taken.
+    /// </summary>
+    private static string makeUniqueNameOrGiveUp(string name, string[] existingNames, int maxTries)
+    {
+        for (var i = 2; i <= maxTries + 1; i++)
+        {
+            var candidate = name + " (" + i + ")";
+            if (!existingNames.Any(n => string.Equals(candidate, n, StringComparison.InvariantCultureIgnoreCase)))
+                return candidate;
+        }
+        return null;
     }
 }

@@ -49,4 +49,12 @@ internal class PublishResources
             resourceCulture = value;
         }
     }
+
+    internal static string PhpFileTransferInstructions
+    {
+        get
+        {
+            return ResourceManager.GetString("PhpFileTransferInstructions", resourceCulture);
+        }
+    }
 }

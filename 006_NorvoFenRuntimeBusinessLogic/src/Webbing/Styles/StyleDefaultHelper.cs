@@ -41,7 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
                         }
                         else
                         {
-                            list.Add(new StyleDefault(rawTool.Trim()));
+                            list.Add(new StyleDefault(null, rawTool.Trim()));
                         }
                     }
                 }

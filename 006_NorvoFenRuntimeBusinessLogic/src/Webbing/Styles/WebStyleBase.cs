@@ -35,7 +35,7 @@ using ConvertHelper = Ralvenor.VoyagerLibrary.Common.ConvertHelper;
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 {
     [DebuggerDisplay("Name = {Name}, ID = {ID}")]
-    public abstract class WebStyleBase : WebEntityBase, ISimpleNameValueStorage, IComparable, IComparable<WebStyleBase>, IEquatable<WebStyleBase>, ICloneableExtended
+    public abstract class WebStyleBase : WebEntityBase, IComparable, IComparable<WebStyleBase>, IEquatable<WebStyleBase>, ICloneableExtended
     {
         #region fields
 
@@ -956,7 +956,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
             StyleDefault styleDefault = Defaults.FirstOrDefault(t => String.Equals(t.Name, name, StringComparison.InvariantCultureIgnoreCase));
             if (null != styleDefault)
             {
-                return styleDefault.Value.TrimIntelligent();
+                return styleDefault.Value?.ToString().TrimIntelligent();
             }
             else
             {
@@ -1141,8 +1141,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
         /// <summary>
         /// Forces the top-level field positions to rise strictly in list order. A position not
         /// above the one before it is bumped to the previous one plus one. For example, 1, 1, 3
-        /// becomes 1, 2, 3, and 2, 0 becomes 2, 3. Each real change is logged and marks the style
-        /// as needing a commit, so the corrected positions are saved on the next store.
+        /// becomes 1, 2, 3, and 2, 0 becomes 2, 3. Each real change is logged; the corrected
+        /// positions are saved on the next store, which always writes all field definitions.
         /// </summary>
         private void ensureOrderPositionsSet()
         {
@@ -1157,7 +1157,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
                     {
                         LogCentral.Current.LogInfo(string.Format("Adjusting field def's (ID {0}) order position from {1} to {2}.", fieldDef.ID, currentOrderPosition, correctOrderPosition));
                         fieldDef.OrderPosition = correctOrderPosition;
-                        CommitState = CommitState.CommitNeeded;
                     }
                     previousOrderPosition = correctOrderPosition;
                 }
@@ -1227,7 +1226,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
 
 						// Each linked template, and then the widgets template, has its item
 						// attributes renamed in memory.
-						WebSettingsTemplateLink[] templateLinks = webProject.SettingsTemplateLink.TemplateLinks;
+						var templateLinks = webProject.SettingsTemplateLink.TemplateLinks;
 						if (templateLinks != null)
 						{
 							foreach (var templateLink in templateLinks)

@@ -55,7 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 			if (IsNotDeletable)
 				throw new CannotDeleteProtectedImageException(Resources.ImageProtected);
 			// In any read-only mode the delete is silently skipped.
-			if (WebProject.ReadOnlyMode == WebProjectCloseReadWriteMode.DefaultReadWrite) {
+			if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable) {
 				// A null store information still checks dependencies; only an explicit opt-out
 				// skips it.
 				if (storeInformation == null || storeInformation.MustCheckDependencies)
@@ -79,7 +79,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 				var i = new WebImageAsset(WebProject);
 				// Unlike the branch above, this copies the physical files through the import
 				// controller.
-				WebImageAssetImportController.Copy(storeInformation, i, this);
+				WebImageAssetImportController.Copy(storeInformation, i, this, -1);
 				return i;
 			}
 		}

@@ -230,5 +230,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import {
                 return ResourceManager.GetString("StartDownloading", resourceCulture);
             }
         }
+
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New form.
+        /// </summary>
+        internal static string WebFormAssetController_CreateNewFormWithDefaults_New_form {
+            get {
+                return ResourceManager.GetString("WebFormAssetController_CreateNewFormWithDefaults_New_form", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Form == null.
+        /// </summary>
+        internal static string WebFormAssetElement_Store_Form_is_null {
+            get {
+                return ResourceManager.GetString("WebFormAssetElement_Store_Form_is_null", resourceCulture);
+            }
+        }
     }
 }

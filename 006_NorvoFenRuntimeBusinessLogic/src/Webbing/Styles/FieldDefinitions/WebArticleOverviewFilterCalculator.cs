@@ -100,9 +100,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
                             if (deep)
                             {
-                                // The page is read without the cache, so a deep selection reflects
-                                // the current page tree.
-                                var webPage = _webProject.PageManager.GetPageByID(pageId, Ralvenor.VoyagerLibrary.Data.Caching.DataCacheUsage.NoCaching);
+                                var webPage = _webProject.PageManager.GetPageByID(pageId);
 
                                 sqlPages += getPagesDeepOrString(webPage);
                                 cnt++;
@@ -293,7 +291,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
                 sql += " WHERE [Style] IS NOT NULL AND \r\n\t\t\t\t\t([MetaInfo] IS NULL OR \r\n\t\t\t\t\t[MetaInfo]='' OR \r\n\t\t\t\t\t[MetaInfo]='0') AND (" + filter + ")";
             }
 
-            sql += string.Format(" AND [Type]={0} ", (int)PageItemType.Normal);
+            sql += string.Format(" AND [Type]={0} ", (int)PageItems.Common.PageItemType.Article);
 
             if (!string.IsNullOrEmpty(sort))
             {
