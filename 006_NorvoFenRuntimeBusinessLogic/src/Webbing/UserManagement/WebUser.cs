@@ -13,7 +13,7 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using NorvoFen.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using NorvoFen.RuntimeBase.App;
-using NorvoFen.RuntimeBase.DirectoryServices;
+using NorvoFen.LegacyRuntimeBase.DirectoryServices;
 using NorvoFen.RuntimeBase.Model;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Properties;

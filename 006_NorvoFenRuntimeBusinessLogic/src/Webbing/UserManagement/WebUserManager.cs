@@ -11,7 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Properties;
 using NorvoFen.RuntimeBase;
-using NorvoFen.RuntimeBase.DirectoryServices;
+using NorvoFen.LegacyRuntimeBase.DirectoryServices;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Common;

@@ -203,7 +203,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files
 
 			if (_fa.SourceFilePath?.Exists ?? false)
 			{
-				ProducerFileHelper.CopyFile(_fa.SourceFilePath, dstFile, userCopyCallback: null, syncCopy: true);
+				ProducerFileHelper.CopyFile(_fa.SourceFilePath, dstFile);
 			}
 			return destFileAssetTo;
 		}

@@ -5,9 +5,9 @@ using System;
 using System.Xml;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Tools.Text;
-using NorvoFen.RuntimeBase.DirectoryServices;
+using NorvoFen.LegacyRuntimeBase.DirectoryServices;
 using NorvoFen.RuntimeBusinessLogic.Common;
-using ActiveDirectory=NorvoFen.RuntimeBase.DirectoryServices.ActiveDirectory;
+using ActiveDirectory=NorvoFen.LegacyRuntimeBase.DirectoryServices.ActiveDirectory;
 
 
 // ReSharper disable CheckNamespace

@@ -585,7 +585,7 @@ OR [ParagraphColumn].[DynamicSettings] LIKE '%{{2}}<%'", queryOid, queryCatOid, 
                     var languageCode = new Lazy<string>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopLegalEntityController(shopContext).DefaultLanguageCode);
                     var categoryModels = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopCategoryModel?[]>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopCategoryController(shopContext).GetAll());
                     var articleImageModels = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopArticleImageModel[]>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopArticleImageController(shopContext).GetAll());
-                    var articleVariantModels = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopArticleVariantModel[]?>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopArticleVariantController(shopContext).GetAll(onlyEnabled: false));
+                    var articleVariantModels = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopArticleVariantModel[]?>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopArticleVariantController(shopContext).GetAll());
                     var enrichedSettingsModel = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary.ShopEnrichedSettingsModel>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopSettingsController(shopContext).GetSettings(false));
                     var optionValues = new Lazy<NorvoFen.RuntimeBusinessLogic.Shop.ViewModels.ShopOptionValueViewModel[]?>(() => new NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary.ShopOptionValueController(shopContext).GetAllOptionValues());
 

@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 
 			// The previous value is read before any write, so the logo file path stored in the
 			// variant can be replaced after the copy below.
-			var item = LayoutReadWriteImageHelper.DetectItem(layout, logoUniqueID);
+			var item = LayoutReadWriteImageHelper.DetectItem(layout, logoUniqueID, true);
 			var getValueInfo = new LayoutVariantGetValueInfo
 			{
 				ItemUniqueID = item.UniqueID,
@@ -72,10 +72,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport.Read
 
 			// explizit in das Layout-Objekt schreiben
 			new LayoutItemReadWriterHelperController(layout, variant) //
-				.SetItemToLayout(computedWidthUniqueID, model.Width);
+				.SetItemToLayout(computedWidthUniqueID, model.Width, true);
 
 			new LayoutItemReadWriterHelperController(layout, variant) //
-				.SetItemToLayout(computedHeightUniqueID, model.Height);
+				.SetItemToLayout(computedHeightUniqueID, model.Height, true);
 
 			// Datei für das Logo kopieren
 			var strNewFilePath = default(string);
