@@ -24,6 +24,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.RuntimeBusinessLogic.Properties;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 #endregion
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
@@ -194,7 +195,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             }
 
             // ID is passed so that this item's own ObjectID does not count as a clash.
-            if (!string.IsNullOrEmpty(ObjectID) && WebProject.PageItemManager.IsPageItemObjectIDInUse(ObjectID, ID))
+            if (!string.IsNullOrEmpty(ObjectID) && WebProject.ArticleManager.IsArticleObjectIDInUse(ObjectID, ID))
             {
                 throw new ValidationException(Resources.Str_WebDatabase_PleaseSpecifyAnotherObjectID);
             }
@@ -362,7 +363,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles
             string excerpt = base.CalcExcerpt();
             excerpt = excerpt + Index + " ";
 
-            return _values.Keys.Cast<object>().Aggregate(
+            return _values.Keys.Aggregate(
                     excerpt,
                     (current, key) => current + _values[key] + " "
                 );

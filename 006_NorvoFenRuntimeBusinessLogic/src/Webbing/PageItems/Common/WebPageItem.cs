@@ -734,7 +734,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 				WebProject.InheritancePropagationManager.NotifyPageItemChanged	(this, InheritancePageItemNotifyMode.AfterDelete);
 
-				ParagraphDeletionController.CheckDeleteEmptyColumn			(paragraphColumn);
+				PageContent.ParagraphColumns.Deletion.ParagraphColumnDeletionController.CheckDeleteEmptyColumn			(paragraphColumn);
 			}
 		}
 
@@ -752,7 +752,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 			_pageID																	= newPage.ID;
 			_id																		= 0;
-			_objectID																= WebProject.PageItemManager.GeneratePageItemObjectID(_name, -1);
+			_objectID																= WebProject.ArticleManager.GenerateArticleObjectID(_name, -1);
 			_createDate																= DateTime.Now;
 			_creatorName															= WebProject.SettingsGeneral.CurrentUserSamName;
 
@@ -832,7 +832,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 		/// </summary>
 		public int GetAbsoluteOutputSiblingIndex()
 		{
-			var pageItemIDs														= WebProject.PageManager.GetActivePageItemIDs(PageID);
+			var pageItemIDs														= WebProject.PageManager.GetActiveArticleIDs(PageID);
 
 			var index															= 0;
 			foreach (var pageItemID in pageItemIDs)
