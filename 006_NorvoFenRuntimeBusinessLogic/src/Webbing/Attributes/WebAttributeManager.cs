@@ -648,6 +648,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 		/// </summary>
 		public void SetPageAttribute(WebPage page, string name, string value, string categoryName)
 		{
+			SetPageAttribute(page, name, value, categoryName, null);
+		}
+
+		/// <summary>
+		/// The newer callers' form (WebAttributeExtensions.SetAttribute, WebPage's layout values): a
+		/// uiName that is not null and the Entail flag are written as well. What isCalculated and
+		/// the two trailing flags select, nothing in the callers or 020 tells; they are not read.
+		/// </summary>
+		public void SetPageAttribute(WebPage page, string name, string value, string categoryName, string uiName,
+			bool entail = true, bool isCalculated = false, bool flag8 = true, bool flag9 = false)
+		{
 			using (IAdoNetUpdater updater = WebProject.DataQuerier.CreateUpdater())
 			{
 				updater.Open(new DataCacheInformation("Attribute"),
@@ -664,12 +675,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 				row["Value"] = DBHelper.WriteField(value);
 				row["PageItemID"] = DBNull.Value;
 				row["PageID"] = DBHelper.WriteField(page.ID);
-				row["Entail"] = DBHelper.WriteField(true);
+				row["Entail"] = DBHelper.WriteField(entail);
 				row["UniqueStoreID"] = DBHelper.WriteField(Guid.NewGuid());
 
 				if (null != categoryName)
 				{
 					row["Category"] = DBHelper.WriteField(categoryName);
+				}
+
+				if (null != uiName)
+				{
+					row["UIName"] = DBHelper.WriteField(uiName);
 				}
 
 				updater.Update(IdentityControl.AssignGeneratedValueToRow);

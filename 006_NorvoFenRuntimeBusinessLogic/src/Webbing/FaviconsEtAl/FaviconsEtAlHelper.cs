@@ -141,7 +141,7 @@ public sealed class FaviconsEtAlHelper
                 if (imageSize.Width > maxSize.Width || imageSize.Height > maxSize.Height)
                 {
                     using Image? image = ImageHelper.LoadImage(target);
-                    using Image? scaledImage = ImageScaler.ReduceSizeProportionally(image, maxSize.Width, maxSize.Height);
+                    using Image? scaledImage = Ralvenor.EnterpriseLibrary.Tools.ImageScaler.ReduceSizeProportionally(image, maxSize.Width, maxSize.Height);
                     ImageHelper.SaveImage(scaledImage, target);
                 }
             }
