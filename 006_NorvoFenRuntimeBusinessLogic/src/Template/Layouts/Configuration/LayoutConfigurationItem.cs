@@ -26,6 +26,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 		private Type _editorType;
 		private Type _typeConverter;
 		private readonly List<Pair<string, string>> _listEntries = new List<Pair<string, string>>();
+		private XmlAttributeCollection _attributes;
 
 		public LayoutConfigurationItem(Layout layout, LayoutConfigurationGroup group) {
 			this._layout = layout;
@@ -143,8 +144,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration {
 		public Type EditorType { get { return this._editorType; } }
 		public Type TypeConverter { get { return this._typeConverter; } }
 
+		/// <summary>The value of the item node's attribute of that name (the logo item's "widthUniqueID", …); null without one.</summary>
+		public string GetAttributeByName(string name) { return this._attributes?[name]?.Value; }
+
 		internal void Load(XmlNode itemNode, string logicalGroup, bool hasParent) {
 			this.HasParent = hasParent;
+			this._attributes = itemNode.Attributes;
 			XmlHelper.ReadAttribute(out this._linkToUniqueID, itemNode.Attributes["linkToUniqueID"]);
 			XmlHelper.ReadAttribute(out this._uniqueID, itemNode.Attributes["uniqueID"]);
 			XmlHelper.ReadAttribute(out this._name, itemNode.Attributes["name"]);

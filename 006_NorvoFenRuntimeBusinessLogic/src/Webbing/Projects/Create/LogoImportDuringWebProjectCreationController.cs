@@ -77,7 +77,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create
             // is overwritten.
             string imageFileName =
                 ProducerStringHelper.MakeValidFileName(
-                    ZlpPathHelper.GetFileNameFromFilePath(logoSourceImageFilePath), null, true);
+                    ZlpPathHelper.GetFileNameFromFilePath(logoSourceImageFilePath));
 
             string fullImageFilePath = PathHelper.Combine(_layout.StockImagesFolderPath.FullName, imageFileName);
 
