@@ -597,6 +597,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 			GetAttributeByName(page, name, AttributeSearchMode.DoNotSearchInheritance)?.Delete(StoreInformation.All);
 		}
 
+		/// <summary>
+		/// The newer callers' form: ignoreSubValues as in GetAttributeByName.
+		/// </summary>
+		public void DeletePageAttribute(WebPage page, string name, bool ignoreSubValues)
+		{
+			GetAttributeByName(page, name, AttributeSearchMode.DoNotSearchInheritance, ignoreSubValues)?.Delete(StoreInformation.All);
+		}
+
 		public void SetGlobalAttribute(string name, string value)
 		{	
 			SetGlobalAttribute(name, value, null);
