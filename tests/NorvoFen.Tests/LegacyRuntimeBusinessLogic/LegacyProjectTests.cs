@@ -6,6 +6,8 @@ using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using ZetaLongPaths;
 using Xunit;
@@ -72,6 +74,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             }
         }
     
+        [Fact]
+        public void ProjectMoverCopiesTheDatabaseIntoANewVistaDBFile()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+
+            var copy = new BackupDatabaseToAndFromVistaDBController(WebDatabaseType.VistaDB, project.DatabaseInformation.ConnectionString).DoBackup(null);
+
+            var moved = ProjectMoveDatabaseHelper.MakeVistaDBMoveConfiguration(copy).DataQuerier;
+            Assert.Equal("Hello", Convert.ToString(moved.ExecuteValue("SELECT [Name] FROM [PageItem] WHERE [ID] = 1")));
+            Assert.Equal(2, Convert.ToInt32(moved.ExecuteValue("SELECT COUNT(*) FROM [CalculatedPageView]")));
+        }
+
         [Fact]
         public void ExportedContentImportsIntoAnotherProject()
         {

@@ -5,6 +5,8 @@ using System.Net;
 using System.Windows.Forms;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
+using Ralvenor.VoyagerLibrary.Data.Sql;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using VistaDB.Provider;
 using ZetaLongPaths;
@@ -93,8 +95,9 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             using (DbConnection connection = new VistaDBConnection("Data Source=" + file))
             {
                 connection.Open();
-                run(connection, "CREATE TABLE [Settings] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Name] nvarchar(255) NOT NULL, [Value] ntext NULL, [UserName] nvarchar(255) NULL, [ComputerName] nvarchar(255) NULL)");
-                foreach (var table in LegacyTables) run(connection, table);
+                // The project's own schema, as the project mover creates a VistaDB database.
+                var schema = new VistaDBMoveConfiguration();
+                foreach (var sql in AdoNetSqlQuerier.SplitSqlStatementsOnGO(schema.Sql1Tables + "\nGO\n" + schema.Sql2Views)) run(connection, sql);
                 run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('DatabaseVersion', @Value)", databaseVersion.ToString());
                 run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('WebSettingsXml', @Value)", "<settings><general RssGenerationOption=\"DoNotGenerateRssFeed\" /></settings>");
                 run(connection, "INSERT INTO [Settings] ([Name], [Value]) VALUES ('templateLinkSettings', @Value)", templateLinks);
@@ -111,37 +114,6 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             return folder;
         }
 
-        /// <summary>
-        /// The tables of a legacy project's database, with the columns that 020's entities read and write.
-        /// </summary>
-        private static readonly string[] LegacyTables =
-        {
-            "CREATE TABLE [Page] ([ID] int IDENTITY(1,1) PRIMARY KEY, [0] ntext NULL, [Active] bit NULL, [ActiveBegin] datetime NULL, [ActiveEnd] datetime NULL, [AlwaysBuild] bit NULL, [BuildState] int NULL, [ChildCount] ntext NULL, [Creator] ntext NULL, [CurrentEditor] ntext NULL, [DateChanged] datetime NULL, [DateCreated] datetime NULL, [Description] ntext NULL, [DirtyCount] ntext NULL, [ExpirationDate] datetime NULL, [FileName] ntext NULL, [FileType] ntext NULL, [Folder] ntext NULL, [HideInTree] bit NULL, [IndexKeyword] ntext NULL, [IsReferenced] bit NULL, [LastEditor] ntext NULL, [Name] ntext NULL, [ObjectID] ntext NULL, [PageID] int NULL, [PageItem] ntext NULL, [PageItemInheritanceRootPageID] int NULL, [ParentPageID] int NULL, [ParentPageIDs] ntext NULL, [Position] int NULL, [PreviewBuildState] int NULL, [ProjectFolderID] int NULL, [ProjectFolderName] ntext NULL, [Remarks] ntext NULL, [ResponsibleUserSamName] ntext NULL, [ResponsibleUserSamName2] ntext NULL, [RootFolder] ntext NULL, [SeoKeywords] ntext NULL, [Settings] ntext NULL, [SitemapFlag] int NULL, [TargetTarget] ntext NULL, [TargetUrl] ntext NULL, [Template] ntext NULL, [Title] ntext NULL, [TreePath] ntext NULL, [Type] int NULL, [UniqueStoreID] ntext NULL, [Visible] bit NULL)",
-            "CREATE TABLE [PageItem] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Active] bit NULL, [ActiveBegin] datetime NULL, [ActiveEnd] datetime NULL, [AlwaysBuild] bit NULL, [Area] ntext NULL, [Creator] ntext NULL, [DateCreated] datetime NULL, [DateModified] datetime NULL, [DontCache] bit NULL, [DynamicSettings] ntext NULL, [Excerpt] ntext NULL, [FieldValues] ntext NULL, [Index] ntext NULL, [InheritedFromPageItemID] int NULL, [ItemTemplate] ntext NULL, [MetaInfo] int NULL, [Name] ntext NULL, [ObjectID] ntext NULL, [PageID] int NULL, [ParagraphColumnID] int NULL, [ParagraphID] int NULL, [Position] int NULL, [RssFlag] int NULL, [SortBy] ntext NULL, [SortType] int NULL, [Style] ntext NULL, [Type] int NULL, [UniqueStoreID] ntext NULL, [UseInheritanceFromParent] bit NULL, [UseInheritanceToChildren] bit NULL, [UserNameModified] ntext NULL, [WasCopiedFromPageItemID] int NULL)",
-            "CREATE TABLE [Asset] ([ID] int IDENTITY(1,1) PRIMARY KEY, [AssetCategory] ntext NULL, [Attributes] ntext NULL, [CategoryID] int NULL, [CategoryName] ntext NULL, [ContentCopyHeight] ntext NULL, [ContentCopyWidth] ntext NULL, [DateCreated] datetime NULL, [DateModified] datetime NULL, [Description] ntext NULL, [DynamicSettings] ntext NULL, [FormActionUrl] ntext NULL, [FormEMail] ntext NULL, [FormErrorUrl] ntext NULL, [FormErrorUrlTarget] ntext NULL, [FormFieldValues] ntext NULL, [FormGridTemplate] ntext NULL, [FormSubject] ntext NULL, [FormSuccessUrl] ntext NULL, [FormSuccessUrlTarget] ntext NULL, [FoundationFilePath] ntext NULL, [ID1] ntext NULL, [ID2] ntext NULL, [IsDynamicallyLinked] bit NULL, [Name] ntext NULL, [Name1] ntext NULL, [Name2] ntext NULL, [ObjectID] ntext NULL, [OrderPosition] int NULL, [OriginalFileName] ntext NULL, [OutputFileName] ntext NULL, [PrecalculatedRelativeOutputPath] ntext NULL, [Settings] ntext NULL, [SourceFolderAbsolute] ntext NULL, [Type] int NULL, [UICategoryName] ntext NULL, [UniqueID] ntext NULL, [UniqueStoreID] ntext NULL, [Value] ntext NULL, [Value2] ntext NULL, [VisualContentCopyOutputFileName] ntext NULL, [VisualOutputFileNamePrefix] ntext NULL, [VisualWorkingCopyOutputFileName] ntext NULL, [WorkingCopyFileName] ntext NULL)",
-            "CREATE TABLE [Attribute] ([ID] int IDENTITY(1,1) PRIMARY KEY, [ArticleID] int NULL, [Category] ntext NULL, [DynamicSettings] ntext NULL, [Entail] bit NULL, [Name] ntext NULL, [PageID] int NULL, [PageItemID] int NULL, [UIName] ntext NULL, [UniqueStoreID] ntext NULL, [Value] ntext NULL)",
-            "CREATE TABLE [ArticleStyle] ([ID] int IDENTITY(1,1) PRIMARY KEY, [CategoryName] ntext NULL, [DefaultItemTemplateName] ntext NULL, [Description] ntext NULL, [DynamicSettings] ntext NULL, [FieldDefs] ntext NULL, [IncludePageItemInRssFeed] ntext NULL, [IsExplicitInlineEditingStyle] bit NULL, [IsUserSelectable] bit NULL, [Name] ntext NULL, [OrderPosition] int NULL, [PageItemMetaInfo] ntext NULL, [Type] int NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [DatabaseStyle] ([ID] int IDENTITY(1,1) PRIMARY KEY, [CategoryName] ntext NULL, [DefaultItemTemplateName] ntext NULL, [Description] ntext NULL, [DynamicSettings] ntext NULL, [FieldDefs] ntext NULL, [IncludePageItemInRssFeed] ntext NULL, [IsExplicitInlineEditingStyle] bit NULL, [IsUserSelectable] bit NULL, [Name] ntext NULL, [OrderPosition] int NULL, [PageItemMetaInfo] ntext NULL, [Type] int NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [Paragraph] ([ID] int IDENTITY(1,1) PRIMARY KEY, [AreaName] ntext NULL, [OrderPosition] int NULL, [PageID] int NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [ParagraphColumn] ([ID] int IDENTITY(1,1) PRIMARY KEY, [AreaName] ntext NULL, [OrderPosition] int NULL, [PageID] int NULL, [ParagraphID] int NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [AssetCategory] ([ID] int IDENTITY(1,1) PRIMARY KEY, [DynamicSettings] ntext NULL, [IsSelectable] bit NULL, [Name] ntext NULL, [ObjectID] ntext NULL, [ParentID] int NULL, [Type] int NULL, [UIName] ntext NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [User] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Active] bit NULL, [CategoryName] ntext NULL, [Description] ntext NULL, [DomainName] ntext NULL, [DynamicSettings] ntext NULL, [EMail] ntext NULL, [ImportConfigurationUniqueID] ntext NULL, [ImportSourceGuid] ntext NULL, [IsActiveDirectoryUser] bit NULL, [Name] ntext NULL, [Password] ntext NULL, [SamName] ntext NULL, [UniqueStoreID] ntext NULL)",
-            "CREATE TABLE [UserGroup] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Active] bit NULL, [CategoryName] ntext NULL, [Description] ntext NULL, [ImportConfigurationUniqueID] ntext NULL, [ImportSourceGuid] ntext NULL, [Name] ntext NULL, [Role] ntext NULL)",
-            "CREATE TABLE [UserMemberShip] ([ID] int IDENTITY(1,1) PRIMARY KEY)",
-            "CREATE TABLE [Permission] ([ID] int IDENTITY(1,1) PRIMARY KEY, [DynamicSettings] ntext NULL, [EditPage] ntext NULL, [EditPageItem] ntext NULL, [Entail] bit NULL, [P_AddSubPages] int NULL, [P_Audience] int NULL, [P_EditPage] int NULL, [P_EditPageItem] int NULL, [P_Read] int NULL, [PageID] int NULL, [UniqueStoreID] ntext NULL, [UserGroupID] int NULL, [UserID] int NULL, [UserMemberShip] ntext NULL)",
-            "CREATE TABLE [Lock] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Computer] ntext NULL, [ElementID] int NULL, [Type] int NULL)",
-            "CREATE TABLE [PublishFileOperationJob] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Date] datetime NULL, [DynamicSettings] ntext NULL, [IsPublishingAsset] bit NULL, [OriginalID] int NULL, [OriginalSubType] ntext NULL, [OriginalType] ntext NULL, [Path] ntext NULL, [ProjectFolderID] int NULL, [TemplateID] int NULL, [Type] int NULL, [UserReadableName] ntext NULL)",
-            "CREATE TABLE [RenderFileOperationJob] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Date] datetime NULL, [IsPublishingAsset] bit NULL, [OriginalID] int NULL, [OriginalSubType] ntext NULL, [OriginalType] ntext NULL, [OutputFlavor] ntext NULL, [Path1] ntext NULL, [Path2] ntext NULL, [ProjectFolderID] int NULL, [TemplateID] int NULL, [Type] int NULL, [UserReadableName] ntext NULL)",
-            "CREATE TABLE [FileChange] ([ID] int IDENTITY(1,1) PRIMARY KEY, [FileDate] datetime NULL, [FilePath] ntext NULL, [RecordCreateDate] datetime NULL, [Unique] ntext NULL)",
-            "CREATE TABLE [BackpackInfo] ([ID] int IDENTITY(1,1) PRIMARY KEY)",
-            "CREATE TABLE [PageUrlRewriteInfo] ([ID] int IDENTITY(1,1) PRIMARY KEY, [PageID] int NULL, [UrlNew] ntext NULL, [UrlOld] ntext NULL, [WasLive] ntext NULL)",
-            "CREATE VIEW [CalculatedPageView] AS SELECT * FROM [Page]",
-            "CREATE TABLE [KeepAlive] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Computer] ntext NULL, [LastDate] datetime NULL, [MainWindowHandle] int NULL, [User] ntext NULL)",
-            "CREATE TABLE [PageIndexKeyword] ([ID] int IDENTITY(1,1) PRIMARY KEY, [IndexKeyword] ntext NULL, [PageID] int NULL)",
-            "CREATE TABLE [PageKeyword] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Keywords] ntext NULL, [PageID] int NULL)",
-            "CREATE TABLE [PrecalculatedValue] ([ID] int IDENTITY(1,1) PRIMARY KEY, [Name] ntext NULL, [RefUniqueStoreID] int NULL, [Value] ntext NULL)",
-            "CREATE TABLE [DependencyDirtyReason] ([ID] int IDENTITY(1,1) PRIMARY KEY)"
-        };
 
         /// <summary>
         /// Sets a value of the project's settings table.
