@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
+using NorvoFen.Data.SqlCe;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
 using Xunit;
@@ -21,9 +22,9 @@ namespace NorvoFen.Tests.Data
 
         public void Dispose() => File.Delete(_file);
 
-        private SqlCeTestQuerier createQuerier(DataCacheManager cacheManager)
+        private DataSqlCeQuerier createQuerier(DataCacheManager cacheManager)
         {
-            var querier = new SqlCeTestQuerier();
+            var querier = new DataSqlCeQuerier();
             querier.Initialize(cacheManager, _connectionString);
             querier.ExecuteNonQuery("CREATE TABLE [Page] ([ID] int IDENTITY (1,1) NOT NULL, [Name] nvarchar(100) NULL, [Active] bit NOT NULL, " +
                                     "CONSTRAINT [PK_Page] PRIMARY KEY ([ID]))");
