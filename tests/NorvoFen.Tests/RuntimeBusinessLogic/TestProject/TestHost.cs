@@ -1,0 +1,109 @@
+// The tests' host of 006: RuntimeBusinessLogicHost with only what the project jobs need, as 027's MinimumNewHost
+// derives its host (no preview server, no layouts); the per-user folders sit in a temporary folder.
+using System;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using Ralvenor.VoyagerLibrary.Common.InMemoryCaching;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBase.Caching;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
+using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Persistance;
+using NorvoFen.RuntimeBusinessLogic.Preview;
+using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
+{
+    public sealed class TestHost : RuntimeBusinessLogicHost, ICachingEnvironment, IPreviewOutputWebServerEnvironment, IGlobalFolderEnvironment,
+        IPersistanceEnvironment, IThreadPoolEnvironment
+    {
+        private static readonly Lazy<TestHost> _instance = new Lazy<TestHost>(() =>
+        {
+            var host = new TestHost(Path.Combine(Path.GetTempPath(), "NorvoFenTests-" + Guid.NewGuid().ToString("N")));
+            host.InitializeInstance();
+            return host;
+        });
+
+        private DataCacheManager _sqlCacheManager;
+        private MemCacheManager _memCacheManager;
+        private SystemCache _systemCache;
+
+        private TestHost(string packagingFolderPath)
+        {
+            PackagingFolderPath = packagingFolderPath;
+            Directory.CreateDirectory(packagingFolderPath);
+        }
+
+        /// <summary>The started host (started on first use, once per test run).</summary>
+        public static TestHost Instance => _instance.Value;
+
+        /// <summary>The temporary folder that stands for the per-user storage (settings, backups, projects).</summary>
+        public string PackagingFolderPath { get; }
+
+        public override DirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind) =>
+            kind == FolderStorageKind.Packaging ? new DirectoryInfo(PackagingFolderPath) : null;
+
+        protected override void InitializeInstance()
+        {
+            ThreadPoolManager.Instance.SetEnvironment(this);
+            ThreadPoolManager.Instance.Start();
+            base.InitializeInstance();
+        }
+
+        public override string ExpandCommonUrlParameters(string url) => url;
+        public override string HighLevelExpandParameters(string url) => url;
+        public override void ShellExecute(string url) { }
+        public override void NotifyAboutException(Exception x, IWin32Window hint) => throw new Exception("Host notified of an exception.", x);
+        public void NotifyAboutException(Exception x) => NotifyAboutException(x, null);
+        public void ApplyCulture() { }
+
+        public override LayoutManager LayoutManager => null;
+        public override string PreviewWebServerBaseUrl => null;
+        public override string PreviewWebServerGetFileUrl => null;
+        public override string OutputPreviewWebServerBaseUrl => null;
+        public override string PreviewWebServerInlineEditingBaseUrl => null;
+        public override IWebProxy GetProxy() => null;
+        public override bool PauseAllIdleProcessing { get; set; }
+
+        public override DataCacheManager SqlCacheManager
+        {
+            get
+            {
+                if (_sqlCacheManager == null)
+                {
+                    _sqlCacheManager = new DataCacheManager();
+                    _sqlCacheManager.Initialize(new DataCacheManagerConfiguration());
+                }
+                return _sqlCacheManager;
+            }
+        }
+
+        public MemCacheManager MemCacheManager
+        {
+            get
+            {
+                if (_memCacheManager == null)
+                {
+                    _memCacheManager = new MemCacheManager();
+                    _memCacheManager.Initialize(new MemCacheManagerConfiguration());
+                }
+                return _memCacheManager;
+            }
+        }
+
+        public override void ClearSqlCacheManager() => _sqlCacheManager = null;
+        public override void ClearAppCacheManager() => AppCacheManager.ClearAll();
+
+        ISystemCache IPersistanceEnvironment.SystemCache => _systemCache ??= new SystemCache(this);
+
+        string IPreviewOutputWebServerEnvironment.InternalPreviewBaseFullAbsoluteUrl => null;
+        string IPreviewOutputWebServerEnvironment.ExternalPreviewBaseFullAbsoluteUrl => null;
+        string IPreviewOutputWebServerEnvironment.ExternalPreviewBaseFullRootAbsoluteUrl => null;
+        string IPreviewOutputWebServerEnvironment.PreviewWebServerGetFileUrl => null;
+        string IPreviewOutputWebServerEnvironment.PreviewWebServerInlineEditingBaseUrl => null;
+        string IPreviewOutputWebServerEnvironment.ApacheInternalPreviewBaseFullAbsoluteUrl => null;
+        string IPreviewOutputWebServerEnvironment.ApacheExternalPreviewBaseFullAbsoluteUrl => null;
+    }
+}

@@ -1,0 +1,142 @@
+// The shared small web project of 006's tests: made once per run through 006's own code (the configuration file,
+// the database from EmptySqlCe and the Str_ProjectMover_SqlCe_* schema by ProjectMover, pages and articles through
+// the managers), then copied into a fresh folder for each test and loaded through the TestHost.
+using System;
+using System.IO;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
+using ZetaShortPaths;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
+{
+    public sealed class TestWebProject : IDisposable
+    {
+        public const string ConfigurationFileName = "TestProject.zpproject";
+
+        private static readonly Lazy<string> _template = new Lazy<string>(makeTemplate);
+
+        private TestWebProject(string folderPath)
+        {
+            FolderPath = folderPath;
+            Project = Host.ManufactureNewWebProject(false);
+            Project.Load(new ZspFileOrDirectoryInfo(folderPath));
+        }
+
+        public TestHost Host => TestHost.Instance;
+
+        /// <summary>The loaded project (closed by Dispose).</summary>
+        public WebProject Project { get; }
+
+        /// <summary>The project's folder (the configuration file, content\content.sdf), deleted by Dispose.</summary>
+        public string FolderPath { get; }
+
+        /// <summary>A fresh copy of the test project in its own temporary folder, loaded.</summary>
+        public static TestWebProject Create()
+        {
+            var folderPath = NewProjectFolderPath();
+            copyFolder(_template.Value, folderPath);
+            return new TestWebProject(folderPath);
+        }
+
+        /// <summary>A new (not yet existing) folder path below the host's projects folder.</summary>
+        public static string NewProjectFolderPath() =>
+            Path.Combine(TestHost.Instance.ProjectsFolder.FullName, "Test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+
+        /// <summary>
+        /// Makes an empty project in the folder as 006 does: the configuration file, then content\content.sdf from
+        /// EmptySqlCe with the SQL CE schema (ProjectMover in its backup form, from an empty database).
+        /// </summary>
+        public static void CreateEmptyProject(string folderPath)
+        {
+            var contentFolderPath = Path.Combine(folderPath, "content");
+            Directory.CreateDirectory(contentFolderPath);
+            var configFilePath = Path.Combine(folderPath, ConfigurationFileName);
+            new WebProjectSettingsConfigurationFile(configFilePath).Store();
+
+            var emptySourcePath = Path.Combine(contentFolderPath, "empty-source.sdf");
+            File.WriteAllBytes(emptySourcePath, SqlCeMoveConfiguration.EmptySqlCe);
+            var destinationPath = new ProjectMoveDatabaseHelper(configFilePath).MakeSqlCeFilePath();
+            using (var mover = new ProjectMover(ProjectMoveDatabaseHelper.MakeSqlCeMoveConfiguration(emptySourcePath, true),
+                ProjectMoveDatabaseHelper.MakeSqlCeMoveConfiguration(destinationPath, false), destinationPath, configFilePath))
+            {
+                mover.Move();
+            }
+            File.Delete(emptySourcePath);
+        }
+
+        private static string makeTemplate()
+        {
+            var folderPath = NewProjectFolderPath();
+            CreateEmptyProject(folderPath);
+
+            var project = TestHost.Instance.ManufactureNewWebProject(false);
+            project.Load(new ZspFileOrDirectoryInfo(folderPath));
+            try
+            {
+                addContent(project);
+            }
+            finally
+            {
+                project.Close(WaitFinishedInfo.MainGroup, true);
+                ((IDisposable)project).Dispose();
+            }
+            return folderPath;
+        }
+
+        /// <summary>A project folder "/" with the pages "Home" (index) and "About" (its child page "Team").</summary>
+        private static void addContent(WebProject project)
+        {
+            var folder = project.PageManager.FactorNewProjectFolder();
+            folder.Name = "Website";
+            folder.FolderName = "/";
+            folder.Type = PageType.ProjectFolder;
+            folder.IsActive = true;
+            folder.IsVisible = true;
+            folder.Store(StoreInformation.All);
+
+            addPage(folder, "Home", "index", 1);
+            var about = addPage(folder, "About", "about", 2);
+            addPage(about, "Team", "team", 1);
+        }
+
+        private static WebPage addPage(WebPage parent, string name, string fileName, int orderPosition)
+        {
+            var page = parent is WebProjectFolder folder ? WebPageManager.FactorNewPage(folder) : WebPageManager.FactorNewPage(parent);
+            page.Name = name;
+            page.Title = name;
+            page.FileName = fileName;
+            page.FileType = ".html";
+            page.Type = PageType.Page;
+            page.IsActive = true;
+            page.IsVisible = true;
+            page.OrderPosition = orderPosition;
+            page.Store(StoreInformation.All);
+            return page;
+        }
+
+        private static void copyFolder(string source, string destination)
+        {
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
+        }
+
+        public void Dispose()
+        {
+            Project.Close(WaitFinishedInfo.MainGroup, true);
+            ((IDisposable)Project).Dispose();
+            try
+            {
+                Directory.Delete(FolderPath, true);
+            }
+            catch (IOException)
+            {
+                // A file still held open (the database of a project that a test left open) stays in the temporary folder.
+            }
+        }
+    }
+}
