@@ -34,6 +34,8 @@ namespace NorvoFen.Tests.RuntimeBase
             onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem(description, AsynchronousMode.UseBackgroundThreadPool, callback, parameters));
             Assert.True(ThreadPoolManager.Instance.WaitForIdle(TimeSpan.FromSeconds(20)));
             parameters.WaitFinishedTimeout();
+            // Finished is set before the post-execute callback runs: wait for its report too.
+            SpinWait.SpinUntil(() => Volatile.Read(ref reported) != null, TimeSpan.FromSeconds(20));
             return reported;
         }
 
