@@ -445,6 +445,7 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 				WebNotificationEnvironment = this as IWebNotificationEnvironment
 			};
 			WebProject webProject = new WebProject(context, isReadOnly ? ReadOnlyMode.ReadOnly : ReadOnlyMode.Writable);
+			webProject.Context.LayoutAndVariantLocator = new Layouts.Templates.Locator.DefaultLayoutAndVariantLocator(webProject);
 
 			return webProject;
 		}

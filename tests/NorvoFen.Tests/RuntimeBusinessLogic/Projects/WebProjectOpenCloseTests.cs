@@ -20,6 +20,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Projects
                 Assert.Equal(new[] { "Home", "About" }, folder.ChildPages.Cast<NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebPage>().Select(p => p.Name));
 
 
+                var home = project.PageManager.GetPageByID(folder.ChildPages.Cast<NorvoFen.RuntimeBusinessLogic.Webbing.Pages.WebPage>().First().ID);
+                Assert.Equal("Welcome", project.ArticleManager.GetArticles(home).Single().Name);
+                Assert.Equal("readme.txt", project.AssetManager.GetAllFileAssets().Single().Name);
+
                 project.FullyCloseWebProject();
                 Assert.False(project.IsLoaded);
 

@@ -5,6 +5,12 @@ using System;
 using System.IO;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Moving;
@@ -16,6 +22,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
     public sealed class TestWebProject : IDisposable
     {
         public const string ConfigurationFileName = "TestProject.zpproject";
+        public const string LayoutFolderName = "TestLayout";
 
         private static readonly Lazy<string> _template = new Lazy<string>(makeTemplate);
 
@@ -87,9 +94,23 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             return folderPath;
         }
 
-        /// <summary>A project folder "/" with the pages "Home" (index) and "About" (its child page "Team").</summary>
+        /// <summary>
+        /// The layout "TestLayout" in the project's layouts folder (the page template "default" with the areas "Content", two
+        /// columns, and "Sidebar"); a project folder "/" with the pages "Home" (index) and "About" (its child page "Team");
+        /// on "Home" the article "Welcome" in area "Content" (in its container, paragraph and column); the file asset
+        /// "readme.txt" in the file category "Files".
+        /// </summary>
         private static void addContent(WebProject project)
         {
+            var pagesTemplateFolderPath = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName, "templates", "pages");
+            Directory.CreateDirectory(pagesTemplateFolderPath);
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "..", "layout.json"), @"{ ""settings"": { ""version"": ""1.0"" } }");
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.html"), "<html><body></body></html>");
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.json"),
+                @"{ ""name"": ""Default"", ""areas"": [ { ""name"": ""Content"", ""cols"": 2 }, { ""name"": ""Sidebar"" } ] }");
+            project.SettingsLayout.LayoutFolderName = LayoutFolderName;
+            project.SettingsLayout.Store();
+
             var folder = project.PageManager.FactorNewProjectFolder();
             folder.Name = "Website";
             folder.FolderName = "/";
@@ -98,9 +119,33 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             folder.IsVisible = true;
             folder.Store(StoreInformation.All);
 
-            addPage(folder, "Home", "index", 1);
+            var home = addPage(folder, "Home", "index", 1);
             var about = addPage(folder, "About", "about", 2);
             addPage(about, "Team", "team", 1);
+
+            var container = new WebContainer(project) { PageID = home.ID, AreaName = "Content", OrderPosition = 1 };
+            container.Store(StoreInformation.All);
+            var paragraph = new WebParagraph(project) { PageID = home.ID, AreaName = "Content", ContainerID = container.ID, OrderPosition = 1 };
+            paragraph.Store(StoreInformation.All);
+            var column = new WebParagraphColumn(project)
+                { PageID = home.ID, AreaName = "Content", ContainerID = container.ID, ParagraphID = paragraph.ID, OrderPosition = 1 };
+            column.Store(StoreInformation.All);
+            var article = new WebArticle(home)
+            {
+                PageID = home.ID, Name = "Welcome", AreaName = "Content", OrderPosition = 1,
+                ContainerID = container.ID, ParagraphID = paragraph.ID, ParagraphColumnID = column.ID
+            };
+            article.Store(StoreInformation.All);
+
+            var assetSourcePath = Path.Combine(Path.GetTempPath(), "readme-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllText(assetSourcePath, "A file asset of the test project.");
+            new WebAssetCategory(project) { Name = "Files", Type = AssetType.File }.Store(StoreInformation.All);
+            var asset = new WebFileAsset(project);
+            WebFileAssetImportController.PerformFileOperation_Import(asset, new FileInfo(assetSourcePath),
+                project.AssetManager.GetFileAssetCategoryBySourceFolderRelative(string.Empty));
+            asset.Name = "readme.txt";
+            asset.Store(StoreInformation.All);
+            File.Delete(assetSourcePath);
         }
 
         private static WebPage addPage(WebPage parent, string name, string fileName, int orderPosition)
