@@ -1,0 +1,52 @@
+using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Xunit;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.Pages
+{
+    public class PageTreeTests
+    {
+        private static WebPage child(WebPage parent, string name) => parent.ChildPages.Cast<WebPage>().Single(p => p.Name == name);
+
+        [Fact]
+        public void Pages_are_added_moved_and_cloned_deep()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var manager = test.Project.PageManager;
+                var folder = manager.GetAllProjectFolders().Single();
+
+                var contact = WebPageManager.FactorNewPage(folder);
+                contact.Name = "Contact";
+                contact.FileName = "contact";
+                contact.FileType = ".html";
+                contact.Type = PageType.Page;
+                contact.OrderPosition = 3;
+                contact.Store(StoreInformation.All);
+                Assert.Equal(new[] { "Home", "About", "Contact" }, manager.GetAllProjectFolders().Single().ChildPages.Cast<WebPage>().Select(p => p.Name));
+                Assert.Equal(folder.ID, manager.GetPageByID(contact.ID).ProjectFolderID);
+
+                // Move "Team" from "About" to below "Home".
+                var home = child(folder, "Home");
+                var team = child(child(folder, "About"), "Team");
+                team.ParentPage = home;
+                team.Store(StoreInformation.All);
+                Assert.Equal(home.ID, manager.GetPageByID(team.ID).ParentPageID);
+                Assert.Empty(child(manager.GetAllProjectFolders().Single(), "About").ChildPages.Cast<WebPage>());
+
+                // Clone "Home" (its article, its child page "Team") below "About".
+                var about = child(manager.GetAllProjectFolders().Single(), "About");
+                var copy = manager.FactorNewPage();
+                copy.CopyAndStoreDeepFrom(manager.GetPageByID(home.ID), about, StoreInformation.All);
+                Assert.NotEqual(home.ID, copy.ID);
+                Assert.Equal(about.ID, copy.ParentPageID);
+                Assert.NotEqual(home.ObjectID, copy.ObjectID);
+                Assert.Equal("Team", copy.ChildPages.Cast<WebPage>().Single().Name);
+                Assert.Equal("Welcome", test.Project.ArticleManager.GetArticles(copy).Single().Name);
+                Assert.Equal("Welcome", test.Project.ArticleManager.GetArticles(manager.GetPageByID(home.ID)).Single().Name);
+            }
+        }
+    }
+}
