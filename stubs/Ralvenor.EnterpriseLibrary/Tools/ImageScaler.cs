@@ -56,7 +56,8 @@ namespace Ralvenor.EnterpriseLibrary.Tools
         private static Image scale(Image image, int width, int height)
         {
             var result = new Bitmap(width, height);
-            result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+            // libgdiplus reports 0 dpi for a picture that names none (a PNG without pHYs); such a picture keeps the default.
+            if (image.HorizontalResolution > 0 && image.VerticalResolution > 0) result.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             using (var graphics = Graphics.FromImage(result))
             {
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;

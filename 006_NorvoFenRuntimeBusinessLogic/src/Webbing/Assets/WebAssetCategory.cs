@@ -247,7 +247,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
     {
         // Stores happen only when the project allows all operations; otherwise the call returns
         // silently.
-        if (WebProject.ReadOnlyMode != ReadOnlyMode.ReadOnly)
+        if (WebProject.ReadOnlyMode != ReadOnlyMode.Writable)
         {
             return;
         }

@@ -115,11 +115,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Locking
 
 		/// <summary>
 		/// Deletes the locks of windows of this computer that are gone, and every lock whose window has sent no
-		/// keep-alive for four intervals.
+		/// keep-alive for four intervals; a read-only project (the widgets project) is left as it is.
 		/// </summary>
 		public void CleanupLocks()
 		{
-			if (isSingleUserMode) return;
+			if (isSingleUserMode || WebProject.IsReadOnly) return;
 
 			var lockTable = WebProject.DataQuerier.ExecuteTable(
 				@"SELECT *

@@ -28,13 +28,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         {
             // SVG Bilder werden nicht von draw2D bearbeitet
             bool webpNotSupported = ProducerImageHelper.IsWebPImageFilePath(sourceFilePath?.FullName) && !ProducerImageHelper.CanProcessWebPImageFilePath(sourceFilePath?.FullName);
+            // Both the raw copy and the scaler need the target directory to exist first.
+            destinationFilePath.Directory.Create();
             // SVG, animated GIF and WebP files this build cannot process bypass the scaler, so
             // their content and animation reach the destination unchanged.
             if (SvgHelper.IsSvgImage(sourceFilePath) || webpNotSupported || GifHelper.IsAnimatedGif(sourceFilePath))
             {
-                // The scaler path presumably creates folders itself, but the raw copy needs the
-                // target directory to exist first.
-                destinationFilePath.Directory.Create();
                 sourceFilePath.CopyToExact(destinationFilePath, true);
                 return;
             }

@@ -86,25 +86,25 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.TimePlanning.Reminders
         [NotNull]
         public TimePlanningReminderModel StoreReminder([NotNull]TimePlanningReminderModel model)
         {
-            return ZspSimpleFileAccessProtector.Protect(() =>
+            var resetNotifiedFlag = false;
+            ZspSimpleFileAccessProtector.Protect(() =>
             {
                 using var supplementalDatabase = SupplementalDatabaseStorageHelper.GetSupplementalDatabase(_project);
                 var coll = supplementalDatabase.Database.GetCollection<TimePlanningReminderModel>("TimePlanningReminders");
                 // Ids of zero or less are treated as new, so no earlier due time is compared.
                 var byId = model.Id <= 0 ? null : coll.FindOne(i => i.Id == model.Id);
-                var resetNotifiedFlag = byId != null && byId.Due != model.Due;
+                resetNotifiedFlag = byId != null && byId.Due != model.Due;
 
                 coll.Upsert(model);
-
-                if (resetNotifiedFlag)
-                {
-                    // Uses model.Id after the Upsert, which is where a new record would have
-                    // received its Id.
-                    new TimePlanningUserNotifyController(_project.BaseFolderPath).DeleteForReminderByForeign(model.Id, General.TimePlanningGeneralItemType.Reminder);
-                }
-
-                return model;
             });
+
+            // The notified marks live in the same database file: they are deleted once this store has closed it.
+            if (resetNotifiedFlag)
+            {
+                new TimePlanningUserNotifyController(_project.BaseFolderPath).DeleteForReminderByForeign(model.Id, General.TimePlanningGeneralItemType.Reminder);
+            }
+
+            return model;
         }
     }
 }
