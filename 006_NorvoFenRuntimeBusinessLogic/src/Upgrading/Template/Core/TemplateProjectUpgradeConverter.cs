@@ -423,17 +423,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core
 				if (!isUpgraded && (currentVersion < indUpgrade))
 				{
 					// try to call the corresponding private function as:
-					// performUpdateToVersion01
+					// performUpdateToVersion1
 
-					string w = string.Format("performUpdateToVersion{0:00}", indUpgrade);
+					string w = string.Format("performUpdateToVersion{0}", indUpgrade);
 
 					// This is set before the invoke, so it stays true even if the step then
 					// throws.
 					ReallyAnythingDone = true;
 					// Each step is found by name through reflection, so a performUpdateToVersionNN
-					// method must exist for every version from 1 up to LatestDatabaseVersion.
-					// Two-digit names with a leading zero, such as performUpdateToVersion05, are
-					// tried for versions below 10, so those steps need a name the lookup resolves;
+					// method must exist for every version from 1 up to LatestDatabaseVersion;
 					// renaming or removing one fails at run time, not at compile time.
 					GetType().InvokeMember(w,
 						BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.InvokeMethod,

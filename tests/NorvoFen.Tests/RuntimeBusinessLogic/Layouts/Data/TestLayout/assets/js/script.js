@@ -1,0 +1,1 @@
+var testLayout = 1
