@@ -31,7 +31,7 @@ internal static class WidgetResourceFileReader
         {
             // A byte order mark in the file overrides the given encoding; without one, the given
             // encoding is used.
-            using var reader = new StreamReader(stream, encoding, true, -1, false);
+            using var reader = new StreamReader(stream, encoding, true, 1024, false);
             return reader.ReadToEnd();
         });
     }
