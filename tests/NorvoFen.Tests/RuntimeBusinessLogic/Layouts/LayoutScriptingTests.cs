@@ -4,6 +4,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
@@ -12,9 +13,6 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
     {
         private static readonly string layoutFolderPath =
             Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", "TestLayout");
-
-        // TEMP until TestHost lands (the host registers the resolver).
-        static LayoutScriptingTests() => NorvoFen.RuntimeBusinessLogic.Layouts.Configuration.LayoutConfigurationItem.ResolveEditorType += (s, e) => NorvoFen.RuntimeBusinessLogic.Layouts.Configuration.DefaultLayoutEditorTypeResolver.Resolve(e);
 
         /// <summary>
         /// A layout formula runs through the script engine, which calls the colour and number functions.
@@ -42,6 +40,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
         [Fact]
         public void FormulaItemReadsTheVariantsValues()
         {
+            _ = TestHost.Instance; // the started host hands layouts their editor types
             var layout = new Layout(new DirectoryInfo(layoutFolderPath));
             var red = new LayoutVariant(new DirectoryInfo(Path.Combine(layoutFolderPath, "variants", "02-Red")));
 

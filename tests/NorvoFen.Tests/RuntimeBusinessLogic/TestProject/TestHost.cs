@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
 using NorvoFen.RuntimeBusinessLogic.Preview;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
@@ -49,6 +50,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         {
             ThreadPoolManager.Instance.SetEnvironment(this);
             ThreadPoolManager.Instance.Start();
+            // As 027's MinimumNewHost: the host hands layouts their item editor types (layouts load only so).
+            LayoutConfigurationItem.ResolveEditorType += (s, e) => DefaultLayoutEditorTypeResolver.Resolve(e);
             base.InitializeInstance();
         }
 
