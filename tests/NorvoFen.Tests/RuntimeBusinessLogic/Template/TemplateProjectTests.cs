@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes;
+using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Xunit;
+using ZetaLongPaths;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
+{
+    public class TemplateProjectTests
+    {
+        internal static string DataFolderPath(string name) =>
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Template", "Data", name);
+
+        /// <summary>A copy of a data folder in a new temporary folder.</summary>
+        internal static string CopyToTemporaryFolder(string name, string destination = null)
+        {
+            destination ??= Path.Combine(Path.GetTempPath(), "NorvoFenTemplate-" + Guid.NewGuid().ToString("N"), name);
+            copyFolder(DataFolderPath(name), destination);
+            return destination;
+        }
+
+        private static void copyFolder(string source, string destination)
+        {
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
+        }
+
+        /// <summary>
+        /// A template project loads through the host's template projects manager: its text templates (with
+        /// those of the widgets template project in the host's widgets folder) and template files; the host's
+        /// themes (a colour derived from its parent) and a colour scheme load too.
+        /// </summary>
+        [Fact]
+        public void LoadsATemplateProjectWithThemesAndColourSchemes()
+        {
+            var host = TestHost.Instance;
+            var folderPath = CopyToTemporaryFolder("TestTemplate");
+            var widgetsTemplateFilePath = Path.Combine(host.WidgetsFolder.FullName, "widgets.zptpl");
+            Directory.CreateDirectory(host.WidgetsFolder.FullName);
+            File.Copy(Path.Combine(DataFolderPath("Widgets"), "widgets.zptpl"), widgetsTemplateFilePath, true);
+            try
+            {
+                var project = new TemplateProjectsManager(host).GetTemplateProjectByFolder(folderPath);
+
+                Assert.Equal("(c) Test", project.TextTemplateManager.GetTextTemplate("copyright").Value);
+                Assert.Equal("From the widgets", project.TextTemplateManager.GetTextTemplate("widgetNote").Value);
+                Assert.Equal(new[] { "index.html" }, project.TemplateFileManager.GetFilePaths("*.html").Select(f => f.Name).ToArray());
+            }
+            finally
+            {
+                File.Delete(widgetsTemplateFilePath);
+            }
+
+            var themeFolderPath = Path.Combine(host.ThemesFolders[0].FullName, "Blue");
+            CopyToTemporaryFolder("Blue", themeFolderPath);
+            try
+            {
+                var theme = host.ThemeManager.GetThemeByFolderName("Blue", null);
+                Assert.Equal("Blue", theme.Configuration.ThemeName);
+                Assert.Equal("#19334C", theme.Configuration.AllItems.GetByUniqueID("light").CalculatedValue);
+            }
+            finally
+            {
+                Directory.Delete(themeFolderPath, true);
+            }
+
+            var scheme = new ColorScheme(host, new ZlpDirectoryInfo(DataFolderPath("Sea")));
+            Assert.Equal("Sea", scheme.Name);
+            Assert.Equal(new[] { System.Drawing.Color.FromArgb(0x33, 0x66, 0x99).ToArgb(), System.Drawing.Color.FromArgb(0xf0, 0xe0, 0xc0).ToArgb() },
+                scheme.Colors.DirectColors.Select(c => c.ToArgb()).ToArray());
+        }
+    }
+}
