@@ -22,6 +22,16 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
             return destination;
         }
 
+        /// <summary>
+        /// The template projects read text templates of the widgets template project too, which lies in the
+        /// host's widgets folder (as in the program's installation).
+        /// </summary>
+        internal static void PutWidgetsTemplateProject(TestHost host)
+        {
+            Directory.CreateDirectory(host.WidgetsFolder.FullName);
+            File.Copy(Path.Combine(DataFolderPath("Widgets"), "widgets.zptpl"), Path.Combine(host.WidgetsFolder.FullName, "widgets.zptpl"), true);
+        }
+
         private static void copyFolder(string source, string destination)
         {
             Directory.CreateDirectory(destination);
@@ -39,21 +49,12 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
         {
             var host = TestHost.Instance;
             var folderPath = CopyToTemporaryFolder("TestTemplate");
-            var widgetsTemplateFilePath = Path.Combine(host.WidgetsFolder.FullName, "widgets.zptpl");
-            Directory.CreateDirectory(host.WidgetsFolder.FullName);
-            File.Copy(Path.Combine(DataFolderPath("Widgets"), "widgets.zptpl"), widgetsTemplateFilePath, true);
-            try
-            {
-                var project = new TemplateProjectsManager(host).GetTemplateProjectByFolder(folderPath);
+            PutWidgetsTemplateProject(host);
+            var project = new TemplateProjectsManager(host).GetTemplateProjectByFolder(folderPath);
 
-                Assert.Equal("(c) Test", project.TextTemplateManager.GetTextTemplate("copyright").Value);
-                Assert.Equal("From the widgets", project.TextTemplateManager.GetTextTemplate("widgetNote").Value);
-                Assert.Equal(new[] { "index.html" }, project.TemplateFileManager.GetFilePaths("*.html").Select(f => f.Name).ToArray());
-            }
-            finally
-            {
-                File.Delete(widgetsTemplateFilePath);
-            }
+            Assert.Equal("(c) Test", project.TextTemplateManager.GetTextTemplate("copyright").Value);
+            Assert.Equal("From the widgets", project.TextTemplateManager.GetTextTemplate("widgetNote").Value);
+            Assert.Equal(new[] { "index.html" }, project.TemplateFileManager.GetFilePaths("*.html").Select(f => f.Name).ToArray());
 
             var themeFolderPath = Path.Combine(host.ThemesFolders[0].FullName, "Blue");
             CopyToTemporaryFolder("Blue", themeFolderPath);
