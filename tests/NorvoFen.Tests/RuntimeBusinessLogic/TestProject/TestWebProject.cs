@@ -108,6 +108,11 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.html"), "<html><body></body></html>");
             File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.json"),
                 @"{ ""name"": ""Default"", ""areas"": [ { ""name"": ""Content"", ""cols"": 2 }, { ""name"": ""Sidebar"" } ] }");
+            // The partials that every page script includes first (the program's injected layout that holds them is not in
+            // this repository): empty.
+            Directory.CreateDirectory(Path.Combine(pagesTemplateFolderPath, "..", "partials"));
+            foreach (var name in new[] { "global-includes.html", "global-includes-javascript.html" })
+                File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "partials", name), string.Empty);
             project.SettingsLayout.LayoutFolderName = LayoutFolderName;
             project.SettingsLayout.Store();
 
