@@ -59,5 +59,33 @@ namespace NorvoFen.Tests.RuntimeGui
             Assert.Equal(new[] { 50 }, reported);
             Assert.Equal("fertig", result);
         }
+
+        [Fact]
+        public void TheCancelButtonCancelsTheWork()
+        {
+            var cancelled = false;
+
+            runOnUi(async () =>
+            {
+                UiThread.After(500, ProgressDialogs.ClickCancel<TaskBackgroundWorkerLongProgressForm<string, string>>);
+                await using var gui = await TaskBackgroundWorkerLongProgressGui<string, string>.Create(
+                    new TaskBackgroundWorkerLongProgressGuiParameters<string, string>
+                    {
+                        CancellationMode = TaskBackgroundWorkerLongProgressCancellationMode.Cancelable,
+                        Worker = async (input, progress, context, token) =>
+                        {
+                            while (!token.IsCancellationRequested) await Task.Delay(20);
+                            return null;
+                        },
+                        Cancelled = () =>
+                        {
+                            cancelled = true;
+                            return Task.CompletedTask;
+                        }
+                    });
+            });
+
+            Assert.True(cancelled);
+        }
     }
 }
