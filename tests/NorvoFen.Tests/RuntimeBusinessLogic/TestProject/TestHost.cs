@@ -34,6 +34,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         {
             PackagingFolderPath = packagingFolderPath;
             Directory.CreateDirectory(packagingFolderPath);
+
+            // The stationary files that ship beside the program (006's Stationary/), in the per-user storage where 006 reads them.
+            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Stationary");
+            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(packagingFolderPath, "Stationary", file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
         }
 
         /// <summary>The started host (started on first use, once per test run).</summary>

@@ -63,7 +63,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
 
     private List<Category> coreGetCategories()
     {
-        // All callers share this cached list. Every write below clears the whole cache, so the
+        // All callers share this cached list. Every write of this controller clears the whole cache, so the
         // next read reloads from the database.
         List<Category> categories = Context.InMemCache.Get("ShopCategoryController.coreGetCategories") as List<Category>;
         if (categories != null)
@@ -106,6 +106,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
     {
         // Preparation runs after the base store, so it works on the stored model.
         base.Store(model);
+        Context.InMemCache.Clear();
         new OneShopCategoryModelPreparer(Context)
             { WantRender = wantRender }.Prepare(model);
     }
@@ -113,6 +114,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
     public void StoreForAutomation(Category model)
     {
         this.StoreCore(model, true, false);
+        Context.InMemCache.Clear();
     }
 
     public void DeleteForAutomation(Category model)
@@ -231,6 +233,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
                                 ImageAssetDeletionHelper.DeleteReferedImages(Context.Project, category, cancelable);
                             });
                         db1.Conn.Delete(category, recursive: RecursiveDelete);
+                        Context.InMemCache.Clear();
                         this.CheckMarkDbAsDirty($"Lösche DB-Model vom Typ „{typeof(Category)}“.");
 
                         if (!wasInTransaction)

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
+using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
+using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
+using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Xunit;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
+{
+    public class ShopModelsTests
+    {
+        [Fact]
+        public void ArticlesCategoriesAndPricesAreReadBackWithTheirRelations()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                var languageCode = new ShopLegalEntityController(shop).GetDefaultEntity().LanguageCode;
+
+                var categories = new ShopCategoryController(shop);
+                var category = new ShopCategoryModel().Initialize(shop);
+                var categoryName = category.GetLanguage(languageCode, shop);
+                categoryName.Name = "Tassen";
+                categories.Store(category, false);
+                // A category is stored without its languages (its controller does not cascade); they have their own.
+                new ShopCategoryLanguageController(shop).Store(categoryName);
+
+                var articles = new ShopArticleController(shop);
+                var article = new ShopArticleModel().Initialize(shop);
+                var german = article.GetLanguage(languageCode, shop);
+                german.Name = "Becher";
+                german.Price = 9.95m;
+                article.Variants = new List<ShopArticleVariantModel> { new ShopArticleVariantModel { Number = "A-1-rot" } };
+                articles.Store(article, false);
+                articles.SetCategoriesForArticle(article, new[] { category }, false);
+
+                var back = articles.GetArticleById(article.Id.Value);
+                Assert.Equal("A-1", back.Number);
+                var backLanguage = Assert.Single(back.Languages);
+                Assert.Equal(("Becher", 9.95m), (backLanguage.Name, backLanguage.Price));
+                Assert.Equal("A-1-rot", Assert.Single(back.Variants).Number);
+                Assert.Equal("Tassen", Assert.Single(articles.GetCategoriesForArticle(article.Id.Value)).Languages.Single().Name);
+                Assert.Equal(article.Id, Assert.Single(articles.GetArticlesForCategory(category.Id.Value)).Id);
+
+                // Deleting the article takes its languages and variants along, not its category.
+                articles.DeleteArticleById(article.Id.Value);
+                Assert.Equal(0, articles.CountAllArticles());
+                Assert.Empty(new ShopArticleLanguageController(shop).GetAll());
+                Assert.Empty(new ShopArticleVariantController(shop).GetAll());
+                Assert.NotNull(categories.GetCategoryById(category.Id.Value));
+            }
+        }
+
+        [Fact]
+        public void TheCategoriesOfAContextFollowItsStoresAndDeletes()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                var categories = new ShopCategoryController(shop);
+
+                // At least one category, not one more each time.
+                categories.EnsureAtLeastOneCategory();
+                categories.EnsureAtLeastOneCategory();
+                var root = Assert.Single(categories.GetRootCategories());
+
+                categories.Delete(root);
+                Assert.Empty(categories.GetRootCategories());
+            }
+        }
+    }
+}
