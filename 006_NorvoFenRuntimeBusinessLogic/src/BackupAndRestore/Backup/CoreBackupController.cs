@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
+using NorvoFen.RuntimeBusinessLogic.Snapshots.Manage;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Cloud;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
@@ -155,9 +156,14 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
       {
         using (new DBCacheScavengingPauser(!information.DisableDbScaveningPauser, _cachingEnvironment?.SqlCacheManager, _project, information.ReopenProjectAfterBackup))
         {
-          var excludeFolderPaths = new List<DirectoryInfo>();
+          // Snapshots are backups themselves; a backup holding them would grow with each one.
+          var excludeFolderPaths = new List<DirectoryInfo> { _project.GetSnapshotsBaseFolderPath() };
           if (!information.CopyWholeProjectRootTree)
           {
+            if (!information.IncludeOutputFolder)
+            {
+              excludeFolderPaths.Add(_project.SettingsOutput.GetOutputBaseFolder());
+            }
             if (!information.IncludeMedia)
             {
               excludeFolderPaths.Add(_project.SettingsGeneral.MediaFolder);

@@ -215,7 +215,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
     /// </summary>
     private static bool isInsideFolder(ZlpDirectoryInfo folder, ZlpFileInfo file)
     {
-      var folderPath = ZlpPathHelper.GetFullPath(folder.FullName).TrimEnd('\\', '/') + "\\";
+      var folderPath = ZlpPathHelper.GetFullPath(folder.FullName).TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
       var filePath = ZlpPathHelper.GetFullPath(file.FullName);
       return filePath.StartsWith(folderPath, StringComparison.OrdinalIgnoreCase);
     }

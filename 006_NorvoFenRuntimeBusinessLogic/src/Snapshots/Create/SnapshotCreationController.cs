@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
                     info.LayoutAndVariantLocator,
                     new ZipFileBackupTargetWriter(info.GlobalFolderEnvironment, this.project));
 
-                backupController.CreateBackup(
+                var backup = backupController.CreateBackup(
                     new CoreBackupInformation
                     {
                         Progress = info.Cancelable,
@@ -76,6 +76,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Create
 
                         WantPublishToWebServer = false,
                     });
+                // The list and the restore find a snapshot's archive by its own extension.
+                File.Move(backup.ResultingFileOrFolderPath, backup.ResultingFileOrFolderPath.Replace(".zpautobackup.zip", ".zpsnapshot.zip"));
 
                 // TakenAt reuses the same instant as the folder name.
                 var settingsModel = new RawSnapshotSettingsRootModel
