@@ -69,14 +69,14 @@ public class PublishEngineParameterInfo
 
     public Action<WebProject> PreAction { get; set; }
     /// <summary>
-    /// Returns only pending copy jobs of plain file operations, which are the page jobs. The
+    /// Returns only pending copy jobs of pages. The
     /// manager is disposed when the method returns, so the jobs must not depend on it afterwards.
     /// </summary>
     protected PublishFileOperationJobInfoCollection GetPredefinedDirtyPageCopyJobs(StoreInformation versioningVersion)
     {
         using var publishFileOperationManager = new PublishFileOperationManager(_project, versioningVersion);
         return publishFileOperationManager.GetAllDirtyJobs(PublishFileOperationType.Copy,
-            FileOperationOriginalType.PlainFileOperation);
+            FileOperationOriginalType.Page);
     }
 
     /// <summary>
@@ -120,9 +120,9 @@ public class PublishEngineParameterInfo
         using var publishFileOperationManager = new PublishFileOperationManager(_project, storeInformation);
         var publishFileOperationJobInfoCollection = new PublishFileOperationJobInfoCollection();
         publishFileOperationJobInfoCollection.UnionWith(publishFileOperationManager.GetAllDirtyJobs(
-            PublishFileOperationType.Copy, FileOperationOriginalType.PlainFileOperation));
+            PublishFileOperationType.Copy, FileOperationOriginalType.Page));
         publishFileOperationJobInfoCollection.UnionWith(
-            publishFileOperationManager.GenerateTodoJobCopyAll(FileOperationOriginalType.PlainFileOperation));
+            publishFileOperationManager.GenerateTodoJobCopyAll(FileOperationOriginalType.Page));
         return publishFileOperationJobInfoCollection;
     }
 

@@ -90,6 +90,8 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Backup
 
             // Null or empty input stores an empty "files" root, which reads back as an empty list.
             this.project.SettingsDynamic["onlineBackup.files"] = doc.OuterXml;
+            // GetAllFiles reloads the settings, which drops what is not saved.
+            this.project.SettingsDynamic.Flush();
         }
     }
 }
