@@ -11,6 +11,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.Tests.RuntimeBusinessLogic.Publishing;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
+using ZetaShortPaths;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.BackupAndRestore
 {
@@ -27,6 +28,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BackupAndRestore
             var project = testProject.Project;
             var host = testProject.Host;
             File.WriteAllText(Path.Combine(testProject.FolderPath, "marker.txt"), "kept");
+            File.WriteAllText(Path.Combine(project.SettingsOutput.GetOutputBaseFolder().CheckCreate().FullName, "index.html"), "built");
             var destination = Directory.CreateDirectory(Path.Combine(testProject.FolderPath, "..", Guid.NewGuid().ToString("N")));
             string restored = null;
             try
@@ -47,6 +49,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BackupAndRestore
 
                 Assert.Equal(host.ProjectsFolder.FullName.TrimEnd('/'), Path.GetDirectoryName(restored));
                 Assert.Equal("kept", File.ReadAllText(Path.Combine(restored, "marker.txt")));
+                Assert.False(Directory.Exists(Path.Combine(restored, "Output")));
                 Assert.Equal(
                     Directory.GetFiles(testProject.FolderPath, "*.sdf", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n),
                     Directory.GetFiles(restored, "*.sdf", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n));

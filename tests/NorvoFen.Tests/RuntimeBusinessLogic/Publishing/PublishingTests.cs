@@ -94,12 +94,29 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             }
         }
 
-        private static async Task publish(WebProject project)
+        private static async Task publish(WebProject project, bool everything = false)
         {
             var parameters = new PublishParameterInfo(project, new StoreInformation(OutputFlavor.Output));
-            parameters.AutoConfigureForPublish(ListFillMode.FillLists);
+            if (everything) parameters.AutoConfigureForRepublish(ListFillMode.FillLists);
+            else parameters.AutoConfigureForPublish(ListFillMode.FillLists);
             await using var manager = new PublishEngineManager(project, null, null);
             await manager.ProcessAsync(parameters);
+        }
+
+        /// <summary>Publishing everything again sends every page's output, queued or not.</summary>
+        [Fact]
+        public async Task RepublishingSendsEveryPage()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            var site = Path.Combine(testProject.FolderPath, "site");
+            project.SettingsPublishing.PublishingServer = Server(project, WebPublishingProtocolType.FileCopy, site);
+            var pages = project.PageManager.GetAllPagesDeep(PageActiveMode.Active, PageDirtyMode.All, null).Select(p => OutputFiles.PageOutput(project, p)).ToList();
+
+            await publish(project, everything: true);
+
+            Assert.Equal(3, pages.Count);
+            Assert.All(pages, page => Assert.Equal(File.ReadAllText(page.FullName), File.ReadAllText(OutputFiles.Remote(project, page, site))));
         }
 
         [Fact]
