@@ -54,7 +54,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
 
         /// <summary>
         /// The first run sends every queued output file and page; the second sends only the page queued
-        /// since: of the remote files that the test changed, only the page's is sent again.
+        /// since (of the remote files that the test changed, only the page's is sent again) and removes
+        /// the file whose removal was queued.
         /// </summary>
         private static async Task publishThenRepublish(WebPublishingProtocolType protocol)
         {
@@ -82,10 +83,16 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
                 File.WriteAllText(OutputFiles.Remote(project, homeFile, site), "stale");
                 File.WriteAllText(OutputFiles.Remote(project, output[0], site), "left alone");
                 OutputFiles.QueuePage(project, home);
+                var removed = output.Single(f => f.Name == "style.css");
+                using (var manager = new PublishFileOperationManager(project, new StoreInformation(OutputFlavor.Output)))
+                {
+                    manager.AddTodoJobDelete(removed);
+                }
                 await publish(project);
 
                 Assert.Equal(File.ReadAllText(homeFile.FullName), File.ReadAllText(OutputFiles.Remote(project, homeFile, site)));
                 Assert.Equal("left alone", File.ReadAllText(OutputFiles.Remote(project, output[0], site)));
+                Assert.False(File.Exists(OutputFiles.Remote(project, removed, site)));
                 Assert.Equal(count + 1, project.PublishCount);
             }
             finally

@@ -82,7 +82,11 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ServerBackend
 
             File.Delete(Path.Combine(first.FolderPath, "old.txt"));
             File.WriteAllText(Path.Combine(first.FolderPath, "new.txt"), "new");
-            new PutProjectOnServerController(info).Put(false, null, false, null, false, null);
+            var put = new PutProjectOnServerController(info);
+            var changes = put.HasAnyModificationsSinceLastSync();
+            Assert.Contains("new.txt", changes.DiffItemsModified.Select(i => i.Path));
+            Assert.Equal(new[] { "old.txt" }, changes.DiffItemsRemoved.Select(i => i.Path));
+            put.Put(false, changes, false, null, false, null);
             Assert.Equal(2, settings(first.Project).MyLastCommitRevision);
 
             var update = new UpdateExistingProjectFromServerController(information(second.Project, service));
