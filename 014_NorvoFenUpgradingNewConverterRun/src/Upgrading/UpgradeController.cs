@@ -75,8 +75,8 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					{
 						webProject = WebProjectInstanceCreator.NewWebProject(
 							upgradeInformation.WebProjectContext.Clone(),
-							ReadOnlyMode.ReadOnly);
-						// Forces the open check to pass so the project can be loaded read-only
+							ReadOnlyMode.Writable);
+						// Forces the open check to pass so the project can be loaded
 						// during the upgrade, whatever its version state.
 						webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 						webProject.QuickLoad(new ZspFileOrDirectoryInfo(
@@ -213,7 +213,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 				ConnectionPoolGuardingSqlCeConnection.CloseAll();
 
 				LogAndTraceHelper.LogInfo($"[{objectName}.{methodName}] Vor Layout-Download.");
-				var webProjectNd = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.ReadOnly);
+				var webProjectNd = WebProjectInstanceCreator.NewWebProject(upgradeInformation.WebProjectContext, ReadOnlyMode.Writable);
 				webProjectNd.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProjectNd.QuickLoad(new ZspFileOrDirectoryInfo(temporaryProjectBasePath));
 				checkEnsureLayoutDownloaded(webProjectNd, upgradeInformation);
