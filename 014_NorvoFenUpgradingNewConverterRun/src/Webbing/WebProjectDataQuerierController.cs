@@ -18,6 +18,13 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing
             {
                 throw new Exception(string.Format("'{0}' ist kein gültiger Pfad zu einem Web-Projekt.", webProjectFileOrFolderPath));
             }
+            // The current program's file database (content\content.sdf, SQL CE) is read as 006 reads it.
+            if (ZlpIOHelper.FileExists(ZlpPathHelper.Combine(WebProjectDatabaseInformationFactory.MakeValidWebProjectBaseFolderPath(project).FullName, "content", "content.sdf")))
+            {
+                var sqlCeInformation = NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage.ProjectDatabaseInformationFactory.Create(null, new ZetaShortPaths.ZspFileOrDirectoryInfo(webProjectFileOrFolderPath), true);
+                sqlCeInformation.Configure();
+                return sqlCeInformation.DataQuerier;
+            }
             ProjectDatabaseInformationBase projectInformation = WebProjectDatabaseInformationFactory.Create(project);
             projectInformation.Configure();
             return projectInformation.DataQuerier;

@@ -52,7 +52,8 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.New
             return new DirectoryInfo(FolderStorageHelper.NewPackagingBaseFolderPath.FullName);
           return new DirectoryInfo(_alternativePackagingBaseFolderPath);
         case FolderStorageKind.ResourceBase:
-          return new DirectoryInfo(_rootInstallationFolderPath);
+          // Without one (a run on its own, or 026's), 006's FolderStorageManager takes the exe's folder.
+          return _rootInstallationFolderPath == null ? null : new DirectoryInfo(_rootInstallationFolderPath);
         default:
           // Only packaging and resource folders can be redirected; any other kind throws.
           throw new ArgumentOutOfRangeException("kind");

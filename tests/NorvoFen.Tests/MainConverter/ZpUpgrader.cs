@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace NorvoFen.Tests.MainConverter
+{
+    /// <summary>
+    /// The built 027 converter (027_NorvoFenUpgradingMainConverter/bin/Debug/zpupgrader.exe), started under Mono in the
+    /// test run's display (the tests run under xvfb-run).
+    /// </summary>
+    internal static class ZpUpgrader
+    {
+        public static readonly string ExeFilePath = Path.Combine(RepositoryFolder("027_NorvoFenUpgradingMainConverter"), "bin", "Debug", "zpupgrader.exe");
+
+        public static string ExceptionMessageFilePath => Path.ChangeExtension(ExeFilePath, ".exception.msgtxt");
+
+        public static string ExceptionFilePath => Path.ChangeExtension(ExeFilePath, ".exception.serialized");
+
+        public static string RepositoryFolder(string part)
+        {
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "NorvoFen.sln"))) folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+            return Path.Combine(folder, part);
+        }
+
+        /// <summary>
+        /// Runs the converter with the arguments, after removing the exception files of an earlier run.
+        /// </summary>
+        public static int Run(string arguments, out string output)
+        {
+            File.Delete(ExceptionMessageFilePath);
+            File.Delete(ExceptionFilePath);
+            var start = new ProcessStartInfo("mono", $"\"{ExeFilePath}\" {arguments}")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                output = process.StandardOutput.ReadToEnd();
+                if (!process.WaitForExit(240000)) { process.Kill(); throw new TimeoutException(arguments); }
+                output += error.Result;
+                return process.ExitCode;
+            }
+        }
+
+        public static string NewFolder(string name)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+}
