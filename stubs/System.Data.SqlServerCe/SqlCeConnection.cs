@@ -21,8 +21,9 @@ namespace System.Data.SqlServerCe
         protected override bool IsReadOnly(string connectionString) =>
             string.Equals(new SqlCeConnectionStringBuilder(connectionString).FileMode, "Read Only", StringComparison.OrdinalIgnoreCase);
 
-        // SQLite's "busy" and "locked" are the file sharing violation (native error 25035) of SQL Server Compact.
+        // SQLite's "busy" and "locked" are the file sharing violation (native error 25035) of SQL Server Compact. No inner
+        // exception: SQLite's is not serializable, and SQL Server Compact's exception has none.
         internal override Exception Wrap(SqliteException exception) =>
-            new SqlCeException(exception.Message, exception.SqliteErrorCode == 5 || exception.SqliteErrorCode == 6 ? 25035 : exception.SqliteErrorCode, exception);
+            new SqlCeException(exception.Message, exception.SqliteErrorCode == 5 || exception.SqliteErrorCode == 6 ? 25035 : exception.SqliteErrorCode, null);
     }
 }

@@ -6,8 +6,12 @@ using System.Data.Common;
 
 namespace System.Data.SqlServerCe
 {
+    // Serializable as an exception (010 reads the converter's exception back from its JSON file).
+    [Serializable]
     public sealed class SqlCeException : DbException
     {
+        private SqlCeException(Runtime.Serialization.SerializationInfo info, Runtime.Serialization.StreamingContext context) : base(info, context) { }
+
         public SqlCeException(string message, int nativeError, Exception innerException) : base(message, innerException)
         {
             NativeError = nativeError;

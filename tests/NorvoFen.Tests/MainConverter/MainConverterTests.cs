@@ -1,6 +1,9 @@
+using System;
 using System.Data.Common;
+using System.Data.SqlServerCe;
 using System.IO;
 using NorvoFen.Tests.LegacyRuntimeBusinessLogic;
+using NorvoFen.Upgrading.ClientLibrary.Helper;
 using VistaDB.Provider;
 using Xunit;
 
@@ -33,6 +36,47 @@ namespace NorvoFen.Tests.MainConverter
             Assert.Equal(1, ZpUpgrader.Run($"-p \"{popart}\" -a \"{packaging}\"", out output));
             Assert.Equal("Das Projekt kann nicht aktualisiert werden, weil es das nicht mehr unterstützte Layout 'Popart' verwendet.",
                 File.ReadAllText(ZpUpgrader.ExceptionMessageFilePath));
+        }
+
+        // A failure inside the conversion (a project whose database holds only its settings: the pre-checks pass, the
+        // conversion fails), run as 010 runs it: the exception is appended to the error log that 010 named, written beside
+        // the exe (serialized and as text), and the result still goes to --output; exit code 1.
+        [Fact]
+        public void ConverterErrorIsWrittenToTheErrorLogAndTheExceptionFiles()
+        {
+            var folder = ZpUpgrader.NewFolder("converter-error");
+            var project = Path.Combine(folder, "Broken");
+            Directory.CreateDirectory(Path.Combine(project, "content"));
+            File.WriteAllText(Path.Combine(project, "Broken.zpproject"), "<norvoFen><webProject><configuration version=\"1\" /></webProject></norvoFen>");
+            var database = Path.Combine(project, "content", "content.sdf");
+            File.WriteAllBytes(database, new byte[0]);
+            using (DbConnection connection = new SqlCeConnection("Data Source=" + database))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "CREATE TABLE [Settings] ([Name] nvarchar(100) NOT NULL, [Value] ntext NULL, [UserName] nvarchar(100) NULL, [ComputerName] nvarchar(100) NULL)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO [Settings] ([Name], [Value]) VALUES ('DatabaseVersion', '249')";
+                    command.ExecuteNonQuery();
+                }
+            }
+            var errorLog = Path.Combine(folder, "errors.log");
+            File.WriteAllText(errorLog, string.Empty);
+            var input = Path.Combine(folder, "input.json");
+            File.WriteAllText(input, "{ \"WebProjectFileOrFolderPath\": " + Newtonsoft.Json.JsonConvert.ToString(project) +
+                ", \"MainVersion\": \"17.2.0.0\", \"ShowUI\": false, \"Force\": true, \"IsMajorVersionUpgrade\": true, \"MajorUpgradeFromVersion\": 16" +
+                ", \"TempErrorLogFilePath\": " + Newtonsoft.Json.JsonConvert.ToString(errorLog) + " }");
+            var output = Path.Combine(folder, "output.json");
+
+            Assert.Equal(1, ZpUpgrader.Run($"--input=\"{input}\" --output=\"{output}\" --skin=\"light\"", out _));
+
+            var message = File.ReadAllText(ZpUpgrader.ExceptionMessageFilePath);
+            Assert.StartsWith("Fehler beim", message);
+            Assert.Contains(message, File.ReadAllText(errorLog));
+            var exception = SerializationHelper.DeserializeFromFile<Exception>(ZpUpgrader.ExceptionFilePath);
+            Assert.Equal(message, exception.Message);
+            Assert.Contains(project, File.ReadAllText(output));
         }
     }
 }
