@@ -11,6 +11,34 @@ namespace NorvoFen.Tests.MainConverter
 {
     public class MainConverterTests
     {
+        // The job as 010 starts it: --input (010's JSON), --output, --skin; text progress in the progress file; exit code 0.
+        // With a destination, the converted project is moved there (as 026 asks).
+        [Fact]
+        public void ProjectGivenBy010sJsonContractIsConverted()
+        {
+            var folder = ZpUpgrader.NewFolder("json-contract");
+            var project = ZpUpgrader.CopyTestProject(folder, "Website");
+            var destination = Path.Combine(folder, "Converted", "Website");
+            string json(string value) => Newtonsoft.Json.JsonConvert.ToString(value);
+            var errorLog = Path.Combine(folder, "errors.log");
+            var progress = Path.Combine(folder, "input.json.progress.json");
+            File.WriteAllText(errorLog, string.Empty);
+            var input = Path.Combine(folder, "input.json");
+            File.WriteAllText(input, $"{{ \"WebProjectFileOrFolderPath\": {json(project)}, \"DestinationProjectBaseFolderPath\": {json(destination)}" +
+                ", \"MainVersion\": \"17.2.0.0\", \"ShowUI\": false, \"Force\": true, \"IsMajorVersionUpgrade\": true, \"MajorUpgradeFromVersion\": 17" +
+                $", \"TempErrorLogFilePath\": {json(errorLog)}, \"ProgressFilePath\": {json(progress)} }}");
+            var output = Path.Combine(folder, "output.json");
+
+            Assert.Equal(0, ZpUpgrader.Run($"--input=\"{input}\" --output=\"{output}\" --skin=\"light\"", out var text));
+
+            Assert.Equal(string.Empty, File.ReadAllText(errorLog));
+            Assert.StartsWith("\"Schritt ", File.ReadAllText(progress));
+            var result = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(output));
+            Assert.False((bool)result["Cancelled"]);
+            Assert.Equal(destination, (string)result["ProjectBasePath"]);
+            Assert.True(File.Exists(Path.Combine(destination, "content", "content.sdf")));
+        }
+
         // The pre-checks before any conversion (-p, as the converter runs on its own): a project older than 0.9 (database
         // version below 47, no 0.9-beta settings), and one of an older program (below 199) whose layout is no longer supported.
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 
 namespace NorvoFen.Tests.MainConverter
 {
@@ -49,6 +50,26 @@ namespace NorvoFen.Tests.MainConverter
             var folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
+        }
+
+        /// <summary>
+        /// A copy of the shared test project (006's format: TestProject.zpproject, content\content.sdf) in a folder of the name.
+        /// </summary>
+        public static string CopyTestProject(string parentFolder, string name)
+        {
+            var folder = Path.Combine(parentFolder, name);
+            using (var project = TestWebProject.Create())
+            {
+                copyFolder(project.FolderPath, folder);
+            }
+            return folder;
+        }
+
+        private static void copyFolder(string source, string destination)
+        {
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
     }
 }
