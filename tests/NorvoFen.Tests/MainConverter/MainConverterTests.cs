@@ -4,6 +4,7 @@ using System.Data.SqlServerCe;
 using System.IO;
 using NorvoFen.Tests.LegacyRuntimeBusinessLogic;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
+using NorvoFen.Upgrading.NewConverterRuntime.Webbing;
 using VistaDB.Provider;
 using Xunit;
 
@@ -12,31 +13,51 @@ namespace NorvoFen.Tests.MainConverter
     public class MainConverterTests
     {
         // The job as 010 starts it: --input (010's JSON), --output, --skin; text progress in the progress file; exit code 0.
-        // With a destination, the converted project is moved there (as 026 asks).
+        // A major upgrade that is not forced into its folder goes to the projects folder (below the packaging folder).
         [Fact]
         public void ProjectGivenBy010sJsonContractIsConverted()
         {
             var folder = ZpUpgrader.NewFolder("json-contract");
             var project = ZpUpgrader.CopyTestProject(folder, "Website");
-            var destination = Path.Combine(folder, "Converted", "Website");
+            var packaging = Path.Combine(folder, "Packaging");
+            Directory.CreateDirectory(packaging);
             string json(string value) => Newtonsoft.Json.JsonConvert.ToString(value);
             var errorLog = Path.Combine(folder, "errors.log");
             var progress = Path.Combine(folder, "input.json.progress.json");
             File.WriteAllText(errorLog, string.Empty);
             var input = Path.Combine(folder, "input.json");
-            File.WriteAllText(input, $"{{ \"WebProjectFileOrFolderPath\": {json(project)}, \"DestinationProjectBaseFolderPath\": {json(destination)}" +
-                ", \"MainVersion\": \"17.2.0.0\", \"ShowUI\": false, \"Force\": true, \"IsMajorVersionUpgrade\": true, \"MajorUpgradeFromVersion\": 17" +
+            File.WriteAllText(input, $"{{ \"WebProjectFileOrFolderPath\": {json(project)}, \"AlternativePackagingBaseFolderPath\": {json(packaging)}" +
+                ", \"MainVersion\": \"17.2.0.0\", \"ShowUI\": false, \"Force\": true, \"IsMajorVersionUpgrade\": true, \"MajorUpgradeFromVersion\": 16" +
                 $", \"TempErrorLogFilePath\": {json(errorLog)}, \"ProgressFilePath\": {json(progress)} }}");
             var output = Path.Combine(folder, "output.json");
 
             Assert.Equal(0, ZpUpgrader.Run($"--input=\"{input}\" --output=\"{output}\" --skin=\"light\"", out var text));
 
             Assert.Equal(string.Empty, File.ReadAllText(errorLog));
-            Assert.StartsWith("\"Schritt ", File.ReadAllText(progress));
+            Assert.Equal("\"Schritt 3 von 3 ‒ Projekt verschieben\"", File.ReadAllText(progress));
             var result = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(output));
-            Assert.False((bool)result["Cancelled"]);
-            Assert.Equal(destination, (string)result["ProjectBasePath"]);
-            Assert.True(File.Exists(Path.Combine(destination, "content", "content.sdf")));
+            var converted = Path.Combine(packaging, "Projects", "Website");
+            Assert.Equal(converted, (string)result["ProjectBasePath"]);
+            Assert.Empty(result["Exceptions"]);
+            Assert.Equal("250", new WebProjectDynamicSettingsHelper(converted).GetValue("DatabaseVersion"));
+        }
+
+        // The converter on its own, the project given with -p: it shows its progress dialog ("Bitte warten") while it
+        // converts; the project's database version tells that it is a major upgrade (into the projects folder).
+        [Fact]
+        public void ProjectOnTheCommandLineIsConvertedWithTheProgressDialogShown()
+        {
+            var folder = ZpUpgrader.NewFolder("command-line");
+            var project = ZpUpgrader.CopyTestProject(folder, "Website");
+            var packaging = Path.Combine(folder, "Packaging");
+            Directory.CreateDirectory(packaging);
+            var dialogShown = false;
+
+            Assert.Equal(0, ZpUpgrader.Run($"-p \"{project}\" -a \"{packaging}\"", out _,
+                () => dialogShown |= ZpUpgrader.WindowTitles().Contains("\"Bitte warten\"")));
+
+            Assert.True(dialogShown);
+            Assert.Equal("250", new WebProjectDynamicSettingsHelper(Path.Combine(packaging, "Projects", "Website")).GetValue("DatabaseVersion"));
         }
 
         // The pre-checks before any conversion (-p, as the converter runs on its own): a project older than 0.9 (database

@@ -25,9 +25,10 @@ namespace NorvoFen.Tests.MainConverter
         }
 
         /// <summary>
-        /// Runs the converter with the arguments, after removing the exception files of an earlier run.
+        /// Runs the converter with the arguments, after removing the exception files of an earlier run; calls whileRunning
+        /// every 100 ms until it has ended.
         /// </summary>
-        public static int Run(string arguments, out string output)
+        public static int Run(string arguments, out string output, Action whileRunning = null)
         {
             File.Delete(ExceptionMessageFilePath);
             File.Delete(ExceptionFilePath);
@@ -38,10 +39,29 @@ namespace NorvoFen.Tests.MainConverter
             using (var process = Process.Start(start))
             {
                 var error = process.StandardError.ReadToEndAsync();
-                output = process.StandardOutput.ReadToEnd();
-                if (!process.WaitForExit(240000)) { process.Kill(); throw new TimeoutException(arguments); }
+                var standardOutput = process.StandardOutput.ReadToEndAsync();
+                var started = DateTime.Now;
+                while (!process.WaitForExit(100))
+                {
+                    if (DateTime.Now - started > TimeSpan.FromMinutes(4)) { process.Kill(); throw new TimeoutException(arguments); }
+                    whileRunning?.Invoke();
+                }
+                output = standardOutput.Result;
                 output += error.Result;
                 return process.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// The titles of the windows on the display (xwininfo of x11-utils).
+        /// </summary>
+        public static string WindowTitles()
+        {
+            using (var process = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                var text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return text;
             }
         }
 
@@ -53,14 +73,18 @@ namespace NorvoFen.Tests.MainConverter
         }
 
         /// <summary>
-        /// A copy of the shared test project (006's format: TestProject.zpproject, content\content.sdf) in a folder of the name.
+        /// A copy of the shared test project (006's format: TestProject.zpproject, content\content.sdf, its layout) in a folder
+        /// of the name, as a project of the previous program version (database version 249: the converter's last step, 250,
+        /// is still to run).
         /// </summary>
         public static string CopyTestProject(string parentFolder, string name)
         {
             var folder = Path.Combine(parentFolder, name);
-            using (var project = TestWebProject.Create())
+            using (var test = TestWebProject.Create())
             {
-                copyFolder(project.FolderPath, folder);
+                test.Project.SettingsDynamic["DatabaseVersion"] = 249;
+                test.Project.SettingsDynamic.Flush();
+                copyFolder(test.FolderPath, folder);
             }
             return folder;
         }
