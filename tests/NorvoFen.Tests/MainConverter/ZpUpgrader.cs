@@ -1,0 +1,99 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+
+namespace NorvoFen.Tests.MainConverter
+{
+    /// <summary>
+    /// The built 027 converter (027_NorvoFenUpgradingMainConverter/bin/Debug/zpupgrader.exe), started under Mono in the
+    /// test run's display (the tests run under xvfb-run).
+    /// </summary>
+    internal static class ZpUpgrader
+    {
+        public static readonly string ExeFilePath = Path.Combine(RepositoryFolder("027_NorvoFenUpgradingMainConverter"), "bin", "Debug", "zpupgrader.exe");
+
+        public static string ExceptionMessageFilePath => Path.ChangeExtension(ExeFilePath, ".exception.msgtxt");
+
+        public static string ExceptionFilePath => Path.ChangeExtension(ExeFilePath, ".exception.serialized");
+
+        public static string RepositoryFolder(string part)
+        {
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "NorvoFen.sln"))) folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+            return Path.Combine(folder, part);
+        }
+
+        /// <summary>
+        /// Runs the converter with the arguments, after removing the exception files of an earlier run; calls whileRunning
+        /// every 100 ms until it has ended.
+        /// </summary>
+        public static int Run(string arguments, out string output, Action whileRunning = null)
+        {
+            File.Delete(ExceptionMessageFilePath);
+            File.Delete(ExceptionFilePath);
+            var start = new ProcessStartInfo("mono", $"\"{ExeFilePath}\" {arguments}")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            using (var process = Process.Start(start))
+            {
+                var error = process.StandardError.ReadToEndAsync();
+                var standardOutput = process.StandardOutput.ReadToEndAsync();
+                var started = DateTime.Now;
+                while (!process.WaitForExit(100))
+                {
+                    if (DateTime.Now - started > TimeSpan.FromMinutes(4)) { process.Kill(); throw new TimeoutException(arguments); }
+                    whileRunning?.Invoke();
+                }
+                output = standardOutput.Result;
+                output += error.Result;
+                return process.ExitCode;
+            }
+        }
+
+        /// <summary>
+        /// The titles of the windows on the display (xwininfo of x11-utils).
+        /// </summary>
+        public static string WindowTitles()
+        {
+            using (var process = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                var text = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return text;
+            }
+        }
+
+        public static string NewFolder(string name)
+        {
+            var folder = Path.Combine(Path.GetTempPath(), name + "-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A copy of the shared test project (006's format: TestProject.zpproject, content\content.sdf, its layout) in a folder
+        /// of the name, as a project of the previous program version (database version 249: the converter's last step, 250,
+        /// is still to run).
+        /// </summary>
+        public static string CopyTestProject(string parentFolder, string name)
+        {
+            var folder = Path.Combine(parentFolder, name);
+            using (var test = TestWebProject.Create())
+            {
+                test.Project.SettingsDynamic["DatabaseVersion"] = 249;
+                test.Project.SettingsDynamic.Flush();
+                copyFolder(test.FolderPath, folder);
+            }
+            return folder;
+        }
+
+        private static void copyFolder(string source, string destination)
+        {
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
+        }
+    }
+}
