@@ -3,13 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish;
+using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Publish;
 using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
-using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
-using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
+using NorvoFen.Tests.RuntimeBusinessLogic.Rendering;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 
@@ -53,46 +53,45 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
         public Task PublishesOverSftpThenOnlyChanges() => publishThenRepublish(WebPublishingProtocolType.Sftp);
 
         /// <summary>
-        /// The first run sends every queued output file and page; the second sends only the page queued
-        /// since (of the remote files that the test changed, only the page's is sent again) and removes
-        /// the file whose removal was queued.
+        /// A full rebuild queues its output and the first run sends all of it; after one page is changed
+        /// and built again, the second run sends only that page (of the remote files that the test
+        /// changed, only the page's is sent again) and removes the file whose removal was queued.
         /// </summary>
         private static async Task publishThenRepublish(WebPublishingProtocolType protocol)
         {
             var site = Path.Combine(Home, "pub-" + Guid.NewGuid().ToString("N"));
             try
             {
-                using var testProject = TestWebProject.Create();
+                using var testProject = RenderTestProject.Create();
                 var project = testProject.Project;
                 project.SettingsPublishing.PublishingServer = Server(project, protocol, site);
                 project.SettingsPublishing.Store();
+                var context = RenderTestProject.ContextOf(project);
+                new FullRebuildAllController(context, OutputFlavor.Output).Run(RenderTestProject.GoOn());
+                var output = Directory.GetFiles(RenderTestProject.OutputFolderPath(project), "*", SearchOption.AllDirectories);
+                var index = Path.Combine(RenderTestProject.OutputFolderPath(project), "index.html");
+                var teamFile = Path.Combine(RenderTestProject.OutputFolderPath(project), "team.html");
 
-                var output = OutputFiles.Make(project);
-                var home = OutputFiles.Home(project);
-                var homeFile = OutputFiles.PageOutput(project, home);
-                OutputFiles.Queue(project, output);
-                OutputFiles.QueuePage(project, home);
                 await publish(project);
-                foreach (var file in output.Append(homeFile))
-                {
-                    Assert.Equal(File.ReadAllText(file.FullName), File.ReadAllText(OutputFiles.Remote(project, file, site)));
-                }
+                Assert.Contains(teamFile, output);
+                Assert.All(output, file => Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(remote(project, file, site))));
                 var count = project.PublishCount;
 
-                // A build would write the page anew; the remote copies tell which files the second run sends.
-                File.WriteAllText(OutputFiles.Remote(project, homeFile, site), "stale");
-                File.WriteAllText(OutputFiles.Remote(project, output[0], site), "left alone");
-                OutputFiles.QueuePage(project, home);
-                var removed = output.Single(f => f.Name == "style.css");
+                var team = project.PageManager.GetAllPagesFlat(null).Single(p => p.Name == "Team");
+                team.Name = "Crew";
+                team.Store(StoreInformation.All);
+                await new SinglePageBuildController(context, team.ID).RunAsync(RenderTestProject.GoOn());
+                File.WriteAllText(remote(project, index, site), "left alone");
+                var removed = output.First(f => f != index && f != teamFile);
                 using (var manager = new PublishFileOperationManager(project, new StoreInformation(OutputFlavor.Output)))
                 {
-                    manager.AddTodoJobDelete(removed);
+                    manager.AddTodoJobDelete(new FileInfo(removed));
                 }
                 await publish(project);
 
-                Assert.Equal(File.ReadAllText(homeFile.FullName), File.ReadAllText(OutputFiles.Remote(project, homeFile, site)));
-                Assert.Equal("left alone", File.ReadAllText(OutputFiles.Remote(project, output[0], site)));
-                Assert.False(File.Exists(OutputFiles.Remote(project, removed, site)));
+                Assert.Contains("<h1>Crew</h1>", File.ReadAllText(remote(project, teamFile, site)));
+                Assert.Equal("left alone", File.ReadAllText(remote(project, index, site)));
+                Assert.False(File.Exists(remote(project, removed, site)));
                 Assert.Equal(count + 1, project.PublishCount);
             }
             finally
@@ -100,6 +99,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
                 if (Directory.Exists(site)) Directory.Delete(site, true);
             }
         }
+
+        private static string remote(WebProject project, string file, string site) =>
+            Path.Combine(site, file.Substring(RenderTestProject.OutputFolderPath(project).TrimEnd('/').Length + 1));
 
         private static async Task publish(WebProject project, bool everything = false)
         {
@@ -110,20 +112,23 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             await manager.ProcessAsync(parameters);
         }
 
-        /// <summary>Publishing everything again sends every page's output, queued or not.</summary>
+        /// <summary>Publishing everything sends every page's output again, though no job is queued since the last run.</summary>
         [Fact]
         public async Task RepublishingSendsEveryPage()
         {
-            using var testProject = TestWebProject.Create();
+            using var testProject = RenderTestProject.Create();
             var project = testProject.Project;
             var site = Path.Combine(testProject.FolderPath, "site");
             project.SettingsPublishing.PublishingServer = Server(project, WebPublishingProtocolType.FileCopy, site);
-            var pages = project.PageManager.GetAllPagesDeep(PageActiveMode.Active, PageDirtyMode.All, null).Select(p => OutputFiles.PageOutput(project, p)).ToList();
+            new FullRebuildAllController(RenderTestProject.ContextOf(project), OutputFlavor.Output).Run(RenderTestProject.GoOn());
+            await publish(project);
+            Directory.Delete(site, true);
 
             await publish(project, everything: true);
 
-            Assert.Equal(3, pages.Count);
-            Assert.All(pages, page => Assert.Equal(File.ReadAllText(page.FullName), File.ReadAllText(OutputFiles.Remote(project, page, site))));
+            var pages = Directory.GetFiles(RenderTestProject.OutputFolderPath(project), "*.html");
+            Assert.Equal(new[] { "about.html", "index.html", "team.html" }, pages.Select(Path.GetFileName).OrderBy(n => n));
+            Assert.All(pages, page => Assert.Equal(File.ReadAllText(page), File.ReadAllText(remote(project, page, site))));
         }
 
         [Fact]
@@ -134,54 +139,16 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             var folder = Path.Combine(testProject.FolderPath, "site");
             project.SettingsPublishing.PublishingServer = Server(project, WebPublishingProtocolType.FileCopy, folder);
             new PublishForbiddenController(project).StorePublishingDisabled(true, "{}");
-            OutputFiles.Queue(project, OutputFiles.Make(project));
+            var page = Path.Combine(Directory.CreateDirectory(RenderTestProject.OutputFolderPath(project)).FullName, "index.html");
+            File.WriteAllText(page, "<html></html>");
+            using (var manager = new PublishFileOperationManager(project, new StoreInformation(OutputFlavor.Output)))
+            {
+                manager.AddTodoJobCopy(new FileInfo(page));
+            }
 
             var ex = await Assert.ThrowsAsync<PublishForbiddenException>(() => publish(project));
             Assert.Equal("{}", ex.AdditionalJson);
             Assert.False(Directory.Exists(folder));
         }
-    }
-
-    /// <summary>The project's output files and the publish jobs that a build queues for them.</summary>
-    internal static class OutputFiles
-    {
-        public static FileInfo[] Make(WebProject project)
-        {
-            var output = project.SettingsOutput.GetOutputBaseFolder();
-            Directory.CreateDirectory(Path.Combine(output.FullName, "media"));
-            File.WriteAllText(Path.Combine(output.FullName, "index.html"), "<html><body>Start</body></html>");
-            File.WriteAllText(Path.Combine(output.FullName, "about.html"), "<html><body>About</body></html>");
-            File.WriteAllText(Path.Combine(output.FullName, "media", "style.css"), "body { color: #123; }");
-            return output.GetFiles("*", SearchOption.AllDirectories).OrderBy(f => f.FullName).ToArray();
-        }
-
-        public static void Queue(WebProject project, params FileInfo[] files)
-        {
-            using var manager = new PublishFileOperationManager(project, new StoreInformation(OutputFlavor.Output));
-            foreach (var file in files) manager.AddTodoJobCopy(file);
-            manager.FlushJobs();
-        }
-
-        public static WebPage Home(WebProject project) =>
-            project.PageManager.GetAllPagesDeep(PageActiveMode.Active, PageDirtyMode.All, null).First(p => p.Name == "Home");
-
-        /// <summary>The page's output file, as a build writes it.</summary>
-        public static FileInfo PageOutput(WebProject project, WebPage page)
-        {
-            var file = project.PageManager.GetAbsolutePageOutputFilePath(page, project.GetLayout(true), new StoreInformation(OutputFlavor.Output));
-            Directory.CreateDirectory(file.DirectoryName);
-            File.WriteAllText(file.FullName, "<html><body>" + page.Name + "</body></html>");
-            return file;
-        }
-
-        public static void QueuePage(WebProject project, WebPage page)
-        {
-            using var manager = new PublishFileOperationManager(project, new StoreInformation(OutputFlavor.Output));
-            manager.AddTodoJobCopyPage(page);
-            manager.FlushJobs();
-        }
-
-        public static string Remote(WebProject project, FileInfo file, string site) =>
-            Path.Combine(site, file.FullName.Substring(project.SettingsOutput.GetOutputBaseFolder().FullName.TrimEnd('/').Length + 1));
     }
 }
