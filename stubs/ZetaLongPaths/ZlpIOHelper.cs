@@ -103,9 +103,9 @@ namespace ZetaLongPaths
             };
             var access = (fileAccess.HasFlag(Native.FileAccess.GenericRead) ? FileAccess.Read : 0)
                          | (fileAccess.HasFlag(Native.FileAccess.GenericWrite) ? FileAccess.Write : 0);
-            var stream = new FileStream(filePath, mode, access, (FileShare)fileShare);
-            // The caller wraps the handle in a stream of its own, which closes it: the handle handed out
-            // owns the file (under Mono the stream's own handle does not, and the file stayed locked).
+            // Mono's FileStream does not close a handle it is given: the handle handed out closes with its
+            // finalizer, and until then the file is shared, or the program's next write or delete of it fails.
+            var stream = new FileStream(filePath, mode, access, (FileShare)fileShare | FileShare.ReadWrite | FileShare.Delete);
             GC.SuppressFinalize(stream);
             var handle = stream.SafeFileHandle.DangerousGetHandle();
             stream.SafeFileHandle.SetHandleAsInvalid();
