@@ -47,7 +47,17 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         }
 
         /// <summary>The started host (started on first use, once per test run).</summary>
-        public static TestHost Instance => _instance.Value;
+        public static TestHost Instance
+        {
+            get
+            {
+                var host = _instance.Value;
+                // Another test's host may have exited since, finishing the one thread pool: start it again for this host.
+                ThreadPoolManager.Instance.SetEnvironment(host);
+                ThreadPoolManager.Instance.Start();
+                return host;
+            }
+        }
 
         /// <summary>The temporary folder that stands for the per-user storage (settings, backups, projects).</summary>
         public string PackagingFolderPath { get; }

@@ -102,17 +102,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         /// </summary>
         private static void addContent(WebProject project)
         {
-            var pagesTemplateFolderPath = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName, "templates", "pages");
-            Directory.CreateDirectory(pagesTemplateFolderPath);
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "..", "layout.json"), @"{ ""settings"": { ""version"": ""1.0"" } }");
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.html"), "<html><body></body></html>");
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.json"),
-                @"{ ""name"": ""Default"", ""areas"": [ { ""name"": ""Content"", ""cols"": 2 }, { ""name"": ""Sidebar"" } ] }");
-            // The partials that every page script includes first (the program's injected layout that holds them is not in
-            // this repository): empty.
-            Directory.CreateDirectory(Path.Combine(pagesTemplateFolderPath, "..", "partials"));
-            foreach (var name in new[] { "global-includes.html", "global-includes-javascript.html" })
-                File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "partials", name), string.Empty);
+            // The layout of the layout tests (Layouts/Data/TestLayout): with its page template and the partials that every
+            // page script includes first (the program's injected layout that holds them is not in this repository: empty).
+            copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", LayoutFolderName),
+                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName));
             project.SettingsLayout.LayoutFolderName = LayoutFolderName;
             project.SettingsLayout.Store();
 
