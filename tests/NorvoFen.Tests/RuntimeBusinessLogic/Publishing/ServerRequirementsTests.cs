@@ -36,13 +36,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             var site = Directory.CreateDirectory(Path.Combine(testProject.FolderPath, "site")).FullName;
             var server = PublishingTests.Server(testProject.Project, WebPublishingProtocolType.FileCopy, site);
             var port = freePort();
-            using var php = Process.Start(new ProcessStartInfo("php", $"-S 127.0.0.1:{port} -t \"{site}\"")
-            {
-                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
-            });
+            using var php = serve("php", $"-S 127.0.0.1:{port} -t \"{site}\"", port);
             try
             {
-                waitForPort(port);
                 var www = new SimpleWwwAddressHolder($"http://127.0.0.1:{port}/");
 
                 var connectionTest = new ConnectionTestController(testProject.Project.Context.GlobalFolderEnvironment, server, www, new NoProxy());
@@ -63,6 +59,39 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             {
                 if (!php.HasExited) php.Kill();
             }
+        }
+
+        /// <summary>A web server that serves the probe page as a plain file: no PHP version, no write permission.</summary>
+        [Fact]
+        public async Task ThePhpTestFindsNoPhpOnAServerThatDoesNotRunIt()
+        {
+            using var testProject = TestWebProject.Create();
+            var site = Directory.CreateDirectory(Path.Combine(testProject.FolderPath, "site")).FullName;
+            var server = PublishingTests.Server(testProject.Project, WebPublishingProtocolType.FileCopy, site);
+            var port = freePort();
+            using var plain = serve("python3", $"-m http.server {port} --bind 127.0.0.1 --directory \"{site}\"", port);
+            try
+            {
+                var www = new SimpleWwwAddressHolder($"http://127.0.0.1:{port}/");
+                var engine = new PublishingEngineConfigFactory(server, www, null).GetConfiguredPublishingEngine();
+                await engine.OpenAsync(new OpenInformation(), CancellationToken.None);
+                var capabilities = await new WebServerRequirementsTestController(server, www, new NoProxy()).TestAsync(site, engine, null);
+
+                Assert.True(capabilities.HasTestedPhpServer);
+                Assert.Equal(new Version(), capabilities.PhpServerVersion);
+                Assert.False(capabilities.HasWritePermission());
+            }
+            finally
+            {
+                if (!plain.HasExited) plain.Kill();
+            }
+        }
+
+        private static Process serve(string program, string arguments, int port)
+        {
+            var process = Process.Start(new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            waitForPort(port);
+            return process;
         }
 
         private static string phpVersion()
