@@ -22,9 +22,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
     /// </summary>
     public class PublishingTests
     {
-        internal static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
-        internal static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
-        internal static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
+        private static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
+        private static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
+        private static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
         private static readonly int SshPort = int.Parse(setting("NORVOFEN_TEST_SSH_PORT", "2222"));
         internal static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
 
