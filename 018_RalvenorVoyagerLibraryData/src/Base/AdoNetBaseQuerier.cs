@@ -435,21 +435,24 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		}
 
 		/// <summary>
-		/// The first column of the first row of the result, or null when there is none. A cached query
-		/// goes through <see cref="ExecuteTable(SmartConnectionString,string,IAdoNetParameterCollection,DataCacheInformation)"/>.
+		/// The first column of the first row of the result, or null when there is none or it is NULL (the callers
+		/// convert a MAX over no rows with Convert.ToInt32). A cached query goes through
+		/// <see cref="ExecuteTable(SmartConnectionString,string,IAdoNetParameterCollection,DataCacheInformation)"/>.
 		/// </summary>
 		public object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
 		{
 			if (CacheManager != null && CacheManager.CheckWantCache(cacheInformation))
 			{
 				var row = firstRow(ExecuteTable(connectionString, sql, parameters, cacheInformation));
-				return row == null || row.Table.Columns.Count == 0 ? null : row[0];
+				return row == null || row.Table.Columns.Count == 0 ? null : nullIfDbNull(row[0]);
 			}
 
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteScalar());
+			return runWithConnection(null, connectionString, sql, parameters, command => nullIfDbNull(command.ExecuteScalar()));
 		}
+
+		private static object nullIfDbNull(object value) => value is DBNull ? null : value;
 
 		public object ExecuteValue(IDbConnection connection, string sql)
 		{
@@ -460,7 +463,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		{
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection((DbConnection)connection, null, sql, parameters, command => command.ExecuteScalar());
+			return runWithConnection((DbConnection)connection, null, sql, parameters, command => nullIfDbNull(command.ExecuteScalar()));
 		}
 
 		#endregion

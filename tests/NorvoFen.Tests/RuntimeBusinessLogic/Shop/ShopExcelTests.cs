@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -8,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.Import;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Newtonsoft.Json.Linq;
 using OfficeOpenXml;
@@ -66,16 +69,18 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 var category = new ShopCategoryModel().Initialize(shop);
                 new ShopCategoryController(shop).Store(category, false);
 
-                // Name, number, short description, description, price, image file; row 1 is the header.
+                // Name, number, short description, description, price, image file (beside the sheet); row 1 is the header.
                 var sheetFile = new FileInfo(Path.Combine(test.FolderPath, "headstart.xlsx"));
+                using (var image = new Bitmap(8, 8))
+                    image.Save(Path.Combine(test.FolderPath, "ton.png"), ImageFormat.Png);
                 using (var package = new ExcelPackage(sheetFile))
                 {
                     var sheet = package.Workbook.Worksheets.Add("Artikel");
                     sheet.Cells["A1"].LoadFromArrays(new[]
                     {
                         new object[] { "Name", "Nummer", "Kurz", "Beschreibung", "Preis", "Bild" },
-                        new object[] { "Becher", "X-1", "Aus Ton", "<p>Groß</p>", 9.95m, null },
-                        new object[] { "Teller", "X-2", "Flach", "<p>Rund</p>", 12.5m, null }
+                        new object[] { "Becher", "X-1", "Aus Ton", "<p>Groß</p>", 9.95m, "ton.png" },
+                        new object[] { "Teller", "X-2", "Flach", "<p>Rund</p>", 12.5m, "ton.png" }
                     });
                     package.Save();
                 }
@@ -94,6 +99,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.Equal(new[] { "X-1", "X-2" }, articles.Select(a => a.Number));
                 var cup = articles[0].Languages.Single();
                 Assert.Equal(("Becher", "Aus Ton", "<p>Groß</p>", 9.95m), (cup.Name, cup.ShortDescription, cup.Description, cup.Price));
+                // The image became an image asset once; both articles show it.
+                var imageOid = articles[0].Images.Single().ImageOid;
+                Assert.Equal(ObjectType.Image, WebHelper.DetectObjectType(imageOid));
+                Assert.Equal(imageOid, articles[1].Images.Single().ImageOid);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.RemoteWebApi;
@@ -42,6 +43,32 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                     Assert.Equal(2, (int)JObject.Parse(order.OrderJson)["state"]);
                     Assert.Equal("A-1", (string)JArray.Parse(order.PositionsJson).Single()["articleNumber"]);
                     Assert.Equal(new[] { "Angerufen", "2" }, JArray.Parse(order.EventsJson).Select(e => (string)e["title"]));
+                }
+            }
+        }
+
+        [Fact]
+        public void ARefusedCallThrowsWithTheBackendsMessage()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                var settings = new ShopSettingsController(shop);
+                settings.WantOnlineShop = true;
+
+                using (var backend = new PhpBackendService(Path.Combine(test.FolderPath, "backend"), settings.ServerApiKey))
+                using (var otherBackend = new PhpBackendService(Path.Combine(test.FolderPath, "other"), "another key"))
+                {
+                    ShopBackendWebApiCaller callerOf(PhpBackendService service) => new ShopBackendWebApiCaller(new ShopBackendWebApiCallerInformation
+                    {
+                        Project = shop,
+                        ShopWebApiCallingExecutor = new ShopWebApiCallingExecutor(),
+                        FetchFrom = ShopBackendWebApiCallerFetchSource.CustomUrl,
+                        CustomUrlToFetchFrom = service.SiteUri.ToString()
+                    });
+
+                    Assert.Equal("No entry with ID 99.", Assert.Throws<ZpRuntimeBusinessLogicException>(() => callerOf(backend).GetOrder(99)).Message);
+                    Assert.Equal("Invalid API key.", Assert.Throws<ZpRuntimeBusinessLogicException>(() => callerOf(otherBackend).GetOrders()).Message);
                 }
             }
         }
