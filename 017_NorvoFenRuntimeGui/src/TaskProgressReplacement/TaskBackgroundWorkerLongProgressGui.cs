@@ -236,6 +236,12 @@ public class TaskBackgroundWorkerLongProgressGui<TIn, TOut> : IDisposable, IAsyn
         {
             _exception?.Throw();
         }
+        // A cancel closes the form while the worker still winds down; its result comes when it ends.
+        while (_rwcE == null && _centralBackgroundWorker is { IsBusy: true })
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
         if (_rwcE == null) throw new InvalidOperationException("No result");
 
         // Cancellation is checked before Error, so a cancelled run never reaches the error

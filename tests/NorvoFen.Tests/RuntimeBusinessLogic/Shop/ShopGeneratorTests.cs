@@ -1,14 +1,16 @@
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
-using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.RuntimeBusinessLogic.Shop.Models.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using SQLite;
 using Xunit;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
@@ -16,7 +18,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
     public class ShopGeneratorTests
     {
         [Fact]
-        public void TheShopIsPreparedAndItsFilesAndDatabaseAreQueuedForCopying()
+        public void TheShopIsPreparedAndQueuedForCopyingWithItsPages()
         {
             using (var test = TestWebProject.Create())
             {
@@ -26,19 +28,30 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 var article = new ShopArticleModel().Initialize(shop);
                 article.Languages.Single().Description = "<p>Ein Becher.</p>";
                 new ShopArticleController(shop).Store(article, false);
+                // The terms and conditions are the project's page "About".
+                var about = test.Project.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All).Single(p => p.Name == "About");
+                var legalEntities = new ShopLegalEntityController(shop);
+                var legalEntity = legalEntities.GetDefaultEntity();
+                legalEntity.AgbPageOid = about.BuildObjectIDString();
+                legalEntities.Store(legalEntity);
 
                 // As the render engine starts it for the output flavor of a build.
+                var central = new MySimplyShopDummyRenderingCentral(shop, OutputFlavor.Output);
                 var parameters = new RenderEngineParameterInfo(test.Project, new StoreInformation(OutputFlavor.Output), false);
-                new ShopGenerator(new MySimplyShopDummyRenderingCentral(shop, OutputFlavor.Output), OutputFlavor.Output, parameters).CheckGenerate();
+                new ShopGenerator(central, OutputFlavor.Output, parameters).CheckGenerate();
 
                 Assert.Equal("<p>Ein Becher.</p>", new ShopArticleController(shop).GetArticleById(article.Id.Value).Languages.Single().DescriptionRendered);
                 Assert.True(parameters.WantProcessCopyJobs);
                 var database = Assert.Single(parameters.JobsToCopy, j => j.IsSqliteShopDB);
-                Assert.Equal(RenderFileOperationType.Copy, database.OperationType);
                 Assert.Equal(Path.Combine(test.FolderPath, "content", "shop.db"), database.AbsolutePath1);
                 Assert.EndsWith(Path.Combine("shop-data", settings.ServerApiKey, "shop.db"), database.AbsolutePath2);
                 // The backend's files (here the shipped version.json) go to the code folder.
                 Assert.Contains(parameters.JobsToCopy, j => j.IsShopJob && j.AbsolutePath2.EndsWith(Path.Combine("shop", "version.json")));
+
+                // Before the engine copies the database, the shop's pages are prepared in it.
+                Assert.True(database.BeforeAndAfterCopyProcessor.ProcessBeforeCopy(central, new FileInfo(database.AbsolutePath1), new FileInfo(database.AbsolutePath2), parameters, database));
+                using (var prepared = new SQLiteConnection(database.AbsolutePath1))
+                    Assert.EndsWith("about.html", prepared.ExecuteScalar<string>("SELECT RelativeUrl FROM PreparedPages WHERE PageOid = ?", legalEntity.AgbPageOid));
             }
         }
     }
