@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
@@ -38,6 +39,23 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                     Assert.Contains(db.GetTableInfo("ArticleLanguages"), c => c.Name == "SeoName");
                     Assert.Equal("19", db.ExecuteScalar<string>("SELECT Value FROM InternalSettings WHERE Name = 'LocalDatabaseVersion'"));
                 }
+            }
+        }
+
+        [Fact]
+        public void ADatabaseOfANewerVersionIsRefused()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                new ShopArticleController(shop).CountAllArticles();
+                using (var db = new SQLiteConnection(Path.Combine(test.FolderPath, "content", "shop.db")))
+                    db.Execute("INSERT INTO InternalSettings (Name, Value) VALUES ('LocalDatabaseVersion', '20')");
+
+                test.Project.ClearLifetimeStorages();
+                var refused = Assert.Throws<ZpRuntimeBusinessLogicException>(() => new ShopArticleController(shop).CountAllArticles());
+                Assert.Contains("Version 20", refused.Message);
             }
         }
     }

@@ -72,5 +72,21 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.Empty(categories.GetRootCategories());
             }
         }
+
+        [Fact]
+        public void ANewArticleNumberFollowsTheHighestNumberOfTheForm()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                var articles = new ShopArticleController(shop);
+                foreach (var number in new[] { "A-7", " a-12 ", "B-30", "A-x" })
+                    articles.Store(new ShopArticleModel { Number = number }, false);
+
+                Assert.Equal("A-13", articles.CreateNextArticleNumber());
+                Assert.Equal("A-13", new ShopArticleModel().Initialize(shop).Number);
+            }
+        }
     }
 }
