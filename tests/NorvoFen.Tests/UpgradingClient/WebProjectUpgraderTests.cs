@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.IO;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Core;
 using NorvoFen.Upgrading.ClientLibrary.Converter.Information;
+using NorvoFen.Tests.MainConverter;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
 using VistaDB.Provider;
 using Xunit;
@@ -106,6 +108,31 @@ namespace NorvoFen.Tests.UpgradingClient
 
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NorvoFen.AppVersion.dll"), Path.Combine(folder, "NorvoFen.AppVersion.dll"));
             Assert.Contains("NorvoFen 17", Assert.Throws<InvalidOperationException>(() => WebProjectUpgrader.CheckPerformConvert(input)).Message);
+        }
+
+        // The converter run: the built 027 (zpupgrader.exe) is started with 010's JSON files; its progress reaches the
+        // caller, its result is read back (the project converted into the forced destination: it needs no converting now).
+        [Fact]
+        public void ConverterIsRunAndItsResultRead()
+        {
+            var folder = ZpUpgrader.NewFolder("perform-convert");
+            var project = ZpUpgrader.CopyTestProject(folder, "Website");
+            var destination = Path.Combine(folder, "Converted", "Website");
+            var progress = new List<string>();
+
+            var result = WebProjectUpgrader.CheckPerformConvert(new PerformConvertInputParameter
+            {
+                EntryAssemblyFilePath = ZpUpgrader.ExeFilePath, MainVersion = mainVersion, WebProjectFileOrFolderPath = project,
+                AlternativePackagingBaseFolderPath = Directory.CreateDirectory(Path.Combine(folder, "Packaging")).FullName,
+                DestinationProjectBaseFolderPath = destination, ForceRealWebProjectBaseFolder = true, ShowUI = false, Force = true,
+                IsMajorVersionUpgrade = true, MajorUpgradeFromVersion = 16, ProgressAction = text => { lock (progress) progress.Add(text); }
+            });
+
+            Assert.Equal(0, result.ExternalProcessExitCode);
+            Assert.Empty(result.Exceptions ?? new Exception[0]);
+            Assert.Equal(destination, result.ProjectBasePath);
+            Assert.Contains("Schritt 2 von 2 ‒ Projekt verschieben", progress);
+            Assert.False(checkNeedConvert(destination).NeedConvert);
         }
 
         // Stands for 014's NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.WebProjectUpgradeConverter until the test
