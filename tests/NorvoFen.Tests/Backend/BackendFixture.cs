@@ -42,13 +42,13 @@ namespace NorvoFen.Tests.Backend
 
             Service = new BackendService(ContentFolder, 0);
 
-            pointAppSettingsAt(Service);
+            SetAppSettings(("alternativeBackendBaseUrl", Service.BaseUrl), ("alternativeBackendBaseUrlForApiCalls", Service.ApiBaseUrl));
         }
 
         /// <summary>
         /// The test host's own config file gets the settings that the program's App.config would hold.
         /// </summary>
-        private static void pointAppSettingsAt(BackendService service)
+        internal static void SetAppSettings(params (string, string)[] settings)
         {
             // Under Mono the first SOAP client (013's tests) installs System.Web's config system once,
             // and that one doesn't read this host's config file: let it install now, then put a
@@ -58,7 +58,7 @@ namespace NorvoFen.Tests.Backend
             var config = ConfigurationManager.OpenMappedExeConfiguration(
                 new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
                 ConfigurationUserLevel.None);
-            foreach (var setting in new[] { ("alternativeBackendBaseUrl", service.BaseUrl), ("alternativeBackendBaseUrlForApiCalls", service.ApiBaseUrl) })
+            foreach (var setting in settings)
             {
                 config.AppSettings.Settings.Remove(setting.Item1);
                 config.AppSettings.Settings.Add(setting.Item1, setting.Item2);

@@ -1,6 +1,5 @@
 using System;
 using System.Data.Common;
-using System.Data.SqlServerCe;
 using System.IO;
 using NorvoFen.Tests.LegacyRuntimeBusinessLogic;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
@@ -94,22 +93,7 @@ namespace NorvoFen.Tests.MainConverter
         public void ConverterErrorIsWrittenToTheErrorLogAndTheExceptionFiles()
         {
             var folder = ZpUpgrader.NewFolder("converter-error");
-            var project = Path.Combine(folder, "Broken");
-            Directory.CreateDirectory(Path.Combine(project, "content"));
-            File.WriteAllText(Path.Combine(project, "Broken.zpproject"), "<norvoFen><webProject><configuration version=\"1\" /></webProject></norvoFen>");
-            var database = Path.Combine(project, "content", "content.sdf");
-            File.WriteAllBytes(database, new byte[0]);
-            using (DbConnection connection = new SqlCeConnection("Data Source=" + database))
-            {
-                connection.Open();
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = "CREATE TABLE [Settings] ([Name] nvarchar(100) NOT NULL, [Value] ntext NULL, [UserName] nvarchar(100) NULL, [ComputerName] nvarchar(100) NULL)";
-                    command.ExecuteNonQuery();
-                    command.CommandText = "INSERT INTO [Settings] ([Name], [Value]) VALUES ('DatabaseVersion', '249')";
-                    command.ExecuteNonQuery();
-                }
-            }
+            var project = ZpUpgrader.MakeSettingsOnlyProject(folder, "Broken");
             var errorLog = Path.Combine(folder, "errors.log");
             File.WriteAllText(errorLog, string.Empty);
             var input = Path.Combine(folder, "input.json");

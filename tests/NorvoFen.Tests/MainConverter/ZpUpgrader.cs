@@ -1,4 +1,6 @@
 using System;
+using System.Data.Common;
+using System.Data.SqlServerCe;
 using System.Diagnostics;
 using System.IO;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
@@ -87,6 +89,30 @@ namespace NorvoFen.Tests.MainConverter
                 copyFolder(test.FolderPath, folder);
             }
             return folder;
+        }
+
+        /// <summary>
+        /// A project whose database holds only its settings (version 249): the converter's pre-checks pass, its conversion fails.
+        /// </summary>
+        public static string MakeSettingsOnlyProject(string parentFolder, string name)
+        {
+            var project = Path.Combine(parentFolder, name);
+            Directory.CreateDirectory(Path.Combine(project, "content"));
+            File.WriteAllText(Path.Combine(project, name + ".zpproject"), "<norvoFen><webProject><configuration version=\"1\" /></webProject></norvoFen>");
+            var database = Path.Combine(project, "content", "content.sdf");
+            File.WriteAllBytes(database, new byte[0]);
+            using (DbConnection connection = new SqlCeConnection("Data Source=" + database))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "CREATE TABLE [Settings] ([Name] nvarchar(100) NOT NULL, [Value] ntext NULL, [UserName] nvarchar(100) NULL, [ComputerName] nvarchar(100) NULL)";
+                    command.ExecuteNonQuery();
+                    command.CommandText = "INSERT INTO [Settings] ([Name], [Value]) VALUES ('DatabaseVersion', '249')";
+                    command.ExecuteNonQuery();
+                }
+            }
+            return project;
         }
 
         private static void copyFolder(string source, string destination)
