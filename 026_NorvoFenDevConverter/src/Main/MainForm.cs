@@ -46,10 +46,10 @@ namespace NorvoFen.DevConverter.Main
 
 			if (buttonConvert.Enabled)
 			{
-				// Trailing backslashes are removed first so "C:\A\" and "C:\A" count as the same
-				// folder; converting a folder into itself stays blocked.
-				string sourceFolderPath = sourceFolderPathTextBox.Text.Trim().TrimEnd('\\');
-				string destinationFolderPath = destinationFolderPathTextBox.Text.Trim().TrimEnd('\\');
+				// Trailing separators are removed first so "C:\A\" and "C:\A" (or "/a/" and "/a") count as the
+				// same folder; converting a folder into itself stays blocked.
+				string sourceFolderPath = sourceFolderPathTextBox.Text.Trim().TrimEnd('\\', '/');
+				string destinationFolderPath = destinationFolderPathTextBox.Text.Trim().TrimEnd('\\', '/');
 				if (sourceFolderPath.EqualsNoCase(destinationFolderPath))
 					buttonConvert.Enabled = false;
 			}
@@ -131,9 +131,9 @@ namespace NorvoFen.DevConverter.Main
 		{
 			// The output always goes into a subfolder named after the source folder, so existing
 			// content in the chosen destination is not mixed in. TrimEnd is needed because
-			// Path.GetFileName returns an empty string for a path ending in a backslash; e.g.
+			// Path.GetFileName returns an empty string for a path ending in a separator; e.g.
 			// "C:\Work\MyProject\" gives "MyProject" and "D:\Out\MyProject".
-			string sourceFolderName = Path.GetFileName(input.SourceFolderPath.TrimEnd('\\'));   // e.g.  >>MyProject<<
+			string sourceFolderName = Path.GetFileName(input.SourceFolderPath.TrimEnd('\\', '/'));   // e.g.  >>MyProject<<
 			string destinationFolderPath = Path.Combine(input.DestinationFolderPath, sourceFolderName);
 			// An existing folder is never reused: a tick suffix is tried first
 			// ("MyProject-<ticks>"), then a GUID suffix if that name is also taken.

@@ -70,7 +70,8 @@ namespace NorvoFen.Tests.DevConverter
             Assert.Equal("250", new WebProjectDynamicSettingsHelper(Path.Combine(destination, "Website")).GetValue("DatabaseVersion"));
         }
 
-        // A copy of the same name in the destination stays: the new one gets the name with "-<ticks>".
+        // A copy of the same name in the destination stays: the new one gets the name with "-<ticks>". The name is the
+        // source folder's, also when its path ends in a separator.
         [Fact]
         public void ConvertIntoATakenNameMakesATicksFolder()
         {
@@ -79,7 +80,7 @@ namespace NorvoFen.Tests.DevConverter
             var destination = Path.Combine(folder, "Konvertiert");
             Directory.CreateDirectory(Path.Combine(destination, "Website"));
 
-            var log = convert(source, destination);
+            var log = convert(source + "/", destination);
 
             var created = Regex.Match(log, "Erstellt im Ordner: (.*)").Groups[1].Value.Trim();
             Assert.Matches("^Website-[0-9]{15,}$", Path.GetFileName(created));
@@ -122,6 +123,8 @@ namespace NorvoFen.Tests.DevConverter
                     Assert.True(button.Enabled);
 
                     destination.Text = folder;
+                    Assert.False(button.Enabled);
+                    destination.Text = folder + "/";
                     Assert.False(button.Enabled);
 
                     source.Text = Path.Combine(folder, "Missing");
