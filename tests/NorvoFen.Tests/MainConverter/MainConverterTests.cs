@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Data.SqlServerCe;
 using System.IO;
 using NorvoFen.Tests.LegacyRuntimeBusinessLogic;
 using NorvoFen.Upgrading.ClientLibrary.Helper;
@@ -57,6 +58,51 @@ namespace NorvoFen.Tests.MainConverter
 
             Assert.True(dialogShown);
             Assert.Equal("250", new WebProjectDynamicSettingsHelper(Path.Combine(packaging, "Projects", "Website")).GetValue("DatabaseVersion"));
+        }
+
+        // The layout download on the way: the project's layout is a global one (below the root installation folder that
+        // 010's contract passes); the backend that zpupgrader.exe.config names (the stand-in, on its port) has a newer
+        // version of it, which replaces the layout's folder.
+        [Fact]
+        public void NewerGlobalLayoutIsDownloadedFromTheBackend()
+        {
+            var folder = ZpUpgrader.NewFolder("layout-download");
+            var project = ZpUpgrader.CopyTestProject(folder, "Website");
+            using (DbConnection connection = new SqlCeConnection("Data Source=" + Path.Combine(project, "content", "content.sdf")))
+            {
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "UPDATE [Settings] SET [Value]='<settings layoutFolderName=\"Clean\" />' WHERE [Name]='layoutSettings'";
+                    command.ExecuteNonQuery();
+                }
+            }
+            void layout(string layoutFolder, string version)
+            {
+                Directory.CreateDirectory(Path.Combine(layoutFolder, "templates", "pages"));
+                File.WriteAllText(Path.Combine(layoutFolder, "layout.json"), "{ \"settings\": { \"id\": \"clean\", \"version\": \"" + version + "\" } }");
+                File.WriteAllText(Path.Combine(layoutFolder, "templates", "pages", "default.html"), "<html><body></body></html>");
+            }
+            var root = Path.Combine(folder, "Root");
+            layout(Path.Combine(root, "Layouts", "Clean"), "1.0");
+            var content = Path.Combine(folder, "Backend");
+            layout(Path.Combine(content, "layouts", "Clean"), "2.1");
+            File.WriteAllText(Path.Combine(content, "layouts", "Clean", "style.css"), "body { color: black; }");
+            string json(string value) => Newtonsoft.Json.JsonConvert.ToString(value);
+            var input = Path.Combine(folder, "input.json");
+            File.WriteAllText(input, $"{{ \"WebProjectFileOrFolderPath\": {json(project)}, \"RootInstallationFolderPath\": {json(root)}" +
+                $", \"AlternativePackagingBaseFolderPath\": {json(Directory.CreateDirectory(Path.Combine(folder, "Packaging")).FullName)}" +
+                ", \"MainVersion\": \"17.2.0.0\", \"ShowUI\": false, \"Force\": true, \"IsMajorVersionUpgrade\": true, \"MajorUpgradeFromVersion\": 16 }");
+
+            int exitCode;
+            using (new BackendServer.BackendService(content, 49581))
+            {
+                exitCode = ZpUpgrader.Run($"--input=\"{input}\" --output=\"{Path.Combine(folder, "output.json")}\"", out _);
+            }
+
+            Assert.Equal(0, exitCode);
+            Assert.Contains("\"2.1\"", File.ReadAllText(Path.Combine(root, "Layouts", "Clean", "layout.json")));
+            Assert.True(File.Exists(Path.Combine(root, "Layouts", "Clean", "style.css")));
         }
 
         // The pre-checks before any conversion (-p, as the converter runs on its own): a project older than 0.9 (database
