@@ -104,6 +104,30 @@ namespace NorvoFen.Tests.DevConverter
             Assert.DoesNotContain("Erfolgreich konvertiert.", log);
         }
 
+        // The folders are saved when the window closes (and on Convert) and shown again at the next start.
+        [Fact]
+        public void SavedFoldersAreShownAtTheNextStart()
+        {
+            var folder = ZpUpgrader.NewFolder("dev-converter");
+            UiThread.Run(() =>
+            {
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    find<TextBox>(form, "sourceFolderPathTextBox").Text = folder;
+                    find<TextBox>(form, "destinationFolderPathTextBox").Text = Path.Combine(folder, "Konvertiert");
+                    form.Close();
+                }
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    Assert.Equal(folder, find<TextBox>(form, "sourceFolderPathTextBox").Text);
+                    Assert.Equal(Path.Combine(folder, "Konvertiert"), find<TextBox>(form, "destinationFolderPathTextBox").Text);
+                    Assert.True(find<Button>(form, "buttonConvert").Enabled);
+                }
+            });
+        }
+
         // Convert is enabled only for an existing source and an absolute destination other than the source.
         [Fact]
         public void ConvertStaysDisabledForTheSourceAsDestinationOrAMissingSource()
