@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Xunit;
 
@@ -29,7 +30,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var project = web.Project;
             project.SettingsGeneral.WantGenerateRobotsTxt = true;
             project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
-            var home = project.PageManager.GetAllPagesFlat(null).Single(p => p.Name == "Home");
+            var home = PageNamed(project, "Home");
             project.AttributeManager.SetPageAttributeIfModified(home, "rss_filename", "feed.xml");
             var source = Path.Combine(web.FolderPath, "icon-source.png");
             using (var bitmap = new Bitmap(64, 64)) bitmap.Save(source, ImageFormat.Png);
@@ -50,6 +51,43 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.True(File.Exists(Path.Combine(output, "favicon.ico")));
             Assert.Equal("Freeware", LicenseManager.Instance.CurrentVersionName);
             Assert.Contains($"name=\"license\" content=\"{LicenseManager.Instance.LicenseKeyHash}\"", File.ReadAllText(Path.Combine(output, "assets", "index.html")));
+        }
+
+        internal static WebPage PageNamed(WebProject project, string name) =>
+            project.PageManager.GetAllPagesFlat(null).Single(p => p.Name == name);
+
+        internal static void BuildPage(WebProject project, WebPage page) =>
+            new SinglePageBuildController(RenderTestProject.ContextOf(project), page.ID).RunAsync(RenderTestProject.GoOn()).GetAwaiter().GetResult();
+
+        [Fact]
+        public void SinglePageBuildWritesOnlyThatPage()
+        {
+            using var web = RenderTestProject.Create();
+            BuildPage(web.Project, PageNamed(web.Project, "About"));
+
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            Assert.Contains("<h1>About</h1>", File.ReadAllText(Path.Combine(output, "about.html")));
+            Assert.False(File.Exists(Path.Combine(output, "index.html")));
+            Assert.False(File.Exists(Path.Combine(output, "team.html")));
+        }
+
+        /// <summary>
+        /// With the project's HTML and inline JavaScript compression on, the written page loses its comment and
+        /// whitespace (the HTML cleaned up on the way) and its inline script is minified.
+        /// </summary>
+        [Fact]
+        public void SinglePageBuildCleansUpAndCompressesThePage()
+        {
+            using var web = RenderTestProject.Create();
+            web.Project.SettingsGeneral.CompressHtmlFiles = true;
+            web.Project.SettingsGeneral.CompressJavaScriptInline = true;
+            BuildPage(web.Project, PageNamed(web.Project, "About"));
+
+            var html = File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(web.Project), "about.html"));
+            Assert.DoesNotContain("a comment", html);
+            Assert.DoesNotContain("\n  <h1>", html);
+            Assert.DoesNotContain("var greeting = 'Hello';", html);
+            Assert.Contains("<h1>About</h1>", html);
         }
     }
 }
