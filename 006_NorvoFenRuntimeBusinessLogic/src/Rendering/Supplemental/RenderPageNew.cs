@@ -472,11 +472,9 @@ internal sealed class RenderPageNew
 
         // Cuts the target folder off the end, e.g. "../../assets" minus "/assets" (7 chars) gives
         // "../.."; Math.Max keeps a shorter result at length 0 instead of throwing.
-        relativeMediaPath = relativeMediaPath?.Substring(
+        relativePath = relativeMediaPath?.Substring(
             0, Math.Max(0, (relativeMediaPath.Length - folderPathToMakeRelativeTo?.Length) ?? 0)) ?? String.Empty;
-
-        // relativeMediaPath stays without the trailing slash; only relativePath gets one.
-        relativePath = relativeMediaPath;
+        relativeMediaPath ??= String.Empty;
 
         // Add "/" at the end (preferably forward slash, not backslash),
         // because it is more convenient to write afterwards in editor code

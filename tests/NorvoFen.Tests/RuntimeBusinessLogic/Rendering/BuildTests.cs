@@ -19,7 +19,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
     public class BuildTests
     {
         /// <summary>
-        /// Every page through the layout's page template and its scripts, the sitemap, robots.txt, the RSS feed of the
+        /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it, the sitemap, robots.txt, the RSS feed of the
         /// page that names one, the favicons from the imported source image, and the fingerprint page; the run is
         /// unlicensed: the pages carry the freeware notice and the fingerprint page the freeware key's hash.
         /// </summary>
@@ -42,6 +42,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var team = File.ReadAllText(Path.Combine(output, "team.html"));
             Assert.Contains("<h1>Team</h1>", team);
             Assert.Contains("Pagewright", team);
+            Assert.Contains("href=\"assets/site.css\"", team);
+            Assert.True(File.Exists(Path.Combine(output, "assets", "site.css")));
             Assert.True(File.Exists(Path.Combine(output, "index.html")));
             Assert.True(File.Exists(Path.Combine(output, "about.html")));
             Assert.Contains("https://www.example.com/about.html", File.ReadAllText(Path.Combine(output, "sitemap.xml")));

@@ -8,20 +8,27 @@ using Ralvenor.VoyagerLibrary.Common.IO;
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
 {
     /// <summary>
-    /// The test project as the build controllers take it: its page template written with page scripts, its public address
-    /// (the sitemap names it), the render context from the project's environments.
+    /// The test project as the build controllers take it: its layout's page template written with page scripts and a
+    /// stylesheet that the layout copies to the output, its public address (the sitemap names it), the render context
+    /// from the project's environments.
     /// </summary>
     internal static class RenderTestProject
     {
         /// <summary>The page's name and the project's creator text (the freeware notice), written by the page script objects.</summary>
-        public const string PageTemplate = "<!DOCTYPE html>\n<html>\n<head>\n<title><$= page.name $></title>\n<!-- a comment -->\n</head>\n" +
+        public const string PageTemplate = "<!DOCTYPE html>\n<html>\n<head>\n<title><$= page.name $></title>\n<!-- a comment -->\n" +
+            "<link rel=\"stylesheet\" href=\"../assets/site.css\">\n</head>\n" +
             "<body>\n  <h1><$= page.name $></h1>\n  <p><$= project.showCreatorText ? project.creatorText : '' $></p>\n" +
             "  <script>\n    var greeting = 'Hello';\n    document.title = greeting + ' ' + document.title;\n  </script>\n</body>\n</html>\n";
 
         public static TestWebProject Create(string pageTemplate = PageTemplate)
         {
             var web = TestWebProject.Create();
-            File.WriteAllText(Path.Combine(web.Project.GetLayout().PageTemplatesFolderPath.FullName, "default.html"), pageTemplate);
+            var layout = web.Project.GetLayout();
+            File.WriteAllText(Path.Combine(layout.PageTemplatesFolderPath.FullName, "default.html"), pageTemplate);
+            Directory.CreateDirectory(layout.AssetsFolderPath.FullName);
+            File.WriteAllText(Path.Combine(layout.AssetsFolderPath.FullName, "site.css"), "body { margin: 0; }");
+            File.WriteAllText(layout.Configuration.ConfigurationFilePath.FullName,
+                @"{ ""settings"": { ""version"": ""1.0"" }, ""assets"": [ { ""fileName"": ""assets/site.css"", ""mode"": ""copy"" } ] }");
             web.Project.SettingsGeneral.WwwAddress = "https://www.example.com/";
             return web;
         }

@@ -53,7 +53,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 
 		public DirectoryInfo GetOutputTemplateMediaFolder(StoreInformation storeInformation)
 		{
-			return GetOutputOrPreviewBaseFolder(storeInformation).CombineDirectory(@"_media");
+			return GetOutputOrPreviewBaseFolder(storeInformation).CombineDirectory(@"assets");
 		}
 
 		public void SetOutputBaseFolder(DirectoryInfo folder)
