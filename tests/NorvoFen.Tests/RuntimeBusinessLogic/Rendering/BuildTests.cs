@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Xunit;
@@ -90,6 +91,29 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.DoesNotContain("\n  <h1>", html);
             Assert.DoesNotContain("var greeting = 'Hello';", html);
             Assert.Contains("<h1>About</h1>", html);
+        }
+
+        /// <summary>
+        /// A build (not a rebuild) after a full rebuild renders only the pages that changed since: the rebuild wrote
+        /// every page's built state back, and the changed article makes its page dirty again.
+        /// </summary>
+        [Fact]
+        public void BuildAfterRebuildRendersOnlyTheChangedPage()
+        {
+            using var web = RenderTestProject.Create();
+            var context = RenderTestProject.ContextOf(web.Project);
+            new FullRebuildAllController(context, OutputFlavor.Output).Run(RenderTestProject.GoOn());
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            File.Delete(Path.Combine(output, "index.html"));
+            File.Delete(Path.Combine(output, "about.html"));
+            var article = web.Project.ArticleManager.GetAllArticles(ArticleActiveMode.All).Single();
+            article.Name = "Welcome back";
+            article.Store(StoreInformation.All);
+
+            new FullRebuildAllController(context, OutputFlavor.Output, noRebuildOnlyBuild: true).Run(RenderTestProject.GoOn());
+
+            Assert.True(File.Exists(Path.Combine(output, "index.html")));
+            Assert.False(File.Exists(Path.Combine(output, "about.html")));
         }
     }
 }

@@ -1,4 +1,7 @@
 using System.IO;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using Xunit;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
@@ -20,6 +23,23 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var output = RenderTestProject.OutputFolderPath(web.Project);
             Assert.Equal("<p>About|Team|-</p>", File.ReadAllText(Path.Combine(output, "about.html")));
             Assert.Equal("<p>Home||Welcome</p>", File.ReadAllText(Path.Combine(output, "index.html")));
+        }
+
+        /// <summary>
+        /// A failing script stops the build with the interpreter's error, which names the template file and the failing
+        /// line of the script.
+        /// </summary>
+        [Fact]
+        public void AScriptErrorNamesTheTemplateAndTheLine()
+        {
+            using var web = RenderTestProject.Create("<p>\n<$= nosuch.thing $>\n</p>");
+            var page = BuildTests.PageNamed(web.Project, "About");
+
+            var error = Assert.IsType<InterpreterException>(Record.Exception(() => BuildTests.BuildPage(web.Project, page)));
+
+            Assert.Equal(PageTemplateFileManager.GetPageTemplateFilePath(page, web.Project.GetLayout()).FullName, error.SourceFilePath);
+            Assert.Contains("nosuch.thing", error.SourceLine);
+            Assert.Contains("nosuch is not defined", error.Message);
         }
     }
 }
