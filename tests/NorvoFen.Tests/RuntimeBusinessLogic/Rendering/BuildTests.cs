@@ -20,7 +20,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
     public class BuildTests
     {
         /// <summary>
-        /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it, the sitemap, robots.txt, the RSS feed of the
+        /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it and its bundles, the sitemap, robots.txt, the RSS feed of the
         /// page that names one, the favicons from the imported source image, and the fingerprint page; the run is
         /// unlicensed: the pages carry the freeware notice and the fingerprint page the freeware key's hash.
         /// </summary>
@@ -42,9 +42,13 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var output = RenderTestProject.OutputFolderPath(project);
             var team = File.ReadAllText(Path.Combine(output, "team.html"));
             Assert.Contains("<h1>Team</h1>", team);
-            Assert.Contains("Pagewright", team);
+            var creatorText = (string)project.SettingsDynamic["zp_creator_link"];
+            Assert.StartsWith("<a href=", creatorText);
+            Assert.Contains(creatorText, team);
             Assert.Contains("href=\"assets/site.css\"", team);
             Assert.True(File.Exists(Path.Combine(output, "assets", "site.css")));
+            Assert.True(File.Exists(Path.Combine(output, "assets", "bundle.css")));
+            Assert.True(File.Exists(Path.Combine(output, "assets", "bundle.js")));
             Assert.True(File.Exists(Path.Combine(output, "index.html")));
             Assert.True(File.Exists(Path.Combine(output, "about.html")));
             Assert.Contains("https://www.example.com/about.html", File.ReadAllText(Path.Combine(output, "sitemap.xml")));

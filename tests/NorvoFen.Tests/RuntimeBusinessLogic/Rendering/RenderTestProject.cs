@@ -27,8 +27,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             File.WriteAllText(Path.Combine(layout.PageTemplatesFolderPath.FullName, "default.html"), pageTemplate);
             Directory.CreateDirectory(layout.AssetsFolderPath.FullName);
             File.WriteAllText(Path.Combine(layout.AssetsFolderPath.FullName, "site.css"), "body { margin: 0; }");
-            File.WriteAllText(layout.Configuration.ConfigurationFilePath.FullName,
-                @"{ ""settings"": { ""version"": ""1.0"" }, ""assets"": [ { ""fileName"": ""assets/site.css"", ""mode"": ""copy"" } ] }");
+            var configurationFilePath = layout.Configuration.ConfigurationFilePath.FullName;
+            File.WriteAllText(configurationFilePath, File.ReadAllText(configurationFilePath)
+                .Replace("\"assets\": [", "\"assets\": [ { \"fileName\": \"assets/site.css\", \"mode\": \"copy\" },"));
             web.Project.SettingsGeneral.WwwAddress = "https://www.example.com/";
             return web;
         }
