@@ -33,7 +33,14 @@ namespace NorvoFen.Tests.RuntimeApp
 
         public void Start() => InitializeInstance();
 
-        public void Exit() => ExitInstance();
+        /// <summary>
+        /// Exits; then starts the process-wide thread pool again, which the exit finished, for the other tests' host.
+        /// </summary>
+        public void Exit()
+        {
+            ExitInstance();
+            ThreadPoolManager.Instance.Start();
+        }
 
         public override string ExpandCommonUrlParameters(string url) => url;
 

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using NorvoFen.RuntimeBusinessLogic.Upgrading.Core;
+using NorvoFen.Upgrading.NewConverterRuntime.Upgrading;
+using NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Helper;
+using ZetaShortPaths;
+using Xunit;
+
+namespace NorvoFen.Tests.NewConverter
+{
+    public class UpgradeEverythingTests
+    {
+        /// <summary>
+        /// Sets the test project back to an older database version, with what step 244 removes (a dynamically linked
+        /// asset), and closes it.
+        /// </summary>
+        internal static void SetBack(WebProject project, int databaseVersion)
+        {
+            // A variant of the project's layout.
+            var variant = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, TestWebProject.LayoutFolderName, "variants", "01-Blue");
+            Directory.CreateDirectory(variant);
+            File.WriteAllText(Path.Combine(variant, "values.json"), "{ \"values\": [] }");
+            project.SettingsLayout.VariantFolderName = "01-Blue";
+            project.SettingsLayout.Store();
+            // The public address, which the sitemap of a build names.
+            project.SettingsGeneral.WwwAddress = "https://www.example.com/";
+            project.SettingsGeneral.Store();
+
+            project.DataQuerier.ExecuteNonQuery("INSERT INTO [Asset] ([Name], [IsDynamicallyLinked]) VALUES ('Linked', 1)");
+            project.SettingsDynamic["DatabaseVersion"] = databaseVersion;
+            project.SettingsDynamic.Persist();
+            project.Close(WaitFinishedInfo.MainGroup, true);
+        }
+
+        internal static WebProject Open(TestWebProject testProject)
+        {
+            var project = testProject.Host.ManufactureNewWebProject(false);
+            project.Load(new ZspFileOrDirectoryInfo(testProject.FolderPath));
+            return project;
+        }
+
+        [Fact]
+        public void UpgradeEverythingRaisesAnOlderProjectToTheCurrentVersion()
+        {
+            using (var testProject = TestWebProject.Create())
+            {
+                SetBack(testProject.Project, 241);
+                var backupFolder = testProject.Host.FolderStorageManager.BackupFolder.FullName;
+                var backupsBefore = Directory.GetFiles(backupFolder).Length;
+
+                var result = UpgradeController.UpgradeEverything(new UpgradeInformation
+                {
+                    WebProjectContext = testProject.Project.Context,
+                    BackupEnvironment = testProject.Host,
+                    CurrentProjectBaseFolderPath = testProject.FolderPath,
+                    DestinationProjectBaseFolderPath = testProject.FolderPath,
+                    LatestProgramVersion = new Version(12, 5),
+                    Validate = true,
+                    RebuildAtTheEnd = true,
+                });
+
+                Assert.Empty(result.Exceptions);
+                Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
+                Assert.Contains("Es wurde eine Verknüpfung entfernt.", result.EndUserInfos);
+                // The copy of the project before the upgrade, and the protocol of the upgrade in the project.
+                Assert.Equal(backupsBefore + 1, Directory.GetFiles(backupFolder).Length);
+                var protocol = Directory.GetFiles(Path.Combine(testProject.FolderPath, "UpgradeResults"), "stage.txt", SearchOption.AllDirectories);
+                // (Reports within one second share a folder: the later stage's text stands.)
+                Assert.Contains(protocol, p => File.ReadAllText(p) == "Successful upgrading of temporary project." || File.ReadAllText(p) == "After successful validating.");
+                Assert.All(protocol, p => Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(p), "system-environment.txt"))));
+
+                var upgraded = Open(testProject);
+                try
+                {
+                    Assert.Equal(250, upgraded.GetDatabaseVersion());
+                    Assert.Equal("12.5", Convert.ToString(upgraded.SettingsDynamic["ProgramVersion"]));
+                    Assert.Equal(0, Convert.ToInt32(upgraded.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM [Asset] WHERE [IsDynamicallyLinked] = 1")));
+                    // The layout and its variant stay the project's; the site is built anew from them.
+                    Assert.Equal(TestWebProject.LayoutFolderName, upgraded.SettingsLayout.LayoutFolderName);
+                    Assert.Equal("01-Blue", upgraded.SettingsLayout.VariantFolderName);
+                    Assert.True(File.Exists(Path.Combine(upgraded.SettingsOutput.GetOutputBaseFolder().FullName, "index.html")));
+                }
+                finally
+                {
+                    upgraded.Close(WaitFinishedInfo.MainGroup, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void QuickPathUpgradesInPlaceWithoutACopy()
+        {
+            // From 243 on, every step may run without a backup: the project is upgraded where it is.
+            using (var testProject = TestWebProject.Create())
+            {
+                SetBack(testProject.Project, 243);
+                var backupFolder = testProject.Host.FolderStorageManager.BackupFolder.FullName;
+                var backupsBefore = Directory.GetFiles(backupFolder).Length;
+
+                var result = UpgradeController.UpgradeEverything(new UpgradeInformation
+                {
+                    WebProjectContext = testProject.Project.Context,
+                    BackupEnvironment = testProject.Host,
+                    CurrentProjectBaseFolderPath = testProject.FolderPath,
+                    DestinationProjectBaseFolderPath = testProject.FolderPath,
+                    LatestProgramVersion = new Version(12, 5),
+                });
+
+                Assert.Empty(result.Exceptions);
+                Assert.Contains("Es wurde eine Verknüpfung entfernt.", result.EndUserInfos);
+                Assert.Equal(backupsBefore, Directory.GetFiles(backupFolder).Length);
+                Assert.False(Directory.Exists(Path.Combine(testProject.FolderPath, "UpgradeResults")));
+                var upgraded = Open(testProject);
+                try
+                {
+                    Assert.Equal(250, upgraded.GetDatabaseVersion());
+                }
+                finally
+                {
+                    upgraded.Close(WaitFinishedInfo.MainGroup, true);
+                }
+            }
+        }
+
+        private static UpgradeInformation information(TestWebProject testProject) => new UpgradeInformation
+        {
+            WebProjectContext = testProject.Project.Context,
+            BackupEnvironment = testProject.Host,
+            CurrentProjectBaseFolderPath = testProject.FolderPath,
+            DestinationProjectBaseFolderPath = testProject.FolderPath,
+            LatestProgramVersion = new Version(12, 5),
+            KeepTemporaryProjectOnError = true,
+        };
+
+        [Fact]
+        public void ProjectsOutsideTheConvertersVersionsAreRefused()
+        {
+            using (var testProject = TestWebProject.Create())
+            {
+                SetBack(testProject.Project, 150);
+                var tooOld = Assert.Throws<ApplicationException>(() => UpgradeController.UpgradeEverything(information(testProject)));
+                Assert.Equal("Database (version 150) is older than the program (version 199) expects.", tooOld.Message);
+            }
+
+            // A project of a newer program: the temporary copy is kept for the caller (as asked), the project is left as it was.
+            using (var testProject = TestWebProject.Create())
+            {
+                SetBack(testProject.Project, 251);
+                var tooNew = Assert.Throws<UpgradeException>(() => UpgradeController.UpgradeEverything(information(testProject)));
+                Assert.IsType<MustUpdateProgramException>(tooNew.InnerException);
+                var temporaryFolderPath = (string)tooNew.Data["TemporaryProjectOnErrorFolderPath"];
+                Assert.NotEqual(testProject.FolderPath, temporaryFolderPath);
+                Assert.True(Directory.Exists(temporaryFolderPath));
+                Directory.Delete(temporaryFolderPath, true);
+                var project = Open(testProject);
+                try
+                {
+                    Assert.Equal(251, project.GetDatabaseVersion());
+                }
+                finally
+                {
+                    project.Close(WaitFinishedInfo.MainGroup, true);
+                }
+            }
+        }
+    }
+}
