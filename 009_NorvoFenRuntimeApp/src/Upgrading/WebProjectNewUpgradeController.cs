@@ -86,9 +86,9 @@ namespace NorvoFen.RuntimeApp.Upgrading
                     };
 
                     // main conversion call:
-                    Upgrading.UpgradeResult ur = new Upgrading.UpgradeResult();
+                    Upgrading.UpgradeResult ur = new Upgrading.UpgradeResult { ProjectBasePath = oldBasePath };
                     // A cancellation is not an error: it only sets the flag and leaves the result
-                    // empty, so the project is still reopened below.
+                    // empty but for the old path, so the project is still reopened below.
                     bool cancelled = false;
                     try
                     {

@@ -7,6 +7,7 @@ using NorvoFen.RuntimeBusinessLogic.Upgrading.WebProject;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.Tests.NewConverter;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using ZetaShortPaths;
 using Xunit;
 
@@ -21,6 +22,42 @@ namespace NorvoFen.Tests.RuntimeApp
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
         }
 
+        private static WebProjectContext contextOf(RuntimeAppTestHost host, TestWebProject testProject) => new WebProjectContext
+        {
+            CachingEnvironment = host, GlobalFolderEnvironment = host, PreviewOutputWebServerEnvironment = host,
+            WebEnvironment = host, PersistanceEnvironment = testProject.Project.Context.PersistanceEnvironment,
+        };
+
+        /// <summary>The in-place upgrade as the app calls it: its read-only project of the folder, in a context on its host (as 027 makes one).</summary>
+        private static WebProjectUpgradePerformResult upgrade(RuntimeAppTestHost host, TestWebProject testProject, Cancelable progress = null) =>
+            WebProjectNewUpgradeController.PerformUpgradeWithLinkedNewConverterRuntime(
+                new WebProjectUpgradePerformInformation
+                    { WebProjectBaseFolderPath = testProject.FolderPath, BackupEnvironment = host, Validate = true, Progress = progress },
+                new WebProjectNewUpgradeControllerAdditionalInformation
+                {
+                    QuickLoadWebProjectReadOnlyFunc = path =>
+                    {
+                        var project = new WebProject(contextOf(host, testProject), ReadOnlyMode.ReadOnly);
+                        project.QuickLoad(new ZspFileOrDirectoryInfo(path));
+                        return project;
+                    },
+                    PhpCheckEnvironment = host,
+                    GlobalFolderEnvironment = host,
+                });
+
+        private static int databaseVersionOf(TestWebProject testProject)
+        {
+            var project = UpgradeEverythingTests.Open(testProject);
+            try
+            {
+                return project.GetDatabaseVersion();
+            }
+            finally
+            {
+                project.Close(WaitFinishedInfo.MainGroup, true);
+            }
+        }
+
         [Fact]
         public void TheTestProjectIsUpgradedInPlaceThroughTheNewConverterRuntime()
         {
@@ -31,42 +68,45 @@ namespace NorvoFen.Tests.RuntimeApp
                 using (var testProject = TestWebProject.Create())
                 {
                     UpgradeEverythingTests.SetBack(testProject.Project, 241);
-                    // The app's read-only project of the folder, in a context on the app's host (as 027 makes one).
-                    var context = new WebProjectContext
-                    {
-                        CachingEnvironment = host, GlobalFolderEnvironment = host, PreviewOutputWebServerEnvironment = host,
-                        WebEnvironment = host, PersistanceEnvironment = testProject.Project.Context.PersistanceEnvironment,
-                    };
-                    WebProject projectNoLoad = null;
 
-                    var result = WebProjectNewUpgradeController.PerformUpgradeWithLinkedNewConverterRuntime(
-                        new WebProjectUpgradePerformInformation { WebProjectBaseFolderPath = testProject.FolderPath, BackupEnvironment = host, Validate = true },
-                        new WebProjectNewUpgradeControllerAdditionalInformation
-                        {
-                            QuickLoadWebProjectReadOnlyFunc = path =>
-                            {
-                                projectNoLoad = new WebProject(context, ReadOnlyMode.ReadOnly);
-                                projectNoLoad.QuickLoad(new ZspFileOrDirectoryInfo(path));
-                                return projectNoLoad;
-                            },
-                            PhpCheckEnvironment = host,
-                            GlobalFolderEnvironment = host,
-                        });
+                    var result = upgrade(host, testProject);
 
                     Assert.Empty(result.Exceptions);
                     Assert.False(result.Cancelled);
                     Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
                     Assert.Contains("Es wurde eine Verknüpfung entfernt.", result.EndUserInfos);
+                    Assert.Equal(250, databaseVersionOf(testProject));
+                }
+            }
+            finally
+            {
+                host.Exit();
+            }
+        }
 
-                    var upgraded = UpgradeEverythingTests.Open(testProject);
-                    try
-                    {
-                        Assert.Equal(250, upgraded.GetDatabaseVersion());
-                    }
-                    finally
-                    {
-                        upgraded.Close(WaitFinishedInfo.MainGroup, true);
-                    }
+        [Fact]
+        public void CancelledUpgradeLeavesTheProjectAndReopensTheAppsProject()
+        {
+            var host = new RuntimeAppTestHost(_folder);
+            host.Start();
+            try
+            {
+                using (var testProject = TestWebProject.Create())
+                {
+                    UpgradeEverythingTests.SetBack(testProject.Project, 241);
+                    host.Project = new WebProject(contextOf(host, testProject), ReadOnlyMode.Writable);
+                    host.Project.Events.CheckOpen.Add((_, e) => e.Success = true);
+                    host.Project.Load(new ZspFileOrDirectoryInfo(testProject.FolderPath));
+
+                    // Cancelled when the conversion of the copy is about to start.
+                    var result = upgrade(host, testProject, state => (state as string)?.Contains("Projekt konvertieren") == true ? CancelMode.All : CancelMode.None);
+
+                    Assert.True(result.Cancelled);
+                    Assert.Empty(result.Exceptions);
+                    Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
+                    Assert.True(host.Project.IsLoaded);
+                    host.Project.Close(WaitFinishedInfo.MainGroup, true);
+                    Assert.Equal(241, databaseVersionOf(testProject));
                 }
             }
             finally

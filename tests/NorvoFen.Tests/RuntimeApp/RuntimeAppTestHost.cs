@@ -64,7 +64,10 @@ namespace NorvoFen.Tests.RuntimeApp
             LicenseManager.Instance.RestoreLicenseFromPersistentStorage();
         }
 
-        WebProject IWebEnvironment.Project => null;
+        /// <summary>The app's current project (none unless a test sets one).</summary>
+        public WebProject Project { get; set; }
+
+        WebProject IWebEnvironment.Project => Project;
         string IPreviewOutputWebServerEnvironment.InternalPreviewBaseFullAbsoluteUrl => null;
         string IPreviewOutputWebServerEnvironment.ExternalPreviewBaseFullAbsoluteUrl => null;
         string IPreviewOutputWebServerEnvironment.PreviewWebServerGetFileUrl => null;
