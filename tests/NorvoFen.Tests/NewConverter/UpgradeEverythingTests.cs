@@ -36,6 +36,19 @@ namespace NorvoFen.Tests.NewConverter
             project.Close(WaitFinishedInfo.MainGroup, true);
         }
 
+        internal static int DatabaseVersionOf(TestWebProject testProject)
+        {
+            var project = Open(testProject);
+            try
+            {
+                return project.GetDatabaseVersion();
+            }
+            finally
+            {
+                project.Close(WaitFinishedInfo.MainGroup, true);
+            }
+        }
+
         internal static WebProject Open(TestWebProject testProject)
         {
             var project = testProject.Host.ManufactureNewWebProject(false);
@@ -52,16 +65,10 @@ namespace NorvoFen.Tests.NewConverter
                 var backupFolder = testProject.Host.FolderStorageManager.BackupFolder.FullName;
                 var backupsBefore = Directory.GetFiles(backupFolder).Length;
 
-                var result = UpgradeController.UpgradeEverything(new UpgradeInformation
-                {
-                    WebProjectContext = testProject.Project.Context,
-                    BackupEnvironment = testProject.Host,
-                    CurrentProjectBaseFolderPath = testProject.FolderPath,
-                    DestinationProjectBaseFolderPath = testProject.FolderPath,
-                    LatestProgramVersion = new Version(12, 5),
-                    Validate = true,
-                    RebuildAtTheEnd = true,
-                });
+                var upgradeInformation = information(testProject);
+                upgradeInformation.Validate = true;
+                upgradeInformation.RebuildAtTheEnd = true;
+                var result = UpgradeController.UpgradeEverything(upgradeInformation);
 
                 Assert.Empty(result.Exceptions);
                 Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
@@ -101,27 +108,39 @@ namespace NorvoFen.Tests.NewConverter
                 var backupFolder = testProject.Host.FolderStorageManager.BackupFolder.FullName;
                 var backupsBefore = Directory.GetFiles(backupFolder).Length;
 
-                var result = UpgradeController.UpgradeEverything(new UpgradeInformation
-                {
-                    WebProjectContext = testProject.Project.Context,
-                    BackupEnvironment = testProject.Host,
-                    CurrentProjectBaseFolderPath = testProject.FolderPath,
-                    DestinationProjectBaseFolderPath = testProject.FolderPath,
-                    LatestProgramVersion = new Version(12, 5),
-                });
+                var result = UpgradeController.UpgradeEverything(information(testProject));
 
                 Assert.Empty(result.Exceptions);
                 Assert.Contains("Es wurde eine Verknüpfung entfernt.", result.EndUserInfos);
                 Assert.Equal(backupsBefore, Directory.GetFiles(backupFolder).Length);
                 Assert.False(Directory.Exists(Path.Combine(testProject.FolderPath, "UpgradeResults")));
-                var upgraded = Open(testProject);
+                Assert.Equal(250, DatabaseVersionOf(testProject));
+            }
+        }
+
+        [Fact]
+        public void MajorUpgradeKeepsTheOldProjectBesideTheUpgradedOne()
+        {
+            using (var testProject = TestWebProject.Create())
+            {
+                SetBack(testProject.Project, 241);
+                var upgradeInformation = information(testProject);
+                upgradeInformation.IsMajorUpgrade = true;
+
+                var result = UpgradeController.UpgradeEverything(upgradeInformation);
+
+                // The project stays in the projects folder under its name; the one there before is renamed.
+                Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
+                var old = Directory.GetDirectories(Path.GetDirectoryName(testProject.FolderPath), Path.GetFileName(testProject.FolderPath) + " - Old - *");
                 try
                 {
-                    Assert.Equal(250, upgraded.GetDatabaseVersion());
+                    Assert.Single(old);
+                    Assert.True(File.Exists(Path.Combine(old[0], TestWebProject.ConfigurationFileName)));
+                    Assert.Equal(250, DatabaseVersionOf(testProject));
                 }
                 finally
                 {
-                    upgraded.Close(WaitFinishedInfo.MainGroup, true);
+                    foreach (var folder in old) Directory.Delete(folder, true);
                 }
             }
         }
@@ -156,15 +175,7 @@ namespace NorvoFen.Tests.NewConverter
                 Assert.NotEqual(testProject.FolderPath, temporaryFolderPath);
                 Assert.True(Directory.Exists(temporaryFolderPath));
                 Directory.Delete(temporaryFolderPath, true);
-                var project = Open(testProject);
-                try
-                {
-                    Assert.Equal(251, project.GetDatabaseVersion());
-                }
-                finally
-                {
-                    project.Close(WaitFinishedInfo.MainGroup, true);
-                }
+                Assert.Equal(251, DatabaseVersionOf(testProject));
             }
         }
     }

@@ -45,19 +45,6 @@ namespace NorvoFen.Tests.RuntimeApp
                     GlobalFolderEnvironment = host,
                 });
 
-        private static int databaseVersionOf(TestWebProject testProject)
-        {
-            var project = UpgradeEverythingTests.Open(testProject);
-            try
-            {
-                return project.GetDatabaseVersion();
-            }
-            finally
-            {
-                project.Close(WaitFinishedInfo.MainGroup, true);
-            }
-        }
-
         [Fact]
         public void TheTestProjectIsUpgradedInPlaceThroughTheNewConverterRuntime()
         {
@@ -75,7 +62,7 @@ namespace NorvoFen.Tests.RuntimeApp
                     Assert.False(result.Cancelled);
                     Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
                     Assert.Contains("Es wurde eine Verknüpfung entfernt.", result.EndUserInfos);
-                    Assert.Equal(250, databaseVersionOf(testProject));
+                    Assert.Equal(250, UpgradeEverythingTests.DatabaseVersionOf(testProject));
                 }
             }
             finally
@@ -106,7 +93,7 @@ namespace NorvoFen.Tests.RuntimeApp
                     Assert.Equal(testProject.FolderPath, result.ProjectBasePath);
                     Assert.True(host.Project.IsLoaded);
                     host.Project.Close(WaitFinishedInfo.MainGroup, true);
-                    Assert.Equal(241, databaseVersionOf(testProject));
+                    Assert.Equal(241, UpgradeEverythingTests.DatabaseVersionOf(testProject));
                 }
             }
             finally
