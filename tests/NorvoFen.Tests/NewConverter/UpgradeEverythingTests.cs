@@ -15,15 +15,12 @@ namespace NorvoFen.Tests.NewConverter
     public class UpgradeEverythingTests
     {
         /// <summary>
-        /// Sets the test project back to an older database version, with what step 244 removes (a dynamically linked
-        /// asset), and closes it.
+        /// Sets the test project back to an older database version, with its layout's variant "01-Blue", a public address
+        /// and what step 244 removes (a dynamically linked asset), and closes it.
         /// </summary>
         internal static void SetBack(WebProject project, int databaseVersion)
         {
             // A variant of the project's layout.
-            var variant = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, TestWebProject.LayoutFolderName, "variants", "01-Blue");
-            Directory.CreateDirectory(variant);
-            File.WriteAllText(Path.Combine(variant, "values.json"), "{ \"values\": [] }");
             project.SettingsLayout.VariantFolderName = "01-Blue";
             project.SettingsLayout.Store();
             // The public address, which the sitemap of a build names.
