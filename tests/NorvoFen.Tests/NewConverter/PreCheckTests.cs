@@ -2,6 +2,7 @@ using System;
 using System.Data.Common;
 using System.IO;
 using NorvoFen.Tests.LegacyRuntimeBusinessLogic;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using NorvoFen.Upgrading.NewConverterRuntime.Webbing;
 using NorvoFen.Upgrading.NewConverterRuntime.Webbing.BruteChecks;
 using VistaDB.Provider;
@@ -49,6 +50,14 @@ namespace NorvoFen.Tests.NewConverter
             var information = WebProjectDatabaseInformationFactory.Create(new ZlpFileOrDirectoryInfo(folder));
             Assert.Equal(WebProjectDatabaseType.VistaDB, information.DatabaseType);
             Assert.Equal(Path.Combine(folder, "web", "web.vdb4"), information.DatabaseFilePath.FullName);
+
+            // A project of the current program (SQL CE) is read as 006 reads it.
+            using (var testProject = TestWebProject.Create())
+            {
+                UpgradeEverythingTests.SetBack(testProject.Project, 245);
+                Assert.Equal("245", new WebProjectDynamicSettingsHelper(testProject.FolderPath).GetValue("DatabaseVersion"));
+                new BruteTooOldChecker(testProject.FolderPath).CheckV09OrGreater();
+            }
         }
 
         [Fact]
