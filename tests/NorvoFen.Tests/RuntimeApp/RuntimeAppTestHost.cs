@@ -33,7 +33,14 @@ namespace NorvoFen.Tests.RuntimeApp
 
         public void Start() => InitializeInstance();
 
-        public void Exit() => ExitInstance();
+        /// <summary>
+        /// Exits; then starts the process-wide thread pool again, which the exit finished, for the other tests' host.
+        /// </summary>
+        public void Exit()
+        {
+            ExitInstance();
+            ThreadPoolManager.Instance.Start();
+        }
 
         public override string ExpandCommonUrlParameters(string url) => url;
 
@@ -57,7 +64,10 @@ namespace NorvoFen.Tests.RuntimeApp
             LicenseManager.Instance.RestoreLicenseFromPersistentStorage();
         }
 
-        WebProject IWebEnvironment.Project => null;
+        /// <summary>The app's current project (none unless a test sets one).</summary>
+        public WebProject Project { get; set; }
+
+        WebProject IWebEnvironment.Project => Project;
         string IPreviewOutputWebServerEnvironment.InternalPreviewBaseFullAbsoluteUrl => null;
         string IPreviewOutputWebServerEnvironment.ExternalPreviewBaseFullAbsoluteUrl => null;
         string IPreviewOutputWebServerEnvironment.PreviewWebServerGetFileUrl => null;
