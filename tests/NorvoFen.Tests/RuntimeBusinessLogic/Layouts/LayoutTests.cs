@@ -75,5 +75,24 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.Equal("#ff0000", variant.Values.Single(v => v.UniqueID == "mainColor").Value);
             }
         }
+
+        /// <summary>
+        /// The default layout is the first that the licence allows: on an unlicensed run a layout that asks for
+        /// a higher licence level (Business) is passed over for a free one.
+        /// </summary>
+        [Fact]
+        public void DefaultLayoutIsOneTheLicenceAllows()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                var layoutsFolderPath = project.SettingsGeneral.LocalLayoutsFolder.FullName;
+                copyFolder(Path.Combine(layoutsFolderPath, "TestLayout"), Path.Combine(layoutsFolderPath, "ALicensedLayout"));
+                var layoutFilePath = Path.Combine(layoutsFolderPath, "ALicensedLayout", "layout.json");
+                File.WriteAllText(layoutFilePath, File.ReadAllText(layoutFilePath).Replace("\"minLic\": 0", "\"minLic\": 2"));
+
+                Assert.Equal("TestLayout", LayoutController.GetDefaultLayout(project).Name);
+            }
+        }
     }
 }
