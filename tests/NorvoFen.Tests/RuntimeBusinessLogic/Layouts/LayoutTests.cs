@@ -15,17 +15,16 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
     public class LayoutTests
     {
         /// <summary>
-        /// The test layout copied into the project's own layouts folder, and the project pointed at it
-        /// and at its variant "01-Blue".
+        /// The test project with the variants, values, assets and widget of Data/TestLayout added to its layout
+        /// (the project's own layouts folder), pointed at the variant "01-Blue".
         /// </summary>
         internal static TestWebProject CreateProjectWithLayout()
         {
             var test = TestWebProject.Create();
             var project = test.Project;
             copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", "TestLayout"),
-                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, "TestLayout"));
+                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, TestWebProject.LayoutFolderName));
             project.Context.SetLayoutAndVariantLocator(new DefaultLayoutAndVariantLocator(project));
-            project.SettingsLayout.LayoutFolderName = "TestLayout";
             project.SettingsLayout.VariantFolderName = "01-Blue";
             project.SettingsLayout.Store();
             return test;
@@ -34,7 +33,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
         private static void copyFolder(string source, string destination)
         {
             Directory.CreateDirectory(destination);
-            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)), true);
             foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
 
