@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using NorvoFen.RuntimeBase.ThreadPooling;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
+using NorvoFen.RuntimeBusinessLogic.ProjectTemplates.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Xunit;
+using ZetaShortPaths;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
+{
+    public class ProjectTemplateTests
+    {
+        /// <summary>
+        /// A project template in the user's project templates folder is found, and a new project is created from
+        /// it in the projects folder, in a folder named after the web name ("My Web" → "my-web"), and loads.
+        /// </summary>
+        [Fact]
+        public void ProjectTemplateCreatesAProject()
+        {
+            var host = TestHost.Instance;
+            var templateFolderPath = Path.Combine(host.FolderStorageManager.UserProjectTemplatesFolder.FullName, "Starter");
+            TestWebProject.CreateEmptyProject(templateFolderPath);
+            Directory.CreateDirectory(Path.Combine(templateFolderPath, "infos"));
+            File.WriteAllText(Path.Combine(templateFolderPath, "infos", "project.json"), "{ \"settings\": { \"version\": \"1.0\" } }");
+            string projectFolderPath = null;
+            try
+            {
+                var template = ProjectTemplateSelectionController.GetAllProjectTemplates(
+                    new FolderScopeSearchHelper(new FolderScopeSearchContext(host, host, host)).GetFolders(FolderKind.ProjectTemplates))
+                    .Single(t => t.Name == "Starter");
+                var context = new WebProjectContext { WebEnvironment = host, CachingEnvironment = host, PersistanceEnvironment = host, GlobalFolderEnvironment = host };
+
+                var result = new WebProjectCreationController(new WebProjectCreateContext { Context = context })
+                    .CreateProjectAsync(new WebProjectCreateInformation2 { ProjectTemplate = template, WebName = "My Web", WantFullBuild = false }, CancellationToken.None)
+                    .Result;
+
+                projectFolderPath = result.ProjectFileOrFolderPath.FullName;
+                Assert.Equal(Path.Combine(host.ProjectsFolder.FullName, "my-web"), projectFolderPath.TrimEnd('/'));
+                using (var project = host.ManufactureNewWebProject(false))
+                {
+                    project.Load(new ZspFileOrDirectoryInfo(projectFolderPath));
+                    Assert.True(project.IsLoaded);
+                    project.Close(WaitFinishedInfo.MainGroup, true);
+                }
+            }
+            finally
+            {
+                Directory.Delete(templateFolderPath, true);
+                if (projectFolderPath != null) Directory.Delete(projectFolderPath, true);
+            }
+        }
+    }
+}
