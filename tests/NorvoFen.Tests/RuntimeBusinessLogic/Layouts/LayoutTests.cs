@@ -15,26 +15,17 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
     public class LayoutTests
     {
         /// <summary>
-        /// The test project with the variants, values, assets and widget of Data/TestLayout added to its layout
-        /// (the project's own layouts folder), pointed at the variant "01-Blue".
+        /// The test project (its layout is Data/TestLayout), pointed at the layout's variant "01-Blue".
         /// </summary>
         internal static TestWebProject CreateProjectWithLayout()
         {
             var test = TestWebProject.Create();
             var project = test.Project;
-            copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", "TestLayout"),
-                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, TestWebProject.LayoutFolderName));
             project.Context.SetLayoutAndVariantLocator(new DefaultLayoutAndVariantLocator(project));
+            project.SettingsLayout.LayoutFolderName = "TestLayout";
             project.SettingsLayout.VariantFolderName = "01-Blue";
             project.SettingsLayout.Store();
             return test;
-        }
-
-        private static void copyFolder(string source, string destination)
-        {
-            Directory.CreateDirectory(destination);
-            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)), true);
-            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
 
         [Fact]
@@ -86,8 +77,14 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
             {
                 var project = test.Project;
                 var layoutsFolderPath = project.SettingsGeneral.LocalLayoutsFolder.FullName;
-                copyFolder(Path.Combine(layoutsFolderPath, "TestLayout"), Path.Combine(layoutsFolderPath, "ALicensedLayout"));
-                var layoutFilePath = Path.Combine(layoutsFolderPath, "ALicensedLayout", "layout.json");
+                var licensedFolderPath = Path.Combine(layoutsFolderPath, "ALicensedLayout");
+                foreach (var file in Directory.GetFiles(Path.Combine(layoutsFolderPath, "TestLayout"), "*", SearchOption.AllDirectories))
+                {
+                    var copy = licensedFolderPath + file.Substring(Path.Combine(layoutsFolderPath, "TestLayout").Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                var layoutFilePath = Path.Combine(licensedFolderPath, "layout.json");
                 File.WriteAllText(layoutFilePath, File.ReadAllText(layoutFilePath).Replace("\"minLic\": 0", "\"minLic\": 2"));
 
                 Assert.Equal("TestLayout", LayoutController.GetDefaultLayout(project).Name);
