@@ -77,17 +77,17 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
             {
                 var project = test.Project;
                 var layoutsFolderPath = project.SettingsGeneral.LocalLayoutsFolder.FullName;
-                var licensedFolderPath = Path.Combine(layoutsFolderPath, "ALicensedLayout");
-                foreach (var file in Directory.GetFiles(Path.Combine(layoutsFolderPath, "TestLayout"), "*", SearchOption.AllDirectories))
+                var testLayoutFolderPath = Path.Combine(layoutsFolderPath, "TestLayout");
+                foreach (var file in Directory.GetFiles(testLayoutFolderPath, "*", SearchOption.AllDirectories))
                 {
-                    var copy = licensedFolderPath + file.Substring(Path.Combine(layoutsFolderPath, "TestLayout").Length);
+                    var copy = Path.Combine(layoutsFolderPath, "FreeLayout") + file.Substring(testLayoutFolderPath.Length);
                     Directory.CreateDirectory(Path.GetDirectoryName(copy));
                     File.Copy(file, copy);
                 }
-                var layoutFilePath = Path.Combine(licensedFolderPath, "layout.json");
+                var layoutFilePath = Path.Combine(testLayoutFolderPath, "layout.json");
                 File.WriteAllText(layoutFilePath, File.ReadAllText(layoutFilePath).Replace("\"minLic\": 0", "\"minLic\": 2"));
 
-                Assert.Equal("TestLayout", LayoutController.GetDefaultLayout(project).Name);
+                Assert.Equal("FreeLayout", LayoutController.GetDefaultLayout(project).Name);
             }
         }
     }
