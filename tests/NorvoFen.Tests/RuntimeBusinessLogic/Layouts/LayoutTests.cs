@@ -90,5 +90,30 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.Equal("FreeLayout", LayoutController.GetDefaultLayout(project).Name);
             }
         }
+
+        /// <summary>
+        /// Recording an automatic variant copies the current variant with its values changed in memory under a free
+        /// name ("… Angepasst", then "… Angepasst 2"); on an unlicensed run it is not protected.
+        /// </summary>
+        [Fact]
+        public void RecordsAnAutomaticVariantUnderAFreeName()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                var layout = project.GetLayout();
+                var blue = project.GetVariant();
+                blue.Values.Single(v => v.UniqueID == "mainColor").Value = "#00ff00";
+
+                var first = LayoutVariantController.RecordAutomaticVariant(layout, blue, project.SettingsGeneral.LocalLayoutsFolder);
+                var second = LayoutVariantController.RecordAutomaticVariant(layout, blue, project.SettingsGeneral.LocalLayoutsFolder);
+
+                Assert.Equal(new[] { "01-Blue Angepasst", "01-Blue Angepasst 2" }, new[] { first.Name, second.Name });
+                var recorded = new LayoutVariant(first);
+                Assert.True(recorded.IsAutomatic);
+                Assert.False(recorded.IsProtected);
+                Assert.Equal("#00ff00", recorded.Values.Single(v => v.UniqueID == "mainColor").Value);
+            }
+        }
     }
 }
