@@ -1,0 +1,45 @@
+using System.IO;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
+using Xunit;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
+{
+    /// <summary>
+    /// The layout's page script runs through the JavaScript runner with the page script objects as its globals.
+    /// </summary>
+    public class PageScriptTests
+    {
+        [Fact]
+        public void TheLayoutsScriptReadsThePageItsChildPagesAndArticles()
+        {
+            const string template = "<$ var names = []; for (var i = 0; i < page.pages.count; i++) { names.push(page.pages.item(i).name); } $>" +
+                "<p><$= page.name $>|<$= names.join(',') $>|<$= page.articles.count > 0 ? page.articles.item(0).headline : '-' $></p>";
+            using var web = RenderTestProject.Create(template);
+            BuildTests.BuildPage(web.Project, BuildTests.PageNamed(web.Project, "About"));
+            BuildTests.BuildPage(web.Project, BuildTests.PageNamed(web.Project, "Home"));
+
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            Assert.Equal("<p>About|Team|-</p>", File.ReadAllText(Path.Combine(output, "about.html")));
+            Assert.Equal("<p>Home||Welcome</p>", File.ReadAllText(Path.Combine(output, "index.html")));
+        }
+
+        /// <summary>
+        /// A failing script stops the build with the interpreter's error, which names the template file and the failing
+        /// line of the script.
+        /// </summary>
+        [Fact]
+        public void AScriptErrorNamesTheTemplateAndTheLine()
+        {
+            using var web = RenderTestProject.Create("<p>\n<$= nosuch.thing $>\n</p>");
+            var page = BuildTests.PageNamed(web.Project, "About");
+
+            var error = Assert.IsType<InterpreterException>(Record.Exception(() => BuildTests.BuildPage(web.Project, page)));
+
+            Assert.Equal(PageTemplateFileManager.GetPageTemplateFilePath(page, web.Project.GetLayout()).FullName, error.SourceFilePath);
+            Assert.Contains("nosuch.thing", error.SourceLine);
+            Assert.Contains("nosuch is not defined", error.Message);
+        }
+    }
+}
