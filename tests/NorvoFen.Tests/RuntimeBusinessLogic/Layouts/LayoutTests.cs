@@ -65,5 +65,55 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.Equal("#ff0000", variant.Values.Single(v => v.UniqueID == "mainColor").Value);
             }
         }
+
+        /// <summary>
+        /// The default layout is the first that the licence allows: on an unlicensed run a layout that asks for
+        /// a higher licence level (Business) is passed over for a free one.
+        /// </summary>
+        [Fact]
+        public void DefaultLayoutIsOneTheLicenceAllows()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                var layoutsFolderPath = project.SettingsGeneral.LocalLayoutsFolder.FullName;
+                var testLayoutFolderPath = Path.Combine(layoutsFolderPath, "TestLayout");
+                foreach (var file in Directory.GetFiles(testLayoutFolderPath, "*", SearchOption.AllDirectories))
+                {
+                    var copy = Path.Combine(layoutsFolderPath, "FreeLayout") + file.Substring(testLayoutFolderPath.Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+                var layoutFilePath = Path.Combine(testLayoutFolderPath, "layout.json");
+                File.WriteAllText(layoutFilePath, File.ReadAllText(layoutFilePath).Replace("\"minLic\": 0", "\"minLic\": 2"));
+
+                Assert.Equal("FreeLayout", LayoutController.GetDefaultLayout(project).Name);
+            }
+        }
+
+        /// <summary>
+        /// Recording an automatic variant copies the current variant with its values changed in memory under a free
+        /// name ("… Angepasst", then "… Angepasst 2"); on an unlicensed run it is not protected.
+        /// </summary>
+        [Fact]
+        public void RecordsAnAutomaticVariantUnderAFreeName()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                var layout = project.GetLayout();
+                var blue = project.GetVariant();
+                blue.Values.Single(v => v.UniqueID == "mainColor").Value = "#00ff00";
+
+                var first = LayoutVariantController.RecordAutomaticVariant(layout, blue, project.SettingsGeneral.LocalLayoutsFolder);
+                var second = LayoutVariantController.RecordAutomaticVariant(layout, blue, project.SettingsGeneral.LocalLayoutsFolder);
+
+                Assert.Equal(new[] { "01-Blue Angepasst", "01-Blue Angepasst 2" }, new[] { first.Name, second.Name });
+                var recorded = new LayoutVariant(first);
+                Assert.True(recorded.IsAutomatic);
+                Assert.False(recorded.IsProtected);
+                Assert.Equal("#00ff00", recorded.Values.Single(v => v.UniqueID == "mainColor").Value);
+            }
+        }
     }
 }
