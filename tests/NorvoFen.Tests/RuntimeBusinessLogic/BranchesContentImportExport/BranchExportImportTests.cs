@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
@@ -12,47 +13,80 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BranchesContentImportExport
 {
     public class BranchExportImportTests
     {
-        [Fact]
-        public void BranchExportedToXmlIsImportedIntoAnotherProject()
+        private static string[] titles(WebProject project) =>
+            project.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All).Select(x => x.Title).OrderBy(x => x).ToArray();
+
+        /// <summary>
+        /// Exports the test project (one page retitled) and imports the branch from the given path into an empty project
+        /// (deleting the pages of a project without a layout has no page template to go by).
+        /// </summary>
+        private static void exportAndImport(BranchContentExportInformation export, System.Func<BranchContentExportInformation, string> importPath)
         {
-            using var source = TestWebProject.Create();
-            // An empty project receives the branch (deleting the pages of a project without a layout has no page template to go by).
+            var source = export.WebProject;
+            var page = source.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
+            page.Title = "Opening hours and holidays";
+            page.Store(StoreInformation.All);
+            BranchContentExportController.Export(export);
+
             var destinationFolderPath = TestWebProject.NewProjectFolderPath();
             TestWebProject.CreateEmptyProject(destinationFolderPath);
             var destination = TestHost.Instance.ManufactureNewWebProject(false);
             destination.Load(new ZspFileOrDirectoryInfo(destinationFolderPath));
-            var page = source.Project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
-            page.Title = "Opening hours and holidays";
-            page.Store(StoreInformation.All);
-
-            var export = new BranchContentExportInformation
-            {
-                WebProject = source.Project,
-                DestinationRootFolderPath = new DirectoryInfo(source.FolderPath),
-                Name = "bakery-branch"
-            };
-            BranchContentExportController.Export(export);
-            var xmlFilePath = export.GetDestinationFilePathIntelligent();
-            Assert.Equal("bakery-branch.xml", xmlFilePath!.Name);
-
             try
             {
                 BranchContentImportController.Import(new BranchContentImportInformation
                 {
                     WebProject = destination,
-                    SourcePath = new ZspFileOrDirectoryInfo(xmlFilePath.FullName)
+                    SourcePath = new ZspFileOrDirectoryInfo(importPath(export))
                 });
 
-                string[] titles(WebProject p) => p.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All)
-                    .Select(x => x.Title).OrderBy(x => x).ToArray();
                 Assert.Contains("Opening hours and holidays", titles(destination));
-                Assert.Equal(titles(source.Project), titles(destination));
+                Assert.Equal(titles(source), titles(destination));
             }
             finally
             {
                 destination.Close(NorvoFen.RuntimeBase.ThreadPooling.WaitFinishedInfo.MainGroup, true);
                 Directory.Delete(destinationFolderPath, true);
             }
+        }
+
+        [Fact]
+        public void BranchExportedToOneXmlFileIsImportedIntoAnotherProject()
+        {
+            using var source = TestWebProject.Create();
+            exportAndImport(new BranchContentExportInformation
+            {
+                WebProject = source.Project,
+                DestinationRootFolderPath = new DirectoryInfo(source.FolderPath),
+                Name = "bakery-branch"
+            }, export =>
+            {
+                var xmlFilePath = export.GetDestinationFilePathIntelligent();
+                Assert.Equal("bakery-branch.xml", xmlFilePath!.Name);
+                return xmlFilePath.FullName;
+            });
+        }
+
+        /// <summary>Content exported as a folder: branch.xml with its media (here the list picture) beside it, imported from the folder.</summary>
+        [Fact]
+        public void ContentExportedToAFolderIsImportedFromThatFolder()
+        {
+            using var source = TestWebProject.Create();
+            using var listImage = new Bitmap(120, 80);
+            exportAndImport(new BranchContentExportInformation
+            {
+                WebProject = source.Project,
+                DestinationRootFolderPath = new DirectoryInfo(source.FolderPath),
+                Name = "bakery-content",
+                ListImage = listImage,
+                ExportAsSingleFile = false
+            }, export =>
+            {
+                var folder = export.GetDestinationBaseFolderPathIntelligent()!;
+                Assert.Equal(new[] { "branch.png", "branch.xml" }, folder.GetFiles().Select(f => f.Name).OrderBy(n => n).ToArray());
+                Assert.DoesNotContain("branchImage", File.ReadAllText(Path.Combine(folder.FullName, "branch.xml")));
+                return folder.FullName;
+            });
         }
     }
 }
