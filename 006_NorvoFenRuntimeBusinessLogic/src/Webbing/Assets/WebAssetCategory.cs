@@ -352,7 +352,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
 
     public override void Delete(StoreInformation storeInformation)
     {
-        if (WebProject.ReadOnlyMode == ReadOnlyMode.ReadOnly)
+        if (WebProject.ReadOnlyMode == ReadOnlyMode.Writable)
         {
             // A null storeInformation still runs the dependency checks, before and after the
             // delete.

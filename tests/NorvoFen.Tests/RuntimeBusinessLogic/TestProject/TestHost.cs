@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBase.Caching;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Configuration;
 using NorvoFen.RuntimeBusinessLogic.Persistance;
 using NorvoFen.RuntimeBusinessLogic.Preview;
 using NorvoFen.RuntimeBusinessLogic.Template.Layouts;
@@ -34,6 +35,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         {
             PackagingFolderPath = packagingFolderPath;
             Directory.CreateDirectory(packagingFolderPath);
+
+            // The stationary files that ship beside the program (006's Stationary/), in the per-user storage where 006 reads them.
+            var shipped = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Stationary");
+            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(packagingFolderPath, "Stationary", file.Substring(shipped.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
         }
 
         /// <summary>The started host (started on first use, once per test run).</summary>
@@ -49,6 +59,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         {
             ThreadPoolManager.Instance.SetEnvironment(this);
             ThreadPoolManager.Instance.Start();
+            // As 027's MinimumNewHost: the host hands layouts their item editor types (layouts load only so).
+            LayoutConfigurationItem.ResolveEditorType += (s, e) => DefaultLayoutEditorTypeResolver.Resolve(e);
             base.InitializeInstance();
         }
 
