@@ -16,10 +16,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BranchesContentImportExport
         private static string[] titles(WebProject project) =>
             project.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All).Select(x => x.Title).OrderBy(x => x).ToArray();
 
-        /// <summary>
-        /// Exports the test project (one page retitled) and imports the branch from the given path into an empty project
-        /// (deleting the pages of a project without a layout has no page template to go by).
-        /// </summary>
+        /// <summary>Exports the test project (one page retitled) and imports the branch from the given path into another copy of it.</summary>
         private static void exportAndImport(BranchContentExportInformation export, System.Func<BranchContentExportInformation, string> importPath)
         {
             var source = export.WebProject;
@@ -28,26 +25,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BranchesContentImportExport
             page.Store(StoreInformation.All);
             BranchContentExportController.Export(export);
 
-            var destinationFolderPath = TestWebProject.NewProjectFolderPath();
-            TestWebProject.CreateEmptyProject(destinationFolderPath);
-            var destination = TestHost.Instance.ManufactureNewWebProject(false);
-            destination.Load(new ZspFileOrDirectoryInfo(destinationFolderPath));
-            try
+            using var destination = TestWebProject.Create();
+            BranchContentImportController.Import(new BranchContentImportInformation
             {
-                BranchContentImportController.Import(new BranchContentImportInformation
-                {
-                    WebProject = destination,
-                    SourcePath = new ZspFileOrDirectoryInfo(importPath(export))
-                });
+                WebProject = destination.Project,
+                SourcePath = new ZspFileOrDirectoryInfo(importPath(export))
+            });
 
-                Assert.Contains("Opening hours and holidays", titles(destination));
-                Assert.Equal(titles(source), titles(destination));
-            }
-            finally
-            {
-                destination.Close(NorvoFen.RuntimeBase.ThreadPooling.WaitFinishedInfo.MainGroup, true);
-                Directory.Delete(destinationFolderPath, true);
-            }
+            Assert.Contains("Opening hours and holidays", titles(destination.Project));
+            Assert.Equal(titles(source), titles(destination.Project));
         }
 
         [Fact]

@@ -1,0 +1,55 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
+using Xunit;
+
+namespace NorvoFen.Tests.RuntimeBusinessLogic.Assets
+{
+    public class AssetImportTests
+    {
+        [Fact]
+        public void ImportedImageIsScaledWithTheResizeRecordedAndAFileIsCopied()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            var imageFilePath = Path.Combine(testProject.FolderPath, "Shop Front.png");
+            using (var bitmap = new Bitmap(1600, 1200))
+            {
+                bitmap.Save(imageFilePath, ImageFormat.Png);
+            }
+
+            var image = new WebImageAsset(project) { Category = project.AssetManager.GetImageAssetAutoImportedCategory(StoreInformation.All) };
+            WebImageAssetImportController.SafeImport(StoreInformation.All, image, new FileInfo(imageFilePath), "Shop Front.png",
+                new WebImageImportFormat { SetMaxHeight = true, MaxHeight = 300 }, true, null);
+
+            var stored = project.AssetManager.GetImageAssetByObjectID(image.ObjectID);
+            Assert.Equal(image.ID, stored!.ID);
+            using (var workingCopy = Image.FromFile(stored.GetFilePath(ImageFileVersion.WorkingCopy)))
+            {
+                Assert.Equal(new Size(400, 300), workingCopy.Size);
+            }
+            using (var original = Image.FromFile(stored.GetFilePath(ImageFileVersion.Original)))
+            {
+                Assert.Equal(new Size(1600, 1200), original.Size);
+            }
+            // 001's operation store holds the resize, so later edits can replay it on the original.
+            Assert.Contains("300", stored.TransformationsXml);
+
+            var textFilePath = Path.Combine(testProject.FolderPath, "price list.txt");
+            File.WriteAllText(textFilePath, "Bread 3.20");
+            var documents = new WebAssetCategory(project) { Name = "Documents", Type = AssetType.File };
+            documents.Store(StoreInformation.All);
+            var file = new WebFileAsset(project);
+            WebFileAssetImportController.PerformFileOperation_Import(file, new FileInfo(textFilePath), documents);
+            file.Store(StoreInformation.All);
+
+            var storedFile = project.AssetManager.GetFileAssetByObjectID(file.ObjectID);
+            Assert.Equal("Bread 3.20", File.ReadAllText(storedFile!.SourceFilePath.FullName));
+        }
+    }
+}
