@@ -53,6 +53,24 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Locking
             Assert.Throws<LockException>(() => project.LockManager.Lock(folder, LockDepth.Deep));
         }
     
+        /// <summary>The keep-alive cleanup of this computer's windows (run at every load) keeps a live window's lock in force.</summary>
+        [Fact]
+        public void KeepAliveCleanupKeepsTheLockOfALiveWindow()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            project.SettingsGeneral.UserManagementDisabled = false;
+            var page = project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
+            project.LockManager.ActiveFormWindowHandle = 1001;
+            project.KeepAliveManager.ProcessKeepAlive();
+            project.LockManager.Lock(page, LockDepth.Shallow);
+
+            project.KeepAliveManager.CleanupKeepAlive();
+
+            project.LockManager.ActiveFormWindowHandle = 1002;
+            Assert.Throws<LockException>(() => project.LockManager.Lock(page, LockDepth.Shallow));
+        }
+
         /// <summary>A project opened read-only (as the widgets project is) is loaded without its locks being cleaned up.</summary>
         [Fact]
         public void ReadOnlyProjectLoadsWithoutCleaningLocks()

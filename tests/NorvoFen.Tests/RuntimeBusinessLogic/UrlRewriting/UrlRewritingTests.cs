@@ -15,7 +15,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.UrlRewriting
         public void RenamedPublishedPageGetsAPermanentRedirectFromItsOldUrl()
         {
             // Global attributes are searched in the widgets project too: the host's widgets folder holds an empty one.
-            if (!System.IO.Directory.Exists(TestHost.Instance.WidgetsFolder.FullName)) TestWebProject.CreateEmptyProject(TestHost.Instance.WidgetsFolder.FullName);
+            var widgetsFolderPath = TestHost.Instance.WidgetsFolder.FullName;
+            if (!System.IO.File.Exists(System.IO.Path.Combine(widgetsFolderPath, TestWebProject.ConfigurationFileName))) TestWebProject.CreateEmptyProject(widgetsFolderPath);
             using var testProject = TestWebProject.Create();
             var project = testProject.Project;
             new UrlRewritingSettings(project) { IsActive = true }.Store();

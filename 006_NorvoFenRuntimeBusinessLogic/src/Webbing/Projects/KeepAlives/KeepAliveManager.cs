@@ -72,6 +72,21 @@ public class KeepAliveManager
 	private static extern bool IsWindow(IntPtr hWnd);
 
 	/// <summary>
+	/// Where user32 is not there (Mono on Linux) every window counts as existing, as in WebLockManager.
+	/// </summary>
+	private static bool isWindow(int handle)
+	{
+		try
+		{
+			return IsWindow(new IntPtr(handle));
+		}
+		catch (Exception x) when (x is DllNotFoundException || x is EntryPointNotFoundException)
+		{
+			return true;
+		}
+	}
+
+	/// <summary>
 	/// Log in KeepAlive-Eintrag für den Produktionsbetrieb einführen.
 	/// </summary>
 	public void ProcessKeepAlive()
@@ -128,7 +143,7 @@ public class KeepAliveManager
 			DBHelper.ReadField(out int id, row["ID"]);
 			// Handles can only be checked on the local machine, which is why the query limits
 			// itself to this computer.
-			if (!IsWindow(new IntPtr(windowHandle)))
+			if (!isWindow(windowHandle))
 			{
 				staleCount++;
 				if (idList.Length > 0)
