@@ -58,5 +58,26 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.LinkChecking
             Assert.Contains("404", issue.Description);
             server.Stop();
         }
+
+        /// <summary>Internal links of an article: one to an existing page passes, one to a file that is gone is reported.</summary>
+        [Fact]
+        public async Task ArticleLinkToAMissingFileIsReportedAndOneToAPageIsNot()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            var folder = project.PageManager.GetAllProjectFolders().First();
+            var home = folder.ChildPages.Cast<WebPage>().Single(p => p.Name == "Home");
+            var about = folder.ChildPages.Cast<WebPage>().Single(p => p.Name == "About");
+            var article = project.PageManager.GetArticles(home, PageActiveMode.All).Single();
+            article.Values["text"] = $"<a href=\"oid://page/{about.ObjectID}\">About us</a> <a href=\"oid://file/old-price-list\">Prices</a>";
+            article.Store(StoreInformation.All);
+
+            var result = await new LinkCheckingController(new Environment(), project).Process(
+                new LinkCheckingProcessInformation { CheckInternalHyperLinks = true });
+
+            var issue = Assert.Single(result.ResultItems);
+            Assert.Equal(article.ID, issue.ArticleID);
+            Assert.Contains("\"old-price-list\"", issue.Description);
+        }
     }
 }
