@@ -6,6 +6,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Database;
 using NorvoFen.RuntimeBusinessLogic.Publishing;

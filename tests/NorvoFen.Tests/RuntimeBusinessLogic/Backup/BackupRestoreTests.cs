@@ -59,5 +59,35 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Backup
                 Directory.Delete(restoredFolderPath, true);
             }
         }
+
+        /// <summary>
+        /// The scheduled backup with the project's default options: made when due, this project's archives older than four
+        /// periods pruned (another project's kept), not due again right after.
+        /// </summary>
+        [Fact]
+        public void ScheduledBackupPrunesOnlyThisProjectsOldArchives()
+        {
+            using var testProject = TestWebProject.Create();
+            var environment = new BackupEnvironment(Path.Combine(testProject.FolderPath, "backups"));
+            var controller = new WebProjectBackupController(testProject.Project, environment, testProject.Host);
+            var backupFolderPath = controller.DestinationFolderPath.FullName;
+            string oldArchive(string title)
+            {
+                var filePath = Path.Combine(backupFolderPath, $"Backup - {title} - 2020-01-01 10_00_00 - 0.zpautobackup.zip");
+                File.WriteAllText(filePath, "old");
+                File.SetLastWriteTime(filePath, DateTime.Now.AddDays(-40));
+                return filePath;
+            }
+            var ownOldArchive = oldArchive(Path.GetFileName(testProject.FolderPath).ToLowerInvariant());
+            var otherOldArchive = oldArchive("another-project");
+            Assert.True(controller.ShouldCreateScheduledBackupNow);
+
+            controller.CreateScheduledBackup(null, null);
+
+            Assert.False(File.Exists(ownOldArchive));
+            Assert.True(File.Exists(otherOldArchive));
+            Assert.Equal(2, Directory.GetFiles(backupFolderPath, WebProjectBackupController.AllBackupsSearchFileNameWildcard).Length);
+            Assert.False(controller.ShouldCreateScheduledBackupNow);
+        }
     }
 }

@@ -14,9 +14,6 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.UrlRewriting
         [Fact]
         public void RenamedPublishedPageGetsAPermanentRedirectFromItsOldUrl()
         {
-            // Global attributes are searched in the widgets project too: the host's widgets folder holds an empty one.
-            var widgetsFolderPath = TestHost.Instance.WidgetsFolder.FullName;
-            if (!System.IO.File.Exists(System.IO.Path.Combine(widgetsFolderPath, TestWebProject.ConfigurationFileName))) TestWebProject.CreateEmptyProject(widgetsFolderPath);
             using var testProject = TestWebProject.Create();
             var project = testProject.Project;
             new UrlRewritingSettings(project) { IsActive = true }.Store();
@@ -30,11 +27,18 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.UrlRewriting
             page.FileName = "opening-times";
             page.Store(StoreInformation.All);
 
+            // The project's own rules come first (found in the project, so the widgets project is not searched).
+            project.AttributeManager.SetGlobalAttributeIfModified("rewrite-additional-rules", "RewriteRule ^old-shop$ /shop [R=301]");
+            project.AttributeManager.SetGlobalAttributeIfModified("rewrite-additional-rules-internal", "# kept by the editor");
+
             var text = new UrlRewritingRenderingGenerator(project, null, StoreInformation.All, project.SettingsLayout.Layout).CreateInMemory();
             Assert.Contains("RewriteEngine On", text);
-            var rule = Assert.Single(text.Split('\n'), l => l.StartsWith("RewriteRule "));
-            Assert.StartsWith("RewriteRule ^about\\.html$ ", rule);
-            Assert.Contains("opening-times.html [R=301] # NorvoFen rule 1.", rule);
+            var rules = text.Split('\n').Where(l => l.StartsWith("RewriteRule ") || l.StartsWith("# kept")).ToArray();
+            Assert.Equal(3, rules.Length);
+            Assert.Equal("RewriteRule ^old-shop$ /shop [R=301]", rules[0].TrimEnd());
+            Assert.Equal("# kept by the editor", rules[1].TrimEnd());
+            Assert.StartsWith("RewriteRule ^about\\.html$ ", rules[2]);
+            Assert.Contains("opening-times.html [R=301] # NorvoFen rule 1.", rules[2]);
         }
     }
 }

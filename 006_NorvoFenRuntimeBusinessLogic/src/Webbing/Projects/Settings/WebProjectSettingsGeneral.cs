@@ -27,7 +27,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         private DirectoryInfo _cacheForLocalHtmlFragmentsFolder;
         private DirectoryInfo _cacheForLocalInjectedLayoutFolder;
         private DirectoryInfo _cacheForLocalLayoutsFolder;
-        private DirectoryInfo _cacheForLocalVariantsFolder;
         private DirectoryInfo _cacheForLocalWidgetsFolder;
         private DirectoryInfo _cacheForLocalArticleGroupsFolder;
         private DirectoryInfo _cacheForMediaFilesFolder;
@@ -130,10 +129,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
         public DirectoryInfo LocalLayoutsFolder =>
             _cacheForLocalLayoutsFolder ??= new DirectoryInfo(ZspPathHelper.Combine(BaseFolder?.FullName, "layouts") ?? string
                 .Empty);
-
-        public DirectoryInfo LocalVariantsFolder =>
-            _cacheForLocalVariantsFolder ??= new DirectoryInfo(ZspPathHelper.Combine(BaseFolder?.FullName, "variants") ??
-                                                               string.Empty);
 
         public DirectoryInfo LocalWidgetsFolder =>
             _cacheForLocalWidgetsFolder ??= new DirectoryInfo(ZspPathHelper.Combine(BaseFolder?.FullName, "widgets") ??
@@ -636,7 +631,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
             _cacheForLocalHtmlFragmentsFolder = null;
             _cacheForLocalInjectedLayoutFolder = null;
             _cacheForLocalLayoutsFolder = null;
-            _cacheForLocalVariantsFolder = null;
             _cacheForLocalWidgetsFolder = null;
             _cacheForLocalArticleGroupsFolder = null;
 
