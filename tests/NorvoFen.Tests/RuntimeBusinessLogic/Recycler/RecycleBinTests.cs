@@ -34,5 +34,28 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Recycler
             Assert.Contains(project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>(), p => p.Name == pageName);
             Assert.Equal(articleCount, project.PageManager.GetArticles(restored, PageActiveMode.All).Count());
         }
+
+        [Fact]
+        public void DeletedFileAssetIsRestoredWithItsFile()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            var asset = project.AssetManager.GetFileAssetsByCategory(project.AssetManager.GetAssetCategoryByName("Files", NorvoFen.RuntimeBusinessLogic.Webbing.Assets.AssetType.File)).Single();
+            var category = asset.Category;
+            var content = System.IO.File.ReadAllText(asset.SourceFilePath.FullName);
+            var outputFileName = asset.VisualOutputFileName;
+
+            new RecyclerItemDeletionNotifier(project).NotifyAboutToDelete(asset, true);
+            asset.Delete(StoreInformation.All);
+            Assert.Empty(project.AssetManager.GetFileAssetsByCategory(category));
+
+            var deleted = new RecyclerController(project).GetDeletedItems(true).Single();
+            Assert.Equal(DeletedItemType.FileAsset, deleted.Type);
+            var restored = new RecyclerItemDeserializationController(project).ImportFileAsset(deleted, category);
+
+            // A restored file asset is named after its output file name, which is free again.
+            Assert.Equal(outputFileName, restored!.Name);
+            Assert.Equal(content, System.IO.File.ReadAllText(Assert.Single(project.AssetManager.GetFileAssetsByCategory(category)).SourceFilePath.FullName));
+        }
     }
 }
