@@ -32,5 +32,27 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.UserManagement
             Assert.True(project.PermissionManager.HasPagePermission(page.ID, UserPagePermission.EditPage));
             Assert.False(project.PermissionManager.HasPagePermission(page.ID, UserPagePermission.AddSubPages));
         }
+
+        [Fact]
+        public void StoredPasswordLogsInAndAnAdministratorMayDoEverything()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            project.SettingsGeneral.UserManagementDisabled = false;
+            new WebUser(project) { SamName = "ben", IsActive = true, Password = "s3cret" }.Store(StoreInformation.All);
+
+            var user = project.UserManager.GetUserBySamName("ben", UserRetrieveActiveMode.OnlyActive);
+            Assert.True(user.CanLogin("s3cret"));
+            Assert.False(user.CanLogin("S3cret"));
+
+            var page = project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
+            project.SettingsGeneral.CurrentUserSamName = "ben";
+            Assert.False(project.PermissionManager.HasPagePermission(page.ID, UserPagePermission.Read));
+            var administrators = new WebUserGroup(project) { Name = "Administrators", Role = UserRole.Administrator, IsActive = true };
+            administrators.Store(StoreInformation.All);
+            user.AddToGroup(administrators);
+            Assert.True(user.IsAdministrator);
+            Assert.True(project.PermissionManager.HasPagePermission(page.ID, UserPagePermission.AddSubPages));
+        }
     }
 }
