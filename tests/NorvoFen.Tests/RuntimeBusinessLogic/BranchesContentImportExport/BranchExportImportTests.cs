@@ -21,6 +21,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BranchesContentImportExport
             TestWebProject.CreateEmptyProject(destinationFolderPath);
             var destination = TestHost.Instance.ManufactureNewWebProject(false);
             destination.Load(new ZspFileOrDirectoryInfo(destinationFolderPath));
+            TestWebProject.AddLayout(destination);
             var page = source.Project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
             page.Title = "Opening hours and holidays";
             page.Store(StoreInformation.All);

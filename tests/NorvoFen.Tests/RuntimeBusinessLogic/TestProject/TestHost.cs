@@ -24,6 +24,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         {
             var host = new TestHost(Path.Combine(Path.GetTempPath(), "NorvoFenTests-" + Guid.NewGuid().ToString("N")));
             host.InitializeInstance();
+            // The installation's widgets folder holds a web project (the widgets project that projects look styles up in).
+            TestWebProject.CreateEmptyProject(host.WidgetsFolder.FullName);
             return host;
         });
 

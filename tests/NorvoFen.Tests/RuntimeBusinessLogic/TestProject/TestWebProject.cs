@@ -22,7 +22,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
     public sealed class TestWebProject : IDisposable
     {
         public const string ConfigurationFileName = "TestProject.zpproject";
-        public const string LayoutFolderName = "TestLayout";
+        public const string LayoutFolderName = "TestProjectLayout";
 
         private static readonly Lazy<string> _template = new Lazy<string>(makeTemplate);
 
@@ -95,26 +95,14 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         }
 
         /// <summary>
-        /// The layout "TestLayout" in the project's layouts folder (the page template "default" with the areas "Content", two
+        /// The layout "TestProjectLayout" in the project's layouts folder (the page template "default" with the areas "Content", two
         /// columns, and "Sidebar"); a project folder "/" with the pages "Home" (index) and "About" (its child page "Team");
         /// on "Home" the article "Welcome" in area "Content" (in its container, paragraph and column); the file asset
         /// "readme.txt" in the file category "Files".
         /// </summary>
         private static void addContent(WebProject project)
         {
-            var pagesTemplateFolderPath = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName, "templates", "pages");
-            Directory.CreateDirectory(pagesTemplateFolderPath);
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "..", "layout.json"), @"{ ""settings"": { ""version"": ""1.0"" } }");
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.html"), "<html><body></body></html>");
-            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.json"),
-                @"{ ""name"": ""Default"", ""areas"": [ { ""name"": ""Content"", ""cols"": 2 }, { ""name"": ""Sidebar"" } ] }");
-            // The partials that every page script includes first (the program's injected layout that holds them is not in
-            // this repository): empty.
-            Directory.CreateDirectory(Path.Combine(pagesTemplateFolderPath, "..", "partials"));
-            foreach (var name in new[] { "global-includes.html", "global-includes-javascript.html" })
-                File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "partials", name), string.Empty);
-            project.SettingsLayout.LayoutFolderName = LayoutFolderName;
-            project.SettingsLayout.Store();
+            AddLayout(project);
 
             var folder = project.PageManager.FactorNewProjectFolder();
             folder.Name = "Website";
@@ -151,6 +139,27 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             asset.Name = "readme.txt";
             asset.Store(StoreInformation.All);
             File.Delete(assetSourcePath);
+        }
+
+        /// <summary>
+        /// Writes the small layout "TestProjectLayout" into the project's layouts folder and makes it the project's layout
+        /// (articles are stored only in a project with a layout).
+        /// </summary>
+        public static void AddLayout(WebProject project)
+        {
+            var pagesTemplateFolderPath = Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName, "templates", "pages");
+            Directory.CreateDirectory(pagesTemplateFolderPath);
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "..", "layout.json"), @"{ ""settings"": { ""version"": ""1.0"" } }");
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.html"), "<html><body></body></html>");
+            File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "default.json"),
+                @"{ ""name"": ""Default"", ""areas"": [ { ""name"": ""Content"", ""cols"": 2 }, { ""name"": ""Sidebar"" } ] }");
+            // The partials that every page script includes first (the program's injected layout that holds them is not in
+            // this repository): empty.
+            Directory.CreateDirectory(Path.Combine(pagesTemplateFolderPath, "..", "partials"));
+            foreach (var name in new[] { "global-includes.html", "global-includes-javascript.html" })
+                File.WriteAllText(Path.Combine(pagesTemplateFolderPath, "..", "partials", name), string.Empty);
+            project.SettingsLayout.LayoutFolderName = LayoutFolderName;
+            project.SettingsLayout.Store();
         }
 
         private static WebPage addPage(WebPage parent, string name, string fileName, int orderPosition)
