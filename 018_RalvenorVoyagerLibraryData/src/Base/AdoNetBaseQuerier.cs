@@ -435,7 +435,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 		}
 
 		/// <summary>
-		/// The first column of the first row of the result, or null when there is none. A cached query
+		/// The first column of the first row of the result, or null when there is none or it is NULL. A cached query
 		/// goes through <see cref="ExecuteTable(SmartConnectionString,string,IAdoNetParameterCollection,DataCacheInformation)"/>.
 		/// </summary>
 		public object ExecuteValue(SmartConnectionString connectionString, string sql, IAdoNetParameterCollection parameters, DataCacheInformation cacheInformation)
@@ -443,12 +443,13 @@ namespace Ralvenor.VoyagerLibrary.Data.Base
 			if (CacheManager != null && CacheManager.CheckWantCache(cacheInformation))
 			{
 				var row = firstRow(ExecuteTable(connectionString, sql, parameters, cacheInformation));
-				return row == null || row.Table.Columns.Count == 0 ? null : row[0];
+				return row == null || row.Table.Columns.Count == 0 || row[0] is DBNull ? null : row[0];
 			}
 
 			NumberOfPerformedQueries++;
 			NumberOfQueriesFromDatabase++;
-			return runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteScalar());
+			var value = runWithConnection(null, connectionString, sql, parameters, command => command.ExecuteScalar());
+			return value is DBNull ? null : value;
 		}
 
 		public object ExecuteValue(IDbConnection connection, string sql)

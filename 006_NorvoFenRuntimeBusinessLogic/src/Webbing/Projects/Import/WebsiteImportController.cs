@@ -70,7 +70,8 @@ public class WebsiteImportController {
     CancellationToken cancellationToken = default) {
     cancellationToken.ThrowIfCancellationRequested();
 
-    information.SourceUrl = makeUrlAbsolute(information.SourceUrl);
+    // A local folder stays a path; only a web address gets its protocol.
+    if (!information.IsLocalSource()) information.SourceUrl = makeUrlAbsolute(information.SourceUrl);
 
     _information = information;
 
