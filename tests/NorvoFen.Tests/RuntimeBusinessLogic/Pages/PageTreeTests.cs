@@ -48,5 +48,26 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Pages
                 Assert.Equal("Welcome", test.Project.ArticleManager.GetArticles(manager.GetPageByID(home.ID)).Single().Name);
             }
         }
+
+        [Fact]
+        public void Search_results_page_is_made_once_with_the_site_search_widget()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var project = test.Project;
+                var widgetFolderPath = System.IO.Path.Combine(project.SettingsGeneral.LocalWidgetsFolder.FullName, "SiteSearch");
+                System.IO.Directory.CreateDirectory(widgetFolderPath);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(widgetFolderPath, "widget.json"),
+                    @"{ ""settings"": { ""uiName"": ""Site search"", ""defaults"": { ""_internalType"": ""sitesearch"" } } }");
+
+                var controller = new SearchPageController(project);
+                Assert.True(controller.CheckEnsureSearchPagePresent());
+                var link = project.AttributeManager.GetGlobalAttribute("search_location_link", string.Empty);
+                var page = project.PageManager.GetAllProjectFolders().Single().ChildPages.Cast<WebPage>().Single(p => !p.IsVisible);
+                Assert.Equal(page.ObjectIDUri, link);
+                Assert.Equal("SiteSearch", test.Project.ArticleManager.GetArticles(page).Single().StyleName);
+                Assert.False(controller.CheckEnsureSearchPagePresent());
+            }
+        }
     }
 }
