@@ -7,6 +7,8 @@ using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using Xunit;
 
@@ -18,7 +20,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
     public class BuildTests
     {
         /// <summary>
-        /// Every page through the layout's page template and its scripts, the sitemap, robots.txt, the RSS feed of the
+        /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it and its bundles, the sitemap, robots.txt, the RSS feed of the
         /// page that names one, the favicons from the imported source image, and the fingerprint page; the run is
         /// unlicensed: the pages carry the freeware notice and the fingerprint page the freeware key's hash.
         /// </summary>
@@ -29,7 +31,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var project = web.Project;
             project.SettingsGeneral.WantGenerateRobotsTxt = true;
             project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
-            var home = project.PageManager.GetAllPagesFlat(null).Single(p => p.Name == "Home");
+            var home = PageNamed(project, "Home");
             project.AttributeManager.SetPageAttributeIfModified(home, "rss_filename", "feed.xml");
             var source = Path.Combine(web.FolderPath, "icon-source.png");
             using (var bitmap = new Bitmap(64, 64)) bitmap.Save(source, ImageFormat.Png);
@@ -40,7 +42,13 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var output = RenderTestProject.OutputFolderPath(project);
             var team = File.ReadAllText(Path.Combine(output, "team.html"));
             Assert.Contains("<h1>Team</h1>", team);
-            Assert.Contains("Pagewright", team);
+            var creatorText = (string)project.SettingsDynamic["zp_creator_link"];
+            Assert.StartsWith("<a href=", creatorText);
+            Assert.Contains(creatorText, team);
+            Assert.Contains("href=\"assets/site.css\"", team);
+            Assert.True(File.Exists(Path.Combine(output, "assets", "site.css")));
+            Assert.True(File.Exists(Path.Combine(output, "assets", "bundle.css")));
+            Assert.True(File.Exists(Path.Combine(output, "assets", "bundle.js")));
             Assert.True(File.Exists(Path.Combine(output, "index.html")));
             Assert.True(File.Exists(Path.Combine(output, "about.html")));
             Assert.Contains("https://www.example.com/about.html", File.ReadAllText(Path.Combine(output, "sitemap.xml")));
@@ -50,6 +58,66 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.True(File.Exists(Path.Combine(output, "favicon.ico")));
             Assert.Equal("Freeware", LicenseManager.Instance.CurrentVersionName);
             Assert.Contains($"name=\"license\" content=\"{LicenseManager.Instance.LicenseKeyHash}\"", File.ReadAllText(Path.Combine(output, "assets", "index.html")));
+        }
+
+        internal static WebPage PageNamed(WebProject project, string name) =>
+            project.PageManager.GetAllPagesFlat(null).Single(p => p.Name == name);
+
+        internal static void BuildPage(WebProject project, WebPage page) =>
+            new SinglePageBuildController(RenderTestProject.ContextOf(project), page.ID).RunAsync(RenderTestProject.GoOn()).GetAwaiter().GetResult();
+
+        [Fact]
+        public void SinglePageBuildWritesOnlyThatPage()
+        {
+            using var web = RenderTestProject.Create();
+            BuildPage(web.Project, PageNamed(web.Project, "About"));
+
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            Assert.Contains("<h1>About</h1>", File.ReadAllText(Path.Combine(output, "about.html")));
+            Assert.False(File.Exists(Path.Combine(output, "index.html")));
+            Assert.False(File.Exists(Path.Combine(output, "team.html")));
+        }
+
+        /// <summary>
+        /// With the project's HTML and inline JavaScript compression on, the written page loses its comment and
+        /// whitespace (the HTML cleaned up on the way) and its inline script is minified.
+        /// </summary>
+        [Fact]
+        public void SinglePageBuildCleansUpAndCompressesThePage()
+        {
+            using var web = RenderTestProject.Create();
+            web.Project.SettingsGeneral.CompressHtmlFiles = true;
+            web.Project.SettingsGeneral.CompressJavaScriptInline = true;
+            BuildPage(web.Project, PageNamed(web.Project, "About"));
+
+            var html = File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(web.Project), "about.html"));
+            Assert.DoesNotContain("a comment", html);
+            Assert.DoesNotContain("\n  <h1>", html);
+            Assert.DoesNotContain("var greeting = 'Hello';", html);
+            Assert.Contains("<h1>About</h1>", html);
+        }
+
+        /// <summary>
+        /// A build (not a rebuild) after a full rebuild renders only the pages that changed since: the rebuild wrote
+        /// every page's built state back, and the changed article makes its page dirty again.
+        /// </summary>
+        [Fact]
+        public void BuildAfterRebuildRendersOnlyTheChangedPage()
+        {
+            using var web = RenderTestProject.Create();
+            var context = RenderTestProject.ContextOf(web.Project);
+            new FullRebuildAllController(context, OutputFlavor.Output).Run(RenderTestProject.GoOn());
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            File.Delete(Path.Combine(output, "index.html"));
+            File.Delete(Path.Combine(output, "about.html"));
+            var article = web.Project.ArticleManager.GetAllArticles(ArticleActiveMode.All).Single();
+            article.Name = "Welcome back";
+            article.Store(StoreInformation.All);
+
+            new FullRebuildAllController(context, OutputFlavor.Output, noRebuildOnlyBuild: true).Run(RenderTestProject.GoOn());
+
+            Assert.True(File.Exists(Path.Combine(output, "index.html")));
+            Assert.False(File.Exists(Path.Combine(output, "about.html")));
         }
     }
 }
