@@ -102,12 +102,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         /// </summary>
         private static void addContent(WebProject project)
         {
-            // The layout of the layout tests (Layouts/Data/TestLayout): with its page template and the partials that every
-            // page script includes first (the program's injected layout that holds them is not in this repository: empty).
-            copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", LayoutFolderName),
-                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName));
-            project.SettingsLayout.LayoutFolderName = LayoutFolderName;
-            project.SettingsLayout.Store();
+            AddLayout(project);
 
             var folder = project.PageManager.FactorNewProjectFolder();
             folder.Name = "Website";
@@ -144,6 +139,20 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             asset.Name = "readme.txt";
             asset.Store(StoreInformation.All);
             File.Delete(assetSourcePath);
+        }
+
+        /// <summary>
+        /// Copies the layout of the layout tests (Layouts/Data/TestLayout: its page template with the areas "Content", two
+        /// columns, and "Sidebar", and the partials that every page script includes first; the program's injected layout
+        /// that holds them is not in this repository) into the project's layouts folder and makes it the project's layout
+        /// (articles are stored only in a project with a layout).
+        /// </summary>
+        public static void AddLayout(WebProject project)
+        {
+            copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", LayoutFolderName),
+                Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName));
+            project.SettingsLayout.LayoutFolderName = LayoutFolderName;
+            project.SettingsLayout.Store();
         }
 
         private static WebPage addPage(WebPage parent, string name, string fileName, int orderPosition)
