@@ -162,7 +162,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
                 }
 
                 if (writeDestinationFile)
+                {
+                    destinationFilePath.Directory.CheckCreate();
                     destinationFilePath.WriteAllText(css, Encoding.UTF8);
+                }
                 return css;
             }
             finally
