@@ -339,7 +339,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
 
                 var widgetsFolderPath = widgetsFolder.FullName.TrimEnd('\\', '/').ToLowerInvariant();
                 var baseFolderPath = baseFolder.FullName.TrimEnd('\\', '/').ToLowerInvariant();
-                return widgetsFolderPath.StartsWith(baseFolderPath, StringComparison.Ordinal);
+                return baseFolderPath.StartsWith(widgetsFolderPath, StringComparison.Ordinal);
             }
         }
 
