@@ -130,7 +130,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Locking
 				lockCacheInformation);
 
 			var idsToDelete = lockTable?.Rows.Cast<DataRow>()
-				.Where(row => !isWindow(DBHelper.ReadFieldInteger(row["MainWindowHandle"])))
+				.Where(row => !IsExistingWindow(DBHelper.ReadFieldInteger(row["MainWindowHandle"])))
 				.Select(row => DBHelper.ReadFieldInteger(row["ID"]))
 				.ToArray() ?? Array.Empty<int>();
 
@@ -225,7 +225,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Locking
 
 				// A lock from a dead window on this computer is ignored. A lock from another computer
 				// cannot be tested, so it counts as held unless its handle equals ours.
-				if ((!sameComputer || isWindow(mainWindowHandle)) && mainWindowHandle != ActiveFormWindowHandle)
+				if ((!sameComputer || IsExistingWindow(mainWindowHandle)) && mainWindowHandle != ActiveFormWindowHandle)
 				{
 					return new LockedByInformation(ItemLockState.LockCannotBeEstablished, computer, user);
 				}
@@ -294,7 +294,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Locking
 		/// Whether the window still exists; where user32 is not there (Mono on Linux) every window counts as
 		/// existing, so only the keep-alive decides.
 		/// </summary>
-		private static bool isWindow(int handle)
+		internal static bool IsExistingWindow(int handle)
 		{
 			try
 			{

@@ -7,6 +7,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.Data;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Locking;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Logging;
@@ -67,25 +68,6 @@ public class KeepAliveManager
 		IsKeepAliveActive = true;
 	}
 
-	[SuppressMessage("Interoperability", "CA1401:P/Invokes sollten nicht sichtbar sein", Justification = "<Ausstehend>")]
-	[DllImport("user32.dll", SetLastError = false)]
-	private static extern bool IsWindow(IntPtr hWnd);
-
-	/// <summary>
-	/// Where user32 is not there (Mono on Linux) every window counts as existing, as in WebLockManager.
-	/// </summary>
-	private static bool isWindow(int handle)
-	{
-		try
-		{
-			return IsWindow(new IntPtr(handle));
-		}
-		catch (Exception x) when (x is DllNotFoundException || x is EntryPointNotFoundException)
-		{
-			return true;
-		}
-	}
-
 	/// <summary>
 	/// Log in KeepAlive-Eintrag für den Produktionsbetrieb einführen.
 	/// </summary>
@@ -143,7 +125,7 @@ public class KeepAliveManager
 			DBHelper.ReadField(out int id, row["ID"]);
 			// Handles can only be checked on the local machine, which is why the query limits
 			// itself to this computer.
-			if (!isWindow(windowHandle))
+			if (!WebLockManager.IsExistingWindow(windowHandle))
 			{
 				staleCount++;
 				if (idList.Length > 0)
