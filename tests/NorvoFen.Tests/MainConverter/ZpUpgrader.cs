@@ -86,7 +86,7 @@ namespace NorvoFen.Tests.MainConverter
             {
                 test.Project.SettingsDynamic["DatabaseVersion"] = 249;
                 test.Project.SettingsDynamic.Flush();
-                copyFolder(test.FolderPath, folder);
+                TestWebProject.CopyFolder(test.FolderPath, folder);
             }
             return folder;
         }
@@ -113,13 +113,6 @@ namespace NorvoFen.Tests.MainConverter
                 }
             }
             return project;
-        }
-
-        private static void copyFolder(string source, string destination)
-        {
-            Directory.CreateDirectory(destination);
-            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
-            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
         internal static string CopyToTemporaryFolder(string name, string destination = null)
         {
             destination ??= Path.Combine(Path.GetTempPath(), "NorvoFenTemplate-" + Guid.NewGuid().ToString("N"), name);
-            copyFolder(DataFolderPath(name), destination);
+            TestWebProject.CopyFolder(DataFolderPath(name), destination);
             return destination;
         }
 
@@ -30,13 +30,6 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
         {
             Directory.CreateDirectory(host.WidgetsFolder.FullName);
             File.Copy(Path.Combine(DataFolderPath("Widgets"), "widgets.zptpl"), Path.Combine(host.WidgetsFolder.FullName, "widgets.zptpl"), true);
-        }
-
-        private static void copyFolder(string source, string destination)
-        {
-            Directory.CreateDirectory(destination);
-            foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
-            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         public static TestWebProject Create()
         {
             var folderPath = NewProjectFolderPath();
-            copyFolder(_template.Value, folderPath);
+            CopyFolder(_template.Value, folderPath);
             return new TestWebProject(folderPath);
         }
 
@@ -149,7 +149,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         /// </summary>
         public static void AddLayout(WebProject project)
         {
-            copyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", LayoutFolderName),
+            CopyFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RuntimeBusinessLogic", "Layouts", "Data", LayoutFolderName),
                 Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, LayoutFolderName));
             project.SettingsLayout.LayoutFolderName = LayoutFolderName;
             project.SettingsLayout.Store();
@@ -170,11 +170,11 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
             return page;
         }
 
-        private static void copyFolder(string source, string destination)
+        internal static void CopyFolder(string source, string destination)
         {
             Directory.CreateDirectory(destination);
             foreach (var file in Directory.GetFiles(source)) File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
-            foreach (var folder in Directory.GetDirectories(source)) copyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
+            foreach (var folder in Directory.GetDirectories(source)) CopyFolder(folder, Path.Combine(destination, Path.GetFileName(folder)));
         }
 
         public void Dispose()
