@@ -1,19 +1,24 @@
-// Missing class of this part, written from its callers: the members that backup and restore, the project preparation and the upgrade steps call.
+// Missing class of this part, written from its callers: the members that backup and restore, the project preparation, the upgrade steps and the website import call.
 using System;
 using System.Linq;
 using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Common.IO;
 using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
 using NorvoFen.LegacyRuntimeBase.Sys;
 using NorvoFen.LegacyRuntimeBusinessLogic.AppHost;
+using NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts;
+using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Snapshots;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Tools;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles;
@@ -52,6 +57,42 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create
 			}
 			while (existsProject(result));
 			return result;
+		}
+
+		/// <summary>
+		/// A new project in the projects folder, copied from the stationary project for new webs (for website
+		/// imports: the one for new imports), its folder named after the web. The layout (with the variant) is
+		/// applied when one is given; without one, the copy keeps its own if that is allowed, else gets the
+		/// default layout. A branch's content is imported into it.
+		/// </summary>
+		public WebProjectCreateResult CreateProject(WebProjectCreateInformation information)
+		{
+			var stationary = information.UseNewImportAsTemplate ? _host.FolderStorageManager.StationaryNewImportFolder : _host.FolderStorageManager.StationaryNewFolder;
+			var projectFolder = new ZlpDirectoryInfo(ZlpPathHelper.Combine(_host.ProjectsFolder.FullName, MakeValidFolderName(information.WebName, false)));
+			_progress?.Invoke(projectFolder.Name);
+			ProducerFileHelper.CopyFolderTree(stationary, projectFolder, null);
+
+			var webProject = _host.ManufactureNewWebProject(false);
+			webProject.Events.CheckOpen.Add((s, e) => { e.Success = true; });
+			webProject.Load(new ZlpFileOrDirectoryInfo(projectFolder));
+			try
+			{
+				var layout = information.Layout != null ? Layout.Create(_host, information.Layout) :
+					information.AllowLayoutAndVariantFromWebProject ? null : new LayoutController().GetDefaultLayout(_host);
+				if (layout != null && information.Variant != null)
+					LayoutSnapshotManager.ApplyLayoutAndVariantToWebProject(_host, layout, information.Variant, webProject, webProject.TemplateProjectsManager, null, false, OverrideAllowApplyLayout.ForceAllow);
+				else if (layout != null)
+					new LayoutController().ApplyLayoutToWebProject(_host, layout, webProject, webProject.TemplateProjectsManager, OverrideAllowApplyLayout.ForceAllow);
+
+				if (information.Branch != null)
+					new ContentImportController(webProject).Import(new ContentImportInformation { SourceFilePath = information.Branch.FilePath });
+			}
+			finally
+			{
+				webProject.Close();
+			}
+
+			return new WebProjectCreateResult { ProjectFileOrFolderPath = new ZlpFileOrDirectoryInfo(projectFolder) };
 		}
 
 		/// <summary>
@@ -136,6 +177,41 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create
 			initializeArticle?.Invoke(article);
 			FillArticle(article, stockImage);
 			return Tuple.Create(article, stockImage);
+		}
+
+		/// <summary>
+		/// Deletes every article of the sliding page header's style, on all pages.
+		/// </summary>
+		public static void DeleteAllHeaderArticles(WebProject webProject)
+		{
+			var headerStyle = webProject.StyleManager.GetArticleStyleByMetaInfo(PageItemMetaInfo.SlidingPageHeader, WebStyleLookupKind.Bubble);
+			if (headerStyle == null) return;
+
+			foreach (var article in webProject.PageItemManager.GetPageItemsByArticleStyleName(headerStyle.Name))
+				article.Delete(StoreInformation.All);
+		}
+
+		/// <summary>
+		/// Stores the layout's default header article (see CreateDefaultHeaderArticleFromLayoutOnPage) on the
+		/// inheritance root page of each project folder.
+		/// </summary>
+		public static void CreateDefaultHeaderArticleInAllProjectFolders(IRuntimeBusinessLogicHost host, WebProject webProject, Action<string> progress, bool useInheritanceToChildren)
+		{
+			foreach (var projectFolder in webProject.PageManager.GetAllProjectFolders(PageRetrieveActiveMode.ActiveAndInactive, PageRetrieveVisibilityMode.VisibleAndInvisible))
+			{
+				progress?.Invoke(projectFolder.Name);
+				var created = CreateDefaultHeaderArticleFromLayoutOnPage(host, projectFolder.CheckGetInheritanceRootPage(), useInheritanceToChildren, null);
+				created?.Item1.Store(StoreInformation.All);
+			}
+		}
+
+		/// <summary>
+		/// A full rebuild of the project: the layout into its template, the template into the project, then
+		/// every page of every flavor.
+		/// </summary>
+		public static void RebuildAll(IRuntimeBusinessLogicHost host, WebProject webProject)
+		{
+			new FullRebuildAllController(host, webProject).Run(_ => CancelMode.None);
 		}
 
 		private const string HeaderImageFieldName = "header-image-1";
