@@ -6,6 +6,8 @@ using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
@@ -109,6 +111,38 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             var imported = Assert.Single(articles, a => a.PageID != 2);
             Assert.Equal("Hello legacy world.", Convert.ToString(imported.Values["Text"]));
             Assert.Equal("Home", imported.Page.Name);
+        }
+
+        [Fact]
+        public void WebsiteImportOfALocalFolderMakesAProjectOfItsPagesAndFiles()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            // The stationary project that new imports start from: a project folder without pages.
+            LegacyTestHost.MakeProject(host.FolderStorageManager.StationaryNewImportFolder.FullName, 194, false);
+            var site = Directory.CreateDirectory(Path.Combine(_folder, "Site")).FullName;
+            const string menu = "<nav><ul><li><a href=\"index.html\">Home</a></li><li><a href=\"about.html\">About us</a></li></ul></nav>";
+            File.WriteAllText(Path.Combine(site, "index.html"), "<html><head><title>Start</title><link rel=\"stylesheet\" href=\"site.css\"></head><body>" + menu +
+                "<h1>Welcome</h1><p>Read <a href=\"about.html\">about us</a>.</p><img src=\"logo.png\"></body></html>");
+            File.WriteAllText(Path.Combine(site, "about.html"), "<html><head><title>About</title><link rel=\"stylesheet\" href=\"site.css\"></head><body>" + menu +
+                "<h1>About</h1><p>We make websites.</p></body></html>");
+            File.WriteAllText(Path.Combine(site, "site.css"), "h1 { color: red; }");
+            using (var logo = new System.Drawing.Bitmap(4, 4)) logo.Save(Path.Combine(site, "logo.png"), System.Drawing.Imaging.ImageFormat.Png);
+
+            var result = new WebsiteImportController(host).Import(new WebProjectImportInformation { SourceUrl = site });
+
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(result.ProjectFileOrFolderPath);
+            var image = Assert.Single(project.AssetManager.GetAllImageAssets());
+            Assert.Single(project.AssetManager.GetAllFileAssets());
+            var articles = project.PageItemManager.GetAllArticles(PageItemRetrieveActiveMode.ActiveAndInactive).ToList();
+            Assert.Equal(new[] { "About us", "Home" }, articles.Select(a => a.Page.Name).OrderBy(n => n));
+            // The links of the start page point at the image asset and at the imported about page.
+            var home = Convert.ToString(Assert.Single(articles, a => a.Page.Name == "Home").Values["Text"]);
+            Assert.Contains(WebHelper.BuildObjectIDString(image), home);
+            Assert.Contains(WebHelper.BuildObjectIDString(Assert.Single(articles, a => a.Page.Name == "About us").Page), home);
+            Assert.DoesNotContain("logo.png", home);
+            Assert.Contains("We make websites.", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "about.html")));
         }
     }
 }

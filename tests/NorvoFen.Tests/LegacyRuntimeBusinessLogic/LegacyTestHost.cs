@@ -65,11 +65,11 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
         /// <summary>
         /// A legacy web project of the database version: the settings file and a VistaDB database
-        /// (web\web.vdb4) holding the settings table.
+        /// (web\web.vdb4) holding the settings table; without the home page, the project folder is empty.
         /// </summary>
-        public static string MakeProject(string folder, int databaseVersion)
+        public static string MakeProject(string folder, int databaseVersion, bool withHomePage = true)
         {
-            Directory.CreateDirectory(Path.Combine(folder, "web"));
+            Directory.CreateDirectory(Path.Combine(folder, "web", "media", "images"));
             // The local layouts folder, with a layout that was never finished (no template file): the
             // upgrade passes it by.
             Directory.CreateDirectory(Path.Combine(folder, "Layouts", "Draft"));
@@ -88,7 +88,7 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                 "<zp:grid type=\"area\">Main<zp:param name=\"grid-template\" value=\"Main\" /><zp:param name=\"area-name\" value=\"Standard\" /></zp:grid></body></html>");
             Directory.CreateDirectory(Path.Combine(templateFolder, "_media"));
             File.WriteAllText(Path.Combine(templateFolder, "_media", "site.css"), "body { margin: 0; }");
-            var templateLinks = "<settings><link symbolicname=\"Main\" templatefolder=\"" + templateFolder + "\" primary=\"true\" /></settings>";
+            var templateLinks = "<settings><link symbolicname=\"Main\" templatefolder=\"..\" primary=\"true\" /></settings>";
 
             var file = Path.Combine(folder, "web", "web.vdb4");
             File.WriteAllBytes(file, new byte[0]);
@@ -105,7 +105,10 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                 // text article in a paragraph of the page's area.
                 run(connection, "INSERT INTO [ArticleStyle] ([Name], [PageItemMetaInfo], [Type], [IsUserSelectable], [FieldDefs]) VALUES ('Text', 'Unknown', 0, 1, @Value)", "<styles><style id=\"1\" name=\"Text\" type=\"text-multiline\" position=\"1\" /></styles>");
                 run(connection, "INSERT INTO [ArticleStyle] ([Name], [PageItemMetaInfo], [Type], [IsUserSelectable], [FieldDefs]) VALUES ('Header', 'SlidingPageHeader', 0, 0, '<styles />')");
-                run(connection, "INSERT INTO [Page] ([Type], [Name], [Folder], [Active], [Visible], [Position]) VALUES (1, 'Web', '/', 1, 1, 0)");
+                run(connection, "INSERT INTO [Page] ([Type], [Name], [ObjectID], [Folder], [Active], [Visible], [Position]) VALUES (1, 'Web', 'web', '/', 1, 1, 0)");
+                // The root category of file assets (the media files folder).
+                run(connection, "INSERT INTO [AssetCategory] ([ParentID], [Name], [Type], [IsSelectable]) VALUES (0, 'Files', 0, 1)");
+                if (!withHomePage) return folder;
                 run(connection, "INSERT INTO [Page] ([Type], [ProjectFolderID], [ParentPageID], [ParentPageIDs], [Name], [Title], [FileName], [FileType], [Folder], [Active], [Visible], [Position]) VALUES (0, 1, 1, '', 'Home', 'Home', 'index', '.html', '', 1, 1, 0)");
                 run(connection, "INSERT INTO [Paragraph] ([PageID], [AreaName], [OrderPosition]) VALUES (2, 'Standard', 0)");
                 run(connection, "INSERT INTO [ParagraphColumn] ([PageID], [ParagraphID], [AreaName], [OrderPosition]) VALUES (2, 1, 'Standard', 0)");

@@ -430,7 +430,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import
             // every page already placed, by the menu or as the root page.
             page.Tag = new ImportPageInfo { WasImported = true };
 
-            notifyGuiProgressText(string.Format(WebProjectImportResources.ImportingPageXOfY, persistProgressInfo.CurrentPageIndex, persistProgressInfo.TotalPages));
+            notifyGuiProgressText(string.Format(WebProjectImportResources.ImportingPageXOfY, page.Title, persistProgressInfo.CurrentPageIndex, persistProgressInfo.TotalPages));
 
             WebPage webPage = _webProject.PageManager.FactorNewPage();
             webPage.ObjectID = string.Empty;
