@@ -43,10 +43,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
 		public bool ConfigurationFileExists => SafeConfigFilePath != null && ZlpIOHelper.FileExists(SafeConfigFilePath);
 
 		/// <summary>
-		/// The same kind of database for another project; Configure gives it its own querier.
+		/// The same kind of database for another project; Configure gives it its own querier. Without
+		/// settings (a project that never read its settings file) the clone keeps these.
 		/// </summary>
 		public ProjectDatabaseInformationBase Clone(IRuntimeBusinessLogicHost host, WebProject project, WebProjectSettingsConfigurationFile configurationFileSettings)
 		{
+			configurationFileSettings = configurationFileSettings ?? ConfigurationFileSettings;
 			switch (DatabaseType)
 			{
 				case WebDatabaseType.AccessMdb: return new ProjectDatabaseInformationAccessMdb(host, project, configurationFileSettings);
