@@ -38,8 +38,9 @@ namespace ZetaHtmlSpider.Downloader
 
             while (queue.Count > 0)
             {
-                var uri = queue.Peek().Key;
-                var depth = queue.Dequeue().Value;
+                var next = queue.Dequeue();
+                var uri = next.Key;
+                var depth = next.Value;
                 ProcessingUrl?.Invoke(this, new ProcessingUrlEventArgs { Uri = uri, UserState = _options.UserState });
 
                 string contentType;

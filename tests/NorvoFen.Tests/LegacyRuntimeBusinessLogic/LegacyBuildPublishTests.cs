@@ -14,6 +14,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using ZetaLongPaths;
 using Xunit;
+using NorvoFen.Tests.Publishing;
 
 namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 {
@@ -113,18 +114,17 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         /// <summary>
-        /// Against the FTP server that .ci/run starts on 127.0.0.1 (the Publishing tests' variables and defaults).
+        /// Against the FTP server that .ci/run starts on 127.0.0.1 (the Publishing tests' settings).
         /// </summary>
         [Fact]
         public void ConnectionTestLogsInToTheFtpServerAndNamesARefusedLogin()
         {
-            string setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) ?? fallback;
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));
             var project = openProject(host, "<settings><server id=\"1\" isPrimary=\"true\" visualName=\"FTP\" name=\"127.0.0.1\" port=\"" +
-                setting("NORVOFEN_TEST_FTP_PORT", "2121") + "\" username=\"" + setting("NORVOFEN_TEST_USER", "norvofentest") + "\" publishingProtocolType=\"0\" /></settings>");
+                ServerEngineTests.FtpPort + "\" username=\"" + ServerEngineTests.User + "\" publishingProtocolType=\"0\" /></settings>");
             var server = project.SettingsPublishing.PrimaryPublishingServer;
 
-            server.Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
+            server.Password = ServerEngineTests.Password;
             var test = new ConnectionTestController(host, server, new SimpleWwwAddressHolder(string.Empty), null);
             test.Test(null, true);
             Assert.Null(test.FailedError);

@@ -6,21 +6,16 @@ using NorvoFen.Upgrading.NewConverterRuntime.Publishing;
 using SyvaZa.Runtime.Main;
 using SyvaZa.Runtime.Protocols.FtpProtocol;
 using Xunit;
+using static NorvoFen.Tests.Publishing.ServerEngineTests;
 
 namespace NorvoFen.Tests.NewConverter
 {
     /// <summary>
     /// The removal of a pre-1.25 site's folders at the next publishing, against the FTP server of
-    /// tests/servers/start-ftp-ssh.sh (same variables and defaults as the publishing tests).
+    /// tests/servers/start-ftp-ssh.sh (the publishing tests' settings).
     /// </summary>
     public class Pre125OnlineFolderRemoverTests : IDisposable
     {
-        private static string setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) ?? fallback;
-        private static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
-        private static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
-        private static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
-        private static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
-
         // The site's folder in the test user's home; the server sees the same absolute path.
         private readonly string _site = Path.Combine(Home, "pre125-" + Guid.NewGuid().ToString("N"));
         private readonly string _local = Path.Combine(Path.GetTempPath(), "pre125-" + Guid.NewGuid().ToString("N"));

@@ -15,12 +15,12 @@ namespace NorvoFen.Tests.Publishing
     /// </summary>
     public class ServerEngineTests : IDisposable
     {
-        private static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
-        private static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
-        private static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
-        private static readonly int SshPort = int.Parse(setting("NORVOFEN_TEST_SSH_PORT", "2222"));
+        internal static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
+        internal static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
+        internal static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
+        internal static readonly int SshPort = int.Parse(setting("NORVOFEN_TEST_SSH_PORT", "2222"));
         private static readonly string State = setting("NORVOFEN_TEST_STATE", "/var/lib/norvofen-test");
-        private static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
+        internal static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
 
         /// <summary>
         /// The site's folder in the test user's home; servers see the same absolute path.

@@ -68,7 +68,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.BackupAndRestore
         [Fact]
         public async Task TheScheduledBackupGoesOnTheFtpServerAndOldOnesLeaveIt()
         {
-            var site = Path.Combine(PublishingTests.Home, "backup-" + Guid.NewGuid().ToString("N"));
+            var site = Path.Combine(NorvoFen.Tests.Publishing.ServerEngineTests.Home, "backup-" + Guid.NewGuid().ToString("N"));
             using var testProject = TestWebProject.Create();
             var project = testProject.Project;
             var destination = Directory.CreateDirectory(Path.Combine(testProject.FolderPath, "..", Guid.NewGuid().ToString("N")));

@@ -12,24 +12,17 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.Tests.RuntimeBusinessLogic.Rendering;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
+using static NorvoFen.Tests.Publishing.ServerEngineTests;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
 {
     /// <summary>
     /// Publishes the test project's output through 006's publish queue (PublishParameterInfo,
     /// PublishEngineManager) with the file engine and to the FTP and SFTP servers that
-    /// tests/servers/start-ftp-ssh.sh starts (same variables and defaults as the 025 tests).
+    /// tests/servers/start-ftp-ssh.sh starts (their settings are the 025 tests').
     /// </summary>
     public class PublishingTests
     {
-        private static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
-        private static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
-        private static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
-        private static readonly int SshPort = int.Parse(setting("NORVOFEN_TEST_SSH_PORT", "2222"));
-        internal static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
-
-        private static string setting(string name, string fallback) => Environment.GetEnvironmentVariable(name) ?? fallback;
-
         /// <summary>A publishing server of the given protocol; the site folder is a new one below the test user's home.</summary>
         internal static WebPublishingServer Server(WebProject project, WebPublishingProtocolType protocol, string site)
         {
