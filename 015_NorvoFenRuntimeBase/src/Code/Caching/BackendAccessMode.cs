@@ -1,5 +1,5 @@
-using Zeta.EnterpriseLibrary.Data.Caching;
-using NorvoFen.RuntimeBase.Code.Localization;
+using Ralvenor.VoyagerLibrary.Data.Caching;
+using NorvoFen.RuntimeBase.Localization;
 using NorvoFen.RuntimeBase.Properties;
 
 namespace NorvoFen.RuntimeBase.Code.Caching {
