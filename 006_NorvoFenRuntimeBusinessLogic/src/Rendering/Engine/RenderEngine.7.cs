@@ -40,21 +40,21 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             // The manager is disposed when this block ends, after the bundle jobs below have also
             // run through it.
             using var fileOps = new RenderFileOperationManager(
-                bca.GlobalFolderEnvironment, bca.WebProject,
+                _context.GlobalFolderEnvironment, _context.WebProject,
                 _publishManager,
                 parameterInfo?.StoreInformation
             );
             fileOps.NotifySink = this;
             fileOps.Implementation = this;
-            fileOps.GuiServices = bca.GuiServices;
-            fileOps.RenderGui = bca.Gui;
+            fileOps.GuiServices = _context.GuiServices;
+            fileOps.RenderGui = _context.Gui;
 
             if (jobsToDelete.Any())
             {
-                bca.Gui?.SetProgressText("Dateien löschen:");
+                _context.Gui?.SetProgressText("Dateien löschen:");
                 // The page count is one more than the number of jobs. SetPageCount(-1) later
                 // switches the progress display away from a fixed count.
-                bca.Gui?.SetPageCount(jobsToDelete.Count + 1);
+                _context.Gui?.SetPageCount(jobsToDelete.Count + 1);
 
                 foreach (RenderFileOperationJobInfo jobInfo in jobsToDelete)
                 {
@@ -77,8 +77,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
 
             if (jobsToCopy.Any())
             {
-                bca.Gui?.SetProgressText("Dateien erstellen:");
-                bca.Gui?.SetPageCount(jobsToCopy.Count + 1);
+                _context.Gui?.SetProgressText("Dateien erstellen:");
+                _context.Gui?.SetPageCount(jobsToCopy.Count + 1);
                 // Copy-file log entries are collected during the loop. The finally block flushes
                 // them even when a job throws or the run is cancelled.
                 resetCopyFileLogAggregation();
@@ -106,9 +106,9 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 }
             }
 
-            bca.Gui?.SetPageCount(-1);
-            bca.Gui?.SetProgressText("Bundles");
-            var bundleRenderCacheDirtyController = bca.WebProject
+            _context.Gui?.SetPageCount(-1);
+            _context.Gui?.SetProgressText("Bundles");
+            var bundleRenderCacheDirtyController = _context.WebProject
                 .GetBundleRenderCacheDirtyController();
             // With no store information, the dirty check and the marking below use
             // OutputFlavor.All.
@@ -202,8 +202,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             return;
         }
 
-        bca.Gui?.SetPageCount(-1);
-        bca.Gui?.SetProgressText("Dateien");
+        _context.Gui?.SetPageCount(-1);
+        _context.Gui?.SetProgressText("Dateien");
 
         StoreInformation? storeInformation =
             _parameterInfo.StoreInformation?.Clone();
@@ -218,15 +218,15 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         }
 
         FileInfo? backlinkFile =
-            bca.WebProject?.PageManager.GetAbsolutePageOutputFilePath(
-                new WebPage(bca.WebProject.PageManager)
+            _context.WebProject?.PageManager.GetAbsolutePageOutputFilePath(
+                new WebPage(_context.WebProject.PageManager)
                 {
                     DebugInfo = "fingerprint",
                     IsTemporaryInMemoryOnly = true,
                     FolderName = "/assets",
                     FileName = "index",
                     FileType = ".html",
-                    ProjectFolder = bca.WebProject.PageManager
+                    ProjectFolder = _context.WebProject.PageManager
                         .GetFirstProjectFolder(PageActiveMode.Active,
                             PageVisibleMode.Visible)
                 },
@@ -248,13 +248,13 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 backlinkFile,
                 html,
                 UnicodeString.DetectHtmlEncoding(html),
-                bca.WebProject.SettingsGeneral
+                _context.WebProject.SettingsGeneral
                     .WriteTextFilesWithBomIfApplicable,
                 UnicodeString.HtmlCharSetChange.Change,
                 cancellationToken)
             .ConfigureAwait(false);
 
-        _publishManager.AddTodoJobCopy(backlinkFile, null);
+        _publishManager.AddTodoJobCopy(backlinkFile, (ImageCompressionType?)null);
     }
 
     private async Task buildPageAsync(WebPage page,
@@ -270,8 +270,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
             return;
         }
 
-        bca.Gui?.SetProgressText("Seiten erstellen:");
-        bca.Gui?.Log(string.Format(
+        _context.Gui?.SetProgressText("Seiten erstellen:");
+        _context.Gui?.Log(string.Format(
             Properties.Resources.Str_RenderEngine_BuildingPage, page.Name));
 
         await new RenderPageNew(this, page)
@@ -281,7 +281,7 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
         // The page is recorded as built before the stop check. A page that is rendered but then
         // cancelled still counts as built.
         pageBuiltStateHolder.Add(page);
-        bca.Gui?.CheckAsyncStopProcessing();
+        _context.Gui?.CheckAsyncStopProcessing();
         cancellationToken.ThrowIfCancellationRequested();
 
         if (_parameterInfo != null)
@@ -298,96 +298,8 @@ public partial class RenderEngine : IRenderFileOperationImplementation, IRenderF
                 && page.IsActive)
             {
                 _publishManager.AddTodoJobCopyPage(page);
-                bca.Gui?.IncPage();
+                _context.Gui?.IncPage();
             }
         }
-    }
-
-    private async Task createRobotsTxtAsync(WebPage page,
-        StoreInformation storeInformation,
-        Layout layout,
-        CancellationToken cancellationToken)
-    {
-        cancellationToken.ThrowIfCancellationRequested();
-
-        FileInfo? robotsTxtFile =
-            await new RobotsTxtGenerator(this, bca.WebProject, page,
-                    storeInformation, layout)
-                .CreateRobotsTxtAsync(cancellationToken)
-                .ConfigureAwait(false);
-
-        // Without parameter info the file is still generated but never queued for publishing.
-        if (robotsTxtFile != null && _parameterInfo != null)
-        {
-            bool isOutput =
-                _parameterInfo.StoreInformation?.OutputFlavor
-                    .HasFlag(OutputFlavor.Output)
-                ?? true;
-            if (isOutput)
-            {
-                _publishManager.AddTodoJobCopy(robotsTxtFile, null);
-                bca.Gui?.IncPage();
-            }
-        }
-
-        // The build date is set even when no file was produced or nothing was queued. It is
-        // skipped only when an exception or cancellation happens earlier.
-        new RobotsTxtController(bca.WebProject).LatestBuildDate =
-            DateTime.Now;
-    }
-
-    private async Task createRssAsync(WebPage page,
-        CancellationToken cancellationToken)
-    {
-        cancellationToken.ThrowIfCancellationRequested();
-
-        if (_parameterInfo == null)
-        {
-            return;
-        }
-
-        bool isOutput =
-            _parameterInfo.StoreInformation?.OutputFlavor
-                .HasFlag(OutputFlavor.Output)
-            ?? true;
-        if (!isOutput)
-        {
-            return;
-        }
-
-        // The generator always produces the Output flavor, whatever flavor the store information
-        // carries.
-        var rssGenerator = new RssGenerator(this, page, OutputFlavor.Output);
-        FileInfo? rssFile = await rssGenerator
-            .CreateRssAsync(cancellationToken)
-            .ConfigureAwait(false);
-
-        if (rssFile != null)
-        {
-            _publishManager.AddTodoJobCopy(rssFile, null);
-            bca.Gui?.IncPage();
-        }
-        else
-        {
-            // A null result means no feed for this page. Any earlier feed file is removed locally
-            // and a delete is queued so the published copy goes too. Failures here are ignored so
-            // the build keeps going.
-            try
-            {
-                FileInfo? oldRssFile = rssGenerator.RssFilePath;
-                if (oldRssFile != null && oldRssFile.Exists)
-                {
-                    oldRssFile.Delete();
-                    _publishManager.AddTodoJobDelete(oldRssFile);
-                    bca.Gui?.IncPage();
-                }
-            }
-            catch
-            {
-            }
-        }
-
-        // The date is recorded whether a feed was written or an old one was removed.
-        bca.WebProject.RssManager.LatestBuildDate = DateTime.Now;
     }
 }

@@ -12,7 +12,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.AccessControl
 
 
 			private AssetAccessOperation(string type)
-				: base(type)
+				: base()
 			{
 
 			}

@@ -7,7 +7,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.AccessControl
     {
         #region c'tor
         private PageItemAccessOperation(string type)
-            : base(type)
+            : base()
         {
         }
         #endregion

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using NorvoFen.RuntimeBusinessLogic.Template.ColorSchemes;
 
 namespace NorvoFen.RuntimeBusinessLogic.Code.Template.ColorSchemes
 {

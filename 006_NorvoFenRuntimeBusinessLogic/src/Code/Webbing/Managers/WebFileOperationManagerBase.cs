@@ -1,6 +1,7 @@
 namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
 {
-    using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects;
+    using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
+    using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 
     /// <summary>
     /// Base class for managers performing file operations on a web project.

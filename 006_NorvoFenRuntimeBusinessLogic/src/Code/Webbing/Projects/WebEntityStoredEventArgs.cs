@@ -1,5 +1,5 @@
 using System;
-using NorvoFen.RuntimeBusinessLogic.Code.Webbing.Entities;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Base;
 
 namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects
 {
