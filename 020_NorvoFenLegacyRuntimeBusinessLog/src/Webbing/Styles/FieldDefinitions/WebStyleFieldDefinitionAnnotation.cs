@@ -23,6 +23,7 @@ using Ralvenor.VoyagerLibrary.Data.Base;
 using Ralvenor.VoyagerLibrary.Data;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 
 
 
@@ -90,6 +91,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 			}
 		}
 
+		public override string FormatString(object fieldValue, StoreInformation storeInformation)
+		{
+			return WebHelper.GetUserReadableObjectName(ConvertHelper.ToString(fieldValue), WebProject.NonWidgetsWebProject);
+		}
 
 		//
 		// properties
@@ -109,6 +114,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 			}
 		}
 
+		public bool HasListValues
+		{
+			get
+			{
+				return true;
+			}
+		}
 
 		/// <summary>
 		/// The note text is reported as the list values, so editors that work on list values edit
