@@ -16,15 +16,20 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
     public class ProjectTemplateTests
     {
         /// <summary>
-        /// A project template in the user's project templates folder is found, and a new project is created from
-        /// it in the projects folder, in a folder named after the web name ("My Web" → "my-web"), and loads.
+        /// A project template (the test project) in the user's project templates folder is found, and a new project is
+        /// created from it in the projects folder, in a folder named after the web name ("My Web" → "my-web"), built in
+        /// full (the default), and loads.
         /// </summary>
         [Fact]
-        public void ProjectTemplateCreatesAProject()
+        public void ProjectTemplateCreatesAndBuildsAProject()
         {
             var host = TestHost.Instance;
             var templateFolderPath = Path.Combine(host.FolderStorageManager.UserProjectTemplatesFolder.FullName, "Starter");
-            TestWebProject.CreateEmptyProject(templateFolderPath);
+            using (var web = TestWebProject.Create())
+            {
+                web.Project.Close(WaitFinishedInfo.MainGroup, true);
+                TestWebProject.CopyFolder(web.FolderPath, templateFolderPath);
+            }
             Directory.CreateDirectory(Path.Combine(templateFolderPath, "infos"));
             File.WriteAllText(Path.Combine(templateFolderPath, "infos", "project.json"), "{ \"settings\": { \"version\": \"1.0\" } }");
             string projectFolderPath = null;
@@ -36,7 +41,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
                 var context = new WebProjectContext { WebEnvironment = host, CachingEnvironment = host, PersistanceEnvironment = host, GlobalFolderEnvironment = host };
 
                 var result = new WebProjectCreationController(new WebProjectCreateContext { Context = context })
-                    .CreateProjectAsync(new WebProjectCreateInformation2 { ProjectTemplate = template, WebName = "My Web", WantFullBuild = false }, CancellationToken.None)
+                    .CreateProjectAsync(new WebProjectCreateInformation2 { ProjectTemplate = template, WebName = "My Web" }, CancellationToken.None)
                     .Result;
 
                 projectFolderPath = result.ProjectFileOrFolderPath.FullName;
@@ -45,6 +50,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
                 {
                     project.Load(new ZspFileOrDirectoryInfo(projectFolderPath));
                     Assert.True(project.IsLoaded);
+                    Assert.True(File.Exists(Path.Combine(project.SettingsOutput.GetOutputBaseFolder().FullName, "index.html")));
                     project.Close(WaitFinishedInfo.MainGroup, true);
                 }
             }

@@ -50,6 +50,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create
 
 				var projectPath = new ZspFileOrDirectoryInfo(projectFolder.FullName);
 				using var webProject = new WebProject(_createContext.Context, ReadOnlyMode.Writable);
+				webProject.Context.LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(webProject);
 				webProject.Events.CheckOpen.Add((_, e) => { e.Success = true; });
 				webProject.Load(projectPath);
 
