@@ -6,10 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using NorvoFen.RuntimeBase.Sys;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using Ralvenor.VoyagerLibrary.Common;
+using ZetaShortPaths;
 
 namespace NorvoFen.RuntimeBusinessLogic.Rendering.Sitemaps;
 
@@ -60,7 +62,7 @@ public sealed class SitemapGenerator : SitemapGeneratorBase
                 var priority = IntelligentGetAttributeValue("sitemap_priority", page);
 
                 writer.WriteStartElement("url");
-                writer.WriteElementString("loc", PreviewManager.RemoveInlineEditingPlaceholders(WebPageFullUrlGenerator.GetFullFinalPublicUrl(page)));
+                writer.WriteElementString("loc", PreviewManager.RemoveInlineEditingPlaceholders(getFullUrl(page)));
                 writer.WriteElementString("lastmod", page.ModifyDate.ToString("yyyy-MM-dd"));
                 writer.WriteElementString("changefreq", string.IsNullOrEmpty(changefreq) ? "weekly" : changefreq);
                 writer.WriteElementString("priority", string.IsNullOrEmpty(priority) ? "0.5" : priority);
@@ -71,6 +73,17 @@ public sealed class SitemapGenerator : SitemapGeneratorBase
         }
         // The StringBuilder holds UTF-16; the declaration names the encoding the file is written in.
         return sb.ToString().Replace("encoding=\"utf-16\"", "encoding=\"utf-8\"");
+    }
+
+    /// <summary>
+    /// The web address combined with the page's URL relative to the site root (object links followed), so a
+    /// project without a web address gets relative URLs; an absolute target stays as it is.
+    /// </summary>
+    private string getFullUrl(WebPage page)
+    {
+        var rootPage = new WebPage(page.ProjectFolder) { IsTemporaryInMemoryOnly = true, FolderName = "/", ProjectFolder = page.ProjectFolder };
+        var url = Project.PageManager.GetRelativeVirtualPageUrlFromTo(rootPage, page, Project.GetLayout(false), StoreInformation, true);
+        return UrlAbsoluter.IsAbsoluteUrl(url) ? url : ZspPathHelper.CombineVirtual(Project.SettingsGeneral.WwwAddressWithProtocol, url);
     }
 
     private static bool isPageSuitableForSitemap(WebPage page)

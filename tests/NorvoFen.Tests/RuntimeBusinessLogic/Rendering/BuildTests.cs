@@ -10,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 
 namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
@@ -58,6 +59,22 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.True(File.Exists(Path.Combine(output, "favicon.ico")));
             Assert.Equal("Freeware", LicenseManager.Instance.CurrentVersionName);
             Assert.Contains($"name=\"license\" content=\"{LicenseManager.Instance.LicenseKeyHash}\"", File.ReadAllText(Path.Combine(output, "assets", "index.html")));
+        }
+
+        /// <summary>
+        /// A project whose web address was never set builds in full: its sitemap names the pages by their URLs relative to
+        /// the site, and robots.txt is written after it.
+        /// </summary>
+        [Fact]
+        public void FullRebuildWithoutWebAddressWritesRelativeSitemapAndRobotsTxt()
+        {
+            using var web = TestWebProject.Create();
+            web.Project.SettingsGeneral.WantGenerateRobotsTxt = true;
+            new FullRebuildAllController(RenderTestProject.ContextOf(web.Project), OutputFlavor.Output).Run(RenderTestProject.GoOn());
+
+            var output = RenderTestProject.OutputFolderPath(web.Project);
+            Assert.Contains("<loc>about.html</loc>", File.ReadAllText(Path.Combine(output, "sitemap.xml")));
+            Assert.True(File.Exists(Path.Combine(output, "robots.txt")));
         }
 
         internal static WebPage PageNamed(WebProject project, string name) =>
