@@ -4,8 +4,11 @@ using System.IO.Compression;
 using System.Linq;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
@@ -56,6 +59,29 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.Equal("194", Convert.ToString(upgraded.SettingsDynamic["DatabaseVersion"]));
         }
     
+        /// <summary>
+        /// Storing an article writes the words of its page and of the page's articles to the site search index (in the
+        /// background, after the store).
+        /// </summary>
+        [Fact]
+        public void StoringAnArticleWritesItsPagesKeywordsToTheSearchIndex()
+        {
+            // An upgrade run earlier in this process (UpgradeController) leaves the dependency checks off, as it does for the
+            // rest of the converter's run: this test starts as a fresh program does.
+            WebDependencyManager.IsDisabled = false;
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var article = project.PageItemManager.GetAllArticles(PageItemRetrieveActiveMode.ActiveAndInactive).Single();
+
+            article.Store(StoreInformation.All);
+            host.ThreadPoolManager.WaitForFinished();
+
+            Assert.Equal(new[] { "hello", "home", "legacy", "world" },
+                new RenderedPageKeywordsStorage(project).Read(article.Page).Split(' ').Where(k => k.Length > 0).OrderBy(k => k));
+        }
+
         [Fact]
         public void BackupWritesAZipOfTheProject()
         {

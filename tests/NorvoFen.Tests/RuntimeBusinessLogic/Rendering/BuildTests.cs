@@ -21,7 +21,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
     {
         /// <summary>
         /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it and its bundles, the sitemap, robots.txt, the RSS feed of the
-        /// page that names one, the favicons from the imported source image, and the fingerprint page; the run is
+        /// page that names one (its article's content in each item), the favicons from the imported source image, and the fingerprint page; the run is
         /// unlicensed: the pages carry the freeware notice and the fingerprint page the freeware key's hash.
         /// </summary>
         [Fact]
@@ -33,6 +33,11 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
             var home = PageNamed(project, "Home");
             project.AttributeManager.SetPageAttributeIfModified(home, "rss_filename", "feed.xml");
+            // The article in the layout's widget "TestBox", whose item template is its content in the feed.
+            var welcome = project.ArticleManager.GetArticles(home).Single();
+            welcome.StyleName = "TestBox";
+            welcome.ItemTemplateName = "default";
+            welcome.Store(StoreInformation.All);
             var source = Path.Combine(web.FolderPath, "icon-source.png");
             using (var bitmap = new Bitmap(64, 64)) bitmap.Save(source, ImageFormat.Png);
             new FaviconsEtAlHelper(project).ImportSourceImage(source);
@@ -53,7 +58,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.True(File.Exists(Path.Combine(output, "about.html")));
             Assert.Contains("https://www.example.com/about.html", File.ReadAllText(Path.Combine(output, "sitemap.xml")));
             Assert.True(File.Exists(Path.Combine(output, "robots.txt")));
-            Assert.Contains("<title>Welcome</title>", File.ReadAllText(Path.Combine(output, "feed.xml")));
+            var feed = File.ReadAllText(Path.Combine(output, "feed.xml"));
+            Assert.Contains("<title>Welcome</title>", feed);
+            Assert.Contains("&lt;p&gt;Fresh bread daily.&lt;/p&gt;", feed);
             Assert.Single(Directory.GetFiles(Path.Combine(output, "media", "files"), "readme*.txt"));
             Assert.True(File.Exists(Path.Combine(output, "favicon.ico")));
             Assert.Equal("Freeware", LicenseManager.Instance.CurrentVersionName);
