@@ -26,6 +26,18 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
         }
 
         /// <summary>
+        /// #val() takes the layout's value of that name; the program's shared layout is looked in last.
+        /// </summary>
+        [Fact]
+        public void AValMacroTakesTheLayoutsValue()
+        {
+            using var web = RenderTestProject.Create("<p>#val(mainColor)</p>");
+            BuildTests.BuildPage(web.Project, BuildTests.PageNamed(web.Project, "About"));
+
+            Assert.Equal("<p>#336699</p>", File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(web.Project), "about.html")));
+        }
+
+        /// <summary>
         /// A failing script stops the build with the interpreter's error, which names the template file and the failing
         /// line of the script.
         /// </summary>

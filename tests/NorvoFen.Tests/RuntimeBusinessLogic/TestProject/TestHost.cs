@@ -64,8 +64,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.TestProject
         /// <summary>The temporary folder that stands for the per-user storage (settings, backups, projects).</summary>
         public string PackagingFolderPath { get; }
 
+        /// <summary>The installation folder is the tests' output folder, where 006's shipped files (Layouts/) land.</summary>
         public override DirectoryInfo GetAlternativeFolderPath(FolderStorageKind kind) =>
-            kind == FolderStorageKind.Packaging ? new DirectoryInfo(PackagingFolderPath) : null;
+            kind == FolderStorageKind.Packaging ? new DirectoryInfo(PackagingFolderPath) :
+            kind == FolderStorageKind.RootInstallation ? new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory) : null;
 
         protected override void InitializeInstance()
         {
