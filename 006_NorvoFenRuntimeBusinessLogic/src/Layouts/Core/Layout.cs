@@ -134,7 +134,7 @@ public class Layout : IComparable, IComparable<Layout>
 				foreach (var lci in Configuration.GetAllItems(visibility, false, null))
 				{
 					// Only items edited with the colour-selection editor contribute colours.
-					if (lci.EditorTypeName.EqualsNoCase("ralvenor.colorselection"))
+					if (lci.EditorTypeName.EqualsNoCase("zeta.colorselection"))
 					{
 						var lvi = new LayoutVariantGetValueInfo { ItemUniqueID = lci.UniqueID, Layout = this, ScriptingController = jsc };
 

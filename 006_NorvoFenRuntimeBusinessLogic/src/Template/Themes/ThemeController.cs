@@ -155,7 +155,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             string editorTypeNameLower = editorTypeName.ToLowerInvariant();
             switch (editorTypeNameLower)
             {
-                case "ralvenor.colorselection":
+                case "zeta.colorselection":
                     return ThemeItemType.Color;
                 default:
                     throw new ArgumentOutOfRangeException("editorTypeName");
@@ -177,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
                 string editTypeLower = item.EditorTypeName.ToLowerInvariant();
                 switch (editTypeLower)
                 {
-                    case "ralvenor.colorselection":
+                    case "zeta.colorselection":
                         colorConfig.Add(item);
                         break;
                 }

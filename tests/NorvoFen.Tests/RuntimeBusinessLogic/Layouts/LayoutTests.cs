@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Create;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
@@ -113,6 +114,40 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.True(recorded.IsAutomatic);
                 Assert.False(recorded.IsProtected);
                 Assert.Equal("#00ff00", recorded.Values.Single(v => v.UniqueID == "mainColor").Value);
+            }
+        }
+
+        /// <summary>
+        /// A new layout is the program's boilerplate copied into the project's layouts folder under the name asked for,
+        /// which its layout.json then bears; the project switches to it.
+        /// </summary>
+        [Fact]
+        public void CreatesANewLayoutFromTheBoilerplateAndSwitchesTheProjectToIt()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                var result = LayoutCreationController.CreateLayout(new LayoutCreationInformation
+                    { Project = project, GlobalFolderEnvironment = test.Host, Scope = FolderScope.Project, LayoutName = "My Layout" });
+
+                Assert.Equal(Path.Combine(project.SettingsGeneral.LocalLayoutsFolder.FullName, "My Layout"), result.LayoutFolderPath.FullName);
+                Assert.Contains("\"My Layout\"", File.ReadAllText(Path.Combine(result.LayoutFolderPath.FullName, "layout.json")));
+                Assert.True(File.Exists(Path.Combine(result.LayoutFolderPath.FullName, "templates", "pages", "default.html")));
+                Assert.Equal("My Layout", project.GetLayout().Name);
+            }
+        }
+
+        /// <summary>
+        /// The colour scheme of a variant: the values of the items edited with the colour selection.
+        /// </summary>
+        [Fact]
+        public void TheColourSchemeHoldsTheVariantsColourValues()
+        {
+            using (var test = CreateProjectWithLayout())
+            {
+                var project = test.Project;
+                Assert.Contains(System.Drawing.ColorTranslator.FromHtml("#336699").ToArgb(),
+                    project.GetLayout().GetColorSchemeOfAllUsedColors(project.GetVariant()).Select(c => c.ToArgb()));
             }
         }
     }
