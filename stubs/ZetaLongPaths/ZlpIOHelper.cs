@@ -82,11 +82,13 @@ namespace ZetaLongPaths
 
         public static ZlpFileInfo[] GetFiles(string folderPath, string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)
         {
+            if (!Directory.Exists(folderPath)) return new ZlpFileInfo[0];
             return Directory.GetFiles(folderPath, pattern, searchOption).Select(p => new ZlpFileInfo(p)).ToArray();
         }
 
         public static ZlpDirectoryInfo[] GetDirectories(string folderPath, string pattern = "*", SearchOption searchOption = SearchOption.TopDirectoryOnly)
         {
+            if (!Directory.Exists(folderPath)) return new ZlpDirectoryInfo[0];
             return Directory.GetDirectories(folderPath, pattern, searchOption).Select(p => new ZlpDirectoryInfo(p)).ToArray();
         }
 

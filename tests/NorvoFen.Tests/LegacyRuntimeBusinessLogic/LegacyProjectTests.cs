@@ -37,11 +37,15 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.False(project.IsLoaded);
         }
     
-        [Fact]
-        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy(bool withLayoutsFolder)
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));
             var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 193);
+            // A project without layouts of its own has no Layouts folder: the upgrade lists it as empty.
+            if (!withLayoutsFolder) Directory.Delete(Path.Combine(projectFolder, "Layouts"), true);
 
             var project = host.ManufactureNewWebProject(false);
             project.Events.CheckOpen.Add((sender, e) => e.Success = true);
