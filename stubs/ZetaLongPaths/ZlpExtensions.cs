@@ -21,8 +21,8 @@ namespace ZetaLongPaths
                 : Regex.Replace(text, Regex.Escape(oldValue), (newValue ?? string.Empty).Replace("$", "$$"), RegexOptions.IgnoreCase);
         }
 
-        public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => new FileInfo(combine(folder, paths));
-        public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => new DirectoryInfo(combine(folder, paths));
+        public static FileInfo CombineFile(this DirectoryInfo folder, params string[] paths) => folder == null ? null : new FileInfo(combine(folder, paths));
+        public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => folder == null ? null : new DirectoryInfo(combine(folder, paths));
         private static string combine(DirectoryInfo folder, string[] paths) => ZlpPathHelper.Combine(new[] { folder.FullName }.Concat(paths).ToArray());
 
         public static DirectoryInfo CheckCreate(this DirectoryInfo folder)
