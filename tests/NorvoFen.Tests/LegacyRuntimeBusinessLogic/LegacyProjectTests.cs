@@ -147,6 +147,8 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.Contains(WebHelper.BuildObjectIDString(Assert.Single(articles, a => a.Page.Name == "About us").Page), home);
             Assert.DoesNotContain("logo.png", home);
             Assert.Contains("We make websites.", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "about.html")));
+            // The built start page links the image in the media folder, the path's slashes kept.
+            Assert.Contains("src=\"media/images/logo.png\"", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "index.html")));
         }
     }
 }

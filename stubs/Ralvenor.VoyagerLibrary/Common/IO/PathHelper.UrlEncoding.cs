@@ -36,7 +36,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
             /// <summary>Only letters, digits and "-_.~" stay (like Uri.EscapeDataString).</summary>
             ASCIIOnlyDataStrings = 32,
 
-            /// <summary>Non-ASCII characters are written as UTF-8 bytes.</summary>
+            /// <summary>The parts of a path are escaped, slashes stay; non-ASCII characters are written as UTF-8 bytes.</summary>
             Unicode = 64,
             Utf = Unicode,
 
