@@ -12,10 +12,14 @@ namespace SqliteStandIn
 {
     internal static class SqliteFiles
     {
+        // SQL Server Compact keeps no file beside the database: SQLite's rollback journal stays in memory.
+        public const string JournalInMemory = "PRAGMA journal_mode = MEMORY";
+
         public static SqliteConnection Open(string filePath, SqliteOpenMode mode)
         {
             var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = filePath, Mode = mode, Pooling = false }.ToString());
             connection.Open();
+            Run(connection, JournalInMemory);
             return connection;
         }
 

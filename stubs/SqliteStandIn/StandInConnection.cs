@@ -53,6 +53,7 @@ namespace System.Data.SqlServerCe
             try
             {
                 inner.Open();
+                SqliteFiles.Run(inner, SqliteFiles.JournalInMemory);
             }
             catch (SqliteException e)
             {
