@@ -31,8 +31,9 @@ namespace Amib.Threading
 
         internal void Run(WorkItem item, Action after)
         {
-            if (Interlocked.Increment(ref _inUse) == 1)
-                _idle.Reset();
+            lock (_idle)
+                if (++_inUse == 1)
+                    _idle.Reset();
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>
             {
                 try
@@ -48,9 +49,11 @@ namespace Amib.Threading
                 finally
                 {
                     _currentThreadEntry = null;
-                    if (Interlocked.Decrement(ref _inUse) == 0)
-                        _idle.Set();
+                    // The group's next item is handed on first: idle means none queued or running.
                     after();
+                    lock (_idle)
+                        if (--_inUse == 0)
+                            _idle.Set();
                 }
             });
         }

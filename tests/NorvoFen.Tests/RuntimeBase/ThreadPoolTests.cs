@@ -71,5 +71,26 @@ namespace NorvoFen.Tests.RuntimeBase
             onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem("inline", AsynchronousMode.Synchronously, p => inline = !Thread.CurrentThread.IsBackground));
             Assert.True(inline);
         }
+
+        /// <summary>Items of the main group run one after another: the wait ends only when none is queued or running.</summary>
+        [Fact]
+        public void WaitForIdleReturnsWhenEveryQueuedItemHasRun()
+        {
+            ThreadPoolManager.Instance.SetEnvironment(this);
+            ThreadPoolManager.Instance.Start();
+            var done = 0;
+            onForegroundThread(() =>
+            {
+                for (var i = 0; i < 3; i++)
+                    ThreadPoolManager.Instance.QueueWorkItem("item " + i, AsynchronousMode.UseBackgroundThreadPool, p =>
+                    {
+                        Thread.Sleep(50);
+                        Interlocked.Increment(ref done);
+                    });
+            });
+
+            Assert.True(ThreadPoolManager.Instance.WaitForIdle(TimeSpan.FromSeconds(20)));
+            Assert.Equal(3, Volatile.Read(ref done));
+        }
     }
 }
