@@ -40,11 +40,15 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.False(project.IsLoaded);
         }
     
-        [Fact]
-        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void UpgradeEverythingRaisesTheDatabaseVersionOfATemporaryCopy(bool withLayoutsFolder)
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));
             var projectFolder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 193);
+            // A project without layouts of its own has no Layouts folder: the upgrade lists it as empty.
+            if (!withLayoutsFolder) Directory.Delete(Path.Combine(projectFolder, "Layouts"), true);
 
             var project = host.ManufactureNewWebProject(false);
             project.Events.CheckOpen.Add((sender, e) => e.Success = true);
@@ -169,6 +173,8 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.Contains(WebHelper.BuildObjectIDString(Assert.Single(articles, a => a.Page.Name == "About us").Page), home);
             Assert.DoesNotContain("logo.png", home);
             Assert.Contains("We make websites.", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "about.html")));
+            // The built start page links the image in the media folder, the path's slashes kept.
+            Assert.Contains("src=\"media/images/logo.png\"", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "index.html")));
         }
     }
 }
