@@ -11,11 +11,12 @@ namespace ZetaShortPaths
         }
 
         /// <summary>
-        /// With lookupType, an existing folder, or a path that is no file and has no extension, is a folder.
+        /// With lookupType, an existing folder, or a path that is no file and has no extension, is a folder. A relative
+        /// path stays relative (006's relative page output path).
         /// </summary>
         public ZspFileOrDirectoryInfo(string path, bool lookupType = true)
         {
-            FullName = ZlpPathHelper.GetFullPath(path);
+            FullName = Path.IsPathRooted(path) ? ZlpPathHelper.GetFullPath(path) : path;
             IsDirectory = lookupType && (System.IO.Directory.Exists(FullName)
                                          || !System.IO.File.Exists(FullName) && string.IsNullOrEmpty(Path.GetExtension(FullName)));
         }

@@ -1,4 +1,4 @@
-// Stand-in for NorvoFen.ScreenShotter's client library (see ScreenShotManager): what a caller asks a picture of.
+// NorvoFen.ScreenShotter's client library (see ScreenShotManager): what a caller asks a picture of.
 using System.Diagnostics;
 
 namespace NorvoFen.ScreenShotter.ClientLibrary

@@ -1,6 +1,7 @@
-// Stand-in for NorvoFen.ScreenShotter's client library, which drives a browser engine program (WebView2) to take a
-// picture of a web page; no such engine runs here, so no picture is taken and the result names no file.
+// NorvoFen.ScreenShotter's client library (its page-picture program is not in the repository): the picture of a web
+// page is taken by 005's ImagePrintingManager, through the print program in ExecutableFolderPath.
 using System;
+using NorvoFen.Printing.ClientLibrary;
 
 namespace NorvoFen.ScreenShotter.ClientLibrary
 {
@@ -8,8 +9,18 @@ namespace NorvoFen.ScreenShotter.ClientLibrary
     {
         public static ScreenShotResult GenerateScreenShot(ScreenShotInformation information, Action<string> log)
         {
-            log?.Invoke($"No screenshot engine is available; no picture of '{information?.Url}' was taken.");
-            return new ScreenShotResult();
+            log?.Invoke($"Taking a picture of '{information.Url}'.");
+            var result = ImagePrintingManager.ExecutePrintSynchronously(new ImagePrintingInformation
+            {
+                Url = information.Url,
+                ExecutableFolderPath = information.ExecutableFolderPath,
+                BrowserWidthPixel = information.Width,
+                BrowserHeightPixel = information.Height,
+                SleepSeconds = information.SleepSeconds,
+                LogFolderLocation = information.LogFolderLocation,
+                KeepTemporarySerializedFiles = information.KeepTemporarySerializedFiles
+            });
+            return new ScreenShotResult { TemporaryImageFilePath = result.TemporaryImageFilePath };
         }
     }
 }

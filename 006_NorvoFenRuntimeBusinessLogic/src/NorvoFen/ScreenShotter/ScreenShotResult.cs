@@ -1,4 +1,4 @@
-// Stand-in for NorvoFen.ScreenShotter's client library (see ScreenShotManager): the picture file taken, if any.
+// NorvoFen.ScreenShotter's client library (see ScreenShotManager): the picture file taken, if any.
 namespace NorvoFen.ScreenShotter.ClientLibrary
 {
     public class ScreenShotResult
