@@ -2,7 +2,7 @@
 namespace NorvoFen.BaseImaging;
 
 /// <summary>
-/// How a WebP file would be written; System.Drawing has no WebP encoder, so other formats ignore it.
+/// How a WebP file is written (lossless, else lossy); other formats ignore it.
 /// </summary>
 public enum ZetaImagingWebPCompressionMode
 {

@@ -1,6 +1,8 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using NorvoFen.BaseImaging;
+using NorvoFen.RuntimeBase.Images;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Files;
@@ -50,6 +52,28 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Assets
 
             var storedFile = project.AssetManager.GetFileAssetByObjectID(file.ObjectID);
             Assert.Equal("Bread 3.20", File.ReadAllText(storedFile!.SourceFilePath.FullName));
+        }
+
+        [Fact]
+        public void ImportedWebPImageIsScaledAndItsWorkingCopySavedAsWebP()
+        {
+            using var testProject = TestWebProject.Create();
+            var project = testProject.Project;
+            var imageFilePath = Path.Combine(testProject.FolderPath, "Beach.webp");
+            using (var bitmap = new Bitmap(1200, 900))
+            {
+                new ZetaImagingLoaderSaver().SaveImage(new FileInfo(imageFilePath), bitmap);
+            }
+
+            var image = new WebImageAsset(project) { Category = project.AssetManager.GetImageAssetAutoImportedCategory(StoreInformation.All) };
+            WebImageAssetImportController.SafeImport(StoreInformation.All, image, new FileInfo(imageFilePath), "Beach.webp",
+                new WebImageImportFormat { SetMaxHeight = true, MaxHeight = 300 }, true, null);
+
+            // The WebP header is read apart from SkiaSharp; a new asset's compression is lossless.
+            var workingCopy = project.AssetManager.GetImageAssetByObjectID(image.ObjectID)!.GetFilePath(ImageFileVersion.WorkingCopy);
+            Assert.True(ProducerImageHelper.TryGetWebPImageInfo(workingCopy, out var info));
+            Assert.Equal(new Size(400, 300), info.Size);
+            Assert.Equal(ProducerImageHelper.WebPEncodingType.Lossless, info.Encoding);
         }
     }
 }
