@@ -386,7 +386,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
 
             // Only items that intersect the clip rectangle are painted. The returned indices may
             // exceed the item count, hence the bound check below.
-            var combinedIndices = HitTestHelper.GetCombinedItemIndexesInRect(correctedClipRectangle, _infos.Length);
+            var combinedIndices = HitTestHelper.GetCombinedItemIndexesInRect(correctedClipRectangle, _infos?.Length ?? 0);
 
             foreach (var index in combinedIndices)
             {

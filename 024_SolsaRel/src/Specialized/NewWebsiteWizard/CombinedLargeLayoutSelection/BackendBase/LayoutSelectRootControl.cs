@@ -190,7 +190,7 @@ namespace SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.Bac
 
             // Only blocks that overlap the clip rectangle are painted, each at the x offset
             // derived from its index.
-            System.Collections.Generic.IEnumerable<int> itemIndexes = HitTestHelper.GetCombinedItemIndexesInRect(clipRect, _infos.Length);
+            System.Collections.Generic.IEnumerable<int> itemIndexes = HitTestHelper.GetCombinedItemIndexesInRect(clipRect, _infos?.Length ?? 0);
             foreach (int index in itemIndexes)
             {
                 var info = _infos[index];
