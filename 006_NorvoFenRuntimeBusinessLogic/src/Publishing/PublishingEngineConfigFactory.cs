@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using SyvaZa.Runtime.Configuration;
 using SyvaZa.Runtime.Protocols.Base;
 using SyvaZa.Runtime.Protocols.FileProtocol;
@@ -114,12 +115,13 @@ public sealed class PublishingEngineConfigFactory
 
     private ProducerHostingConfiguration GetProducerHostingConfiguration()
     {
+        var alternative = ConfigurationManager.AppSettings["alternativeHostingWebServiceUrl"];
         return new ProducerHostingConfiguration()
         {
             ProducerUserEMailAddress = this.publishingServer.ProducerHostingSettings.UserName,
             ProducerUserPassword = this.publishingServer.ProducerHostingSettings.Password,
             Proxy = this.publishingServer.ProducerHostingSettings.WebProxy,
-            ServerWebServiceUri = "https://hostingupload.example/17.2/v1.0/hosting-communication/",
+            ServerWebServiceUri = string.IsNullOrEmpty(alternative) ? "https://hostingupload.example/17.2/v1.0/hosting-communication/" : alternative,
             ApiKey = "YOUR_API_KEY",
             Expect100Continue = this.publishingServer.ProducerHostingSettings.Expect100Continue
         };

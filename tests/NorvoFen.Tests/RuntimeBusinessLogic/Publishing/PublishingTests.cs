@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using HostingServer;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Publish;
@@ -9,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Publishing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
+using NorvoFen.Tests.Backend;
 using NorvoFen.Tests.RuntimeBusinessLogic.Rendering;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
@@ -18,8 +20,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
 {
     /// <summary>
     /// Publishes the test project's output through 006's publish queue (PublishParameterInfo,
-    /// PublishEngineManager) with the file engine and to the FTP and SFTP servers that
-    /// tests/servers/start-ftp-ssh.sh starts (their settings are the 025 tests').
+    /// PublishEngineManager) with the file engine, to the FTP and SFTP servers that
+    /// tests/servers/start-ftp-ssh.sh starts (their settings are the 025 tests') and to the hosting stand-in.
     /// </summary>
     public class PublishingTests
     {
@@ -103,6 +105,27 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Publishing
             else parameters.AutoConfigureForPublish(ListFillMode.FillLists);
             await using var manager = new PublishEngineManager(project, null, null);
             await manager.ProcessAsync(parameters);
+        }
+
+        /// <summary>With the hosting protocol, the built pages arrive at the hosting service that the app setting names.</summary>
+        [Fact]
+        public async Task PublishesToTheHostingServiceOfTheAppSetting()
+        {
+            using var testProject = RenderTestProject.Create();
+            var project = testProject.Project;
+            using var service = new HostingService(Path.Combine(testProject.FolderPath, "hosting"));
+            BackendFixture.SetAppSettings(("alternativeHostingWebServiceUrl", service.ServiceUri.ToString()));
+            var server = new WebPublishingServer(project) { WebPublishingProtocol = WebPublishingProtocolType.ProducerHosting, ServerFolder = "site" };
+            server.ProducerHostingSettings.UserName = "me@example.com";
+            server.ProducerHostingSettings.Password = "secret";
+            project.SettingsPublishing.PublishingServer = server;
+            new FullRebuildAllController(RenderTestProject.ContextOf(project), OutputFlavor.Output).Run(RenderTestProject.GoOn());
+
+            await publish(project);
+
+            var pages = Directory.GetFiles(RenderTestProject.OutputFolderPath(project), "*.html");
+            Assert.Equal(3, pages.Length);
+            Assert.All(pages, page => Assert.Equal(File.ReadAllText(page), File.ReadAllText(remote(project, page, Path.Combine(service.RootFolderPath, "site")))));
         }
 
         /// <summary>Publishing everything sends every page's output again, though no job is queued since the last run.</summary>
