@@ -1,3 +1,4 @@
+// Part of NorvoFen.JavaScriptEngineRunner, the product's missing script runner assembly, written here in 011 (see README).
 using System;
 using NorvoFen.JavaScriptEngineRunner.Logging;
 using NorvoFen.SuperSlimScriptingEngine;

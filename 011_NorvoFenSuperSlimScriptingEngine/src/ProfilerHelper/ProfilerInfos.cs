@@ -1,3 +1,4 @@
+// Part of NorvoFen.SuperSlimScriptingEngineProfiler.Helper, the product's missing profiler helper assembly, written here in 011 (see README).
 namespace NorvoFen.SuperSlimScriptingEngineProfiler.Helper
 {
     /// <summary>

@@ -1,8 +1,8 @@
+// Part of NorvoFen.PlugInConnector, the product's missing add-in contract assembly, written here in 015 (see README):
+// the contract between the program and its add-in libraries, as 006's PlugInManager loads and queries them: a library
+// holds one IPlugInAssembly and its IPlugInModule classes; a module offers what it can do through the capability interfaces.
 using System.Reflection;
 
-// The contract between the program and its add-in libraries (namespace NorvoFen.PlugInConnector),
-// as 006's PlugInManager loads and queries them: a library holds one IPlugInAssembly and its
-// IPlugInModule classes; a module offers what it can do through the capability interfaces.
 namespace NorvoFen.PlugInConnector
 {
     /// <summary>

@@ -1,3 +1,4 @@
+// Part of NorvoFen.JavaScriptEngineRunner, the product's missing script runner assembly, written here in 011 (see README).
 using System;
 
 namespace NorvoFen.JavaScriptEngineRunner.Logging

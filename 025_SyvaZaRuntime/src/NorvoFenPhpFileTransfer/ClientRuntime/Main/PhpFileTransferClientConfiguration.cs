@@ -1,3 +1,4 @@
+// Part of NorvoFenPhpFileTransfer.ClientRuntime, the product's missing PHP file transfer client assembly, written here in 025 (see README).
 using System;
 using System.Net;
 
