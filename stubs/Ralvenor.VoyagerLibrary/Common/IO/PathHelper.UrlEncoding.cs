@@ -40,7 +40,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
             Unicode = 64,
             Utf = Unicode,
 
-            /// <summary>Non-ASCII characters are written in the encoding that the caller gives.</summary>
+            /// <summary>The parts of a path are escaped, slashes stay; non-ASCII characters are written in the encoding that the caller gives.</summary>
             NonUnicode = 128,
 
             /// <summary>Only blanks are escaped (as %20).</summary>

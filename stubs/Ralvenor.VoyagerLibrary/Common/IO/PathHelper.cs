@@ -30,7 +30,7 @@ namespace Ralvenor.VoyagerLibrary.Common.IO
             if ((urlEncoding & UrlEncoding.Unicode) != 0 || (urlEncoding & UrlEncoding.NonUnicode) == 0 && encoding == null) encoding = Encoding.UTF8;
             if (urlEncoding == UrlEncoding.BlankOnly) return text.Replace(" ", "%20");
 
-            var keepSlashes = (urlEncoding & (UrlEncoding.PathOnly | UrlEncoding.KeepSlashsAndDoublePoints | UrlEncoding.PartialUrlEncode | UrlEncoding.Unicode)) != 0;
+            var keepSlashes = (urlEncoding & (UrlEncoding.PathOnly | UrlEncoding.KeepSlashsAndDoublePoints | UrlEncoding.PartialUrlEncode | UrlEncoding.Unicode | UrlEncoding.NonUnicode)) != 0;
             var keepColons = (urlEncoding & (UrlEncoding.KeepSlashsAndDoublePoints | UrlEncoding.PartialUrlEncode)) != 0;
             var spacesAsPlus = (urlEncoding & UrlEncoding.SpacesAsPlusForQueryStrings) != 0;
 

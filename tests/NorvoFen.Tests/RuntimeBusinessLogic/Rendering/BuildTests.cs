@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using NorvoFen.LicensingV125;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.RuntimeBusinessLogic.Webbing.FaviconsEtAl;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Common;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
@@ -22,7 +24,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
     {
         /// <summary>
         /// Every page through the layout's page template and its scripts, the layout's stylesheet where the pages link it and its bundles, the sitemap, robots.txt, the RSS feed of the
-        /// page that names one (its article's content in each item), the favicons from the imported source image, and the fingerprint page; the run is
+        /// page that names one (its article's content in each item), the file asset that the pages link, the favicons from the imported source image, and the fingerprint page; the run is
         /// unlicensed: the pages carry the freeware notice and the fingerprint page the freeware key's hash.
         /// </summary>
         [Fact]
@@ -42,6 +44,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var source = Path.Combine(web.FolderPath, "icon-source.png");
             using (var bitmap = new Bitmap(64, 64)) bitmap.Save(source, ImageFormat.Png);
             new FaviconsEtAlHelper(project).ImportSourceImage(source);
+            // A link to the file asset in every page.
+            File.AppendAllText(Path.Combine(project.GetLayout().PageTemplatesFolderPath.FullName, "default.html"),
+                $"<a href=\"{WebHelper.BuildObjectIDString(project.AssetManager.GetAllFileAssets().Single())}\">Read me</a>");
 
             new FullRebuildAllController(RenderTestProject.ContextOf(project), OutputFlavor.Output).Run(RenderTestProject.GoOn());
 
@@ -62,7 +67,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             var feed = File.ReadAllText(Path.Combine(output, "feed.xml"));
             Assert.Contains("<title>Welcome</title>", feed);
             Assert.Contains("&lt;p&gt;Fresh bread daily.&lt;/p&gt;", feed);
-            Assert.Single(Directory.GetFiles(Path.Combine(output, "media", "files"), "readme*.txt"));
+            var file = Path.GetFileName(Assert.Single(Directory.GetFiles(Path.Combine(output, "media", "files"), "readme*.txt")));
+            Assert.Contains($"<a href=\"media/files/{file}\">Read me</a>", team);
             Assert.True(File.Exists(Path.Combine(output, "favicon.ico")));
             Assert.Equal("Freeware", LicenseManager.Instance.CurrentVersionName);
             Assert.Contains($"name=\"license\" content=\"{LicenseManager.Instance.LicenseKeyHash}\"", File.ReadAllText(Path.Combine(output, "assets", "index.html")));
