@@ -10,7 +10,9 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using ZetaLongPaths;
 using Xunit;
@@ -46,11 +48,16 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             var pg = project.PageManager.GetPageByID(ids[0], Ralvenor.VoyagerLibrary.Data.Caching.DataCacheUsage.Default);
             Assert.NotNull(pg);
             Assert.False(pg.IsProjectFolder);
+            // The home page's feed, its article rendered through the template's area grid.
+            project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
+            pg.SetAttribute("rss_filename", "feed.xml");
+            pg.SetAttribute("rss_dummy_areagrid_template_name", "Main");
             new FullRebuildAllController(host, project, OutputFlavor.OutputFlavor).Run(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
 
             var html = File.ReadAllText(Path.Combine(_folder, "Test", "Output", "index.html"));
             Assert.Contains("<title>Home</title>", html);
             Assert.Contains("Hello legacy world.", html);
+            Assert.Contains("&lt;div class=\"article\"&gt;Hello legacy world.&lt;/div&gt;", File.ReadAllText(Path.Combine(_folder, "Test", "Output", "feed.xml")));
         }
     
         /// <summary>

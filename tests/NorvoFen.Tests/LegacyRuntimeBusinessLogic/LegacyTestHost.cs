@@ -112,7 +112,7 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                 run(connection, "INSERT INTO [Page] ([Type], [ProjectFolderID], [ParentPageID], [ParentPageIDs], [Name], [Title], [FileName], [FileType], [Folder], [Active], [Visible], [Position]) VALUES (0, 1, 1, '', 'Home', 'Home', 'index', '.html', '', 1, 1, 0)");
                 run(connection, "INSERT INTO [Paragraph] ([PageID], [AreaName], [OrderPosition]) VALUES (2, 'Standard', 0)");
                 run(connection, "INSERT INTO [ParagraphColumn] ([PageID], [ParagraphID], [AreaName], [OrderPosition]) VALUES (2, 1, 'Standard', 0)");
-                run(connection, "INSERT INTO [PageItem] ([Type], [PageID], [ParagraphID], [ParagraphColumnID], [Name], [Style], [ItemTemplate], [Area], [Active], [Position], [FieldValues]) VALUES (0, 2, 1, 1, 'Hello', 'Text', 'Standard', 'Standard', 1, 0, @Value)", "<fields><field name=\"Text\">Hello legacy world.</field></fields>");
+                run(connection, "INSERT INTO [PageItem] ([Type], [PageID], [ParagraphID], [ParagraphColumnID], [Name], [Style], [ItemTemplate], [Area], [Active], [Position], [RssFlag], [FieldValues]) VALUES (0, 2, 1, 1, 'Hello', 'Text', 'Standard', 'Standard', 1, 0, 0, @Value)", "<fields><field name=\"Text\">Hello legacy world.</field></fields>");
             }
             return folder;
         }
