@@ -476,15 +476,18 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 					upgradeResult.Exceptions.Add(ex);
 					// On failure the temporary folder is deleted unless
 					// KeepTemporaryProjectOnError is set; with that flag it stays on disk for
-					// inspection, and its path is in the exception's Data.
-					didKeepTemporaryProject = !upgradeInformation.KeepTemporaryProjectOnError;
+					// inspection, and its path is in the exception's Data. Without a copy (no
+					// backup, no legacy result) it is the caller's own project folder: it stays.
+					didKeepTemporaryProject = !upgradeInformation.KeepTemporaryProjectOnError &&
+						(makeBackupThenContinue || legacyUpgradeCallerResult != null);
 					throw;
 				}
 				finally
 				{
 					// True means the temporary folder is deleted here, whether the block succeeded
 					// or threw. It is set to false only when NoMoveBeforeAndAfterConverting is set
-					// and the finishing step starts, or on error when the caller asked to keep it.
+					// and the finishing step starts, or on error when the caller asked to keep it
+					// or no copy was made.
 					if (didKeepTemporaryProject)
 					{
 						ZspSafeFileOperations.SafeDeleteDirectory(temporaryProjectBasePath);

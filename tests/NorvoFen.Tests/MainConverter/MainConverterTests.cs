@@ -157,5 +157,20 @@ namespace NorvoFen.Tests.MainConverter
             Assert.Equal(message, exception.Message);
             Assert.Contains(project, File.ReadAllText(output));
         }
+
+        // Converted where it lies (-n true: no copy, no move), a failed conversion leaves the project's folder in place
+        // (with the upgrade's protocol); only a copy that the converter made is thrown away.
+        [Fact]
+        public void FailedConversionInPlaceKeepsTheProjectFolder()
+        {
+            var folder = ZpUpgrader.NewFolder("in-place-error");
+            var project = ZpUpgrader.MakeSettingsOnlyProject(folder, "Broken");
+
+            Assert.Equal(1, ZpUpgrader.Run($"-p \"{project}\" -a \"{Directory.CreateDirectory(Path.Combine(folder, "Packaging")).FullName}\" -n true", out _));
+
+            Assert.StartsWith("Fehler beim", File.ReadAllText(ZpUpgrader.ExceptionMessageFilePath));
+            Assert.True(File.Exists(Path.Combine(project, "Broken.zpproject")));
+            Assert.True(File.Exists(Path.Combine(project, "content", "content.sdf")));
+        }
     }
 }
