@@ -48,7 +48,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Locking
 
             project.LockManager.ActiveFormWindowHandle = 1001;
             project.KeepAliveManager.ProcessKeepAlive();
-            project.LockManager.Lock(page, LockDepth.Shallow);
+            // Held to the end: a guard that is collected releases its lock in its finalizer.
+            using var guard = project.LockManager.Lock(page, LockDepth.Shallow);
 
             Assert.Throws<LockException>(() => project.LockManager.Lock(folder, LockDepth.Deep));
         }
@@ -63,7 +64,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Locking
             var page = project.PageManager.GetAllProjectFolders().First().ChildPages.Cast<WebPage>().First();
             project.LockManager.ActiveFormWindowHandle = 1001;
             project.KeepAliveManager.ProcessKeepAlive();
-            project.LockManager.Lock(page, LockDepth.Shallow);
+            // Held to the end: a guard that is collected releases its lock in its finalizer.
+            using var guard = project.LockManager.Lock(page, LockDepth.Shallow);
 
             project.KeepAliveManager.CleanupKeepAlive();
 
