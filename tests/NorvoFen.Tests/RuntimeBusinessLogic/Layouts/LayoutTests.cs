@@ -1,13 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Create;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Locator;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+using NorvoFen.Tests.RuntimeBusinessLogic.Rendering;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 
@@ -119,7 +122,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
 
         /// <summary>
         /// A new layout is the program's boilerplate copied into the project's layouts folder under the name asked for,
-        /// which its layout.json then bears; the project switches to it.
+        /// which its layout.json then bears; the project switches to it and builds in full with it.
         /// </summary>
         [Fact]
         public void CreatesANewLayoutFromTheBoilerplateAndSwitchesTheProjectToIt()
@@ -134,6 +137,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.Contains("\"My Layout\"", File.ReadAllText(Path.Combine(result.LayoutFolderPath.FullName, "layout.json")));
                 Assert.True(File.Exists(Path.Combine(result.LayoutFolderPath.FullName, "templates", "pages", "default.html")));
                 Assert.Equal("My Layout", project.GetLayout().Name);
+
+                new FullRebuildAllController(RenderTestProject.ContextOf(project), OutputFlavor.Output).Run(RenderTestProject.GoOn());
+                Assert.Contains("<h1>Team</h1>", File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(project), "team.html")));
             }
         }
 

@@ -4,9 +4,12 @@ using System.Linq;
 using System.Threading;
 using NorvoFen.RuntimeBase.ThreadPooling;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scopes;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
 using NorvoFen.RuntimeBusinessLogic.ProjectTemplates.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create;
+using NorvoFen.Tests.RuntimeBusinessLogic.Rendering;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 using ZetaShortPaths;
@@ -16,9 +19,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
     public class ProjectTemplateTests
     {
         /// <summary>
-        /// A project template (the test project) in the user's project templates folder is found, and a new project is
-        /// created from it in the projects folder, in a folder named after the web name ("My Web" → "my-web"), built in
-        /// full (the default), and loads.
+        /// A project template (the test project, its pages linking to the page "About") in the user's project templates
+        /// folder is found, and a new project is created from it in the projects folder, in a folder named after the web
+        /// name ("My Web" → "my-web"), built in full (the default, preview included), and loads.
         /// </summary>
         [Fact]
         public void ProjectTemplateCreatesAndBuildsAProject()
@@ -27,6 +30,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
             var templateFolderPath = Path.Combine(host.FolderStorageManager.UserProjectTemplatesFolder.FullName, "Starter");
             using (var web = TestWebProject.Create())
             {
+                File.AppendAllText(Path.Combine(web.Project.GetLayout().PageTemplatesFolderPath.FullName, "default.html"),
+                    $"<a href=\"{WebHelper.BuildObjectIDString(BuildTests.PageNamed(web.Project, "About"))}\">About</a>");
                 web.Project.Close(WaitFinishedInfo.MainGroup, true);
                 TestWebProject.CopyFolder(web.FolderPath, templateFolderPath);
             }
@@ -38,7 +43,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
                 var template = ProjectTemplateSelectionController.GetAllProjectTemplates(
                     new FolderScopeSearchHelper(new FolderScopeSearchContext(host, host, host)).GetFolders(FolderKind.ProjectTemplates))
                     .Single(t => t.Name == "Starter");
-                var context = new WebProjectContext { WebEnvironment = host, CachingEnvironment = host, PersistanceEnvironment = host, GlobalFolderEnvironment = host };
+                var context = new WebProjectContext
+                    { WebEnvironment = host, CachingEnvironment = host, PersistanceEnvironment = host, GlobalFolderEnvironment = host, PreviewOutputWebServerEnvironment = host };
 
                 var result = new WebProjectCreationController(new WebProjectCreateContext { Context = context })
                     .CreateProjectAsync(new WebProjectCreateInformation2 { ProjectTemplate = template, WebName = "My Web" }, CancellationToken.None)
@@ -50,7 +56,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ProjectTemplates
                 {
                     project.Load(new ZspFileOrDirectoryInfo(projectFolderPath));
                     Assert.True(project.IsLoaded);
-                    Assert.True(File.Exists(Path.Combine(project.SettingsOutput.GetOutputBaseFolder().FullName, "index.html")));
+                    var output = project.SettingsOutput.GetOutputBaseFolder().FullName;
+                    Assert.Contains("<a href=\"about.html\">About</a>", File.ReadAllText(Path.Combine(output, "index.html")));
+                    Assert.True(File.Exists(Path.Combine(output, "about.html")));
+                    Assert.True(File.Exists(Path.Combine(output, "team.html")));
                     project.Close(WaitFinishedInfo.MainGroup, true);
                 }
             }

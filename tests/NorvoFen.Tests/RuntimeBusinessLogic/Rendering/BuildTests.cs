@@ -76,7 +76,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
 
         /// <summary>
         /// A project whose web address was never set builds in full: its sitemap names the pages by their URLs relative to
-        /// the site, and robots.txt is written after it.
+        /// the site, and robots.txt is written after it, its header line a comment.
         /// </summary>
         [Fact]
         public void FullRebuildWithoutWebAddressWritesRelativeSitemapAndRobotsTxt()
@@ -87,7 +87,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
 
             var output = RenderTestProject.OutputFolderPath(web.Project);
             Assert.Contains("<loc>about.html</loc>", File.ReadAllText(Path.Combine(output, "sitemap.xml")));
-            Assert.True(File.Exists(Path.Combine(output, "robots.txt")));
+            Assert.StartsWith("#", File.ReadAllText(Path.Combine(output, "robots.txt")));
         }
 
         internal static WebPage PageNamed(WebProject project, string name) =>

@@ -145,6 +145,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Create
 					GlobalFolderEnvironment = project.Context.GlobalFolderEnvironment,
 					CachingEnvironment = project.Context.CachingEnvironment,
 					PersistanceEnvironment = project.Context.PersistanceEnvironment,
+					PreviewOutputWebServerEnvironment = project.Context.PreviewOutputWebServerEnvironment,
 					LayoutAndVariantLocator = new DefaultLayoutAndVariantLocator(project),
 					Gui = gui
 				};

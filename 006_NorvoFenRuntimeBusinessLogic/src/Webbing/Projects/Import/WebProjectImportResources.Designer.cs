@@ -214,7 +214,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Import {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to robots.txt generator is downloaded here.
+        ///   Looks up a localized string similar to # robots.txt generator is downloaded here.
         /// </summary>
         internal static string RobotsTxtGenerator {
             get {
