@@ -33,7 +33,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
         private readonly DragAndDropController _dragAndDropController;
         private readonly LocalToolTipController _localToolTipController;
 
-        private BackendHeaderItemWrapper[] _infos;
+        private BackendHeaderItemWrapper[] _infos = new BackendHeaderItemWrapper[0];
         private ItemState _plusState;
 
         #endregion
@@ -158,7 +158,6 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
         [CanBeNull]
         public BaseImageSelectionInfo GetSelectedHeaderItem()
         {
-            // Requires the items to have been set first, because a null _infos throws here.
             var matchingInfo = _infos.FirstOrDefault(l => l.State.HasFlag(ItemState.Selected));
 
             if (matchingInfo != null)

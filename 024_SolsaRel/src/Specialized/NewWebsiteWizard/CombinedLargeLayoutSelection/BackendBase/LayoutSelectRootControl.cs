@@ -22,7 +22,7 @@ namespace SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.Bac
 
         private readonly HitTestController _hitTestController;
 
-        private BackendLayoutWrapper[] _infos;
+        private BackendLayoutWrapper[] _infos = new BackendLayoutWrapper[0];
 
         public LayoutSelectRootControl()
         {
