@@ -1,17 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using NorvoFen.LegacyRuntimeBase.AppHost;
 
 namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 {
 	/// <summary>
-	/// The legacy host's thread pool: runs work items on the system thread pool, counts those
-	/// pending so that callers can wait for them, and hands their exceptions to the host.
+	/// The legacy host's thread pool: runs work items one after another, in the order they were
+	/// queued, on a background thread of the system thread pool, counts those pending so that
+	/// callers can wait for them, and hands their exceptions to the host.
 	/// </summary>
 	public sealed class ThreadPoolManager
 	{
 		private readonly IRuntimeBaseHost _host;
 		private readonly object _thisLock = new object();
+		private readonly Queue<Action> _queue = new Queue<Action>();
 		private int _pendingCount;
 		private volatile bool _wantShutDown;
 
@@ -35,14 +38,36 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 			parameters.ThreadPoolManager = this;
 			lock (_thisLock)
 			{
-				_pendingCount++;
+				_queue.Enqueue(() => callback(parameters));
+				// One thread runs the queue at a time; it is started with the first item of an idle pool.
+				if (_pendingCount++ > 0)
+				{
+					return parameters;
+				}
 			}
 
-			ThreadPool.QueueUserWorkItem(delegate
+			ThreadPool.QueueUserWorkItem(delegate { runQueuedItems(); });
+
+			return parameters;
+		}
+
+		private void runQueuedItems()
+		{
+			while (true)
 			{
+				Action item;
+				lock (_thisLock)
+				{
+					if (_queue.Count == 0)
+					{
+						return;
+					}
+					item = _queue.Peek();
+				}
+
 				try
 				{
-					callback(parameters);
+					item();
 				}
 				catch (Exception x)
 				{
@@ -52,13 +77,12 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 				{
 					lock (_thisLock)
 					{
+						_queue.Dequeue();
 						_pendingCount--;
 						Monitor.PulseAll(_thisLock);
 					}
 				}
-			});
-
-			return parameters;
+			}
 		}
 
 		/// <summary>

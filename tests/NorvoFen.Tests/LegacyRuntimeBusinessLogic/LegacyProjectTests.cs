@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -10,6 +11,8 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
@@ -64,11 +67,12 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
     
         /// <summary>
-        /// Storing an article writes the words of its page and of the page's articles to the site search index (in the
-        /// background, after the store).
+        /// Storing pages and articles writes the words of each page and of its articles to the site search index, one row a
+        /// page (in the background, after the store). An editor stores them in quick succession: the pool runs the updates
+        /// one after another, as they share one keyword store.
         /// </summary>
         [Fact]
-        public void StoringAnArticleWritesItsPagesKeywordsToTheSearchIndex()
+        public void StoringPagesAndArticlesWritesOneKeywordRowAPageToTheSearchIndex()
         {
             // An upgrade run earlier in this process (UpgradeController) leaves the dependency checks off, as it does for the
             // rest of the converter's run: this test starts as a fresh program does.
@@ -80,10 +84,28 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             var article = project.PageItemManager.GetAllArticles(PageItemRetrieveActiveMode.ActiveAndInactive).Single();
 
             article.Store(StoreInformation.All);
+            var expected = new Dictionary<WebPage, string> { { article.Page, "hello home legacy world" } };
+            foreach (var name in new[] { "Apples", "Pears", "Plums" })
+            {
+                var page = project.PageManager.FactorNewPage();
+                page.Name = page.Title = page.FileName = name;
+                page.ParentPage = article.Page;
+                page.Store(StoreInformation.All);
+                foreach (var word in new[] { "ripe", "sweet" })
+                {
+                    var added = WebProjectCreationController.CreateNewArticle(page, "Standard", project.StyleManager.GetArticleStyleByName("Text"), false);
+                    added.Values["Text"] = word + " " + name;
+                    added.Store(StoreInformation.All);
+                }
+                expected[page] = name.ToLowerInvariant() + " ripe sweet";
+            }
             host.ThreadPoolManager.WaitForFinished();
 
-            Assert.Equal(new[] { "hello", "home", "legacy", "world" },
-                new RenderedPageKeywordsStorage(project).Read(article.Page).Split(' ').Where(k => k.Length > 0).OrderBy(k => k));
+            foreach (var page in expected)
+            {
+                Assert.Equal(1, Convert.ToInt32(project.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM [PageKeyword] WHERE [PageID] = " + page.Key.ID)));
+                Assert.Equal(page.Value, string.Join(" ", new RenderedPageKeywordsStorage(project).Read(page.Key).Split(' ').Where(k => k.Length > 0).OrderBy(k => k)));
+            }
         }
 
         [Fact]
