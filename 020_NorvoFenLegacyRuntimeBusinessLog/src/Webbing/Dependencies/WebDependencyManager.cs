@@ -45,6 +45,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		private readonly ThreadPoolManager _threadPoolManager;
 	    public static bool IsDisabled { get; set; }
 		private bool _enabled = true;
+		[ThreadStatic]
+		private static bool _isSettingPageDirty;
 		private readonly Dictionary<int, StringObjectDictionary> _pageItemOldArticleValues = new Dictionary<int, StringObjectDictionary>();
 		private readonly Dictionary<int, string> _projectFolderObjectIDs = new Dictionary<int, string>();
 		private readonly Dictionary<int, string> _projectFolderTemplateFiles = new Dictionary<int, string>();
@@ -674,14 +676,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 
 		/// <summary>
-		/// True only when this instance is enabled and the static IsDisabled switch is off. Setting
-		/// it to true cannot override IsDisabled.
+		/// True only when this instance is enabled, the static IsDisabled switch is off and this
+		/// thread is not writing a page's build state. Setting it to true cannot override IsDisabled.
 		/// </summary>
 		internal bool Enabled
 		{
 			get
 			{
-				return (_enabled && !IsDisabled);
+				return (_enabled && !IsDisabled && !_isSettingPageDirty);
 			}
 			set
 			{
@@ -1572,12 +1574,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
                 if (page.OutputBuildState != PageBuildState.Changed || page.PreviewBuildState != PageBuildState.Changed)
                 {
  
-					// Dependency checks are switched off while the build state is written, so
-					// storing the page does not re-enter CheckDependencies and queue more work.
-					// The previous value is restored, not forced to true, so a caller that had
-					// already disabled the manager keeps it disabled.
-					var savedEnabled = Enabled;
-					Enabled = false;
+					// Dependency checks are switched off on this thread while the build state is
+					// written, so storing the page does not re-enter CheckDependencies and queue more
+					// work. A work item doing so leaves the checks of the editor's stores meanwhile on.
+					var savedIsSettingPageDirty = _isSettingPageDirty;
+					_isSettingPageDirty = true;
                     try
                     {
 						// Unknown calls StorePageBuildState; DontStore calls SetPageBuildState.
@@ -1594,7 +1595,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
                     }
                     finally
                     {
-                        Enabled = savedEnabled;
+                        _isSettingPageDirty = savedIsSettingPageDirty;
                     }
                 }
 			}
