@@ -7,15 +7,14 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 {
 	/// <summary>
 	/// The legacy host's thread pool: runs work items one after another, in the order they were
-	/// queued, on a background thread of the system thread pool, counts those pending so that
-	/// callers can wait for them, and hands their exceptions to the host.
+	/// queued, on a background thread of the system thread pool, keeps them queued until they have
+	/// run so that callers can wait for them, and hands their exceptions to the host.
 	/// </summary>
 	public sealed class ThreadPoolManager
 	{
 		private readonly IRuntimeBaseHost _host;
 		private readonly object _thisLock = new object();
 		private readonly Queue<Action> _queue = new Queue<Action>();
-		private int _pendingCount;
 		private volatile bool _wantShutDown;
 
 		public ThreadPoolManager(IRuntimeBaseHost host)
@@ -40,7 +39,7 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 			{
 				_queue.Enqueue(() => callback(parameters));
 				// One thread runs the queue at a time; it is started with the first item of an idle pool.
-				if (_pendingCount++ > 0)
+				if (_queue.Count > 1)
 				{
 					return parameters;
 				}
@@ -78,7 +77,6 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 					lock (_thisLock)
 					{
 						_queue.Dequeue();
-						_pendingCount--;
 						Monitor.PulseAll(_thisLock);
 					}
 				}
@@ -92,7 +90,7 @@ namespace NorvoFen.LegacyRuntimeBase.ThreadPooling
 		{
 			lock (_thisLock)
 			{
-				while (_pendingCount > 0)
+				while (_queue.Count > 0)
 				{
 					Monitor.Wait(_thisLock);
 				}

@@ -103,7 +103,8 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
             foreach (var page in expected)
             {
-                Assert.Equal(1, Convert.ToInt32(project.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM [PageKeyword] WHERE [PageID] = " + page.Key.ID)));
+                Assert.Equal(1, Convert.ToInt32(project.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM [PageKeyword] WHERE [PageID] = @ID",
+                    project.DataQuerier.CreateParameterCollection(project.DataQuerier.CreateParameter("@ID", page.Key.ID)))));
                 Assert.Equal(page.Value, string.Join(" ", new RenderedPageKeywordsStorage(project).Read(page.Key).Split(' ').Where(k => k.Length > 0).OrderBy(k => k)));
             }
         }
