@@ -106,7 +106,17 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
                     var newImage = cropImageEllipse(image, cropRectangle);
                     // No white fill here, so the transparent corners outside the ellipse stay
                     // transparent.
-                    return cropImageRectangle(newImage, cropRectangle, false);
+                    try
+                    {
+                        return cropImageRectangle(newImage, cropRectangle, false);
+                    }
+                    finally
+                    {
+                        if (!ReferenceEquals(newImage, image))
+                        {
+                            newImage.Dispose();
+                        }
+                    }
                 default:
                     throw new ArgumentOutOfRangeException("cropType");
             }
