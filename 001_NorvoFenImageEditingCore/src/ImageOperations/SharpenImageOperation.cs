@@ -116,6 +116,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 			// Works on a copy so the input image is left unchanged; a null image reaches the
 			// effect calls as null.
 			var bitmap = (Bitmap)image?.Clone();
+			var clonedBitmap = bitmap;
 
 			// Factor 0 goes to the sharpen path with strength 0.
 			if (imageQuality < 0)
@@ -126,6 +127,8 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 			{
 				bitmap = doSharpen(bitmap, Math.Abs(imageQuality));
 			}
+
+			clonedBitmap?.Dispose();
 
 
 
