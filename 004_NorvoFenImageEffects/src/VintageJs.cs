@@ -155,6 +155,10 @@ public sealed class VintageJs
             
         var imgBlender = new ImageBlender();
         imgBlender.BlendImages(image, scaledViewFinder, BlendOperation.BlendZetaViewFinder);
+        if (!ReferenceEquals(scaledViewFinder, viewFinder))
+        {
+            scaledViewFinder.Dispose();
+        }
     }
 
     private static void DoContast(ref double tr, ref double tg, ref double tb, double contrastFactor)
