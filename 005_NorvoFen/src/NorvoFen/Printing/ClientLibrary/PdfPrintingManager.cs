@@ -78,11 +78,12 @@ public static class PdfPrintingManager
                 process.EnableRaisingEvents = true;
                 process.Start();
 
-                // Standard output is read to its end before standard error; a child that fills the
-                // error pipe first can stall both processes. ExternalProcessMaxWaitMilliseconds is
+                // Standard error is read in the background while standard output is read to its end,
+                // so neither pipe can fill up and stall the child. ExternalProcessMaxWaitMilliseconds is
                 // never applied here.
+                var errorReadTask = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                string error = errorReadTask.Result;
                 traceAndLog(info, output);
                 traceAndLog(info, error);
                 // Called after both streams are drained, so it waits without a timeout.
