@@ -53,10 +53,11 @@ namespace NorvoFen.Printing.ClientLibrary
 					process.EnableRaisingEvents = true;
 					process.Start();
 
-					// Stdout is read fully before stderr; a tool that fills the stderr buffer
-					// first can stall here.
+					// Stderr is read in the background while stdout is read, so a full stderr
+					// buffer cannot stall the tool.
+					var errorTask = process.StandardError.ReadToEndAsync();
 					string outputData = process.StandardOutput.ReadToEnd();
-					string errorData = process.StandardError.ReadToEnd();
+					string errorData = errorTask.Result;
 
 					Trace.TraceInformation(outputData);
 
