@@ -84,6 +84,12 @@ namespace NorvoFen.Printing.MainConsole.Shared
                 return (int)r;
             }
 
+            if(o is uint)
+            {
+                var r = (uint)o;
+                return (int)r;
+            }
+
             if(o is byte)
             {
                 var r = (byte)o;
