@@ -162,13 +162,17 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 		/// <summary>
 		/// Keeps the event subscribers of the old project and moves them onto the new one, so
 		/// handlers added by the WebProject getter survive a clear. When no project exists yet, a
-		/// fresh one is made without any subscribers.
+		/// fresh one is made with the same handlers the WebProject getter wires.
 		/// </summary>
 		public void ClearWebProject()
 		{
 			if (_webProject == null)
 			{
 				_webProject = ManufactureNewWebProject(false);
+
+				_webProject.Events.Loaded.Add(WebProjectLoaded);
+				_webProject.Events.Closed.Add(WebProjectClosed);
+				_webProject.Events.Closing.Add(WebProjectClosing);
 				return;
 			}
 
