@@ -73,7 +73,7 @@ internal sealed class BackupDatabaseToAndFromVistaDBController
         IMoveConfiguration destinationConfiguration,
         string destinationFilePath)
     {
-        var mover = new ProjectMover(
+        using var mover = new ProjectMover(
             sourceConfiguration,
             destinationConfiguration,
             destinationFilePath)
