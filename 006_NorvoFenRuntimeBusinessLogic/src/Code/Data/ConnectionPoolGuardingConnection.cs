@@ -103,8 +103,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Data {
         }
 
         /// <summary>
-        /// Guards _connection for a single instance. Code that needs both locks takes this one
-        /// first, then _typeLock, as doDispose does.
+        /// Guards _connection for a single instance. Code that needs both locks takes _typeLock
+        /// first, then this one, as doDispose and CloseAll do.
         /// </summary>
         private readonly object _thisLock = new object();
 
@@ -115,9 +115,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Data {
         public ConnectionPoolGuardingConnection(SmartConnectionString connectionString) {
             lock(_typeLock) {
                 _connectionString = connectionString;
-                _connection = new OleDbConnection(connectionString.ConnectionString);
+                var connection = new OleDbConnection(connectionString.ConnectionString);
                 // Beware.  It's intended that the connection is left open.
-                _connection.Open();
+                connection.Open();
+                _connection = connection;
                 _all.Add(this);
                 System.Diagnostics.Trace.WriteLine(String.Format("[CPGC] Constructing connection pool guarding connection:"));
                 System.Diagnostics.Trace.WriteLine(this.Dump(1, false));
@@ -172,16 +173,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Data {
         }
 
         /// <summary>
-        /// Removes this instance from the static list and drops the connection reference without
-        /// closing it. A second call is tolerated only because _connection is already null by then,
+        /// Removes this instance from the static list and, on Dispose, disposes the connection before
+        /// dropping the reference. A second call is tolerated only because _connection is already null by then,
         /// which skips the throw.
         /// </summary>
         private void doDispose(bool isDisposing) {
             System.Diagnostics.Trace.WriteLine(String.Format("[CPGC] DoDisposing connection pool guarding connection:"));
             System.Diagnostics.Trace.WriteLine(this.Dump(1, false));
 
-            lock(_thisLock) {
-                lock(_typeLock) {
+            lock(_typeLock) {
+                lock(_thisLock) {
                     // Remove returns false when the instance was already removed. That counts as
                     // an error only while a connection is still attached.
                     if (!_all.Remove(this)) {
@@ -189,10 +190,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Data {
                             throw new Exception(String.Format(Resources.SR_ConnectionPoolGuardingConnection_DoDispose_FailedToRemoveAConnectionPoolGuardForTheConnectionString, _connection.ConnectionString));
                         }
                     }
-                }
 
-                if (_connection != null) {
-                    _connection = null;
+                    if (_connection != null) {
+                        if (isDisposing) {
+                            _connection.Dispose();
+                        }
+                        _connection = null;
+                    }
                 }
             }
         }
