@@ -35,11 +35,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.FolderStorages
 					return true;
 				}
 
-				// FileInfo.Exists is false for directories, so these checks count only files with
+				// These checks count the directories with
 				// these names.
-				FileInfo colorSchemesFolder = new FileInfo(PathHelper.Combine(RootInstallationFolder.FullName, "ColorSchemes"));
-				FileInfo stationaryFolder = new FileInfo(PathHelper.Combine(RootInstallationFolder.FullName, "Stationary"));
-				FileInfo layoutsFolder = new FileInfo(PathHelper.Combine(RootInstallationFolder.FullName, "Layouts"));
+				DirectoryInfo colorSchemesFolder = new DirectoryInfo(PathHelper.Combine(RootInstallationFolder.FullName, "ColorSchemes"));
+				DirectoryInfo stationaryFolder = new DirectoryInfo(PathHelper.Combine(RootInstallationFolder.FullName, "Stationary"));
+				DirectoryInfo layoutsFolder = new DirectoryInfo(PathHelper.Combine(RootInstallationFolder.FullName, "Layouts"));
 				int number = 0;
 				number += colorSchemesFolder.Exists ? 1 : 0;
 				number += stationaryFolder.Exists ? 1 : 0;
