@@ -362,9 +362,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Macros
         public object ExecuteExternalApplication(string commandLine, bool waitForExit)
         {
             ProcessStartInfo psi = new ProcessStartInfo();
-            // Dollar macros are expanded first, and the whole expanded string becomes the file
-            // name to start.
-            psi.FileName = CurrentWebProject.CompletePaths(commandLine);
+            // Dollar macros are expanded first. The expanded string is then split into the program
+            // (quoted, or up to the first space) and its arguments, unless it names an existing file.
+            string expanded = CurrentWebProject.CompletePaths(commandLine).Trim();
+            int split = expanded.StartsWith("\"") ? expanded.IndexOf('"', 1) + 1 : expanded.IndexOf(' ');
+            if (split <= 0 || System.IO.File.Exists(expanded)) split = expanded.Length;
+            psi.FileName = expanded.Substring(0, split).Trim('"');
+            psi.Arguments = expanded.Substring(split).Trim();
             // The file is started directly, not through the shell, so documents and URLs are not
             // opened by association. ShellExecute below is the call for that.
             psi.UseShellExecute = false;
