@@ -255,7 +255,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Macros
 
 		public string GenerateMacroScriptObjectID(MacroScript macro)
 		{
-			return this.MakeValidMacroScriptObjectID(macro.ObjectID, macro.ID);
+			return this.MakeValidMacroScriptObjectID(macro.Name, macro.ID);
 		}
 
 		#endregion
