@@ -271,6 +271,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
     /// </summary>
     public void Dispose()
     {
+      if (_ftpModule != null)
+      {
+        _ftpModule.CloseConnection();
+        _ftpModule = null;
+      }
     }
 
     #endregion

@@ -150,6 +150,10 @@ namespace NorvoFen.RuntimeBase.Code.Ftp {
 			_coreFtpEngine.Logon();
 		}
 
+		public void CloseConnection() {
+			_coreFtpEngine.Logoff();
+		}
+
 		public void SendFile(FileInfo localFilePath, string remoteFolder) {
 			SendFile(localFilePath, remoteFolder, FileTransferMode.Binary);
 		}
