@@ -188,9 +188,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
 			if (result == 0)
 			{
 				int comparison1 = a._operationType.CompareTo(b._operationType);
-				// Throws NullReferenceException when a's path is null and the other fields match,
-				// because it runs before the operation type is checked.
-				int comparison2 = a._path.CompareTo(b._path);
+				// A null path sorts before any other path.
+				int comparison2 = string.Compare(a._path, b._path);
 				if (comparison1 == 0) {
 					return comparison2;
 				}
