@@ -43,12 +43,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
 		}
 
 		/// <summary>
-		/// Jobs that are still buffered when the object is collected without Dispose are written
-		/// from the finalizer thread.
+		/// Jobs that are still buffered when the object is collected without Dispose are not
+		/// written, because the database objects may already be finalized.
 		/// </summary>
 		~PublishFileOperationManager()
 		{
-			doDispose();
+			_isDisposed = true;
 		}
 
 		#region IDisposable Members
@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
 		}
 
 		/// <summary>
-		/// Dispose and the finalizer both flush buffered jobs to the database. The flag makes sure
+		/// Dispose flushes buffered jobs to the database. The flag makes sure
 		/// this happens at most once.
 		/// </summary>
 		private void doDispose()
