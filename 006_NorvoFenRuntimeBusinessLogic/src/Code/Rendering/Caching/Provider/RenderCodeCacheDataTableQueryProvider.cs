@@ -114,6 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Caching.Provider
             lock (_cacheLock)
             {
                 _allCachingTable = null;
+                _mergedNameView = null;
             }
         }
 
@@ -132,6 +133,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Caching.Provider
 								FROM [Caching]"));
                         updater.DataAdapter.Update(_allCachingTable);
                         _allCachingTable = null;
+                        _mergedNameView = null;
                     }
                 }
             }
@@ -172,7 +174,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Caching.Provider
         {
             lock (_cacheLock)
             {
-                AllCachingTable.Rows.Clear();
+                foreach (DataRow row in AllCachingTable.Select())
+                {
+                    row.Delete();
+                }
             }
         }
 
@@ -268,14 +273,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Caching.Provider
         {
             lock (_cacheLock)
             {
-                // Select returns a separate array, so rows can be removed from the table while
+                // Select returns a separate array, so rows can be deleted from the table while
                 // looping over it.
                 DataRow[] rows = AllCachingTable.Select(filterExpression);
                 if (rows != null && rows.Length > 0)
                 {
                     foreach (DataRow row in rows)
                     {
-                        AllCachingTable.Rows.Remove(row);
+                        row.Delete();
                     }
                 }
             }
