@@ -314,7 +314,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 				// dirty reasons and query providers are always flushed.
 				Log.Log(Resources.Str_RenderEngine_StartingFinalizing);
 
-				_publishManager.FlushJobs();
+				if (_publishManager != null)
+					_publishManager.FlushJobs();
 
 				flushPageBuiltStates();
 
