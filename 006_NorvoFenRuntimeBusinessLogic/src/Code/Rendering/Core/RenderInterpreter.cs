@@ -46,8 +46,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 
 			public void AddScriptToRunOnFinishedPage(string scriptText)
 			{
-				// Queued scripts are never cleared, so each later OnRenderPage call on this
-				// instance runs all of them again.
+				// Queued scripts run once, on the next OnRenderPage call on this instance, and are
+				// then cleared.
 				_parent._scriptsToRunOnFinishedPage.Add(scriptText);
 			}
 		}
@@ -406,7 +406,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 			// result.
 			if (_scriptsToRunOnFinishedPage.Count > 0)
 			{
-				foreach (string script in _scriptsToRunOnFinishedPage)
+				List<string> scripts = new List<string>(_scriptsToRunOnFinishedPage);
+				_scriptsToRunOnFinishedPage.Clear();
+				foreach (string script in scripts)
 					result = runScriptOnFinishedPage(unescapeScript(script), result, page);
 			}
 			return result;
