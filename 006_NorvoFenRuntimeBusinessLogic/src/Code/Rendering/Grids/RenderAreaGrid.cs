@@ -73,8 +73,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
             }
             
             // Create specific rendering context for page area with old context.
-            _newContext = Context;
-            // _newContext holds the same object that Context returned, so setting AreaName here
+            _newContext = base.Context;
+            // _newContext holds the same object that base.Context returned, so setting AreaName here
             // also changes the context handed in by the dispatcher.
             _newContext.AreaName = _areaName;
         }
@@ -294,7 +294,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
                 {
                     // When the grid asks for filler cells, the empty-item code of the last item's
                     // template is used; that template can be null for an article without one.
-                    htmlItem = Items[Items.Count - 1].ItemTemplate.EmptyItemCode;
+                    htmlItem = Items[Items.Count - 1].ItemTemplate != null ? Items[Items.Count - 1].ItemTemplate.EmptyItemCode : string.Empty;
                 }
                 // If there is no item at all: read at least one time...
                 else
