@@ -55,6 +55,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 			_formMacros["Form_AdditionalText"] = "#text(Form_AdditionalText)";
 			_formMacros["Form_Text_Multiline"] = "#text(Form_Text_Multiline)";
 			_formMacros["Form_Text_Singleline"] = "#text(Form_Text_Singleline)";
+			_formMacros["Form_Text_Password"] = "#text(Form_Text_Password)";
 			_formMacros["Form_Check"] = "#text(Form_Check)";
 			_formMacros["Form_Radio"] = "#text(Form_Radio)";
 			_formMacros["Form_Combo"] = "#text(Form_Combo)";
@@ -78,6 +79,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 				streamThroughDispatcher(_formMacros["Form_Text_Multiline"]);
 			_formMacros["Form_Text_Singleline"] =
 				streamThroughDispatcher(_formMacros["Form_Text_Singleline"]);
+			_formMacros["Form_Text_Password"] =
+				streamThroughDispatcher(_formMacros["Form_Text_Password"]);
 			_formMacros["Form_Check"] = streamThroughDispatcher(_formMacros["Form_Check"]);
 			_formMacros["Form_Radio"] = streamThroughDispatcher(_formMacros["Form_Radio"]);
 			_formMacros["Form_Combo"] = streamThroughDispatcher(_formMacros["Form_Combo"]);
