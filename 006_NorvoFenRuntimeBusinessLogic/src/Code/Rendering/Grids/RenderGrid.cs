@@ -132,13 +132,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 				// recomputed below.
 				MaxCols = Cols > 0 ? Cols : Items.Count;
 				MaxRows = Rows > 0 ? Rows : Items.Count;
-				// When both dimensions exceed 1, the row count becomes MaxRows divided by MaxCols,
-				// rounded up. Example: 7 entries, cols=3, rows=0 gives MaxCols 3 and MaxRows 7,
-				// then 7/3 = 2 remainder 1, so 3 rows. With cols=0, rows=2 and 5 entries, MaxCols
-				// is 5 and 2/5 = 0 remainder 2, so 1 row.
+				// When both dimensions exceed 1, the row count becomes the entry count, at most
+				// MaxRows times MaxCols, divided by MaxCols, rounded up. Example: 7 entries,
+				// cols=3, rows=0 gives MaxCols 3 and 7/3 = 2 remainder 1, so 3 rows. With cols=3,
+				// rows=2 and 20 entries, 6/3 gives 2 rows.
 				if (MaxCols > 1 && MaxRows > 1)
 				{
-					int temp = _maxRows;
+					int temp = Math.Min(Items.Count, _maxRows * _maxCols);
 					int temp2 = _maxCols;
 					MaxRows = temp / temp2;
 					if ((temp % temp2) > 0)
