@@ -101,6 +101,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
         /// </summary>
         protected override string FormatGridItem()
         {
+            // item template missing ? (a warning was written in PrepareRendering)
+            if (_itemTemplate == null)
+                return string.Empty;
+
             // get content (will be processed later on)
             string content;
 
