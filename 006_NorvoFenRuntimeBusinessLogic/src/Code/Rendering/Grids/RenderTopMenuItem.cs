@@ -123,7 +123,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
             // template's empty-item code is then rendered instead.
             if (this.Items.Count <= 0)
             {
-				return this._itemTemplateInactive.EmptyItemCode;
+				return DBObjectBase.IsNullOrEmpty(this._itemTemplateInactive) ? string.Empty : this._itemTemplateInactive.EmptyItemCode;
             }
             this.CurrentGridItem = this.Items[0];
 
@@ -162,6 +162,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
             {
                 itemTemplate = this._itemTemplateInactive;
             }
+
+			if (DBObjectBase.IsNullOrEmpty(itemTemplate))
+			{
+				return string.Empty;
+			}
 
 			string renderedText = itemTemplate.TextCode;
 			renderedText = this.ProcessItemDataMacros(renderedText, this.CurrentGridItem.NewContext, itemTemplate.EmptyItemCode);
