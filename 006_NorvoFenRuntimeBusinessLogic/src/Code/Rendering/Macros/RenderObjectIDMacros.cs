@@ -219,13 +219,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Macros
                             string pattern =
                                 StringHelper.EscapeRXCharacters(
                                 m.Value) + CheckAddGeneratedOidRX(addr);
-                            if (string.IsNullOrEmpty(theText.Content))
+                            string textContent = theText.IsNullOrEmpty() ? null : theText.Content;
+                            if (string.IsNullOrEmpty(textContent))
                             {
-                                theText.Content = string.Empty;
+                                textContent = string.Empty;
                             }
                             textToProcess =
                                 Regex.Replace(textToProcess, pattern,
-                                theText.Content);
+                                textContent);
                         }
                         else if (targetType == "page")
                         {
@@ -423,7 +424,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Macros
                                 {
                                     area = string.Empty;
                                 }
-                                else if (MakeAllRenderedUrlsAbsolute)
+                                else if (MakeAllRenderedUrlsAbsolute && !Page.IsRenderingFrame)
                                 {
                                     area = PathHelper.CombineVirtual(
                                         WebProject.Settings.WwwAddressWithProtocol,
