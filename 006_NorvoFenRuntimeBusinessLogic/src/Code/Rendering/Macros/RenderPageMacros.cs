@@ -48,7 +48,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Macros
                     }
                     else
                     {
-                        string namePageOrTemplate = matches[2].Value;
+                        string namePageOrTemplate = matches[2].Value.Trim('\'');
 
                         if (wantedValue == "last_change")
                         {
