@@ -71,7 +71,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Macros
                         text = Macros[macro];
                     else
                     {
-                        string prms = list[2].Value;
+                        string prms = list[2].Value.Trim(new char[] { '\'' });
                         // A parameter on any macro other than date or time replaces the macro with
                         // an empty string.
                         if (macro == "date" || macro == "time")
