@@ -220,7 +220,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering
 
 				// The finally block always runs, even after a stop request or an error, so queued
 				// publish jobs and built states are saved either way.
-				_publishManager.FlushJobs();
+				if (_publishManager != null)
+				{
+					_publishManager.FlushJobs();
+				}
 				FlushPageBuiltStates();
 
 				// flush all
