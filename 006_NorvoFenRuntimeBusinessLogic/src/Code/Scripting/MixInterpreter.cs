@@ -184,9 +184,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Scripting
                 startTextPos = startScriptTagPos;
             }
 
-            // Trailing text of exactly one character is dropped. For example, "<$ x $>!" yields no
-            // Text item for "!".
-            if (startTextPos < text.Length - 1)
+            // Any text after the last closed tag becomes a final Text item. For example, "<$ x $>!"
+            // yields a Text item for "!".
+            if (startTextPos < text.Length)
             {
                 string remainingPlainText = text.Substring(startTextPos);
                 EvalItem remainingEvalItem = new EvalItem(EvalItem.EvalType.Text, remainingPlainText);
