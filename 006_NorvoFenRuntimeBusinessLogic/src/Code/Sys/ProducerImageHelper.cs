@@ -76,8 +76,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Sys
         public static bool AreSupportedImageFilesInFolder(DirectoryInfo folderPath)
         {
             // The filter joins the patterns with ";", for example "*.bmp;*.gif".
-            FileInfo[] foundFiles = folderPath.GetFiles(ImageFileTypesFilter);
-            return foundFiles != null && foundFiles.Length > 0;
+            foreach (string pattern in ImageFileTypesFilter.Split(';'))
+            {
+                FileInfo[] foundFiles = folderPath.GetFiles(pattern);
+                if (foundFiles != null && foundFiles.Length > 0)
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
 
         /// <summary>
@@ -114,22 +122,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Sys
                     {
                         if (internalImageTypesMap == null)
                         {
-                            // The map is filled before it is published. Assigning to the field
-                            // only after filling would be needed for other threads never to see a
-                            // partial map.
-                            internalImageTypesMap = new StringStringDictionary();
+                            // The map is filled before it is published, so other threads never
+                            // see a partial map.
+                            StringStringDictionary map = new StringStringDictionary();
                             // Keys are the supported input types; values are the web types they
                             // convert to. Formats a browser may not show map to png.
-                            internalImageTypesMap["bmp"] = "png";
-                            internalImageTypesMap["gif"] = "gif";
-                            internalImageTypesMap["jpg"] = "jpg";
-                            internalImageTypesMap["jpeg"] = "jpg";
-                            internalImageTypesMap["png"] = "png";
-                            internalImageTypesMap["tiff"] = "png";
-                            internalImageTypesMap["tif"] = "png";
-                            internalImageTypesMap["emf"] = "png";
-                            internalImageTypesMap["wmf"] = "png";
-                            internalImageTypesMap["ico"] = "png";
+                            map["bmp"] = "png";
+                            map["gif"] = "gif";
+                            map["jpg"] = "jpg";
+                            map["jpeg"] = "jpg";
+                            map["png"] = "png";
+                            map["tiff"] = "png";
+                            map["tif"] = "png";
+                            map["emf"] = "png";
+                            map["wmf"] = "png";
+                            map["ico"] = "png";
+                            internalImageTypesMap = map;
                         }
                     }
                 }
