@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.ColorSchemes
 				_baseFolderPath.Delete(true);
 			}
 
-			Host.Current.LayoutManager.ClearCache();
+			Host.Current.ColorSchemeManager.ClearCache();
 		}
 
 		public void CopyFrom(ColorScheme source)
