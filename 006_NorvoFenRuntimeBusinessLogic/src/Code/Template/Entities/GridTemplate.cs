@@ -175,7 +175,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities {
 		}
 
 		public override bool IsEmpty {
-			get { return !string.IsNullOrEmpty(_name); }
+			get { return string.IsNullOrEmpty(_name); }
 		}
 
 		public GridTemplateType Type {
