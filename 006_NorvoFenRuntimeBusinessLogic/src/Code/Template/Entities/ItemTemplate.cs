@@ -270,8 +270,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
         #endregion
         #region IEquatable<ItemTemplate> Members
         /// <summary>
-        /// Equality compares name and description only, while CompareTo uses name and type, so the
-        /// two can disagree.
+        /// Equality compares name, description, type and article style, while CompareTo uses name
+        /// and type, so the two can disagree.
         /// </summary>
         public bool Equals(ItemTemplate other)
         {
@@ -281,8 +281,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
             }
             else
             {
-                // Throws when this template's name or description is null.
-                return this._name.Equals(other._name) && this._description.Equals(other._description);
+                // Null names or descriptions compare equal only to null.
+                return string.Equals(this._name, other._name) && string.Equals(this._description, other._description)
+                    && object.Equals(this._type, other._type) && string.Equals(this._articleStyleName, other._articleStyleName);
             }
         }
 
