@@ -115,10 +115,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
 		{
 			get
 			{
-				// True only for an existing database file; a project loaded from XML keeps no
-				// database path and so reads as not loaded.
-				return _databaseFilePath != null
-					&& _databaseFilePath.Exists;
+				// True for an existing database file, or for an existing XML file whose settings are
+				// loaded.
+				return (_databaseFilePath != null
+					&& _databaseFilePath.Exists)
+					|| (_templateDataContainer == TemplateDataContainerType.XmlFile
+					&& _xmlFilePath != null
+					&& _xmlFilePath.Exists
+					&& _settings != null);
 			}
 		}
 
@@ -334,8 +338,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
 
 		public void Close()
 		{
-			// Throws if no database file path is set, as with a project loaded from XML.
-			var templateProjectFilePath = this._databaseFilePath.FullName;
+			// Uses the database file path, or the XML file path for a project loaded from XML.
+			var templateProjectFilePath = this._databaseFilePath != null
+				? this._databaseFilePath.FullName
+				: (this._xmlFilePath != null ? this._xmlFilePath.FullName : null);
 			LogCentral.Current.LogInfo(string.Format("Closing template project '{0}'...", templateProjectFilePath));
 			// Closing handlers run while the path and settings are still set; Closed handlers see
 			// them cleared.
@@ -369,6 +375,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
 		public bool HasTemplateXmlChanged()
 		{
 			// Any difference counts as a change, including an older write time.
+			this.XmlFilePath.Refresh();
 			if (this._xmlFileChangeDateOnLoad != this.XmlFilePath.LastWriteTime)
 				return true;
 			return false;
