@@ -322,9 +322,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
                 _description = descrNode.InnerText;
 
 
-                // The ID is the hash code of the DirectoryInfo object, not of its path string, so
-                // it can differ between instances for the same folder.
-                int newID = BaseFolder.GetHashCode();
+                // The ID is derived from the base folder's path string, so it is the same for every
+                // instance and session that uses the same folder.
+                int newID = Math.Abs(BaseFolder.FullName.ToLowerInvariant().GetHashCode());
 
                 _needStore = !(_id == newID);
             }
@@ -355,7 +355,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
             // back unchanged.
             if (_id <= 0)
             {
-                _id = BaseFolder.GetHashCode();
+                _id = Math.Abs(BaseFolder.FullName.ToLowerInvariant().GetHashCode());
             }
 
             general.SetAttribute("ID", _id.ToString());
