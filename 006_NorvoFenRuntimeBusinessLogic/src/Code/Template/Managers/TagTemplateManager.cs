@@ -160,6 +160,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Managers
 					if (TemplateProject.TemplateDataContainer == TemplateProject.TemplateDataContainerType.XmlFile)
 					{
 						_currentReadProvider = new ReadFromMemoryProvider(this);
+						if (!IsSmartObjectTemplateProject)
+						{
+							ClearCacheFor_AllTagTemplates();
+						}
 					}
 					else
 					{
