@@ -78,6 +78,11 @@ public class TemplateProjectsManager : WebManagerBase, IActivatableCache, IDataC
     /// <param name="rootDirectory">The root directory.</param>
     /// <returns>The list of template directories.</returns>
     public List<FileOrDirectoryInfo> GetOpenableTemplatesPathList(FileOrDirectoryInfo rootDirectory) {
+        return GetOpenableTemplatesPathList(rootDirectory, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+    }
+
+    private List<FileOrDirectoryInfo> GetOpenableTemplatesPathList(FileOrDirectoryInfo rootDirectory, HashSet<string> visitedRoots) {
+        visitedRoots.Add(rootDirectory.FullName.TrimEnd('\\'));
         List<FileOrDirectoryInfo> dirPathList = new List<FileOrDirectoryInfo>();
 
         // Only immediate subdirectories are checked; a template folder nested deeper is not found
@@ -94,10 +99,10 @@ public class TemplateProjectsManager : WebManagerBase, IActivatableCache, IDataC
         foreach (System.IO.FileInfo fileInfo in fileList) {
             ShellShortcut shortcut = new ShellShortcut(fileInfo.FullName);
             FileOrDirectoryInfo linkedRootDirectory = new FileOrDirectoryInfo(shortcut.Path);
-            if (linkedRootDirectory.Directory.Exists) {
-                // Recursion through shortcuts has no visited set, so shortcuts pointing back into
-                // each other would recurse without end.
-                List<FileOrDirectoryInfo> linkedDirPathList = GetOpenableTemplatesPathList(linkedRootDirectory);
+            if (linkedRootDirectory.Directory.Exists && visitedRoots.Add(linkedRootDirectory.FullName.TrimEnd('\\'))) {
+                // Recursion through shortcuts skips folders already visited, so shortcuts pointing
+                // back into each other end the search.
+                List<FileOrDirectoryInfo> linkedDirPathList = GetOpenableTemplatesPathList(linkedRootDirectory, visitedRoots);
                 if (linkedDirPathList != null) {
                     dirPathList.AddRange(linkedDirPathList);
                 }
@@ -287,6 +292,9 @@ public class TemplateProjectsManager : WebManagerBase, IActivatableCache, IDataC
         }
         else {
             templateFileName = templateFile + ".*";
+        }
+        if (templateProject == null) {
+            throw new TemplateException(string.Format(Resources.Str_TemplateProjectsManager_TemplateFileNotFound, templateFileName));
         }
         // The first match wins when several extensions exist for the same name.
         var files = templateProject.TemplateFileManager.GetFilePaths(templateFileName);
