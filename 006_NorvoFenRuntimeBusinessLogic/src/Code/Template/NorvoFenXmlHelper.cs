@@ -73,14 +73,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template
 
 					if (nodeParent.HasChildNodes)
 					{
-						ReadNode(out readValue, nodeParent.SelectSingleNode(fieldValueCarrier));
+						XmlNode valueNode = nodeParent.SelectSingleNode(fieldValueCarrier);
+						if (valueNode != null)
+						{
+							ReadNode(out readValue, valueNode);
+						}
 					}
 
 					break;
 
 				case ReadType.ReadAttributeValue:
 
-					readValue = nodeParent.Attributes[fieldValueCarrier].Value;
+					XmlAttribute attribute = nodeParent.Attributes[fieldValueCarrier];
+					if (attribute != null)
+					{
+						readValue = attribute.Value;
+					}
 
 					break;
 
