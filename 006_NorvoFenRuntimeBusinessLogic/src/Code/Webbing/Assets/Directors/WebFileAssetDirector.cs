@@ -96,7 +96,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets.Directors
 				string assetCategoryRawRelativeFolder;
 				// A category with an empty source folder puts the file directly under
 				// media/files/.
-				if (String.IsNullOrEmpty(_fileAsset.Category.SourceFolderRelative))
+				if (String.IsNullOrEmpty(_fileAsset.Category?.SourceFolderRelative))
 				{
 					assetCategoryRawRelativeFolder = String.Empty;
 				}
