@@ -403,11 +403,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets.Directors
 
             if (createThumbnail)
             {
-                Image thumbnailImage = ImageHelper.LoadImage(assetFilePath.FullName);
-                // Scales to the requested width. Height follows the source's aspect ratio.
-                thumbnailImage = ImageScaler.ReducePixelSizeProportionallyX(thumbnailImage, thumbnailWidth);
-
-                this.CheckSaveImage(thumbnailImage, thumbnailFilePath);
+                using (Image sourceImage = ImageHelper.LoadImage(assetFilePath.FullName))
+                {
+                    // Scales to the requested width. Height follows the source's aspect ratio.
+                    Image thumbnailImage = ImageScaler.ReducePixelSizeProportionallyX(sourceImage, thumbnailWidth);
+                    try
+                    {
+                        this.CheckSaveImage(thumbnailImage, thumbnailFilePath);
+                    }
+                    finally
+                    {
+                        if (!ReferenceEquals(thumbnailImage, sourceImage))
+                        {
+                            thumbnailImage.Dispose();
+                        }
+                    }
+                }
                 // The dependency manager is notified in both branches, so an up-to-date thumbnail
                 // is still registered as an output file of the run.
                 _webProject.DependencyManager.NotifyFileCreated(thumbnailFilePath);
