@@ -531,7 +531,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
 			row["Type"] = DBHelper.WriteField((int)this._type);
 
 			row["Attributes"] =
-				DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(this._attributes));
+				DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(this.Attributes));
 
 			// This makes sure BackpackInfos will not be overwritten by
 			// empty storage when in deferred load mode
