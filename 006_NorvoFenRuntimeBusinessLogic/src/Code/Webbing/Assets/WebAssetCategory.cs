@@ -148,6 +148,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets {
                 else {
                     ProducerFileHelper.CheckCreateFolder(newFolder);
                 }
+
+                _initialWebFolderPathAfterLoad = newFolder;
 			}
 
 			base.Store();
@@ -241,7 +243,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets {
 			string attributeValue = DynamicSettings[attributeName];
 			if ((string.IsNullOrEmpty(attributeValue)) && (searchMode == Code.Webbing.Attributes.AttributeSearchMode.SearchWholeBranch))
 			{
-				WebAssetCategory parent = this.Parent;
+				WebAssetCategory parent = this.WebProject.AssetManager.GetAssetCategoryByID(_parentID);
 				if (WebAssetCategory.IsNullOrEmpty(parent))
 					return WebProject.AttributeManager.GetGlobalAttribute(attributeName);
 				else return parent.LookupAttributeValue(attributeName, Code.Webbing.Attributes.AttributeSearchMode.SearchWholeBranch);
