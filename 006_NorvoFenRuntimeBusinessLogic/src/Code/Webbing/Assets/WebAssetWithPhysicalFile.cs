@@ -84,9 +84,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
             get
             {
                 // Reading the raw values XML first ensures the path loaded by LoadValues is in the
-                // field before it is wrapped; an unset path reaches the FileInfo constructor as
-                // null.
+                // field before it is wrapped; an unset path is returned as null.
                 this.CheckReadRawValuesXml();
+                if (string.IsNullOrEmpty(this._lastImportedFilePath))
+                {
+                    return null;
+                }
                 return new FileInfo(this._lastImportedFilePath);
             }
             protected set
