@@ -437,8 +437,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
 		}
 
 		/// <summary>
-		/// Equal ids mean equal; otherwise the order is by OrderPosition, so two different ids at
-		/// the same position also compare as 0 and Equals returns true.
+		/// Equal ids mean equal; otherwise the order is by OrderPosition and then by id, so two
+		/// different ids never compare as 0.
 		/// </summary>
 		public int CompareTo(WebFormAssetElement other)
 		{
@@ -455,7 +455,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
 			if (cmpValue != 0)
 				return cmpValue;
 
-			return cmpValue;
+			return this._id.CompareTo(other._id);
 		}
 
 		#endregion
