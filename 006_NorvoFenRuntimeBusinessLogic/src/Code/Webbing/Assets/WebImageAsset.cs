@@ -116,6 +116,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
                     }
                 }
                 ProducerFileHelper.MoveFileTo(tmpFilePath, dstFilePath);
+                newWebImageAsset.SourceFileName = dstFilePath.Name;
 
                 // The copied lock flag is set again here, after CopyFrom, so the clone keeps the
                 // source's deletability.
@@ -205,7 +206,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets
         {
             // The asset's current file is deleted first, so afterwards this asset refers only to
             // the newly copied file.
-            SafeFileOperations.SafeDeleteFile(SourceFilePath.FullName);
+            if (string.Compare(SourceFilePath.FullName, originFilePath.FullName, true) != 0)
+            {
+                SafeFileOperations.SafeDeleteFile(SourceFilePath.FullName);
+            }
             FileInfo dstFilePath = ProducerFileHelper.GenerateUniqueDstFilePath(originFilePath, WebProject.Settings.MediaImagesFolder, FileUniqueMode.Rename);
             originFilePath.CopyTo(dstFilePath.FullName);
 
