@@ -423,8 +423,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Attributes
 		{
 			get
 			{
-				// A value that was never set is null here, and the Replace calls below then throw.
-				string ret = this.Value;
+				// A value that was never set is null here and is treated as an empty string.
+				string ret = this.Value ?? string.Empty;
 				// Line breaks become spaces; two passes of double-space replacement collapse runs
 				// of up to four spaces into one.
 				ret = ret.Replace("\r\n", " ");
