@@ -42,11 +42,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 		readonly object _thisLock = new object();
 
 		private bool _enabled = true;
+		[ThreadStatic]
+		private static bool _suppressDependencyChecks;
 		private bool _forcePropagateObjectID = false;
 		private bool _forcePropagateProjectFolderPrefix = false;
 		private EventHandler<PageDirtyEventArgs> PageDirtyEvent;
 		private EventHandler<PageItemDirtyEventArgs> PageItemDirtyEvent;
-		private bool _needPropagatePageFolders = false;
+		private readonly List<int> _needPropagatePageFolderIDs = new List<int>();
 		private readonly List<PageDirtyReasonInfo> _pageDirtyReasonInfos = new List<PageDirtyReasonInfo>();
 		private readonly RenderCodeCacheManager _codeCacheManager;
 		private readonly RenderedPageKeywordsStorage _keywordsStorage;
@@ -63,8 +65,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 		}
 
 		/// <summary>
-		/// The finalizer writes out queued reasons, which means it uses the database on the
-		/// finalizer thread while the project may already be closed.
+		/// The finalizer writes out queued reasons on the finalizer thread; it is suppressed once
+		/// the project closes.
 		/// </summary>
 		~WebDependencyManager ()
 		{
@@ -268,7 +270,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 										WHERE [ID]=@ID",
 									WebPageItem.GetTableNameFromVersioningVersion (VersioningVersion.CurrentVersion)),
 									WebProject.DataQuerier.CreateParameterCollection (WebProject.DataQuerier.CreateParameter ("@ID", pageID)),
-									new DataCacheInformation ("Page", "PageVersion"));
+									new DataCacheInformation ("PageItem", "PageItemVersion"));
 
 								SetPageItemDirty (pageID);
 							}
@@ -286,7 +288,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 										WHERE [ID]=@ID",
 									WebPageItem.GetTableNameFromVersioningVersion (VersioningVersion.CurrentVersion)),
 									WebProject.DataQuerier.CreateParameterCollection (WebProject.DataQuerier.CreateParameter ("@ID", pageID)),
-									new DataCacheInformation ("Page", "PageVersion"));
+									new DataCacheInformation ("PageItem", "PageItemVersion"));
 
 								SetPageItemDirty (pageID);
 							}
@@ -551,7 +553,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 					// {0} is filled with 1, which is the Asset type this query is limited to; the
 					// other parameter is the LIKE pattern.
 					textAssetUpdater.Open (new DataCacheInformation ("AssetVersion"),
-						string.Format (@"SELECT [Value]
+						string.Format (@"SELECT *
 							FROM [AssetVersion] 
 							WHERE [Value] LIKE '{1}' AND [VersionAssociatedID] IN
 							(
@@ -832,7 +834,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 
 		public bool Enabled
 		{
-			get { return _enabled; }
+			get { return _enabled && ! _suppressDependencyChecks; }
 			set
 			{
 				lock (_thisLock)
@@ -1359,7 +1361,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 						// under the old folder.
 						if (! WebAsset.IsNullOrEmpty (freshItem) && string.Compare (oldOutputFolder, newOutputFolder, true) != 0)
 						{
-							fileOperationManager.AddTodoJobDeleteFileAsset (item);
+							fileOperationManager.AddTodoJobDeleteFileAsset (freshItem);
 						}
 					}
 				}
@@ -1529,7 +1531,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 			// Pages with no template, or with one starting with "default", use the default
 			// template file, so a change to default.* has to reach all of them.
 			if (name == "default")
-				whereClause = "[Template] IS NULL OR [Template] LIKE 'default%'";
+				whereClause = "[Template] IS NULL OR [Template]='' OR [Template] LIKE 'default%'";
 			else
 				whereClause = string.Format ("[Template]='{0}'", name.Replace ("'", "''"));
 
@@ -1649,8 +1651,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 			}
 
 			// A folder change wins over a file change: the old output is deleted once, and page
-			// folders are re-propagated by the next after-update callback through
-			// _needPropagatePageFolders.
+			// folders are re-propagated by the after-update callback for the same page through
+			// _needPropagatePageFolderIDs.
 			if (p.StoredPage.FolderName != p.Page.FolderName || p.StoredPage.RootFolderName != p.Page.RootFolderName)
 			{
 				using (RenderFileOperationManager fileOperationManager = new RenderFileOperationManager (WebProject, p.VersioningVersion))
@@ -1658,7 +1660,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 					 fileOperationManager.AddTodoJobDeletePage (p.StoredPage);
 				}
 
-				_needPropagatePageFolders = true;
+				lock (_needPropagatePageFolderIDs)
+				{
+					_needPropagatePageFolderIDs.Add (p.Page.ID);
+				}
 			}
 			else if (p.StoredPage.FileName != p.Page.FileName || p.StoredPage.FileType != p.Page.FileType)
 			{
@@ -1792,13 +1797,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 			CheckDependenciesAfterUpdateWorkItemCallbackParams p =  (CheckDependenciesAfterUpdateWorkItemCallbackParams) state;
 			AdoNetOleDBQuerier.RefreshJetCache (WebProject.MicrosoftAccessWebDatabaseFilePath);
 
-			// This flag is shared by the whole instance and is not locked. It is set by the
-			// before-update worker for one page and consumed by whichever after-update callback
-			// runs next.
-			if (_needPropagatePageFolders)
+			// The page ID is recorded by the before-update worker and consumed by the
+			// after-update callback for the same page.
+			bool needPropagate;
+			lock (_needPropagatePageFolderIDs)
+			{
+				needPropagate = _needPropagatePageFolderIDs.Remove (p.Page.ID);
+			}
+			if (needPropagate)
 			{
 				WebProject.PageManager.PropagatePageFolders (p.Page.ID);
-				_needPropagatePageFolders = false;
 			}
 
 			updateKeywords (p.Page);
@@ -1948,7 +1956,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 				else
 				{
 					// update
-					Enabled = false;
+					bool wasSuppressed = _suppressDependencyChecks;
+					_suppressDependencyChecks = true;
 					try
 					{
 						if (dirtyOption == PageDirtyOption.DontStore)
@@ -1970,7 +1979,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 					}
 					finally
 					{
-						Enabled = true;
+						_suppressDependencyChecks = wasSuppressed;
 					}
 
 					// Cached render code is dropped for every version, because a page dirtied by
@@ -1984,38 +1993,41 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 		{
 			// One shared storage object is used: previous contents are discarded, keywords are
 			// collected, then flushed. Keyword updates running at the same time on several workers
-			// share it without a lock.
-			_keywordsStorage.Discard ();
-
-			if (page != null)
+			// share it under a lock.
+			lock (_keywordsStorage)
 			{
-				_keywordsStorage.AddKeywords (page, page.Name);
-				_keywordsStorage.AddKeywords (page, page.Title);
-				_keywordsStorage.AddKeywords (page, page.Description);
-				// Only active page items count, whether released or not, so inactive content never
-				// reaches the search keywords.
-				WebPageItemCollection items = page.GetPageItems (PageRetrieveActiveMode.OnlyActive, PageItemRetrieveReleaseMode.ReleasedAndUnreleased, VersioningVersion.CurrentVersion);
-				if (items != null)
+				_keywordsStorage.Discard ();
+
+				if (page != null)
 				{
-					foreach (WebPageItem i in items)
+					_keywordsStorage.AddKeywords (page, page.Name);
+					_keywordsStorage.AddKeywords (page, page.Title);
+					_keywordsStorage.AddKeywords (page, page.Description);
+					// Only active page items count, whether released or not, so inactive content never
+					// reaches the search keywords.
+					WebPageItemCollection items = page.GetPageItems (PageRetrieveActiveMode.OnlyActive, PageItemRetrieveReleaseMode.ReleasedAndUnreleased, VersioningVersion.CurrentVersion);
+					if (items != null)
 					{
-						if (i.Type == PageItemType.Article)
+						foreach (WebPageItem i in items)
 						{
-							WebArticle a = i as WebArticle;
-							if (a != null)
-								_keywordsStorage.AddKeywords (page, a.Index);
-						}
-						else if (i.Type == PageItemType.Database)
-						{
-							WebDatabase d = i as WebDatabase;
-							if (d != null)
-								_keywordsStorage.AddKeywords (page, d.Index);
+							if (i.Type == PageItemType.Article)
+							{
+								WebArticle a = i as WebArticle;
+								if (a != null)
+									_keywordsStorage.AddKeywords (page, a.Index);
+							}
+							else if (i.Type == PageItemType.Database)
+							{
+								WebDatabase d = i as WebDatabase;
+								if (d != null)
+									_keywordsStorage.AddKeywords (page, d.Index);
+							}
 						}
 					}
 				}
-			}
 
-			_keywordsStorage.Flush ();
+				_keywordsStorage.Flush ();
+			}
 		}
 
 		private void updateKeywords (int pageID)
@@ -2027,6 +2039,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Dependencies
 		private void webProject_Closing (object sender, EventArgs e)
 		{
 			FlushDirtyReasons ();
+			GC.SuppressFinalize (this);
 		}
 
 		private bool storeDependencyDirtyReason
