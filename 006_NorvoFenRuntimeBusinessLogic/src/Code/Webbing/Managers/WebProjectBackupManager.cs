@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
             if (force || ShouldCreateScheduledBackupNow)
             {
                 CreateBackup(DestinationFolderPath, ScheduledBackupIncludeMedia, ScheduledBackupIncludeTemplates,
-                             ScheduledBackupIncludeOutputFolder, BackupCurrentLayoutFolder, WebPublishingServer, progress);
+                             ScheduledBackupIncludeOutputFolder, BackupCurrentLayoutFolder, PublishToFtp ? WebPublishingServer : null, progress);
                 if (progress != null)
                 {
                     if (progress(null) == CancelMode.Cancel)
