@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
         }
 
         /// <summary>
-        /// Each row becomes a base item, not the one ManufactureEmptyItem would make. A null table
+        /// Each row becomes the item that ManufactureEmptyItem makes. A null table
         /// gives null and no rows give an empty array.
         /// </summary>
         private WebPublishStoreItemBase[] DoLoadMultipleItems(bool onlyOne, WebPublishStoreItemBase refItem, PublishStoreLoadFlags flags)
@@ -82,7 +82,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
 
             foreach (DataRow row in table.Rows)
             {
-                WebPublishStoreItemBase newItem = new WebPublishStoreItemBase(this.WebProject);
+                WebPublishStoreItemBase newItem = ManufactureEmptyItem();
                 newItem.Load(row);
 
                 items.Add(newItem);
