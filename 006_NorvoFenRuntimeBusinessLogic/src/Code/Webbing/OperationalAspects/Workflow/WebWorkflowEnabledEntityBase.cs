@@ -247,9 +247,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
         {
             get
             {
-                // WorkflowStack is null when workflow is disabled, so this dereference throws in
-                // that case instead of returning null.
-                return WorkflowStack.GetItemByID(TopWorkflowStackItemID);
+                // WorkflowStack is null when workflow is disabled, so null is returned in
+                // that case.
+                WebWorkflowStack stack = WorkflowStack;
+                return stack == null ? null : stack.GetItemByID(TopWorkflowStackItemID);
             }
         }
 
@@ -261,9 +262,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
         {
             get
             {
-                // WorkflowHistory is null when workflow is disabled, so this getter throws rather
-                // than returning null.
-                return WorkflowHistory.GetItemByID(TopWorkflowHistoryItemID);
+                // WorkflowHistory is null when workflow is disabled, so this getter returns
+                // null in that case.
+                WebWorkflowHistory history = WorkflowHistory;
+                return history == null ? null : history.GetItemByID(TopWorkflowHistoryItemID);
             }
         }
 
