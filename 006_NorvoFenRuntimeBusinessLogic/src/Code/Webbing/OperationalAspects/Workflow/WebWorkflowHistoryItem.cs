@@ -136,22 +136,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
         }
 
         /// <summary>
-        /// Removes the history row and then the stack items that point to it.
+        /// Removes the stack items that point to this item and then the history row.
         /// </summary>
         public override void Delete()
         {
             base.Delete();
 
-            string sql = @"DELETE FROM [WorkflowHistoryItem] 
-				WHERE [ID]=@ID";
-            WebProject.DataQuerier.ExecuteNonQuery(sql,
-                                                   WebProject.DataQuerier.CreateParameterCollection(
-                                                       WebProject.DataQuerier.CreateParameter("@ID", ID)),
-                                                   new DataCacheInformation("WorkflowHistoryItem"));
-
-            // This runs after the history row has been deleted, so the subquery can no longer
-            // match that ID. Any stack items for it stay unless they are removed elsewhere.
-            sql = String.Format(@"DELETE FROM [WorkflowStackItem] 
+            // This runs before the history row is deleted, so the subquery still matches that ID.
+            string sql = String.Format(@"DELETE FROM [WorkflowStackItem] 
 				WHERE [WorkflowHistoryItemID] IN
 				(
 					SELECT [WorkflowHistoryItem].[ID]
@@ -161,6 +153,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
             WebProject.DataQuerier.ExecuteNonQuery(sql,
                                                    new DataCacheInformation("WorkflowHistoryItem",
                                                                             "WorkflowStackItem"));
+
+            sql = @"DELETE FROM [WorkflowHistoryItem] 
+				WHERE [ID]=@ID";
+            WebProject.DataQuerier.ExecuteNonQuery(sql,
+                                                   WebProject.DataQuerier.CreateParameterCollection(
+                                                       WebProject.DataQuerier.CreateParameter("@ID", ID)),
+                                                   new DataCacheInformation("WorkflowHistoryItem"));
         }
 
         /// <summary>
