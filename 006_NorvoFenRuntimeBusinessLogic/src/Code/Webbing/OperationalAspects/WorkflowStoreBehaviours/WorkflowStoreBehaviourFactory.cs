@@ -68,9 +68,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 			{
 				return;
 			}
-			// GetTypes throws if any type in the assembly cannot be loaded, which stops the whole
-			// scan.
-			Type[] types = assembly.GetTypes();
+			// Types in the assembly that cannot be loaded are skipped; the rest are still scanned.
+			Type[] types = GetLoadableTypes(assembly);
 			foreach(Type type in types)
 			{
 				if(type.IsSubclassOf(typeof(WorkflowStoreBehaviourBase)) && !type.IsAbstract)
@@ -86,7 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
 			{
 				return;
 			}
-			Type[] types = assembly.GetTypes();
+			Type[] types = GetLoadableTypes(assembly);
 			foreach(Type type in types)
 			{
 				if(type.IsSubclassOf(typeof(WorkflowStoreBehaviourBase)) && !type.IsAbstract)
@@ -95,6 +94,25 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.OperationalAspects.Workflow
                     // IWorkflowStoreBehaviourVisualInformation or the cast throws.
                     list.Add((IWorkflowStoreBehaviourVisualInformation)Activator.CreateInstance(type));
 				}
+			}
+		}
+		private static Type[] GetLoadableTypes(Assembly assembly)
+		{
+			try
+			{
+				return assembly.GetTypes();
+			}
+			catch(ReflectionTypeLoadException ex)
+			{
+				List<Type> loaded = new List<Type>();
+				foreach(Type type in ex.Types)
+				{
+					if(null != type)
+					{
+						loaded.Add(type);
+					}
+				}
+				return loaded.ToArray();
 			}
 		}
 		#endregion private methods
