@@ -291,7 +291,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems
 			this.Index = string.Empty;
 
 			bool isFirst = true;
-			if (this._items != null)
+			if (this.Items != null)
 			{
 				foreach (WebDatabaseItem item in _items)
 				{
@@ -336,14 +336,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems
 		/// </summary>
 		public void AddItem(WebDatabaseItem item)
 		{	// Workaround for lazy loading of value
-			// Adding creates the collection without parsing pending raw XML; a later Items read
-			// then replaces these items with the parsed rows.
+			// Adding goes through Items, so pending raw XML is parsed before the new item is added.
 			if (_items == null)
 			{
 				_items = new WebDatabaseItemCollection();
 			}
 
-			_items.Add(item);
+			this.Items.Add(item);
 		}
 
 
