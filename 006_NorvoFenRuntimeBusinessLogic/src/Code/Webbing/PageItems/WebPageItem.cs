@@ -1018,9 +1018,8 @@ public abstract class WebPageItem : WebWorkflowEnabledEntityBase, IUniqueStoreID
 	public StringObjectDictionary BackpackInfos {
 		get {
 			if (_backpackInfos == null) {
-				// The return value is ignored, so this getter returns _backpackInfos unchanged and
-				// can return null.
-				WebProject.ReadBackpackInfos(_id, Code.Webbing.Entities.BackpackInfoType.PageItem);
+				// Loaded on first access and kept for later reads.
+				_backpackInfos = WebProject.ReadBackpackInfos(_id, Code.Webbing.Entities.BackpackInfoType.PageItem);
 			}
 
 			return _backpackInfos;
