@@ -622,6 +622,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems
 				sqlWhere += temp;
 			}
 
+			if (String.IsNullOrEmpty(sqlWhere))
+			{
+				return (new WebPageItemCollection());
+			}
+
 			// Results are ordered by position, with ID as the tie-breaker, not by the order of
 			// ids.
 			string sql = string.Format(@"SELECT * 
@@ -1127,7 +1132,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems
 			else
 			{
 				// restrict to pages below the specified root page
-				string parentPageIDs = ConvertHelper.ToString(WebProject.DataQuerier.ExecuteTable(string.Format(@"SELECT [ParentPageIDs] 
+				string parentPageIDs = ConvertHelper.ToString(WebProject.DataQuerier.ExecuteValue(string.Format(@"SELECT [ParentPageIDs] 
 									FROM [Page] 
 									WHERE [ID]={0}", limitToPageAndChildPages.ID), new DataCacheInformation(cacheDependencyTableNames: new string[] { "Page" }))) + "-" + limitToPageAndChildPages.ID + "-";
 				// The root page's own items are matched directly by PageID, because the root's
