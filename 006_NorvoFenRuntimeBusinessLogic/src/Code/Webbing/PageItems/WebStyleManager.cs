@@ -716,7 +716,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems {
 					IAdoNetQuerier query = _manager.WebProject.DataQuerier;
 
 
-					string sql = @"SELECT *
+					string sql = @"SELECT [Name]
 								FROM [DatabaseStyle]
 								WHERE [Type]=@Type
 								ORDER BY [OrderPosition], [Name]";
@@ -906,6 +906,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems {
 			string[] IReadProvider.GetAllDistinctArticleStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind) {
 				Set<string> theVals = new Set<string>();
 
+				if (addStandard) {
+					theVals.Add(StandardCategoryName);
+				}
+
 				lock (_manager._cacheLock) {
 					foreach (WebArticleStyle s in _manager.getLookupArticleStyleSet(lookupKind)) {
 						if (!String.IsNullOrEmpty(s.CategoryName)) {
@@ -914,6 +918,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems {
 					}
 				}
 
+				theVals.Sort();
 				return theVals.ToArray();
 			}
 
@@ -999,6 +1004,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems {
 			string[] IReadProvider.GetAllDistinctDatabaseStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind) {
 				Set<string> theVals = new Set<string>();
 
+				if (addStandard) {
+					theVals.Add(StandardCategoryName);
+				}
+
 				lock (_manager._cacheLock) {
 					foreach (WebDatabaseStyle s in _manager.GetLookupDatabaseStyleSet(lookupKind)) {
 						if (!String.IsNullOrEmpty(s.CategoryName)) {
@@ -1007,6 +1016,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.PageItems {
 					}
 				}
 
+				theVals.Sort();
 				return theVals.ToArray();
 			}
 
