@@ -183,9 +183,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages.Provider {
 				return 0;
 
 			WebPage repPage = page as WebPage;
-			// -1 marks a count not yet taken. Once stored, the count is returned without looking
-			// at activeMode or visibilityMode.
-			if (repPage == null || repPage.precalculatedChildCount == -1) {
+			// -1 marks a count not yet taken. The stored count is the unfiltered one and is used
+			// only when neither activeMode nor visibilityMode filters.
+			bool unfiltered = activeMode == PageRetrieveActiveMode.ActiveAndInactive && visibilityMode == PageRetrieveVisibilityMode.VisibleAndInvisible;
+			if (repPage == null || !unfiltered || repPage.precalculatedChildCount == -1) {
 				// load from database
 				// build the query.
 				string query = string.Empty;
@@ -198,7 +199,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages.Provider {
 
 				lock (_cacheLock) {
 					DataRow[] rows = this.AllPagesTable.Select(query);
-					if (repPage != null) {
+					if (repPage != null && unfiltered) {
 						// update the cache
 						repPage.precalculatedChildCount = Convert.ToInt32(rows.Length);
 					}
