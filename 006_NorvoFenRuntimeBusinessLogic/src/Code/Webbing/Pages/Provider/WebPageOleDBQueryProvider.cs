@@ -238,9 +238,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages.Provider
 			}
 			
 			WebPage realPage = page as WebPage;
-			// A cached count of -1 means not yet counted. The cache ignores the active and
-			// visibility modes, so the first call's modes decide the value later calls get back.
-			if (realPage == null || realPage.precalculatedChildCount == -1)
+			// A cached count of -1 means not yet counted. The cache holds only the count taken
+			// with all modes; filtered calls always query.
+			bool allModes = activeMode == PageRetrieveActiveMode.ActiveAndInactive
+				&& visibilityMode == PageRetrieveVisibilityMode.VisibleAndInvisible;
+			if (realPage == null || realPage.precalculatedChildCount == -1 || !allModes)
 			{
 				string strSql = "SELECT COUNT(*) FROM [Page] WHERE ";
 				if (activeMode == PageRetrieveActiveMode.OnlyActive)
@@ -260,7 +262,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages.Provider
 				
 				// Only concrete WebPage instances can hold the cached count; other IWebPage
 				// implementations query every time.
-				if (realPage != null)
+				if (realPage != null && allModes)
 				{
 					realPage.precalculatedChildCount = ret;
 				}
