@@ -95,12 +95,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 		#region IEquatable<VisualPageInfo> Members
 
 		/// <summary>
-		/// Follows CompareTo, so it is true for equal IDs and also for different pages at the same
-		/// position.
+		/// True only for a page with the same ID.
 		/// </summary>
 		public bool Equals(VisualPageInfo other)
 		{
-			return (0 == this.CompareTo(other));
+			return (other != null && this._id == other._id);
 		}
 
 		#endregion
