@@ -1014,13 +1014,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 		{
 			var commandText = string.Format(
 				@"SELECT COUNT(*) FROM [{0}] 
-							WHERE [WorkflowState]=@WorkflowState",
+							WHERE [WorkflowState]=@WorkflowState
+							AND [PageID]=@ID",
 				WebPageItem.GetTableNameFromVersioningVersion(OperationalAspects.Versioning.VersioningVersion.LatestVersion));
 			var count = ConvertHelper.ToInt32(
 				WebProject.DataQuerier.ExecuteValue(commandText,
 				                                    WebProject.DataQuerier.CreateParameterCollection(new[]
 				                                                                                    	{
-				                                                                                    		WebProject.DataQuerier.CreateParameter( "@WorkflowState", (int)workflowState)
+				                                                                                    		WebProject.DataQuerier.CreateParameter( "@WorkflowState", (int)workflowState),
+				                                                                                    		WebProject.DataQuerier.CreateParameter( "@ID", _id)
 				                                                                                    	}),
 				                                    new DataCacheInformation(new[] {"PageItem", "PageItemVersion"})));
 			return count > 0;
@@ -1455,8 +1457,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 
 					precalculatedChildCount = otherPage.precalculatedChildCount;
 					DontCachePageItems = otherPage.DontCachePageItems;
-					_metaKeywords = new Set<string>(otherPage._metaKeywords);
-					_initialMetaKeywords = new Set<string>(otherPage._initialMetaKeywords);
+					_metaKeywords = otherPage._metaKeywords == null ? null : new Set<string>(otherPage._metaKeywords);
+					_initialMetaKeywords = otherPage._initialMetaKeywords == null ? null : new Set<string>(otherPage._initialMetaKeywords);
 
 					
 
@@ -1480,7 +1482,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 
 
 		/// <summary>
-		/// Pages with equal IDs are equal; otherwise they are ordered by position alone. A null
+		/// Pages with equal IDs are equal; otherwise they are ordered by position, then by ID. A null
 		/// sorts after any page, since the result is -1.
 		/// </summary>
 		public int CompareTo(WebPage other)
@@ -1498,7 +1500,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 
 			diff = _orderPosition.CompareTo(other._orderPosition);
 
-			return diff;
+			return diff != 0 ? diff : _id.CompareTo(other._id);
 		}
 
 		public bool Equals(WebPage other)
@@ -2495,6 +2497,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 			{
 				// Null or empty input gives an empty set, which StoreMetaKeywords treats as
 				// "delete all".
+				CheckLoadMetaKeywords();
 				if(value == null || value.Length <= 0)
 				{
 					_metaKeywords = new Set<string>();
