@@ -315,7 +315,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
             foreach (string val in listValidStyles)
             {
                 WebDatabaseStyle wa = this.WebProject.StyleManager.GetDatabaseStyleByName(val);
-                if ((!onlyUserSelectable) || (wa.IsUserSelectable))
+                if (!DBObjectBase.IsNullOrEmpty(wa) && ((!onlyUserSelectable) || (wa.IsUserSelectable)))
                 {
                     validStyles.Add(wa);
                 }
