@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages {
 	public class WebPagePermission : WebEntityBase, ICloneable, ISimpleNameValueStorage  {
 		#region private fields
 		/// <summary>
-		/// _id is set only by Load and CopyFrom and cleared by ResetID; a value of 0 or below makes
+		/// _id is set by Load, CopyFrom and Store and cleared by ResetID; a value of 0 or below makes
 		/// IsEmpty true.
 		/// </summary>
 		private int _id;
@@ -189,6 +189,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages {
 				// instance had no stored ID when the save started.
 				bool isNew = this.IsEmpty;
 				updater.Update(IdentityControl.UseIdentityStatement);
+				DBHelper.ReadField(out _id, row["ID"]);
 
 				// The permission manager cache is cleared after the updater block ends, so the
 				// clear follows the update.
