@@ -335,8 +335,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects.Settings
 
         public void DeleteValue(string name)
         {
-            // With caching the entry is only removed from memory; the database row stays, since
-            // Persist writes only entries that are still present.
+            // With caching the entry is removed from memory and its database row is deleted at
+            // once, since Persist writes only entries that are still present.
             if (_inMemoryValues == null)
             {
                 // no caching
@@ -344,9 +344,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects.Settings
             }
             else
             {
-                if (_inMemoryValues.ContainsKey(name))
+                lock (_thisLock)
                 {
-                    _inMemoryValues.Remove(name);
+                    if (_inMemoryValues.ContainsKey(name))
+                    {
+                        _inMemoryValues.Remove(name);
+                    }
+                    deleteFromDatabase(name);
                 }
             }
         }
