@@ -353,7 +353,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects.Settings
 			{
 				// A non-blank alternative title from the configuration file wins and is returned
 				// trimmed.
-				if ((_configSettings.IsValid) && (_configSettings.AlternativeTitle != null) && (_configSettings.AlternativeTitle.Trim().Length > 0))
+				if ((ConfigSettings != null) && (_configSettings.IsValid) && (_configSettings.AlternativeTitle != null) && (_configSettings.AlternativeTitle.Trim().Length > 0))
 				{
 					return _configSettings.AlternativeTitle.Trim();
 				}
@@ -889,7 +889,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects.Settings
 		{
 			get
 			{
-				return (_logFileMaxSizeKB * 1024);
+				return (LogFileMaxSizeKB * 1024);
 			}
 		}
 
@@ -1535,8 +1535,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects.Settings
 		private bool _isInsidePrimaryPublishingServer;
 		private bool _initiallyWorkflowEnabled;
 		private string _desktopLayoutFolderName;
-		private List<WebSettingsTemplateLink> _templateLinks;
-		private List<WebPublishingServer> _publishingServers;
+		private List<WebSettingsTemplateLink> _templateLinks = new List<WebSettingsTemplateLink>();
+		private List<WebPublishingServer> _publishingServers = new List<WebPublishingServer>();
 		private StringObjectDictionary _volatileSettings;
 		private WebUser _currentUser;
 		private DateTime _lastScavengeTime = DateTime.MinValue;
