@@ -319,6 +319,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects
             ConnectionStringInfo connectionStringWwwInfo;
             //
             // clear old stuff
+            WebProjectSettings previousSettings = _settings;
             Clear();
             // Path resolution and querier creation happen under _thisLock, the same lock
             // ClearCache takes. This way ClearCache never sees new paths together with a missing
@@ -345,6 +346,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects
                 // directly, not through the Settings getter, so it has no ItemStored or ItemLoaded
                 // handlers that clear the in-memory cache.
                 _settings = new WebProjectSettings(this);
+                if (previousSettings != null)
+                    _settings.AutoCreateMissingFolders = previousSettings.AutoCreateMissingFolders;
                 // The ConnectionString getter reads
                 // Settings.ConfigSettings.AlternativeConnectionString before _settings.Load has
                 // run. The alternative string is therefore taken from settings that are not yet
@@ -1370,15 +1373,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Projects
             get
             {
                 // An unloaded project is never treated as the Active Objects project. This check
-                // must come first, because the else branch reads Settings.BaseFolder and
-                // Host.Current.ActiveObjectsFolder, and both need a loaded project and an existing
-                // folder setting.
+                // must come first, because the else branch reads Settings.BaseFolder, which needs
+                // a loaded project. Without a folder setting, this is not the Active Objects project.
                 if (IsEmpty)
                 {
                     return false;
                 }
                 else
                 {
+                    if (Host.Current.ActiveObjectsFolder == null)
+                        return false;
                     string asi = Host.Current.ActiveObjectsFolder.FullName;
                     string bfi = this.Settings.BaseFolder.FullName;
                     asi = asi.TrimEnd(new char[] { '\\', '/' }).ToLowerInvariant();
