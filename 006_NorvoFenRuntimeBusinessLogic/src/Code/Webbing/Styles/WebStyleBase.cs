@@ -510,10 +510,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Styles
 					return null;
 				}
 				// Image.FromStream expects its stream to stay open for the image's lifetime; here
-				// the stream is disposed on return.
-				using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(base64String))) {
-					return Image.FromStream(ms);
-				}
+				// the stream is left open for the image to keep.
+				MemoryStream ms = new MemoryStream(Convert.FromBase64String(base64String));
+				return Image.FromStream(ms);
 			} else {
 				return null;
 			}
