@@ -87,7 +87,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.UserManagement
             {
                 bool result;
 
-                string param = string.Format("{0}{1}{2}", user.ID, role, additionalRoles);
+                string param = string.Format("{0}|{1}|{2}", user.ID, role,
+                    string.Join(",", Array.ConvertAll<UserRole, string>(additionalRoles,
+                        delegate(UserRole r) { return r.ToString(); })));
                 if (!_cacheForUserHasRole.TryGetValue(param, out result))
                 {
                     string condition = string.Format("[Role]={0}", (int)role);
@@ -314,7 +316,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.UserManagement
             lock (_cacheLock)
             {
                 bool result;
-                string param = string.Format("{0}{1}{2}", user.ID, pageID, permissions);
+                string param = string.Format("{0}|{1}|{2}", user.ID, pageID, permissions);
                 if (!_cacheForUserDoHasPermission.TryGetValue(param, out result))
                 {
                     result = _cacheForUserDoHasPermission[param] =
