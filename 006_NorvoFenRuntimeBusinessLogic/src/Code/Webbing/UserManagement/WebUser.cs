@@ -173,7 +173,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.UserManagement
 			row["Password"] = DBHelper.WriteField(_password);
 
 			// vNext:
-			row["DynamicSettings"] = DBHelper.WriteField(StoreDynamicSettings(_dynamicSettings));
+			if (row.Table.Columns.Contains("DynamicSettings"))
+			{
+				row["DynamicSettings"] = DBHelper.WriteField(StoreDynamicSettings(_dynamicSettings));
+			}
 
 			// vNext:
 			if (row.Table.Columns.Contains("ImportSourceGuid"))
@@ -316,6 +319,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.UserManagement
 					userGroup.ID
 					), new DataCacheInformation("UserMemberShip")
 					);
+				lock (_cacheLock)
+				{
+					_cacheFor_IsMemberOfGroup.Remove(userGroup.ID);
+				}
 			}
 		}
 
@@ -616,7 +623,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.UserManagement
 				}
 			}
 
-			if (passwordsEqual(this.Password, password))
+			string storedPassword = this.Password;
+			if ((storedPassword != null || String.IsNullOrEmpty(_password)) && passwordsEqual(storedPassword, password))
 			{
 				additionalHint = String.Empty;
 				return true;
