@@ -108,7 +108,7 @@ namespace NorvoFen.RuntimeBusinessLogic
 
 		/// <summary>
 		/// The finalizer runs the same restore, so a missed Dispose still restarts scavenging;
-		/// Monitor.Exit there runs on the finalizer thread.
+		/// the template lock is released only by the thread that holds it.
 		/// </summary>
 		~DBCacheScavengingPauser()
 			{
@@ -127,6 +127,8 @@ namespace NorvoFen.RuntimeBusinessLogic
 			}
 
 		private void doDispose()
+			{
+			try
 			{
 			// Reload the web project.
 			if (_webProject != null && _closeWebProject)
@@ -154,14 +156,18 @@ namespace NorvoFen.RuntimeBusinessLogic
 				{
 				LogCentral.Current.LogInfo("Not starting scavenging because not active.");
 				}
+			}
+			finally
+			{
 
 			// The pause state is restored only after the reload, so idle work stays paused during
 			// it.
 			_host.PauseAllIdleProcessing = _idlePaused;
-			if (_webProject != null)
+			if (_webProject != null && Monitor.IsEntered(TemplateProject.TemplateSyncAccessLock))
 				{
 				Monitor.Exit(TemplateProject.TemplateSyncAccessLock);
 				}
+			}
 			}
 		}
 	}
