@@ -129,10 +129,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
             {
                 process = new Process { StartInfo = info, EnableRaisingEvents = true };
                 process.Start();
-                // Standard output is read fully before standard error, so a tool that fills the
-                // error pipe first can block here.
+                // Standard error is read in the background while standard output is read fully,
+                // so neither pipe can fill up and block the tool.
+                var errorReader = process.StandardError.ReadToEndAsync();
                 s1 = process.StandardOutput.ReadToEnd();
-                s2 = process.StandardError.ReadToEnd();
+                s2 = errorReader.Result;
                 LogCentral.Current.LogInfo(s1);
                 process.WaitForExit();
                 // Only negative exit codes count as failure; positive ones are accepted.
