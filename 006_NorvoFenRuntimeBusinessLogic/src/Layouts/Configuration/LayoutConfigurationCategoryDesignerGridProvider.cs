@@ -309,7 +309,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
                 Layout       = Layout
             };
 
-            return Variant.Value.GetValue(itemGetValueInfo);
+            return Variant.Value?.GetValue(itemGetValueInfo);
         }
     }
 }
