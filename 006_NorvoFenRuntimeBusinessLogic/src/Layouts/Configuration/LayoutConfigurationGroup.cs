@@ -81,7 +81,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
         internal void Load(JObject group)
         {
             Name  = group["name"]?.ValueLazy<string>();
-            Visibility = group["visibility"].ValueLazyEnumFromString(LayoutElementVisibility.All);
+            Visibility = group["visibility"].ValueLazyEnumFromString(Category.Visibility);
             LayoutEditorHighlightSelector = group["leHighlightSelector"].ValueLazy<string>();
 
             // Clearing first makes a repeated Load replace the items instead of adding to them.
@@ -105,8 +105,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
             retVal.Add(new JProperty("name", Name));
             retVal.Add(new JProperty("leHighlightSelector", LayoutEditorHighlightSelector));
 
-            // Visibility is written only when it differs from the category's. Load, however, falls
-            // back to All, not to the category's value.
+            // Visibility is written only when it differs from the category's. Load falls
+            // back to the category's value.
             if (Visibility != Category.Visibility)
                 retVal.Add("visibility", Visibility.ToString());
 
