@@ -385,9 +385,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 			if (string.IsNullOrEmpty(UniqueID))
 			{
 				// Without an explicit ID, one is derived from category, group and name.
-				// string.GetHashCode is randomized per process on .NET, so this ID differs between
-				// runs. Math.Abs throws OverflowException if the hash is int.MinValue.
-				var hashCode = Math.Abs($"{(Group == null ? string.Empty : Group.Category.Name)}-{(Group == null ? string.Empty : Group.Name)}-{_name}".GetHashCode());
+				// The hash is widened to long, so Math.Abs cannot overflow on int.MinValue.
+				var hashCode = Math.Abs((long)$"{(Group == null ? string.Empty : Group.Category.Name)}-{(Group == null ? string.Empty : Group.Name)}-{_name}".GetHashCode());
 				UniqueID = hashCode.ToString(CultureInfo.InvariantCulture);
 			}
 
