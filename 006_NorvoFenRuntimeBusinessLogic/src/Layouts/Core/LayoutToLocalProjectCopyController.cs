@@ -30,7 +30,7 @@ public static class LayoutToLocalProjectCopyController
         // is built against an empty path.
         var searchFolders = new FolderScopeController(webProject.Context.GetFolderScopeSearchContext(webProject))
             .GetFolders(FolderScope.Project, FolderKind.Layouts, true);
-        var filter = searchFolders?.First();
+        var filter = searchFolders?.FirstOrDefault();
 
         // Spaces are allowed and case is kept, so the copy's folder name stays close to the name
         // that was typed.
