@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core;
@@ -42,8 +43,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local
     }
 
     /// <summary>
-    /// Rewrites only when the file is missing, the value is null or the length differs. A
-    /// same-length change keeps the old content. Null is written as an empty file.
+    /// Rewrites when the file is missing, the value is null or the content differs; otherwise
+    /// only the file timestamp is refreshed. Null is written as an empty file.
     /// </summary>
     public FileInfo PutFileToCache(string key, byte[] value)
     {
@@ -51,11 +52,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local
       var fc = this.cacheFolder.CombineFile(key);
       if (fc != null)
       {
-        if (!fc.Exists || null == value || fc.Length != value.Length)
+        if (!fc.Exists || null == value || fc.Length != value.Length ||
+            !File.ReadAllBytes(fc.FullName).SequenceEqual(value))
         {
           LogAndTraceHelper.LogInfo("Caching font file: '" + fc.FullName + "'.");
           fc.Directory.CheckCreate();
           DownloadedFontsCacheWriteHelper.WriteAllBytes(fc, value ?? Array.Empty<byte>());
+        }
+        else
+        {
+          fc.LastWriteTime = DateTime.Now;
         }
       }
       return fc;
