@@ -75,7 +75,7 @@ public sealed class WebFontFinalFilesParseController
 
     private WebFontFinalGroupModel doParse(WebFontUrlInformation info, bool onlyModernBrowsers)
     {
-        var cacheKey = info.GetCacheKey();
+        var cacheKey = $"{info.GetCacheKey()}-{(onlyModernBrowsers ? "modern" : "all")}";
 
         // When offline the max age becomes 0 hours; 7 days online gives 168 hours.
         var maxAgeHoures = _backendServerCaller.IsOnline ? maxAgeWebFontsParseInfoDays * 24 : 0;
