@@ -171,8 +171,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering
       var actuallyUsedFonts = new ActuallyUsedFontsController(mProject);
       var tempFonts = new TemporaryUsedFontsController(mProject);
       var used = actuallyUsedFonts.GetAllWebFontsThatNeedToBeIncluded().Union(tempFonts.GetAllWebFontsThatNeedToBeIncluded());
-      // This reads the provider without a null check, unlike the URL list.
-      var allFonts = mProject.Context.WebFontsProvider.AllFonts ?? new List<GoogleFontModel>();
+      // A missing provider or catalogue gives an empty list, as in the URL list.
+      var allFonts = mProject.Context.WebFontsProvider?.AllFonts ?? new List<GoogleFontModel>();
       return used.Select(font => allFonts.FirstOrDefault(af => af.Family.EqualsNoCase(font.Family)))
         .Where(font => font != null)
         .Select(font => font);
