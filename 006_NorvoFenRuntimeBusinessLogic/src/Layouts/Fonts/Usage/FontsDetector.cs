@@ -50,9 +50,9 @@ public static class FontsDetector
 
     private static TextType detectTextType(string text)
     {
-        // This counts as HTML when a '<' comes before the first '>'. If there is no '<', IndexOf
-        // gives -1, which is still less than the index of a '>' that exists.
-        if (text.IndexOf('<') < text.IndexOf('>'))
+        // This counts as HTML when a '<' exists and comes before the first '>'. Text without a
+        // '<' is never taken as HTML.
+        if (text.IndexOf('<') >= 0 && text.IndexOf('<') < text.IndexOf('>'))
         {
             return TextType.Html;
         }
