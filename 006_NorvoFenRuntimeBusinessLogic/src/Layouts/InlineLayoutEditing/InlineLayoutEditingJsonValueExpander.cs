@@ -18,7 +18,7 @@ public sealed class InlineLayoutEditingJsonValueExpander
 	/// Matches #zple(name) or #zple('name') with optional spaces, and captures the name. A name
 	/// cannot contain a quote or a closing parenthesis.
 	/// </summary>
-	private static Regex Rx { get; } = new Regex("#zple\\(\\s*\\'?([^'\\)]+)\\'?\\s*\\)");
+	private static Regex Rx { get; } = new Regex("#zple\\(\\s*\\'?([^'\\)]+?)\\'?\\s*\\)");
 
 	private const string Searchpattern = "#zple\\(\\s*\\'?([^'\\)]+)\\'?\\s*\\)";
 
