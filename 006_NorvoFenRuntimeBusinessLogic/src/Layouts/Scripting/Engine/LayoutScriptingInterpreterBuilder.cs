@@ -89,9 +89,9 @@ internal static class LayoutScriptingInterpreterBuilder
         // Absolute and relative units (https://developer.mozilla.org/en-US/docs/Web/CSS/CSS_Values_and_Units/CSS_Units_and_Values)
         result = Regex.Replace(result, @"([^'])([\x16\-+]{0,1}[0-9\.]+(?:%|px|pt|pc|in|mm|cm|em|ex|deg))([^'])", "$1'$2'$3", RegexOptions.IgnoreCase);
 
-        // The alternation is not grouped, so the word boundaries apply only to "black" and "aqua";
-        // the colour words also match inside longer words.
-        result = Regex.Replace(result, @"([^'])(\bblack|silver|gray|white|transparent|maroon|red|purple|fuchsia|green|lime|olive|yellow|navy|blue|teal|aqua\b)([^'])", "$1'$2'$3", RegexOptions.IgnoreCase);
+        // The alternation is grouped, so the word boundaries apply to every colour word;
+        // the colour words do not match inside longer words.
+        result = Regex.Replace(result, @"([^'])(\b(?:black|silver|gray|white|transparent|maroon|red|purple|fuchsia|green|lime|olive|yellow|navy|blue|teal|aqua)\b)([^'])", "$1'$2'$3", RegexOptions.IgnoreCase);
 
         // NOTE: iif is not a valid function in JavaScript, so add it.
         result = Regex.Replace(result, @"\biif\b", "this.iif", RegexOptions.Singleline);
