@@ -33,7 +33,7 @@ public static class ColorTools
                     (double)color.R,
                     color.G,
                     color.B,
-                    color.A);
+                    color.A / 255.0);
                 return true;
 
             case HslColor hslColor:
