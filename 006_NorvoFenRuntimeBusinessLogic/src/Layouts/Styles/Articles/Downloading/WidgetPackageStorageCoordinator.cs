@@ -79,7 +79,10 @@ public static class WidgetPackageStorageCoordinator
             // Runs after both success and failure; a backup left in place means the new version is
             // now active.
             tryDeleteDirectory(stagingFolder, "Staging");
-            tryDeleteDirectory(backupFolder, "Backup");
+            if (Directory.Exists(destinationFolder.FullName))
+            {
+                tryDeleteDirectory(backupFolder, "Backup");
+            }
         }
     }
 
