@@ -371,6 +371,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesCaching
 				return;
 
 			syncFill( );
+			_allLoadedWait.Set( );
 		}
 
 		/// <summary>
