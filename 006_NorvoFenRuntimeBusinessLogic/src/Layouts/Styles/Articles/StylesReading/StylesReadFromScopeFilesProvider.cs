@@ -103,13 +103,14 @@ internal sealed class StylesReadFromScopeFilesProvider
         // same provider don't both read the files.
         lock (_thisLock) // make thread-safe
         {
-            // The key holds project folder, layout and adapter behavior but not allowDuplicates. A
-            // list cached with one setting is returned for the other.
+            // The key holds project folder, layout, adapter behavior and allowDuplicates, so lists
+            // cached with different settings are kept apart.
             var cacheKey = MemCacheHelper.MakeKey(
                 (_searchContext ?? throw new Exception("Suchkontext ist NULL.")).WebProject?.BaseFolderPath,
                 _searchContext.MakeKeyPreferLayout(),
                 "GetAllArticleStyles",
-                wantRunLegacyInMemoryAdapter
+                wantRunLegacyInMemoryAdapter,
+                allowDuplicates
                 );
             var res1 = _searchContext.CachingEnvironment?.MemCacheManager?.GetData(cacheKey) as IEnumerable<WebArticleStyle>;
             if (res1 is not null)
