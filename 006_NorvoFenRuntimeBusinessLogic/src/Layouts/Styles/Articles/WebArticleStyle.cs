@@ -83,6 +83,8 @@ public class WebArticleStyle : IArticleStyleLike, IOnPageInsertable, IStyleDefau
         this.ExtendedJson = source.ExtendedJson;
 
         this._assets = source._assets.ToList();
+        this._attributes.Clear();
+        this._attributes.AddRange(source._attributes);
         this._bitmapImageBytes = source._bitmapImageBytes;
         this._svgImageBytes = source._svgImageBytes;
         this.LoadedFromJsonFilePath = source.LoadedFromJsonFilePath;
