@@ -133,7 +133,7 @@ internal static class WebArticleStyleJsonDefaultsHelper
 		}
 
 		// Null and an empty string count as equal here, so an empty value matches a null default.
-		if ((string.IsNullOrEmpty(value as string)) && (string.IsNullOrEmpty(def as string)))
+		if ((value is null or string) && (def is null or string) && (string.IsNullOrEmpty(value as string)) && (string.IsNullOrEmpty(def as string)))
 		{
 			return true;
 		}
