@@ -125,9 +125,10 @@ public class WebStyleManager : WebManagerBase
 	{
 		// GetCategories is called first so _categories is never null; this may read the files only
 		// to clear them right away.
+		var newCategories = categories.ToList();
 		_categories = GetCategories();
 		_categories.Clear();
-		_categories.AddRange(categories);
+		_categories.AddRange(newCategories);
 		IEnumerable<WebStyleRootCategoryCollectionExtensions.ScopeInfo>? scopeInfos =
 			_categories.GetScopeInfos(_context.SearchContext ?? throw new Exception("Suchkontext ist NULL."));
 		// One categories file is written per scope, holding only that scope's categories and
@@ -321,8 +322,9 @@ public class WebStyleManager : WebManagerBase
 	public IEnumerable<WebArticleStyle> GetValidArticleStylesIntelli(
 		string? categoryName, string[]? validStyleNames = null)
 	{
-		// A null or empty name list means all style names are checked, with duplicates removed.
-		if ((validStyleNames == null) || (validStyleNames.Length <= 0))
+		// A null or empty name list, or one holding the wildcard, means all style names are checked,
+		// with duplicates removed.
+		if ((validStyleNames == null) || (validStyleNames.Length <= 0) || validStyleNames.Contains(WildCard))
 		{
 			validStyleNames = getAllArticleStyleNames();
 		}
