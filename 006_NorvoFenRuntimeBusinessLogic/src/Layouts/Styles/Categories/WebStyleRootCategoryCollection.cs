@@ -63,10 +63,12 @@ public class WebStyleRootCategoryCollection : List<WebStyleRootCategory>
         if (categories != null)
         {
             // Every element of "categories" must be a JSON object, otherwise the cast throws.
+            var index = 0;
             foreach (JObject category in categories)
             {
                 var cat = new WebStyleRootCategory();
                 cat.LoadFromJson(category);
+                cat.OrderPosition = index++;
                 Add(cat);
             }
         }
