@@ -41,12 +41,12 @@ static class WebStyleRootCategoryCollectionExtensions
             };
 
             // Without a loaded file, uses "categories.json" in the first widgets folder of this
-            // scope, searching local folders first. First throws if no folder has this scope.
+            // scope, searching local folders first. Stays null if no folder has this scope.
             if (si.JsonFilePath == null)
             {
                 var searchHelper = new FolderScopeSearchHelper(searchContext);
                 si.JsonFilePath = searchHelper.GetFolders(FolderKind.Widgets, FolderSortOrder.LocalFirst)
-                    .Folders.First(f => f != null && f.Scope == si.Scope)
+                    .Folders.FirstOrDefault(f => f != null && f.Scope == si.Scope)
                     ?.Folders?.Select(f => f.CombineFile("categories.json")).FirstOrDefault();
             }
 
