@@ -826,6 +826,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
                     if (newSubFieldDefinition != null)
                     {
                         newSubFieldDefinition.LoadFromJson(fieldjo, folderPath);
+                        newSubFieldDefinition.Parent = this;
                         // Child positions count from 0 in file order, while AddFieldDefinition
                         // counts from 1, so the two paths give different numbering for the same
                         // order.
