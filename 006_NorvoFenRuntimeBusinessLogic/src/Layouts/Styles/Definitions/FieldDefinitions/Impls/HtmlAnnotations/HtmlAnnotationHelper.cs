@@ -74,7 +74,7 @@ public static class HtmlAnnotationHelper
 			}
 			if (liveOtherValues == null)
 			{
-				return result;
+				return ExpandOnlineCommandUrl(env, result);
 			}
 			// Each pass swaps one placeholder for its live value and then continues the search
 			// after the inserted value, so a value holding "{context-item-" is not expanded again.
