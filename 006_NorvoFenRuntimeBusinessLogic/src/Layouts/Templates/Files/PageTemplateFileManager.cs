@@ -214,10 +214,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
                 .Where(f => !f.Extension.EndsWith(".json")).ToArray()
                 .Select<FileInfo, PageTemplateInfo>(f => doGetPageTemplateInfo(project.Context, f))
                 .ToArray();
-            // The cached array may contain null entries; the filtering below is done again on each
-            // miss, but a cache hit returns the stored array unfiltered.
-            project.Context?.CachingEnvironment?.MemCacheManager?.SetData(key, pti);
+            // Null entries are filtered out before the array is cached, so a cache hit returns the
+            // same filtered array.
             var result = pti.Where(x => x != null).Select(x => x!).ToArray();
+            project.Context?.CachingEnvironment?.MemCacheManager?.SetData(key, result);
             return result;
         }
 
