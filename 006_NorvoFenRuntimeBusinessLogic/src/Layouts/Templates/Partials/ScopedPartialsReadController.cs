@@ -21,13 +21,12 @@ public sealed class ScopedPartialsReadController
 	}
 
 	/// <summary>
-	/// Cached per project, keyed by the path and the layout folder; a null layout contributes a
-	/// null key part, so a call without a layout shares its cache entry no matter which layout the
-	/// context holds.
+	/// Cached per project, keyed by the path, the layout folder and the article; a null layout
+	/// falls back to the layout the context holds, so each context layout gets its own entry.
 	/// </summary>
 	public Partial ReadRelativeFilePath(string includeRelativeFilePath, Layout layout = null, bool throwIfNotFound = true)
 	{
-		var cacheKey = MemCacheHelper.MakeKey(nameof(ScopedPartialsReadController), "ReadRelativeFilePath", includeRelativeFilePath, layout?.BaseFolderPath.FullName);
+		var cacheKey = MemCacheHelper.MakeKey(nameof(ScopedPartialsReadController), "ReadRelativeFilePath", includeRelativeFilePath, (layout ?? this._searchContext.Layout)?.BaseFolderPath.FullName, this._searchContext.Article?.ID ?? 0);
 		var cachedPartial = _searchContext.WebProject?.Context?.CachingEnvironment?.MemCacheManager?.GetData(cacheKey, null) as Partial;
 		if (cachedPartial != null)
 		{
