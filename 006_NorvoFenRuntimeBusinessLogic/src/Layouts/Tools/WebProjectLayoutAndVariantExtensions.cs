@@ -143,11 +143,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Tools
 		}
 
 		/// <summary>
-		/// Only the first subfolder is checked; if it is not a valid variant folder, the result is
-		/// null even when later folders are valid.
+		/// The first subfolder that is a valid variant folder is returned; the result is
+		/// null when no subfolder is valid.
 		/// </summary>
 		public static LayoutVariant GetFirstVariant(this Layout layout)
-			=> layout.VariantsFolderPath.SafeGetDirectories().FirstOrDefault() is {} dir && LayoutSelectionController.IsValidVariantFolder(dir)
+			=> layout.VariantsFolderPath.SafeGetDirectories().FirstOrDefault(d => LayoutSelectionController.IsValidVariantFolder(d)) is {} dir
 				? new LayoutVariant(dir)
 				: default(LayoutVariant);
 	}
