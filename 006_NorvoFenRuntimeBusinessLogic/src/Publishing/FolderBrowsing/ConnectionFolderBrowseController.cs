@@ -113,10 +113,13 @@ public sealed class ConnectionFolderBrowseController
                 break;
         }
 
-        // The message goes to the "Publish" log through password protection, and also to the
-        // general trace.
+        // The message goes to the "Publish" log through password protection, and, except for
+        // sent commands, also to the general trace.
         LogCentral.Current["Publish"].PasswordProtection().Info("{0} {1}", sLogMessage, args.Message);
-        LogAndTraceHelper.LogInfo(sLogMessage + " " + args.Message);
+        if (args.Direction != DirectionType.FromClient)
+        {
+            LogAndTraceHelper.LogInfo(sLogMessage + " " + args.Message);
+        }
     }
 
     private Task<FolderBrowseResultItem[]> doBrowseFtpAsync(string startFolder, Cancelable cancelable, bool allowRoot, CancellationToken cancellationToken)
