@@ -40,7 +40,7 @@ sealed class ServerFileModifyProcessorUrlRewriteConfiguration : ServerFileModify
 
         remoteFolderPath = ZspPathHelper.CombineVirtual(remoteFolderPath, remoteRelativeFolderPath);
 
-        var remoteFilePath = ZspPathHelper.CombineVirtual(remoteFolderPath, remoteRelativeFilePath);
+        var remoteFilePath = ZspPathHelper.CombineVirtual(publishingServer.ServerFolder, remoteRelativeFilePath);
 
         var fileExistsResult = await publishingEngine.FileExistsAsync(
             new FileExistsInformation
