@@ -326,7 +326,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                 _gui?.Log(LogLevel.Info, msg);
             }
         }
-        public async Task<object> GetPublishingEngineImplementationAsync(CancellationToken cancellationToken = default) { return (await GetPublishingEngineAsync(cancellationToken).ConfigureAwait(false)).GetImplementation(); }
+        public async Task<object> GetPublishingEngineImplementationAsync(CancellationToken cancellationToken = default) { return (await GetPublishingEngineAsync(cancellationToken).ConfigureAwait(false))?.GetImplementation(); }
         public async Task ProcessAsync(PublishEngineParameterInfo pi, CancellationToken cancellationToken = default) {
             cancellationToken.ThrowIfCancellationRequested();
 
@@ -470,7 +470,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing {
                     jobs = null;
                 }
 
-                await new ProducerHostingServerInformationFetcher(this, _project).FetchAndStoreAsync(_project.SettingsPublishing.PublishingServer.ProducerHostingSettings.DesiredSubdomain,cancellationToken).ConfigureAwait(false);
+                await new ProducerHostingServerInformationFetcher(this, _project).FetchAndStoreAsync(publishingServer.ProducerHostingSettings.DesiredSubdomain,cancellationToken).ConfigureAwait(false);
 
                 if (_events != null) {
                     var pe = new PublishedEventArgs();
