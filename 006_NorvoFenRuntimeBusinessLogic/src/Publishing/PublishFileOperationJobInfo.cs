@@ -129,8 +129,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
     public string RelativePath => _path;
 
     /// <summary>
-    /// Reading this parses the raw XML loaded from the database the first time. Until then, Store
-    /// would write the dictionary field, which may still be null.
+    /// Reading this parses the raw XML loaded from the database the first time.
     /// </summary>
     public StringStringDictionary DynamicSettings
     {
@@ -231,9 +230,8 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
         base.Store(row);
         row["Date"] = DBHelper.WriteField(_date);
         row["Path"] = DBHelper.WriteField(_path);
-        // Uses the parsed dictionary field. Settings that were loaded but never read are still raw
-        // XML at this point, so they are not written back.
-        row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(_dynamicSettings));
+        // Uses the parsed dictionary, reading any raw XML loaded earlier first.
+        row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(DynamicSettings));
         row["Type"] = DBHelper.WriteField((int)_operationType);
     }
 
@@ -282,9 +280,9 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
             _date = publishFileOperationJobInfo._date;
             _path = publishFileOperationJobInfo._path;
             _allowDuplicatesInDB = publishFileOperationJobInfo._allowDuplicatesInDB;
-            // Copies the raw XML rather than the parsed dictionary. Settings changed on the source
-            // after parsing are not carried over.
-            _rawDynamicSettingsXml = publishFileOperationJobInfo._rawDynamicSettingsXml;
+            // Copies the current settings of the source as XML, so the copy has its own dictionary.
+            _rawDynamicSettingsXml = WebEntityBase.StoreDynamicSettings(publishFileOperationJobInfo.DynamicSettings);
+            _dynamicSettings = null;
         }
     }
 
