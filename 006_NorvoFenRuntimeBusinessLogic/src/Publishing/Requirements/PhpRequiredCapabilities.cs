@@ -58,7 +58,7 @@ public sealed class PhpRequiredCapabilities
                 minVersion = cap.MinimumVersion;
             }
 
-            if (cap.MaximumVersion < maxVersion)
+            if (cap.MaximumVersion > new System.Version() && (maxVersion == new System.Version() || cap.MaximumVersion < maxVersion))
             {
                 maxVersion = cap.MaximumVersion;
             }
