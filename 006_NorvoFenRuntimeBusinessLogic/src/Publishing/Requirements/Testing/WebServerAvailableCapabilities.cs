@@ -150,8 +150,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements.Testing
 		}
 
 		/// <summary>
-		/// CopyFrom copies the per-app views as they are, so the clone's views still read from this
-		/// instance as their owner.
+		/// CopyFrom builds fresh per-app views, so the clone's views read from the clone as their
+		/// owner.
 		/// </summary>
 		public WebServerAvailableCapabilities Clone()
 		{
@@ -224,7 +224,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements.Testing
 		{
 			AvailableAppCapabilities = other.AvailableAppCapabilities == null
 				? null
-				: new List<WebServerAvailableAppCapability>(other.AvailableAppCapabilities).ToArray();
+				: other.Reqs.AppCapabilities
+					.Select(cap => new WebServerAvailableAppCapability(cap.AppName, this, cap))
+					.ToArray();
 			HasTestedPhpServer = other.HasTestedPhpServer;
 			HasFileSystemWritePermissionsFromWithinPhp = other.HasFileSystemWritePermissionsFromWithinPhp;
 			PhpServerVersionRaw = other.PhpServerVersionRaw;
