@@ -222,8 +222,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements.Testing
 		string getPhpContent(WebServerRequiredCapabilities capabilities, string serverFolder)
 		{
 			string result = Resources.SR_PhpCheckPageHtml;
-			// Needs at least one write-permission folder. Only the first is put into the page.
-			string firstRelativeFolder = capabilities.PhpWritePermissions[0].Folder;
+			// Only the first write-permission folder is put into the page. With none, an empty folder is used.
+			string firstRelativeFolder = capabilities.PhpWritePermissions.Length > 0
+				? capabilities.PhpWritePermissions[0].Folder
+				: string.Empty;
 			result = result.Replace("{Unique}", _unique);
 			result = result.Replace("{RelativeFolderOnServer}", firstRelativeFolder.TrimEnd('/'));
 			result = result.Replace("{AbsoluteFolderOnServer}",
