@@ -266,7 +266,7 @@ public class WebServerRequirementsTestController
     private string getPhpContent(PhpRequiredCapabilities capabilities, string serverFolder)
     {
         string text = Resources.SR_PhpCheckPageHtml;
-        string[] folderWritePermissions = capabilities.MergedRequirements.FolderWritePermissions;
+        string[] folderWritePermissions = capabilities?.MergedRequirements.FolderWritePermissions;
         string relativeFolder = folderWritePermissions?.FirstOrDefault();
         return text.Replace("{Unique}", _unique).Replace("{RelativeFolderOnServer}", relativeFolder?.TrimEnd('/') ?? string.Empty).Replace("{AbsoluteFolderOnServer}", (relativeFolder == null) ? string.Empty : makeFullRemoteFolderPath(serverFolder, relativeFolder)?.TrimEnd('/'));
     }
