@@ -228,10 +228,9 @@ public sealed class ConnectionTestController
             return false;
         }
 
-        var wwwUri =
-            new Uri(www);
-
-        var host = wwwUri.DnsSafeHost;
+        var host = Uri.TryCreate(www, UriKind.Absolute, out var wwwUri)
+            ? wwwUri.DnsSafeHost
+            : www;
 
         try
         {
@@ -287,7 +286,7 @@ public sealed class ConnectionTestController
                     break;
             }
 
-            LogCentral.Current["Publish"].PasswordProtection(false).Info("{0} {1}", directionStr, args.Message);
+            LogCentral.Current["Publish"].PasswordProtection(true).Info("{0} {1}", directionStr, args.Message);
 
             LogAndTraceHelper.LogInfo(directionStr + " " + args.Message);
         }
