@@ -50,9 +50,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Razor
 			// are serialised.
 			lock (ThreadLock)
 			{
-				if (_everCompiled.Add(templateKey))
+				if (_everCompiled.Add(templateKey + "|" + _model.GetType().AssemblyQualifiedName))
 				{
-					// Compiles once per key; ResetEverCompiled makes the next run compile again.
+					// Compiles once per key and model type; ResetEverCompiled makes the next run compile again.
 					_service.Value.Compile(text, templateKey, _model.GetType());
 				}
 
