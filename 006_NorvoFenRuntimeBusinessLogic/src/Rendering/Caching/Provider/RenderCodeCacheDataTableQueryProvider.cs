@@ -109,9 +109,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 
 		/// <summary>
 		/// Pushes all added, changed and deleted rows to the database through one adapter update.
-		/// Nothing is written when the table is unloaded, empty or the project is not loaded. An
-		/// empty table is kept as it is, so rows removed from it since the last load reach the
-		/// database only once a later Flush runs on a non-empty table.
+		/// Nothing is written when the table is unloaded, empty or the project is not loaded. Rows
+		/// marked deleted still count, so their deletion reaches the database.
 		/// </summary>
 		internal override void Flush()
 		{
@@ -207,9 +206,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 		{
 			lock (_cacheLock)
 			{
-				// Clearing rows removes them without marking them deleted, so a following Flush
-				// does not delete them in the database.
-				allCachingTable.Rows.Clear();
+				// Each row is marked deleted, so a following Flush deletes them in the database.
+				foreach (DataRow row in allCachingTable.Select())
+				{
+					row.Delete();
+				}
 			}
 		}
 
@@ -430,9 +431,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 				{
 					foreach (DataRow rowToDelete in rowsToDelete)
 					{
-						// Remove detaches the rows, so Flush does not delete them in the database
-						// either.
-						allCachingTable.Rows.Remove(rowToDelete);
+						// Delete marks the rows deleted, so Flush deletes them in the database too.
+						rowToDelete.Delete();
 					}
 				}
 			}
@@ -468,14 +468,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 		}
 
 		/// <summary>
-		/// Built once over the first loaded table and sorted by MergedName so Find can search it.
-		/// It is never rebuilt when the table is replaced.
+		/// Built over the loaded table and sorted by MergedName so Find can search it.
+		/// It is rebuilt whenever the table is replaced.
 		/// </summary>
 		private DataView mergedNameView
 		{
 			get
 			{
-				if (_mergedNameView == null)
+				if (_mergedNameView == null || _mergedNameView.Table != allCachingTable)
 				{
 					_mergedNameView = new DataView(allCachingTable);
 					_mergedNameView.Sort = "MergedName";
