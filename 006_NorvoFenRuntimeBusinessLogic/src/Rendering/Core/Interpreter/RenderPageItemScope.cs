@@ -122,9 +122,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core.Interpreter
 		{
 			get
 			{
-				// Reads the current grid item first; this throws when the grid has no current
-				// item.
-				if (_realRenderGrid.CurrentGridItem.DatabaseItem != null)
+				// Reads the current grid item first; null when the grid has no current item.
+				if (_realRenderGrid.CurrentGridItem != null && _realRenderGrid.CurrentGridItem.DatabaseItem != null)
 					return new WebDatabaseItemScriptObject(Host, _realScriptContext, _realRenderGrid.CurrentGridItem.DatabaseItem);
 				return null;
 			}
@@ -273,6 +272,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core.Interpreter
 					{
 						new MyTuple<string, string>("article_", "CurrentArticle"),
 						new MyTuple<string, string>("database_", "CurrentDatabase"),
+						new MyTuple<string, string>("databaseItem_", "CurrentDatabaseItem"),
 						new MyTuple<string, string>("grid_", "CurrentGrid"),
 						new MyTuple<string, string>("page_", "CurrentPage"),
 						new MyTuple<string, string>("pageItem_", "CurrentPageItem"),
