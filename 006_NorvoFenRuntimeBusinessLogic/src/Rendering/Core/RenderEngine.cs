@@ -296,10 +296,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 						{
 							foreach (int pageID in parameterInfo.PageIDs)
 							{
-								// A page ID that resolves to null is passed straight on to
-								// createPage, which reads page.IsProjectFolder.
+								// A page ID that resolves to null is skipped, since createPage
+								// reads page.IsProjectFolder.
 								WebPage page = this.WebProject.PageManager.GetPageByID(pageID, DataCacheUsage.UseCache);
-								this.createPage(page);
+								if (page != null)
+								{
+									this.createPage(page);
+								}
 							}
 						}
 						if (this._plugIn != null)
