@@ -222,8 +222,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
             // one receives the output of the previous one as its rendered text.
             if (_scriptsToRunOnFinishedPage.Count > 0)
             {
-                foreach (string item in _scriptsToRunOnFinishedPage)
+                for (int i = 0; i < _scriptsToRunOnFinishedPage.Count; i++)
                 {
+                    string item = _scriptsToRunOnFinishedPage[i];
                     // Note that we must render also the item so that all tags within the 
                     // string are rendered.
                     plainText = runScriptOnFinishedPage(unescapeScript(item), plainText, page);
