@@ -89,7 +89,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
                 var info = _protects[key];
                 html = string.IsNullOrEmpty(info.RegexPattern)
                     ? html.Replace(key, info.Value)
-                    : Regex.Replace(html, info.RegexPattern, info.Value, RegexOptions.IgnoreCase);
+                    : Regex.Replace(html, info.RegexPattern, m => info.Value, RegexOptions.IgnoreCase);
             }
             return html;
         }
