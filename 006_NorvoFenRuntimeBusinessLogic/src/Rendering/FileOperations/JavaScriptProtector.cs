@@ -90,7 +90,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                 }
                 else
                 {
-                    html = Regex.Replace(html, v.RegexPattern, v.Value, RegexOptions.IgnoreCase);
+                    html = Regex.Replace(html, v.RegexPattern, m => v.Value, RegexOptions.IgnoreCase);
                 }
             }
 
