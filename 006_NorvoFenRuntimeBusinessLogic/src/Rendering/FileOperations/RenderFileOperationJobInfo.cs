@@ -462,10 +462,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         updater?.Open(new DataCacheInformation("RenderFileOperationJob"), selectCommand);
 
                         System.Data.DataRow row = updater?.CheckGetOrAddNewRow();
-                        // Store(row) runs even when the updater is null and row is therefore null;
-                        // the overload below then copies values from Source and writes to that
+                        // Store(row) is skipped when the updater is null and row is therefore null;
+                        // otherwise the overload below copies values from Source and writes to that
                         // row.
-                        Store(row);
+                        if (row != null)
+                        {
+                            Store(row);
+                        }
 
                         // The updater may replace the ID with the key assigned by the database, so
                         // ID is read back after Update.
@@ -498,9 +501,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
             // column is never left empty.
             row["OutputFlavor"] = DBHelper.WriteField((int)(_storeInformation == null ? StoreInformation.All.OutputFlavor : _storeInformation.OutputFlavor));
             row["Type"] = DBHelper.WriteField((int)_operationType);
-            // Writes _dynamicSettings directly without first parsing the raw XML; if the settings
-            // were never read since Load, the value passed here is whatever the field holds at
-            // that point.
+            // Parses any pending raw XML first, so settings never read since Load are written
+            // back rather than lost.
+            this.checkReadRawDynamicSettingsXml();
             row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(_dynamicSettings));
         }
 
