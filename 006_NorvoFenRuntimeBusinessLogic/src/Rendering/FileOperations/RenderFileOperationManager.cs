@@ -870,7 +870,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                         FileOperationOriginalType.PlainFileOperation, filePath.Name);
                     job.StoreInformation = _storeInformation?.CloneAsOutputFlavor(outputFlavor);
                     job.OperationType = RenderFileOperationType.Delete;
-                    job.AbsolutePath1 = filePath.Name;
+                    job.AbsolutePath1 = filePath.FullName;
 
                     job.Store();
                 }
