@@ -136,9 +136,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations
                 return html;
             }
 
-            foreach (string key in _protects.Keys)
+            // Restore in reverse order so placeholders nested inside later blocks are resolved too.
+            List<string> keys = new List<string>(_protects.Keys);
+            for (int i = keys.Count - 1; i >= 0; i--)
             {
-                html = html.Replace(key, _protects[key]);
+                html = html.Replace(keys[i], _protects[keys[i]]);
             }
 
             if (!string.IsNullOrEmpty(_beforeDocumentStart))
