@@ -30,6 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
             // Seeded from the context so AreaName is set before FillFromParameters runs, which
             // overwrites it with the template's "area-name".
             AreaName = context.AreaName;
+            NewContext = context;
         }
 
         // ------------------------------------------------------------
@@ -56,8 +57,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
         #region public override RenderingContext Context
         public override RenderingContext Context
         {
-            // Callers see NewContext, so Context stays null until FillFromParameters has run and
-            // set it.
+            // Callers see NewContext, which starts as the constructor's context and is updated
+            // when FillFromParameters runs.
             get { return NewContext; }
         } 
         #endregion
