@@ -95,8 +95,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
             _itemTemplateActive = TemplateProject.ItemTemplateManager.GetItemTemplate(_itemTemplateActiveName, ItemTemplateType.Navigation);
             _itemTemplateOpen = TemplateProject.ItemTemplateManager.GetItemTemplate(_itemTemplateOpenName, ItemTemplateType.Navigation);
 
-            // Missing item templates only log a warning; FormatGridItem later reads them without a
-            // null check.
+            // Missing item templates only log a warning; FormatGridItem renders their entries as
+            // empty text.
             if (EmptyHelper.IsNullOrEmpty(_itemTemplateInactive))
             {
                 Log.LogWarning(String.Format(Resources.Str_RenderTopMenuItem_TheInactiveMenuEntryWasNotFound, _itemTemplateInactiveName));
@@ -141,7 +141,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
         {
             if (CurrentGridItem == null)
             {
-                return _itemTemplateInactive.EmptyItemCode;
+                return _itemTemplateInactive != null ? _itemTemplateInactive.EmptyItemCode : String.Empty;
             }
 
             // A page on the current navigation path that is not the current page gets the open
@@ -160,6 +160,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids
             else
             {
                 itemTemplateUsed = _itemTemplateInactive;
+            }
+
+            if (itemTemplateUsed == null)
+            {
+                return String.Empty;
             }
 
             string text = itemTemplateUsed.TextCode;
