@@ -64,10 +64,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Macros
                         if (parameterName == "last_change")
                         {
                             DateTime lastChangeDate = WebPage.ModifyDate;
-                            // The quote characters in the format are treated as literal delimiters
-                            // by DateTime.ToString, so 'yyyy' yields '2024' with quotes, which the
-                            // next line strips.
-                            macroProcessedValue = lastChangeDate.ToString(parameterValue);
+                            // The quote characters in the format would be treated as literal
+                            // delimiters by DateTime.ToString, so they are removed before formatting.
+                            macroProcessedValue = lastChangeDate.ToString(parameterValue.Trim('\''));
                             macroProcessedValue = macroProcessedValue.Trim('\'');
                         }
                         else if (parameterName == "url_absolute")
