@@ -79,6 +79,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Macros
                         // Replaced opening tags are gone from the text, so the next search cannot
                         // pair them again.
                         textToProcess = textBefore + replaceStartCode + textAfter;
+                        // Moves the search start to just past the inserted end code in the updated text.
+                        indexEndTag += replaceEndCode.Length + replaceStartCode.Length - match.Length - 1;
                     }
                 }
             }
