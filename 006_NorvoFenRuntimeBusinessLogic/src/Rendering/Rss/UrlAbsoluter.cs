@@ -242,7 +242,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                 // is imported several times.
                 foreach (string oldLink in measuredLinks.Keys)
                 {
-                    string search = string.Format(@"\b{0}\b", StringHelper.EscapeRXCharacters(oldLink));
+                    string search = string.Format(@"(?<!\w){0}(?!\w)", StringHelper.EscapeRXCharacters(oldLink));
                     html = Regex.Replace(html, search, measuredLinks[oldLink].ToString(), RegexOptions.IgnoreCase);
                 }
             }
