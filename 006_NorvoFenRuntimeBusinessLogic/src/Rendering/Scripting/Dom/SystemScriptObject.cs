@@ -129,7 +129,7 @@ public class SystemScriptObject : BaseScriptObject
         bool existedBefore = file.SafeExists();
         file.Directory?.Create();
         File.AppendAllText(file.FullName, (content ?? string.Empty).ToString());
-        if (existedBefore)
+        if (!existedBefore)
         {
             notifyFileCreated(filePath);
         }
