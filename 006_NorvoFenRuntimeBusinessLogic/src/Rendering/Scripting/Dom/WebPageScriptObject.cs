@@ -855,7 +855,7 @@ public class WebPageScriptObject : BaseScriptObject
         // always reload their values.
         if (pageId > 0)
             RenderingContext?.Shared?.SetPageValuesWithInherited(pageId, values);
-        return values;
+        return values == null ? null : new StringObjectDictionary(values);
     }
 
     private StringObjectDictionary addArtificials(StringObjectDictionary? values)
