@@ -60,11 +60,16 @@ public static class RenderingInterpreter
             {
                 globalScriptObject.RenderingContext = renderingContext;
 
-                // When GuardEngineRun throws, this restore line is skipped and the swapped-in
-                // context stays on the global object.
-                RenderingInterpreterHelper.GuardEngineRun(engine, runString, renderingContext, runString);
-
-                globalScriptObject.RenderingContext = renderContextBak;
+                // The restore runs in the finally block, so it also happens when GuardEngineRun
+                // throws.
+                try
+                {
+                    RenderingInterpreterHelper.GuardEngineRun(engine, runString, renderingContext, runString);
+                }
+                finally
+                {
+                    globalScriptObject.RenderingContext = renderContextBak;
+                }
             }
 
             string? result = renderingContext.ScriptEngineInfo?.ScriptEngineResult.ToString();
