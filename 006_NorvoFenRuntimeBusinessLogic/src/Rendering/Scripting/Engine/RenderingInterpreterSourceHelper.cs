@@ -164,8 +164,8 @@ internal static class RenderingInterpreterSourceHelper
 
         int ignoreBlockStartIndex = 0;
         // Block starts are paired in order with the next End line whose level after closing equals
-        // i. Line numbers are 1-based, so MatchingIgnoreBlockEndLineNumber is the list index plus
-        // one.
+        // the level before the start. Line numbers are 1-based, so MatchingIgnoreBlockEndLineNumber
+        // is the list index plus one.
         for (int i = 0; i < ignoresCount; i++)
         {
             bool ignoreBlockStartFound = false;
@@ -186,17 +186,19 @@ internal static class RenderingInterpreterSourceHelper
 
             /// Nun sind wir am BlockStart angekommen
 
+            int levelBeforeStart = ignoreBlockStartIndex > 0 ? lineInfos[ignoreBlockStartIndex - 1].IgnoreLevel : 0;
             int ignoreBlockEndIndex = ignoreBlockStartIndex;
             for (; ignoreBlockEndIndex < lineInfos.Count; ignoreBlockEndIndex++)
             {
-                if (lineInfos[ignoreBlockEndIndex].IgnoreBlockEnd && lineInfos[ignoreBlockEndIndex].IgnoreLevel == i)
+                if (lineInfos[ignoreBlockEndIndex].IgnoreBlockEnd && lineInfos[ignoreBlockEndIndex].IgnoreLevel == levelBeforeStart)
                 {
                     lineInfos[ignoreBlockStartIndex].MatchingIgnoreBlockEndLineNumber = ignoreBlockEndIndex + 1;
 
-                    ignoreBlockStartIndex = ignoreBlockEndIndex + 1;
                     break;
                 }
             }
+
+            ignoreBlockStartIndex++;
         }
 
         if (errorInLine > 0)
