@@ -79,9 +79,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Supplemental.FreewareVersionNo
                 _random.Next(0, _fetched?.LinkDestinations?.Length ?? 0);
 
             var anchorText =
-                _fetched?.AnchorTexts?[indexAnchorText];
+                _fetched?.AnchorTexts?.Length > 0 ? _fetched?.AnchorTexts?[indexAnchorText] : null;
             var linkOption =
-                _fetched?.LinkDestinations?[indexLinkOption];
+                _fetched?.LinkDestinations?.Length > 0 ? _fetched?.LinkDestinations?[indexLinkOption] : null;
 
             string? html =
                 _fetched?.AnchorTemplate?.Replace(@"{url}", string.IsNullOrEmpty(anchorText?.Url) ? linkOption?.Url : anchorText?.Url)
