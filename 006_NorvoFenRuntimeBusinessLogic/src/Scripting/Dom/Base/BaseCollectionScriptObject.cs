@@ -10,7 +10,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Base
     /// <summary>
     /// BaseCollection-class
     /// </summary>
-    [SuppressMessage("SeldaNo.Reviewer.LengthyStrings")]
+    [SuppressMessage("SeldaNo.Reviewer", "LengthyStrings")]
     [ComVisible(true)]
     public abstract class BaseCollectionScriptObject : ArrayList, IScriptObject
     {
