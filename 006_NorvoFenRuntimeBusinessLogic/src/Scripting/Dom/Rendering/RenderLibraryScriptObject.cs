@@ -94,8 +94,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Rendering
 		/// </remarks>
 		public object VersioningVersion
 		{
-			// A fresh object on every call, so no two reads of this property are ever equal.
-			get { return new object(); }
+			// The same comparable value on every call, so reads of this property are equal.
+			get { return 1; }
 		}
 		#endregion IScriptObject Members
 
