@@ -109,7 +109,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web
 
 		public void Store()
 		{
-			_associatedObject.Delete(RealScriptContext.ContextStoreInformation);
+			_associatedObject.Store(RealScriptContext.ContextStoreInformation);
 		}
 
 		public void Delete()
