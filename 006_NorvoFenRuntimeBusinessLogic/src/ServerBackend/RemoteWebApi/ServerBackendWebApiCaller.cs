@@ -408,6 +408,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi
                 // Every exception is wrapped, including a backend exception thrown by the block
                 // above. A WebException anywhere in the chain adds its response body.
                 var newOne = new ServerBackendException(ex.Message, ex);
+                foreach (System.Collections.DictionaryEntry entry in ex.Data) newOne.Data[entry.Key] = entry.Value;
                 var webEx = ex.TryGetException<WebException>();
 
                 if (webEx != null)
