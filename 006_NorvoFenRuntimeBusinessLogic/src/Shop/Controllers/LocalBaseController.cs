@@ -39,7 +39,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers
                     conn.Conn.BeginTransaction();
                 }
 
-                action?.Invoke();
+                try
+                {
+                    action?.Invoke();
+                }
+                catch
+                {
+                    if (!wasActive)
+                    {
+                        conn.Conn.Rollback();
+                    }
+                    throw;
+                }
 
                 if (!wasActive)
                 {
@@ -64,15 +75,26 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers
                 {
                     conn.Conn.BeginTransaction();
                 }
-                if (deleteAllBefore)
+                try
                 {
-                    // GetAll opens a further connection lock while this one is held, and the read
-                    // uses RecursiveSelect while the delete uses RecursiveDelete.
-                    conn.Conn.DeleteAll(GetAll(), RecursiveDelete);
-                    CheckMarkDbAsDirty($"Lösche alle DB-Models vom Typ '{typeof(T)}'.");
+                    if (deleteAllBefore)
+                    {
+                        // GetAll opens a further connection lock while this one is held, and the read
+                        // uses RecursiveSelect while the delete uses RecursiveDelete.
+                        conn.Conn.DeleteAll(GetAll(), RecursiveDelete);
+                        CheckMarkDbAsDirty($"Lösche alle DB-Models vom Typ '{typeof(T)}'.");
+                    }
+                    conn.Conn.InsertOrReplaceAllWithChildren(models, RecursiveSelect);
+                    CheckMarkDbAsDirty($"Speichere alle DB-Models vom Typ '{typeof(T)}'.");
                 }
-                conn.Conn.InsertOrReplaceAllWithChildren(models, RecursiveSelect);
-                CheckMarkDbAsDirty($"Speichere alle DB-Models vom Typ '{typeof(T)}'.");
+                catch
+                {
+                    if (!wasActive)
+                    {
+                        conn.Conn.Rollback();
+                    }
+                    throw;
+                }
                 if (!wasActive)
                 {
                     conn.Conn.Commit();
