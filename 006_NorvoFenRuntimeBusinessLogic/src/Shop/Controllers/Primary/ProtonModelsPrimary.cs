@@ -28,8 +28,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
 
         /// <summary>
         /// Opens a transaction only when none is active, so nested calls join the outer one and
-        /// only the outermost commits. If the action throws, nothing is committed or rolled back
-        /// here.
+        /// only the outermost commits. If the action throws, nothing is committed, and a transaction
+        /// opened here is rolled back.
         /// </summary>
         public void WrapInTransaction(Action action)
         {
@@ -41,7 +41,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                     conn.Conn.BeginTransaction();
                 }
 
-                action?.Invoke();
+                try
+                {
+                    action?.Invoke();
+                }
+                catch
+                {
+                    if (!existingTransaction)
+                    {
+                        conn.Conn.Rollback();
+                    }
+                    throw;
+                }
 
                 if (!existingTransaction)
                 {
@@ -70,15 +81,26 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                     locker.Conn.BeginTransaction();
                 }
 
-                if (deleteAllBefore)
+                try
                 {
-                    locker.Conn.DeleteAll(GetAll(), RecursiveDelete);
-                    CheckMarkDbAsDirty($@"Lösche alle DB-Models vom Typ „{typeof(T)}“.");
+                    if (deleteAllBefore)
+                    {
+                        locker.Conn.DeleteAll(GetAll(), RecursiveDelete);
+                        CheckMarkDbAsDirty($@"Lösche alle DB-Models vom Typ „{typeof(T)}“.");
+                    }
+                    // Insert-or-replace means models with an existing key overwrite the stored row
+                    // instead of failing.
+                    locker.Conn.InsertOrReplaceAllWithChildren(models, RecursiveSelect);
+                    CheckMarkDbAsDirty($@"Speichere alle DB-Models vom Typ „{typeof(T)}“.");
                 }
-                // Insert-or-replace means models with an existing key overwrite the stored row
-                // instead of failing.
-                locker.Conn.InsertOrReplaceAllWithChildren(models, RecursiveSelect);
-                CheckMarkDbAsDirty($@"Speichere alle DB-Models vom Typ „{typeof(T)}“.");
+                catch
+                {
+                    if (!existingTransaction)
+                    {
+                        locker.Conn.Rollback();
+                    }
+                    throw;
+                }
 
                 if (!existingTransaction)
                 {
