@@ -332,6 +332,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                         wrapper.Conn.BeginTransaction();
                     }
 
+                    try
+                    {
                     if (category.Id.GetValueOrDefault() <= 0)
                     {
                         ShopCategoryController cc = new ShopCategoryController(Context);
@@ -361,6 +363,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
                     if (wasInTransaction is false)
                     {
                         wrapper.Conn.Commit();
+                    }
+                    }
+                    catch
+                    {
+                        if (wasInTransaction is false)
+                        {
+                            wrapper.Conn.Rollback();
+                        }
+                        throw;
                     }
                 }
             }
