@@ -213,7 +213,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary
             {
                 // Reuses the category's image-id model so the DISTINCT column maps onto its
                 // ImageOid property; empty and null values are dropped afterwards.
-                var lrs = lck.Conn.Query<ShopCategoryController.ImageOidModel>("SELECT DISTINCT(Value) FROM OptionValues");
+                var lrs = lck.Conn.Query<ShopCategoryController.ImageOidModel>("SELECT DISTINCT(Value) AS ImageOid FROM OptionValues");
                 var r = lrs.Select(i => i?.ImageOid).Where(i => !string.IsNullOrEmpty(i)).ToList();
                 return r;
             }
