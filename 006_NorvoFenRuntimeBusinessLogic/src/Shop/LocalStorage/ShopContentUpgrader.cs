@@ -167,12 +167,12 @@ VALUES
     }
         
     /// <summary>
-    /// Yields the first column of each row as a string, or null where a row has no columns.
+    /// Yields the first column of each row as a string, or null where a row has no columns or a NULL value.
     /// </summary>
     private string[] readStringList(string sql)
     {
         return _db.Conn.Query(sql)
-            .Select(row => row.FirstOrDefault()?.Item3.ToString()).ToArray();
+            .Select(row => row.FirstOrDefault()?.Item3?.ToString()).ToArray();
     }
 
     private sealed class ConverterContainerInformation
