@@ -25,15 +25,15 @@ public static class KnownShopOptionValueHelper
 
     public static ShopOptionValueInformations GetAllInfos(IGlobalFolderEnvironment env)
     {
-        // Only the first call reads the file. Later calls return the same instance, even when a
-        // different env is passed.
+        // Only the first successful call reads the file. Later calls return the same instance,
+        // even when a different env is passed.
         if (_infos is null)
         {
-            // _infos is assigned before parsing. If parsing throws, the next call finds a
-            // non-null, partly filled object and does not read the file again.
-            _infos = new ShopOptionValueInformations();
-            _infos.AllKeys = new List<ShopOptionValueInfo>();
-            _infos.Style = new ShopIntegrationsStyle();
+            // The object is built locally and stored in _infos only after parsing has completed,
+            // so a failed load is retried on the next call.
+            var infos = new ShopOptionValueInformations();
+            infos.AllKeys = new List<ShopOptionValueInfo>();
+            infos.Style = new ShopIntegrationsStyle();
             var filePath = env.FolderStorageManager.ShopFilesFolder.CombineFile("option-values.json");
             if (filePath.Exists is false)
             {
@@ -79,7 +79,7 @@ public static class KnownShopOptionValueHelper
                             DropDownValues = checkReadDropDownValues(j["dropDownValues"]),
                             Validation = checkReadValidation(j["validation"]),
                         };
-                        _infos.AllKeys.Add(t);
+                        infos.AllKeys.Add(t);
                     }
 
                     // Die Stil-Daten sind auch optional, da kann nix sein...
@@ -89,13 +89,14 @@ public static class KnownShopOptionValueHelper
                     var styleSettingsToken = integrationsToken?["settings"];
                     if (styleSettingsToken is not null)
                     {
-                        StyleSettingsLoader.Load(styleSettingsToken, _infos.Style.DynamicSettings);
+                        StyleSettingsLoader.Load(styleSettingsToken, infos.Style.DynamicSettings);
                     }
                     var fieldsToken = integrationsToken?["fields"];
                     // This must be set before the fields are loaded, because the loader receives
                     // this style object.
-                    _infos.Style.LoadedFromJsonFolderPath = filePath.Directory.FullName;
-                    _infos.Style.RealFieldDefinitions.AddRange(FieldDefinitionLoader.LoadFields(fieldsToken, _infos.Style));
+                    infos.Style.LoadedFromJsonFolderPath = filePath.Directory.FullName;
+                    infos.Style.RealFieldDefinitions.AddRange(FieldDefinitionLoader.LoadFields(fieldsToken, infos.Style));
+                    _infos = infos;
                 });
         }
 
