@@ -36,9 +36,9 @@ public static class DiscountCertCodeGenerator
         {
             // The first 8 characters always start with "Z"; the dash then makes it "ZABC-DEFG".
             var raw = coreGenerateFull().Substring(0, 8);
-            if (!ExistsDiscountCode(raw, context))
+            var result = raw.Insert(4, "-");
+            if (!ExistsDiscountCode(result, context))
             {
-                var result = raw.Insert(4, "-");
                 return result;
             }
         }
