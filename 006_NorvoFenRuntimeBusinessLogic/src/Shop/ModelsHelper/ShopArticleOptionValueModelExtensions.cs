@@ -40,7 +40,7 @@ public static class ShopArticleOptionValueModelExtensions
 		// With initOnDemand the placeholder text counts the parent option's existing values, so an
 		// option holding 2 values gets "Wert 3"; without a parent it is "Wert 1".
 		model.Value = initOnDemand
-			? $"Wert {(parentModel?.ArticleOption.Values?.Count ?? 0) + 1}"
+			? $"Wert {(parentModel?.ArticleOption?.Values?.Count ?? 0) + 1}"
 			: null;
 		// A missing parent or an unsaved one (Id 0) leaves the foreign key at 0.
 		model.ArticleOptionValueId = parentModel?.Id ?? 0;
