@@ -93,12 +93,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
                     else
                     {
                         var entity = _optionValues.First(m => m.Info.Key == key);
-                        // The value is written only when it differs from both the default and the
-                        // stored value. This avoids writes that would change nothing.
-                        if (entity.Info.DefaultValue.SafeCompareNonEqual(val)
-                            && entity.Model.Value.SafeCompareNonEqual(val))
+                        // The value is written only when it differs from the stored value, and a
+                        // value never stored only when it differs from the default. This avoids
+                        // writes that would change nothing.
+                        if (entity.Model.Value.SafeCompareNonEqual(val)
+                            && (!string.IsNullOrEmpty(entity.Model.Value)
+                                || entity.Info.DefaultValue.SafeCompareNonEqual(val)))
                         {
-                            // the value differs from both the default and the stored value, so we have to save it with DDP value
+                            // the value differs from the stored value, so we have to save it with DDP value
                             entity.Model.Value = val;
                             var control = new ShopOptionValueController(ctx);
                             control.Store(entity.Model);
