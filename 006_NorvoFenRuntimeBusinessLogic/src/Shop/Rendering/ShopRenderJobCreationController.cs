@@ -47,7 +47,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Rendering
                         baseShopContentFolder,
                         baseShopContentFolder,
                         cancelable,
-                        storeInformation?.CloneAsOutputFlavor(flavor),
+                        (storeInformation ?? StoreInformation.All).CloneAsOutputFlavor(flavor),
                         result,
                         wantDelete);
                 }
