@@ -23,6 +23,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ViewModels
     public void StoreOrderPosition(ZetaAsync.OrderPositionStoreInformation information)
     {
       // Throws when Model is null.
+      this.Model.OrderPosition = this.OrderPosition;
       this.Model.StoreOrderPosition(information);
     }
   }
