@@ -120,8 +120,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Snapshots.Manage
                         {
                             ID = Math.Abs(snapshotBackupArchive.FullName.ToLowerInvariant().GetHashCode()),
                             BackupFile = snapshotBackupArchive,
-                            TakenAt = rootModel?.Settings.TakenAt ?? DateTime.MinValue,
-                            Description = rootModel?.Settings.Description,
+                            TakenAt = rootModel?.Settings?.TakenAt ?? DateTime.MinValue,
+                            Description = rootModel?.Settings?.Description,
                             PreviewFile = previewFilePath,
                             Folder = folder,
                             Preview = previewFilePath.SafeExists()
