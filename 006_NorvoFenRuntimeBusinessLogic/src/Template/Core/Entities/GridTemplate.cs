@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
         {
             get
             {
-                return false == string.IsNullOrEmpty(_name);
+                return string.IsNullOrEmpty(_name);
             }
         }
 
