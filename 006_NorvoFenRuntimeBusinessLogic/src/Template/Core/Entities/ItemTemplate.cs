@@ -114,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 
 			// Equality uses name and description, while CompareTo uses name and type, so two
 			// templates can be equal yet compare non-zero, or the reverse.
-			return (_name.Equals(other._name) && _description.Equals(other._description));
+			return (String.Equals(_name, other._name) && String.Equals(_description, other._description));
 		}
 
 		#endregion
