@@ -289,6 +289,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 			{
 				string path = XmlFilePath;
 				Close();
+				AppCacheManager.SafeRegisterCache(_host, this);
 				// Reload reopens the exact file that was open, not the path originally passed to
 				// Load.
 				Load(new ZlpFileOrDirectoryInfo(path));
@@ -369,9 +370,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 			checkDispose(_textTemplateManager);
 			checkDispose(_itemTemplateManager);
 			checkDispose(_gridTemplateManager);
-			// Disposing the project also disposes the shared projects manager passed in through
-			// the constructor.
-			checkDispose(_templateProjectsManager);
+			// The shared projects manager passed in through the constructor belongs to the caller
+			// and is not disposed here.
 		}
 
 		private static void checkDispose(IDisposable disposable)
