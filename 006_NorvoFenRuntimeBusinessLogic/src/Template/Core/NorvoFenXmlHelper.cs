@@ -63,8 +63,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core
 
 		private static void ReadNode(out string readValue, XmlNode node)
 			{
-			// A missing node and a node with a null value both read as an empty string.
-			readValue = (node == null) ? string.Empty : node.Value ?? string.Empty;
+			// A missing node reads as an empty string; a node without a value reads as its text content.
+			readValue = (node == null) ? string.Empty : node.Value ?? node.InnerText ?? string.Empty;
 			}
 
 		/// <summary>
