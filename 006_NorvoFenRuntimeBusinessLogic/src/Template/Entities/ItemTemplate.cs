@@ -112,13 +112,12 @@ public sealed class ItemTemplate : TemplateEntityBase, IComparable, IEquatable<I
 
 	#region IEquatable<ItemTemplate> Members
 	public bool Equals(ItemTemplate other) {
-		// Equality compares name and description only; a null _name or _description on this
-		// instance throws.
+		// Equality compares name and description only; null values are compared as values.
 		if (other == null) {
 			return false;
 		}
 
-		return (this._name.Equals(other._name) && this._description.Equals(other._description));
+		return (string.Equals(this._name, other._name) && string.Equals(this._description, other._description));
 	}
 	#endregion
 
