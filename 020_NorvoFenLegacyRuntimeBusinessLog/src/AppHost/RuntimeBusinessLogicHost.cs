@@ -124,6 +124,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.AppHost
             if (_webProject==null)
             {
                 _webProject=ManufactureNewWebProject(false);
+                _webProject.Events.Loaded.Add(WebProjectLoaded);
+                _webProject.Events.Closed.Add(WebProjectClosed);
+                _webProject.Events.Closing.Add(WebProjectClosing);
             }
             else
             {
@@ -133,8 +136,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.AppHost
                 _webProject.Clear();
                 ((IDisposable)_webProject).Dispose();
                 _webProject=null;
-                // When no project existed yet, the new one is built without the
-                // Loaded/Closed/Closing hooks the WebProject getter adds.
                 _webProject=ManufactureNewWebProject(false);
                 _webProject.Events.Assign(events);
             }
