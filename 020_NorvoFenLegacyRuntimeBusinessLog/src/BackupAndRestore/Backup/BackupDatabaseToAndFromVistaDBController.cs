@@ -53,7 +53,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup
 
         private static void coreDoBackup(Cancelable progress, IMoveConfiguration sourceConfiguration, IMoveConfiguration destinationConfiguration, string destinationFilePath)
         {
-            var mv = new ProjectMover(sourceConfiguration, destinationConfiguration, destinationFilePath);
+            using var mv = new ProjectMover(sourceConfiguration, destinationConfiguration, destinationFilePath);
             // The cancellation check runs on every mover callback, so a cancelled backup throws
             // out of Move() partway through.
             mv.Action = (x) => CancelHelper.CheckThrowCancel(progress);
