@@ -169,8 +169,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 			{
 				this._connectionString = connectionString;
 
-				this._connection = new OleDbConnection(connectionString.ConnectionString);
-				this._connection.Open();
+				var connection = new OleDbConnection(connectionString.ConnectionString);
+				connection.Open();
+				this._connection = connection;
 				All.Add(this);
 
 				Trace.WriteLine(
@@ -265,8 +266,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 		#region Private Methods
 
 		/// <summary>
-		/// Lock order is the instance lock first, then TypeLock; any other path taking both must
-		/// keep that order to avoid deadlock.
+		/// Lock order is TypeLock first, then the instance lock, as in CloseAll; any other path
+		/// taking both must keep that order to avoid deadlock.
 		/// </summary>
 		private void doDispose(bool isDisposing)
 		{
@@ -274,9 +275,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 				"[CPGC] DoDisposing connection pool guarding connection:"));
 			Trace.WriteLine(this.Dump(1, false));
 
-			lock (this._thisLock)
+			lock (TypeLock)
 			{
-				lock (TypeLock)
+				lock (this._thisLock)
 				{
 					// A failed removal while the connection is still set means the registry and
 					// the instance disagree, which is reported as an error; a second dispose
@@ -289,11 +290,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 									SR_ConnectionPoolGuardingConnection_DoDispose_FailedToRemoveAConnectionPoolGuardForTheConnectionString,
 								this._connection.ConnectionString));
 					}
-				}
 
-				if (this._connection != null)
-				{
-					this._connection = null;
+					if (this._connection != null)
+					{
+						if (isDisposing)
+						{
+							this._connection.Dispose();
+						}
+						this._connection = null;
+					}
 				}
 			}
 		}
