@@ -163,12 +163,12 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
 
     ~PublishFileOperationManager()
     {
-        doDispose();
+        _isDisposed = true;
     }
 
     /// <summary>
-    /// Disposing writes any still-buffered jobs to the database. The flag makes sure this happens
-    /// only once, whether through Dispose or the finalizer.
+    /// Disposing writes any still-buffered jobs to the database; the finalizer does not, because
+    /// the database objects may already be finalized. The flag makes sure this happens only once.
     /// </summary>
     private void doDispose()
     {

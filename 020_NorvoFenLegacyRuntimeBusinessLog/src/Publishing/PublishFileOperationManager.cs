@@ -96,13 +96,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing
 
         ~PublishFileOperationManager()
         {
-            doDispose();
+            _isDisposed = true;
         }
 
         /// <summary>
-        /// Runs once from either Dispose or the finalizer. Pending jobs held only in memory are
-        /// written to the database here, so a manager dropped without disposal still flushes them
-        /// when finalized, at which point the database objects it uses may already be gone.
+        /// Runs once from Dispose. Pending jobs held only in memory are written to the database
+        /// here; the finalizer does not write them, because the database objects it uses may
+        /// already be gone.
         /// </summary>
         private void doDispose()
         {
