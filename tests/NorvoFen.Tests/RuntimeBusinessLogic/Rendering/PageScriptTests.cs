@@ -52,6 +52,12 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.Equal(PageTemplateFileManager.GetPageTemplateFilePath(page, web.Project.GetLayout()).FullName, error.SourceFilePath);
             Assert.Contains("nosuch.thing", error.SourceLine);
             Assert.Contains("nosuch is not defined", error.Message);
+
+            // A hidden region nested in another one still gives the interpreter's error with the listed source.
+            using var nested = RenderTestProject.Create("<$ /* {{OmitSourceOutput:Begin}} */ $>\n<$ /* {{OmitSourceOutput:Begin}} */ $>\n<p>\n" +
+                "<$ /* {{OmitSourceOutput:End}} */ $>\n<$ /* {{OmitSourceOutput:End}} */ $>\n<$= nosuch.thing $>\n");
+            var nestedError = Assert.IsType<InterpreterException>(Record.Exception(() => BuildTests.BuildPage(nested.Project, BuildTests.PageNamed(nested.Project, "About"))));
+            Assert.Contains("nosuch.thing", nestedError.CompleteSourceTextWithHiddenRegions);
         }
     }
 }
