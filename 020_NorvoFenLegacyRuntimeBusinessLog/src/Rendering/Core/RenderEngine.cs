@@ -282,7 +282,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                             foreach (int pageID in parameterInfo.PageIDs)
                             {
                                 var page = WebProject.PageManager.GetPageByID(pageID, DataCacheUsage.Default);
-                                createPage(page);
+                                if (page != null)
+                                {
+                                    createPage(page);
+                                }
                             }
                         }
                         if (_plugIn != null)
@@ -477,7 +480,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                 finally
                 {
                     Log.Log(Resources.Str_RenderEngine_StartingFinalizing);
-                    _publishManager.FlushJobs();
+                    if (_publishManager != null)
+                    {
+                        _publishManager.FlushJobs();
+                    }
                     flushPageBuiltStates();
                     WebProject.PageManager.SwitchToQueryProviderForRendering(-1);
                     WebProject.AttributeManager.SwitchToQueryProviderForRendering(-1);
