@@ -527,7 +527,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 					// The finally block always flushes queued publish jobs and the pages marked
 					// built, even after a stop or error, so work done before the failure is still
 					// recorded.
-					this._publishManager.FlushJobs();
+					if (this._publishManager != null)
+					{
+						this._publishManager.FlushJobs();
+					}
 					flushPageBuiltStates();
                     
                     // Passing -1 switches the page and attribute query providers back from the
