@@ -197,7 +197,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 						}
 
 						var page = this.WebProject.PageManager.GetPageByID(pageID);
-						createPage(page);
+						if (page != null)
+							createPage(page);
 					}
 
 					if (_plugIn != null)
@@ -208,8 +209,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 
 					// Only the folder of the first page is marked unmodified, so this assumes all
 					// requested pages share one project folder.
-					var iteratedProjectFolder = this.WebProject.PageManager.GetPageByID(parameterInfo.PageIDs[0]).ProjectFolder;
-					iteratedProjectFolder.BuildStateModified = false;
+					var firstPage = this.WebProject.PageManager.GetPageByID(parameterInfo.PageIDs[0]);
+					if (firstPage != null)
+						firstPage.ProjectFolder.BuildStateModified = false;
 				}
 
 				if (parameterInfo.GenerateRssIfApplicable)
