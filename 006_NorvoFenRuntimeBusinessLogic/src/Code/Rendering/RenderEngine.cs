@@ -150,7 +150,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering
 
 						Webbing.Pages.WebPage page = WebProject.PageManager.GetPageByID(id);
 
-						CreatePage(page);
+						if (page != null)
+						{
+							CreatePage(page);
+						}
 					}
 
 					if (_plugIn != null)
@@ -164,8 +167,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering
 
 					// Only the folder of the first page is marked as built, so all requested pages
 					// are expected to share one project folder.
-					Webbing.Pages.WebProjectFolder projectFolder = WebProject.PageManager.GetPageByID(parameterInfo.PageIDs[0]).ProjectFolder;
-					projectFolder.BuildStateModified = false;
+					Webbing.Pages.WebPage firstPage = WebProject.PageManager.GetPageByID(parameterInfo.PageIDs[0]);
+					if (firstPage != null)
+					{
+						firstPage.ProjectFolder.BuildStateModified = false;
+					}
 				}
 				WebProject.BuildStateModified = false;
 
