@@ -194,9 +194,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter
 			// result is B(A(page)).
 			if (ScriptsToRunOnFinishedPage.Count > 0)
 			{
-				ret = _scriptsToRunOnFinishedPage
-					.Aggregate(ret, (current, scriptToRunOnFinishedPage) =>
-					                runScriptOnFinishedPage(unescapeScript(scriptToRunOnFinishedPage), current, page));
+				// Indexed, so scripts that a running script queues run too, after it.
+				for (int i = 0; i < _scriptsToRunOnFinishedPage.Count; i++)
+				{
+					ret = runScriptOnFinishedPage(unescapeScript(_scriptsToRunOnFinishedPage[i]), ret, page);
+				}
 			}
 
 			return ret;
