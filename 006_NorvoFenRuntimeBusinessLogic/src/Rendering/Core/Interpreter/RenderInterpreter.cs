@@ -330,7 +330,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core.Interpreter
 			{
 				// The finished-page scripts run in the order they were added. Each one receives
 				// the output of the one before it, starting from the page layout result.
-				result = ScriptsToRunOnFinishedPage.Aggregate(result, (current, scriptToRunOnFinishedPage) => runScriptOnFinishedPage(unescapeScript(scriptToRunOnFinishedPage), current, page));
+				for (int i = 0; i < ScriptsToRunOnFinishedPage.Count; i++)
+				{
+					result = runScriptOnFinishedPage(unescapeScript(ScriptsToRunOnFinishedPage[i]), result, page);
+				}
 			}
 
 			// Done.
