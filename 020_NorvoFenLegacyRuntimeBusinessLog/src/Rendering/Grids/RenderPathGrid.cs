@@ -87,6 +87,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 		/// </returns>
 		protected override string FormatGridItem()
 		{
+			// item template missing ? (a warning was written in PrepareRendering)
+			if (_itemTemplate == null)
+				return string.Empty;
+
 			string tmpCode;
 			if (CurrentGridItem != null)
 			{
