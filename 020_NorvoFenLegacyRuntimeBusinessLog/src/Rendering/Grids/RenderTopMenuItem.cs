@@ -136,7 +136,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 			PrepareRendering();
 			string retVal;
 			if (Items.Count <= 0)
-				retVal = _itemTemplateInactive.EmptyItemCode;
+				retVal = _itemTemplateInactive == null ? string.Empty : _itemTemplateInactive.EmptyItemCode;
 			else
 			{
 				CurrentGridItem = Items[0];
@@ -160,6 +160,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 					itemTemplateToProcess = CurrentGridItem.MenuItemPageID != Context.MenuPageID ? _itemTemplateOpen : _itemTemplateActive;
 				else
 					itemTemplateToProcess = CurrentGridItem.MenuItemPageID == Context.MenuPageID ? _itemTemplateActive : _itemTemplateInactive;
+
+				if (itemTemplateToProcess == null)
+					return string.Empty;
 
 				string tmpCode = itemTemplateToProcess.TextCode;
 				tmpCode = ProcessItemDataMacros(tmpCode, CurrentGridItem.NewContext, itemTemplateToProcess.EmptyItemCode);
