@@ -123,7 +123,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 		{
 			// With no current row, the inactive template's empty-item code is used.
 			if (CurrentGridItem == null)
-				return _itemTemplateInactive.EmptyItemCode;
+				return _itemTemplateInactive == null ? String.Empty : _itemTemplateInactive.EmptyItemCode;
 			var navigationPath = Engine.NavigationPath;
 			// An ancestor of the current page on the navigation path shows as open. The current
 			// page itself shows as active, and every other page as inactive.
@@ -135,6 +135,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 				itemTemplate = _itemTemplateActive;
 			else
 				itemTemplate = _itemTemplateInactive;
+			if (itemTemplate == null)
+				return String.Empty;
 			string result = itemTemplate.TextCode;
 			result = ProcessItemDataMacros(result, CurrentGridItem.NewContext, itemTemplate.EmptyItemCode);
 			#region // plugin events //
