@@ -108,6 +108,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 		/// </returns>
 		protected override string FormatGridItem()
 		{
+			if (_itemTemplate == null)
+				return string.Empty;
+
 		    string tmpCode;
 			if (CurrentGridItem == null)
 				tmpCode = _itemTemplate.EmptyItemCode;
