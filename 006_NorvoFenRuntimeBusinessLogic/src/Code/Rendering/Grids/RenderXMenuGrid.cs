@@ -113,6 +113,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 
         protected override string FormatGridItem()
         {
+            if (_itemTemplate == null)
+            {
+                return string.Empty;
+            }
+
             string result;
 
             // A null current item is drawn with the empty-item code.
