@@ -173,7 +173,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 			if (CurrentGridItem == null)
 			{
 				// A null grid item renders the inactive template's empty-item code.
-				return _itemTemplateInactive.EmptyItemCode;
+				return _itemTemplateInactive == null ? string.Empty : _itemTemplateInactive.EmptyItemCode;
 			}
 
 			ItemTemplate curTemplate = null;
@@ -207,6 +207,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Grids
 			else
 			{
 				curTemplate = _itemTemplateInactive;
+			}
+
+			if (curTemplate == null)
+			{
+				return string.Empty;
 			}
 
 			string ret = curTemplate.TextCode;
