@@ -265,11 +265,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids {
                 if (MaxCols > 1 && MaxRows > 1) {
                     // RowCount and ColumnCount are the public faces of MaxRows and MaxCols, so
                     // these read the values just assigned above.
-                    int originalRows = RowCount;
+                    int originalRows = Math.Min(Items.Count, RowCount * ColumnCount);
                     int originalCols = ColumnCount;
-                    // With both limits set, rows are recomputed as entries divided by columns,
-                    // rounded up, so the row limit is not used as a cap here. Example: 10 entries,
-                    // cols 3, rows 5 gives RowCount 10/3 = 3, plus 1 for the remainder, so 4 rows.
+                    // With both limits set, rows are recomputed as entries, at most rows times
+                    // columns, divided by columns, rounded up. Example: 10 entries, cols 3, rows 5
+                    // gives 10/3 = 3, plus 1 for the remainder, so 4 rows.
                     MaxRows = originalRows / originalCols;
                     if (originalRows % originalCols > 0) {
                         MaxRows += 1;
