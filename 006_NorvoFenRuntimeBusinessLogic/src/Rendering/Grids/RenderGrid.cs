@@ -275,12 +275,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Grids {
 				MaxRows = Rows > 0 ? Rows : Items.Count;
 
 				if (MaxCols > 1 && MaxRows > 1) {
-					int t = RowCount;
+					int t = Math.Min(Items.Count, RowCount * ColumnCount);
 					int u = ColumnCount;
 					// Both dimensions exceed one, so the row count is derived from the column
-					// count: MaxRows = ceiling(old MaxRows / MaxCols). Example: rows=7, cols=3
-					// gives 7/3 = 2, remainder 1, so 3 rows. When rows was 0, old MaxRows is
-					// Items.Count, so 10 items in 3 columns gives 4 rows.
+					// count: MaxRows = ceiling(entries, at most old MaxRows * MaxCols, / MaxCols).
+					// Example: rows=7, cols=3 and 20 entries gives 20/3 = 6, remainder 2, so 7
+					// rows. When rows was 0, old MaxRows is Items.Count, so 10 items in 3 columns
+					// gives 4 rows.
 					MaxRows = t/u;
 					if ((t%u) > 0) {
 						MaxRows += 1;
