@@ -47,7 +47,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Macros
                     }
                     else
                     {
-                        string parameterValue = groupCollection[2].Value;
+                        string parameterValue = groupCollection[2].Value.Trim('\'');
 
                         // Only date and time use the argument as a format; other names with an
                         // argument render as empty.
