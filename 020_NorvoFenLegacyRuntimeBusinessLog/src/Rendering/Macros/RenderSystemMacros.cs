@@ -64,7 +64,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                     }
                     else
                     {
-                        var macroArgument = gs[2].Value;
+                        var macroArgument = gs[2].Value.Trim('\'');
                         // Only date and time take a format; any other name with an argument
                         // becomes an empty string.
                         if (macro == "date" || macro == "time")
