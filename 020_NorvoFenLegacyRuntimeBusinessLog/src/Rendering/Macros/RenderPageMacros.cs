@@ -81,9 +81,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             DateTime date = WebPage.ModifyDate;
                             // The argument is a .NET date format, so "yyyy-MM-dd" gives e.g.
                             // "2024-03-05" rather than the short date string.
-                            rplacement = date.ToString(macroArgument);
-                            // Quote characters can survive in the formatted result, because the
-                            // argument group may keep the quotes around it.
+                            // The argument group keeps the quotes around it, which DateTime.ToString
+                            // would treat as literal delimiters, so they are removed first.
+                            rplacement = date.ToString(macroArgument.Trim('\''));
                             rplacement = rplacement.Trim('\'');
                         }
                         else if (macro == "url_absolute")
