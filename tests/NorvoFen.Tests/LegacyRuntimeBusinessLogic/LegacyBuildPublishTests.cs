@@ -52,10 +52,14 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
             pg.SetAttribute("rss_filename", "feed.xml");
             pg.SetAttribute("rss_dummy_areagrid_template_name", "Main");
+            // The system date macro with a quoted format, as templates write it.
+            var template = Path.Combine(_folder, "Test", "templates", "default.html");
+            File.WriteAllText(template, File.ReadAllText(template).Replace("</body>", "<p>#system(date,'yyyy')</p></body>"));
             new FullRebuildAllController(host, project, OutputFlavor.OutputFlavor).Run(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
 
             var html = File.ReadAllText(Path.Combine(_folder, "Test", "Output", "index.html"));
             Assert.Contains("<title>Home</title>", html);
+            Assert.Contains("<p>" + DateTime.Now.Year + "</p>", html);
             Assert.Contains("Hello legacy world.", html);
             Assert.Contains("&lt;div class=\"article\"&gt;Hello legacy world.&lt;/div&gt;", File.ReadAllText(Path.Combine(_folder, "Test", "Output", "feed.xml")));
         }
