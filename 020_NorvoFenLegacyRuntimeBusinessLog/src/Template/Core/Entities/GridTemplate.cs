@@ -57,8 +57,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
 
         public override bool IsEmpty
         {
-            // Returns true when a name is set, the reverse of ItemTemplate and TagTemplate.
-            get { return !string.IsNullOrEmpty(_name); }
+            get { return string.IsNullOrEmpty(_name); }
         }
 
         #endregion Public Properties
