@@ -112,7 +112,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
 
         /// <summary>
         /// Compares name and description, not type, so two items of different type can be equal.
-        /// Throws when this item has no name.
         /// </summary>
         public bool Equals(ItemTemplate other)
         {
@@ -121,7 +120,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
                 return false;
             }
 
-            return _name.Equals(other._name) && string.Equals(_description, other._description);
+            return string.Equals(_name, other._name) && string.Equals(_description, other._description);
         }
 
         #endregion IEquatable<ItemTemplate> Members
