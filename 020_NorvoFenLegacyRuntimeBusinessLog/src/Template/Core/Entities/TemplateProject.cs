@@ -271,15 +271,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
 
         private void doDispose()
         {
-            // The project managers object is passed in from outside, yet this instance disposes it
-            // too.
+            // The project managers object is passed in from outside and is not disposed here.
             AppCacheManager.SafeUnregisterCache(_host, this);
             CheckDispose(_templateFileManager);
             CheckDispose(_tagTemplateManager);
             CheckDispose(_textTemplateManager);
             CheckDispose(_itemTemplateManager);
             CheckDispose(_gridTemplateManager);
-            CheckDispose(_templateProjectsManager);
         }
 
         private static void CheckDispose(IDisposable disposable)
@@ -381,6 +379,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
             {
                 var path = XmlFilePath;
                 Close();
+                AppCacheManager.SafeRegisterCache(_host, this);
                 // Reload skips silently when nothing is loaded or the file is gone.
                 Load(new ZlpFileOrDirectoryInfo(path));
             }
