@@ -44,8 +44,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
         }
         ~TemplateProject()
         {
-            // The finalizer also disposes the managers and the projects manager, which are
-            // separate objects at this point.
+            // The finalizer also disposes the managers, which are separate objects at this point.
             doDispose();
         }
         public void Dispose()
@@ -83,13 +82,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
             if (_gridTemplateManager != null)
             {
                 _gridTemplateManager.Dispose();
-            }
-
-            if (_templateProjectsManager != null)
-            {
-                // Disposing a project also disposes the projects manager that owns it, so it
-                // cannot be used by other projects afterwards.
-                _templateProjectsManager.Dispose();
             }
         }
 

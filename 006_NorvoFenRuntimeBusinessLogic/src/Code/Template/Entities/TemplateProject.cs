@@ -497,7 +497,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
 		}
 
 		/// <summary>
-		/// The template projects manager passed in is disposed here too, so this instance owns it.
+		/// The template projects manager passed in belongs to the caller and is not disposed here.
 		/// </summary>
 		private void doDispose(bool isDisposing)
 		{
@@ -520,10 +520,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Entities
 			if (this._gridTemplateManager != null)
 			{
 				this._gridTemplateManager.Dispose();
-			}
-			if (this._templateProjectsManager != null)
-			{
-				this._templateProjectsManager.Dispose();
 			}
 			ConnectionPoolGuardingConnection.SafeCloseFully(ref this._connectionPoolGuard, isDisposing);
 		}
