@@ -35,9 +35,8 @@ namespace NorvoFen.ToolsConverterRuntime.Tools
     {
       if (node != null)
       {
-        // For an element node Value is null, so this returns an empty string; a text or attribute
-        // node gives its content.
-        readValue = node.Value ?? string.Empty;
+        // For an element node Value is null, so this returns its text content.
+        readValue = node.Value ?? node.InnerText ?? string.Empty;
       }
       else
       {

@@ -31,7 +31,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template
 		{
 			if (node != null)
 			{
-				readValue = node.Value ?? String.Empty;
+				readValue = node.Value ?? node.InnerText ?? String.Empty;
 			}
 			else
 				readValue = String.Empty;
@@ -52,9 +52,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template
 					case ReadType.ReadNodeValue:
 						if (nodeParent.HasChildNodes)
 						{
-							// The value of the selected node itself is read, so an element node
-							// yields an empty string, while a text or attribute path yields its
-							// text.
+							// The value of the selected node is read, or the text of an element.
 							ReadNode(out readValue, nodeParent.SelectSingleNode(fieldValueCarrier));
 						}
 						break;

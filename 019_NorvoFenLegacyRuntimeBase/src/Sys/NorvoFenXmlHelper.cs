@@ -41,11 +41,10 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
     /// <param name="node">The xml node to read.</param>
     private static void ReadNode(out string readValue, XmlNode node)
     {
-      // An element's Value is null, so a selected element yields an empty string; select a text or
-      // attribute node to get content.
+      // An element's Value is null, so a selected element yields its text content.
       if (node != null)
       {
-        readValue = node.Value ?? string.Empty;
+        readValue = node.Value ?? node.InnerText ?? string.Empty;
       }
       else
       {
