@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template
 
 		public static void ReadNode(out string readValue, XmlNode node)
 		{
-			readValue = node.Value ?? String.Empty;
+			readValue = node.Value ?? node.InnerText ?? String.Empty;
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template
 		{
 			readValue = String.Empty;
 
-			if (nodeParent.FirstChild.GetType() == typeof(XmlCDataSection))
+			if (nodeParent != null && nodeParent.FirstChild != null && nodeParent.FirstChild.GetType() == typeof(XmlCDataSection))
 			{
 				readValue = nodeParent.FirstChild.Value;
 			}
