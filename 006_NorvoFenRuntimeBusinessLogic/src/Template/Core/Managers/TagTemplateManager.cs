@@ -48,14 +48,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
             get { return _host.AppCacheManager.UseApplicationLevelCaching; }
             set
             {
-                // Only true clears; the widgets project keeps its entries because other projects
-                // merge them in.
-                if (value)
-                {
-                    // ensure caching for widgets
-                    if (!_templateProject.IsWidgetsTemplateProject)
-                        clearCacheForAllTagTemplates();
-                }
+                // The list is kept in memory either way, so both values clear it; the widgets
+                // project keeps its entries because other projects merge them in.
+                // ensure caching for widgets
+                if (!_templateProject.IsWidgetsTemplateProject)
+                    clearCacheForAllTagTemplates();
             }
         }
 

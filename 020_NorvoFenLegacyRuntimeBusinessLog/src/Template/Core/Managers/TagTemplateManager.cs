@@ -24,7 +24,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers {
     }
 
     /// <summary>
-    /// Setting to true clears the list except in the widgets project; the getter mirrors the host
+    /// Setting clears the list except in the widgets project; the getter mirrors the host
     /// setting.
     /// </summary>
     bool IActivatableCache.IsCacheActive {
@@ -32,7 +32,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers {
         return _host.AppCacheManager.UseApplicationLevelCaching;
       }
       set {
-        if ((value) && (!_templateProject.IsWidgetsTemplateProject)) {
+        if (!_templateProject.IsWidgetsTemplateProject) {
           clearCacheForAllTagTemplates();
         }
       }
