@@ -73,16 +73,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
             {
                 return _host.AppCacheManager.UseApplicationLevelCaching;
             }
-            // Setting it to true clears the cache, except for the widgets project. Setting it to
-            // false does nothing.
+            // Setting it clears the cache, which is kept in memory either way, except for the
+            // widgets project.
             set
             {
-                if (value)
+                if (!_templateProject.IsWidgetsTemplateProject)
                 {
-                    if (!_templateProject.IsWidgetsTemplateProject)
-                    {
-                        clearCacheForAllGridTemplates();
-                    }
+                    clearCacheForAllGridTemplates();
                 }
             }
         }
@@ -92,9 +89,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
         /// </summary>
         void IActivatableCache.ClearCache()
         {
-            // Clears by re-assigning IsCacheActive, which empties the cache only while
-            // application-level caching is on. The widgets project and any project that is not
-            // loaded are skipped.
+            // Clears by re-assigning IsCacheActive, which empties the cache. The widgets project
+            // and any project that is not loaded are skipped.
             if (_templateProject != null && _templateProject.IsLoaded &&
                 !_templateProject.IsWidgetsTemplateProject)
             {

@@ -55,13 +55,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
             get { return _host.AppCacheManager.UseApplicationLevelCaching; }
             set
             {
-                // Only a true value clears; setting false leaves the current entries in place.
-                if (value)
-                {
-                    // ensure caching for widgets
-                    if (!_templateProject.IsWidgetsTemplateProject)
-                        clearCacheForAllItemTemplates();
-                }
+                // The list is kept in memory either way, so both values clear it.
+                // ensure caching for widgets
+                if (!_templateProject.IsWidgetsTemplateProject)
+                    clearCacheForAllItemTemplates();
             }
         }
 

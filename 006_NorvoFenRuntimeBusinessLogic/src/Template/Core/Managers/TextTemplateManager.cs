@@ -42,7 +42,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
 			{
 				// The widgets project itself is never cleared here, because other managers read it
 				// through GetAll rather than through this cache.
-				if ((value) && (!_templateProject.IsWidgetsTemplateProject))
+				if (!_templateProject.IsWidgetsTemplateProject)
 				{
 					clearCacheForAllTextTemplates();
 				}

@@ -28,7 +28,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers {
     }
 
     /// <summary>
-    /// The getter only reports the host's caching setting; setting it to true clears the list,
+    /// The getter only reports the host's caching setting; setting it clears the list,
     /// except in the widgets project.
     /// </summary>
     bool IActivatableCache.IsCacheActive {
@@ -36,7 +36,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers {
         return _host.AppCacheManager.UseApplicationLevelCaching;
       }
       set {
-        if ((value) && (!_templateProject.IsWidgetsTemplateProject)) {
+        if (!_templateProject.IsWidgetsTemplateProject) {
           clearCacheForAllItemTemplates();
         }
       }

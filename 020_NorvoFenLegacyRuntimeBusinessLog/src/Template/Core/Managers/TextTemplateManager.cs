@@ -35,8 +35,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers
             _templateProject = templateProject;
 
             {
-                // Reassigning the current value runs the setter, so the cache starts out empty
-                // whenever application-level caching is on.
+                // Reassigning the current value runs the setter, so the cache starts out empty.
                 var me = (IActivatableCache) this;
                 me.IsCacheActive = me.IsCacheActive;
             }
@@ -51,9 +50,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers
             get { return _host.AppCacheManager.UseApplicationLevelCaching; }
             set
             {
-                // Only turning caching on clears the cache; false leaves it as it is. A widgets
+                // Either value clears the cache, which is kept in memory either way. A widgets
                 // template project never clears its own cache here.
-                if (value && !_templateProject.IsWidgetsTemplateProject)
+                if (!_templateProject.IsWidgetsTemplateProject)
                 {
                     clearCacheForAllTextTemplates();
                 }
@@ -62,8 +61,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Managers
 
         void IActivatableCache.ClearCache()
         {
-            // Clears only once the project is loaded and is not the widgets template project; the
-            // setter then empties the cache only if caching is currently on.
+            // Clears only once the project is loaded and is not the widgets template project.
             if (_templateProject != null && _templateProject.IsLoaded && !_templateProject.IsWidgetsTemplateProject)
             {
                 var me = (IActivatableCache) this;
