@@ -169,19 +169,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			set
 			{
 
-				// Both branches install the memory provider; only activating also clears the
-				// cache, and only for ordinary projects.
-				if (value)
+				// Both values install the memory provider and clear the cache, but only for
+				// ordinary projects.
+				_currentReadProvider = new ReadFromMemoryProvider(this);
+				if (!IsSmartObjectTemplateProject)
 				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
-					if (!IsSmartObjectTemplateProject)
-					{
-						clearCacheForAllTagTemplates();
-					}
-				}
-				else
-				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
+					clearCacheForAllTagTemplates();
 				}
 			}
 		}
