@@ -75,9 +75,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
         /// </remarks>
         public List<FileOrDirectoryInfo> GetOpenableTemplatesPathList(FileOrDirectoryInfo rootDirectory)
         {
+            return GetOpenableTemplatesPathList(rootDirectory, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+        }
+
+        private List<FileOrDirectoryInfo> GetOpenableTemplatesPathList(FileOrDirectoryInfo rootDirectory, HashSet<string> visitedFolders)
+        {
             // Only the first directory level is scanned, but each shortcut that points to an
-            // existing folder is scanned recursively through this method. Shortcuts that form a
-            // cycle would recurse without end.
+            // existing folder not scanned yet is scanned recursively through this method.
+            visitedFolders.Add(rootDirectory.FullName.TrimEnd('\\', '/'));
             List<FileOrDirectoryInfo> result = new List<FileOrDirectoryInfo>();
 
             // Load subfolders
@@ -98,12 +103,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Templates
                 FileOrDirectoryInfo curPath = new FileOrDirectoryInfo(link.Path);
 
                 // Shortcuts to files or to missing folders are skipped.
-                if (!curPath.Directory.Exists)
+                if (!curPath.Directory.Exists || !visitedFolders.Add(curPath.FullName.TrimEnd('\\', '/')))
                 {
                     continue;
                 }
 
-                List<FileOrDirectoryInfo> folders = GetOpenableTemplatesPathList(curPath);
+                List<FileOrDirectoryInfo> folders = GetOpenableTemplatesPathList(curPath, visitedFolders);
                 if (folders != null)
                 {
                     result.AddRange(folders);

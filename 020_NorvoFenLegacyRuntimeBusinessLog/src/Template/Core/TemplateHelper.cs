@@ -149,6 +149,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core
         /// </summary>
         public static IEnumerable<ZlpFileOrDirectoryInfo> GetOpenableTemplatesPathList(ZlpFileOrDirectoryInfo rootDirectory)
         {
+            return GetOpenableTemplatesPathList(rootDirectory, new HashSet<string>(StringComparer.OrdinalIgnoreCase));
+        }
+
+        private static IEnumerable<ZlpFileOrDirectoryInfo> GetOpenableTemplatesPathList(ZlpFileOrDirectoryInfo rootDirectory, HashSet<string> visitedFolders)
+        {
+            visitedFolders.Add(rootDirectory.FullName.TrimEnd('\\', '/'));
             var retVal = new List<ZlpFileOrDirectoryInfo>();
 
             // Checks only the direct subfolders; those that are not templates are skipped.
@@ -161,16 +167,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core
             }
 
             // Shortcut files are followed to their target folder, and that folder's direct
-            // subfolders are searched the same way. Shortcuts there are followed in turn, so
-            // shortcuts that point at each other never end.
+            // subfolders are searched the same way. Shortcuts there are followed in turn, except
+            // to folders already searched, so shortcuts that point at each other end the search.
             var shortcuts = rootDirectory.Directory.GetFiles("*.lnk");
             foreach (var shortcutFile in shortcuts)
             {
                 var shortcut = new ShellShortcut(shortcutFile.FullName);
                 var targetFolder = new ZlpFileOrDirectoryInfo(shortcut.Path);
-                if (targetFolder.Directory.Exists)
+                if (targetFolder.Directory.Exists && visitedFolders.Add(targetFolder.FullName.TrimEnd('\\', '/')))
                 {
-                    var childRetVal = GetOpenableTemplatesPathList(targetFolder);
+                    var childRetVal = GetOpenableTemplatesPathList(targetFolder, visitedFolders);
                     if (childRetVal != null)
                     {
                         retVal.AddRange(childRetVal);
