@@ -138,34 +138,40 @@ namespace NorvoFen.RuntimeBusinessLogic.Helper
         {
             if (_enable)
             {
-                // Connections are reopened before the reload flag is restored and the project
-                // reloaded, so the reload sees open databases.
-                if (_webProject != null && _closeWebProject)
+                try
                 {
-                    foreach (Ralvenor.VoyagerLibrary.Data.SmartConnectionString connString in _connectionStringsToOpen)
+                    // Connections are reopened before the reload flag is restored and the project
+                    // reloaded, so the reload sees open databases.
+                    if (_webProject != null && _closeWebProject)
                     {
-                        ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(connString);
+                        foreach (Ralvenor.VoyagerLibrary.Data.SmartConnectionString connString in _connectionStringsToOpen)
+                        {
+                            ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(connString);
+                        }
+                        _host.ReloadWebProjectOnFolderPathChange = _reloadFlag;
+                        _webProject.Load(new ZlpFileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
                     }
-                    _host.ReloadWebProjectOnFolderPathChange = _reloadFlag;
-                    _webProject.Load(new ZlpFileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
-                }
 
-                if (_active)
-                {
-                    LogCentral.Current.LogInfo("Starting scavenging.");
-                    _cacheManager.StartScavenge();
-                    LogCentral.Current.LogInfo(string.Format("Started scavenging. Is scavenge running = {0}.", _cacheManager.IsScavengeRunning));
+                    if (_active)
+                    {
+                        LogCentral.Current.LogInfo("Starting scavenging.");
+                        _cacheManager.StartScavenge();
+                        LogCentral.Current.LogInfo(string.Format("Started scavenging. Is scavenge running = {0}.", _cacheManager.IsScavengeRunning));
+                    }
+                    else
+                    {
+                        LogCentral.Current.LogInfo("Not starting scavenging because not active.");
+                    }
                 }
-                else
+                finally
                 {
-                    LogCentral.Current.LogInfo("Not starting scavenging because not active.");
-                }
+                    _host.PauseAllIdleProcessing = _idlePaused;
 
-                _host.PauseAllIdleProcessing = _idlePaused;
-
-                if (_webProject != null)
-                {
-                    System.Threading.Monitor.Exit(TemplateProject.TemplateSyncAccessLock);
+                    // Only the thread that holds the lock can release it, which the finalizer thread does not.
+                    if (_webProject != null && System.Threading.Monitor.IsEntered(TemplateProject.TemplateSyncAccessLock))
+                    {
+                        System.Threading.Monitor.Exit(TemplateProject.TemplateSyncAccessLock);
+                    }
                 }
             }
         }

@@ -113,23 +113,27 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Helper
 			private void doDispose()
 			{
 				if (_enable) {
-					if ((_webProject != null) && _closeWebProject) {
-						foreach (var sc in _connectionStringsToOpen) {
-							ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(sc);
+					try {
+						if ((_webProject != null) && _closeWebProject) {
+							foreach (var sc in _connectionStringsToOpen) {
+								ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(sc);
+							}
+							_host.ReloadWebProjectOnFolderPathChange = _reloadFlag;
+							_webProject.Load(new ZetaLongPaths.ZlpFileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
 						}
-						_host.ReloadWebProjectOnFolderPathChange = _reloadFlag;
-						_webProject.Load(new ZetaLongPaths.ZlpFileOrDirectoryInfo(_webProject.SettingsGeneral.BaseFolder));
-					}
-					if (_active) {
-						LogCentral.Current.LogInfo("Starting scavenging.");
-						_cacheManager.StartScavenge();
-						LogCentral.Current.LogInfo(string.Format("Started scavenging. Is scavenge running = {0}.", _cacheManager.IsScavengeRunning));
-					} else {
-						LogCentral.Current.LogInfo("Not starting scavenging because not active.");
-					}
-					_host.PauseAllIdleProcessing = _idlePaused;
-					if (_webProject != null) {
-						Monitor.Exit(TemplateProject.TemplateSyncAccessLock);
+						if (_active) {
+							LogCentral.Current.LogInfo("Starting scavenging.");
+							_cacheManager.StartScavenge();
+							LogCentral.Current.LogInfo(string.Format("Started scavenging. Is scavenge running = {0}.", _cacheManager.IsScavengeRunning));
+						} else {
+							LogCentral.Current.LogInfo("Not starting scavenging because not active.");
+						}
+					} finally {
+						_host.PauseAllIdleProcessing = _idlePaused;
+						// Only the thread that holds the lock can release it, which the finalizer thread does not.
+						if (_webProject != null && Monitor.IsEntered(TemplateProject.TemplateSyncAccessLock)) {
+							Monitor.Exit(TemplateProject.TemplateSyncAccessLock);
+						}
 					}
 				}
 			}
