@@ -54,7 +54,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Rendering
 
 		public object VersioningVersion
 		{
-			get { return new object(); }
+			get { return 1; }
 		}
 
 		public string ReplaceNbsp(string text)
