@@ -189,19 +189,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			}
 			set
 			{
-				if (value)
+				// Both values read from memory and clear the cache; the smart-object project's
+				// cache is never cleared through this path.
+				_currentReadProvider = new ReadFromMemoryProvider(this);
+				if (!IsSmartObjectTemplateProject)
 				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
-					// The smart-object project's cache is never cleared through this path.
-					if (!IsSmartObjectTemplateProject)
-					{
-						// Cache initialisieren
-                        clearCacheForAllGridTemplates();
-					}
-				}
-				else
-				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
+					// Cache initialisieren
+                    clearCacheForAllGridTemplates();
 				}
 			}
 		}

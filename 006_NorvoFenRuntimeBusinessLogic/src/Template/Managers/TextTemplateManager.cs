@@ -158,20 +158,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers {
 					_currentReadProvider != null && _currentReadProvider.GetType() == typeof (ReadFromMemoryProvider) && TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 			}
 			set {
-				if (value)
-				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
+				// Both values read from memory and clear the cache.
+				_currentReadProvider = new ReadFromMemoryProvider(this);
 
-					// The shared components' template keeps its set, since other projects' caches
-					// are built from its texts.
-					if (!IsSmartObjectTemplateProject)
-					{
-						clearCacheForAllTextTemplates();
-					}
-				}
-				else
+				// The shared components' template keeps its set, since other projects' caches
+				// are built from its texts.
+				if (!IsSmartObjectTemplateProject)
 				{
-					_currentReadProvider = new ReadFromMemoryProvider(this);
+					clearCacheForAllTextTemplates();
 				}
 			}
 		}

@@ -282,6 +282,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Managers
 					if (TemplateProject.TemplateDataContainer == TemplateProject.TemplateDataContainerType.XmlFile)
 					{
 						_currentReadProvider = new ReadFromMemoryProvider(this);
+						if (!IsSmartObjectTemplateProject)
+							ClearCacheFor_AllGridTemplates();
 					}
 					else
 					{

@@ -425,6 +425,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Managers
                     if (TemplateProject.TemplateDataContainer == TemplateProject.TemplateDataContainerType.XmlFile)
                     {
                         _currentReadProvider = new ReadFromMemoryProvider(this);
+                        if (!IsSmartObjectTemplateProject)
+                        {
+                            ClearCacheFor_AllItemTemplates();
+                        }
                     }
                     else
                     {

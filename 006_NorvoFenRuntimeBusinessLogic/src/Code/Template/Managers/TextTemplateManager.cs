@@ -281,7 +281,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Managers
 					// An XML file has no database to query, so it is always served from memory
 					// even with caching off.
 					if (TemplateProject.TemplateDataContainer == TemplateProject.TemplateDataContainerType.XmlFile)
+					{
 						_currentReadProvider = new ReadFromMemoryProvider(this);
+						if (IsSmartObjectTemplateProject == false)
+							ClearCacheFor_AllTextTemplates();
+					}
 					else
 						_currentReadProvider = new ReadFromDatabaseProvider(this);
 				}
