@@ -49,6 +49,13 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
             Assert.Equal("From the widgets", project.TextTemplateManager.GetTextTemplate("widgetNote").Value);
             Assert.Equal(new[] { "index.html" }, project.TemplateFileManager.GetFilePaths("*.html").Select(f => f.Name).ToArray());
 
+            // A reloaded project still follows the host's cache clear: its edited file is read again.
+            project.Reload();
+            var templateFilePath = Path.Combine(folderPath, "test.zptpl");
+            File.WriteAllText(templateFilePath, File.ReadAllText(templateFilePath).Replace("(c) Test", "(c) Edited"));
+            host.AppCacheManager.ClearAll();
+            Assert.Equal("(c) Edited", project.TextTemplateManager.GetTextTemplate("copyright").Value);
+
             var themeFolderPath = Path.Combine(host.ThemesFolders[0].FullName, "Blue");
             CopyToTemporaryFolder("Blue", themeFolderPath);
             try
