@@ -150,7 +150,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Assets.Directors
 			if (String.IsNullOrEmpty(_fileAsset.AlternativeVirtualRelativeOutputFolder))
 			{
 				string assetCategoryRawRelativeFolder = String.Empty;
-				if (!String.IsNullOrEmpty(_fileAsset.Category.SourceFolderRelative))
+				if (!String.IsNullOrEmpty(_fileAsset.Category?.SourceFolderRelative))
 				{
 					assetCategoryRawRelativeFolder = _fileAsset.Category.SourceFolderRelative;
 				}
