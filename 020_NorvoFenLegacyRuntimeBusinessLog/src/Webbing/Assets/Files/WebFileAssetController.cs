@@ -104,9 +104,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files {
 		public string GetFileAssetAbsoluteVirtualFilePath(TemplateProject templateProject) {
 			string virtualPath;
 			if (String.IsNullOrEmpty(_fileAsset.AlternativeVirtualRelativeOutputFolder)) {
-				// Category is dereferenced without a null check here, unlike
-				// GetFileAssetOutputFilePath.
-				string cat = String.IsNullOrEmpty(_fileAsset.Category.SourceFolderRelative) ? String.Empty : _fileAsset.Category.SourceFolderRelative;
+				string cat = String.IsNullOrEmpty(_fileAsset.Category?.SourceFolderRelative) ? String.Empty : _fileAsset.Category.SourceFolderRelative;
 				WebSettingsTemplateLink templateLink = _webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
 				if (templateLink == null) {
 					throw new NullReferenceException();
@@ -138,7 +136,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files {
 			String virtualPath;
 			if (String.IsNullOrEmpty(_fileAsset.AlternativeVirtualRelativeOutputFolder)) {
 				String cat = String.Empty;
-				if (!String.IsNullOrEmpty(_fileAsset.Category.SourceFolderRelative)) {
+				if (!String.IsNullOrEmpty(_fileAsset.Category?.SourceFolderRelative)) {
 					cat = _fileAsset.Category.SourceFolderRelative;
 				}
 				WebSettingsTemplateLink templateLink = _webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
