@@ -167,7 +167,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                 }
                 else if (needCreateThumbnail)
                 {
-                    Image bitmap = new ZetaImagingLoaderSaver().LoadImage(new FileInfo(filePath), this._imageAsset.WebProject.SettingsImages.LoadImagesWithColorProfile);
+                    using Image loadedBitmap = new ZetaImagingLoaderSaver().LoadImage(new FileInfo(filePath), this._imageAsset.WebProject.SettingsImages.LoadImagesWithColorProfile);
+                    Image bitmap = loadedBitmap;
                     if (thumbnailHeight > 0)
                     {
                         ZetaImagingScaler scaler = new ZetaImagingScaler();
@@ -212,6 +213,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                             if (destinationThumbnailFilePath.Exists) destinationThumbnailFilePath.Touch();
                         }
                     }
+                    bitmap.Dispose();
 
                     this._webProject.DependencyManager.NotifyFileCreated(destinationThumbnailFilePath, si, this._imageAsset.Compression);
                     string relThumbnailPath = ZspPathHelper.GetRelativePath(new FlavorManager(_webProject).GetOutputOrPreviewBaseFolderPath(si).FullName, destinationThumbnailFilePath.FullName);
