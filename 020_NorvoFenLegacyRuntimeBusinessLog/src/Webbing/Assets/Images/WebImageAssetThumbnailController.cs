@@ -249,7 +249,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 					if (hasToRecreate)
 					{
-						Image img = ImageHelper.LoadImage(sourceImageFilePath);
+						using Image loadedImg = ImageHelper.LoadImage(sourceImageFilePath);
+						Image img = loadedImg;
 
 						if (thumbnailHeight > 0)
 						{
@@ -300,6 +301,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 									outputFile, null);
 							}
 						}
+						img.Dispose();
 
 						// The dependency manager is told about the file in both branches, whether
 						// it was written now or reused, so up-to-date thumbnails still count as
