@@ -315,6 +315,7 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             {
                 sourceFolderAbsolutePathInfo.CheckCreate();
             }
+            _initialWebFolderPathAfterLoad = sourceFolderAbsolutePathInfo;
         }
 
         base.Store(storeInformation);
