@@ -326,6 +326,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 					{
 						ProducerFileHelper.CheckCreateFolder(asstetCategoryFolder);
 					}
+					_initialWebFolderPathAfterLoad = asstetCategoryFolder;
 				}
 				else if (_type == AssetType.Image && IsEmpty)
 				{
