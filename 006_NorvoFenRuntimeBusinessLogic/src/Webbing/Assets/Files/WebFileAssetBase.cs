@@ -95,8 +95,8 @@ public abstract class WebFileAssetBase : WebAsset
         get
         {
             CheckReadRawValuesXml();
-            // Throws if no path was ever imported, since FileInfo rejects null or empty paths.
-            return new FileInfo(_lastImportedFilePath);
+            // Null if no path was ever imported.
+            return string.IsNullOrEmpty(_lastImportedFilePath) ? null : new FileInfo(_lastImportedFilePath);
         }
         protected internal set
         {
