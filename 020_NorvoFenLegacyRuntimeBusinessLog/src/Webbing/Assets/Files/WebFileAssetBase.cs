@@ -54,7 +54,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files
                 // Forces the raw XML values to be parsed first, so this field is filled before it
                 // is read or written.
                 CheckReadRawValuesXml();
-                return new ZlpFileInfo(_lastImportedFilePath);
+                return string.IsNullOrEmpty(_lastImportedFilePath) ? null : new ZlpFileInfo(_lastImportedFilePath);
             }
             protected internal set
             {
