@@ -147,19 +147,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
 				return -1;
 
 			// Equal IDs mean the same element whatever the position; otherwise elements are
-			// ordered by OrderPosition.
+			// ordered by OrderPosition, then by ID.
 			int result = _id.CompareTo(other._id);
 			if (result == 0)
 				return 0;
 
 			result = OrderPosition.CompareTo(other.OrderPosition);
 
-			return result;
+			return result != 0 ? result : _id.CompareTo(other._id);
 		}
 
 		/// <summary>
-		/// Equality goes through CompareTo, so two elements with different IDs but the same
-		/// OrderPosition also count as equal.
+		/// Equality goes through CompareTo, so only elements with the same ID count as equal.
 		/// </summary>
 		public bool Equals(WebFormAssetElement other)
 		{
