@@ -129,7 +129,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 
         /// <summary>
         /// Null sorts after every element. Equal IDs count as equal whatever the position, so
-        /// Equals means same ID; different IDs are ordered by OrderPosition.
+        /// Equals means same ID; different IDs are ordered by OrderPosition, then by ID.
         /// </summary>
         public int CompareTo(WebFormAssetElement other)
         {
@@ -146,7 +146,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
 
             result = OrderPosition.CompareTo(other.OrderPosition);
 
-            return result;
+            return result != 0 ? result : _id.CompareTo(other._id);
         }
 
         #endregion
