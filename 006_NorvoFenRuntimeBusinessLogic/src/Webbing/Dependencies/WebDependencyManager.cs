@@ -104,11 +104,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
         #region Properties
 
         /// <summary>
-        /// Enabled gates the normal checks and is switched off temporarily while build states are
-        /// written. EverythingReallyDisabled short-circuits every public entry point, including the
+        /// Enabled gates the normal checks and is off on a thread while it writes build states.
+        /// EverythingReallyDisabled short-circuits every public entry point, including the
         /// bulk build-state updates.
         /// </summary>
-        public bool Enabled { private get; set; }
+        public bool Enabled { private get => _enabled && !_isSettingPageDirty; set => _enabled = value; }
+        private bool _enabled;
+        [ThreadStatic]
+        private static bool _isSettingPageDirty;
 
         public bool EverythingReallyDisabled { private get; set; }
 
@@ -1046,9 +1049,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
 
         /// <summary>
         /// Marks a page as needing rebuild. It is skipped when both output and preview states are
-        /// already Changed. Enabled is cleared during the write so that dependency checks triggered
-        /// by storing the build state do not recurse into this manager. It is restored in finally
-        /// even if storing fails.
+        /// already Changed. Enabled is off on this thread during the write so that dependency checks
+        /// triggered by storing the build state do not recurse into this manager. It is restored in
+        /// finally even if storing fails.
         /// </summary>
         private void internalSetPageDirty(WebPage? page, PageDirtyOption dirtyOption, StoreInformation storeInformation, string reason, MenuCacheRelevance menuCacheRelevance)
         {
@@ -1059,8 +1062,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                     ||
                     page.PreviewBuildState != PageBuildState.Changed)
                 {
-                    bool oldEnabled = Enabled;
-                    Enabled = false;
+                    bool wasSettingPageDirty = _isSettingPageDirty;
+                    _isSettingPageDirty = true;
                     try
                     {
                         // DontStore changes only the in-memory state and leaves storing to the
@@ -1086,7 +1089,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                     }
                     finally
                     {
-                        Enabled = oldEnabled;
+                        _isSettingPageDirty = wasSettingPageDirty;
                     }
                 }
             }
