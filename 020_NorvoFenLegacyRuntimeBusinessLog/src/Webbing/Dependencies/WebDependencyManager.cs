@@ -51,7 +51,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		private readonly Dictionary<int, string> _projectFolderObjectIDs = new Dictionary<int, string>();
 		private readonly Dictionary<int, string> _projectFolderTemplateFiles = new Dictionary<int, string>();
 		private readonly Dictionary<int, int> _pageItemMovedOldPageID = new Dictionary<int, int>();
-		private bool _needPropagatePageFolders;
+		private readonly HashSet<int> _needPropagatePageFolders = new HashSet<int>();
 		private readonly RenderedPageKeywordsStorage _keywordsStorage;
 
 		public WebDependencyManager(ThreadPoolManager threadPoolManager, WebProject webProject) :
@@ -242,11 +242,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
                             {
                                 DBHelper.ReadField(out int id, row["ID"]);
 
-                                WebProject.DataQuerier.ExecuteNonQuery(@"UPDATE [Page]
+                                WebProject.DataQuerier.ExecuteNonQuery(@"UPDATE [PageItem]
 										SET [Active]=$(true)
 										WHERE [ID]=@ID",
                                                                        WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", id)),
-                                                                       new DataCacheInformation("Page"));
+                                                                       new DataCacheInformation("PageItem"));
 
                                 SetPageItemDirty(id, storeInformation);
                             }
@@ -257,11 +257,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
                             {
                                 DBHelper.ReadField(out int id, row["ID"]);
 
-                                WebProject.DataQuerier.ExecuteNonQuery(@"UPDATE [Page]
+                                WebProject.DataQuerier.ExecuteNonQuery(@"UPDATE [PageItem]
 										SET [Active]=$(false)
 										WHERE [ID]=@ID",
                                                                        WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", id)),
-                                                                       new DataCacheInformation("Page"));
+                                                                       new DataCacheInformation("PageItem"));
 
                                 SetPageItemDirty(id, storeInformation);
                             }
@@ -1026,7 +1026,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 							// location is queued for deletion before the new copy is queued.
 							if (!itemDB.IsNullOrEmpty() && string.Compare(path, newPath, StringComparison.OrdinalIgnoreCase) != 0)
 							{
-								fileAssetFileOperationManager.AddTodoJobDeleteFileAsset(item);
+								fileAssetFileOperationManager.AddTodoJobDeleteFileAsset(itemDB);
 							}
 							fileAssetFileOperationManager.AddTodoJobCopyFileAsset(item);
                         }
@@ -1201,12 +1201,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		private void setPagesDirtyByTemplateFile(ZlpFileInfo fileName)
 		{
 			// The file name is lower-cased without its extension. A file named default dirties
-			// pages with a NULL Template and pages whose Template starts with "default".
+			// pages with a NULL or empty Template and pages whose Template starts with "default".
 			var name = ZlpPathHelper.GetNameWithoutExtension(fileName.FullName).ToLowerInvariant();
 			string where;
 			if (name == "default")
 			{
-				where = "[Template] IS NULL OR [Template] LIKE 'default%'";
+				where = "[Template] IS NULL OR [Template]='' OR [Template] LIKE 'default%'";
 			}
 			else
 			{
@@ -1292,8 +1292,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 				needRecursive = setNavDirty(parameters.StoredPage, parameters.StoreInformation);
 				needPageNavDirty = true;
 			}
-			// A folder or root-folder change removes the old output and sets a flag.
-			// checkDependenciesAfterUpdateWorkItemCallback consumes that flag and propagates the
+			// A folder or root-folder change removes the old output and records the page.
+			// checkDependenciesAfterUpdateWorkItemCallback consumes that entry and propagates the
 			// page folders.
 			if (parameters.StoredPage.FolderName != parameters.Page.FolderName || parameters.StoredPage.RootFolderName != parameters.Page.RootFolderName)
 			{
@@ -1301,7 +1301,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 				{
 					fileOperationManager.AddTodoJobDeletePage(parameters.StoredPage, parameters.StoreInformation);
 				}
-				_needPropagatePageFolders = true;
+				lock (_needPropagatePageFolders) _needPropagatePageFolders.Add(parameters.Page.ID);
 			}
 			else if (parameters.StoredPage.FileName != parameters.Page.FileName || parameters.StoredPage.FileType != parameters.Page.FileType)
 			{
@@ -1448,12 +1448,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 		{
 			var parameters = (CheckDependenciesAfterUpdateWorkItemCallbackParams) state;
 			WebProject.DatabaseInformation.RefreshDatabaseCache(true);
-			// The flag is shared across pages. It is set in
-			// checkDependenciesBeforeUpdateWorkItemCallback and cleared after one propagation.
-			if (_needPropagatePageFolders)
+			// The page is recorded in checkDependenciesBeforeUpdateWorkItemCallback and removed
+			// after one propagation.
+			bool needPropagate;
+			lock (_needPropagatePageFolders) needPropagate = _needPropagatePageFolders.Remove(parameters.Page.ID);
+			if (needPropagate)
 			{
 				WebProject.PageManager.PropagatePageFolders(parameters.Page.ID);
-				_needPropagatePageFolders = false;
 			}
 			updateKeywords(parameters.Page);
 			// Data is read as a bool with false as default; only true marks the page and, if
@@ -1603,8 +1604,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies
 
 		/// <summary>
 		/// The storage is discarded and then flushed on every call. For a null page, only the
-		/// discard and flush take effect.
+		/// discard and flush take effect. Calls run one at a time, as they share the storage.
 		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		private void updateKeywords(WebPage page)
 		{
 			_keywordsStorage.Discard();
