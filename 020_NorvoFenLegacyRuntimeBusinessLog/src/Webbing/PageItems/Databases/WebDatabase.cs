@@ -204,9 +204,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 			Index = string.Empty;
 
 			bool first = true;
-			// Only items that have already been parsed are indexed. Rows still held as raw text
-			// add nothing to Index.
-			if (this._items != null)
+			// Rows still held as raw text are parsed first, so they are indexed too.
+			if (this.Items != null)
 			{
 				foreach (WebDatabaseItem item in this._items)
 				{
@@ -244,7 +243,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Databases
 			{
 				_items = new WebDatabaseItemCollection();
 			}
-			_items.Add(item);
+			Items.Add(item);
 		}
 
 		public void RemoveItem(WebDatabaseItem item)
