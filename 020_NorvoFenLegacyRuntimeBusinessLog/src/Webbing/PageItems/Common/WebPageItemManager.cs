@@ -208,6 +208,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 		/// </summary>
 		public WebPageItemCollection GetPageItemsByIDs(int[] pageItemIDs)
 		{
+			if (pageItemIDs.Length == 0)
+				return new WebPageItemCollection();
 			// ID is the secondary sort key, so items with equal Position come back in a stable
 			// order. The IDs are joined into the statement text, so each must be a plain integer.
 			DataTable table = WebProject.DataQuerier.
