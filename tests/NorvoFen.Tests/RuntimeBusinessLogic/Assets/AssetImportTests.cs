@@ -52,6 +52,20 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Assets
 
             var storedFile = project.AssetManager.GetFileAssetByObjectID(file.ObjectID);
             Assert.Equal("Bread 3.20", File.ReadAllText(storedFile!.SourceFilePath.FullName));
+
+            // A sub-category renamed and stored twice moves its folder, with the file, both times.
+            var prices = new WebAssetCategory(project) { Name = "Prices", Type = AssetType.File, Parent = documents };
+            prices.Store(StoreInformation.All);
+            var priceList = new WebFileAsset(project);
+            WebFileAssetImportController.PerformFileOperation_Import(priceList, new FileInfo(textFilePath), prices);
+            priceList.Store(StoreInformation.All);
+            var renamed = project.AssetManager.GetAssetCategoryByID(prices.ID)!;
+            renamed.Name = "Lists";
+            renamed.Store(StoreInformation.All);
+            renamed.Name = "Tables";
+            renamed.Store(StoreInformation.All);
+            var movedFile = project.AssetManager.GetFileAssetByObjectID(priceList.ObjectID);
+            Assert.Equal("Bread 3.20", File.ReadAllText(movedFile!.SourceFilePath.FullName));
         }
 
         [Fact]
