@@ -320,9 +320,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 			}
 
 			WebPage webPage = page as WebPage;
-			// A PrecalculatedChildCount of -1 marks "not yet known"; other values are returned
-			// without filtering.
-			if (webPage == null || webPage.PrecalculatedChildCount == -1)
+			// A PrecalculatedChildCount of -1 marks "not yet known". The stored count is the
+			// unfiltered one and is used only when neither mode filters.
+			bool unfiltered = activeMode == PageRetrieveActiveMode.ActiveAndInactive && visibilityMode == PageRetrieveVisibilityMode.VisibleAndInvisible;
+			if (webPage == null || !unfiltered || webPage.PrecalculatedChildCount == -1)
 			{
 				string filter = string.Empty;
 				if (activeMode == PageRetrieveActiveMode.OnlyActive)
@@ -343,10 +344,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 				{
 					DataRow[] rows = allPagesTable.Select(filter);
 
-					if (webPage != null)
+					if (webPage != null && unfiltered)
 					{
-						// The count is stored on the page regardless of the filter modes, so a
-						// later call with different modes receives this first result.
 						webPage.PrecalculatedChildCount = System.Convert.ToInt32(rows.Length);
 					}
 
