@@ -173,9 +173,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 				return 0;
 
 			var webPage = page as WebPage;
-			// A PrecalculatedChildCount of -1 means the count must be queried; once stored it is
-			// reused for any filter modes.
-			if (webPage == null || webPage.PrecalculatedChildCount == -1)
+			// A PrecalculatedChildCount of -1 means the count must be queried. Only the count taken
+			// with all modes is stored; filtered calls always query.
+			bool allModes = activeMode == PageRetrieveActiveMode.ActiveAndInactive
+			                && visibilityMode == PageRetrieveVisibilityMode.VisibleAndInvisible;
+			if (webPage == null || webPage.PrecalculatedChildCount == -1 || !allModes)
 			{
 				var sql = "SELECT COUNT(*) FROM [Page] WHERE ";
 
@@ -197,7 +199,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 				var value = Convert.ToInt32(WebProject.DataQuerier.ExecuteValue(fullSql,
 				                                                                new DataCacheInformation(
 				                                                                	new[] {"Page"})));
-				if (webPage != null)
+				if (webPage != null && allModes)
 				{
 					webPage.PrecalculatedChildCount = value;
 				}
