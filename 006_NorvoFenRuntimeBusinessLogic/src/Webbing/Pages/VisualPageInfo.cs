@@ -57,7 +57,7 @@ public class VisualPageInfo : IWebPage, IEmpty, IComparable, IComparable<VisualP
 
     public bool Equals(VisualPageInfo? other)
     {
-        return CompareTo(other) == 0;
+        return other != null && _id == other._id;
     }
 
     int IHierarchy.HierarchyItemID => ((IHierarchy)checkGetPage()).HierarchyItemID;

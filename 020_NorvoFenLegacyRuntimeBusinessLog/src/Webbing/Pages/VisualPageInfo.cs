@@ -65,19 +65,18 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
             }
 
             // Different IDs are ranked by order position alone, so two different pages at the same
-            // position also compare as 0 and count as equal.
+            // position also compare as 0.
             compareResult = _orderPosition.CompareTo(other._orderPosition);
 
             return compareResult;
         }
 
         /// <summary>
-        /// Equality follows CompareTo, so two distinct pages sharing an order position are reported
-        /// equal. GetHashCode is not overridden to match.
+        /// True only for a page with the same ID. GetHashCode is not overridden to match.
         /// </summary>
         public bool Equals(VisualPageInfo other)
         {
-            return 0 == CompareTo(other);
+            return null != other && _id == other._id;
         }
 
         /// <summary>
