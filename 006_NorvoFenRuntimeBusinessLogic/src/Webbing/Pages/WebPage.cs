@@ -733,8 +733,8 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
     }
 
     /// <summary>
-    /// Pages with equal IDs compare as 0; otherwise they are ordered by position. A null page sorts
-    /// after this one.
+    /// Pages with equal IDs compare as 0; otherwise they are ordered by position, then by ID. A null
+    /// page sorts after this one.
     /// </summary>
     public int CompareTo(WebPage other)
     {
@@ -748,7 +748,8 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             return 0;
         }
 
-        return _orderPosition.CompareTo(other._orderPosition);
+        int diff = _orderPosition.CompareTo(other._orderPosition);
+        return diff != 0 ? diff : _id.CompareTo(other._id);
     }
 
     public bool Equals(WebPage other)

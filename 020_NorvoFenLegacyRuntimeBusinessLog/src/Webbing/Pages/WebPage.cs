@@ -738,13 +738,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			// Null sorts after every page.
 			if (other == null)
 				return -1;
-			// Equal IDs compare as equal. Otherwise the order comes from the position, so two
-			// different pages with the same position also compare as 0 and are counted as Equal.
+			// Equal IDs compare as equal. Otherwise the order comes from the position, then the ID.
 			int result = _id.CompareTo(other._id);
 			if (result == 0)
 				return 0;
 			result = _orderPosition.CompareTo(other._orderPosition);
-			return result;
+			return result != 0 ? result : _id.CompareTo(other._id);
 		}
 
 		public bool Equals(WebPage other)
