@@ -338,7 +338,7 @@ public class WebPagePermission : WebEntityBase
 			// Store(row) accepting that.
 			var row = updater?.CheckGetOrAddNewRow();
 			this.Store(row, storeInformation);
-			updater?.Update();
+			updater?.Update(ref this._id, "Permission");
 		}
 	}
 

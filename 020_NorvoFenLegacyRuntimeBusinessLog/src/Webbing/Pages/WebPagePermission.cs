@@ -305,6 +305,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 					DataRow row = updater.CheckGetOrAddNewRow();
 					Store(row, storeInformation);
 					updater.Update(Ralvenor.VoyagerLibrary.Data.Common.IdentityControl.RetrieveIdentity);
+					DBHelper.ReadField(out _id, row["ID"]);
 				}
 			}
 		}
