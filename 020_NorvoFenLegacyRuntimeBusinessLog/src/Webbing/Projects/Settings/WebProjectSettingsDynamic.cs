@@ -113,8 +113,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
     {
       if (_inMemoryValues == null)
         deleteFromDatabase(name);
-      else if (_inMemoryValues.ContainsKey(name))
-        _inMemoryValues.Remove(name);
+      else
+        lock (_thisLock)
+        {
+          _inMemoryValues.Remove(name);
+          deleteFromDatabase(name);
+        }
     } 
 
     #endregion
@@ -140,8 +144,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
         lock (_thisLock)
         {
           LogCentral.Current.LogInfo(string.Format("Persisting dynamic web project settings with mode '{0}'.", _mode));
-          // Writes each dirty entry, then clears its flag. Entries removed by DeleteValue are not
-          // deleted from the database here.
+          // Writes each dirty entry, then clears its flag. DeleteValue has already deleted the rows
+          // of removed entries.
           foreach (string name in _inMemoryValues.Keys)
             if (_inMemoryValues[name].IsDirty)
             {
