@@ -460,10 +460,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 		/// </summary>
 		public long LogFileMaxSizeBytes
 		{
-			// This uses the raw field, not LogFileMaxSizeKB, so the 1024 KB fallback does not
-			// apply. A stored 0 gives 0 bytes here, while LogFileMaxSizeKB reports 1024. A stored
-			// 2048 gives 2,097,152 bytes.
-			get { return _logFileMaxSizeKB*1024; }
+			// A stored 0 gives the 1024 KB fallback of LogFileMaxSizeKB. A stored 2048 gives
+			// 2,097,152 bytes.
+			get { return LogFileMaxSizeKB*1024; }
 		}
 
 		/// <summary>
