@@ -323,7 +323,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement
             row["Active"] = _isActive.WriteField();
             row["IsActiveDirectoryUser"] = _isActiveDirectoryUser.WriteField();
             row["Password"] = _password.WriteField();
-            row["DynamicSettings"] = StoreDynamicSettings(_dynamicSettings).WriteField();
+            if (row.Table.Columns.Contains("DynamicSettings"))
+            {
+                row["DynamicSettings"] = StoreDynamicSettings(_dynamicSettings).WriteField();
+            }
             if (row.Table.Columns.Contains("ImportSourceGuid"))
             {
                 row["ImportSourceGuid"] = _importSourceGuid.WriteField();

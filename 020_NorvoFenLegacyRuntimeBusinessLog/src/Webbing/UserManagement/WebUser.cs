@@ -425,7 +425,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 
 			row["Password"] = DBHelper.WriteField(_password);
 
-			row["DynamicSettings"] = DBHelper.WriteField(StoreDynamicSettings(_dynamicSettings));
+			if (row.Table.Columns.Contains("DynamicSettings"))
+			{
+				row["DynamicSettings"] = DBHelper.WriteField(StoreDynamicSettings(_dynamicSettings));
+			}
 
 			if (row.Table.Columns.Contains("ImportSourceGuid"))
 			{
@@ -542,6 +545,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 				                                                     _id,
 				                                                     userGroup.ID),
 				                                       new DataCacheInformation("UserMemberShip"));
+				lock (_cacheLock)
+				{
+					_cacheForIsMemberOfGroup.Remove(userGroup.ID);
+				}
 			}
 		}
 
@@ -751,7 +758,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 				}
 			}
 
-			if (passwordsEqual(Password, password))
+			string storedPassword = Password;
+			if ((storedPassword != null || string.IsNullOrEmpty(_password)) && passwordsEqual(storedPassword, password))
 			{
 				additionalHint = string.Empty;
 				return true;
