@@ -421,6 +421,7 @@ public class WidgetSelectionCacheManager
 		if (!_hasFilled)
 		{
 			syncFill(cancellationToken);
+			_allLoadedWait.SafeSet();
 		}
 	}
 
