@@ -383,7 +383,7 @@ public class WebStyleManager : WebManagerBase
 		string? categoryName, string[]? validStyleNames = null)
 	{
 		// Same filtering as for styles, but over article group names.
-		if ((validStyleNames == null) || (validStyleNames.Length <= 0))
+		if ((validStyleNames == null) || (validStyleNames.Length <= 0) || validStyleNames.Contains(WildCard))
 		{
 			validStyleNames = getAllArticleGroupNames();
 		}
