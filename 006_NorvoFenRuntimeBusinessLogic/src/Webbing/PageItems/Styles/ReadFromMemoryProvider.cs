@@ -47,12 +47,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 			}
 
 			/// <summary>
-			/// Uses ChildCategoryInternalName and ignores addStandard, so the standard category is
-			/// not added and the result is unsorted, unlike the database provider.
+			/// Uses ChildCategoryInternalName; like the database provider it adds the standard
+			/// category on request and sorts the result.
 			/// </summary>
 			public string[] GetAllDistinctArticleStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind)
 			{
 				HashSet<string> retval = new HashSet<string>();
+				if (addStandard == true)
+				{
+					retval.Add(WebStyleManager.StandardCategoryName);
+				}
 				lock (this._manager._cacheLock)
 				{
 					foreach (WebArticleStyle articleStyle in this._manager.getLookupArticleStyleSet(lookupKind))
@@ -63,7 +67,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 						}
 					}
 				}
-				return retval.ToArray();
+				return retval.OrderBy(name => name).ToArray();
 			}
 
 			/// <summary>
@@ -133,11 +137,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 
 			#region DatabaseStyle functions
 			/// <summary>
-			/// Ignores addStandard and returns unsorted names, as the article version does.
+			/// Adds the standard category on request and sorts, as the article version does.
 			/// </summary>
 			public string[] GetAllDistinctDatabaseStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind)
 			{
 				HashSet<string> retval = new HashSet<string>();
+				if (addStandard == true)
+				{
+					retval.Add(WebStyleManager.StandardCategoryName);
+				}
 				lock (this._manager._cacheLock)
 				{
 					foreach (WebDatabaseStyle databaseStyle in this._manager.GetLookupDatabaseStyleSet(lookupKind))
@@ -149,7 +157,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 					}
 				}
 
-				return retval.ToArray();
+				return retval.OrderBy(name => name).ToArray();
 			}
 
 			public bool IsDatabaseStyleUserSelectable(string name, WebStyleLookupKind lookupKind)

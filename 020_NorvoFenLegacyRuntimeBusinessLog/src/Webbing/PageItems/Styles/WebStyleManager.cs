@@ -1009,13 +1009,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 			}
 
 			/// <summary>
-			/// This provider ignores addStandard and never adds the standard category. It collects
-			/// ChildCategoryInternalName values rather than the [CategoryName] column the database
-			/// provider reads, and its result is unsorted.
+			/// Like the database provider, this adds the standard category on request and sorts. It
+			/// collects ChildCategoryInternalName values rather than the [CategoryName] column the
+			/// database provider reads.
 			/// </summary>
 			public string[] GetAllDistinctArticleStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind)
 			{
 				HashSet<string> result = new HashSet<string>();
+				if(addStandard)
+					result.Add(StandardCategoryName);
 
 				lock(this._manager._cacheLock)
 				{
@@ -1027,7 +1029,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 						}
 					}
 				}
-				return result.ToArray();
+				return result.OrderBy(name => name).ToArray();
 			}
 
 
@@ -1101,12 +1103,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
             }
 
 			/// <summary>
-			/// As with article categories, addStandard is ignored here and the result comes back
-			/// unsorted.
+			/// As with article categories, the standard category is added on request and the result
+			/// is sorted.
 			/// </summary>
 			public string[] GetAllDistinctDatabaseStyleCategoryNames(bool addStandard, WebStyleLookupKind lookupKind)
 			{
 				HashSet<string> result = new HashSet<string>();
+				if(addStandard)
+					result.Add(StandardCategoryName);
 
 				lock(this._manager._cacheLock)
 				{
@@ -1118,7 +1122,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 						}
 					}
 				}
-				return result.ToArray();
+				return result.OrderBy(name => name).ToArray();
 			}
 
 
