@@ -24,7 +24,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.UserManagement
 
             var folder = project.PageManager.GetAllProjectFolders().First();
             var page = folder.ChildPages.Cast<WebPage>().First();
-            new WebPagePermission(folder) { UserGroupID = group.ID, CanEditPage = true, Entail = true }.Store(StoreInformation.All);
+            var permission = new WebPagePermission(folder) { UserGroupID = group.ID, CanEditPage = true, Entail = true };
+            permission.Store(StoreInformation.All);
+            permission.Store(StoreInformation.All);
+            Assert.Single(folder.Permissions);
 
             project.SettingsGeneral.CurrentUserSamName = "anna";
             Assert.Equal("anna", project.UserManager.GetUserBySamName("anna", UserRetrieveActiveMode.OnlyActive)?.SamName);
