@@ -138,10 +138,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Imaging
                 process.StartInfo = startInfo;
                 process.EnableRaisingEvents = true;
                 process.Start();
-                // Stdout is read to the end before stderr. A tool that fills the stderr pipe first
-                // could block both processes.
+                // Stderr is read in the background while stdout is read to the end, so neither
+                // pipe can fill up and block the tool.
+                var errorReader = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string errors = process.StandardError.ReadToEnd();
+                string errors = errorReader.Result;
                 LogCentral.Current.LogInfo(output);
                 process.WaitForExit();
                 // Any stderr text, or a negative exit code, counts as failure. A positive exit
