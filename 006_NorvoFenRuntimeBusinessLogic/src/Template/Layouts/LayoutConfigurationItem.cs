@@ -156,9 +156,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
             {
                 // Without an explicit ID, one is derived from the hash of "category-group-name".
                 // String hash codes are not guaranteed stable across runtimes or processes, so
-                // such an ID may differ between runs. Math.Abs throws OverflowException if the
-                // hash is int.MinValue.
-                _uniqueID = Math.Abs(string.Format("{0}-{1}-{2}",
+                // such an ID may differ between runs. The hash is widened to long, so Math.Abs
+                // cannot overflow on int.MinValue.
+                _uniqueID = Math.Abs((long)string.Format("{0}-{1}-{2}",
                     _group.Category.Name, _group.Name, _name).GetHashCode()).ToString();
             }
 
