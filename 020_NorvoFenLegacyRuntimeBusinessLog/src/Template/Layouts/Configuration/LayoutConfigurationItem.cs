@@ -163,7 +163,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration {
 			// names; it needs _group, and string hashes can differ between runtimes and can
 			// collide.
 			if (String.IsNullOrEmpty(this._uniqueID)) {
-				this._uniqueID = Math.Abs(String.Format("{0}-{1}-{2}", this._group.Category.Name, this._group.Name, this._name).GetHashCode()).ToString();
+				this._uniqueID = Math.Abs((long)String.Format("{0}-{1}-{2}", this._group.Category.Name, this._group.Name, this._name).GetHashCode()).ToString();
 			}
 
 			this.LogicalGroup = string.IsNullOrEmpty(logicalGroup) ? this._uniqueID : logicalGroup;
