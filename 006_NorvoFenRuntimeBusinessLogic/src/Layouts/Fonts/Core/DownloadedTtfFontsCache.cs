@@ -137,8 +137,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
         }
 
         /// <summary>
-        /// Rewrites the file only when it is missing or its length differs. A null value is written
-        /// as an empty file.
+        /// Rewrites the file when it is missing or its content differs; otherwise only its timestamp
+        /// is refreshed. A null value is written as an empty file.
         /// </summary>
         public FileInfo PutFileToCache(string key, byte[] value)
         {
@@ -146,7 +146,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
 
             key = PrepareKey(key);
             var file = this.cacheFolder.CombineFile(key);
-            if (!file.Exists || file.Length != value?.Length)
+            if (!file.Exists || file.Length != value?.Length ||
+                !File.ReadAllBytes(file.FullName).SequenceEqual(value))
             {
                 LogAndTraceHelper.LogInfo("Caching font file: '" + file.FullName + "'.");
 
@@ -155,6 +156,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
                 // Helps protect against concurrent cache writers hitting a
                 // sharing lock on the exact same web-font file.
                 DownloadedFontsCacheWriteHelper.WriteAllBytes(file, value ?? Array.Empty<byte>());
+            }
+            else
+            {
+                file.LastWriteTime = DateTime.Now;
             }
 
             _inMemoryCache[key] = file;
