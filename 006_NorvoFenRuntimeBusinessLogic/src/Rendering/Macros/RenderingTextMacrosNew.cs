@@ -20,13 +20,13 @@ internal sealed class RenderingTextMacrosNew
     /// Quotes around the name are optional; the name may not contain ')' or a quote, so #val('a')
     /// and #val(a) both take "a".
     /// </summary>
-    private const string Searchpattern = @"#val\(\s*\'?([^'\)]+)\'?\s*\)";
+    private const string Searchpattern = @"#val\(\s*\'?([^'\)]+?)\'?\s*\)";
 
     /// <summary>
     /// The default may be empty: #valOrDefault(x,) yields "" when the template x is missing.
     /// </summary>
     private const string OptionalSearchpattern =
-      @"#valOrDefault\(\s*\'?([^'\,\)]+)\'?\s*\,\s*\'?([^'\)]*)\'?\s*\)";
+      @"#valOrDefault\(\s*\'?([^'\,\)]+?)\'?\s*\,\s*\'?([^'\)]*)\'?\s*\)";
 
     public RenderingTextMacrosNew(RenderingContext context)
     {
