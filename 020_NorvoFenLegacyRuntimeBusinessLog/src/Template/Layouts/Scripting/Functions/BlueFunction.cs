@@ -34,7 +34,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functio
 
                 // The offset is added as its raw number whatever its unit, so 10% and 10px both
                 // add 10 to blue.
-                RgbColor res = new RgbColor(c.R, c.G, c.B + offsetInPercent);
+                RgbColor res = new RgbColor(c.R, c.G, c.B + offsetInPercent, c.Alpha);
                 return res;
             }
         }

@@ -26,8 +26,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functio
             RgbColor color = arguments[0].ToColor();
             double amount = arguments[1].ToNumber().ToNumber(1);
 
-            // Alpha is always set to 1 here, so any transparency in the input is dropped.
-            return new RgbColor(color.R, color.G + amount, color.B, 1);
+            // Alpha is carried over from the input colour.
+            return new RgbColor(color.R, color.G + amount, color.B, color.Alpha);
         }
 
     }

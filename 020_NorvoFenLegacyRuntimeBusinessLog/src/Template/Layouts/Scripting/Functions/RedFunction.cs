@@ -16,9 +16,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Functio
 
             RgbColor rgbColor = arguments[0].ToColor();
             double amount = arguments[1].ToNumber().ToNumber();
-            // Only red is shifted; the input's alpha is replaced by 1, and any clamping is left to
+            // Only red is shifted; the input's alpha is kept, and any clamping is left to
             // RgbColor.
-            return new RgbColor(rgbColor.R + amount, rgbColor.G, rgbColor.B, 1);
+            return new RgbColor(rgbColor.R + amount, rgbColor.G, rgbColor.B, rgbColor.Alpha);
         }
     }
 }
