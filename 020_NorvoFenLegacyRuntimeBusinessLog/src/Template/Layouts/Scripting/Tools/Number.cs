@@ -74,7 +74,17 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools
 		internal Number(string value, CultureInfo culture, UnitType defaultType) 
 		{
             Number number;
-			if (doTryParseNumber (out number, value, culture, defaultType)) 
+			bool parsed;
+			try
+			{
+				parsed = doTryParseNumber (out number, value, culture, defaultType);
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				number = null;
+				parsed = false;
+			}
+			if (parsed) 
 			{
                 _type = number._type;
                 _value = number._value;
