@@ -26,6 +26,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 Assert.Equal("#264d73", scripting.EvaluateFormula("darken(#336699, 10%)", null).ToLowerInvariant());
                 Assert.Equal("15px", scripting.EvaluateFormula("add(10px, 5px)", null));
                 Assert.Equal("purple", scripting.EvaluateFormula("mix(#ff0000, #0000ff)", null));
+                Assert.Equal("#666666", scripting.EvaluateFormula("darken(grayscale(#336699), 0%)", null));
+                Assert.Equal("rgba(0, 0, 10, 0.5)", scripting.EvaluateFormula("blue(rgba(0, 0, 0, 0.5), 10)", null));
             }
             finally
             {
