@@ -28,7 +28,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.ModifyingProcessor
             var filePath = ZlpPathHelper.GetRelativePath(project.SettingsOutput.GetOutputBaseFolder().FullName, pjob.AbsolutePath);
 
             rfolder = ZlpPathHelper.CombineVirtual(rfolder, relativeFolder);
-            var rpath = ZlpPathHelper.CombineVirtual(rfolder, filePath);
+            var rpath = ZlpPathHelper.CombineVirtual(publishingServer.ServerFolder, filePath);
 
             if (publishingEngine.FileExists(new FileExistsInformation() { RemoteFilePath = rpath }).Exists)
             {
