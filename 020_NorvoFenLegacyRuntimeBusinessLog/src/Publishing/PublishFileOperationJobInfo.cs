@@ -132,9 +132,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing {
             base.Store(row);
             row["Date"] = DBHelper.WriteField(_date);
             row["Path"] = DBHelper.WriteField(_path);
-            // Writes the parsed dictionary, not the raw XML, so settings loaded but never read are
-            // stored from a null dictionary.
-            row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(_dynamicSettings));
+            // Writes the parsed dictionary, reading any raw XML loaded earlier first.
+            row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(DynamicSettings));
             row["Type"] = DBHelper.WriteField((int)_operationType);
         }
 
@@ -182,10 +181,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing {
             _date = sourceOfThisType._date;
             _path = sourceOfThisType._path;
             _allowDuplicatesInDB = sourceOfThisType._allowDuplicatesInDB;
-            // The raw XML is copied rather than the parsed dictionary, so a clone parses its own
-            // settings on first access and edits made to the source's dictionary after loading are
-            // not carried over.
-            _rawDynamicSettingsXml = sourceOfThisType._rawDynamicSettingsXml;
+            // Copies the current settings of the source as XML, so the copy has its own dictionary.
+            _rawDynamicSettingsXml = WebEntityBase.StoreDynamicSettings(sourceOfThisType.DynamicSettings);
+            _dynamicSettings = null;
         }
 
         public override bool Equals(object obj) {
