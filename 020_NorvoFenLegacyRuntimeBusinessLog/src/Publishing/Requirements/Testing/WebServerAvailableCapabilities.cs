@@ -151,8 +151,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing
         }
 
         /// <summary>
-        /// The per-app views in the copy keep pointing at the source instance as owner, because
-        /// CopyFrom copies the source's array of the same objects.
+        /// CopyFrom builds fresh per-app views, so the copy's views read from the copy as their
+        /// owner.
         /// </summary>
         public WebServerAvailableCapabilities Clone()
         {
@@ -214,7 +214,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing
 
         public void CopyFrom(WebServerAvailableCapabilities other)
         {
-            AvailableAppCapabilities = other.AvailableAppCapabilities == null ? null : new List<WebServerAvailableAppCapability>(other.AvailableAppCapabilities).ToArray();
+            AvailableAppCapabilities = other.AvailableAppCapabilities == null ? null : other.Reqs.AppCapabilities.Select(req => new WebServerAvailableAppCapability(req.AppType, req.AppName, this, req)).ToArray();
             HasTestedPhpServer = other.HasTestedPhpServer;
             HasFileSystemWritePermissionsFromWithinPhp = other.HasFileSystemWritePermissionsFromWithinPhp;
             PhpServerVersionRaw = other.PhpServerVersionRaw;
