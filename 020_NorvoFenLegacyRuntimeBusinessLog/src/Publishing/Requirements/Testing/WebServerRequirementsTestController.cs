@@ -265,9 +265,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing
 		{
 			string phpHtml = Resources.SR_PhpCheckPageHtml;
 
-			// Only the first write-permission folder goes into the page. This assumes the list has
-			// at least one entry.
-			string remoteFolder = capabilities.PhpWritePermissions[0].Folder;
+			// Only the first write-permission folder goes into the page. With none, an empty folder
+			// is used.
+			string remoteFolder = capabilities.PhpWritePermissions.Length > 0 ? capabilities.PhpWritePermissions[0].Folder : string.Empty;
 
 			// For example "data/" becomes the relative "data" and the absolute "/www/data", given
 			// server folder "www".
