@@ -288,7 +288,11 @@ public sealed class ConnectionTestController
 
             LogCentral.Current["Publish"].PasswordProtection(true).Info("{0} {1}", directionStr, args.Message);
 
-            LogAndTraceHelper.LogInfo(directionStr + " " + args.Message);
+            // Sent commands, which carry the login, stay out of the general trace.
+            if (args.Direction != LoggingEventArgs.DirectionType.FromClient)
+            {
+                LogAndTraceHelper.LogInfo(directionStr + " " + args.Message);
+            }
         }
     }
 
