@@ -102,8 +102,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter
 		{
 			get
 			{
-				// CurrentGridItem is read without a null check; only its DatabaseItem is tested.
-				if (_realRenderGrid.CurrentGridItem.DatabaseItem != null)
+				// Null when the grid has no current item.
+				if (_realRenderGrid.CurrentGridItem != null && _realRenderGrid.CurrentGridItem.DatabaseItem != null)
 				{
 					return new WebDatabaseItemScriptObject(Host, _realScriptContext, _realRenderGrid.CurrentGridItem.DatabaseItem);
 				}
