@@ -120,11 +120,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
                 return html;
             }
 
-            foreach (string scriptKey in _protects.Keys)
+            // Restore in reverse order so placeholders nested inside later blocks are resolved too.
+            List<string> keys = new List<string>(_protects.Keys);
+            for (int i = keys.Count - 1; i >= 0; i--)
             {
-                // Keys are restored in insertion order; a block captured inside an earlier
-                // placeholder's stored text is restored only if its key comes later.
-                html = html.Replace(scriptKey, _protects[scriptKey]);
+                html = html.Replace(keys[i], _protects[keys[i]]);
             }
 
             if (!string.IsNullOrEmpty(_beforeDocumentStart))
