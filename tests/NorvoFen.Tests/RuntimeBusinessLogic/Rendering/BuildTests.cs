@@ -125,6 +125,12 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
             Assert.DoesNotContain("\n  <h1>", html);
             Assert.DoesNotContain("var greeting = 'Hello';", html);
             Assert.Contains("<h1>About</h1>", html);
+
+            // An embed-code box: the script shown in a textarea comes back whole.
+            using var embed = RenderTestProject.Create(RenderTestProject.PageTemplate.Replace("</body>", "<textarea><script src=\"widget.js\"></script></textarea>\n</body>"));
+            embed.Project.SettingsGeneral.CompressHtmlFiles = true;
+            BuildPage(embed.Project, PageNamed(embed.Project, "About"));
+            Assert.Contains("<textarea><script src=\"widget.js\"></script></textarea>", File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(embed.Project), "about.html")));
         }
 
         /// <summary>
