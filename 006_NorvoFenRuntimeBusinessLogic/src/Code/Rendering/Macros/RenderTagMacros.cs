@@ -85,6 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Macros {
                         string ax = textToProcess.Substring(0, a);
                         string dx = textToProcess.Substring(m.Index + m.Length);
                         textToProcess = ax + start_code + dx;
+                        start = ix + end_code.Length + start_code.Length - m.Length;
 
                     }
                 }
