@@ -105,10 +105,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             string endPart = textToProcess.Substring(m1.Index + m1.Length);
 
                             textToProcess = frontPart + replacementStart + endPart;
+                            // Moved so that the next search starts just past the inserted end code.
+                            closeIndex += replacementEnd.Length + replacementStart.Length - m1.Length - 1;
                         }
 
-                        // The text may have shrunk or grown before closeIndex, so the next search
-                        // starts one character on from the old index.
                         currentSearchIndex = closeIndex + 1;
                     }
                 }
