@@ -310,9 +310,9 @@ namespace NorvoFen.RuntimeBase.Sys
 
                 foreach (string key in findAndReplace.Keys)
                 {
-                    // Word boundaries keep a key from matching inside a longer word, but a key
-                    // that starts or ends with a non-word character may not match at all.
-                    string pattern = @"\b" + key.EscapeRXPattern() + @"\b";
+                    // No word character may touch the key on either side, so it does not match
+                    // inside a longer word, even when it starts or ends with a non-word character.
+                    string pattern = @"(?<!\w)" + key.EscapeRXPattern() + @"(?!\w)";
                     html = Regex.Replace(html, pattern,
                         findAndReplace[key]?.ToString() ?? string.Empty,
                         RegexOptions.IgnoreCase);
