@@ -264,7 +264,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 
         foreach (string link in links.Keys)
     {
-          var escLink = string.Format(@"\b{0}\b", StringHelper.EscapeRXPattern(link));
+          var escLink = string.Format(@"(?<!\w){0}(?!\w)", StringHelper.EscapeRXPattern(link));
           html = Regex.Replace(html, escLink, links[link].ToString(), RegexOptions.IgnoreCase);
         }
       }
