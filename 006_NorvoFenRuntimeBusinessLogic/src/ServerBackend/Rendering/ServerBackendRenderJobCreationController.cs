@@ -25,14 +25,15 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
         }
 
         /// <summary>
-        /// A null storeInformation means every flavor is covered. The jobs then carry null store
-        /// information, because the clone call is made with "?.".
+        /// A null storeInformation means every flavor is covered; each job then carries the store
+        /// information of its own flavor.
         /// </summary>
         public List<RenderFileOperationJobInfo> GenerateJobs(
             Cancelable cancelable,
             StoreInformation storeInformation,
             bool wantDelete = false)
         {
+            storeInformation ??= StoreInformation.All;
             var result = new List<RenderFileOperationJobInfo>();
 
             if (!wantDelete && !GlobalServerBackendKillSwitch.IsAllowedToUseServerBackend)
