@@ -24,6 +24,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Bundling.Rendering
 			System.Collections.Generic.List<RuntimeBusinessLogic.Rendering.FileOperations.RenderFileOperationJobInfo> joblist = new System.Collections.Generic.List<RuntimeBusinessLogic.Rendering.FileOperations.RenderFileOperationJobInfo>();
 
 			////loop output flavors
+			storeInformation ??= RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation.All;
 			foreach (RuntimeBusinessLogic.Rendering.Flavoring.OutputFlavor flavor in storeInformation?.OutputFlavorArray ?? RuntimeBusinessLogic.Rendering.Flavoring.StoreInformation.All.OutputFlavorArray)
 			{
 				////helper job infos
