@@ -45,6 +45,16 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.Equal("Tassen", Assert.Single(articles.GetCategoriesForArticle(article.Id.Value)).Languages.Single().Name);
                 Assert.Equal(article.Id, Assert.Single(articles.GetArticlesForCategory(category.Id.Value)).Id);
 
+                // A store that fails midway leaves nothing of its transaction behind.
+                Assert.Throws<System.Exception>(() => articles.SetArticlesForCategory(category, new[] { 0 }));
+                Assert.Equal(article.Id, Assert.Single(articles.GetArticlesForCategory(category.Id.Value)).Id);
+                Assert.Throws<System.InvalidOperationException>(() => articles.WrapInTransaction(() =>
+                {
+                    articles.Store(new ShopArticleModel { Number = "B-1" }, false);
+                    throw new System.InvalidOperationException();
+                }));
+                Assert.Equal(1, articles.CountAllArticles());
+
                 // Deleting the article takes its languages and variants along, not its category.
                 articles.DeleteArticleById(article.Id.Value);
                 Assert.Equal(0, articles.CountAllArticles());
