@@ -47,6 +47,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.EndsWith(Path.Combine("shop-data", settings.ServerApiKey, "shop.db"), database.AbsolutePath2);
                 // The backend's files (here the shipped version.json) go to the code folder.
                 Assert.Contains(parameters.JobsToCopy, j => j.IsShopJob && j.AbsolutePath2.EndsWith(Path.Combine("shop", "version.json")));
+                // Without store information the jobs cover every output variant, each in its own folder.
+                var allJobs = new ShopRenderJobCreationController(shop).GenerateJobs(null, null);
+                Assert.Equal(allJobs.Count, allJobs.Select(j => j.AbsolutePath2).Distinct().Count());
 
                 // Before the engine copies the database, the shop's pages are prepared in it.
                 Assert.True(database.BeforeAndAfterCopyProcessor.ProcessBeforeCopy(central, new FileInfo(database.AbsolutePath1), new FileInfo(database.AbsolutePath2), parameters, database));
