@@ -84,9 +84,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
 			{
 				return false;
 			}
-			// Name and type are compared ordinally and case-sensitively. This throws if this
-			// instance's name or type is null.
-			return _name.Equals(other._name) && _type.Equals(other._type);
+			// Name and type are compared ordinally and case-sensitively. A null name or type
+			// equals only another null.
+			return string.Equals(_name, other._name) && string.Equals(_type, other._type);
 		}
 
 		/// <summary>
