@@ -163,8 +163,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
             generalSettingsNode.SetAttribute("mediaFolder", MediaFolder.FullName);
             generalSettingsNode.SetAttribute("templatesFolder", TemplatesFolder.FullName);
 
-			// Without an existing settings node, the newly built node is never attached to the
-			// document.
+			// Without an existing settings node, the newly built node is appended to the root
+			// element.
 			if (oldSettingsNode != null)
 			{
 				if (doc.DocumentElement != null)
@@ -173,6 +173,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Entities
 				}
 				else
 					throw new System.Exception(string.Format(Properties.Resources.TemplateProjectSettings_storeToXml_Could_not_write_settings_to_template_xml_at___0____No_root_element_, _xmlFilePath));
+			}
+			else if (doc.DocumentElement != null)
+			{
+				doc.DocumentElement.AppendChild(settingsNode);
 			}
 		}
 
