@@ -582,14 +582,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
                     }
                 }
 
-                // The existing file is deleted before the save, so a failed save can leave no
-                // configuration file behind.
+                // The document is saved to a temporary file first, and the existing file is
+                // replaced only after that save has succeeded.
+                string tempFilePath = configurationFilePath.FullName + ".tmp";
+                xmlDoc.Save(tempFilePath);
+
                 if (configurationFilePath.Exists)
                 {
                     ZlpSafeFileOperations.SafeDeleteFile(configurationFilePath.FullName);
                 }
 
-                xmlDoc.Save(configurationFilePath.FullName);
+                ZlpIOHelper.MoveFile(tempFilePath, configurationFilePath.FullName);
             }
         }
 
