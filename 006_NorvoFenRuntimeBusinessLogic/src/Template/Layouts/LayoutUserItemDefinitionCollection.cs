@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 
 namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
@@ -67,7 +68,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
                     "template/texts/text[@type='Layout']");
 
                 if (nodes != null)
-                    foreach (XmlNode node in nodes)
+                    foreach (XmlNode node in nodes.Cast<XmlNode>().ToList())
                     {
                         XmlNode parent = node.ParentNode;
 
