@@ -76,9 +76,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts
 			{
 				throw new ArgumentNullException("templateProjectsManager");
 			}
-			// The layout name is read from the host's current project, not from the webProject
-			// argument, so the two are expected to be the same project.
-			string layoutNameDefined = host.WebProject.SettingsLayout.LayoutFolderName;
+			// The layout name is read from the webProject argument.
+			string layoutNameDefined = webProject.SettingsLayout.LayoutFolderName;
 			Layout layout;
 			try
 			{
