@@ -109,9 +109,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Scripting
             if( _scriptInfos == null )
                 _scriptInfos = new LayoutScriptInformationCollection( _layout, LayoutElementVisibility.All );
 
-            // The interpreter keeps the depth and the touched-names list it was first given. Later
-            // calls on the same controller reuse them, which is why nested levels use a clone.
-            if( _interpreter == null )
+            // The interpreter keeps the depth it was first given and is built anew whenever a
+            // touched-names list is passed. Later calls on the same controller reuse the depth,
+            // which is why nested levels use a clone.
+            if( _interpreter == null || touchedItemNames != null )
                 _interpreter = new LayoutScriptInterpreter( _layout, _scriptInfos, this, _host, this, new LayoutScriptContext( context.Level ), touchedItemNames );
 
             _interpreter.SetTextToRun( formula );
