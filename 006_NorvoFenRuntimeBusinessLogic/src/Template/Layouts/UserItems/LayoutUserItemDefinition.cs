@@ -181,7 +181,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.UserItems
                 // longer in the list disappear from the file.
                 if (layoutTextTemplateNodes != null)
                 {
-                    foreach (XmlNode layoutTextTemplateNode in layoutTextTemplateNodes)
+                    foreach (XmlNode layoutTextTemplateNode in
+                        layoutTextTemplateNodes.Cast<XmlNode>().ToList())
                     {
                         XmlNode layoutTextTemplateParentNode = layoutTextTemplateNode.ParentNode;
                         if (layoutTextTemplateParentNode != null)
