@@ -75,7 +75,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 
 			/// <summary>
 			/// Frame files (names containing ".frame.") are left out, duplicates collapse in the
-			/// set, and both branches strip the extension whatever the flag says.
+			/// set, and the extension is stripped only when omitExtension is set.
 			/// </summary>
 			public IEnumerable<String> GetFileNames(Boolean omitExtension)
 			{
@@ -93,7 +93,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 							}
 							else
 							{
-								fileNames.Add(Path.GetFileNameWithoutExtension(candidate));
+								fileNames.Add(candidate);
 							}
 						}
 					}
@@ -591,11 +591,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 						lock (_manager._cacheLock)
 						{
 							// Find returns null when the path is not in the cache, in which case
-							// reading AreaInfos throws.
-							return _manager.GetCacheForAllFiles().Find
+							// the file is parsed from disk.
+							FileInMemoryInfo areaFileInfo = _manager.GetCacheForAllFiles().Find
 							(
 								info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, true) == 0
-							).AreaInfos;
+							);
+							return (areaFileInfo != null) ? areaFileInfo.AreaInfos : doGetAreaInfos(templateFilePath);
 						}
 					}
 
@@ -609,10 +610,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 							(
 								info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, true) == 0
 							);
-							// Encoding is read before FileContent, so it is null on the first call
-							// for a file that has not been read yet.
+							if (fileInMemoryInfo == null)
+							{
+								return UnicodeString.ReadTextFile(templateFilePath, out encoding);
+							}
+							// FileContent is read before Encoding, since the encoding is only
+							// known once the content has loaded.
+							String content = fileInMemoryInfo.FileContent;
 							encoding = fileInMemoryInfo.Encoding;
-							return fileInMemoryInfo.FileContent;
+							return content;
 						}
 					}
 
