@@ -310,8 +310,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             // The attribute is written only when the value differs from the depth-based default
             // that Load applies. Depth here comes from looking up the parent in AllItems, not from
             // the XML nesting.
-            if (ParentItem == null && _isEndUserVisible ||
-                ParentItem != null && !_isEndUserVisible)
+            if (ParentItem == null && !_isEndUserVisible ||
+                ParentItem != null && _isEndUserVisible)
             {
                 attr = doc.CreateAttribute("isEndUserVisible");
                 attr.Value = _isEndUserVisible.ToString();
