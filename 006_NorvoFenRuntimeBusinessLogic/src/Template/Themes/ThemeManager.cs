@@ -100,9 +100,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             // IsCacheActive.
             lock (_cacheLock)
             {
-                // A non-empty cache is returned as the shared instance whatever contextLayout is
+                // A non-empty cache is returned as the shared instance when no contextLayout is
                 // passed. An empty cache always causes a rescan of the folders.
-                if (_isCacheActive && _cacheForAllThemes.Count > 0)
+                if (_isCacheActive && contextLayout == null && _cacheForAllThemes.Count > 0)
                 {
                     return _cacheForAllThemes;
                 }
@@ -142,7 +142,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 
                     // Sorted by configured theme name with culture-sensitive comparison.
                     themes.Sort(delegate(Theme x, Theme y) { return x.Configuration.ThemeName.CompareTo(y.Configuration.ThemeName); });
-                    if (_isCacheActive)
+                    if (_isCacheActive && contextLayout == null)
                     {
                         _cacheForAllThemes.Clear();
                         _cacheForAllThemes.AddRange(themes);
