@@ -53,14 +53,24 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Upgrading
       if (templateFolder.Exists)
       {
         var foundMdbFiles = Directory.GetFiles(templateFolder.FullName, "*.mdb", SearchOption.TopDirectoryOnly);
+        var foundVersion = MinimumAllowedDatabaseVersion;
         foreach (var mdbFile in foundMdbFiles)
         {
+          _currentDatabaseVersion = MinimumAllowedDatabaseVersion;
           if (CheckIfIsConvertableTemplateMdb(mdbFile))
           {
             _somethingToConvert = true;
             _mdbFilePathCurrent = mdbFile;
+            foundVersion = _currentDatabaseVersion;
+          }
+          else if (!_somethingToConvert && _currentDatabaseVersion < MinimumAllowedDatabaseVersion)
+          {
+            _mdbFilePathCurrent = mdbFile;
+            foundVersion = _currentDatabaseVersion;
           }
         }
+
+        _currentDatabaseVersion = foundVersion;
       }
       else
       {
@@ -112,8 +122,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Upgrading
         ConvertAppendTable2Xml("TagTemplate", "tags", "tag", templateXmlDocument);
         ConvertAppendTable2Xml("TextTemplate", "texts", "text", templateXmlDocument);
 
-        // Marking the database as deprecated happens before the XML is saved, so a failed save
-        // still leaves a database that later scans reject.
+        templateXmlDocument.Save(xmlDestinationFilePath);
+
+        // Marking the database as deprecated happens after the XML is saved, so a failed save
+        // leaves the database convertible.
         MarkDatabaseAsDeprecated();
 
         // Each step disposes the shared connection through its using block, and the property
@@ -121,8 +133,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Upgrading
         // conversion opens a fresh connection.
         _dbConnectionCurrent.Close();
         _dbConnectionCurrent = null;
-
-        templateXmlDocument.Save(xmlDestinationFilePath);
       }
       else
       {
