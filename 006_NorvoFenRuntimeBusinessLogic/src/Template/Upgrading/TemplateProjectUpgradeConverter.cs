@@ -359,7 +359,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Upgrading
 							// The start marker goes after the opening slide div and the end marker
 							// before the last closing div; the end is inserted first so the
 							// earlier index stays valid.
-							if (temp > 0 && temp2 > 0 && temp2 > temp)
+							if (temp >= 0 && temp2 > 0 && temp2 > temp)
 							{
 								nodeValue = nodeValue.Insert(temp2, "#text(inline-editing-article-end)");
 								nodeValue = nodeValue.Insert(temp + "<div class=\"slide\">".Length, "#text(inline-editing-article-start)");
