@@ -141,10 +141,10 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 					}
 				}
 				// The primary link always writes straight into the base output folder. The
-				// relative media caches are not reset here, so they keep their old value until the
-				// next cache clear.
+				// caches are reset here, so the folders follow the new raw folder.
 				_rawOutputBaseFolder = string.Empty;
 				_isPrimary = true;
+				ClearInMemoryCache();
 			}
 
 		}
@@ -272,8 +272,8 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 				_isPrimary = src._isPrimary;
 				_useSharedAssetFiles = src._useSharedAssetFiles;
 				_templateProjectID = src._templateProjectID;
-				// The project reference is copied too, so a clone made for another project ends up
-				// pointing at the source's project while its events are wired to the new one.
+				// The project reference is copied too. Clone sets it back to the target project
+				// afterwards.
 				_webProject = src._webProject;
 
 				// Cached folders are shared rather than rebuilt, so the copy uses the source's
@@ -497,6 +497,8 @@ namespace NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection
 
 			WebSettingsTemplateLink res = new WebSettingsTemplateLink(webProject);
 			res.CopyFrom(this, storeInformation);
+			res._webProject = webProject;
+			res.ClearInMemoryCache();
 			return res;
 		}
 
