@@ -72,9 +72,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 							}
 							else 
 							{
-								// String.Replace removes every identical copy of this tag text,
-								// not just this match.
-								content = content.Replace(match.Value, String.Empty);
+								// Only this occurrence is removed, at its own position, so identical
+								// copies elsewhere are left in place.
+								content = content.Remove(match.Index, match.Length);
 							}
 						}
 					}
@@ -88,7 +88,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 					string pattern = String.Format(@"$1<script type=""text/javascript"" src=""#page(path_to_root)media/Scripting/ServerSideScripting/jQuery/{0}""></script>", currentJQueryFileName);
 					// "$1" puts the matched head tag back, so the script tag lands directly after
 					// it. Every match of the head pattern gets a script tag.
-					content = Regex.Replace(content, @"(<head.*?>)", pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+					content = Regex.Replace(content, @"(<head\b.*?>)", pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				}
 			}
 			return content;
