@@ -73,6 +73,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
                 if (createdNewHeader != null) {
                     createdNewHeader.Inherit();
                     createdNewHeader.Store();
+                    _project.InheritancePropagationManager.NotifyPageItemChanged(createdNewHeader,
+                        Webbing.PageItems.Inheritance.Helper.InheritancePageItemNotifyMode.AfterStoreExisting);
                 }
                 return createdNewHeader == null ? null : new ProcessedHeaderInfo {
                     OldHeaderLocation = HeaderLocation.Layout,
