@@ -281,10 +281,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 
 		static string makeKey(MyTuple<WebAttribute, WebAttribute> teaser, WebPage page)
 		{
-			// The key uses only the title attribute's name and the page ID; every teaser without a
-			// title gets the key "-<id>", so after the first one on a page, further untitled
-			// teasers on that page are skipped.
-			return string.Format("{0}-{1}", teaser.Item1 == null ? null : teaser.Item1.Name, page.ID);
+			// The key uses the text attribute's name and the page ID, so each teaser on a page
+			// gets its own key whether or not it has a title.
+			return string.Format("{0}-{1}", teaser.Item2 == null ? null : teaser.Item2.Name, page.ID);
 		}
 
 		bool didCreateTeaserOnPage(MyTuple<WebAttribute, WebAttribute> teaser, WebPage page)
