@@ -510,6 +510,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
                 {
                     // Cancellation is checked between steps only, never inside one.
                     CancelHelper.CheckThrowCancel(_progress);
+                    initialTotalErrorCount = _totalErrorCount;
                     try
                     {
                         // Returns the single step it ran, for example 151 when the stored version
@@ -1208,9 +1209,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 					@"[Attribute]", "[Name]");
 				_webProject.DataQuerier.DropIndex(
 					@"[Attribute]", "[PageItemID]");
-				// Unique on PageItemID alone, together with the composite Name index below.
+				// Plain index on PageItemID, together with the unique composite Name index below.
 				_webProject.DataQuerier.ExecuteNonQuery(
-					@"CREATE UNIQUE INDEX [PageItemID]
+					@"CREATE INDEX [PageItemID]
 					ON [Attribute] ([PageItemID])");
 				_webProject.DataQuerier.ExecuteNonQuery(
 					@"CREATE UNIQUE INDEX [Name]
@@ -3360,7 +3361,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 		[Obfuscation(Exclude = true)]
 		private object performUpdateToVersion147()
 		{
-			if (!_webProject.DataQuerier.ContainsTable("[ChangeLog]"))
+			if (_webProject.DataQuerier.ContainsTable("[ChangeLog]"))
 			{
 				_webProject.DataQuerier.ExecuteNonQuery(
 					@"DROP TABLE [ChangeLog]");
