@@ -366,7 +366,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Common
 					string.Format(
 						"{0}-{1}({2})-",
 						ConvertHelper.ToString(
-							WebProject.DataQuerier.ExecuteTable(
+							WebProject.DataQuerier.ExecuteValue(
 								string.Format(
 									@"SELECT [ParentPageIDs] 
 									FROM [Page] 
