@@ -73,6 +73,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Core
             // The name is a child element rather than an attribute, and restore reads it back the
             // same way with readChildNode.
             addChildNode(nodeArticle, "name", article.Name);
+            addChildNode(nodeArticle, "excerpt", article.Excerpt);
             addAttribute(nodeArticle, "itemTemplateName", article.ItemTemplateName);
 
             addAttribute(nodeArticle, "editingMode", article.EditingMode.ToString());
