@@ -62,6 +62,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Grouping
                     ImageAssets = asArticleStyle.ImageAssets;
                     AssetCategories = asArticleStyle.AssetCategories;
                     PageAttributes = asArticleStyle.PageAttributes;
+                    LayoutLogo = asArticleStyle.LayoutLogo;
+
+                    _attributes.Clear();
+                    _attributes.AddRange(asArticleStyle._attributes);
                 }
             }
             return this;
