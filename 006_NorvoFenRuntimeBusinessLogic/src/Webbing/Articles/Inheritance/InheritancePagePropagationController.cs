@@ -303,9 +303,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Inheritance {
         }
 
         private void propagateStoreCase9DoRecurseDown( WebPage page ) {
-            // Each descendant is both the source and the target, so its own inheritance articles
-            // are copied onto itself.
-            propagateStoreCase9DoCore(page, page);
+            // Each descendant receives the inheritance articles of its parent, which already holds
+            // those passed down from further up.
+            propagateStoreCase9DoCore(InheritanceParentChildPageHelper.GetParentPage(page), page);
 
             foreach (var child in InheritanceParentChildPageHelper.GetChildPages(page)) {
                 propagateStoreCase9DoRecurseDown( child );
