@@ -175,6 +175,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Specialized.CssBackgrou
             [NotNull] string fieldName, [CanBeNull] CssBackgroundImageSelectModel model,
             bool onlyIfNonExisting)
         {
+            if (model == null)
+                return;
+
             // Trims in place, so the caller's model is modified.
             model.TrimAll();
 
