@@ -27,11 +27,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Specialized.CssBackgrou
 
         public static void CheckAddCalculated(StringObjectDictionary values, WebProject webProject, CssBackgroundImageSelectSimpleModelExtensions.TranslateImageUrlDelegate translate)
         {
-            // Only the first field carrying the marker has its CSS rebuilt, this time with image
-            // URLs translated through the project. Any further marked fields keep their stored
-            // CSS.
+            // Every field carrying the marker has its CSS rebuilt, this time with image
+            // URLs translated through the project.
             if (values.ContainsValue(Magic))
             {
+                var results = new List<KeyValuePair<string, string>>();
                 foreach (var pair in values)
                 {
                     if (pair.Value as string == Magic)
@@ -53,9 +53,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Specialized.CssBackgrou
                         CssBackgroundImageSelectSimpleModel model = GetModel(values, fieldName);
 
                         // write back
-                        values[fieldName] = model.AsString(webProject, translate);
-                        return;
+                        results.Add(new KeyValuePair<string, string>(fieldName, model.AsString(webProject, translate)));
                     }
+                }
+
+                foreach (var result in results)
+                {
+                    values[result.Key] = result.Value;
                 }
             }
         }
