@@ -18,12 +18,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Specialized.CssGradient
 
         public static string ToCssRgba(this Color color)
         {
-            // An alpha of 0 is written as opaque rgb(), not as fully transparent. Otherwise alpha
+            // An alpha of 0 is written as fully transparent rgba() with alpha 0. Otherwise alpha
             // is scaled to 0–1, e.g. 128 gives about 0.502, and is written with a dot as the
             // decimal separator.
             if (color.A <= 0)
             {
-                return string.Format("rgb({0}, {1}, {2})", color.R, color.G, color.B);
+                return string.Format("rgba({0}, {1}, {2}, 0)", color.R, color.G, color.B);
             }
             else
             {
