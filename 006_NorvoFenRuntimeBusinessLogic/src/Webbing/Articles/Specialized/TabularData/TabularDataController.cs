@@ -109,11 +109,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Specialized.TabularData
             {
                 var cells = GetTabularDataCells(values, fieldName, row.Index).ToList();
 
-                // Pads the row so it has at least one cell per column, so that reading at any
-                // OldIndex stays in range.
-                while (cells.Count < columns.Length)
+                // Extends the row so it has at least one cell per column and reaches every
+                // OldIndex, reading stored values beyond the current column count.
+                var maxOldIndex = map.Max(m => m.OldIndex);
+                while (cells.Count < columns.Length || cells.Count <= maxOldIndex)
                 {
-                    cells.Add(new TabularDataCellModel());
+                    cells.Add(new TabularDataCellModel
+                        {
+                            Value = ConvertHelper.ToString(values[fieldName + makeField("-td-cellValue-{0}-{1}", row.Index + 1, cells.Count + 1)]),
+                        });
                 }
 
                 var newCells = new List<TabularDataCellModel>();
