@@ -266,8 +266,12 @@ public abstract class WebAsset : WebEntityBase, IOrderPosition, IComparable, ICo
         {
             return -1;
         }
-        // Two assets with the same order position throw instead of returning 0; this includes
-        // comparing an asset with itself, so Equals(this) throws too.
+        // Comparing an asset with itself returns 0, so Equals(this) is true.
+        if (ReferenceEquals(this, other))
+        {
+            return 0;
+        }
+        // Two distinct assets with the same order position throw instead of returning 0.
         if (_orderPosition.CompareTo(other._orderPosition) == 0)
         {
             throw new ZpRuntimeBusinessLogicException($"Both web assets (ID {_id} and {other._id}, name „{_name}“ and „{other._name}“) " +
