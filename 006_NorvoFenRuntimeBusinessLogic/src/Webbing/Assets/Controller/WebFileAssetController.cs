@@ -89,7 +89,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 			string filePath;
 			if (string.IsNullOrEmpty(this._fileAsset.AlternativeVirtualRelativeOutputFolder))
 			{
-			    string templateOutputFolderRelativeToMediaFolder = (string.IsNullOrEmpty(this._fileAsset.Category.SourceFolderRelative)) ? string.Empty : this._fileAsset.Category.SourceFolderRelative;
+			    string templateOutputFolderRelativeToMediaFolder = (this._fileAsset.Category == null || string.IsNullOrEmpty(this._fileAsset.Category.SourceFolderRelative)) ? string.Empty : this._fileAsset.Category.SourceFolderRelative;
 
 				WebSettingsTemplateLink templateLink = this._webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
 				if (templateLink == null)
@@ -128,7 +128,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 			if (string.IsNullOrEmpty(this._fileAsset.AlternativeVirtualRelativeOutputFolder))
 			{
 				string templateOutputFolderRelativeToMediaFolder = string.Empty;
-				if (string.IsNullOrEmpty(this._fileAsset.Category.SourceFolderRelative) == false)
+				if (this._fileAsset.Category != null && string.IsNullOrEmpty(this._fileAsset.Category.SourceFolderRelative) == false)
 					templateOutputFolderRelativeToMediaFolder = this._fileAsset.Category.SourceFolderRelative;
 
 				WebSettingsTemplateLink templateLink = this._webProject.SettingsTemplateLink.LookupTemplateLink(templateProject);
