@@ -43,10 +43,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
       // variable "D3", postfix "_x" gives "img_{0:D3}_x", so index 4 yields "img_005_x".
       string formatString = string.Format("{0}{{0{1}}}{2}", prefixText, variableText, postfixText);
 
-      // The pattern starts with an unescaped "$", which anchors at end of input, so as written
-      // this loop finds no match in a non-empty format string and date placeholders stay in the
-      // name.
-      MatchCollection matches = Regex.Matches(formatString, @"$Date\((.*?)\)");
+      // The pattern finds each "$Date(format)" placeholder and replaces it with the current date
+      // in that format.
+      MatchCollection matches = Regex.Matches(formatString, @"\$Date\((.*?)\)");
       List<Group> matchGroups;
       foreach (Match match in matches)
       {
