@@ -196,8 +196,8 @@ public sealed class WebFileAsset : WebFileAssetBase
         }
         else
         {
-            // Without an alternative folder, Category must be non-null or this throws.
-            return ZspPathHelper.CombineVirtual("/media/files", this.Category.SourceFolderRelative);
+            // Without an alternative folder and without a category, the media files root is used.
+            return ZspPathHelper.CombineVirtual("/media/files", this.Category?.SourceFolderRelative ?? string.Empty);
         }
     }
 
