@@ -258,10 +258,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Folders
 				_includeSubFolders = src._includeSubFolders;
 				_deleteTarget = src._deleteTarget;
 
-				// These are new lists, but the item objects are shared with the source and keep
-				// the source asset as their parent.
-				IncludeItems = new List<FolderAssetIncludeExcludeItem>(src.IncludeItems);
-				ExcludeItems = new List<FolderAssetIncludeExcludeItem>(src.ExcludeItems);
+				// These are new lists with new item objects that have this asset as their parent.
+				IncludeItems = src.IncludeItems.Select(i => new FolderAssetIncludeExcludeItem(this, FolderAssetIncludeExcludeItem.ItemType.Include) { Value = i.Value, MatchKind = i.MatchKind, RegexFlags = i.RegexFlags }).ToList();
+				ExcludeItems = src.ExcludeItems.Select(i => new FolderAssetIncludeExcludeItem(this, FolderAssetIncludeExcludeItem.ItemType.Exclude) { Value = i.Value, MatchKind = i.MatchKind, RegexFlags = i.RegexFlags }).ToList();
 			}
 		}
 
@@ -432,7 +431,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Folders
 		#region Cloning
 
 		/// <summary>
-		/// The clone belongs to the same project and shares the include and exclude item objects,
+		/// The clone belongs to the same project and gets its own include and exclude item objects,
 		/// as in CopyFrom.
 		/// </summary>
 		public object Clone(StoreInformation storeInformation)
