@@ -44,9 +44,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Forms
             form.EMailSubject = NorvoFen.RuntimeBusinessLogic.Properties.Resources.WebFormAssetController_CreateNewFormWithDefaults_Subject;
             form.ActionUrl = PhpScriptUrl;
             // The success and error pages both default to the first active, visible global page of
-            // the first active, visible project folder; no null check is made on the page found.
+            // the first active, visible project folder; they are left unset when no such page is found.
             WebPage webPage = _project.PageManager.GetFirstGlobalPage(_project.PageManager.GetFirstProjectFolder(PageActiveMode.Active, PageVisibleMode.Visible), PageActiveMode.Active, PageVisibleMode.Visible);
-            form.SuccessPageUrl = webPage.ObjectIDUri;
+            if (webPage != null)
+                form.SuccessPageUrl = webPage.ObjectIDUri;
             // Copies the success address, so both start out pointing at the same page.
             form.ErrorPageUrl = form.SuccessPageUrl;
             return form;
