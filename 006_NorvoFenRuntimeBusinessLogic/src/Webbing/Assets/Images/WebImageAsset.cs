@@ -20,12 +20,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 			: base(project) {}
 		internal WebImageImportFormat ImportFormat {
 			get {
-				// Settings from the raw XML are read on first access; the setter skips this, so a
-				// value set first may be replaced once the read happens.
+				// Settings from the raw XML are read on first access; the setter reads them too, so a
+				// value set first is not replaced by a later read.
 				CheckReadRawValuesXml();
 				return _importFormat;
 			}
 			set {
+				CheckReadRawValuesXml();
 				_importFormat = value;
 			}
 		}
@@ -113,12 +114,21 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images {
 			base.CopyFrom(source, storeInformation);
 			if (!ReferenceEquals(source, this)) {
 				if (source is WebImageAsset i2) {
-					// The import format instance is shared with the source, not copied.
-					_importFormat = i2._importFormat;
+					// The import format is copied into a new instance, not shared with the source.
+					_importFormat = CopyImportFormat(i2._importFormat);
 					_isNotDeletable = i2._isNotDeletable;
 					_transformationsXml = i2._transformationsXml;
 				}
 			}
+		}
+		private static WebImageImportFormat CopyImportFormat(WebImageImportFormat source) {
+			var doc = new XmlDocument();
+			var e = doc.CreateElement("imageImportFormat");
+			doc.AppendChild(e);
+			source.StoreValues(e);
+			var copy = new WebImageImportFormat();
+			copy.LoadValues(e);
+			return copy;
 		}
 		public void SetDynamicDescription(WebProjectFolder pf, string? text) {
 			SetDynamicDescription(pf.Language2, text);
