@@ -333,8 +333,8 @@ public class WebAssetCategory : WebEntityBase, IComparable, IComparable<WebAsset
             dataUpdater?.Update(ref _id, "AssetCategory");
         }
 
-        // For an update, the ObjectID is written again in a second pass using the same ID query.
-        if (!isInsert)
+        // For an insert, the ObjectID is written in a second pass using the newly assigned ID.
+        if (isInsert)
         {
             using (IAdoNetUpdater dataUpdater = WebProject.DataQuerier?.CreateUpdater())
             {
