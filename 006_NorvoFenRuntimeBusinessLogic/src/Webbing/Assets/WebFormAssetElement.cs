@@ -392,18 +392,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 				return -1;
 			}
 			// Elements with the same ID compare equal whatever their position; otherwise they are
-			// ordered by OrderPosition, so different elements at the same position also compare 0.
+			// ordered by OrderPosition and then by ID, so different elements never compare 0.
 			int num = this._id.CompareTo(other._id);
 			if (num == 0)
 			{
 				return 0;
 			}
 			num = this.OrderPosition.CompareTo(other.OrderPosition);
+			if (num == 0)
+			{
+				num = this._id.CompareTo(other._id);
+			}
 			return num;
 		}
 
 		/// <summary>
-		/// Equality follows CompareTo, so different elements at the same position count as equal.
+		/// Equality follows CompareTo, so only elements with the same ID count as equal.
 		/// </summary>
 		public bool Equals(WebFormAssetElement other)
 		{
