@@ -114,7 +114,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
             // and deleting either removes it for both.
             if (cloneOptions != WebAssetWithPhysicalFile.CloneOptions.NoPhysicalFile)
             {
-                newWebImageAsset.PerformFileOperation_CopyNewFromOriginToThisAsset(this.SourceFilePath);
+                newWebImageAsset.PerformFileOperation_CopyFromThisVersionToNewVersion();
+                newWebImageAsset.VisualOutputFileName = new WebImageAssetController(newWebImageAsset)
+                    .LookupUniqueDestinationFileName(this.SourceFilePath.Name);
             }
 
             return newWebImageAsset;
