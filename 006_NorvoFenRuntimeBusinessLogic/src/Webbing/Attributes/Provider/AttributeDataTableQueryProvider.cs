@@ -227,13 +227,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes.Provider
 
 			StringBuilder sb = new StringBuilder();
 			// The page IDs are joined with commas, for example 3, 7 and 9 give "3,7,9"; with no
-			// IDs the list is "IN ()".
+			// IDs the result is an empty collection.
 			new List<int>(pageIDs).ForEach(delegate(int id)
 			{
 				if (sb.Length > 0)
 					sb.Append(',');
 				sb.Append(id);
 			});
+
+			if (sb.Length == 0)
+				return newAttributes;
 
 			lock (_cacheLock)
 			{
