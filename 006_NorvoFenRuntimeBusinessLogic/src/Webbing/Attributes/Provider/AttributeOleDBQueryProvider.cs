@@ -149,6 +149,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes.Provider
 				sb.Append(id);
 			});
 
+			if (sb.Length == 0)
+				return newAttributes;
+
 			// Page IDs are ints and go into the SQL text directly; only the name is passed as a
 			// parameter.
 			string sql = string.Format(
