@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using Ralvenor.VoyagerLibrary.Data;
 using System.Text;
@@ -138,7 +139,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 					ScheduledBackupIncludeTemplates,
 					ScheduledBackupIncludeOutputFolder,
 					BackupCurrentLayoutFolder,
-					WebPublishingServer,
+					PublishToFtp ? WebPublishingServer : null,
 					progress,
 					outputInformation);
 
@@ -176,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 						}
 
 						var ft = file.LastWriteTime;
-						if (ft < filterDate) {
+						if (ft < filterDate && startsWithTimestamp(file.Name, String.Format("Backup - {0} - ", WebProject.SettingsGeneral.Title).Length)) {
 							SafeFileOperations.SafeDeleteFile(file.FullName);
 						}
 					}
@@ -497,6 +498,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 					return writer.ToString();
 				}
 			}
+		}
+
+		private static bool startsWithTimestamp(string text, int index)
+		{
+			DateTime stamp;
+			return index >= 0 && text.Length >= index + 19 &&
+				DateTime.TryParseExact(text.Substring(index, 19), "yyyy-MM-dd HH_mm_ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out stamp);
 		}
 
 		private static void pumpProgress(Cancelable progress)
