@@ -36,7 +36,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
         /// </summary>
         public void CopyBranchAsNewProject(BranchInformation branch, string destinationFolderPath)
         {
-            if (!Directory.Exists(destinationFolderPath))
+            bool destinationCreated = !Directory.Exists(destinationFolderPath);
+            if (destinationCreated)
             {
                 Directory.CreateDirectory(destinationFolderPath);
             }
@@ -54,8 +55,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
                 ConnectionPoolGuardingConnection.CloseAllSimilar(databaseConnectionString);
             }
 
-            // If the copy fails, the partially created destination is deleted. This also deletes a
-            // destination that existed before the call.
+            // If the copy fails, the partially created destination is deleted when it was created
+            // by this call.
             try
             {
                 ProducerFileHelper.CopyFolderTree(new DirectoryInfo(sourceFolderPath), new DirectoryInfo(destinationFolderPath));
@@ -63,7 +64,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Branches
             catch (Exception)
             {
                 // Try to remove folder and rethrow exception
-                Directory.Delete(destinationFolderPath, true);
+                if (destinationCreated)
+                {
+                    Directory.Delete(destinationFolderPath, true);
+                }
                 throw;
             }
 
