@@ -37,7 +37,7 @@ internal static class PageLoader
             IsActive = ReadWriteHelper.ReadAttribute(pageNode, "isActive").ToBoolean(false, culture),
             Language2 = ReadWriteHelper.ReadAttribute(pageNode, "language2"),
             ProjectFolderLanguage2 = ReadWriteHelper.ReadAttribute(pageNode, "projectFolderLanguage2"),
-            MetaKeywords = ReadWriteHelper.ReadAttribute(pageNode, "metaKeywords").Split(';'),
+            MetaKeywords = ReadWriteHelper.ReadAttribute(pageNode, "metaKeywords")?.Split(';') ?? Array.Empty<string>(),
             Name = ReadWriteHelper.ReadAttribute(pageNode, "name"),
             ObjectID = ReadWriteHelper.ReadAttribute(pageNode, "objectID"),
             SitemapFlag = ReadWriteHelper.ReadAttribute(pageNode, "sitemapFlag").ToBoolean(false, culture),
