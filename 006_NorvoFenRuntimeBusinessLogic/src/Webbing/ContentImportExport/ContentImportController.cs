@@ -398,7 +398,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         private void importForms(ContentImportInformation information, XmlDocument doc)
         {
             XmlNodeList formNodeList = doc.SelectNodes("/branch/form");
-            if (formNodeList != null)
+            if (formNodeList != null && formNodeList.Count > 0)
             {
                 WebFormAssetCollection oldForms = _project.AssetManager.GetAllFormAssets();
                 foreach (WebFormAsset form in oldForms)
