@@ -17,6 +17,7 @@ public static class ProgressInfoHelper
         PageContent.Articles.Core.WebArticle? article = project.ArticleManager.GetArticleByID(info?.ArticleID ?? 0);
         if (article is not null)
         {
+            result.IsActive = article.IsActive;
             if (article.IsActive)
             {
                 PageTemplateInfo? pageTemplateInfo = PageTemplateFileManager.GetPageTemplateInfo(article.Page);
@@ -38,8 +39,7 @@ public static class ProgressInfoHelper
             Pages.WebPage? page = project.PageManager.GetPageByID(info?.PageID ?? 0);
             if (page is not null)
             {
-                // IsActive is only set on the page path; for articles it stays false even when the
-                // article is active.
+                // Without a matching article, IsActive is taken from the page.
                 result.IsActive = page.IsActive;
             }
         }
