@@ -226,7 +226,17 @@ public static class WebHelper
     public static string GetUserReadableObjectName(string objectID, WebProject project)
     {
         var templateProject = string.Empty;
-        var type            = DetectObjectType(objectID, out var coreObjectID, ref templateProject);
+        ObjectType type;
+        string coreObjectID;
+        try
+        {
+            type = DetectObjectType(objectID, out coreObjectID, ref templateProject);
+        }
+        catch (ZpRuntimeBusinessLogicException)
+        {
+            return objectID;
+        }
+
         if (type == ObjectType.Unknown)
         {
             return objectID;
