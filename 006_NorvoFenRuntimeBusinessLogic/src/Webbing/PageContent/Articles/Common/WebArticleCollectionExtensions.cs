@@ -11,12 +11,11 @@ public static class WebArticleCollectionExtensions
     {
         if (collection == null || collection.Count <= 1)
             return;
-        // Caches the position in Tag so each article's position is computed once per sort; a Tag
-        // of another type is replaced.
+        // Caches the position in Tag so each article's position is computed once per sort; any
+        // existing Tag is replaced.
         foreach (WebArticle webArticle in collection)
         {
-            if (webArticle.Tag as ArticlePositionInfo == null)
-                webArticle.Tag = webArticle.GetPositionInfo();
+            webArticle.Tag = webArticle.GetPositionInfo();
         }
 
         // Negating the comparison reverses the order for descending sorts.
@@ -29,8 +28,7 @@ public static class WebArticleCollectionExtensions
     /// </summary>
     private static ArticlePositionInfo GetPositionInfo(this WebArticle article)
     {
-        if (article.Tag is not ArticlePositionInfo info)
-            info = new ArticlePositionInfo
+        ArticlePositionInfo info = new ArticlePositionInfo
             {
                 ItemPosition = article.OrderPosition,
                 ItemParagraphPosition = article.Paragraph?.OrderPosition ?? 0,
