@@ -441,11 +441,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             if (other == null)
                 return -1;
             // Equal IDs count as equal even when positions differ; otherwise articles sort by
-            // OrderPosition. Two different articles at the same position also compare as 0, so
-            // Equals treats them as equal.
+            // OrderPosition. Two different articles at the same position are ordered by ID.
             if (_id.CompareTo(other._id) == 0)
                 return 0;
-            return _orderPosition.CompareTo(other._orderPosition);
+            int result = _orderPosition.CompareTo(other._orderPosition);
+            return result != 0 ? result : _id.CompareTo(other._id);
         }
 
         public bool Equals(WebArticle other)
