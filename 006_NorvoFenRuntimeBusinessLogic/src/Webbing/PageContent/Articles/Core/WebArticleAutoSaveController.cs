@@ -74,6 +74,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             addAttribute(node, "orderPosition", article.OrderPosition.ToString(CultureInfo.InvariantCulture));
 
             addChildNode(node, "name", article.Name);
+            addChildNode(node, "excerpt", article.Excerpt);
 
             addAttribute(node, "itemTemplateName", article.ItemTemplateName);
             addAttribute(node, "editingMode", article.EditingMode.ToString());
@@ -131,9 +132,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                 article.EditorType = ConvertHelper.ToEnum<ArticleEditorType>(readAttribute(node, "editorType"));
                 article.OrderPosition = ConvertHelper.ToInt32(readAttribute(node, "orderPosition"),
                     CultureInfo.InvariantCulture);
-                // Save never writes an "excerpt" element, so this sets Excerpt to null for content
-                // saved by this class.
-                article.Excerpt = readChildNode(node, "excerpt");
+                // Content without an "excerpt" element keeps the article's current excerpt.
+                article.Excerpt = readChildNode(node, "excerpt") ?? article.Excerpt;
                 article.ItemTemplateName = readAttribute(node, "itemTemplateName");
                 article.EditingMode = ConvertHelper.ToEnum<EditingMode>(readAttribute(node, "editingMode"));
 
