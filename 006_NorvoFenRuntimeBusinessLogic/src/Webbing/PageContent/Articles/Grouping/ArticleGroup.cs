@@ -66,6 +66,10 @@ public class ArticleGroup : IOnPageInsertable
         ImageAssets = source.ImageAssets;
         AssetCategories = source.AssetCategories;
         PageAttributes = source.PageAttributes;
+        LayoutLogo = source.LayoutLogo;
+
+        _attributes.Clear();
+        _attributes.AddRange(source._attributes);
 
         return this;
     }
