@@ -47,6 +47,8 @@ public static class ArticleGroupImporter
     var assetCategoryIDsMap = new List<Tuple<WebAssetCategory, AssetCategoryModel>>();
 
     var articleGroup = information.ArticleGroup;
+    var imageAssetObjectIDsMap = new List<Tuple<WebImageAsset, ImageAssetModel>>();
+    var fileAssetObjectIDsMap = new List<Tuple<WebFileAsset, FileAssetModel>>();
     // Containers go first, so every article exists and is in the map before categories are
     // rewritten and inheritance links are resolved.
     articleGroup.ContentContainers.ForEach(container =>
@@ -71,6 +73,7 @@ public static class ArticleGroupImporter
       var image = m.ToImageAsset(information.Project, true, assetCategoryIDsMap.FirstOrDefault(c => c.Item2.Name == m.CategoryName)?.Item1);
       image.Store();
       result.ImportedImages.Add(image);
+      imageAssetObjectIDsMap.Add(new Tuple<WebImageAsset, ImageAssetModel>(image, m));
     });
     articleGroup.FileAssets?.ForEach(m =>
     {
@@ -79,10 +82,15 @@ public static class ArticleGroupImporter
       var file = m.ToFileAsset(information.Project, assetCategoryIDsMap.FirstOrDefault(c => c.Item2.Name == m.CategoryName)?.Item1);
       file.Store();
       result.ImportedFiles.Add(file);
+      fileAssetObjectIDsMap.Add(new Tuple<WebFileAsset, FileAssetModel>(file, m));
     });
 
     // Process asset category IDs (there is a chance that the assets refer to the old asset category IDs)
     ProcessAssetCategories(assetCategoryIDsMap, map.Select(m => m.Item1).ToArray());
+
+    // Process image and file object IDs (articles may still refer to the exported object IDs)
+    ProcessImageAssets(imageAssetObjectIDsMap, map.Select(m => m.Item1).ToArray());
+    ProcessFileAssets(fileAssetObjectIDsMap, map.Select(m => m.Item1).ToArray());
 
     // Update inheritance relationships
     ProcessInheritanceMap(map);
