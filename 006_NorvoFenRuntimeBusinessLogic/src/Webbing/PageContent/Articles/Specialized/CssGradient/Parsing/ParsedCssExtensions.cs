@@ -23,7 +23,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
             }
             else
             {
-                return $"rgb({color.R}, {color.G}, {color.B})";
+                return $"rgba({color.R}, {color.G}, {color.B}, 0)";
             }
         }
     }
