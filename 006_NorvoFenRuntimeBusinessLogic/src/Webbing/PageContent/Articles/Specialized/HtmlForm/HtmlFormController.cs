@@ -85,7 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
 				IsRequired = ConvertHelper.ToBoolean(values.GetValueOrDefault(makeField("element-isrequired-{0}", index))),
 				InputType = ConvertHelper.ToString(values.GetValueOrDefault(makeField("element-inputtype-{0}", index))),
 				Name = ConvertHelper.ToString(values.GetValueOrDefault(makeField("element-name-{0}", index))),
-				Type = getType(values.GetValueOrDefault(makeField("element-type-{0}", index))),
+				Type = getType(ConvertHelper.ToString(values.GetValueOrDefault(makeField("element-type-{0}", index)))),
 				Width = ConvertHelper.ToInt32(values.GetValueOrDefault(makeField("element-width-{0}", index))),
 				Value = ConvertHelper.ToString(values.GetValueOrDefault(makeField("element-value-{0}", index))),
 				Data = ConvertHelper.ToString(values.GetValueOrDefault(makeField("element-data-{0}", index)))
