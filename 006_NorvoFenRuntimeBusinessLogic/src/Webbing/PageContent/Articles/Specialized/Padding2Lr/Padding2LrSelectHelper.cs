@@ -35,10 +35,10 @@ public static class Padding2LrSelectHelper
 
                         break;
 
-                    // With two values, both sides get the second value.
+                    // With two values, the first is left and the second is right.
                     case 2:
                         result.PaddingRight = splut[1];
-                        result.PaddingLeft = splut[1];
+                        result.PaddingLeft = splut[0];
 
                         break;
                 }
