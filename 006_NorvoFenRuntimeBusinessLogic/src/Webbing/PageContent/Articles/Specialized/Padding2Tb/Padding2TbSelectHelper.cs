@@ -27,7 +27,7 @@ public static class Padding2TbSelectHelper
                                   .Where(x => !string.IsNullOrEmpty(x)).Take(2).ToList();
             if (splut.Any())
             {
-                // Both branches give top and bottom the first value.
+                // A single value applies to both top and bottom; two values give top then bottom.
                 if (splut.Count == 1)
                 {
                     result.PaddingTop = splut[0];
@@ -36,7 +36,7 @@ public static class Padding2TbSelectHelper
                 else
                 {
                     result.PaddingTop = splut[0];
-                    result.PaddingBottom = splut[0];
+                    result.PaddingBottom = splut[1];
                 }
             }
         }
