@@ -22,6 +22,7 @@ public static class WebArticleContainerHelper {
                 // still counts as it.
                 if (x.ID == newContainer.ID) {
                     selfStored = true;
+                    newContainer.OrderPosition = position;
                     newContainer.Store(storeInformation);
                 } else {
                     x.StoreOrderPosition(new OrderPositionStoreInformation {
@@ -127,6 +128,7 @@ public static class WebContainerHelper {
                 x.OrderPosition = position;
                 if (x.ID == newContainer.ID) {
                     selfStored = true;
+                    newContainer.OrderPosition = position;
                     newContainer.Store(storeInformation);
                 } else {
                     x.StoreOrderPosition(new OrderPositionStoreInformation {
