@@ -41,7 +41,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.
 			var containerIDs = containers.Select(c => c.ID);
 			return ConvertHelper.ToInt32(containers.First().WebProject.DataQuerier?.ExecuteValue(@"SELECT COUNT(*) 
                         FROM [Container]
-                        WHERE [ContainerID] IN (" + string.Join(",", containerIDs) + @")
+                        WHERE [ID] IN (" + string.Join(",", containerIDs) + @")
                         AND [ID] IN 
                         (
                             SELECT [TargetContainerID] 
