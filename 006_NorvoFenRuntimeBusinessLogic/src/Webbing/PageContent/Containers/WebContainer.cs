@@ -258,7 +258,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers
             }
 
             // Otherwise only OrderPosition decides, so different containers with the same position
-            // compare as 0 and Equals reports them equal.
+            // compare as 0; Equals compares IDs instead.
             return this._orderPosition.CompareTo(other._orderPosition);
         }
 
@@ -267,7 +267,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers
         /// </summary>
         public bool Equals(WebContainer other)
         {
-            return this.CompareTo(other) == 0;
+            return other != null && this._id == other._id;
         }
 
         /// <summary>
