@@ -106,12 +106,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Sym
                 return false;
             }
 
-            // These are column IDs, compared against the ParagraphColumnID field.
+            // These are column IDs, compared against the ID field.
             var IDs = columns.Select(c => c.ID);
 
             return ConvertHelper.ToInt32(columns.First().WebProject.DataQuerier?.ExecuteValue(@"SELECT COUNT(*) 
                         FROM [ParagraphColumn]
-                        WHERE [ParagraphColumnID] IN (" + string.Join(",", IDs) +
+                        WHERE [ID] IN (" + string.Join(",", IDs) +
                         @")
                         AND [ID] IN 
                         (
