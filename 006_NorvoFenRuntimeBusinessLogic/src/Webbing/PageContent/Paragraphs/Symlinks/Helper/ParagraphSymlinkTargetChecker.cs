@@ -89,7 +89,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Symlinks.
 			var cnt = ConvertHelper.ToInt32(paragraphs.First()
 			                    .WebProject.DataQuerier.ExecuteValue(@"SELECT COUNT(*) 
                         FROM [Paragraph]
-                        WHERE [ParagraphID] IN (" + string.Join(",", paragraphIDs) + @")
+                        WHERE [ID] IN (" + string.Join(",", paragraphIDs) + @")
                         AND [ID] IN 
                         (
                             SELECT [TargetParagraphID] 
