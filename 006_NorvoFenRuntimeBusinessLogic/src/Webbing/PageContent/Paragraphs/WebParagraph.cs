@@ -368,8 +368,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs
             DBHelper.ReadField(out _uniqueStoreID, row["UniqueStoreID"]);
             DBHelper.ReadField(out _pageID, row["PageID"]);
             DBHelper.ReadField(out _containerID, row["ContainerID"]);
-            // EditingMode is read by enum name here but written as an integer in Store.
-            _editingMode = DBHelper.ReadFieldEnum<EditingMode>(row["EditingMode"], EnumMode.ValueFromName);
+            // EditingMode is read as an integer, matching how Store writes it.
+            _editingMode = DBHelper.ReadFieldEnum<EditingMode>(row["EditingMode"], EnumMode.EnumByValue);
             DBHelper.ReadField(out _previousSelf, row["PreviousSelf"]);
             DBHelper.ReadField(out _editingOwnerUnique, row["EditingOwnerUnique"]);
             DBHelper.ReadField(out _areaName, row["AreaName"]);
