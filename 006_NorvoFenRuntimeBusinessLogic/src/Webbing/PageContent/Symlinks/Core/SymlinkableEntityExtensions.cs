@@ -128,7 +128,7 @@ public static class SymlinkableEntityExtensions
 
 		ISymlinkableEntity? parent = entity.Parent;
 
-		return !(parent != null && parent.IsSymlink);
+		return !(parent != null && parent.IsTarget);
 	}
 
 	/// <summary>
