@@ -62,6 +62,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles {
             // The name goes into a child element rather than an attribute so it keeps its text as
             // element content.
             addChildNode(node, "name", article.Name);
+            addChildNode(node, "excerpt", article.Excerpt);
          
             addAttribute(node, "itemTemplateName", article.ItemTemplateName);
 
@@ -111,8 +112,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Articles {
                 pageItem.MetaInfo = ConvertHelper.ToEnum<PageItemMetaInfo>(readAttribute(articleNode, "metaInfo"));
 
                 pageItem.OrderPosition = ConvertHelper.ToInt32(readAttribute(articleNode, "orderPosition"), CultureInfo.InvariantCulture);
-                // No excerpt element is written on save, so this reads null unless the stored XML
-                // came from elsewhere.
+                // A stored draft without an excerpt element reads null here.
                 pageItem.Excerpt = readChildNode(articleNode, "excerpt");
                 pageItem.ItemTemplateName = readAttribute(articleNode, "itemTemplateName");
 
