@@ -395,7 +395,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
 
         /// <summary>
         /// First collects articles from every ancestor into the page, then lets each descendant
-        /// collect from itself, one level at a time, top-down.
+        /// collect from its parent, one level at a time, top-down.
         /// </summary>
         private void propagateStoreCase9(WebPage page)
         {
@@ -426,12 +426,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance
         }
 
         /// <summary>
-        /// Copies a page's own inheritance-related articles onto itself; the copier skips items
-        /// that already have a ghost there.
+        /// Copies the parent page's inheritance-related articles onto the page; the copier skips
+        /// items that already have a ghost there.
         /// </summary>
         private void propagateStoreCase9DoRecurseDown(WebPage page)
         {
-            propagateStoreCase9DoCore(page, page);
+            propagateStoreCase9DoCore(
+                InheritanceParentChildPageHelper.GetParentPage(page), page);
             WebPageCollection childPages =
                 InheritanceParentChildPageHelper.GetChildPages(page);
 
