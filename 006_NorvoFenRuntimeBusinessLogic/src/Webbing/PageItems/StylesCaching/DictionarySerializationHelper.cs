@@ -40,9 +40,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching {
             if (!string.IsNullOrEmpty(ser) && ser.Contains(Environment.NewLine)) {
                 string[] lines = ser.Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string line in lines) {
-                    // A value that itself contains '=' splits into more than two parts and throws.
-                    // Serialize does not escape '=', so such values do not round-trip.
-                    string[] entry = line.Split(new[] {'='});
+                    // Only the first '=' separates key from value, so a value may itself contain '='.
+                    // Serialize does not escape '=', so keys containing '=' do not round-trip.
+                    string[] entry = line.Split(new[] {'='}, 2);
                     if ((entry.Length < 1) || (entry.Length > 2)) {
                         throw new Exception(string.Format("Unable to deserialize line '{0}'.", line));
                     }
