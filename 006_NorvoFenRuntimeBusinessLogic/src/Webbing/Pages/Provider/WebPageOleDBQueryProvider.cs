@@ -198,9 +198,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 
 			WebPage webPage = page as WebPage;
 
-			// -1 means no count is stored yet. A stored count is returned whatever filters are
-			// asked for, so it only matches the filters of the first call.
-			if (webPage == null || webPage.PrecalculatedChildCount == -1)
+			// -1 means no count is stored yet. Only the count taken with all modes is stored;
+			// filtered calls always query.
+			bool allModes = activeMode == PageActiveMode.All && visibilityMode == PageVisibleMode.All;
+			if (webPage == null || webPage.PrecalculatedChildCount == -1 || !allModes)
 			{
 				string sqlQuery = "SELECT COUNT(*) FROM [Page] WHERE ";
 				if (activeMode == PageActiveMode.Active)
@@ -218,7 +219,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages.Provider
 					Convert.ToInt32(
 						WebProject.DataQuerier.ExecuteValue(sqlQuery, new DataCacheInformation(new[] {"Page"})));
 
-				if (webPage != null)
+				if (webPage != null && allModes)
 				{
 					// Stores the count on the page so later calls skip the query.
 					webPage.PrecalculatedChildCount = childCount;
