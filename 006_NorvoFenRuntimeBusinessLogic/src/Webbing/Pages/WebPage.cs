@@ -1141,7 +1141,6 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
             // gets its ID. The after-store dependency check needs to know it was new.
             bool isNew = IsEmpty;
             base.Store(storeInformation);
-            storeFieldValues();
             correctObjectIDPrefix(this);
             if (_type == PageType.ProjectFolder)
             {
@@ -1166,6 +1165,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
                 // Update writes the generated ID back into _id. Meta keywords and the language
                 // attribute are stored after it because they need the page ID.
                 up?.Update(ref _id, "Page");
+                storeFieldValues();
                 storeMetaKeywords();
                 if (_type == PageType.ProjectFolder)
                 {
