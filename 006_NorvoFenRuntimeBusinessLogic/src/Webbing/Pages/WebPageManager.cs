@@ -343,10 +343,8 @@ WHERE
 			if (dirtyMode == PageDirtyMode.Dirty)
 			{
 				query += @" ( ";
-				// Only buildState[0] and buildState[1] are tested here, while the quick check
-				// above also tests buildState[2]. The count and the ID list can therefore
-				// disagree.
-				query += $@" ([{buildState[0]}]={(int) PageBuildState.Changed} OR [{buildState[1]}]={(int) PageBuildState.Changed} OR [AlwaysBuild]=$(true)) ";
+				// All three build-state columns are tested here, as in the quick check above.
+				query += $@" ([{buildState[0]}]={(int) PageBuildState.Changed} OR [{buildState[1]}]={(int) PageBuildState.Changed} OR [{buildState[2]}]={(int) PageBuildState.Changed} OR [AlwaysBuild]=$(true)) ";
 				query += @" OR ";
 				query += @"(
     [ID] IN
@@ -460,7 +458,7 @@ WHERE
 			if (dirtyMode == PageDirtyMode.Dirty)
 			{
 				query += @" ( ";
-				query += $@" ([{buildState[0]}]={(int) PageBuildState.Changed} OR [{buildState[1]}]={(int) PageBuildState.Changed} OR [AlwaysBuild]=$(true)) ";
+				query += $@" ([{buildState[0]}]={(int) PageBuildState.Changed} OR [{buildState[1]}]={(int) PageBuildState.Changed} OR [{buildState[2]}]={(int) PageBuildState.Changed} OR [AlwaysBuild]=$(true)) ";
 				query += @" OR ";
 				query += @"([ID] IN
                     (
@@ -2013,10 +2011,11 @@ WHERE
 				{
 					fileExtension = String.Empty;
 					WebPage parentPage = page?.ParentPage;
-					// f is never reassigned inside this loop, so the loop only walks up to the
-					// root. The extension is taken from the second template lookup below.
+					// Walks up the parents until one has a template and takes its extension.
+					// Without one, the extension comes from the second template lookup below.
 					while (parentPage != null)
 					{
+						f = PageTemplateFileManager.GetPageTemplateFilePath(parentPage, layout);
 						if (string.IsNullOrEmpty(f.FullName))
 						{
 							parentPage = parentPage.ParentPage;	
@@ -2628,7 +2627,7 @@ ORDER BY [Position], [ID]",
 				// appended, and pages whose ancestor list contains that chain are matched with
 				// LIKE as descendants.
 				string pageIDsString = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToString(
-					WebProject.DataQuerier.ExecuteTable(
+					WebProject.DataQuerier.ExecuteValue(
 						$@"SELECT [ParentPageIDs]
                                     FROM [Page]
                                     WHERE [ID]={limitToPageAndChildPages?.ID ?? 0}",
