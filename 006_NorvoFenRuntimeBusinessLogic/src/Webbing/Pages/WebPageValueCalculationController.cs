@@ -167,7 +167,7 @@ public class WebPageValueCalculationController
 		// Removes event-handler and style attributes from the tags that were allowed to remain.
 		sanitized = Regex.Replace(
 			sanitized,
-			"\\s(?:on[a-z0-9_-]+|style)\\s*=\\s*(?:\"[^\"]*\"|'[^']*'|[^\\s>]+)",
+			"[\\s/](?:on[a-z0-9_-]+|style)\\s*=\\s*(?:\"[^\"]*\"|'[^']*'|[^\\s>]+)",
 			string.Empty,
 			RegexOptions.IgnoreCase);
 
