@@ -149,8 +149,10 @@ internal sealed class WebsitePrintingHtmlController
                 {
                     // We are shallower. We have to start a new numbering at this level.
                     stack.Pop();
-                    // Going shallower pops only one level, so a jump from h4 back to h2 leaves one
-                    // extra level on the stack.
+                    // Going shallower pops every level below this one, so a jump from h4 back to h2
+                    // leaves no extra level on the stack.
+                    while (stack.Count > headlineLevel - startingLevel + 1)
+                        stack.Pop();
                     stack.Push(stack.Pop() + 1);
                 }
 
