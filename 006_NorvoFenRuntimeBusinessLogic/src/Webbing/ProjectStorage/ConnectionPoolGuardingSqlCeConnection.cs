@@ -395,6 +395,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 
             if (_thisLock != null)
             {
+                using (TypeLock.EnterScope())
                 lock (_thisLock)
                 {
                     string connectionString = _connection?.ConnectionString;
@@ -415,10 +416,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 
                     if (_connection != null)
                     {
-                        // Unhooked only on explicit dispose; in the finalizer the connection may
+                        // Unhooked and disposed only on explicit dispose; in the finalizer the connection may
                         // already be finalized, so it is just dropped.
                         if (isDisposing)
+                        {
                             _connection.FlushFailure -= connection_FlushFailure;
+                            _connection.Dispose();
+                        }
                         _connection = null;
                     }
                 }
