@@ -792,10 +792,9 @@ public class WebsiteImportController {
 
           foreach (PageUrlReplacement rep in replacements) {
             // The URL must be enclosed in single or double quotes, so only whole attribute values
-            // are replaced; the quotes are consumed, so the page OID replaces the quoted value
-            // including its quotes.
-            string pattern = "['\"]" + StringHelper.EscapeRXPattern(rep.Url) + "['\"]";
-            string replace = StringHelper.EscapeRXReplacement(rep.PageOid);
+            // are replaced; the quotes are captured and kept around the page OID.
+            string pattern = "(['\"])" + StringHelper.EscapeRXPattern(rep.Url) + "(['\"])";
+            string replace = "${1}" + StringHelper.EscapeRXReplacement(rep.PageOid) + "${2}";
             html = Regex.Replace(html, pattern, replace, RegexOptions.IgnoreCase | RegexOptions.Multiline);
           }
 
