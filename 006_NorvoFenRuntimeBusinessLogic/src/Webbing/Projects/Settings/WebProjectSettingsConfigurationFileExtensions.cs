@@ -28,15 +28,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects.Settings
 
             var file = ZspPathHelper.Combine(baseFolderPath.FullName, WebProjectSettingsConfigurationFile.GetFixConfigurationFileName(baseFolderPath));
 
-            // Fallback order matters: the V10 name is checked last, so if both legacy files exist
-            // the V10 one wins. If none exists, the current (missing) path is still passed on.
+            // Fallback order matters: the V10 name is only used when no V11 file exists, so if both
+            // legacy files exist the V11 one wins. If none exists, the current (missing) path is still passed on.
             if (!System.IO.File.Exists(file))
             {
                 var fileV11 = ZspPathHelper.Combine(baseFolderPath.FullName, WebProjectSettingsConfigurationFile.GetLegacyV11FixConfigurationFileName(baseFolderPath));
                 if (System.IO.File.Exists(fileV11)) file = fileV11;
 
                 var fileV10 = ZspPathHelper.Combine(baseFolderPath.FullName, WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(baseFolderPath));
-                if (System.IO.File.Exists(fileV10)) file = fileV10;
+                if (!System.IO.File.Exists(fileV11) && System.IO.File.Exists(fileV10)) file = fileV10;
             }
 
             return new WebProjectSettingsConfigurationFile(file);
