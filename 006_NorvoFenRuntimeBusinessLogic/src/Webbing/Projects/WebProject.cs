@@ -584,10 +584,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Projects
                 ShopConnectionPoolGuard = new ShopConnectionPoolGuard(this.CreateShopContext());
 
                 // A fresh general settings object is created here instead of through the
-                // SettingsGeneral getter. This means the ItemStored and ItemLoaded handlers are
-                // never attached after a load. The later _settingsGeneral.Load() therefore does
-                // not cascade into the other settings.
+                // SettingsGeneral getter. The ItemStored and ItemLoaded handlers are attached
+                // here the same way as in the getter, outside a quick load.
                 _settingsGeneral = new WebProjectSettingsGeneral(this);
+                if (!IsQuickLoad)
+                {
+                    _settingsGeneral.ItemStored.Add(settingsGeneral_ItemStored);
+                    _settingsGeneral.ItemLoaded.Add(settingsGeneral_ItemLoaded);
+                }
             }
 
             // The connection guard must exist before the settings are reloaded, because the
