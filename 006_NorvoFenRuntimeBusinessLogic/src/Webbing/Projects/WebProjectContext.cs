@@ -110,6 +110,7 @@ public static class WebProjectContextExtensions
         LayoutAndVariantLocator      = context?.LayoutAndVariantLocator,
         PreviewOutputWebServerEnvironment = context?.PreviewOutputWebServerEnvironment,
         WebEnvironment                    = context?.WebEnvironment,
+        WebNotificationEnvironment        = context?.WebNotificationEnvironment,
 
         // this is just a helper interface. We can use same instance
         WebFontsProvider             = context?.WebFontsProvider,
