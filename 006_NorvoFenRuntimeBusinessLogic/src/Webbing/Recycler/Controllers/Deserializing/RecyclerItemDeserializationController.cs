@@ -61,9 +61,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Recycler.Controllers.Deserializi
             var importAssetsResult = importAssets(model, rootNode, _project);
 
 
-            // Reads content.xml a second time through PeekArticleModel, so the article model comes
-            // from its own fresh load, not from the document adjusted above.
-            var aMod = this.PeekArticleModel(model);
+            // Reads the article model from the document adjusted above, so its IDs match the
+            // rewritten asset and category IDs.
+            var aMod = ArticleLoader.LoadArticle(rootNode.SelectSingleNode("pageItems/pageItem")!,
+                new ArticleLoaderInformation());
 
             var art = aMod.ToArticle(page, areaName, paragraph, column);
             art.Store();
