@@ -34,7 +34,7 @@ public sealed class RecyclerController
 			folder
 			.SafeGetDirectories()
 			.Select(t => DeletedItemJsonReadWriteHelper.ReadModelFromFolder(t, throwOnError: false))
-			.Where(f => f != null && (showExplicit || f.IsExplicit))
+			.Where(f => f != null && (showExplicit || !f.IsExplicit))
 			.Select(f => f);
 
 		// Materialized so that the folders are read only once, however often callers enumerate the
