@@ -102,8 +102,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
                             {
                                 var webPage = _webProject.PageManager.GetPageByID(pageId);
 
-                                sqlPages += getPagesDeepOrString(webPage);
-                                cnt++;
+                                var deepPages = getPagesDeepOrString(webPage);
+                                sqlPages += deepPages;
+                                if (deepPages.Length > 0)
+                                {
+                                    cnt++;
+                                }
                             }
                             else
                             {
@@ -118,7 +122,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
                         sqlPages += ") ";
 
                         // The group is added only if some entry was seen. A deep entry whose page
-                        // is missing or has no active pages still counts, which leaves "( )".
+                        // is missing or has no active pages does not count, so "( )" is never added.
                         if (cnt > 0)
                         {
                             sqlFilter += sqlPages;
@@ -261,6 +265,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
         /// </summary>
         int getCount()
         {
+            if (_fieldDefinition == null)
+            {
+                return 0;
+            }
+
             var values = _values;
             var prefixName = _fieldDefinition.Name;
 
