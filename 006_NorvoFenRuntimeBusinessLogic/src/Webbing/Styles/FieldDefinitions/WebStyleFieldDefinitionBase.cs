@@ -421,6 +421,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
             if (parent == null)
             {
+                Parent = null;
                 Style.AddFieldDefinition(this);
             }
             else
