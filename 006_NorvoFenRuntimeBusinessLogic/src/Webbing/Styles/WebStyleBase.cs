@@ -1216,12 +1216,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles
                     {
                         // Page items that still carry the old style name are switched to the new
                         // name. The cache information names the PageItem table.
-                        WebProject.DataQuerier.ExecuteNonQuery(
+                        webProject.DataQuerier.ExecuteNonQuery(
                             @"UPDATE [PageItem] 
 								SET [Style]=@NewStyleName 
 								WHERE [Style]=@OldStyleName",
-                                WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@NewStyleName", _name),
-																					WebProject.DataQuerier.CreateParameter("@OldStyleName", _loadedName)),
+                                webProject.DataQuerier.CreateParameterCollection(webProject.DataQuerier.CreateParameter("@NewStyleName", _name),
+																					webProject.DataQuerier.CreateParameter("@OldStyleName", _loadedName)),
                             new DataCacheInformation("PageItem"));
 
 						// Each linked template, and then the widgets template, has its item
