@@ -151,10 +151,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
 
         public string GetNewestUrlForPage(WebPage page)
         {
-            // Takes the value of a single row matched only by page ID; the query has no ORDER BY,
-            // so when the page has several rewrites it does not pick by ID. Returns an empty
-            // string instead of null.
-            return ConvertHelper.ToString(_project.DataQuerier?.ExecuteValue($"SELECT [UrlNew] FROM [PageUrlRewriteInfo] WHERE [PageID] = {page.ID}", new DataCacheInformation(
+            // Takes the value of the row with the highest ID among those matched by page ID.
+            // Returns an empty string instead of null.
+            return ConvertHelper.ToString(_project.DataQuerier?.ExecuteValue($"SELECT [UrlNew] FROM [PageUrlRewriteInfo] WHERE [PageID] = {page.ID} ORDER BY [ID] DESC", new DataCacheInformation(
                 "PageUrlRewriteInfo")), string.Empty) ?? string.Empty;
         }
 
@@ -164,12 +163,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.DB
         }
 
         /// <summary>
-        /// Returns null when no row exists or the loaded info is empty; like the method above, no
-        /// ordering selects among several rows.
+        /// Returns null when no row exists or the loaded info is empty; like the method above, the
+        /// row with the highest ID is selected among several rows.
         /// </summary>
         public PageRewriteInfo GetNewestInfoForPage(int pageID)
         {
-            var row = _project.DataQuerier?.ExecuteRow($"SELECT * FROM [PageUrlRewriteInfo] WHERE [PageID] = {pageID}", new DataCacheInformation(
+            var row = _project.DataQuerier?.ExecuteRow($"SELECT * FROM [PageUrlRewriteInfo] WHERE [PageID] = {pageID} ORDER BY [ID] DESC", new DataCacheInformation(
                 "PageUrlRewriteInfo"));
 
             if (row == null)
