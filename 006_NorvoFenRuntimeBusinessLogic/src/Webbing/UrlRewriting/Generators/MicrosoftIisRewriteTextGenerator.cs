@@ -36,7 +36,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Generators
 		#region protected override string DoGetFullRewriteText(IEnumerable<RawRewriteInfo> infos)
 		/// <summary>
 		/// Builds a complete web.config fragment: 404 handling that redirects to the site's 404
-		/// page, then the custom rules, then one redirect rule per entry in infos.
+		/// page, then the custom rules, then one redirect rule per distinct entry in infos whose
+		/// source and target differ.
 		/// </summary>
 		protected override string DoGetFullRewriteText(IEnumerable<RawRewriteInfo> infos)
 		{
@@ -72,9 +73,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Generators
 			doAppendCustomRule(rulesElem);
 			//
 			Int32 i = 0;
+			HashSet<String> seenPairs = new HashSet<String>();
 			//
 			foreach (RawRewriteInfo info in infos)
 			{
+				if (String.Equals(info.UrlFrom, info.UrlTo) || !seenPairs.Add(info.UrlFrom + "\n" + info.UrlTo))
+				{
+					continue;
+				}
 				doAppendOneRule(rulesElem, info, i);
 				i++;
 			}
