@@ -177,7 +177,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
         {
             // LastChangeDate is written by UrlRewritingPageChangeController whenever page rewrite
             // records change.
-            return Math.Abs((_project.BuildDate - LastChangeDate).TotalSeconds) > NorvoFen.RuntimeBase.Sys.DateTimeHelper.ToleranceSeconds;
+            return (LastChangeDate - _project.BuildDate).TotalSeconds > NorvoFen.RuntimeBase.Sys.DateTimeHelper.ToleranceSeconds;
         }
 
         #endregion
