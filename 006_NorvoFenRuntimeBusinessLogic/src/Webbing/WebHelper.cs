@@ -392,7 +392,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing
                 if (url.IndexOf(OidUriScheme, StringComparison.Ordinal) == 0)
                 {
                     string coreObjectID;
-                    ObjectType type = DetectObjectType(url, out coreObjectID);
+                    ObjectType type;
+                    try
+                    {
+                        type = DetectObjectType(url, out coreObjectID);
+                    }
+                    catch (Exception)
+                    {
+                        type = ObjectType.Unknown;
+                    }
                     if (type == ObjectType.Unknown)
                     {
                         hint = Properties.Resources.Str_WebHelper_TheURLForInternalLinksIsInvalid;
