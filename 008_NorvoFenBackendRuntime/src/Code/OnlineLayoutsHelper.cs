@@ -52,9 +52,8 @@ namespace NorvoFen.BackendRuntime.Code
                     result.MaxAppVersion = Version.TryParse(value, out maxappVersion) ? maxappVersion : null;
                 }
 
-                // GetDirectoryName drops the last path segment, so the parent folder's name is
-                // taken, or the folder's own name when the path ends in a separator.
-                result.LayoutFolderName = Path.GetFileName(Path.GetDirectoryName(layoutFolderPath));
+                // Trailing separators are trimmed so the folder's own name is taken either way.
+                result.LayoutFolderName = Path.GetFileName(layoutFolderPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
 
                 return result;
             }
