@@ -88,6 +88,8 @@ namespace NorvoFen.BackendRuntime.Code
             _exceptionAsString = reader.ReadString();
 
             reader.ReadEndElement();
+            reader.ReadEndElement();
+            reader.ReadEndElement();
         }
 
         public void WriteXml(XmlWriter writer)
@@ -95,6 +97,7 @@ namespace NorvoFen.BackendRuntime.Code
             writer.WriteStartElement("SerializableExceptionHolder");
             writer.WriteStartElement("ExceptionAsString");
             writer.WriteString(_exceptionAsString);
+            writer.WriteEndElement();
             writer.WriteEndElement();
         }
         #endregion
