@@ -149,7 +149,7 @@ namespace NorvoFen.RuntimeApp.AppHost
             try
             {
                 var xmlDocument = new XmlDocument();
-                using (var tfs = new FileStream(filePath, FileMode.Open))
+                using (var tfs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     using (var sr = new StreamReader(tfs, Encoding.UTF8))
                     {
