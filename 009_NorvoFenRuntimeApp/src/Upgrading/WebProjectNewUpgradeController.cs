@@ -124,7 +124,7 @@ namespace NorvoFen.RuntimeApp.Upgrading
                         ErrorsAndWarnings = makeErrorsAndWarnings(ur),
                         IgnoredValidationExceptions = getResultIgnoredValidationExceptions(ur),
                         WebProjectUpgradeResultRebuildSuggestion = makeRebuildSuggestion(ur),
-                        TemporaryProjectOnErrorFolderPath = null,
+                        TemporaryProjectOnErrorFolderPath = ur.TemporaryProjectOnErrorFolderPath,
                         AdditionalFilesToSendDuringProjectReporting = null,
                         Cancelled = cancelled,
                         EndUserInfos = ur.EndUserInfos,
