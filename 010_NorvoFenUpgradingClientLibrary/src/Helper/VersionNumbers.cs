@@ -93,7 +93,7 @@ namespace NorvoFen.Upgrading.ClientLibrary.Helper
             int maxVersion = 0;
 
             // es müssen nicht alle methods public sein; deswegen NonPublic
-            foreach (var method in type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
+            foreach (var method in type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
             {
                 if (!method.Name.StartsWith("performUpdateToVersion", StringComparison.OrdinalIgnoreCase))
                 {
