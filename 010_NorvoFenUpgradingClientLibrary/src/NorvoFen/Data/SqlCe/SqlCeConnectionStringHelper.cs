@@ -13,7 +13,7 @@ namespace NorvoFen.Data.SqlCe
             var csb = new SqlCeConnectionStringBuilder
             {
                 DataSource = databaseFilePath,
-                FileMode = "read write",
+                FileMode = isReadOnly ? "Read Only" : "read write",
                 FlushInterval = fi,
                 MaxDatabaseSize = 4091,
             };
