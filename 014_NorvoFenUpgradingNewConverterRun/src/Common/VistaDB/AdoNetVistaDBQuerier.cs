@@ -302,10 +302,9 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
             tableName = this.TrimQuotes(tableName);
             columnName = this.TrimQuotes(columnName);
 
-            // The identity seed is the current row count plus one. For example, 5 rows give
-            // IDENTITY (6, 1). This can collide with existing values when ids have gaps or are
-            // above the row count.
-            var startValue = ConvertHelper.ToInt32(this.ExecuteValue(connectionString, string.Format("SELECT COUNT(*) FROM [{0}]", escapeIdentifier(tableName))));
+            // The identity seed is the highest existing column value plus one. For example, a
+            // highest value of 5 gives IDENTITY (6, 1). An empty table gives IDENTITY (1, 1).
+            var startValue = ConvertHelper.ToInt32(this.ExecuteValue(connectionString, string.Format("SELECT ISNULL(MAX([{1}]), 0) FROM [{0}]", escapeIdentifier(tableName), escapeIdentifier(columnName))));
 
             // This also forces the column to INTEGER NOT NULL.
             this.ExecuteNonQuery(connectionString,
