@@ -64,7 +64,7 @@ public static class MoveFromTemporaryToRealFolderAfterSuccessfulUpgradeControlle
                     {
                         Directory.Move(realWebProjectBaseFolder, newRenamedFolder);
                     }
-                    catch (Win32Exception e)
+                    catch (Exception e) when (e is Win32Exception or IOException or UnauthorizedAccessException)
                     {
                         // If the old folder cannot be moved aside, the upgrade goes to a fresh
                         // timestamped folder so the old one is never overwritten.
