@@ -61,7 +61,8 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Layout.Core.ToV125
                 return null;
             }
 
-            var configurationFile = layoutOldFolder.CombineDirectory("meta").GetFiles("configuration.xml").FirstOrDefault();
+            var metaFolder = layoutOldFolder.CombineDirectory("meta");
+            var configurationFile = metaFolder.Exists ? metaFolder.GetFiles("configuration.xml").FirstOrDefault() : null;
             var variantNameSuggestion = string.IsNullOrEmpty(suggestedVariantName) ? "Angepasst" : suggestedVariantName;
 
             var variantsFolderPath = _webProject.SettingsGeneral.LocalLayoutsFolder.CombineDirectory(layout.FolderNameIntelligent).CombineDirectory("variants");
