@@ -27,6 +27,13 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading
 			// A null path is compared as an empty string, so this never throws on a null path. It
 			// returns true only when the destination and current folders are the same, ignoring
 			// case.
+			if (string.IsNullOrEmpty(info.DestinationProjectBaseFolderPath) ||
+				string.IsNullOrEmpty(info.CurrentProjectBaseFolderPath))
+			{
+				return string.IsNullOrEmpty(info.DestinationProjectBaseFolderPath) &&
+					string.IsNullOrEmpty(info.CurrentProjectBaseFolderPath);
+			}
+
 			return
                 new DirectoryInfo(info.DestinationProjectBaseFolderPath ?? string.Empty)
 				.EqualsNoCase(new DirectoryInfo(info.CurrentProjectBaseFolderPath ?? string.Empty));
