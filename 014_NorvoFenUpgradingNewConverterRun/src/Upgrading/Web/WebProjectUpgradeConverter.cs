@@ -551,7 +551,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
                 return true;
             }
 
-            IsQuickUpdate = true;
+            IsQuickUpdate = false;
 
             return false;
         }
