@@ -48,7 +48,8 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing
 
                     if (path.File.Exists)
                     {
-                        if (path.File.Name.EndsWithNoCase(WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(path.EffectiveDirectory)) 
+                        var legacyV10FileName = WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(path.EffectiveDirectory);
+                        if ((!string.IsNullOrEmpty(legacyV10FileName) && path.File.Name.EndsWithNoCase(legacyV10FileName))
                             || path.File.Name.EndsWithNoCase(".zpproject"))
                         {
                             // Alt: V1-Projektdatei
@@ -78,7 +79,8 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing
 
                 // Reached when the path itself does not exist; it still counts if its folder holds
                 // a V1.0 settings file.
-                if (Exists(new ZlpFileOrDirectoryInfo(ZlpPathHelper.Combine(path.EffectiveDirectory.FullName, WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(path.EffectiveDirectory)))))
+                var legacyV10Name = WebProjectSettingsConfigurationFile.GetLegacyV10FixConfigurationFileName(path.EffectiveDirectory);
+                if (!string.IsNullOrEmpty(legacyV10Name) && Exists(new ZlpFileOrDirectoryInfo(ZlpPathHelper.Combine(path.EffectiveDirectory.FullName, legacyV10Name))))
                 {
                     //Alt: V1-Projektverzeichnis
                     return true;
