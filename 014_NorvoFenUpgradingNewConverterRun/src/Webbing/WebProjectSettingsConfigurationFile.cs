@@ -131,6 +131,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Webbing
                 XmlHelper.ReadAttribute(out _alternativeTitle, sections.Attributes["alternativeTitle"]);
                 XmlHelper.ReadAttribute(out _alternativeConnectionString, sections.Attributes["alternativeConnectionString"]);
                 XmlHelper.ReadAttribute(out _alternativeConnectionStringProviderName, sections.Attributes["alternativeConnectionStringProviderName"]);
+                IsValid = true;
             }
         }
 
