@@ -13,9 +13,9 @@ namespace NorvoFen.RuntimeBase.BackgroundThreading
         public ExtendedRunWorkerCompletedEventArgs( RunWorkerCompletedEventArgs e, Exception? additionalException )
         {
             UserCancelled = e.Cancelled;
-            // Reading e.Result throws when Error is set, so Result and UserState are taken only
-            // when there is no error.
-            Result = e.Error == null ? e.Result : null;
+            // Reading e.Result throws when Error is set or the work was cancelled, so Result is taken
+            // only when neither applies, and UserState only when there is no error.
+            Result = e.Error == null && !e.Cancelled ? e.Result : null;
             // A passed-in exception takes precedence over the worker's own error.
             Error = additionalException ?? e.Error?.CheckUnwindAutomatially();
             UserState = e.Error == null ? e.UserState : null;
