@@ -97,23 +97,24 @@ namespace NorvoFen.RuntimeBase.BackgroundThreading
 
             if ( extEvents.HasError )
             {
-                LogAndTraceHelper.LogInfo( e.Error, "Fehler während der Verarbeitung im Queueing-Background-Worker." );
+                var error = extEvents.Error;
+                LogAndTraceHelper.LogInfo( error, "Fehler während der Verarbeitung im Queueing-Background-Worker." );
                 // Without a thread pool environment the error is thrown, so the next job and the
                 // cancel action are skipped.
                 if ( _threadPoolEnvironment == null )
                 {
-                    if ( e.Error == null )
+                    if ( error == null )
                     {
                         throw new ZpRuntimeBaseException( "Fehler während der Verarbeitung." );
 
                     }
                     else
                     {
-                        throw new ZpRuntimeBaseException( "Fehler während der Verarbeitung.", e.Error );
+                        throw new ZpRuntimeBaseException( "Fehler während der Verarbeitung.", error );
 
                     }
                 }
-                _threadPoolEnvironment.NotifyAboutException( e.Error );
+                _threadPoolEnvironment.NotifyAboutException( error );
             }
 
             processNextInQueue();
@@ -170,9 +171,14 @@ namespace NorvoFen.RuntimeBase.BackgroundThreading
             }
             else
             {
-                // Queued jobs are discarded without their callbacks. The action is invoked only
-                // from the completion handler.
+                // Queued jobs are discarded without their callbacks. While a job runs, the action is
+                // invoked from the completion handler; when idle it runs at once.
                 _queue.Clear();
+                if ( !_bw.IsBusy )
+                {
+                    finishedCancelAction?.Invoke();
+                    return;
+                }
                 _finishedCancelAction = finishedCancelAction;
                 _bw.CancelAsync();
             }
