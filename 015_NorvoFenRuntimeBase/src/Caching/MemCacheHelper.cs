@@ -1,3 +1,5 @@
+using System;
+using System.Security.Cryptography;
 using System.Text;
 using MoreLinq;
 
@@ -25,9 +27,11 @@ namespace NorvoFen.RuntimeBase.Caching
 
 		private static string prepareRawKey( object k )
 		{
-			// string.GetHashCode is randomized per process, so keys hold only within one run and
-			// distinct values can collide.
-			return ( ( k != null ? k.ToString() : null ) ?? string.Empty ).GetHashCode().ToString( System.Globalization.CultureInfo.InvariantCulture );
+			// A SHA-256 digest of the value's text keeps each part short and distinct values apart.
+			using ( SHA256 sha = SHA256.Create() )
+			{
+				return BitConverter.ToString( sha.ComputeHash( Encoding.UTF8.GetBytes( ( k != null ? k.ToString() : null ) ?? string.Empty ) ) ).Replace( "-", string.Empty );
+			}
 		}
 	}
 }
