@@ -364,12 +364,12 @@ namespace NorvoFen.RuntimeBase.Code.Data.SqlCE
         #region Command which returns the last inserted ID
 
         /// <summary>
-        /// Single quotes in the name are doubled, so O'Brien becomes 'O''Brien'. A null name yields
-        /// IDENT_CURRENT(''). The connection argument is not used.
+        /// Returns the last identity value generated on the connection. The connection and table
+        /// name arguments are not used.
         /// </summary>
         protected override string GetIdentitySelectSql(DbConnection connection, string tableName)
         {
-            return string.Format("SELECT IDENT_CURRENT('{0}')", (tableName ?? string.Empty).Replace("'", "''"));
+            return "SELECT @@IDENTITY";
         }
 
         #endregion
