@@ -474,7 +474,7 @@ namespace NorvoFen.RuntimeBase.Code.Ftp {
 		/// <summary>
 		/// A handler that returns true ends the call as a success. Socket resets (10054) are
 		/// retried up to 3 times, 500 ms apart, reconnecting if needed. A 700 error caused by
-		/// ObjectDisposedException is logged, and the loop then calls again with no retry limit.
+		/// ObjectDisposedException is logged and ignored, which ends the call.
 		/// </summary>
 		private void guardFtpCall(FtpCall call, HandleIpwException handleIpwException, HandleException handleException) {
 			int retryCount = 0;
@@ -504,6 +504,7 @@ namespace NorvoFen.RuntimeBase.Code.Ftp {
 					if (ex.Code == IpwExceptionCodeFtpUndefinedError &&
 						ex.InnerException is ObjectDisposedException) {
 						LogCentral.Current.LogWarn( "FTP Engine: Ignoring ObjectDisposedException." );
+						break;
 					}
 					else {
 						throw;
