@@ -177,7 +177,10 @@ namespace NorvoFen.RuntimeBase.Code.Model
 					}
 				}
 			}
-			return _random.Next();
+			lock (_typeLock)
+			{
+				return _random.Next();
+			}
 		}
 
 		public static int GetNextRandomNumber(int maxValue)
@@ -192,7 +195,10 @@ namespace NorvoFen.RuntimeBase.Code.Model
 					}
 				}
 			}
-			return _random.Next(maxValue);
+			lock (_typeLock)
+			{
+				return _random.Next(maxValue);
+			}
 		}
 
 		public static int GetNextRandomNumber(int minValue, int maxValue)
@@ -208,7 +214,10 @@ namespace NorvoFen.RuntimeBase.Code.Model
 				}
 			}
 			// maxValue is exclusive, as with Random.Next.
-			return _random.Next(minValue, maxValue);
+			lock (_typeLock)
+			{
+				return _random.Next(minValue, maxValue);
+			}
 		}
 		#endregion
 
