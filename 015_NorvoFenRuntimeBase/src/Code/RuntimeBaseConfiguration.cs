@@ -631,13 +631,15 @@ namespace NorvoFen.RuntimeBase.Code
 
 						if (file != null)
 						{
-							// The old file is deleted before saving, so a failed save leaves no
-							// settings file at all.
-							SafeFileOperations.SafeDeleteFile(file.FullName);
+							// The settings are saved to a temporary file first, and the old file is
+							// only replaced once that save has succeeded.
+							string tempFilePath = file.FullName + ".tmp";
 
 							try
 							{
-								doc.Save(file.FullName);
+								doc.Save(tempFilePath);
+								SafeFileOperations.SafeDeleteFile(file.FullName);
+								File.Move(tempFilePath, file.FullName);
 							}
 							catch (UnauthorizedAccessException ex)
 							{
