@@ -515,9 +515,8 @@ namespace NorvoFen.RuntimeBase.Code.Sys {
 			}
 			// checking
 			foreach(string check in substrings) {
-				// This compares whole paths, ignoring case, not substrings: an entry must equal
-				// the full path to match.
-				if(string.Compare(check, name, true) == 0) {
+				// This matches when an entry occurs anywhere in the path, ignoring case.
+				if(!string.IsNullOrEmpty(check) && name.IndexOf(check, StringComparison.OrdinalIgnoreCase) >= 0) {
 					return true;
 				}
 			}
