@@ -80,7 +80,7 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 		{
 			// Only "$" is escaped. This is for text used as a Regex replacement string, not as a
 			// pattern.
-			s = s.Replace("$", @"\$");
+			s = s.Replace("$", "$$");
 
 			return s;
 		}
@@ -262,7 +262,7 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 					// uppercase and end in ";", for example "IMG;".
 					isValidTag = getHtmlTag(html, i, validTags);
 				}
-				else if (html[i] == '>')
+				else if (html[i] == '>' && pos > 0)
 				{
 					pos--;
 					if (!isValidTag)
@@ -422,17 +422,17 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 		{
 			string escapeValue = text;
 
-			escapeValue = escapeValue.Replace(@"\a", "\a");
-			escapeValue = escapeValue.Replace(@"\b", "\b");
-			escapeValue = escapeValue.Replace(@"\f", "\f");
-			escapeValue = escapeValue.Replace(@"\n", "\n");
-			escapeValue = escapeValue.Replace(@"\r", "\r");
-			escapeValue = escapeValue.Replace(@"\t", "\t");
-			escapeValue = escapeValue.Replace(@"\v", "\v");
-			escapeValue = escapeValue.Replace(@"\'", "\'");
-			escapeValue = escapeValue.Replace("\\\"", "\"");
-			// The double backslash is handled last, so the sequences above would still misread an
-			// escaped backslash followed by a letter, such as "\\n".
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\a", "$1\a");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\b", "$1\b");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\f", "$1\f");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\n", "$1\n");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\r", "$1\r");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\t", "$1\t");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\v", "$1\v");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\'", "$1\'");
+			escapeValue = Regex.Replace(escapeValue, @"(?<!\\)((?:\\\\)*)\\""", "$1\"");
+			// The double backslash is handled last; the sequences above skip a backslash that is
+			// itself escaped, such as "\\n".
 			escapeValue = escapeValue.Replace(@"\\", @"\");
 
 			return escapeValue;
@@ -693,7 +693,7 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 				{
 					// A quoted value is removed up to and including its closing quote. An unquoted
 					// one is removed up to, but not including, the next ">".
-					char sep = upperRet[startPos + illegalParam[i].Length];
+					char sep = startPos + illegalParam[i].Length < upperRet.Length ? upperRet[startPos + illegalParam[i].Length] : '>';
 					int fakt = 1;
 
 					if (sep == '"')
@@ -710,11 +710,11 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 						fakt = 0;
 					}
 
-					int endPos = upperRet.IndexOf(sep, startPos + illegalParam[i].Length + fakt + 1);
+					int endPos = upperRet.IndexOf(sep, startPos + illegalParam[i].Length + fakt);
 
 					// The removal is cut from the original-case string, and the uppercase copy is
 					// rebuilt so the indexes stay aligned.
-					html = html.Substring(0, startPos) + html.Substring(endPos + fakt);
+					html = html.Substring(0, startPos) + (endPos < 0 ? string.Empty : html.Substring(endPos + fakt));
 					upperRet = html.ToUpper();
 
 					startPos = upperRet.IndexOf(illegalParam[i]);
