@@ -39,7 +39,7 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 
 		/// <summary>
 		/// With no encoding given, the reader detects it from a byte-order mark; returnEncoding is
-		/// read before ReadToEnd, so it reports the reader's encoding at that point.
+		/// read after ReadToEnd, so it reports the detected encoding.
 		/// </summary>
 		public static string ReadTextFile(FileInfo filePath, Encoding fileEncoding, out Encoding returnEncoding)
 		{
@@ -47,8 +47,9 @@ namespace NorvoFen.RuntimeBase.Code.Sys
 			{
 				using (var sr = new StreamReader(filePath.FullName, true))
 				{
+					var text = sr.ReadToEnd();
 					returnEncoding = sr.CurrentEncoding;
-					return sr.ReadToEnd();
+					return text;
 				}
 			}
 			using (var sr = new StreamReader(filePath.FullName, fileEncoding))
