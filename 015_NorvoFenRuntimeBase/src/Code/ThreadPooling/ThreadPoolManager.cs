@@ -57,7 +57,10 @@ namespace NorvoFen.RuntimeBase.Code.ThreadPooling
 				case AsynchronousMode.Parallel:
 					// Reading queuedWorkItems first may throw the first stored exception of an
 					// earlier parallel item. In that case this item is not queued.
-					this.queuedWorkItems.Add(this.mainThreadPoolGroup.QueueWorkItem(new WorkItemCallback(workItemCallbackWrapper), internalParameters));
+					lock (this._thisLock)
+					{
+						this.queuedWorkItems.Add(this.mainThreadPoolGroup.QueueWorkItem(new WorkItemCallback(workItemCallbackWrapper), internalParameters));
+					}
 					break;
 				case AsynchronousMode.Serial:
 					// Runs synchronously on the calling thread, so any exception reaches the
@@ -230,9 +233,10 @@ namespace NorvoFen.RuntimeBase.Code.ThreadPooling
 
 		private static object workItemCallbackWrapper(object state)
 		{
+			InternalThreadQueueWorkItemCallbackParameters internalParameters = null;
 			try
 			{
-				InternalThreadQueueWorkItemCallbackParameters internalParameters = (InternalThreadQueueWorkItemCallbackParameters)state;
+				internalParameters = (InternalThreadQueueWorkItemCallbackParameters)state;
 
 				internalParameters.CheckApplyHostToCurrentThread();
 
@@ -251,9 +255,19 @@ namespace NorvoFen.RuntimeBase.Code.ThreadPooling
 			}
 			catch (Exception ex)
 			{
-				// Reports through Host.Current, which relies on the host applied above when the
-				// work was queued from a web request.
-				Host.Current.NotifyAboutException(ex);
+				// Reports through Host.Current, which relies on the host being applied again here
+				// when the work was queued from a web request.
+				if (internalParameters != null)
+					internalParameters.CheckApplyHostToCurrentThread();
+				try
+				{
+					Host.Current.NotifyAboutException(ex);
+				}
+				finally
+				{
+					if (internalParameters != null)
+						internalParameters.CheckRemoveHostFromCurrentThread();
+				}
 
 				throw;
 			}
