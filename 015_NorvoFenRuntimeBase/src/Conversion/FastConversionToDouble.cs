@@ -37,7 +37,7 @@ public static class FastConversionToDouble
         return true;
 
       default:
-        return doHandleString(value.ToString(), out result, fallBackTo);
+        return doHandleString(System.Convert.ToString(value, CultureInfo.InvariantCulture), out result, fallBackTo);
     }
   }
 
