@@ -684,7 +684,7 @@ public static partial class ProducerFileHelper
 
                 lastValue++;
 
-                if (lastValue > 1000)
+                if (lastValue - (detectValues ? foundNum : 0) > 1000)
                 {
                     LogAndTraceHelper.LogWarn("Cannot create file „" + destinationFileName + "“ (tried too often with same name).");
 
