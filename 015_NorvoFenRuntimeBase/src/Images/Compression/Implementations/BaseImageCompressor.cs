@@ -32,9 +32,10 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
                 exeProcess.Start();
                 // Standard output is read to the end before WaitForExit. Waiting first could
                 // deadlock once the tool fills the redirected pipe.
+                var errorTask = exeProcess.StandardError.ReadToEndAsync();
                 var output = exeProcess.StandardOutput.ReadToEnd();
                 // ReSharper disable once UnusedVariable
-                var error = exeProcess.StandardError.ReadToEnd();
+                var error = errorTask.Result;
                 LogCentral.Current.LogInfo( output ); 
                 exeProcess.WaitForExit();
             }
