@@ -63,7 +63,7 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
         private static ImageCompressionResult doCompressImage(string imageFilePath, string tempFolderPath, ImageCompressorInput input)
         {
             var imageFullPath = imageFilePath;
-            var tempFullPath = ZlpPathHelper.Combine(tempFolderPath, ZlpPathHelper.GetFileNameFromFilePath(imageFilePath));
+            var tempFullPath = ZlpPathHelper.Combine(tempFolderPath, Guid.NewGuid().ToString("N") + "_" + ZlpPathHelper.GetFileNameFromFilePath(imageFilePath));
 
             var originalSize = new ZlpFileInfo(imageFullPath).Length;
 
