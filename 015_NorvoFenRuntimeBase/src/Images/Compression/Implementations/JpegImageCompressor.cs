@@ -74,6 +74,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
             {
                 var result = new ImageCompressionResult();
 
+                ZlpSafeFileOperations.SafeDeleteFile(tempFullPath);
+
                 // The tool is run through "cmd /c" with the tools folder as working directory, so
                 // cjpeg or jpegtran are found there. Lossy re-encodes with cjpeg. Lossless
                 // rewrites the file with jpegtran without recompressing it.
@@ -167,12 +169,13 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
             // Union removes files matched by both patterns, so no file is compressed twice.
             var files = input.FolderPath.GetFiles("*.jpg").Union(input.FolderPath.GetFiles("*.jpeg")).ToList();
 
-            // ToolsFolderPath is not copied into this input, so the ToolsFolderPath.FullName read
-            // in doCompressImage depends on that property's default.
+            // ToolsFolderPath is copied into this input, so doCompressImage runs the tools from
+            // that folder.
             CompressImages(
                 new ImageCompressorInput
                 {
                     ImageFilePaths = files.ToList(),
+                    ToolsFolderPath = input.ToolsFolderPath,
                     Lossy = input.Lossy,
                     Message = input.Message,
                     ThrowExceptions = input.ThrowExceptions,
