@@ -66,6 +66,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
 
             var originalSize = new ZlpFileInfo(imageFullPath).Length;
 
+            ZlpSafeFileOperations.SafeDeleteFile(tempFullPath);
+
             try
             {
                 var result = new ImageCompressionResult();
@@ -149,8 +151,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
         {
             var files = input.FolderPath.GetFiles("*.png");
 
-            // ToolsFolderPath is not copied into this input, so the ToolsFolderPath.FullName read
-            // in doCompressImage depends on that property's default.
+            // ToolsFolderPath is copied into this input, since doCompressImage reads
+            // ToolsFolderPath.FullName.
             CompressImages(
                 new ImageCompressorInput
                 {
@@ -158,7 +160,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
                     Lossy = input.Lossy,
                     Message = input.Message,
                     ThrowExceptions = input.ThrowExceptions,
-                    Cancelable = input.Cancelable
+                    Cancelable = input.Cancelable,
+                    ToolsFolderPath = input.ToolsFolderPath
                 }
             );
 
