@@ -83,11 +83,12 @@ namespace NorvoFen.RuntimeBase.Sys.Events
             where TEventSource : class
             where TEventListener : class
         {
-            DeregisterCode = () => deregisterEvent(senderObject, null);
+            EventHandler? forwarder = null;
+            DeregisterCode = () => deregisterEvent(senderObject, forwarder!);
 
             // When the event fires after the listener has been collected, the deregistration code
             // runs instead of forwarding. Until then the forwarder stays subscribed.
-            return (object? sender, EventArgs args) =>
+            forwarder = (object? sender, EventArgs args) =>
             {
                 // Target is read once into a local, so the listener cannot be collected between
                 // the null check and the call.
@@ -102,6 +103,7 @@ namespace NorvoFen.RuntimeBase.Sys.Events
                     Deregister();
                 }
             };
+            return forwarder;
         }
 
         /// <summary>
@@ -164,9 +166,10 @@ namespace NorvoFen.RuntimeBase.Sys.Events
         {
             // Sets the shared handle's internal fields from outside the class, which is why they
             // are internal rather than private.
-            weh.DeregisterCode = () => deregisterEvent(senderObject, null);
+            EventHandler<TEventArgs>? forwarder = null;
+            weh.DeregisterCode = () => deregisterEvent(senderObject, forwarder!);
 
-            return (sender, args) =>
+            forwarder = (sender, args) =>
             {
                 // Target is read once, for the same reason as in the non-generic forwarder.
                 var target = (TEventListener?)weh.ListeningReference.Target;
@@ -180,6 +183,7 @@ namespace NorvoFen.RuntimeBase.Sys.Events
                     weh.Deregister();
                 }
             };
+            return forwarder;
         }
     }
 
