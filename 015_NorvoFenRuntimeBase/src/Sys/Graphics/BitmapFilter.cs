@@ -37,7 +37,7 @@ namespace NorvoFen.RuntimeBase.Sys.Graphics
                 byte* p = (byte*)(void*)Scan0;
                 byte* pSrc = (byte*)(void*)SrcScan0;
 
-                int nOffset = stride - b.Width * 3;
+                int nOffset = stride - (b.Width - 2) * 3;
                 // Output goes to the window's centre pixel, so the outer one-pixel border is never
                 // written. Images narrower or shorter than 3 pixels get no iterations.
                 int nWidth = b.Width - 2;
@@ -114,6 +114,7 @@ namespace NorvoFen.RuntimeBase.Sys.Graphics
 
             b.UnlockBits(bmData);
             bSrc.UnlockBits(bmSrc);
+            bSrc.Dispose();
         }
 
         /// <summary>
