@@ -400,6 +400,6 @@ public static class NorvoFenXmlHelper
         // matched.
         return string.IsNullOrEmpty(input)
             ? input
-            : Regex.Replace(input, @"xmlns=""[^""]*", string.Empty, RegexOptions.IgnoreCase);
+            : Regex.Replace(input, @"xmlns=""[^""]*""", string.Empty, RegexOptions.IgnoreCase);
     }
 }
