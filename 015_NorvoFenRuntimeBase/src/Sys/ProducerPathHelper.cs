@@ -90,6 +90,10 @@ namespace NorvoFen.RuntimeBase.Sys
             if (fileUrl.StartsWithNoCase("file:///"))
             {
                 filePath = fileUrl.Substring("file:///".Length).UrlDecode();
+
+                // Without a drive letter this is a Linux path, which keeps its root and slashes.
+                if (!ZspPathHelper.IsDriveLetterPath(filePath.Replace("/", "\\")))
+                    return "/" + filePath;
             }
             else if (fileUrl.StartsWith("file://")) //e.g. file://ServerName/ShareName/Path/image.jpg
             {
