@@ -37,7 +37,7 @@ public static class TupleExtensions
     {
         return values == null || string.IsNullOrEmpty(key)
                    ? default
-                   : (T)values.FirstOrDefault(v => v.Item1.EqualsNoCase(key))?.Item2;
+                   : values.FirstOrDefault(v => v.Item1.EqualsNoCase(key))?.Item2 is { } found ? (T)found : default;
     }
 
     /// <summary>
