@@ -43,8 +43,9 @@ public static class UnicodeString
             using (var fs = new FileStream(filePath.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
             using (var sr = new StreamReader(fs, true))
             {
+                var text = sr.ReadToEnd();
                 returnEncoding = sr.CurrentEncoding;
-                return sr.ReadToEnd();
+                return text;
             }
         }
         using (var fs = new FileStream(filePath.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
