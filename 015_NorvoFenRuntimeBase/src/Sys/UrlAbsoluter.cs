@@ -180,7 +180,7 @@ namespace NorvoFen.RuntimeBase.Sys
                                             {
                                                 string link = xml.Value;
 
-                                                if (findLinkMode == FindLinkMode.RelativeAndAbsoluteLinks || !IsAbsoluteUrl(link))
+                                                if (!link.StartsWith("#") && (findLinkMode == FindLinkMode.RelativeAndAbsoluteLinks || !IsAbsoluteUrl(link)))
                                                     links.Add(link);
                                             }
                                         }
@@ -234,15 +234,15 @@ namespace NorvoFen.RuntimeBase.Sys
         }
 
         /// <summary>
-        /// Returns null, not an empty array, when there is no url(...). Quotes are kept: for
-        /// url('a.png') the result is 'a.png'.
+        /// Returns null, not an empty array, when there is no url(...). Quotes are dropped: for
+        /// url('a.png') the result is a.png.
         /// </summary>
         private static string[] extractStyleUrls(string? styleValue)
         {
             if (styleValue == null || styleValue.Trim().Length <= 0)
                 return null;
 
-            MatchCollection matches = Regex.Matches(styleValue, @"url\s*\(\s*([^\)\s]+)\s*\)",
+            MatchCollection matches = Regex.Matches(styleValue, @"url\s*\(\s*['""]?([^\)\s'""]+)['""]?\s*\)",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (matches.Count > 0)
             {
@@ -345,8 +345,8 @@ namespace NorvoFen.RuntimeBase.Sys
                             "„" + absoluteBaseUrl + link + "“",
                             RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
-                        html = Regex.Replace(html, @"\(\s*" + link.EscapeRXPattern() + @"\s*\)",
-                            "(" + absoluteBaseUrl + link + ")",
+                        html = Regex.Replace(html, @"\(\s*(['""]?)" + link.EscapeRXPattern() + @"\1\s*\)",
+                            "(${1}" + absoluteBaseUrl + link + "${1})",
                             RegexOptions.IgnoreCase | RegexOptions.Multiline);
                     }
                     else
@@ -359,8 +359,8 @@ namespace NorvoFen.RuntimeBase.Sys
                             "„" + prefixUrl + link + "“",
                             RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
-                        html = Regex.Replace(html, @"\(\s*" + link.EscapeRXPattern() + @"\s*\)",
-                            "(" + prefixUrl + link + ")",
+                        html = Regex.Replace(html, @"\(\s*(['""]?)" + link.EscapeRXPattern() + @"\1\s*\)",
+                            "(${1}" + prefixUrl + link + "${1})",
                             RegexOptions.IgnoreCase | RegexOptions.Multiline);
                     }
                 }
