@@ -26,6 +26,9 @@ namespace Amib.Threading
     public class STPStartInfo
     {
         public int MaxWorkerThreads { get; set; } = System.Environment.ProcessorCount * 4;
+
+        /// <summary>Names the pool's performance counters; this stand-in publishes none.</summary>
+        public string PerformanceCounterInstanceName { get; set; }
     }
 
     public class WIGStartInfo

@@ -278,10 +278,11 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
                     if (_threadPool == null)
                     {
                         LogAndTraceHelper.LogInfo("Creating new thread pool instance.");
-                        // Default start settings. The state flags are reset here so that a pool
+                        // Start settings with the counter instance name. The state flags are reset here so that a pool
                         // created after a shutdown accepts work again.
                         var info = new STPStartInfo() // http://www.codeproject.com/Articles/7933/Smart-Thread-Pool
                         {
+                            PerformanceCounterInstanceName = performanceCounterInstanceName
                         };
                         _threadPool = new SmartThreadPool(info);
                         WasStpInitialized = true;
@@ -406,7 +407,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
             LogAndTraceHelper.LogInfo("[ZP-STP] Waiting for thread pool to finish all items.");
             // Dump waiting info
             LogAndTraceHelper.LogInfo("[ZP-STP] Wait info:");
-            LogAndTraceHelper.LogInfo(waitInfo.Dump("[ZP-STP]     "));
+            LogAndTraceHelper.LogInfo(waitInfo?.Dump("[ZP-STP]     ") ?? string.Empty);
             if (_threadPool != null)
             {
                 // A null waitInfo or a missing Cancel means an unbounded wait for the whole pool.
@@ -434,7 +435,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
                                 break;
                             case WaitFinishedMode.MainGroup:
                                 // After a shutdown _mainThreadPoolGroup is null here.
-                                _mainThreadPoolGroup.WaitForFinished(waitInfo);
+                                _mainThreadPoolGroup?.WaitForFinished(waitInfo);
                                 break;
                             case WaitFinishedMode.CertainGroups:
                                 {
@@ -467,10 +468,10 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
             {
                 WantShutDown = true;
                 WantCancelAllForShutDown = true;
-                // The shutdown resets the flags and drops the pool, so the WaitForFinished below
-                // sees no pool and returns after logging.
-                doShutDown(TimeSpan.Zero);
+                // Queued items are waited for first; the shutdown then resets the flags and
+                // drops the pool.
                 WaitForFinished(waitInfo);
+                doShutDown(TimeSpan.Zero);
             }
         }
         private void doShutDown(TimeSpan delay)
