@@ -181,7 +181,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
 
             var realPostExecute = parameters?.PostExecute;
 
-            PostExecuteWorkItemCallback? cb = parameters?.PostExecute is null
+            PostExecuteWorkItemCallback? cb = realPostExecute is null && realFinished is null
               ? null
               : new(wir =>
             {
@@ -223,31 +223,34 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
               }
             });
 
-            IWorkItemResult queueResult;
-
-            // Without a post-execute callback an empty one is passed, and the item gets no
-            // description entry.
-            if (cb is null)
+            lock (_thisLock)
             {
-              queueResult = workItemsGroup!.QueueWorkItem(this.workItemCallbackWrapper, internalParameters,
-                _ =>
-                {
-                }, mapWorkItemPriority(priority));
-            }
-            else
-            {
-              // Only items with a post-execute callback get a description entry; the key is
-              // removed again when the wrapper finishes.
-              rememberQueueItemStarted(startTime, unique);
+              IWorkItemResult queueResult;
 
-              queueResult = workItemsGroup!.QueueWorkItem(this.workItemCallbackWrapper, internalParameters, cb,
-                CallToPostExecute.Always, mapWorkItemPriority(priority));
-            }
+              // Without a post-execute callback an empty one is passed, and the item gets no
+              // description entry.
+              if (cb is null)
+              {
+                queueResult = workItemsGroup!.QueueWorkItem(this.workItemCallbackWrapper, internalParameters,
+                  _ =>
+                  {
+                  }, mapWorkItemPriority(priority));
+              }
+              else
+              {
+                // Only items with a post-execute callback get a description entry; the key is
+                // removed again when the wrapper finishes.
+                rememberQueueItemStarted(startTime, unique);
 
-            // QueueResult is set after queuing, so an item may already be running before it is
-            // added to the list.
-            internalParameters.QueueResult = queueResult;
-            queuedWorkItems.Add(internalParameters);
+                queueResult = workItemsGroup!.QueueWorkItem(this.workItemCallbackWrapper, internalParameters, cb,
+                  CallToPostExecute.Always, mapWorkItemPriority(priority));
+              }
+
+              // QueueResult is set after queuing, so an item may already be running before it is
+              // added to the list.
+              internalParameters.QueueResult = queueResult;
+              queuedWorkItems.Add(internalParameters);
+            }
 
             break;
           }
@@ -256,7 +259,26 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
             LogAndTraceHelper.LogInfo("Synchronously calling work item for „" + description + "“.");
             // Inline calls never enter the queued list, so CancelAll and WaitForFinished do not
             // see them.
-            this.workItemCallbackWrapper(internalParameters);
+            Exception? syncException = null;
+            try
+            {
+              this.workItemCallbackWrapper(internalParameters);
+            }
+            catch (Exception ex)
+            {
+              syncException = ex;
+              throw;
+            }
+            finally
+            {
+              parameters?.Finished?.Set();
+              parameters?.PostExecute?.Invoke(new ThreadQueuePostExecuteCallbackParameters()
+              {
+                Exception = syncException, IsCanceled = internalParameters.WasCanceled,
+                IsCompleted = !internalParameters.WasCanceled,
+                Tag = parameters.PostExecuteTag, Description = description,
+              });
+            }
             break;
 
           default:
@@ -331,7 +353,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
         if (_queuedWorkItems is not null)
         {
           // _lastTimeQueuedWorkItemsChecked starts at DateTime.MinValue.
-          if ((_lastTimeQueuedWorkItemsChecked - DateTime.Now).TotalSeconds > 120)
+          if ((DateTime.Now - _lastTimeQueuedWorkItemsChecked).TotalSeconds > 120)
           {
             _lastTimeQueuedWorkItemsChecked = DateTime.Now;
 
@@ -351,7 +373,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
               }
             }
 
-            foreach (var qwi in _queuedWorkItems)
+            foreach (var qwi in remove)
             {
               _queuedWorkItems.Remove(qwi);
               rememberQueueItemFinished(qwi.Unique);
