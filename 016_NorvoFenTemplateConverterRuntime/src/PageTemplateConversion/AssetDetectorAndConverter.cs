@@ -73,12 +73,12 @@ internal static class AssetDetectorAndConverter
     {
         List<AssetInfo> infos = [];
 
-        // The non-greedy match runs to the first "/>", so only self-closing link tags are captured
+        // The match stays within a single tag, so only self-closing link tags are captured
         // whole.
-        var linkMatches = Regex.Matches(content, "<link.*?/>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        var linkMatches = Regex.Matches(content, "<link[^>]*?/>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         // Only self-closing script tags with a src attribute match. A script closed with
         // "</script>" is not detected.
-        var scriptMatches = Regex.Matches(content, @"<script.*?\bsrc\b.*?/>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        var scriptMatches = Regex.Matches(content, @"<script[^>]*?\bsrc\b[^>]*?/>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         foreach (Match? linkMatch in linkMatches)
         {
