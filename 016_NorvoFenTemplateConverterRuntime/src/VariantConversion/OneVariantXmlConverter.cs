@@ -56,7 +56,10 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.VariantConversion
             if (snapShotInfoNode != null && snapShotInfoNode.Attributes != null)
             {
                 var guiColorAttribute = snapShotInfoNode.Attributes["guiColor"];
-                settings.Add(new JProperty("guiColor", guiColorAttribute.InnerText));
+                if (guiColorAttribute != null)
+                {
+                    settings.Add(new JProperty("guiColor", guiColorAttribute.InnerText));
+                }
             }
             XmlNodeList textsNodes = variantSource.SelectNodes("/template/texts/text");
             if (textsNodes != null)
@@ -185,7 +188,12 @@ namespace NorvoFen.TemplateConverterRuntime.TemplateConversion.VariantConversion
                     var fileName = a.Attributes["filename"].InnerText;
                     var relativeAssetsFolderPath = adjustRelativeAssetsFolderPath(a.Attributes["folderpath"].InnerText);
                     var base64Value = String.IsNullOrEmpty(a.InnerText) ? new byte[] { } : System.Convert.FromBase64String(a.InnerText);
-                    var fullFileName = Path.Combine(assetsDestinationFolderPath, Path.Combine(relativeAssetsFolderPath, fileName));
+                    var fullFileName = Path.GetFullPath(Path.Combine(assetsDestinationFolderPath, Path.Combine(relativeAssetsFolderPath, fileName)));
+                    var assetsRootPath = Path.GetFullPath(assetsDestinationFolderPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                    if (!fullFileName.StartsWith(assetsRootPath, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
                     Directory.CreateDirectory(Path.GetDirectoryName(fullFileName));
                     File.WriteAllBytes(fullFileName, base64Value);
                     anyAssets = true;
