@@ -62,15 +62,16 @@ new FocusedNullValuePromptMaker(textEdit);
                _inside = true;
                if (!string.IsNullOrEmpty(_textEdit.Properties.NullValuePrompt))
                {
-                  // When the value being changed is still the prompt, it stays shown in red;
-                  // otherwise the text is cleared and the normal colour restored.
-                  if (_textEdit.Text == _textEdit.Properties.NullValuePrompt)
+                  // When the new value is still the prompt, it stays shown in red; otherwise a
+                  // shown prompt is cleared and the normal colour restored.
+                  if (Equals(e.NewValue, _textEdit.Properties.NullValuePrompt))
                   {
                      turnOn();
                   }
                   else
                   {
-                     _textEdit.Text = null;
+                     if (_textEdit.Text == _textEdit.Properties.NullValuePrompt)
+                        _textEdit.Text = null;
                      turnOff();
                   }
                }
