@@ -141,6 +141,16 @@ namespace NorvoFen.RuntimeGui.ExtendedGrid {
 					callSetProperty(sourceRowVar, _orderPositionFieldName, rowOrder + 1);
 				else {
 					int nextOrder = (int)callGetProperty(nextRow, _orderPositionFieldName);
+					// Without room between the two values, the rows after the target are moved up first.
+					if(nextOrder - rowOrder < 2) {
+						int shift = rowOrder + 2 - nextOrder;
+						for(int visibleIndex = grid.GetVisibleIndex(targetRow) + 1; visibleIndex < grid.RowCount; visibleIndex++) {
+							object laterRow = grid.GetRow(grid.GetRowHandle(visibleIndex));
+							if(laterRow != sourceRowVar)
+								callSetProperty(laterRow, _orderPositionFieldName, (int)callGetProperty(laterRow, _orderPositionFieldName) + shift);
+						}
+						nextOrder += shift;
+					}
 					callSetProperty(sourceRowVar, _orderPositionFieldName, (rowOrder + nextOrder) / 2);
 				}
 
