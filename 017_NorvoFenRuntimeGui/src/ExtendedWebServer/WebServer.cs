@@ -95,14 +95,14 @@ namespace NorvoFen.RuntimeGui.ExtendedWebServer
 
       internal void CheckSendFilePath(string instanceName, IHttpRequest request, IHttpResponse response, string filePath, Dictionary<string, string> additionalHeaders = null)
       {
-         if (!string.IsNullOrEmpty(filePath))
+         if (!string.IsNullOrEmpty(filePath) && ZlpIOHelper.FileExists(filePath))
          {
             response.ContentType = MimeHelper.MapFileExtensionToMimeType(ZlpPathHelper.GetExtension(filePath));
 
             // The handle is opened with read sharing so that other programs can still read the
             // file while it is streamed.
             using (FileStream fs = new FileStream(
-               ZlpIOHelper.CreateFileHandle(filePath, ZetaLongPaths.Native.CreationDisposition.OpenAlways, ZetaLongPaths.Native.FileAccess.GenericRead, ZetaLongPaths.Native.FileShare.Read), FileAccess.Read))
+               ZlpIOHelper.CreateFileHandle(filePath, ZetaLongPaths.Native.CreationDisposition.OpenExisting, ZetaLongPaths.Native.FileAccess.GenericRead, ZetaLongPaths.Native.FileShare.Read), FileAccess.Read))
             {
                response.Status = HttpStatusCode.OK;
                AddNeverCache(response);
@@ -223,6 +223,7 @@ namespace NorvoFen.RuntimeGui.ExtendedWebServer
          }
 
          AddNeverCache(response);
+         CheckAddHeaders(response, additionalHeaders);
          if (!string.Equals(request.Method, "HEAD", StringComparison.OrdinalIgnoreCase) && response.Status != HttpStatusCode.NotModified)
          {
             Trace.WriteLine("[Web server " + instanceName + "] Sending text for URL '" + request.Uri.AbsolutePath + "': '" + text + "'.");
