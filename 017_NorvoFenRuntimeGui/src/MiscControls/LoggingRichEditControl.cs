@@ -156,7 +156,7 @@ namespace NorvoFen.RuntimeGui.MiscControls
                 // Links are written with the text "url#key", where key is a pseudo URL from
                 // doLogFragments. The part after '#' is looked up in _urlMap. With no '#', or one
                 // at the very start or end, the whole link text serves as both values.
-                int pos = e.LinkText.IndexOf('#');
+                int pos = e.LinkText.LastIndexOf('#');
 
                 if (pos > 0 && pos < e.LinkText.Length - 1)
                 {
@@ -238,6 +238,7 @@ namespace NorvoFen.RuntimeGui.MiscControls
         }
 
         private StringBuilder _logToWriteToDisk = new StringBuilder();
+        private readonly object _logToWriteToDiskLock = new object();
 
         public event EventHandler<NeedWriteLogToDiskEventArgs> NeedWriteLogToDisk;
 
@@ -408,24 +409,27 @@ namespace NorvoFen.RuntimeGui.MiscControls
 
                 txt += item.Text;
 
-                try
+                lock (_logToWriteToDiskLock)
                 {
-                    // Trim removes the line break added by AutoBreak, because AppendLine adds its
-                    // own.
-                    _logToWriteToDisk.AppendLine(txt.Trim());
-                }
-                catch (OutOfMemoryException)
-                {
-                    // When appending runs out of memory, the whole collected log is dropped. A
-                    // single note recording its former length takes its place.
-                    int formerLength = _logToWriteToDisk.Length;
-                    _logToWriteToDisk = null;
-                    GCHelper.FullCollect(true);
+                    try
+                    {
+                        // Trim removes the line break added by AutoBreak, because AppendLine adds its
+                        // own.
+                        _logToWriteToDisk.AppendLine(txt.Trim());
+                    }
+                    catch (OutOfMemoryException)
+                    {
+                        // When appending runs out of memory, the whole collected log is dropped. A
+                        // single note recording its former length takes its place.
+                        int formerLength = _logToWriteToDisk.Length;
+                        _logToWriteToDisk = null;
+                        GCHelper.FullCollect(true);
 
-                    _logToWriteToDisk = new StringBuilder();
-                    GCHelper.FullCollect(true);
+                        _logToWriteToDisk = new StringBuilder();
+                        GCHelper.FullCollect(true);
 
-                    _logToWriteToDisk.AppendLine(string.Format(Resources.ProtocolCleared, formerLength));
+                        _logToWriteToDisk.AppendLine(string.Format(Resources.ProtocolCleared, formerLength));
+                    }
                 }
             }
         }
