@@ -450,7 +450,7 @@ namespace NorvoFen.RuntimeGui.Progress
               if (NeedCenterWindow != null) NeedCenterWindow(this);
               else
               {
-                if (this.FindForm() == null) base.CenterToScreen();
+                if (Owner == null) base.CenterToScreen();
                 else base.CenterToParent();
               }
 
@@ -480,7 +480,7 @@ namespace NorvoFen.RuntimeGui.Progress
           {
             case TopMode.Auto:
               // Only a form without an owning form is made topmost in Auto mode.
-              TopMost = this.FindForm() == null;
+              TopMost = Owner == null;
               break;
 
             case TopMode.TopMost:
