@@ -363,13 +363,13 @@ namespace NorvoFen.RuntimeGui.TaskProgressReplacement
                     {
                         case TaskBackgroundWorkerLongProgressCenterMode.Auto:
                             // In Auto mode, the caller's delegate wins. Otherwise the form centers
-                            // on the screen when FindForm returns null, and on the parent when it
-                            // does not.
+                            // on the screen when it has no owner, and on the parent when it
+                            // does.
                             if (NeedCenterWindow != null)
                             {
                                 NeedCenterWindow(this);
                             }
-                            else if (FindForm() == null)
+                            else if (Owner == null)
                             {
                                 CenterToScreen();
                             }
@@ -400,9 +400,9 @@ namespace NorvoFen.RuntimeGui.TaskProgressReplacement
 
                     switch (TopMode)
                     {
-                        // In Auto mode, the window is top-most only when FindForm returns null.
+                        // In Auto mode, the window is top-most only when it has no owner.
                         case TaskBackgroundWorkerLongProgressTopMode.Auto:
-                            TopMost = FindForm() == null;
+                            TopMost = Owner == null;
                             break;
 
                         case TaskBackgroundWorkerLongProgressTopMode.TopMost:
