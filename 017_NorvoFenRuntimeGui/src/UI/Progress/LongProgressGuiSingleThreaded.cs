@@ -168,15 +168,17 @@ namespace NorvoFen.RuntimeGui.UI.Progress
         private void Start(IWin32Window parent, string text, bool use, CancelMode cancelMode)
         {
             this._parent = parent;
-            // Set before the dialog exists, so the text passed in is dropped and the dialog keeps
-            // its own default.
-            this.Text = text;
-
             // When use is false no dialog is shown and the parent stays enabled; Step and Text
             // then do nothing.
             if (use)
             {
                 _progressWindow = new ProgressForm();
+
+                // Set once the dialog exists; without a text the dialog keeps its own default.
+                if (text != null)
+                {
+                    this.Text = text;
+                }
 
                 _progressWindow.IsCancelable = (cancelMode == CancelMode.Cancelable);
 
