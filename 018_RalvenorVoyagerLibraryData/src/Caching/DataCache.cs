@@ -132,11 +132,11 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
             {
                 if (_isActive != value)
                 {
+                    if (!value)
+                        StopScavenge();
                     _isActive = value;
                     if (value)
                         StartScavenge();
-                    else
-                        StopScavenge();
                 }
             }
         }
@@ -279,17 +279,19 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
             if (_isActive)
             {
                 checkThrowIsDisposed();
+                Timer timer;
                 lock (_thisLock)
                 {
-                    if (_backgroundScavengerTimer != null)
-                    {
-                        // Polls every 100 ms while holding _thisLock.
-                        while (IsScavengeRunning)
-                            Thread.Sleep(100);
-                        Timer timer = _backgroundScavengerTimer;
-                        _backgroundScavengerTimer = null;
-                        timer.Dispose();
-                    }
+                    timer = _backgroundScavengerTimer;
+                    _backgroundScavengerTimer = null;
+                }
+                if (timer != null)
+                {
+                    timer.Change(Timeout.Infinite, Timeout.Infinite);
+                    // Polls every 100 ms without holding _thisLock.
+                    while (IsScavengeRunning)
+                        Thread.Sleep(100);
+                    timer.Dispose();
                 }
             }
         }
@@ -443,7 +445,8 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
         /// </summary>
         private void doScavenge(object state)
         {
-            checkThrowIsDisposed();
+            if (IsDisposed)
+                return;
             if (IsScavengeRunning)
             {
                 System.Diagnostics.Trace.WriteLine("[SqlCache] Scavenging is already running, not starting again.");
