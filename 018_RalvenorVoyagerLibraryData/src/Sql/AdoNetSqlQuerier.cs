@@ -145,8 +145,8 @@ namespace Ralvenor.VoyagerLibrary.Data.Sql
 			// A missing index is skipped without error.
 			if (ContainsIndex(connectionString, tableName, indexName))
 			{
-				ExecuteNonQuery(connectionString, String.Format(@"ALTER TABLE [{0}]
-						DROP INDEX [{1}]", tableName.Replace("]", "]]"), indexName.Replace("]", "]]")));
+				ExecuteNonQuery(connectionString, String.Format(@"DROP INDEX [{1}]
+						ON [{0}]", tableName.Replace("]", "]]"), indexName.Replace("]", "]]")));
 			}
 		}
 
