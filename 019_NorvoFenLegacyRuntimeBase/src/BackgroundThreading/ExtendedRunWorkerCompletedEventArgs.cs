@@ -15,9 +15,9 @@ namespace NorvoFen.LegacyRuntimeBase.BackgroundThreading
             Exception additionalException)
         {
             _cancelled = e.Cancelled;
-            // Reading Result on the framework args throws when Error is set, so it is only read
-            // without an error.
-            Result = e.Error == null ? e.Result : null;
+            // Reading Result on the framework args throws when Error is set or the work was cancelled,
+            // so it is only read without an error or cancellation.
+            Result = e.Error == null && !e.Cancelled ? e.Result : null;
             UserState = e.Error == null ? e.UserState : null;
             // The extra exception takes precedence over the worker's own error.
             Error = additionalException ?? e.Error;
