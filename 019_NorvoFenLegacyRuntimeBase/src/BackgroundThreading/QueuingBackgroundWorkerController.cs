@@ -234,6 +234,11 @@ namespace NorvoFen.LegacyRuntimeBase.BackgroundThreading
                 _finishedCancelAction = finishedCancelAction;
                 _wantCancel = true;
                 _bw.CancelAsync();
+                if (false == _bw.IsBusy && _finishedCancelAction != null)
+                {
+                    _finishedCancelAction = null;
+                    finishedCancelAction();
+                }
             }
         }
     }
