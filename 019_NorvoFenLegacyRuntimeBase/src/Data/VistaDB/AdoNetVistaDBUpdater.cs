@@ -449,7 +449,11 @@ namespace NorvoFen.LegacyRuntimeBase.Data.VistaDB
             base.OnBeforeUpdate();
 
             // Runs before each update. It needs the CommandBuilder that Open created and destroys
-            // it at the end, so a second update without a new Open has no builder to use.
+            // it at the end, so a second update without a new Open keeps the commands already set.
+            if (CommandBuilder == null)
+            {
+                return;
+            }
             VistaDBCommand originalInsertCommand = ((VistaDBCommandBuilder)CommandBuilder).GetInsertCommand();
 
             // The generated command is cloned and the clone changed, so the builder's own command
