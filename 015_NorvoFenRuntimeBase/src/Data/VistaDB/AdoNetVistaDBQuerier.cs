@@ -189,10 +189,9 @@ namespace NorvoFen.RuntimeBase.Data.VistaDB
 		{
 			tableName = TrimQuotes(tableName);
 			columnName = TrimQuotes(columnName);
-			// The seed is the current row count plus one, so an empty table starts at 1 and a
-			// table with 5 rows starts at 6; this avoids clashing with existing values only when
-			// they run from 1 to the row count.
-			int num = ConvertHelper.ToInt32(base.ExecuteValue(connectionString, "SELECT COUNT(*) FROM [" + tableName + "]"));
+			// The seed is the highest existing value plus one, so an empty table starts at 1 and a
+			// table whose highest value is 5 starts at 6.
+			int num = ConvertHelper.ToInt32(base.ExecuteValue(connectionString, "SELECT ISNULL(MAX([" + columnName + "]), 0) FROM [" + tableName + "]"));
 			base.ExecuteNonQuery(connectionString, string.Format("ALTER TABLE [{0}]\r\n\t\t\t\t\tALTER COLUMN [{1}] INTEGER NOT NULL IDENTITY ({2}, 1)", tableName, columnName, num + 1));
 		}
 
