@@ -332,10 +332,10 @@ namespace NorvoFen.LegacyRuntimeBase.Data.VistaDB
 			columnName = TrimQuotes(columnName);
 
 			// Make sure the id start doesn't stand in conflict with existing record ids
-			int itemCount = ConvertHelper.ToInt32(ExecuteValue(connectionString, String.Format(@"SELECT COUNT(*) FROM [{0}]", escapeIdentifier(tableName))));
+			int itemCount = ConvertHelper.ToInt32(ExecuteValue(connectionString, String.Format(@"SELECT ISNULL(MAX([{1}]), 0) FROM [{0}]", escapeIdentifier(tableName), escapeIdentifier(columnName))));
 
-			// The identity seed is the current row count plus one, e.g. 5 rows gives IDENTITY (6,
-			// 1); this only avoids clashes when existing ids do not exceed the row count.
+			// The identity seed is the highest existing id plus one, e.g. a highest id of 5 gives
+			// IDENTITY (6, 1).
 			ExecuteNonQuery(connectionString, String.Format(
 				@"ALTER TABLE [{0}]
 					ALTER COLUMN [{1}] INTEGER NOT NULL IDENTITY ({2}, 1)", escapeIdentifier(tableName), escapeIdentifier(columnName), (itemCount + 1)));
