@@ -371,10 +371,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Sql
 			tableName = TrimQuotes(tableName);
 			columnName = TrimQuotes(columnName);
 
-			// The identity seed is the current row count plus one, so a table with 12 rows starts
-			// new values at 13; this only avoids collisions when existing keys run 1..count
-			// without gaps.
-			int count = Convert.ToInt32(ExecuteValue(connectionString, String.Format("SELECT COUNT(*) FROM [{0}]", tableName.Replace("]", "]]"))));
+			// The identity seed is the highest existing value plus one, so a table whose highest
+			// key is 12 starts new values at 13.
+			int count = Convert.ToInt32(ExecuteValue(connectionString, String.Format("SELECT ISNULL(MAX([{1}]), 0) FROM [{0}]", tableName.Replace("]", "]]"), columnName.Replace("]", "]]"))));
 
 			// SQL Server generally rejects adding IDENTITY to an existing column through ALTER
 			// COLUMN, so this statement can fail at runtime; callers must be ready for the
