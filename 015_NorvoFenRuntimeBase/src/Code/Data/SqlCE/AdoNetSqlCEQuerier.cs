@@ -58,9 +58,9 @@ namespace NorvoFen.RuntimeBase.Code.Data.SqlCE
 		/// <param name="tableName">The view or table for which to get the assigned identity value.</param>
 		protected override string GetIdentitySelectSql(DbConnection connection, string tableName)
 		{
-			// The table name is embedded in a string literal, so each single quote is doubled; for
-			// example O'Hare becomes 'O''Hare'. A null name yields an empty literal.
-			return string.Format("SELECT IDENT_CURRENT('{0}')", tableName == null ? null : tableName.Replace("'", "''"));
+			// The compact engine has no IDENT_CURRENT; @@IDENTITY is the last identity value of the
+			// connection, and the table name is not used.
+			return "SELECT @@IDENTITY";
 		}
 
 		#endregion
