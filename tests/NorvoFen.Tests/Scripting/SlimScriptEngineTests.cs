@@ -63,6 +63,9 @@ namespace NorvoFen.Tests.Scripting
                 Assert.Null(x.InnerException);
                 // A later run that succeeds doesn't bring the old error back.
                 engine.Execute("var e = 5;");
+                // An error on the first line (line 0) has its source line too.
+                x = Assert.Throws<SlimScriptEngineException>(() => engine.Execute("var m = missing;\nvar n = 1;"));
+                Assert.Equal("var m = missing;", x.SourceLine);
 
                 // A syntax error, found before the script runs, has its line too.
                 x = Assert.Throws<SlimScriptEngineException>(() => engine.Execute("var f = 1;\nvar g = 2;\nvar h = (3;"));
