@@ -139,7 +139,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
                                 if (knownLinkAttributName.ToLowerInvariant() == xml.Name.ToLowerInvariant())
                                 {
                                     string link = xml.Value;
-                                    if (findLinkMode == FindLinkMode.RelativeAndAbsoluteLinks || !isAbsoluteUrl(link))
+                                    if (!link.StartsWith("#") && (findLinkMode == FindLinkMode.RelativeAndAbsoluteLinks || !isAbsoluteUrl(link)))
                                     {
                                         links.Add(link);
                                     }
@@ -181,9 +181,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
         static string[] extractStyleUrls(string styleValue)
         {
             if (styleValue == null || styleValue.Trim().Length <= 0) return (null);
-            // Captures the unquoted token inside url(...), e.g. "img/bg.png" from "url( img/bg.png
-            // )".
-            MatchCollection mts = Regex.Matches(styleValue, @"url\s*\(\s*([^\)\s]+)\s*\)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            // Captures the token inside url(...) without its quotes, e.g. "img/bg.png" from
+            // "url( 'img/bg.png' )".
+            MatchCollection mts = Regex.Matches(styleValue, @"url\s*\(\s*['""]?([^\)\s'""]+)['""]?\s*\)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             if (mts.Count > 0)
             {
                 List<string> extracted = new List<string>();
