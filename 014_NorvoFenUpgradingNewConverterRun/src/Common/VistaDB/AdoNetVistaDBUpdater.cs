@@ -623,6 +623,12 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
 		{
 			base.OnBeforeUpdate();
 
+			// A second update without a new Open keeps the commands already set.
+			if (CommandBuilder == null)
+			{
+				return;
+			}
+
 			// Update the InsertCommand with the proper parameters
 			// so we will be able to retrieve the last identity.
 			var insertCommand = (VistaDBCommand)((ICloneable)((VistaDBCommandBuilder)CommandBuilder).GetInsertCommand()).Clone();
