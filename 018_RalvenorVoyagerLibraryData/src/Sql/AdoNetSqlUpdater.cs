@@ -617,6 +617,12 @@ namespace Ralvenor.VoyagerLibrary.Data.Sql
         {
             base.OnBeforeUpdate();
 
+            // A second update without a new Open keeps the commands already set.
+            if (CommandBuilder == null)
+            {
+                return;
+            }
+
             // Each generated command is cloned before being changed, because the builder hands
             // back its own cached commands. Once this method ends, the adapter keeps only the
             // clones, and the builder is disposed further down.
