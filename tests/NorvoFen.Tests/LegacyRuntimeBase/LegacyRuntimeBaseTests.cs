@@ -83,6 +83,8 @@ namespace NorvoFen.Tests.LegacyRuntimeBase
                 updater.Open("SELECT * FROM [Page] WHERE [ID]=" + id);
                 updater.CheckGetOrAddNewRow()["Name"] = "Home";
                 updater.Update();
+                // A second update without a new Open runs on the commands already set.
+                updater.Update();
             }
 
             var table = querier.ExecuteTable("SELECT [ID] FROM [Page] WHERE [Active]=$(true) AND [Name]=@Name",

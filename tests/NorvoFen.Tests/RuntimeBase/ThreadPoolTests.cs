@@ -67,6 +67,11 @@ namespace NorvoFen.Tests.RuntimeBase
             Assert.IsType<InvalidOperationException>(failed.Exception);
             Assert.Contains(_notified, x => x.Message == "disk full");
 
+            // Finished is set also for an item queued without a post-execute callback.
+            var unreported = new ThreadQueueWorkItemCallbackParameters { Finished = new ManualResetEventSlim() };
+            onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem("unreported", AsynchronousMode.UseBackgroundThreadPool, p => { }, unreported));
+            Assert.True(unreported.Finished.Wait(TimeSpan.FromSeconds(20)));
+
             var inline = false;
             onForegroundThread(() => ThreadPoolManager.Instance.QueueWorkItem("inline", AsynchronousMode.Synchronously, p => inline = !Thread.CurrentThread.IsBackground));
             Assert.True(inline);

@@ -52,6 +52,10 @@ namespace NorvoFen.Tests.RuntimeGui
                 var fileResponse = get(fileUrl);
                 Assert.Equal("text/plain", fileResponse.ContentType);
                 Assert.Equal("Dateiinhalt", body(fileResponse));
+                // A file deleted since is answered with a 404 and not made again.
+                File.Delete(file);
+                Assert.Equal(HttpStatusCode.NotFound, get(fileUrl).StatusCode);
+                Assert.False(File.Exists(file));
 
                 // A second text from the same sender keeps its URL.
                 Assert.Equal(textUrl, server.SetDocumentText(this, "<p>Neu</p>"));

@@ -93,6 +93,8 @@ namespace NorvoFen.Tests.TemplateConversion
             Assert.Contains("<$= project.bundleJs() $>", page);
             Assert.DoesNotContain("_media", page);
             Assert.Contains("http://fonts.example/font.css", page);
+            // A link tag that is not self-closing is kept and does not hide the stylesheet after it.
+            Assert.Contains("<link rel=\"icon\" href=\"favicon.ico\">", page);
 
             var assets = (JArray)JObject.Parse(_layout.Read("layout.json"))["assets"];
             Assert.Equal(new[] { "/css/style.css", "/css/print.css", "/js/site.js" }, assets.Select(a => (string)a["fileName"]));
