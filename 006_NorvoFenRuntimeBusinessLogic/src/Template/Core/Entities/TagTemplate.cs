@@ -101,8 +101,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 				return false;
 			}
 
-			// Equality uses name and type, the same two keys as CompareTo.
-			return (_name.Equals(other._name) && _type.Equals(other._type));
+			// Equality uses name and type, the same two keys as CompareTo; a null name or type
+			// equals only another null.
+			return (string.Equals(_name, other._name) && string.Equals(_type, other._type));
 		}
 
 		#endregion
