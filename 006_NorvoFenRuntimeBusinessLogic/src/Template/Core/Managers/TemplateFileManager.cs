@@ -197,11 +197,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
                     // Same lookup as for area infos; an unknown path throws rather than falling
                     // back to disk.
                     var info = _manager.GetCacheForAllFiles().First(info0 => string.Compare(info0.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0);
-                    encodingTmp = info.Encoding;
-                    // FileContent is read before returning because reading it is what fills
-                    // Encoding; on a first read Encoding was taken one line earlier and may still
-                    // be null.
+                    // FileContent is read first because reading it is what fills Encoding.
                     retVal = info.FileContent;
+                    encodingTmp = info.Encoding;
                 }
                 finally
                 {
