@@ -173,9 +173,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
                 throw new ArgumentNullException("templateProjectsManager");
             }
 
-            // The layout is looked up through the host's current web project, not through the
-            // webProject argument; the argument is only attached to a LayoutNotFoundException.
-            string layoutFolderName = host.WebProject.SettingsLayout.LayoutFolderName;
+            // The layout is looked up through the webProject argument.
+            string layoutFolderName = webProject.SettingsLayout.LayoutFolderName;
 
             Layout layout;
 
