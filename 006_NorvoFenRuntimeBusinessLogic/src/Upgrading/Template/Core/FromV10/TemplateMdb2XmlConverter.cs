@@ -24,15 +24,23 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10 {
                 ZlpFileInfo[] templateMdbFiles = templateFolder.GetFiles("*.mdb", SearchOption.TopDirectoryOnly);
 
                 // Every convertible file is visited, so when several qualify the last one found in
-                // enumeration order is the one converted.
+                // enumeration order is the one converted. The version kept is that of the chosen
+                // file; without a convertible one, a too old file is kept for the upgrade error.
+                int foundVersion = minimumAllowedDatabaseVersion;
                 foreach (ZlpFileInfo fileInfo in templateMdbFiles) {
+                    _currentDatabaseVersion = minimumAllowedDatabaseVersion;
                     // Opens each .mdb through Jet; a file that is not a readable Access database
                     // throws here and aborts construction.
                     if (checkIfIsConvertableTemplateMdb(fileInfo.FullName)) {
                         _somethingToConvert = true;
                         _mdbFilePathCurrent = fileInfo.FullName;
+                        foundVersion = _currentDatabaseVersion;
+                    } else if (!_somethingToConvert && _currentDatabaseVersion < minimumAllowedDatabaseVersion) {
+                        _mdbFilePathCurrent = fileInfo.FullName;
+                        foundVersion = _currentDatabaseVersion;
                     }
                 }
+                _currentDatabaseVersion = foundVersion;
             } else {
                 throw new Exception(string.Format(TemplateUpgradingResources.DirectoryDoesNotExist, templateFolder));
             }
@@ -137,16 +145,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10 {
                 convertAppendTable2Xml("TagTemplate", "tags", "tag", xmlDocument, progress);
                 convertAppendTable2Xml("TextTemplate", "texts", "text", xmlDocument, progress);
 
+                xmlDocument.Save(xmlDestinationFilePath);
+
                 // Writes the DatabaseDeprecated row so later checks reject this file as already
-                // converted.
+                // converted; only after the XML is saved, so a failed save leaves it convertible.
                 markDatabaseAsDeprecated();
 
                 // Settings and table conversion must run first, because they need the connection
                 // this clears.
                 _dbConnectionCurrent.Close();
                 _dbConnectionCurrent = null;
-
-                xmlDocument.Save(xmlDestinationFilePath);
             } else {
                 throw new Exception(string.Format(TemplateUpgradingResources.NoTemplateMdbFile,
                     mdbFilePath));
@@ -155,7 +163,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10 {
 
         /// <summary>
         /// Returns false when there is no file or nothing convertible, and throws when the stored
-        /// version is too old; the version comes from the last file checked.
+        /// version is too old; the version comes from the file the constructor chose.
         /// </summary>
         public bool CheckThrowConversionPossible() {
             if (HasMdbFile) {
