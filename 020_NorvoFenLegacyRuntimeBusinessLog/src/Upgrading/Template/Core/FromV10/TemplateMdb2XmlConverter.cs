@@ -27,16 +27,27 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 			if (templateFolder.Exists)
 			{
 				var fis = templateFolder.GetFiles("*.mdb", SearchOption.TopDirectoryOnly);
+				var foundVersion = minimumAllowedDatabaseVersion;
 				foreach (var fi in fis)
 				{
+					this._currentDatabaseVersion = minimumAllowedDatabaseVersion;
 					// When several mdb files qualify, the last one enumerated wins, because each
-					// match overwrites the stored path.
+					// match overwrites the stored path. Without one, a too old file is kept so
+					// CheckThrowConversionPossible can report it.
 					if (this.checkIfIsConvertableTemplateMdb(fi.FullName))
 					{
 						this._somethingToConvert = true;
 						this._mdbFilePathCurrent = fi.FullName;
+						foundVersion = this._currentDatabaseVersion;
+					}
+					else if (!this._somethingToConvert && this._currentDatabaseVersion < minimumAllowedDatabaseVersion)
+					{
+						this._mdbFilePathCurrent = fi.FullName;
+						foundVersion = this._currentDatabaseVersion;
 					}
 				}
+
+				this._currentDatabaseVersion = foundVersion;
 			}
 			else
 			{
@@ -135,16 +146,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 				this.convertAppendTable2Xml("TagTemplate", "tags", "tag", xmlDocument, progress);
 				this.convertAppendTable2Xml("TextTemplate", "texts", "text", xmlDocument, progress);
 
+				// The XML is saved before the database is marked deprecated, so a failure while
+				// saving leaves the database convertible.
+				xmlDocument.Save(xmlDestinationFilePath);
+
 				// Writing the deprecated marker makes checkIfIsConvertableTemplateMdb reject this
 				// database on any later run, so it is converted only once.
 				this.markDatabaseAsDeprecated();
 
 				this._dbConnectionCurrent.Close();
 				this._dbConnectionCurrent = null;
-
-				// The XML is saved only after the database is marked deprecated; a failure while
-				// saving leaves a deprecated database with no XML file.
-				xmlDocument.Save(xmlDestinationFilePath);
 			}
 			else
 			{
