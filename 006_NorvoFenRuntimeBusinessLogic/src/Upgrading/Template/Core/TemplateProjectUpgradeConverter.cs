@@ -491,9 +491,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core
 							int startPos = content.IndexOf(@"<div class=""slide"">", StringComparison.InvariantCultureIgnoreCase);
 							int endPos = content.LastIndexOf(@"</div>", StringComparison.InvariantCultureIgnoreCase);
 
-							// Requiring startPos above 0 skips a slide div at the very start of
-							// the content.
-							if (startPos > 0 && endPos > 0 && endPos > startPos)
+							// A slide div at the very start of the content counts as found.
+							if (startPos >= 0 && endPos > 0 && endPos > startPos)
 							{
 								// The end marker goes in first because it lies after the start, so
 								// inserting it does not move startPos.
