@@ -484,9 +484,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core {
                             int end = innerText.LastIndexOf("</div>", StringComparison.InvariantCultureIgnoreCase);
 
                             // Inserts at the end position first, so the begin index, which lies
-                            // before it, stays valid for the second insert. A match at index 0 is
-                            // not treated as found.
-                            if (begin > 0 && end > 0 && end > begin) {
+                            // before it, stays valid for the second insert.
+                            if (begin >= 0 && end > 0 && end > begin) {
                                 innerText = innerText.Insert(end, "#text(inline-editing-article-end)");
                                 innerText = innerText.Insert(
                                     begin + "<div class=\"slide\">".Length, "#text(inline-editing-article-start)");
