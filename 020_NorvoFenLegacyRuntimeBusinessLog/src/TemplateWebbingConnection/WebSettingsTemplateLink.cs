@@ -147,6 +147,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection
                     }
                     _rawOutputBaseFolder = string.Empty;
                     _isPrimary = true;
+                    ClearInMemoryCache();
                 }
             }
         }
@@ -510,13 +511,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection
         }
 
         /// <summary>
-        /// The new link subscribes to the given project's events, but CopyFrom then points it at
-        /// the source's project.
+        /// The new link subscribes to the given project's events; after CopyFrom it is pointed
+        /// back at that project, and its folders are resolved anew.
         /// </summary>
         public object Clone(WebProject webProject, StoreInformation storeInformation)
         {
             var clone = new WebSettingsTemplateLink(webProject);
             clone.CopyFrom(this, storeInformation);
+            clone._webProject = webProject;
+            clone.ClearInMemoryCache();
             return clone;
         }
     }
