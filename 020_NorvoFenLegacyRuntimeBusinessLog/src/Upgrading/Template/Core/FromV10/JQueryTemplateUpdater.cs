@@ -69,8 +69,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
               }
               else
               {
-                // Remove all old matches clear old references
-                content = content.Replace(match.Value, string.Empty);
+                // Remove only this old match, at its own position, so the first one stays
+                content = content.Remove(match.Index, match.Length);
               }
             }
           }
@@ -82,7 +82,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
         {
           // Put new reference after <head> tag 
           content = Regex.Replace(content,
-                                    @"(<head.*?>)",
+                                    @"(<head\b.*?>)",
                                     string.Format(@"$1<script type=""text/javascript"" src=""#page(path_to_root)media/Scripting/ServerSideScripting/jQuery/{0}""></script>", currentJQueryFileName),
                                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
