@@ -88,6 +88,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
                 {
                     extractedStockImageResult.Inherit();
                     extractedStockImageResult.Store();
+                    _project.InheritancePropagationManager.NotifyPageItemChanged(
+                        extractedStockImageResult,
+                        InheritancePageItemNotifyMode.AfterStoreExisting);
 
                     if (extractedStockImageResult != null)
                     {
