@@ -103,9 +103,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting
 			if (_scriptInfos == null)
 				_scriptInfos = new LayoutScriptInformationCollection(_layout, LayoutElementVisibility.All);
 
-			// The interpreter is created once. It keeps the level and touched list passed on the
-			// first call, and later calls reuse it.
-			if (_interpreter == null)
+			// The interpreter is created once and again whenever a touched list is passed. It
+			// keeps the level of the call that created it, and later calls reuse it.
+			if (_interpreter == null || touchedItemNames != null)
 				_interpreter = new LayoutScriptInterpreter(_layout, _scriptInfos, this, _host, this, new LayoutScriptContext(context.Level), touchedItemNames);
 
 			_interpreter.SetTextToRun(formula);
