@@ -435,11 +435,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 				}
 			}
 
-			// The old file is deleted before the save, so a failure in doc.Save leaves no
-			// configuration file on disk.
+			// The document is saved to a temporary file first, and the old file is replaced only
+			// after that save has succeeded.
+			string tempFilePath = configurationFilePath.FullName + ".tmp";
+			doc.Save(tempFilePath);
 			if(configurationFilePath.Exists)
 				ZlpSafeFileOperations.SafeDeleteFile(configurationFilePath.FullName);
-			doc.Save(configurationFilePath.FullName);
+			ZlpIOHelper.MoveFile(tempFilePath, configurationFilePath.FullName);
 		}
 
 		/// <summary>
