@@ -63,6 +63,11 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
                 var theme = host.ThemeManager.GetThemeByFolderName("Blue", null);
                 Assert.Equal("Blue", theme.Configuration.ThemeName);
                 Assert.Equal("#19334C", theme.Configuration.AllItems.GetByUniqueID("light").CalculatedValue);
+
+                // A stored visibility that differs from the item's default survives a reload.
+                theme.Configuration.AllItems.GetByUniqueID("main").IsEndUserVisible = false;
+                theme.Configuration.Store();
+                Assert.False(host.ThemeManager.GetThemeByFolderName("Blue", null).Configuration.AllItems.GetByUniqueID("main").IsEndUserVisible);
             }
             finally
             {

@@ -19,7 +19,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
             TemplateProjectTests.PutWidgetsTemplateProject(host);
             var folderPath = TemplateProjectTests.CopyToTemporaryFolder("TestTemplate");
             var filePath = Path.Combine(folderPath, "test.zptpl");
-            File.WriteAllText(filePath, File.ReadAllText(filePath).Replace("<databaseversion>27<", "<databaseversion>0<"));
+            File.WriteAllText(filePath, File.ReadAllText(filePath).Replace("<databaseversion>27<", "<databaseversion>0<")
+                .Replace("<items />", "<items><item type=\"Article\" articlestyle=\"Header\"><text><![CDATA[<div class=\"slide\">x</div>]]></text></item></items>"));
             var project = new TemplateProjectsManager(host).GetTemplateProjectByFolder(folderPath);
 
             using (var converter = new TemplateProjectUpgradeConverter(null, host, project, false, null))
@@ -30,6 +31,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
             }
 
             Assert.Contains("<databaseversion>27</databaseversion>", File.ReadAllText(filePath));
+            // A header whose slide div starts its text gets the inline editing markers.
+            Assert.Contains("<div class=\"slide\">#text(inline-editing-article-start)x#text(inline-editing-article-end)</div>", File.ReadAllText(filePath));
         }
     }
 }
