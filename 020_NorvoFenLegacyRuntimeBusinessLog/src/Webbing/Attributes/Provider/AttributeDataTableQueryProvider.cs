@@ -241,6 +241,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes.Provider
 					if (sb.Length > 0) sb.Append(',');
 					sb.Append(id);
 				});
+			if (sb.Length == 0) return col;
 			lock (this._cacheLock)
 			{
 				var filter = string.Format("[Name]='{0}' AND [PageID] IN ({1})", DBHelper.EscapeSql(name), sb);

@@ -152,6 +152,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes.Provider
 					sb.Append(id);
 				});
 
+			if (sb.Length == 0) return col;
 			var sql = string.Format(@"SELECT *
 					FROM [Attribute] 
 					WHERE [Name] = @Name AND [PageID] IN ({0})", sb);
