@@ -118,7 +118,8 @@ public sealed class ProjectBackupController
         cancellationToken.ThrowIfCancellationRequested();
 
         // iterate over all files, with date before today minus days and delete them
-        string searchZipNameWildcard = @"Backup - " + CoreBackupController.GetTitleForFileName(_globalFolderEnvironment, this.project) + " - *.zip";
+        string title = CoreBackupController.GetTitleForFileName(_globalFolderEnvironment, this.project);
+        string searchZipNameWildcard = @"Backup - " + title + " - *.zip";
         // Example: factor 4 and frequency 7 give a cutoff 28 days before now; files written
         // earlier are deleted.
         var lowestDate = DateTime.Now.AddDays(-KeepOldBackupsFrequencyFactor * bs.ScheduledBackupFrequencyDays);
@@ -130,6 +131,12 @@ public sealed class ProjectBackupController
         {
             cancellationToken.ThrowIfCancellationRequested();
             CancelHelper.CheckThrowCancel(progress);
+
+            // The wildcard also matches another project whose title starts with "title - ".
+            if (!string.Equals(ExtractWebProjectNameFromZipFileName(fileInfo.Name, true), title, StringComparison.OrdinalIgnoreCase))
+            {
+                continue;
+            }
 
             // Uses the file's last write time, not the date in its name, so a copied or touched
             // zip counts as new.

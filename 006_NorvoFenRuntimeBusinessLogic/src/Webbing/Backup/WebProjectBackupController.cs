@@ -95,7 +95,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 
         if (this.ScheduledBackupDeleteOldBackups)
         {
-          // Only archives whose names start with this project's title are pruned, so backups of
+          // Only archives whose names carry this project's title are pruned, so backups of
           // other projects in the same folder are kept.
           string fileNameLike = "Backup - " + this.getTitleForFileName()
                                 + " - " + "*" + ".zip";
@@ -116,7 +116,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
               throw new CancelOperationException();
             }
             if (fileInDestinationFolder.LastWriteTime <
-                beforeDate)
+                beforeDate && string.Equals(ExtractWebProjectNameFromZipFileName(
+                  fileInDestinationFolder.Name, true), this.getTitleForFileName(),
+                  StringComparison.OrdinalIgnoreCase))
             {
               SafeFileOperations.SafeDeleteFile(
                 fileInDestinationFolder.FullName);
