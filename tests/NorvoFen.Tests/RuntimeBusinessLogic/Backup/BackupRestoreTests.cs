@@ -80,13 +80,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Backup
             }
             var ownOldArchive = oldArchive(Path.GetFileName(testProject.FolderPath).ToLowerInvariant());
             var otherOldArchive = oldArchive("another-project");
+            var prefixedOldArchive = oldArchive(Path.GetFileName(testProject.FolderPath).ToLowerInvariant() + " - shop");
             Assert.True(controller.ShouldCreateScheduledBackupNow);
 
             controller.CreateScheduledBackup(null, null);
 
             Assert.False(File.Exists(ownOldArchive));
             Assert.True(File.Exists(otherOldArchive));
-            Assert.Equal(2, Directory.GetFiles(backupFolderPath, WebProjectBackupController.AllBackupsSearchFileNameWildcard).Length);
+            Assert.True(File.Exists(prefixedOldArchive));
+            Assert.Equal(3, Directory.GetFiles(backupFolderPath, WebProjectBackupController.AllBackupsSearchFileNameWildcard).Length);
             Assert.False(controller.ShouldCreateScheduledBackupNow);
         }
     }

@@ -78,6 +78,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.LinkChecking
             var issue = Assert.Single(result.ResultItems);
             Assert.Equal(article.ID, issue.ArticleID);
             Assert.Contains("\"old-price-list\"", issue.Description);
+            Assert.True(ProgressInfoHelper.FillValues(issue, project).IsActive);
         }
     }
 }
