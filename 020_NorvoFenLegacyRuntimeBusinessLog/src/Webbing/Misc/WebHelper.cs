@@ -231,7 +231,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
             string coreObjectID;
             string templateProject = string.Empty;
 
-            ObjectType type = DetectObjectType(objectID, out coreObjectID, ref templateProject);
+            ObjectType type;
+            try
+            {
+                type = DetectObjectType(objectID, out coreObjectID, ref templateProject);
+            }
+            catch (Exception)
+            {
+                return objectID;
+            }
             if (type == ObjectType.Unknown)
             {
                 return objectID;
