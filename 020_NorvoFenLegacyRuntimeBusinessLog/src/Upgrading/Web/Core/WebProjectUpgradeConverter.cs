@@ -671,7 +671,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                 _webProject.DataQuerier.DropIndex("[Attribute]", "[ArticleID]");
                 _webProject.DataQuerier.DropIndex("[Attribute]", "[Name]");
                 _webProject.DataQuerier.DropIndex("[Attribute]", "[PageItemID]");
-                _webProject.DataQuerier.ExecuteNonQuery("CREATE UNIQUE INDEX [PageItemID]\r\n" +
+                _webProject.DataQuerier.ExecuteNonQuery("CREATE INDEX [PageItemID]\r\n" +
                                                         "					ON [Attribute] ([PageItemID])");
                 _webProject.DataQuerier.ExecuteNonQuery("CREATE UNIQUE INDEX [Name]\r\n" +
                                                         "					ON [Attribute] ([Name], [PageItemID], [PageID])");
@@ -3005,6 +3005,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
                         // Cancellation is checked once per version step, so a step that has
                         // started always runs to its end.
                         CancelHelper.CheckThrowCancel(_progress, null);
+                        errorCountBefore = _totalErrorCount;
                         try {
                             int reachedVersion = doUpgradeDatabase(currentDatabaseVersion + versionOffset, LatestDatabaseVersion);
                             // The reached version is persisted only if this step added no database
