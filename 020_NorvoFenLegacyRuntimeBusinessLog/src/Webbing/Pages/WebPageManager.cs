@@ -3356,7 +3356,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 				// ParentPageIDs contains that chain lies below the page, and the page itself is
 				// matched by the separate ID test.
 				var parentPageIDs = string.Format("{0}-{1}-",
-					ConvertHelper.ToString(WebProject.DataQuerier.ExecuteTable(
+					ConvertHelper.ToString(WebProject.DataQuerier.ExecuteValue(
 						$@"SELECT [ParentPageIDs] 
 						FROM [Page] 
 						WHERE [ID]={limitToPageAndChildPages.ID}",

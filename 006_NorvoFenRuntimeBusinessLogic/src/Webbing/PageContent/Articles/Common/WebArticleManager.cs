@@ -641,7 +641,7 @@ public class WebArticleManager : WebManagerBase
                  // The pattern is the page's stored ParentPageIDs followed by its own segment
                  // "-ID(TypeName)-". Pages whose ParentPageIDs contain that segment are below this
                  // page, so the LIKE below reaches all descendants, not just direct children.
-                 parentPageIDs = $"{ConvertHelper.ToString(WebProject.DataQuerier?.ExecuteTable($@"SELECT [ParentPageIDs] 
+                 parentPageIDs = $"{ConvertHelper.ToString(WebProject.DataQuerier?.ExecuteValue($@"SELECT [ParentPageIDs] 
                                     FROM [Page] 
                                     WHERE [ID]={limitToPageAndChildPages.ID}", new DataCacheInformation("Page")))}-{limitToPageAndChildPages.ID}({((IHierarchy)limitToPageAndChildPages).HierarchyItemTypeName})-";
                  
