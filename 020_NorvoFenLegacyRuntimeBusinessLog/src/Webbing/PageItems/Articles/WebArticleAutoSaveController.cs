@@ -120,6 +120,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Articles
             addAttribute(articleNode, "metaInfo", article.MetaInfo.ToString());            
             addAttribute(articleNode, "orderPosition", article.OrderPosition.ToString(CultureInfo.InvariantCulture));
             addChildNode(articleNode, "name", article.Name);            
+            addChildNode(articleNode, "excerpt", article.Excerpt);
             addAttribute(articleNode, "itemTemplateName", article.ItemTemplateName);
             
             // Each entry of Values becomes a <value name="key"> element; a null value is written
