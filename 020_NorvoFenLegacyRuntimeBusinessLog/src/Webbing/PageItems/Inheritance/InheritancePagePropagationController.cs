@@ -447,9 +447,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance
 
         private void propagateStoreCase9DoRecurseDown(WebPage page)
         {
-            // The source and the destination are the same page. The duplicate check in CopyContent
-            // stops it from copying onto itself.
-            this.propagateStoreCase9DoCore(page, page);
+            // Each descendant receives the inheritance articles of its parent, which already holds
+            // those passed down from further up.
+            this.propagateStoreCase9DoCore(InheritanceParentChildPageHelper.GetParentPage(page), page);
             {
                 WebPageCollection childPages = InheritanceParentChildPageHelper.GetChildPages(page);
 
