@@ -247,6 +247,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 			if (other == null)
 				return -1;
 
+			// Comparing an asset with itself returns 0, so Equals(this) is true.
+			if (ReferenceEquals(this, other))
+				return 0;
+
 			if (_orderPosition.CompareTo(other._orderPosition) == 0)
 			{
 				// Two distinct assets with equal OrderPosition make this throw, so callers sorting
