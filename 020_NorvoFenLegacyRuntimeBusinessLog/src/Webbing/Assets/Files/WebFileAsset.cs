@@ -150,8 +150,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Files
         {
             // With no alternative folder the output goes to /media/files/<category folder>. An
             // alternative folder starting with "/" is used as an absolute site path; otherwise it
-            // is placed under /media/files. Category must be non-null on the first branch.
-            return string.IsNullOrEmpty(AlternativeVirtualRelativeOutputFolder) ? ZlpPathHelper.CombineVirtual("/media/files", Category.SourceFolderRelative) : AlternativeVirtualRelativeOutputFolder.StartsWith("/") ? AlternativeVirtualRelativeOutputFolder : ZlpPathHelper.CombineVirtual("/media/files", AlternativeVirtualRelativeOutputFolder);
+            // is placed under /media/files; without a category, /media/files itself.
+            return string.IsNullOrEmpty(AlternativeVirtualRelativeOutputFolder) ? ZlpPathHelper.CombineVirtual("/media/files", Category?.SourceFolderRelative ?? string.Empty) : AlternativeVirtualRelativeOutputFolder.StartsWith("/") ? AlternativeVirtualRelativeOutputFolder : ZlpPathHelper.CombineVirtual("/media/files", AlternativeVirtualRelativeOutputFolder);
         }
         protected override string CalculateRelativeVirtualOutputFilePath()
         {
