@@ -211,11 +211,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Folders
                     _destinationFolderRelative = asset._destinationFolderRelative;
                     _includeSubFolders = asset._includeSubFolders;
 
-                    // The lists are copied, so later adds and removes do not affect the source.
-                    // The item objects themselves are shared, and they still refer to the source
-                    // asset they were created with.
-                    _includeItems = new List<FolderAssetIncludeExcludeItem>(asset._includeItems);
-                    _excludeItems = new List<FolderAssetIncludeExcludeItem>(asset._excludeItems);
+                    // New lists with new item objects that have this asset as their parent.
+                    _includeItems = asset._includeItems.Select(i => new FolderAssetIncludeExcludeItem(this, FolderAssetIncludeExcludeItem.ItemType.Include) { Value = i.Value, MatchKind = i.MatchKind, RegexFlags = i.RegexFlags }).ToList();
+                    _excludeItems = asset._excludeItems.Select(i => new FolderAssetIncludeExcludeItem(this, FolderAssetIncludeExcludeItem.ItemType.Exclude) { Value = i.Value, MatchKind = i.MatchKind, RegexFlags = i.RegexFlags }).ToList();
                 }
             }
         }
