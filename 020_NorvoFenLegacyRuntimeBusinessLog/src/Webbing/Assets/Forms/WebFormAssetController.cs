@@ -39,7 +39,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Forms
             asset.ActionUrl = PhpScriptUrl;
             // The success page is the first active, visible global page in the first active,
             // visible project folder. The error page reuses that page.
-            asset.SuccessPageUrl = _project.PageManager.GetFirstGlobalPage(_project.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible), PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible).ObjectIDUri;
+            asset.SuccessPageUrl = _project.PageManager.GetFirstGlobalPage(_project.PageManager.GetFirstProjectFolder(PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible), PageRetrieveActiveMode.OnlyActive, PageRetrieveVisibilityMode.OnlyVisible)?.ObjectIDUri;
             asset.ErrorPageUrl = asset.SuccessPageUrl;
 
             return asset;
