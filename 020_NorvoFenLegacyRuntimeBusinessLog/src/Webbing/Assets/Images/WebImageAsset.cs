@@ -43,7 +43,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
                 CheckReadRawValuesXml();
                 return _importFormat;
             }
-            set { _importFormat = value; }
+            set
+            {
+                CheckReadRawValuesXml();
+                _importFormat = value;
+            }
         }
 
         /// <summary>
@@ -216,8 +220,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
                 WebImageAsset wa = source as WebImageAsset;
                 if (wa != null)
                 {
-                    // The import format object is shared with the source, not copied.
-                    _importFormat = wa._importFormat;
+                    // The import format is copied into a new instance, not shared with the source.
+                    XmlElement e = new XmlDocument().CreateElement("imageImportFormat");
+                    wa._importFormat.StoreValues(e);
+                    _importFormat = new WebImageImportFormat();
+                    _importFormat.LoadValues(e);
                     _isNotDeletable = wa._isNotDeletable;
                     _transformationsXml = wa._transformationsXml;
                 }
