@@ -21,11 +21,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
 
         public static void CheckAddCalculated(StringObjectDictionary values, NorvoFen.RuntimeBusinessLogic.Webbing.Projects.WebProject webProject, CssBackgroundImageSelectModelExtensions.TranslateImageUrlDelegate translate)
         {
-            // Only the first marked field is handled per call. The break also stops the
-            // enumeration before the dictionary is changed.
+            // Every marked field is handled. The keys are taken first, because the dictionary
+            // must not change while it is enumerated.
             if (values.ContainsValue(Magic))
             {
-                foreach ((string key, object value) in values)
+                foreach ((string key, object value) in values.ToList())
                 {
                     if (value as string == Magic)
                     {
@@ -38,7 +38,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
                         // Recomputed with the project and translator so the image ID becomes a
                         // usable URL.
                         values[basicKey] = model.AsString(webProject, translate);
-                        break;
                     }
                 }
             }
