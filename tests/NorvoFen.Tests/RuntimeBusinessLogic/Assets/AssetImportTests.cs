@@ -31,6 +31,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Assets
 
             var stored = project.AssetManager.GetImageAssetByObjectID(image.ObjectID);
             Assert.Equal(image.ID, stored!.ID);
+            // An asset found in a list of assets compares equal to itself.
+            Assert.True(new WebAssetCollection { stored }.Contains(stored));
             using (var workingCopy = Image.FromFile(stored.GetFilePath(ImageFileVersion.WorkingCopy)))
             {
                 Assert.Equal(new Size(400, 300), workingCopy.Size);
