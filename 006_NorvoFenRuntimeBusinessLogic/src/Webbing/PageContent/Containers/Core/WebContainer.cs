@@ -212,7 +212,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 				return -1;
 			// Two blocks with the same ID compare as equal whatever their order positions are.
 			// Different IDs are ranked by order position only, so two different blocks at the same
-			// position also compare as 0.
+			// position also compare as 0; Equals compares IDs instead.
 			if (_id.CompareTo(other._id) == 0)
 				return 0;
 
@@ -222,9 +222,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core
 		/// <inheritdoc />
 		public bool Equals(WebContainer other)
 		{
-			// Equality follows CompareTo, so two different blocks that share an order position
-			// count as equal.
-			return CompareTo(other) == 0;
+			return other != null && _id == other._id;
 		}
 
 		/// <inheritdoc />
