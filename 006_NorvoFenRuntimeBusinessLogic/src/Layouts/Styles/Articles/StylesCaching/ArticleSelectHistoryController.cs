@@ -29,8 +29,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesCaching
 				result.Append( key );
 				result.Append( '=' );
 
-				// Line breaks in values become the two characters backslash and n; a value
-				// containing '=' produces a line that Deserialize rejects.
+				// Line breaks in values become the two characters backslash and n.
 				string value = dic[key] ?? string.Empty;
 				result.AppendLine( makeSingleLine( value ) );
 			}
@@ -53,9 +52,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Articles.StylesCaching
 				string[] foo = ser.Split( new[] { Environment.NewLine },  StringSplitOptions.RemoveEmptyEntries );
 				foreach( string line in foo )
 				{
-					string[] values = line.Split( '=' );
-					// A line with more than one '=' throws; a line without '=' stores the whole
-					// line as key with an empty value.
+					string[] values = line.Split( new[] { '=' }, 2 );
+					// Only the first '=' separates key from value; a line without '=' stores the
+					// whole line as key with an empty value.
 					if( values.Length < 1 || values.Length > 2 )
 						throw new Exception( string.Format( "Unable to deserialize line '{0}'.", line ) );
 
