@@ -37,9 +37,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
                 String[] lines = ser.Split(new[] {Environment.NewLine}, StringSplitOptions.RemoveEmptyEntries);
                 foreach (String line in lines)
                 {
-                    // A key or value containing '=' gives more than two parts and throws;
-                    // Serialize does not escape '='.
-                    String[] parts = line.Split('=');
+                    // Only the first '=' separates key from value, so a value may contain '='.
+                    String[] parts = line.Split(new[] {'='}, 2);
 
                     // Split always returns at least one part, so only the upper bound can fail.
                     if (parts.Length < 1 || parts.Length > 2)
