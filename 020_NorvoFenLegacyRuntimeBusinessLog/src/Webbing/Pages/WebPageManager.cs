@@ -2612,6 +2612,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 					var parentPage = page.ParentPage;
 					while (parentPage != null)
 					{
+						pageTemplate = TemplateHelper.GetPageTemplateFilePath(parentPage, templateProject);
 						if (string.IsNullOrEmpty(pageTemplate.FullName))
 						{
 							parentPage = parentPage.ParentPage;
