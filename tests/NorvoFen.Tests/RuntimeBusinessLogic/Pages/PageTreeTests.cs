@@ -24,7 +24,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Pages
                 contact.FileType = ".html";
                 contact.Type = PageType.Page;
                 contact.OrderPosition = 3;
+                contact.Values["teaser"] = "Write us";
                 contact.Store(StoreInformation.All);
+                Assert.Equal("Write us", manager.GetPageByID(contact.ID).Values["teaser"]);
                 Assert.Equal(new[] { "Home", "About", "Contact" }, manager.GetAllProjectFolders().Single().ChildPages.Cast<WebPage>().Select(p => p.Name));
                 Assert.Equal(folder.ID, manager.GetPageByID(contact.ID).ProjectFolderID);
 
