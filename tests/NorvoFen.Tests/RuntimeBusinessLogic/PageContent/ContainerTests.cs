@@ -2,6 +2,7 @@ using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Editing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Core;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Containers.Symlinks.Helper;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Paragraphs.Core;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
@@ -27,6 +28,7 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.PageContent
                 ContainerCloneController.CopyAndStoreDeepIncludingAssets(link, target, about, "Content", StoreInformation.All, true);
                 Assert.True(link.IsSymlink);
                 Assert.Equal(target.ID, link.TargetContainerID);
+                Assert.True(new ContainerSymlinkTargetChecker().DoesContainSymlinkTargetContainers(new[] { target }));
                 var linkParagraph = project.ContainerManager.GetContainerByID(link.ID).Paragraphs.Cast<WebParagraph>().Single();
                 Assert.Equal(about.ID, linkParagraph.PageID);
 
