@@ -262,12 +262,15 @@ public class RuntimeBaseConfiguration
     var file = _host.ExternalConfigurationFilePath;
     if (file != null)
     {
-      // The old file is removed before saving. Only UnauthorizedAccessException is ignored; any
-      // other save error reaches the caller.
-      file.SafeDelete();
+      // The settings are saved to a temporary file first; the old file is replaced only once that
+      // save succeeded. Only UnauthorizedAccessException is ignored; any other save error reaches
+      // the caller.
+      var tempFilePath = file.FullName + ".tmp";
       try
       {
-        doc.Save(file.FullName);
+        doc.Save(tempFilePath);
+        file.SafeDelete();
+        System.IO.File.Move(tempFilePath, file.FullName);
       }
       catch (UnauthorizedAccessException ex)
       {
