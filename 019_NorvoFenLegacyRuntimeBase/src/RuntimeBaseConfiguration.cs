@@ -447,13 +447,15 @@ namespace NorvoFen.LegacyRuntimeBase {
 						// write xml document
 						ZlpFileInfo fi = _host.ExternalConfigurationFilePath;
 						if (fi != null) {
-							// The old file is removed before saving, so the save always creates a
-							// fresh file rather than merging.
-							ZlpSafeFileOperations.SafeDeleteFile(fi.FullName);
+							// The settings are saved to a temporary file first; the old file is
+							// replaced only once that save succeeded.
+							string tempFile = fi.FullName + ".tmp";
 							// Only UnauthorizedAccessException is logged and swallowed, and the
 							// in-memory value stays set. Other exceptions reach the caller.
 							try {
-								doc.Save(fi.FullName);
+								doc.Save(tempFile);
+								ZlpSafeFileOperations.SafeDeleteFile(fi.FullName);
+								ZlpIOHelper.MoveFile(tempFile, fi.FullName);
 							} catch (UnauthorizedAccessException e) {
 								((Logger) LogCentral.Current).LogWarn(string.Format("Ignoring exception while storing external configuration file '{0}'.", fi.FullName), e);
 							}
