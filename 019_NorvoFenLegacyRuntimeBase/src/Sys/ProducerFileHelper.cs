@@ -302,11 +302,11 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 		}
 
 		/// <summary>
-		/// Whole paths compared without case.
+		/// Entries found anywhere in the path, compared without case.
 		/// </summary>
 		private static bool isSubStringMatch(ICollection<string> subStrings, string name)
 		{
-			return subStrings != null && subStrings.Any(s => string.Equals(s, name, StringComparison.OrdinalIgnoreCase));
+			return subStrings != null && subStrings.Any(s => !string.IsNullOrEmpty(s) && name.IndexOf(s, StringComparison.OrdinalIgnoreCase) >= 0);
 		}
 	}
 }
