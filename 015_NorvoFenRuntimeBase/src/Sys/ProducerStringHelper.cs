@@ -384,7 +384,7 @@ namespace NorvoFen.RuntimeBase.Sys
                         // entries in validTags must look like "B;" to match.
                         isValidTag = GetHtmlTag(html, i, validTags);
                         break;
-                    case '>':
+                    case '>' when searchIndex > 0:
                         --searchIndex;
                         if (!isValidTag)
                             continue;
@@ -553,19 +553,8 @@ namespace NorvoFen.RuntimeBase.Sys
             {
                 return text;
             }
-            return text
-
-                .Replace("\\a", "\a")
-                .Replace("\\b", "\b")
-                .Replace("\\f", "\f")
-                .Replace("\\n", "\n")
-                .Replace("\\r", "\r")
-                .Replace("\\t", "\t")
-                .Replace("\\v", "\v")
-                .Replace("\\'", "\'")
-                .Replace("\\\"", "\"")
-                .Replace("\\\\", "\\")
-                ;
+            // One pass, so an escaped backslash followed by a letter, such as "\\n", stays as it is.
+            return Regex.Replace(text, @"\\[abfnrtv'""\\]", m => Regex.Unescape(m.Value));
 
         }
 
@@ -810,14 +799,14 @@ namespace NorvoFen.RuntimeBase.Sys
                     // For a quoted value, the removal runs to the closing quote and includes it.
                     // For an unquoted value, it runs up to '>' and keeps the '>'. For example, <p
                     // style="x"> becomes <p >.
-                    char stringSeparator = s[pos + illegalAttributes[i].Length];
+                    char stringSeparator = pos + illegalAttributes[i].Length < s.Length ? s[pos + illegalAttributes[i].Length] : '>';
                     int corrector = 1;
                     if (stringSeparator != '"' && stringSeparator != '\'')
                     {
                         stringSeparator = '>';
                         corrector = 0;
                     }
-                    int nextpos = s.IndexOf(stringSeparator, pos + illegalAttributes[i].Length + corrector + 1);
+                    int nextpos = s.IndexOf(stringSeparator, pos + illegalAttributes[i].Length + corrector);
                     if (nextpos < 0)
                     {
                         break;
