@@ -128,7 +128,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
                     // overrides the outer tag's decision.
                     is_inside_valid_tag = GetHtmlTag(html, pos, validTags);
                 }
-                else if (html[pos] == '>')
+                else if (html[pos] == '>' && bracket_count > 0)
                 {
                     bracket_count--;
                     if (!is_inside_valid_tag)
@@ -286,20 +286,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 
         public static string ConvertLiteralsToEscapes(string text)
         {
-            // The order matters: "\\\\" is unescaped last so that an escaped backslash followed by
-            // n is not read as a newline.
-            string escapedText = text;
-            escapedText = escapedText.Replace("\\a", "\a");
-            escapedText = escapedText.Replace("\\b", "\b");
-            escapedText = escapedText.Replace("\\f", "\f");
-            escapedText = escapedText.Replace("\\n", "\n");
-            escapedText = escapedText.Replace("\\r", "\r");
-            escapedText = escapedText.Replace("\\t", "\t");
-            escapedText = escapedText.Replace("\\v", "\v");
-            escapedText = escapedText.Replace("\\'", "'");
-            escapedText = escapedText.Replace("\\\"", "\"");
-            escapedText = escapedText.Replace(@"\\", @"\");
-            return escapedText;
+            // One pass, so that an escaped backslash followed by n is not read as a newline.
+            return Regex.Replace(text, @"\\[abfnrtv'""\\]", m => Regex.Unescape(m.Value));
         }
 
         public static string ConvertEscapesToLiterals(string text)
@@ -538,7 +526,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
                 {
                     // An attribute value that is quoted ends at the matching quote; an unquoted
                     // one runs to the next '>', and that '>' is kept.
-                    char ch = uhtml[p + attributes[i].Length];
+                    char ch = p + attributes[i].Length < uhtml.Length ? uhtml[p + attributes[i].Length] : '>';
                     int quote_num;
                     switch (ch)
                     {
@@ -554,7 +542,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 
                     // Both search positions are taken from the upper-case copy but applied to
                     // html; this works because the two strings have the same length.
-                    int p1 = uhtml.IndexOf(ch, p + attributes[i].Length + quote_num + 1);
+                    int p1 = uhtml.IndexOf(ch, p + attributes[i].Length + quote_num);
                     if (p1 < 0)
                     {
                         break;
