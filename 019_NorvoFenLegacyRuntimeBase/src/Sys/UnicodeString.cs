@@ -65,8 +65,9 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
         {
           using (var text = new StreamReader(stream, true))
           {
+            var result = text.ReadToEnd();
             returnEncoding = text.CurrentEncoding;
-            return text.ReadToEnd();
+            return result;
           }
         }
       }
