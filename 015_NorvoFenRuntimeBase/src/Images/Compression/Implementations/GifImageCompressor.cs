@@ -150,8 +150,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
         {
             var files = input.FolderPath.GetFiles("*.gif");
 
-            // ToolsFolderPath is not copied into this input, so the ToolsFolderPath.FullName read
-            // in doCompressImage depends on that property's default.
+            // ToolsFolderPath is copied into this input, since doCompressImage reads
+            // ToolsFolderPath.FullName.
             CompressImages(
                 new ImageCompressorInput
                 {
@@ -159,7 +159,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression.Implementations
                     Lossy = input.Lossy,
                     Message = input.Message,
                     ThrowExceptions = input.ThrowExceptions,
-                    Cancelable = input.Cancelable
+                    Cancelable = input.Cancelable,
+                    ToolsFolderPath = input.ToolsFolderPath
                 }
             );
 
