@@ -76,10 +76,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
         private static void doCompressImage(ref int percentage, string imageFilePath, string tempFolderPath, ref string message, bool throwExceptions)
         {
             string imageFilePathOrig = imageFilePath;
-            // Outputs go to the temporary folder under the original file name, so two inputs with
-            // the same name overwrite each other there in turn.
+            // Outputs go to the temporary folder under the original file name; an earlier input's
+            // output of the same name is removed first, so it is never copied over this one.
             string imageFilePathTemp = ZlpPathHelper.Combine(tempFolderPath, ZlpPathHelper.GetFileNameFromFilePath(imageFilePath));
             long originalSize = new ZlpFileInfo(imageFilePathOrig).Length;
+            ZlpSafeFileOperations.SafeDeleteFile(imageFilePathTemp);
             try
             {
                 callApp(ZlpPathHelper.GetFileNameFromFilePath(imageFilePathOrig), new[] { string.Format("\"{0}\"", imageFilePathOrig), string.Format("\"{0}\"", imageFilePathTemp) });
