@@ -85,10 +85,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Imaging
         private static void doCompressImage(ref int percentage, string imageFilePath, string tempFolderPath, ref string message, bool throwExceptions)
         {
             string originalFilePath = imageFilePath;
-            // The output keeps the original file name, so two inputs with the same name in one
-            // batch overwrite each other's temp file.
+            // The output keeps the original file name; an earlier input's output of the same name
+            // is removed first, so it is never copied over this one.
             string tempIndexedImageFilePath = ZlpPathHelper.Combine(tempFolderPath, ZlpPathHelper.GetFileNameFromFilePath(imageFilePath));
             long originalSize = new ZlpFileInfo(originalFilePath).Length;
+            ZlpSafeFileOperations.SafeDeleteFile(tempIndexedImageFilePath);
             try
             {
                 callApp(ZlpPathHelper.GetFileNameFromFilePath(originalFilePath),
