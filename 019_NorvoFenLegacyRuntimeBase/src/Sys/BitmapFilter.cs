@@ -33,9 +33,9 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 				byte *p = (byte *)(void *)Scan0;
 				byte *pSrc = (byte *)(void *)SrcScan0;
 				
-				// Padding bytes at the end of each row. For example, width 10 gives 30 data bytes,
-				// so a stride of 32 leaves 2.
-				int nOffset = stride - b.Width*3;
+				// The inner loop covers width-2 pixels, so this skips the last two pixels and the
+				// padding of each row. For example, width 10 with a stride of 32 gives 32 - 24 = 8.
+				int nOffset = stride - (b.Width - 2)*3;
 				// Windows cover width-2 by height-2 positions, so the one-pixel border is never
 				// written. Each result goes to the window centre at byte +3, row +1.
 				int nWidth = b.Width - 2;
@@ -89,6 +89,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 
 			b.UnlockBits(bmData);
 			bSrc.UnlockBits(bmSrc);
+			bSrc.Dispose();
 
 		}
 
