@@ -65,6 +65,11 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 			if (fileUrl.IndexOf("file:///", StringComparison.Ordinal) == 0)
 			{
 				filePath = fileUrl.Substring("file:///".Length).UrlDecode();
+				// Without a drive letter this is a Linux path, which keeps its root and slashes.
+				if (!ZlpPathHelper.IsDriveLetterPath(filePath))
+				{
+					return "/" + filePath;
+				}
 			}
 			else if (fileUrl.IndexOf("file://", StringComparison.Ordinal) == 0)
 			{
