@@ -55,6 +55,14 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Assets
             var storedFile = project.AssetManager.GetFileAssetByObjectID(file.ObjectID);
             Assert.Equal("Bread 3.20", File.ReadAllText(storedFile!.SourceFilePath.FullName));
 
+            // A name ending in a number, imported again, counts that number up.
+            var yearFilePath = Path.Combine(testProject.FolderPath, "prices2024.txt");
+            File.WriteAllText(yearFilePath, "Rolls 0.40");
+            WebFileAssetImportController.PerformFileOperation_Import(new WebFileAsset(project), new FileInfo(yearFilePath), documents);
+            var again = new WebFileAsset(project);
+            WebFileAssetImportController.PerformFileOperation_Import(again, new FileInfo(yearFilePath), documents);
+            Assert.Equal("prices2025.txt", again.SourceFileName);
+
             // A sub-category renamed and stored twice moves its folder, with the file, both times.
             var prices = new WebAssetCategory(project) { Name = "Prices", Type = AssetType.File, Parent = documents };
             prices.Store(StoreInformation.All);
