@@ -53,7 +53,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Projects
                     var pages = project.PageManager.GetAllPagesDeep(PageActiveMode.All, PageDirtyMode.All, StoreInformation.All).ToArray();
                     Assert.DoesNotContain(pages, p => p.Name == "Team");
                     var start = pages.Single(p => p.Title == "Bakery" || p.Name == "Bakery");
-                    Assert.Contains("Fresh bread", project.ArticleManager.GetArticles(start).Single().Values["text"] as string);
+                    var text = project.ArticleManager.GetArticles(start).Single().Values["text"] as string;
+                    Assert.Contains("Fresh bread", text);
+                    // The link to the imported contact page keeps its quotes around the page's object ID.
+                    Assert.Contains("href=\"oid://", text);
                     Assert.Contains(pages, p => p.Title == "Contact" || p.Name == "Contact");
                 }
                 finally
