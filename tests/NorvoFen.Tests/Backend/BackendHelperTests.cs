@@ -33,6 +33,7 @@ namespace NorvoFen.Tests.Backend
             var layout = OnlineLayoutsHelper.GetLayoutConfigurationInfos(Path.Combine(_backend.ContentFolder, "layouts", "Clean") + Path.DirectorySeparatorChar);
             Assert.Equal("clean", layout.LayoutID);
             Assert.Equal("Clean", layout.LayoutFolderName);
+            Assert.Equal("Clean", OnlineLayoutsHelper.GetLayoutConfigurationInfos(Path.Combine(_backend.ContentFolder, "layouts", "Clean")).LayoutFolderName);
             Assert.Equal(new System.Version(2, 1), layout.Version);
             Assert.Equal(2, layout.MinLic);
 
