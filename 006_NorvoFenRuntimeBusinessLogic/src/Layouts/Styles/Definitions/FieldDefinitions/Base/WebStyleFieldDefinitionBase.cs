@@ -442,6 +442,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 
             if (parent == null)
             {
+                Parent = null;
                 getAsArticleStyle()?.AddFieldDefinition(this);
             }
             else
