@@ -217,7 +217,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
             }
 
             // A well-prefixed identifier with an unrecognized type name throws rather than
-            // returning Unknown, so callers such as IsUrlWellFormed can see an exception here.
+            // returning Unknown; IsUrlWellFormed turns this into its hint.
             throw new Exception(string.Format("Unknown object type '{0}'.", s));
         }
 
@@ -452,11 +452,19 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc
                     else
                     {
                         // Internal links must also parse to a known type; an unknown type name
-                        // throws out of DetectObjectType instead of giving a hint.
+                        // counts as Unknown and gives the hint.
                         if (url.IndexOf(OidUriScheme, StringComparison.Ordinal) == 0)
                         {
                             string _;
-                            ObjectType type = WebHelper.DetectObjectType(url, out _);
+                            ObjectType type;
+                            try
+                            {
+                                type = WebHelper.DetectObjectType(url, out _);
+                            }
+                            catch (Exception)
+                            {
+                                type = ObjectType.Unknown;
+                            }
                             if (type == ObjectType.Unknown)
                             {
                                 hint = Properties.Resources.Str_WebHelper_TheURLForInternalLinksIsInvalid;
