@@ -46,7 +46,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
         /// <summary>
         /// Rebuilds unless a file was made before, the build state is unchanged and the stored
         /// build date is within 10 seconds of the project's; even then, rules changed more than 10
-        /// seconds away from the build date force a rebuild.
+        /// seconds after the build date force a rebuild.
         /// </summary>
         public bool NeedGenerateUrlRewrite
         {
@@ -172,7 +172,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.Rendering
 
         private bool doDeepCheckNeedGenerateUrlRewrite()
         {
-            return Math.Abs((_webProject.BuildDate - LastChangeDate).TotalSeconds) > 10.0;
+            return (LastChangeDate - _webProject.BuildDate).TotalSeconds > 10.0;
         }
 
         /// <summary>
