@@ -187,7 +187,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.DB {
                 ConvertHelper.ToString(
                     _webProject.DataQuerier.ExecuteValue(
                         string.Format(
-                            "SELECT [UrlNew] FROM [PageUrlRewriteInfo] WHERE [PageID] = {0}",
+                            "SELECT [UrlNew] FROM [PageUrlRewriteInfo] WHERE [PageID] = {0} ORDER BY [ID] DESC",
                             page.ID),
                         new DataCacheInformation("PageUrlRewriteInfo")), string.Empty);
         }
@@ -195,7 +195,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.DB {
         public PageRewriteInfo GetNewestInfoForPage(WebPage page) {
             DataRow row =
                 _webProject.DataQuerier.ExecuteRow(
-                    string.Format("SELECT * FROM [PageUrlRewriteInfo] WHERE [PageID] = {0}",
+                    string.Format("SELECT * FROM [PageUrlRewriteInfo] WHERE [PageID] = {0} ORDER BY [ID] DESC",
                                   page.ID),
                     new DataCacheInformation("PageUrlRewriteInfo"));
             // Null comes back both when no row exists and when the row loads as empty. Callers
