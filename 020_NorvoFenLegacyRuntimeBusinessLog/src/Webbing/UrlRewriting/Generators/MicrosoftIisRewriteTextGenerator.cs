@@ -100,10 +100,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.Generators {
 			var rulesElem = xmldoc.CreateElement("rules");
 			rewriteElem.AppendChild(rulesElem);
 
-			// Unlike the Apache generator, every info gets a rule and its own number, including
-			// pairs with equal source and target and repeated pairs.
+			// As in the Apache generator, pairs with equal source and target (a redirect loop) and
+			// repeated pairs get no rule and no number.
+			var done = new System.Collections.Generic.HashSet<string>();
 			int idx = 0;
 			foreach (var info in infos) {
+				if (info.UrlFrom == info.UrlTo || !done.Add(info.UrlFrom + "\n" + info.UrlTo)) {
+					continue;
+				}
 				doAppendOneRule(rulesElem, info, idx);
 				idx++;
 			}
