@@ -301,6 +301,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
             if (parent == null)
             {
+                Parent = null;
                 Style.AddFieldDefinition(this);
             }
             else
