@@ -799,17 +799,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles
 				{
 					if (project != null)
 					{
-						// The UPDATE always runs on this project's DataQuerier, even while
-						// iterating the widgets project, so both iterations issue the same
-						// statement; only the template rewrites below differ per project.
-						WebProject.DataQuerier.ExecuteNonQuery(
+						// The UPDATE runs on each visited project's DataQuerier, so page items in
+						// the widgets project are renamed too.
+						project.DataQuerier.ExecuteNonQuery(
 							@"UPDATE [PageItem] 
 							SET [Style]=@NewStyleName 
 							WHERE [Style]=@OldStyleName",
-							WebProject.DataQuerier.CreateParameterCollection(new[]
+							project.DataQuerier.CreateParameterCollection(new[]
 							{
-								WebProject.DataQuerier.CreateParameter("@NewStyleName", _name),
-								WebProject.DataQuerier.CreateParameter("@OldStyleName", _loadedName)
+								project.DataQuerier.CreateParameter("@NewStyleName", _name),
+								project.DataQuerier.CreateParameter("@OldStyleName", _loadedName)
 							}),
 							new DataCacheInformation(new[] { "PageItem" }));
 						var links = project.SettingsTemplateLink.TemplateLinks;
