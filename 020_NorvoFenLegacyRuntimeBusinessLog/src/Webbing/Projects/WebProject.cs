@@ -392,6 +392,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects
 				this._databaseInformation.Configure(this.IsWidgetWebProject);
 
 				this._settingsGeneral = new WebProjectSettingsGeneral(this._host, this);
+				if (!IsQuickLoad)
+				{
+					this._settingsGeneral.ItemStored.Add(settingsGeneral_ItemStored);
+					this._settingsGeneral.ItemLoaded.Add(settingsGeneral_ItemLoaded);
+				}
 			} // lock
 
 			// Dynamic settings are reloaded outside the lock and after the database information
