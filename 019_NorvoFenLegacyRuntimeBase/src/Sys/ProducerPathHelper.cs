@@ -42,6 +42,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 		{
 			string uri = filePath;
 			uri = uri.Replace("\\", "/");
+			uri = uri.Replace("%", "%25");
 			uri = uri.UrlEncode(PathHelper.UrlEncoding.SpacesAsPlusForQueryStrings, Encoding.UTF8);
 			uri = uri.TrimStart('/');
 			if (ZlpPathHelper.IsUncPath(filePath))
