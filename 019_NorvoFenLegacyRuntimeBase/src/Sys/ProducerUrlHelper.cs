@@ -125,7 +125,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 			if (content.Contains(@"rnd="))
 			{
 				// Every "?rnd=" or "&rnd=" is removed together with any digits that follow,
-				// including a match that has no digits.
+				// including a match that has no digits. A "?" is kept when further parameters follow.
+				content = Regex.Replace(content, @"\?rnd=[0-9]*&", "?");
 				content = Regex.Replace(content, @"[?&]rnd=[0-9]*", string.Empty);
 			}
 			return content;
