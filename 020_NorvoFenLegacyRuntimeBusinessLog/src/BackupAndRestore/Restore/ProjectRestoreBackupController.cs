@@ -107,6 +107,17 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Restore
 
                         string destinationFilePath = ZlpPathHelper.GetAbsolutePath(zipEntry.Name, basePath);
 
+                        // Absolute entry names are the backup's own form for folders outside the project
+                        // folder; only parent-folder segments are refused.
+                        if (Array.IndexOf(zipEntry.Name.Split('\\', '/'), "..") >= 0)
+                        {
+                            string message = $"Skipping entry name '{zipEntry.Name}' because it holds a parent-folder segment.";
+
+                            result.Warnings.Add(message);
+                            LogCentral.Current.LogInfo(message);
+                            continue;
+                        }
+
                         string destinationFolderPath = ZlpPathHelper.GetDirectoryPathNameFromFilePath(destinationFilePath);
 
                         if (destinationFolderPath != null)
