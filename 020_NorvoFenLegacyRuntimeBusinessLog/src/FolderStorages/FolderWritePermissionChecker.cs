@@ -9,8 +9,8 @@ using ZetaLongPaths.Native;
 namespace NorvoFen.LegacyRuntimeBusinessLogic.FolderStorages
 {
     /// <summary>
-    /// Answers are cached per folder for the life of the process. The dictionary has no lock, so
-    /// concurrent callers could corrupt it.
+    /// Answers are cached per folder for the life of the process. Access to the dictionary is
+    /// locked, so concurrent callers share it safely.
     /// </summary>
     public static class FolderWritePermissionChecker
     {
@@ -19,12 +19,15 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.FolderStorages
         private static void cachePermissions(string folderPath, bool has)
         {
             folderPath = normalizeFolderPath(folderPath);
-            if (WritePermissionsCache.ContainsKey(folderPath))
+            lock (WritePermissionsCache)
             {
-                WritePermissionsCache[folderPath] = has;
-                return;
+                if (WritePermissionsCache.ContainsKey(folderPath))
+                {
+                    WritePermissionsCache[folderPath] = has;
+                    return;
+                }
+                WritePermissionsCache.Add(folderPath, has);
             }
-            WritePermissionsCache.Add(folderPath, has);
         }
 
         /// <summary>
@@ -34,7 +37,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.FolderStorages
         private static bool hasCachePermission(string folderPath, out bool has)
         {
             folderPath = normalizeFolderPath(folderPath);
-            if (WritePermissionsCache.TryGetValue(folderPath, out has)) return has;
+            lock (WritePermissionsCache)
+            {
+                if (WritePermissionsCache.TryGetValue(folderPath, out has)) return has;
+            }
             return false;
         }
 
