@@ -83,7 +83,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Imaging
             using (FileStream fileStream = new FileStream(
                 ZetaLongPaths.ZlpIOHelper.CreateFileHandle(
                     filePath,
-                    ZetaLongPaths.Native.CreationDisposition.OpenAlways,
+                    ZetaLongPaths.Native.CreationDisposition.OpenExisting,
                     ZetaLongPaths.Native.FileAccess.GenericRead,
                     ZetaLongPaths.Native.FileShare.Read),
                 System.IO.FileAccess.Read))
