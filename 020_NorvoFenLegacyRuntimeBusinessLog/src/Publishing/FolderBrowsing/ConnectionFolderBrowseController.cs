@@ -112,41 +112,49 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.FolderBrowsing
             var engine = factory.GetConfiguredPublishingEngine();
             engine.LoggingUserState = cancelable;
             engine.Logging += onLogging;
-            engine.Open(new OpenInformation());
-
-            startFolder = startFolder ?? string.Empty;
-            if (!string.IsNullOrEmpty(startFolder))
+            try
             {
-                startFolder = startFolder.TrimEnd('/') + "/*";
-            }
-            var list = engine.BrowseFolderChildFolders(new BrowseFolderChildFoldersInformation
-                                                           {
-                                                               RemoteFolderPath = string.IsNullOrEmpty(startFolder) ? "/" : startFolder
-                                                           });
-            var result =
-                list.Folders.Select(folder => new FolderBrowseResultItem
-                                                  {
-                                                      FolderName = folder.FolderName,
-                                                      FolderPath = folder.FolderPath,
-                                                      HasChildFolders = folder.HasChildFolders
-                                                  }).ToArray();
+                engine.Open(new OpenInformation());
 
-            // Only the root call recurses; the nested calls pass a non-empty path, so the tree is
-            // at most two levels deep.
-            if (string.IsNullOrEmpty(startFolder) && result.Length > 0)
-            {
-                for (int i = 0; i < result.Length; i ++)
+                startFolder = startFolder ?? string.Empty;
+                if (!string.IsNullOrEmpty(startFolder))
                 {
-                    // Recursive fetch them all.
-                    result[i].ChildItems = doBrowseFtp(cancelable, result[i].FolderPath);
+                    startFolder = startFolder.TrimEnd('/') + "/*";
                 }
-            }
+                var list = engine.BrowseFolderChildFolders(new BrowseFolderChildFoldersInformation
+                                                               {
+                                                                   RemoteFolderPath = string.IsNullOrEmpty(startFolder) ? "/" : startFolder
+                                                               });
+                var result =
+                    list.Folders.Select(folder => new FolderBrowseResultItem
+                                                      {
+                                                          FolderName = folder.FolderName,
+                                                          FolderPath = folder.FolderPath,
+                                                          HasChildFolders = folder.HasChildFolders
+                                                      }).ToArray();
 
-            var resultList = result.ToList();
-            // Sorting is by name, ignoring case, so the order shown does not depend on the
-            // server's listing order.
-            resultList.Sort((x,y) => string.Compare(x.FolderName, y.FolderName, StringComparison.InvariantCultureIgnoreCase));
-            return resultList.ToArray();
+                // Only the root call recurses; the nested calls pass a non-empty path, so the tree is
+                // at most two levels deep.
+                if (string.IsNullOrEmpty(startFolder) && result.Length > 0)
+                {
+                    for (int i = 0; i < result.Length; i ++)
+                    {
+                        // Recursive fetch them all.
+                        result[i].ChildItems = doBrowseFtp(cancelable, result[i].FolderPath);
+                    }
+                }
+
+                var resultList = result.ToList();
+                // Sorting is by name, ignoring case, so the order shown does not depend on the
+                // server's listing order.
+                resultList.Sort((x,y) => string.Compare(x.FolderName, y.FolderName, StringComparison.InvariantCultureIgnoreCase));
+                return resultList.ToArray();
+            }
+            finally
+            {
+                engine.Logging -= onLogging;
+                engine.Dispose();
+            }
         }
     }
 
