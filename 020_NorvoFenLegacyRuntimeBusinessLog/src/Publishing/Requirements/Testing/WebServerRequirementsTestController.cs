@@ -189,9 +189,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing
 							// removes the file.
 							eci.Commands.Add(string.Format("SITE CHMOD 777 {0}", fullRemoteFolderPath));
 							publishingEngine.ExecuteCommand(eci);
-
-							// close engine
-							publishingEngine.Close(new CloseInformation());
 						}
 						finally
 						{
