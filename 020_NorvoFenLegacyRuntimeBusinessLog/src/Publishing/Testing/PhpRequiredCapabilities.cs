@@ -109,7 +109,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 			{
 				var result = new List<PhpBackupLocation>();
 				// Each write-permission folder also serves as a backup location.
-				foreach (PhpWritePermission p in _writePermissions)
+				foreach (PhpWritePermission p in _writePermissions ?? new PhpWritePermission[0])
 				{
 					result.Add(new PhpBackupLocation { Folder = p.Folder });
 				}
