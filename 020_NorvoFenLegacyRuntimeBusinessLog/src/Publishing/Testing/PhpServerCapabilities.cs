@@ -45,10 +45,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing
 				foreach(var item in split)
 				{
 					int check;
-					// Only purely numeric parts are kept, so "5.3.1-9~lucid0" keeps "5" and "3"
-					// and drops "1-9~lucid0", giving 5.3.
-					if(int.TryParse(item, out check))
-						values.Add(item);
+					// Each part keeps its leading digits, so "5.3.1-9~lucid0" keeps "5", "3"
+					// and "1", giving 5.3.1.
+					var digits = int.TryParse(item, out check) ? item : new string(item.TakeWhile(char.IsDigit).ToArray());
+					if(int.TryParse(digits, out check))
+						values.Add(digits);
 				}
 				if(values.Count<2)
 					return new Version();
