@@ -170,24 +170,28 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter
 
 		public string OnRenderPage(string text, RenderPage page)
 		{
-			if (!MixInterpreter.ContainsScript(text) || !isScriptingEnabled)
+			if ((!MixInterpreter.ContainsScript(text) && ScriptsToRunOnFinishedPage.Count == 0) || !isScriptingEnabled)
 			{
 				return text;
 			}
 
 			checkInitializeInterpreter();
 
-			// A page has no dispatcher, so null is passed along with a fresh RenderingContext.
-			_scriptContext.Initialize(page.WebPage, page.TemplateLink, page.Engine.StoreInformation,
-			                          page.Engine.CurrentlyRenderedOutputFlavor,
-			                          null, new RenderingContext(), page.Engine.InputOutputContexts,
-			                          page.Engine.MakeAllRenderedUrlsAbsolute);
-			_coreInterpreter.Scope = new RenderPageScope(_host, this, _scriptContext, page, null);
-			_scriptContext.Scope = _coreInterpreter.Scope;
-			_coreInterpreter.SetTextToRun(text);
-			string ret = _coreInterpreter.Run();
+			string ret = text;
+			if (MixInterpreter.ContainsScript(text))
+			{
+				// A page has no dispatcher, so null is passed along with a fresh RenderingContext.
+				_scriptContext.Initialize(page.WebPage, page.TemplateLink, page.Engine.StoreInformation,
+				                          page.Engine.CurrentlyRenderedOutputFlavor,
+				                          null, new RenderingContext(), page.Engine.InputOutputContexts,
+				                          page.Engine.MakeAllRenderedUrlsAbsolute);
+				_coreInterpreter.Scope = new RenderPageScope(_host, this, _scriptContext, page, null);
+				_scriptContext.Scope = _coreInterpreter.Scope;
+				_coreInterpreter.SetTextToRun(text);
+				ret = _coreInterpreter.Run();
 
-			checkFinalizeInterpreter();
+				checkFinalizeInterpreter();
+			}
 
 			// Runs only after the page script itself, so queued scripts see the fully rendered
 			// text; each one receives the previous script's output, e.g. with scripts A then B the
