@@ -166,7 +166,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core.Interpreter
 
 		public override bool HasPageItem
 		{
-			get { return _realRenderGrid.CurrentPageItem != null; }
+			get { return _realRenderGrid != null && _realRenderGrid.CurrentPageItem != null; }
 		}
 
 		public override string Name
