@@ -428,9 +428,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                     // Cleared before the fingerprint and file jobs run, so a failure in those
                     // steps does not leave the project marked as modified.
                     WebProject.BuildStateModified = false;
-                    // Unlike the generators above, this does not check for a null primary template
-                    // link, so a project with no primary link fails here.
-                    createFingerPrintFile(getPrimaryTemplateLink(_templateLinks).GetTemplateProject());
+                    // Unlike the generators above, this checks only for a null primary template
+                    // link, so a project with no primary link skips the fingerprint file.
+                    WebSettingsTemplateLink primaryTemplateLink = getPrimaryTemplateLink(_templateLinks);
+                    if (primaryTemplateLink != null)
+                        createFingerPrintFile(primaryTemplateLink.GetTemplateProject());
                     using (var operationManager = new RenderFileOperationManager(WebProject, _publishManager,
                                                                                  parameterInfo.StoreInformation))
                     {
