@@ -62,6 +62,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 
 		#region AdvancedManager
 		PublishFileOperationManager _publishManager;
+		bool _ownsPublishManager;
 
 		public RenderFileOperationManager(WebProject webProject, PublishFileOperationManager publishFileOperationManager,
 			StoreInformation storeInformation)
@@ -78,6 +79,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 			get {
 				if ((object)_publishManager == null) {
 					_publishManager = new PublishFileOperationManager(WebProject, _storeInformation);
+					_ownsPublishManager = true;
 				}
 				return _publishManager;
 			}
@@ -99,7 +101,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 		/// finalizer, does not dispose twice.
 		/// </summary>
 		void doDispose() {
-			if ((object)_publishManager != null) {
+			if (_ownsPublishManager && (object)_publishManager != null) {
 				((IDisposable)_publishManager).Dispose();
 				_publishManager = null;
 			}
