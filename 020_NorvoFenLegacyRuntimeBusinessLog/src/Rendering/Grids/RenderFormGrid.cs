@@ -79,6 +79,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids
 			_formMacros["Form_Radio"] = streamThroughDispatcher(_formMacros["Form_Radio"]);
 			_formMacros["Form_Combo"] = streamThroughDispatcher(_formMacros["Form_Combo"]);
 			_formMacros["Form_Submit"] = streamThroughDispatcher(_formMacros["Form_Submit"]);
+			_formMacros["Form_EmptyRow"] = streamThroughDispatcher(_formMacros["Form_EmptyRow"]);
 			_formMacros["Form_Check_Item"] = streamThroughDispatcher(_formMacros["Form_Check_Item"]);
 			_formMacros["Form_Radio_Item"] = streamThroughDispatcher(_formMacros["Form_Radio_Item"]);
 			_formMacros["Form_Combo_Item"] = streamThroughDispatcher(_formMacros["Form_Combo_Item"]);
