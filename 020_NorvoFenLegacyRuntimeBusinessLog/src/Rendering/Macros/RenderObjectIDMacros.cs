@@ -270,12 +270,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             {
                                 articleOverviewPage = WebProject.PageManager.GetPageByID(articleOverviewPageItem.PageID, DataCacheUsage.Default);
                                 string articleOverviewUrl = WebProject.PageManager.GetRelativeVirtualPageUrlFromTo(WebPage, articleOverviewPage, TemplateProject, TemplateProject, Engine.StoreInformation, false);
-                                if (MakeAllRenderedUrlsAbsolute)
+                                if (MakeAllRenderedUrlsAbsolute && articleOverviewPage != null)
                                 {
                                     articleOverviewUrl = ZlpPathHelper.CombineVirtual(WebProject.SettingsGeneral.WwwAddressWithProtocol,
                                                                                       WebProject.PageManager.GetVirtualRelativePageOutputFilePath(articleOverviewPage, TemplateProject, true));
                                 }
-                                if (articleOverviewUrl.IndexOf("oid://", StringComparison.Ordinal) == -1 || articleOverviewUrl.IndexOf("oid://page/", StringComparison.Ordinal) == 0)
+                                if (!string.IsNullOrEmpty(articleOverviewUrl) && (articleOverviewUrl.IndexOf("oid://", StringComparison.Ordinal) == -1 || articleOverviewUrl.IndexOf("oid://page/", StringComparison.Ordinal) == 0))
                                 {
                                     string anchor = RenderingHelper.MakeAnchor(articleOverviewPageItem);
                                     articleOverviewUrl += anchor;
@@ -332,7 +332,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             {
                                 // because this URL now can be in RSS feeds or e.g. Newsletter mails
                                 // it may be necessary to make such URLs absolute
-                                if (MakeAllRenderedUrlsAbsolute)
+                                if (MakeAllRenderedUrlsAbsolute && page != null)
                                 {
                                     // The absolute form uses this project's address and the
                                     // current template project, not the linked project's.
