@@ -111,8 +111,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 
 		RenderDispatcher IRenderEnvironment.Dispatcher
 		{
-			// Accessing this always throws; the child dispatcher in renderArticle reads it, so
-			// that path works only if the dispatcher never touches its parent.
+			// Accessing this always throws; renderArticle gives the child dispatcher the page
+			// instead, so it does not read this.
 			get { throw new NotImplementedException("The render dispatcher cannot be accessed from within the RSS generator."); }
 		}
 
@@ -425,7 +425,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
 					RenderingContext childContext = ((RenderingContext) (this._context.Clone()));
 					new RenderDispatcher(
 						_host,
-						thisin.Dispatcher,
+						thisin.Page,
 						childContext,
 						new RssGenerationRenderingInputOutputContexts(_inputOutputContexts, WebProject, article),
 						ref areaText);
