@@ -43,9 +43,9 @@ public class SitemapGeneratorBase {
 
 	protected ZlpFileInfo SitemapFilePath {
 		get {
-			// This is the instance's own clone, not a copy, so replacing AllFlavors here also
-			// changes StoreInformation for later URL building.
-			StoreInformation clone = StoreInformation;
+			// A separate copy of the instance's store information, so replacing AllFlavors here
+			// does not change StoreInformation for later URL building.
+			StoreInformation clone = StoreInformation.Clone();
 			if(clone.OutputFlavor == OutputFlavor.AllFlavors)
 				clone.OutputFlavor = OutputFlavor.OutputFlavor;
 
