@@ -501,9 +501,9 @@ public class TemplateFileManager : IActivatableCache, IDataCacheManagerNotificat
                 WebPageAreaInfoCollection areaInfoCollection;
                 lock (_manager._cacheLock)
                 {
-                    // First throws if the path is not among the cached files, for example a file
-                    // created after the cache was filled.
-                    var fileInfo = _manager.GetCacheForAllFiles().First(info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0);
+                    // A path that is not among the cached files, for example a file created after
+                    // the cache was filled, is read from disk without being cached.
+                    var fileInfo = _manager.GetCacheForAllFiles().FirstOrDefault(info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0) ?? new FileInMemoryInfo(templateFilePath);
                     areaInfoCollection = fileInfo.AreaInfos;
                 }
                 return areaInfoCollection;
@@ -516,7 +516,7 @@ public class TemplateFileManager : IActivatableCache, IDataCacheManagerNotificat
                 {
                     // Content and encoding are read together under the lock, so the encoding
                     // matches the content read.
-                    var fileInfo = _manager.GetCacheForAllFiles().First(info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0);
+                    var fileInfo = _manager.GetCacheForAllFiles().FirstOrDefault(info => String.Compare(info.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0) ?? new FileInMemoryInfo(templateFilePath);
                     fileContent = fileInfo.FileContent;
                     encoding = fileInfo.Encoding;
 
