@@ -217,9 +217,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 
 				// An existing category is reused as the parent for the subfolders, so repeated
 				// runs add no duplicates.
-				foreach( var sub in folder.GetDirectories() )
+				if( folder.Exists )
 				{
-					doPerformUpdateToVersion86( sub, cat, false );
+					foreach( var sub in folder.GetDirectories() )
+					{
+						doPerformUpdateToVersion86( sub, cat, false );
+					}
 				}
 			}
 		}
