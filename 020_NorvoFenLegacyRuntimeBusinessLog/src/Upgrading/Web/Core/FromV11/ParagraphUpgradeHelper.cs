@@ -391,17 +391,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 
             CancelHelper.CheckThrowCancel(_cancelable);
 
-            // The old single inheritance flag is dropped, and two separate flags are added below
-            // in its place. The drop happens only if the column still exists, so a rerun does
-            // nothing here.
-            if (_webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritance]"))
-            {
-                _webProject.DataQuerier.DropTableColumn("[PageItem]", "[UseInheritance]");
-            }
-
-
-            CancelHelper.CheckThrowCancel(_cancelable);
-
             if (_webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritanceFromParent]") == false)
             {
                 string sqlStatement;
@@ -445,6 +434,19 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
                         throw new ArgumentOutOfRangeException();
                 }
                 _webProject.DataQuerier.ExecuteNonQueryBatch(SqlServerQuerier.SplitSqlStatementsOnGO(sqlStatement));
+            }
+
+
+            CancelHelper.CheckThrowCancel(_cancelable);
+
+            // The old single inheritance flag passed an item on to the subpages; no item was a
+            // copy yet, so it is copied into UseInheritanceToChildren only, then dropped. The drop
+            // happens only if the column still exists, so a rerun does nothing here.
+            if (_webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritance]"))
+            {
+                _webProject.DataQuerier.ExecuteNonQueryBatch(SqlServerQuerier.SplitSqlStatementsOnGO(
+                    "UPDATE [PageItem] SET [UseInheritanceToChildren] = [UseInheritance]"));
+                _webProject.DataQuerier.DropTableColumn("[PageItem]", "[UseInheritance]");
             }
 
 
