@@ -193,6 +193,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.Default
 					<$ end if $>
 					<$ if headerTitle <> """" OR headerDescription <> """" then $>
 						<div class=""caption"">
+							<$ if headerTitle <> """" then $><strong><$=headerTitle$></strong><$ end if $>
 							<$=headerDescription$>
 						</div>
 					<$ end if $>
