@@ -64,17 +64,17 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHea
 
         private static string doRemove(string content)
         {
-            // Lazy matching takes the shortest span from an "<$ if" up to the first "<$ end if $>"
-            // after show_pagetitle; without Singleline, "." does not match line breaks, so only
-            // blocks on a single line are removed.
-            var match = Regex.Match(content, @"<\$\s+if.+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", RegexOptions.IgnoreCase);
+            // Lazy matching takes the span from an "<$ if" whose tag holds show_pagetitle up to the
+            // first "<$ end if $>" after it; without Singleline, "." does not match line breaks, so
+            // only blocks on a single line are removed.
+            var match = Regex.Match(content, @"<\$\s+if(?:(?!\$>).)+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 // Only the first match is traced, yet Replace below removes every match.
                 Trace.TraceInformation(match.Value);
             }
 
-            var newContent = Regex.Replace(content, @"<\$\s+if.+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", string.Empty, RegexOptions.IgnoreCase);
+            var newContent = Regex.Replace(content, @"<\$\s+if(?:(?!\$>).)+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", string.Empty, RegexOptions.IgnoreCase);
             return newContent;
         }
 
