@@ -58,7 +58,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 				(ConvertHelper.ToBoolean(_webProject.AttributeManager.GetGlobalAttribute("show_web_name"))
 				 || ConvertHelper.ToBoolean(_webProject.AttributeManager.GetGlobalAttribute("show_web_name_slogan"))).ToString());
 			_webProject.AttributeManager.SetGlobalAttribute("show_copyright",
-				(string.IsNullOrWhiteSpace(_webProject.AttributeManager.GetGlobalAttribute("show_copyright")) == false).ToString());
+				ConvertHelper.ToBoolean(_webProject.AttributeManager.GetGlobalAttribute("show_copyright")).ToString());
 		}
 
 		bool isWhiteListed()
