@@ -57,9 +57,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 				test = String.Format(intelliTemplate, runningImportIndex + 1);
 				string img = test + ZlpPathHelper.GetExtension(originalFileName);
 				string luv = LookupUniqueVisualOutputFileName(imageAsset, img);
-				// The name is accepted only if the lookup returns it unchanged, meaning no other
+				// The name is accepted only if the lookup returns its sanitised form unchanged, meaning no other
 				// asset uses it; otherwise the index moves up and the next name is tried.
-				if (String.Compare(img, luv, StringComparison.OrdinalIgnoreCase) == 0) {
+				if (String.Compare(sanitizeVisualOutputFileName(img), luv, StringComparison.OrdinalIgnoreCase) == 0) {
 					break;
 				}
 				// After about 1000 collisions a hyphenated GUID replaces the whole base name.
@@ -146,9 +146,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 		/// </summary>
 		public static string LookupUniqueVisualOutputFileName(WebImageAsset imageAsset, string desiredFileName) {
 			WebProject webProject = imageAsset.WebProject;
-			desiredFileName = ProducerStringHelper.MakeValidFileName(desiredFileName);
 			// Zunächst ungewünschte Platzhalter ersetzen
-			desiredFileName = Regex.Replace(desiredFileName, @"[^a-zA-Z_0-9%$\{\}\-\.\+!\\\(\),]", "-", RegexOptions.IgnoreCase);
+			desiredFileName = sanitizeVisualOutputFileName(desiredFileName);
 
 			// Prüfen, ob diese Datei noch unbekannt ist, wenn nicht geben wir sie zurück
 			if (!hasAssetWithName(webProject, desiredFileName, imageAsset.ID)) {
@@ -183,6 +182,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images {
 			}
 			// OK, nun nehmen wir einen sehr unwahrscheinlichen UID an.
 			return String.Format("{0}-{1}{2}", splittedPath.NameWithoutExtension, Guid.NewGuid().ToString("N"), splittedPath.Extension);
+		}
+
+		private static string sanitizeVisualOutputFileName(string fileName) {
+			fileName = ProducerStringHelper.MakeValidFileName(fileName);
+			return Regex.Replace(fileName, @"[^a-zA-Z_0-9%$\{\}\-\.\+!\\\(\),]", "-", RegexOptions.IgnoreCase);
 		}
 
 		/// <summary>
