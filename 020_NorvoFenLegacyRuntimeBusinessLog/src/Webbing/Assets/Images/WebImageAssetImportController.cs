@@ -154,10 +154,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
             // File Names
             res.SetFileName(ImageFileVersion.Original, string.Format("{0}_{1}", objectIDPrefix, sourceImageAsset.GetFileName(ImageFileVersion.Original)));
             res.SetFileName(ImageFileVersion.WorkingCopy, string.Format("{0}_{1}", objectIDPrefix, sourceImageAsset.GetFileName(ImageFileVersion.WorkingCopy)));
-            // This overwrites the prefixed name just set, but the prefixed name is still needed
-            // first because GetFilePath uses it to find the target directory.
-            res.SetFileName(ImageFileVersion.Original, ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(sourceImageAsset.GetFilePath(ImageFileVersion.Original)), new ZlpFileInfo(res.GetFilePath(ImageFileVersion.Original)).Directory).FullName);
-            res.SetFileName(ImageFileVersion.WorkingCopy, ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(sourceImageAsset.GetFilePath(ImageFileVersion.WorkingCopy)), new ZlpFileInfo(res.GetFilePath(ImageFileVersion.WorkingCopy)).Directory).FullName);
+            // The prefixed name is then made unique in the target directory, which GetFilePath
+            // finds from it.
+            res.SetFileName(ImageFileVersion.Original, ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(res.GetFilePath(ImageFileVersion.Original)), new ZlpFileInfo(res.GetFilePath(ImageFileVersion.Original)).Directory).Name);
+            res.SetFileName(ImageFileVersion.WorkingCopy, ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo(res.GetFilePath(ImageFileVersion.WorkingCopy)), new ZlpFileInfo(res.GetFilePath(ImageFileVersion.WorkingCopy)).Directory).Name);
 
             // VisualOutputFileName
             res.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(res, sourceImageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)));
@@ -360,17 +360,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
             }
             else
             {
-                // ReImport: Alte Dateien löschen:
-                if (orgOldCopyFilePath.Count > 0)
-                {
-                    foreach (var orgOld in orgOldCopyFilePath)
-                    {
-                        // Old files are deleted only after the new ones are written, so a failed
-                        // import does not lose the previous image.
-                        ZlpSafeFileOperations.SafeDeleteFile(orgOld.Value);
-                    }
-                }
-
                 // Some compatibility work
                 if (string.IsNullOrEmpty(importIntoImageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
                 {
@@ -381,6 +370,17 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
                 if (string.IsNullOrEmpty(importIntoImageAsset.ObjectID))
                 {
                     throw new Exception("Object ID must be non-empty.");
+                }
+
+                // ReImport: Alte Dateien löschen:
+                if (orgOldCopyFilePath.Count > 0)
+                {
+                    foreach (var orgOld in orgOldCopyFilePath)
+                    {
+                        // Old files are deleted only after the new ones are written, so a failed
+                        // import does not lose the previous image.
+                        ZlpSafeFileOperations.SafeDeleteFile(orgOld.Value);
+                    }
                 }
                 if (string.IsNullOrEmpty(importIntoImageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)))
                 {
