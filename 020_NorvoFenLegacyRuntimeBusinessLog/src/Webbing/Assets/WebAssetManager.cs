@@ -1382,11 +1382,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets
 
 						return new[]
 						{
-							WebProject.DataQuerier.CreateParameter(string.Format("@TargetUrl{0}", index), imageAssetCategoryObjectID),
-							WebProject.DataQuerier.CreateParameter(string.Format("@Image{0}", index), imageAssetCategoryObjectID),
-							WebProject.DataQuerier.CreateParameter(string.Format("@ImageOpen{0}", index), imageAssetCategoryObjectID),
-							WebProject.DataQuerier.CreateParameter(string.Format("@ImageActive{0}", index), imageAssetCategoryObjectID),
-							WebProject.DataQuerier.CreateParameter(string.Format("@ImageHover{0}", index), imageAssetCategoryObjectID),
+							WebProject.DataQuerier.CreateParameter(string.Format("@TargetUrl{0}", index), imageAssetObjectID),
+							WebProject.DataQuerier.CreateParameter(string.Format("@Image{0}", index), imageAssetObjectID),
+							WebProject.DataQuerier.CreateParameter(string.Format("@ImageOpen{0}", index), imageAssetObjectID),
+							WebProject.DataQuerier.CreateParameter(string.Format("@ImageActive{0}", index), imageAssetObjectID),
+							WebProject.DataQuerier.CreateParameter(string.Format("@ImageHover{0}", index), imageAssetObjectID),
 
 							WebProject.DataQuerier.CreateParameter(string.Format("@ObjectID{0}a", index), "%" + imageAssetObjectID + "'%"),
 							WebProject.DataQuerier.CreateParameter(string.Format("@ObjectID{0}b", index), "%" + imageAssetObjectID + "\"%"),
