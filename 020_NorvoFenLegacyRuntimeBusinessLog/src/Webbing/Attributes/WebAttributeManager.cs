@@ -82,13 +82,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes
 
 		void IActivatableCache.ClearCache()
 		{
-			// The global cache is emptied only while caching is active. The query provider is
-			// reset in either state.
+			// The global cache is emptied and reloaded only while caching is active. The query
+			// provider is reset in either state.
 			lock (this._cacheLock)
 			{
 				if (((IActivatableCache) this).IsCacheActive)
 				{
 					this._cacheForGlobalAttributes.Clear();
+					this._cacheForGlobalAttributes.Refill();
 				}
 			}
 
