@@ -142,9 +142,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
             page.FolderName = readAttribute(pageNode, "folderName");
             page.IsActive = ConvertHelper.ToBoolean(readAttribute(pageNode, "isActive"), CultureInfo.InvariantCulture);
             page.Language2 = readAttribute(pageNode, "language2");
-            // If the metaKeywords attribute is missing, readAttribute returns null and Split
-            // throws. An empty attribute gives a single empty keyword.
-            page.MetaKeywords = readAttribute(pageNode, "metaKeywords").Split(';');
+            // If the metaKeywords attribute is missing, readAttribute returns null and it is
+            // treated as empty. An empty attribute gives a single empty keyword.
+            page.MetaKeywords = (readAttribute(pageNode, "metaKeywords") ?? string.Empty).Split(';');
             page.Name = readAttribute(pageNode, "name");
             page.ObjectID = readAttribute(pageNode, "objectID");
             page.SitemapFlag = ConvertHelper.ToBoolean(readAttribute(pageNode, "sitemapFlag"), CultureInfo.InvariantCulture);
