@@ -509,8 +509,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
 				return 0;
 			}
 
-			result = this._orderPosition.CompareTo(other._orderPosition);
-			return result;
+			int positionResult = this._orderPosition.CompareTo(other._orderPosition);
+			return positionResult != 0 ? positionResult : result;
 		}
 
 		#endregion
