@@ -130,12 +130,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common
                     var oldIdRef = "oid://image/" + kvObjects.Key;
                     var newIdRef = "oid://image/" + kvObjects.Value;
 
-                    // Every replacement starts from the original target value, so when several IDs
-                    // appear in one field only the last mapped ID's replacement is kept in
-                    // valuesReplaced.
+                    // Each replacement builds on the value already collected in valuesReplaced, so
+                    // every mapped ID in a field is replaced.
                     foreach (string key in copyToArticle.ElementValues.Keys)
                     {
-                        string copyToValue = copyToArticle.ElementValues[key] as string;
+                        string copyToValue = (valuesReplaced.ContainsKey(key) ? valuesReplaced[key] : copyToArticle.ElementValues[key]) as string;
                         if (!string.IsNullOrEmpty(copyToValue) &&
                              copyToValue.Contains("oid://image/"))
                         {
