@@ -126,6 +126,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         {
             lock (this._thisLock)
             {
+                // With this false, the next read runs syncFill on the calling thread.
+                hasFilled = false;
                 // The arrays are cleared under the lock. The root categories are not cleared and
                 // stay until the next fill replaces them.
                 this._allStyles = null;
@@ -139,8 +141,6 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
             // Closing the event makes the Set in a pending background fill throw
             // ObjectDisposedException, which that fill catches.
             this._allLoadedWait.Close();
-            // With this false, the next read runs syncFill on the calling thread.
-            hasFilled = false;
         }
 
         /// <summary>
@@ -372,7 +372,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
                         {
                             try
                             {
-                                this.syncFill();
+                                lock (this._thisLock)
+                                {
+                                    this.syncFill();
+                                }
                             }
                             finally
                             {
@@ -746,9 +749,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         private void ensureFilled()
         {
             ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
-            if (!this.hasFilled)
+            lock (this._thisLock)
             {
-                this.syncFill();
+                if (!this.hasFilled)
+                {
+                    this.syncFill();
+                }
             }
         }
 
