@@ -100,9 +100,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages.Provider
 		{
 			if (args.RelatedObjectNames != null)
 			{
-				// Only "Page" and "PrecalculatedValue" trigger a reload; other invalidations leave
-				// these snapshots untouched.
+				// Only "Page", "PageItem" and "PrecalculatedValue" trigger a reload; other
+				// invalidations leave these snapshots untouched.
 				if (args.RelatedObjectNames.Contains("Page")
+					|| args.RelatedObjectNames.Contains("PageItem")
 					|| args.RelatedObjectNames.Contains("PrecalculatedValue"))
 				{
 					refill();
