@@ -31,7 +31,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 
 			if (!isPageObjectID(pageObjectID) || !doesPageContainSearchResult(pageObjectID))
 			{
-				WebPage page = _project.PageManager.GetPageByObjectIDLazy(pageObjectID);
+				WebPage page = _project.PageManager.GetPageByObjectIDLazy(isPageObjectID(pageObjectID) ? WebHelper.ExtractObjectIDString(pageObjectID, ObjectType.Page) : pageObjectID);
 
 				// With no existing page, a hidden search results page is added as the last child
 				// of the first project folder; an empty folder list would throw here.
