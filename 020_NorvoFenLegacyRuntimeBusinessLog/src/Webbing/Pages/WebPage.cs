@@ -619,6 +619,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			}
 			set
 			{
+				checkLoadMetaKeywords();
 				// A null or empty array becomes an empty set. On the next Store this deletes every
 				// keyword row the page had.
 				if (value == null || value.Length <= 0)
@@ -1667,7 +1668,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 					// The query only opens the updater on the table's schema, and rows are only
 					// added to it. No existing row is meant to be read or changed through it.
 					updater.Open(new DataCacheInformation(@"PageIndexKeyword"),
-					             @"SELECT TOP 1 1 * 
+					             @"SELECT TOP 1 * 
 							FROM [PageIndexKeyword] ");
 					foreach (string key in keywordsToBeInserted)
 						if (!string.IsNullOrEmpty(key) && key.Trim().Length > 0)
