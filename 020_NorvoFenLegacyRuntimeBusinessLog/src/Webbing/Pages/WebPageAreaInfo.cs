@@ -92,8 +92,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
             // and defaults to 0, which puts every area without it in one group.
             var retVal = _orderPosition.CompareTo(other._orderPosition);
             // UI names are only compared when both are set, so an area without a UI name never
-            // sorts ahead by an empty string. Two areas with UI names "B" and (none) fall through
-            // to Name.
+            // sorts ahead by an empty string. Of two areas with UI names "B" and (none), the one
+            // with "B" sorts first.
+            if (retVal == 0)
+                retVal = String.IsNullOrEmpty(_uiName).CompareTo(String.IsNullOrEmpty(other._uiName));
             if (retVal == 0 && (!String.IsNullOrEmpty(_uiName) && !String.IsNullOrEmpty(other._uiName)))
                 retVal = String.CompareOrdinal(_uiName, other._uiName);
             if (retVal == 0)
