@@ -129,12 +129,14 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Paragraphs {
       if (other == null)
         return -1;
       // Equal IDs mean the same column whatever the order positions, so Equals matches on ID. With
-      // different IDs the order position decides, and two columns at the same position also
-      // compare as 0 and count as equal.
+      // different IDs the order position decides, and two columns at the same position fall back
+      // to ID order.
       int compare = _id.CompareTo(other._id);
       if (compare == 0)
         return 0;
       compare = _orderPosition.CompareTo(other._orderPosition);
+      if (compare == 0)
+        compare = _id.CompareTo(other._id);
       return compare;
     }
     #endregion
