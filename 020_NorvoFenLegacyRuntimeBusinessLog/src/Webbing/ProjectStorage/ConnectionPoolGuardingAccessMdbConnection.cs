@@ -27,7 +27,16 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
             {
                 _connectionString = connectionString;
                 _connection = new OleDbConnection(connectionString.ConnectionString);
-                _connection.Open();
+                try
+                {
+                    _connection.Open();
+                }
+                catch
+                {
+                    _connection.Dispose();
+                    _connection = null;
+                    throw;
+                }
 
                 All.Add(this);
                 Trace.WriteLine(string.Format("[CPGC] Constructing connection pool guarding connection:"));
@@ -246,8 +255,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
             Trace.WriteLine(string.Format("[CPGC] DoDisposing connection pool guarding connection:"));
             Trace.WriteLine(Dump(1, false));
 
-            // Lock order here is the instance lock, then the type lock. Any other path that takes
+            // Lock order here is the type lock, then the instance lock. Any other path that takes
             // both must follow the same order.
+            lock (TypeLock)
             lock (_thisLock)
             {
                 bool lockTaken = false;
