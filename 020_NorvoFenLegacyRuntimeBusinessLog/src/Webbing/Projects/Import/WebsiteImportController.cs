@@ -625,9 +625,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import
                     {
                         // The URL is matched only when it stands between single or double quotes,
                         // so text that just mentions the address is left alone. The quotes are
-                        // consumed by the match and are not written back around the object ID.
-                        string pattern = String.Format("['\"]{0}['\"]", StringHelper.EscapeRXPattern(pageUrlReplacement.Url));
-                        htmlContent = Regex.Replace(htmlContent, pattern, StringHelper.EscapeRXReplacement(pageUrlReplacement.PageOid), RegexOptions.IgnoreCase | RegexOptions.Multiline);
+                        // captured by the match and written back around the object ID.
+                        string pattern = String.Format("(['\"]){0}(['\"])", StringHelper.EscapeRXPattern(pageUrlReplacement.Url));
+                        htmlContent = Regex.Replace(htmlContent, pattern, "${1}" + StringHelper.EscapeRXReplacement(pageUrlReplacement.PageOid) + "${2}", RegexOptions.IgnoreCase | RegexOptions.Multiline);
                     }
 
                     webArticle.Values[fieldDefinition.Name] = htmlContent;
