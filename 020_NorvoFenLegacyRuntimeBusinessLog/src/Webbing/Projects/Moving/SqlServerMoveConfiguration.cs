@@ -113,7 +113,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving
                                                      ConstraintName = DBHelper.ReadFieldString(dataRow["Constraint_name"])
                                                  };
 
-                    fkInfos.Add(fkInfo);
+                    if (!fkInfos.Exists(f => f.TableName == fkInfo.TableName && f.ConstraintName == fkInfo.ConstraintName))
+                    {
+                        fkInfos.Add(fkInfo);
+                    }
                 }
             }
 
