@@ -123,9 +123,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 							{
 								var page = _webProject.PageManager.GetPageByID(id);
 								// GetPageByID can return null, and in that case nothing is added.
-								// Either way "added" still counts the entry.
-								sub += getPagesDeepOrString(page);
-								added++;
+								// Only an entry that yields a condition is counted in "added".
+								var deep = getPagesDeepOrString(page);
+								if (deep.Length > 0)
+								{
+									sub += deep;
+									added++;
+								}
 							}
 							else
 							{
@@ -140,8 +144,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
 					sub += ") ";
 
-					// The parentheses are added to the filter only when at least one entry was
-					// processed. This avoids emitting an empty "( )".
+					// The parentheses are added to the filter only when at least one entry
+					// yielded a condition. This avoids emitting an empty "( )".
 					if (added > 0)
 					{
 						filter += sub;
@@ -265,6 +269,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Styles.FieldDefinitions
 
 		private int getCount()
 		{
+			if (_fieldDefinition == null)
+				return 0;
+
 			StringObjectDictionary values = _values;
 			string name = _fieldDefinition.Name;
 
