@@ -42,7 +42,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UrlRewriting.Generators {
 			var sb = new StringBuilder();
 
 			sb.AppendLine(string.Format("ErrorDocument 404 {0}",
-				MakeFullUrlWithoutServer(Get404Url())));
+				MakeFullUrlWithoutServer(Get404Url() ?? string.Empty)));
 
 			sb.AppendLine();
 			sb.AppendLine(@"<IfModule mod_rewrite.c>");
