@@ -61,11 +61,22 @@ namespace SolsaRel.General
     void System.IDisposable.Dispose()
     {
       release();
+      System.GC.SuppressFinalize(this);
     }
 
     ~ControlRedrawPauser()
     {
-      release();
+      // The finalizer runs on its own thread, so the release is posted to the control's UI thread.
+      if (_enabled && !_released && _parent.IsHandleCreated)
+      {
+        try
+        {
+          _parent.BeginInvoke(new System.Action(release));
+        }
+        catch (System.InvalidOperationException)
+        {
+        }
+      }
     }
 
     private void release()
