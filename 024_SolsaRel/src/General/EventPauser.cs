@@ -39,6 +39,7 @@ namespace SolsaRel.General
     void System.IDisposable.Dispose()
     {
       doDispose();
+      System.GC.SuppressFinalize(this);
     }
 
     private void doDispose()
