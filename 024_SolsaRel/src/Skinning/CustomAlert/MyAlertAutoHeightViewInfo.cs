@@ -182,9 +182,9 @@ namespace SolsaRel.Skinning.CustomAlert
         this.Info.CallMethod<string>("GetCaption")
         .Trim() != string.Empty)
       {
-        // Example: a 300-pixel client measures the caption at width 268, 16 off each side.
+        // The caption is measured at the same width as the rectangle it is drawn in.
         System.Drawing.SizeF size = this.GetField<AppearanceObject>("appearanceCaption").CalcTextSize(cache, this.Info.Caption,
-                  Owner.ClientRectangle.Width - MyLeftIndent - MyLeftIndent);
+                  GetRightTextPosition() - RightTextIndent);
         return this.CalcTextRectangle(
           this.RightTextIndent,
           topTextPosition, GetRightTextPosition() - RightTextIndent, Convert.ToInt32(size.Height));
