@@ -42,13 +42,13 @@ namespace SolsaRel.Skinning.CustomBreadCrumbEdit
                 case ObjectState.Selected:
                     color = SkinHelper.BreadCrumbNodeButtonForegroundColors.Selected;
                     break;
-                // This combined value needs its own case because the switch compares for equality.
+                // These combined values need their own case because the switch compares for equality.
                 case ObjectState.Hot | ObjectState.Pressed:
+                case ObjectState.Hot | ObjectState.Selected:
                     color = SkinHelper.BreadCrumbNodeButtonForegroundColors.HoverSelected;
                     break;
                 default:
-                    // Any state not handled above, such as Hot combined with Selected, fails here
-                    // while painting.
+                    // Any state not handled above fails here while painting.
                     throw new ArgumentOutOfRangeException();
             }
             return color;
