@@ -22,7 +22,7 @@ namespace SolsaRel.Skinning.CustomGroup
             AppearanceCaption.Font = SkinHelper.GroupBoxTitleFont;
             AppearanceCaption.Options.UseFont = true;
             CustomDrawCaption += MyGroupControl_CustomDrawCaption;
-            _enabled = Enabled;
+            _enabled = base.Enabled;
         }
 
         private static void MyGroupControl_CustomDrawCaption(object sender, GroupCaptionCustomDrawEventArgs e)
