@@ -24,8 +24,8 @@ namespace SolsaRel.Skinning.CustomHyperLinkEdit
       ViewInfo.Appearance.Font = SkinHelper.DialogSmallControlFont;
       ViewInfo.Appearance.Options.UseFont = true;
 
-      // The current font is kept but underline is masked out; all other style bits stay.
-      Properties.Appearance.Font = new Font(Properties.Appearance.Font, Properties.Appearance.Font.Style & ~FontStyle.Underline);
+      // The small dialog font is used but underline is masked out; all other style bits stay.
+      Properties.Appearance.Font = new Font(SkinHelper.DialogSmallControlFont, SkinHelper.DialogSmallControlFont.Style & ~FontStyle.Underline);
       Properties.Appearance.Options.UseFont = true;
     }
   }
