@@ -2,7 +2,7 @@ using DevExpress.XtraEditors.Drawing;
 
 namespace SolsaRel.Skinning.CustomListBox.Normal
 {
-  public class ListBoxWithoutFocusRectangleSkinItemPainter : ListBoxItemPainter
+  public class ListBoxWithoutFocusRectangleSkinItemPainter : ListBoxSkinItemPainter
   {
     protected override void DrawItemBar(ListBoxItemObjectInfoArgs e)
     {
