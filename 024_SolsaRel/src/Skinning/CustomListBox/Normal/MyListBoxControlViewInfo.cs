@@ -21,10 +21,10 @@ namespace SolsaRel.Skinning.CustomListBox.Normal
             var state = base.CalcBorderState();
 
             // Bounds is in parent coordinates, so it goes through Parent to reach screen space.
-            // The border loses its focused look whenever the pointer is outside the control, even
-            // while it holds keyboard focus.
-            if (state.HasFlag(ObjectState.Focused) && OwnerControl.Parent.RectangleToScreen(OwnerControl.Bounds).Contains(System.Windows.Forms.Control.MousePosition) == false)
-                state = state & ~ObjectState.Focused;
+            // The border loses its hover look whenever the pointer is outside the control, and keeps
+            // its focused look while it holds keyboard focus.
+            if (state.HasFlag(ObjectState.Hot) && OwnerControl.Parent.RectangleToScreen(OwnerControl.Bounds).Contains(System.Windows.Forms.Control.MousePosition) == false)
+                state = state & ~ObjectState.Hot;
 
             return state;
         }
