@@ -68,7 +68,7 @@ namespace SolsaRel.Skinning.CustomRibbon
 
       Color colorored;
       // Normal uses the item's fore colour, and other states use ribbon skin colours. Any
-      // combination not listed, such as Hot with Selected, throws.
+      // combination not listed, such as Hot with Selected, uses the colour of its strongest flag.
       switch (state)
       {
         case ObjectState.Normal:
@@ -90,7 +90,15 @@ namespace SolsaRel.Skinning.CustomRibbon
           break;
 
         default:
-          throw new ArgumentOutOfRangeException("state");
+          if ((state & ObjectState.Disabled) != 0)
+            colorored = SkinHelper.MainFormRibbonContentDisabledTextColor;
+          else if ((state & (ObjectState.Pressed | ObjectState.Selected)) != 0)
+            colorored = SkinHelper.MainFormRibbonContentPressedTextColor;
+          else if ((state & ObjectState.Hot) != 0)
+            colorored = SkinHelper.MainFormRibbonContentHoverTextColor;
+          else
+            colorored = _currentItem.Appearance.ForeColor;
+          break;
       }
 
       var attribs = ImageColorizer.GetColoredAttributes(colorored);
