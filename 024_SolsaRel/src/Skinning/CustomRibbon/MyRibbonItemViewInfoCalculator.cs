@@ -138,7 +138,7 @@ namespace SolsaRel.Skinning.CustomRibbon
 					break;
 				case ObjectState.Pressed:
 				// Flag combinations are distinct values. Any combination not listed here, such as
-				// Hot with Selected, reaches the default branch and throws.
+				// Hot with Selected, reaches the default branch, which picks a colour from its flags.
 				case ObjectState.Hot | ObjectState.Pressed:
 				case ObjectState.Selected:
 					arrowColor = SkinHelper.MainFormRibbonContentPressedTextColor;
@@ -147,7 +147,15 @@ namespace SolsaRel.Skinning.CustomRibbon
 					arrowColor = SkinHelper.MainFormRibbonContentDisabledTextColor;
 					break;
 				default:
-					throw new ArgumentOutOfRangeException("state");
+					if ((state & ObjectState.Disabled) != 0)
+						arrowColor = SkinHelper.MainFormRibbonContentDisabledTextColor;
+					else if ((state & (ObjectState.Pressed | ObjectState.Selected)) != 0)
+						arrowColor = SkinHelper.MainFormRibbonContentPressedTextColor;
+					else if ((state & ObjectState.Hot) != 0)
+						arrowColor = SkinHelper.MainFormRibbonContentHoverTextColor;
+					else
+						arrowColor = _currentItem.Appearance.ForeColor;
+					break;
 			}
 
 			var imageAttributes = ImageColorizer.GetColoredAttributes(arrowColor);
