@@ -517,6 +517,8 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
                         if (!ReferenceEquals(parentNodeA, parentNodeB))
                             MoveNode(sourceTreeNode, parentNodeB);
                         newIndex = GetNodeIndex(destinationTreeNode);
+                        if (GetNodeIndex(sourceTreeNode) > newIndex)
+                            newIndex++;
                         SetNodeIndex(sourceTreeNode, newIndex);
                         break;
                     default:
@@ -859,12 +861,13 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
         public void ClearSelection()
         {
             // start at one, because we expect at least one selected node
-            // or no selected nodes, so loop should end after max 2 iterations
+            // or no selected nodes, so loop should end once a removal no longer shrinks the selection
             // avoids endless loop on error
             for (int selectedIteration = Selection.Count + 1;
                 Selection.Count > 0 && selectedIteration > Selection.Count;
-                selectedIteration = Selection.Count)
+                )
             {
+                selectedIteration = Selection.Count;
                 Selection[0].Selected = false;
             }
         }
@@ -934,7 +937,7 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
                     if (i1.OrderPosition != myKoop)
                     {
                         i1.OrderPosition = myKoop;
-                        i1.StoreOrderPosition(null, asynchronousMode, userState);
+                        i1.StoreOrderPosition(postExecuteCallback, asynchronousMode, userState);
                     }
                     lastFoundOrderPosition = myKoop;
                 }
