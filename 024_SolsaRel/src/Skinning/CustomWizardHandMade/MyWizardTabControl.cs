@@ -180,7 +180,9 @@ namespace SolsaRel.Skinning.CustomWizardHandMade {
 					if (TabPages.Count > 0) {
 						_ignoreSelectionChange = true;
 						SelectedTabPageIndex = 0;
-						_header.Text = this.TabPages[0].Text;
+						if (_header != null) {
+							_header.Text = this.TabPages[0].Text;
+						}
 						_ignoreSelectionChange = false;
 					}
 					ResetButtons();
