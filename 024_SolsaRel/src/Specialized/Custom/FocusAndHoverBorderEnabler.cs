@@ -171,6 +171,14 @@ namespace SolsaRel.Specialized.Custom
 				_pollTimer = new Timer { Interval = 150 };
 				_pollTimer.Tick += (sender, args) =>
 				{
+					if (_borderTo != null && _borderTo.IsDisposed)
+					{
+						_pollTimer.Stop();
+						_pollTimer.Dispose();
+						_pollTimer = null;
+						return;
+					}
+
 					foreach (var control in _controls)
 					{
 						checkChangeBorderColor(control);
@@ -221,7 +229,7 @@ namespace SolsaRel.Specialized.Custom
 
 		private void checkChangeBorderColor(IFocusAndHoverBorderPollProvider control)
 		{
-			if (!_controls.Contains(control.Control))
+			if (control.Control.IsDisposed || _borderTo.IsDisposed || !_controls.Contains(control.Control))
 			{
 				return;
 			}
