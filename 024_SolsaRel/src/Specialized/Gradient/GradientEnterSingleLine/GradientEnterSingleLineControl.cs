@@ -429,7 +429,7 @@ namespace SolsaRel.Specialized.Gradient.GradientEnterSingleLine
         }
 
         [DefaultValue(true)]
-        public bool UseToolTips { get; set; }
+        public bool UseToolTips { get; set; } = true;
 
         #region Tootip-Zeug (siehe auch in GradientSelection-Control)
 
