@@ -360,6 +360,8 @@ namespace SolsaRel.Specialized.Gradient.GradientSelection.Frontend
         /// </summary>
         public void AddNewStopMark(float percentagePosition)
         {
+            if (_infos == null)
+                _infos = new List<BackendStopMarkWrapper>();
             _infos.Add(new BackendStopMarkWrapper
                            {
                                UnderlyingStopMark = new GradientStopMark
