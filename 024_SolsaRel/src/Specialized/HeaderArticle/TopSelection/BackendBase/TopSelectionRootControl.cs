@@ -158,7 +158,7 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase
         public SolsaRel.Specialized.HeaderArticle.TopSelection.Configuration.BaseHeaderItemInfo GetSelectedHeaderItem()
         {
             // This is the first item flagged Selected, or null when none is.
-            BackendHeaderItemWrapper selectedItem = _infos.FirstOrDefault(l => l.State.HasFlag(ItemState.Selected));
+            BackendHeaderItemWrapper selectedItem = _infos == null ? null : _infos.FirstOrDefault(l => l.State.HasFlag(ItemState.Selected));
             if (selectedItem != null)
                 return selectedItem.UnderlyingInfo;
 
@@ -521,7 +521,7 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase
             base.OnKeyDown(e);
 
             // Navigation needs at least two items; with zero or one, these keys are ignored.
-            if (_infos.Length > 1)
+            if (ItemCount > 1)
             {
                 if (e.KeyCode == Keys.Left)
                 {
