@@ -35,7 +35,7 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendViewInfos
 
                 // The remainder must fall inside the tile, not in the 1-pixel gap, and y must lie
                 // within the frame height, edge inclusive.
-                if ((xRestOnLayout < DimensionInfos.OneLayoutBlockWidth) &&
+                if ((xRestOnLayout >= 0 && xRestOnLayout < DimensionInfos.OneLayoutBlockWidth) &&
                     (location.Y >= 0 && location.Y <= ImageInfos.LayoutRahmenHeight))
                 {
                     hitTestResult.Layout = infos[indexOnLayout];
