@@ -433,10 +433,20 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelection
 
 		/// <summary>
 		/// Replaces the whole list rather than appending, and selects the first entry, which raises
-		/// the Changing and Changed events; a handler may cancel it and leave the old index.
+		/// the Changing and Changed events; a handler may cancel it and leave nothing selected.
 		/// </summary>
 		public void AddVariants(params BaseImageSelectionInfo[] baseImageSelection)
 			{
+			foreach (var oldSelection in _variants)
+				{
+				if (oldSelection.TakeImageOwnership && oldSelection.Image != null && (baseImageSelection == null || Array.IndexOf(baseImageSelection, oldSelection) < 0))
+					{
+					var image = oldSelection.Image;
+					oldSelection.Image = null;
+					image.Dispose();
+					}
+				}
+			_activeVariantIndex = -1;
 			_variants.Clear();
 			if (baseImageSelection != null && baseImageSelection.Length > 0)
 				_variants.AddRange(baseImageSelection);
