@@ -128,9 +128,9 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
             {
                 var unique = e.Data.GetData(typeof(String)) as String;
 
-                // Dropping an item onto itself, or data that carries no text, leaves the order
-                // unchanged.
-                if (!String.IsNullOrEmpty(unique) && unique != hitInfo.Layout.Unique)
+                // Dropping an item onto itself, data that carries no text, or a drag that did not
+                // start here leaves the order unchanged.
+                if (_draggingItem != null && !String.IsNullOrEmpty(unique) && unique != hitInfo.Layout.Unique)
                 {
                     Rectangle hitItemRect = OneCombinedItemViewInfo.GetHitItemRect(hitInfo.Layout);
                     Point pointLeftTop = _owner.PointToClient(new Point(e.X, e.Y));
@@ -205,7 +205,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
 
                 // Entering with this control's own dragged item gives None. NotifyDragOver sets
                 // the effect again on every move.
-                e.Effect = !String.IsNullOrEmpty(unique) && unique == _draggingItem.Unique
+                e.Effect = !String.IsNullOrEmpty(unique) && _draggingItem != null && unique == _draggingItem.Unique
                                ? DragDropEffects.None
                                : DragDropEffects.Copy;
 
@@ -228,14 +228,14 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
                 if (!String.IsNullOrEmpty(unique) && unique == hitInfo.Layout.Unique)
                 {
                     e.Effect = DragDropEffects.None;
-                    _draggingItem.DragState = DragState.OverMyself;
+                    if (_draggingItem != null) _draggingItem.DragState = DragState.OverMyself;
                     DragIndicatorInformation.ShowIndicatorBesideItem = null;
                     DragIndicatorInformation.DragIndicatorVisible = false;
                 }
                 else
                 {
                     e.Effect = DragDropEffects.Copy;
-                    _draggingItem.DragState = DragState.OverAllowedDropOther;
+                    if (_draggingItem != null) _draggingItem.DragState = DragState.OverAllowedDropOther;
                     DragIndicatorInformation.ShowIndicatorBesideItem = hitInfo.Layout;
                     DragIndicatorInformation.DragIndicatorVisible = true;
 
@@ -281,9 +281,10 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
             if (_owner.AllowDragAndDrop)
             {
                 // Leaving keeps OverMyself; any other state falls back to None.
-                _draggingItem.DragState = _draggingItem.DragState == DragState.OverMyself
-                                              ? DragState.OverMyself
-                                              : DragState.None;
+                if (_draggingItem != null)
+                    _draggingItem.DragState = _draggingItem.DragState == DragState.OverMyself
+                                                  ? DragState.OverMyself
+                                                  : DragState.None;
                 DragIndicatorInformation.DragIndicatorVisible = false;
             }
         }
