@@ -47,8 +47,13 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
         /// </summary>
         public void RemoveSelection()
         {
-            // Only the tracked references are cleared. The items' Selected flag and the painted
-            // state are not touched here.
+            // The current item's Selected flag is cleared and its area repainted, then the tracked
+            // references are cleared.
+            if (_currentSelectedLayout != null)
+            {
+                _currentSelectedLayout.State &= ~ItemState.Selected;
+                _owner.Invalidate(calcDrawRectangle(_currentSelectedLayout));
+            }
             _previousSelectedLayout = null;
             _currentSelectedLayout = null;
         }
