@@ -19,6 +19,8 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
         public static IEnumerable<Int32> GetCombinedItemIndexesInRect(Rectangle rectangle, Int32 itemCount)
         {
             var indexes = new List<int>();
+            if (itemCount <= 0)
+                return indexes.ToArray();
 
             var xStart = getCombinedItemIndexAtX(rectangle.Left);
             var xEnd = getCombinedItemIndexAtX(rectangle.Right);
