@@ -61,10 +61,12 @@ namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Backe
 		/// </summary>
 		public void RemoveSelection()
 		{
-			// This only drops the references. The Selected flag on the wrappers and what is drawn
-			// stay as they are, and no event is raised.
-			_previousSelectedLayout = null;
+			// This clears the Selected flag on the wrapper and repaints it. No Changing or Changed
+			// event is raised.
+			_previousSelectedLayout = _currentSelectedLayout;
 			_currentSelectedLayout = null;
+			handleSelectedChanged();
+			_previousSelectedLayout = null;
 		}
 
 		#endregion
