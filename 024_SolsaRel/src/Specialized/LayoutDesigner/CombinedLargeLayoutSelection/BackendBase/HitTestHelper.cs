@@ -12,6 +12,9 @@ namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Backe
         /// </summary>
         public static IEnumerable<int> GetCombinedItemIndexesInRect(Rectangle rectangle, int itemCount) {
             var idxes = new List<int>();
+            if (itemCount <= 0) {
+                return idxes.ToArray();
+            }
 
 			// Right is one past the last pixel, so a region ending exactly where an item starts
 			// also includes that item. Indexes left of the strip clamp to 0, and indexes past the
