@@ -139,8 +139,13 @@ namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Backe
 		{
 			// Arrow, Home and End keys are normally treated as dialog navigation keys and may
 			// never reach KeyDown. Routing every command key through OnKeyDown here lets the strip
-			// see them, and calling base afterwards keeps normal command processing.
-			OnKeyDown(new KeyEventArgs(keyData));
+			// see them; keys the strip handles stop here, and others go on to base processing.
+			var keyArgs = new KeyEventArgs(keyData);
+			OnKeyDown(keyArgs);
+			if ( keyArgs.Handled )
+			{
+				return true;
+			}
 			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
