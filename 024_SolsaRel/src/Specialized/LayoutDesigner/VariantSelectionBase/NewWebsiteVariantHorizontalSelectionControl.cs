@@ -523,7 +523,7 @@ namespace SolsaRel.Specialized.LayoutDesigner.VariantSelectionBase
         protected override void OnPaintBackground(PaintEventArgs e)
             {
             base.OnPaintBackground(e);
-            e.Graphics.FillRectangle(SkinHelper.GetUntranslatedBrush(MyBackgroundColor), Bounds);
+            e.Graphics.FillRectangle(SkinHelper.GetUntranslatedBrush(MyBackgroundColor), ClientRectangle);
             }
 
         [Browsable(false)]
