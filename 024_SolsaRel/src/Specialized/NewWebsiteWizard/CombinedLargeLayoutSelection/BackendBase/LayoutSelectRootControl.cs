@@ -86,7 +86,11 @@ namespace SolsaRel.Specialized.NewWebsiteWizard.CombinedLargeLayoutSelection.Bac
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            OnKeyDown(new KeyEventArgs(keyData));
+            var keyArgs = new KeyEventArgs(keyData);
+            OnKeyDown(keyArgs);
+            if (keyArgs.Handled)
+                return true;
+
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
