@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Transitions;
@@ -18,6 +19,7 @@ namespace SolsaRel.Specialized.NotifyBar
 	public sealed class NotifyBarController
 	{
 		private static readonly object Unique = new object();
+		private static readonly HashSet<GeneralNotifyBar> closingBars = new HashSet<GeneralNotifyBar>();
 		/// <summary>
 		/// Spacing scales with bar height. FinalHeight 42 gives 14 here and 7 for distanceSmall.
 		/// </summary>
@@ -206,7 +208,7 @@ namespace SolsaRel.Specialized.NotifyBar
 		private static void unPositionBar(GeneralNotifyBar bar, NotifyBarLocationInformation info)
 		{
 			// Once the bar has been removed its Parent is null, so closing it again does nothing.
-			if (bar != null && bar.Parent!=null && bar.Parent.Controls.Contains(bar) && bar.IsHandleCreated)
+			if (bar != null && bar.Parent!=null && bar.Parent.Controls.Contains(bar) && bar.IsHandleCreated && closingBars.Add(bar))
 			{
 				if (info.AnimateOutDuration > TimeSpan.Zero)
 				{
@@ -237,6 +239,7 @@ namespace SolsaRel.Specialized.NotifyBar
 
 		private static void doUnPositionBar(GeneralNotifyBar bar, NotifyBarLocationInformation info)
 		{
+			closingBars.Remove(bar);
 			// Branches on the same condition positionBar used to create the panel. Disposing the
 			// panel also disposes the bar inside it.
 			if (info.AnimateIntoDuration>TimeSpan.Zero)
