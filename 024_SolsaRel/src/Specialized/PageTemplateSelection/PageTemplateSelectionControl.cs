@@ -280,9 +280,12 @@ namespace SolsaRel.Specialized.PageTemplateSelection
         private void button_CheckedChanged(object sender, EventArgs e)
         {
             var ctrl = (PageTemplateButton)sender;
-            // This fires for the button being unchecked as well as the one being checked, so
-            // SelectedIndex is set, and the change event raised, more than once per click.
+            // This fires for the button being unchecked as well as the one being checked; only
+            // a newly checked button that differs from the current selection sets SelectedIndex.
             int index = ((ButtonTagInfo)ctrl.Tag).Index;
+
+            if (!ctrl.Checked || index == _selectedIndex)
+                return;
 
             SelectedIndex = index;
         }
