@@ -79,7 +79,7 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase {
         public void NotifyDragDrop(DragEventArgs e, HitTestResult hitInfo, ref BackendTabItemWrapper[] infos) {
             if(hitInfo.Layout != null) {
                 string draggedUnique = e.Data.GetData(typeof(string)) as string;
-                if(!string.IsNullOrEmpty(draggedUnique) && draggedUnique != hitInfo.Layout.Unique) {
+                if(_draggingItem != null && !string.IsNullOrEmpty(draggedUnique) && draggedUnique != hitInfo.Layout.Unique) {
                     Rectangle hittedRect = OneCombinedItemViewInfo.GetHitItemRect(hitInfo.Layout);
                     Point clientPoint = _owner.PointToClient(new Point(e.X, e.Y));
                     int leftdistance = clientPoint.X - hittedRect.Left;
@@ -125,7 +125,7 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase {
         public void NotifyDragEnter(DragEventArgs e, HitTestResult hitInfo) {
             if(hitInfo.Layout != null) {
                 string draggedUnique = e.Data.GetData(typeof(string)) as string;
-                e.Effect = (!string.IsNullOrEmpty(draggedUnique) && draggedUnique == _draggingItem.Unique)
+                e.Effect = (!string.IsNullOrEmpty(draggedUnique) && _draggingItem != null && draggedUnique == _draggingItem.Unique)
                                ? DragDropEffects.None
                                : DragDropEffects.Copy;
                 _owner.Refresh();
@@ -137,12 +137,14 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase {
                 string draggedUnique = e.Data.GetData(typeof(string)) as string;
                 if(!string.IsNullOrEmpty(draggedUnique) && draggedUnique == hitInfo.Layout.Unique) {
                     e.Effect = DragDropEffects.None;
-                    _draggingItem.DragState = DragState.OverMyself;
+                    if(_draggingItem != null)
+                        _draggingItem.DragState = DragState.OverMyself;
                     DragIndicatorInformation.ShowIndicatorBesideItem = null;
                     DragIndicatorInformation.DragIndicatorVisible = false;
                 } else {
                     e.Effect = DragDropEffects.Copy;
-                    _draggingItem.DragState = DragState.OverAllowedDropOther;
+                    if(_draggingItem != null)
+                        _draggingItem.DragState = DragState.OverAllowedDropOther;
 
                     DragIndicatorInformation.ShowIndicatorBesideItem = hitInfo.Layout;
                     DragIndicatorInformation.DragIndicatorVisible = true;
@@ -168,9 +170,10 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase {
 
         public void NotifyDragLeave() {
             // OverMyself is kept; any other state falls back to Normal.
-            _draggingItem.DragState = _draggingItem.DragState == DragState.OverMyself
-                                          ? DragState.OverMyself
-                                          : DragState.Normal;
+            if(_draggingItem != null)
+                _draggingItem.DragState = _draggingItem.DragState == DragState.OverMyself
+                                              ? DragState.OverMyself
+                                              : DragState.Normal;
             DragIndicatorInformation.DragIndicatorVisible = false;
         }
     }
