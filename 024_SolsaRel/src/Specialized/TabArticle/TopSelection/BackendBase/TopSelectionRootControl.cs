@@ -256,6 +256,11 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
         /// </summary>
         public BaseTabItemInfo GetSelectedHeaderItem()
         {
+            if (this._infos == null)
+            {
+                return null;
+            }
+
             BackendTabItemWrapper result = this._infos
                 .FirstOrDefault(l => l.State.HasFlag(ItemState.Selected));
 
@@ -437,20 +442,20 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
             // imn neuer Writing-Mode besteht ein Item aus Plus, Label und zwei Trennlinien.
             // dazu kommen die vertikalen Abstände:
             Width = (Width + DimensionInfos.OneLayoutBlockWidth
-                        + ((this._infos.Length > 0) ? 12 : 0));
+                        + ((this.ItemCount > 0) ? 12 : 0));
 
             BackendTabItemWrapper newInfo =
                 new BackendTabItemWrapper()
                 {
                     UnderlyingInfo = info,
-                    Index = this._infos.Length,
+                    Index = this.ItemCount,
                     State = ItemState.None,
                     Tag = null
                 };
 
             // The new item goes at the end with Index equal to the old length and starts
             // unselected.
-            var _list = this._infos.ToList();
+            var _list = (this._infos ?? new BackendTabItemWrapper[0]).ToList();
             _list.Add(newInfo);
             this._infos = _list.ToArray();
 
