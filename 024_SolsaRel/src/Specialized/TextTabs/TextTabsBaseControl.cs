@@ -235,7 +235,11 @@ namespace SolsaRel.Specialized.TextTabs
 			var senderButton = (TextTabButton)sender;
 			int senderButtonIndex = ((ButtonTagInfo)senderButton.Tag).Index;
 
-			SelectedIndex = senderButtonIndex;
+			if (!senderButton.Checked)
+				return;
+
+			if (_selectedIndex != senderButtonIndex)
+				SelectedIndex = senderButtonIndex;
 
 			// If CheckedFont is null, the button fonts are never changed.
 			if (Dimensions.CheckedFont == null)
