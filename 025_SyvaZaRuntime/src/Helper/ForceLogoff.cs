@@ -51,7 +51,7 @@ namespace SyvaZa.Runtime.Helper {
   /// The gaps in numbering are deliberate, so new members must not reuse the skipped values.
   /// </summary>
   internal enum LoginType {
-    [UsedImplicitly] NetworkClearText = 0,
+    [UsedImplicitly] NetworkClearText = 8,
     [UsedImplicitly] Interactive = 2,
     [UsedImplicitly] Network = 3,
     [UsedImplicitly] Batch = 4,
