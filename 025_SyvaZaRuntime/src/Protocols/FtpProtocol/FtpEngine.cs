@@ -741,13 +741,14 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
                         // remove the folder regardless of wether it is empty or not, if it exists.
                         if (exists)
                         {
-                            // Deletes the folder with all its contents; only the exact path is
-                            // dropped from the cache, so cached subfolders stay listed.
+                            // Deletes the folder with all its contents; the whole cache is then
+                            // cleared, so cached subfolders are re-checked by later uploads.
                             _ftp.Delete(captureRemoteFolderPath, TraversalMode.Recursive);
                             if (_ensuredExistingPaths.Contains(captureRemoteFolderPath))
                             {
                                 _ensuredExistingPaths.Remove(captureRemoteFolderPath);
                             }
+                            _ensuredExistingPaths.Clear();
                         }
                     });
             }
