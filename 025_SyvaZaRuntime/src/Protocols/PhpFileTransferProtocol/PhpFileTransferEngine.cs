@@ -306,7 +306,7 @@ namespace SyvaZa.Runtime.Protocols.PhpFileTransferProtocol
 						{
 							RelativeFolderPath = folderName,
 							SearchPattern = fileName,
-							Recursive = true
+							Recursive = false
 						});
 
 				// iterate remote files
