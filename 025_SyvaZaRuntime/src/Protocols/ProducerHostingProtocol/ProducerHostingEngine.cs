@@ -291,7 +291,7 @@ namespace SyvaZa.Runtime.Protocols.ProducerHostingProtocol
 					_hosting.GetRemoteFiles(
 						folderName,
 						fileName,
-						true);
+						false);
 
 				// iterate remote files
 				foreach (var remoteFileInfo in remoteFileInfos)
