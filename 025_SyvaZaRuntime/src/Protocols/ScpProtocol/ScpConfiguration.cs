@@ -21,19 +21,19 @@ namespace SyvaZa.Runtime.Protocols.ScpProtocol
 		}
 
 		/// <summary>
-		/// We can remove files.
+		/// We cannot remove files.
 		/// </summary>
 		public override bool SupportsFileRemovalExecution
 		{
-			get { return true; }
+			get { return false; }
 		}
 
 		/// <summary>
-		/// We can remove folders.
+		/// We cannot remove folders.
 		/// </summary>
 		public override bool SupportsFolderRemovalExecution
 		{
-			get { return true; }
+			get { return false; }
 		}
 
 		/// <summary>
