@@ -426,6 +426,7 @@ namespace SyvaZa.Runtime.Protocols.SftpProtocol
 					if (folderItems.Count <= 0)
 					{
 						this._sftp.RemoveDirectory(folderPath);
+						this._ensuredExistingPaths.Remove(folderPath);
 					}
 				});
 				return;
