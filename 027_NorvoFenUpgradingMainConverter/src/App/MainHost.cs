@@ -94,7 +94,7 @@ namespace NorvoFen.Upgrading.MainConverter.App
 			_initialized = true;
 
 			// Config-Datei zuweisen für LogCentral
-			BindExceptions(false);
+			BindExceptions(fromClientLibrary);
 			// Handlers bound before logging is set up send any setup error to the same handler.
 			// The config path hook must be added before ConfigureLogging reads it.
 			LogCentral.FindConfigurationFilePath += sender => Assembly.GetExecutingAssembly().Location + ".config";
@@ -333,7 +333,7 @@ namespace NorvoFen.Upgrading.MainConverter.App
 					MyMessageBox.MessageBoxShow(new MyMessageBoxInformation
 					                            {
 				                            		Owner = GetIntelligentActiveForm(),
-					                            	Text = NorvoFen.RuntimeBase.Sys.ExceptionHelper.CleanupSoapExceptionMessage(innerException),
+					                            	Text = NorvoFen.RuntimeBase.Sys.ExceptionHelper.CleanupSoapExceptionMessage(e),
 					                            	Caption = RuntimeBaseConfiguration.ApplicationTitle,
 					                            	Buttons = MessageBoxButtons.OK,
 					                            	Icon = MessageBoxIcon.Stop
