@@ -53,8 +53,8 @@ namespace NorvoFen.Upgrading.MainConverter.Upgrading.Legacy
 			this._result.Infos = getResultInfos(result);
 			this._result.WantBuild = getResultWantBuild(result);
 			this._result.WantRebuild = getResultWantRebuild(result);
-			this._result.TemporaryFolderPath = result.TemporaryFolderPath;
-			this._result.TemporaryProjectOnErrorFolderPath = result.TemporaryProjectOnErrorFolderPath;
+			this._result.TemporaryFolderPath = result != null ? result.TemporaryFolderPath : null;
+			this._result.TemporaryProjectOnErrorFolderPath = result != null ? result.TemporaryProjectOnErrorFolderPath : null;
 			// The log files are attached whether or not the upgrade reported errors.
 			this._result.AdditionalFilesToSendDuringProjectReporting = MainHost.GetLogFiles();
 			// Exceptions already on the caller's result are kept and placed after the ones from
