@@ -57,6 +57,7 @@ namespace NorvoFen.RuntimeBase.Sys
 
             // Backslashes become slashes before encoding, so they are never escaped to %5C.
             url = url.Replace("\\", "/");
+            url = url.Replace("%", "%25");
 
             url = url.UrlEncode(UrlEncoding.BlankOnly, Encoding.UTF8);
 
