@@ -92,9 +92,9 @@ public static class ProducerUrlHelper
     public static string RemoveRandom(string content)
     {
         // The regex strips every "?rnd=" or "&rnd=" with its digits, anywhere in the content;
-        // removing a leading "?rnd=" leaves any following "&" parameters without a '?'.
+        // a "?" is kept when further parameters follow.
         if (content?.Contains("rnd=") == true)
-            content = Regex.Replace(content, "[?&]rnd=[0-9]*", string.Empty);
+            content = Regex.Replace(Regex.Replace(content, @"\?rnd=[0-9]*&", "?"), "[?&]rnd=[0-9]*", string.Empty);
         return content ?? string.Empty;
     }
 
