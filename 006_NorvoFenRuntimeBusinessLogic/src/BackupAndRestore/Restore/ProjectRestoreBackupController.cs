@@ -73,7 +73,8 @@ namespace NorvoFen.RuntimeBusinessLogic.BackupAndRestore.Restore
 					foreach (var entry in archive.Entries)
 					{
 						CancelHelper.CheckThrowCancel(progress);
-						if (string.IsNullOrEmpty(entry.Name))
+						// An entry with a parent-folder segment would be written outside the new folder.
+						if (string.IsNullOrEmpty(entry.Name) || entry.FullName.Split('\\', '/').Contains(".."))
 						{
 							continue;
 						}
