@@ -20,7 +20,7 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 		private static void cachePermissions(string folderPath, bool has)
 		{
 			folderPath = normalizeFolderPath(folderPath);
-			WritePermissionsCache[folderPath] = has;
+			lock (WritePermissionsCache) WritePermissionsCache[folderPath] = has;
 		}
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace NorvoFen.RuntimeBusinessLogic.FolderStorages
 		private static bool hasCachePermission(string folderPath, out bool has)
 		{
 			folderPath = normalizeFolderPath(folderPath);
-			return WritePermissionsCache.TryGetValue(folderPath, out has) && has;
+			lock (WritePermissionsCache) return WritePermissionsCache.TryGetValue(folderPath, out has) && has;
 		}
 
 		/// <summary>
