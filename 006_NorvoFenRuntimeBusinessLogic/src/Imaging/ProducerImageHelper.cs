@@ -86,7 +86,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
             using (var stream = new FileStream(
                 ZlpIOHelper.CreateFileHandle(
                     filePath,
-                    CreationDisposition.OpenAlways,
+                    CreationDisposition.OpenExisting,
                     ZetaLongPaths.Native.FileAccess.GenericRead,
                     ZetaLongPaths.Native.FileShare.Read),
                 System.IO.FileAccess.Read))
