@@ -175,8 +175,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
         return null;
       }
 
-      // Captures the token between "url(" and ")" without the surrounding whitespace.
-      const string pattern = @"url\s*\(\s*([^\)\s]+)\s*\)";
+      // Captures the token between "url(" and ")" without the surrounding whitespace or quotes.
+      const string pattern = @"url\s*\(\s*['""]?([^\)\s'""]+)['""]?\s*\)";
 
       var matches = Regex.Matches(
         styleValue,
@@ -234,7 +234,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
       // "/css/a.css" and "css/a.css" both become the base plus "css/a.css".
       string outerHttpBase = baseUrl.TrimEnd('/') + '/';
       const string importSectionStyleLinksPattern =
-        @"<style.*?>.*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+).*?</style>";
+        @"<style.*?>(?:(?:(?!</style>).)*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+))+.*?</style>";
 
       var matches = Regex.Matches(
         html,
@@ -249,9 +249,9 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
         var links = new Hashtable();
         foreach (Match m in matches)
         {
-          if (m.Groups.Count > 1)
+          foreach (Capture c in m.Groups[1].Captures)
           {
-            var matchedLink = m.Groups[1].Value;
+            var matchedLink = c.Value;
             if (!IsAbsoluteUrl(matchedLink))
             {
               var absolutizedLink = matchedLink.Trim();
