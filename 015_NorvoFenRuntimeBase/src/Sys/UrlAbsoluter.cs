@@ -282,10 +282,9 @@ namespace NorvoFen.RuntimeBase.Sys
             // Same trailing-slash rule as MakeUrlsAbsolute, so a second slash never appears.
             baseUrl = baseUrl.TrimEnd('/') + "/";
 
-            // Finds only the first @import in each style block, because the trailing ".*?</style>"
-            // consumes the rest of the block.
+            // Each @import of a style block is one capture of group 1.
             MatchCollection matches = Regex.Matches(html,
-                @"<style.*?>.*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+).*?</style>",
+                @"<style.*?>(?:(?:(?!</style>).)*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+))+.*?</style>",
                 RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (matches.Count > 0)
             {
@@ -293,9 +292,9 @@ namespace NorvoFen.RuntimeBase.Sys
 
                 foreach (Match match in matches)
                 {
-                    if (match.Groups.Count > 1)
+                    foreach (Capture capture in match.Groups[1].Captures)
                     {
-                        string group = match.Groups[1].Value;
+                        string group = capture.Value;
 
                         if (!IsAbsoluteUrl(group))
                         {
