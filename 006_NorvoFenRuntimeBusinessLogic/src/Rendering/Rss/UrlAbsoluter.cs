@@ -219,16 +219,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Rss
             string baseUrlEndSlash = baseUrl.TrimEnd('/') + '/';
 
             //case-insensitive search for @import... in a style field.
-            MatchCollection importUrlRelativeMatches = Regex.Matches(html, @"<style.*?>.*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+).*?</style>",
+            MatchCollection importUrlRelativeMatches = Regex.Matches(html, @"<style.*?>(?:(?:(?!</style>).)*?@import\s*(?:url)?\s*[\('""]+\s*([^\s\);'""]+))+.*?</style>",
                             RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (importUrlRelativeMatches.Count > 0)
             {
                 Hashtable measuredLinks = new Hashtable();
                 foreach (Match importRelMt in importUrlRelativeMatches)
                 {
-                    if (importRelMt.Groups.Count > 1)
+                    foreach (Capture importCapture in importRelMt.Groups[1].Captures)
                     {
-                        string oldLink = importRelMt.Groups[1].Value;
+                        string oldLink = importCapture.Value;
                         if (!isAbsoluteUrl(oldLink))
                         {
                             string newLink = oldLink.Trim();
