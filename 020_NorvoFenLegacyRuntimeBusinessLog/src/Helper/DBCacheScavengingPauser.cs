@@ -42,6 +42,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Helper
 					// (enable and a project). The Exit there matches this Enter.
 					Monitor.Enter(TemplateProject.TemplateSyncAccessLock);
 				}
+				try {
 				_enable	=enable;
 				if (_enable) {
 					_host			= host;
@@ -87,6 +88,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Helper
 						}
 					}
 				}
+				} catch {
+					// A failing step undoes the ones before it and releases the lock on this thread.
+					GC.SuppressFinalize(this);
+					doDispose();
+					throw;
+				}
 			}
 
 		#endregion Constructors 
@@ -114,7 +121,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Helper
 			{
 				if (_enable) {
 					try {
-						if ((_webProject != null) && _closeWebProject) {
+						if ((_webProject != null) && _closeWebProject && (_connectionStringsToOpen != null)) {
 							foreach (var sc in _connectionStringsToOpen) {
 								ConnectionPoolGuardingAccessMdbConnection.OpenAllSimilar(sc);
 							}
