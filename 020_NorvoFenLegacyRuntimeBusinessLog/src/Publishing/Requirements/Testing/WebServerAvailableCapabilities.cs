@@ -58,11 +58,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Requirements.Testing
                 foreach (var item in items)
                 {
                     var num = 0;
-                    // Parts that are not plain integers are dropped, e.g. "5.4.16-ubuntu" becomes
-                    // "5.4".
-                    if (int.TryParse(item, out num))
+                    // Each part keeps its leading digits, e.g. "5.4.16-ubuntu" becomes "5.4.16".
+                    if (int.TryParse(new string(item.TakeWhile(char.IsDigit).ToArray()), out num))
                     {
-                        list.Add(item);
+                        list.Add(num.ToString());
                     }
                 }
                 // Dropping parts may leave fewer than two, e.g. "7.x" leaves "7", which gives 0.0.
