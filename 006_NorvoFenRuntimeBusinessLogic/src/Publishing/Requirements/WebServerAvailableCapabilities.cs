@@ -24,8 +24,8 @@ public sealed class WebServerAvailableCapabilities
     }
 
     /// <summary>
-    /// Keeps only the purely numeric dot parts of the raw text, so "8.1.2-ubuntu" gives 8.1,
-    /// because the third part fails to parse. If fewer than two numeric parts are found, or the
+    /// Keeps the leading digits of each dot part of the raw text, so "8.1.2-ubuntu" gives 8.1.2;
+    /// a part without them is dropped. If fewer than two numeric parts are found, or the
     /// text is missing, the result is 0.0, which the version checks treat as below any real
     /// minimum.
     /// </summary>
@@ -39,9 +39,9 @@ public sealed class WebServerAvailableCapabilities
                 string[] array = PhpServerVersionRaw.Split('.');
                 foreach (string text in array)
                 {
-                    if (int.TryParse(text, out var _))
+                    if (int.TryParse(new string(text.TakeWhile(char.IsDigit).ToArray()), out var number))
                     {
-                        list.Add(text);
+                        list.Add(number.ToString());
                     }
                 }
                 if (list.Count < 2)
