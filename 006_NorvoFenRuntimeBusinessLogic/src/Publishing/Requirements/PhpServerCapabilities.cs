@@ -28,9 +28,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements
 
 
         /// <summary>
-        /// Keeps only the dot-separated parts that parse as integers. For example, "5.4.45-0"
-        /// becomes 5.4, because "45-0" is dropped. Returns 0.0 when fewer than two numeric parts
-        /// remain.
+        /// Keeps the leading digits of each dot-separated part. For example, "5.4.45-0" becomes
+        /// 5.4.45. Returns 0.0 when fewer than two numeric parts remain.
         /// </summary>
         public Version NumericPhpServerVersion
         {
@@ -44,8 +43,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Publishing.Requirements
                 foreach (string part in PhpServerVersion.Split('.'))
                 {
                     int i;
-                    if (int.TryParse(part, out i))
-                        parts.Add(part);
+                    if (int.TryParse(new string(part.TakeWhile(char.IsDigit).ToArray()), out i))
+                        parts.Add(i.ToString());
                 }
                 if (parts.Count < 2)
                     return new Version();
