@@ -125,6 +125,19 @@ namespace NorvoFen.Tests.LegacyRuntimeBase
             Assert.Equal("New.png", ProducerFileHelper.GenerateUniqueDstFilePath(new ZlpFileInfo("/x/Logo.png"), folder, "New.png").Name);
         }
 
+        // As 020's rendering makes a page's links absolute and its publishing drops the random parameter again.
+        [Fact]
+        public void UrlHelpersKeepTheQueryThePercentSignAndQuotedOrImportedLinks()
+        {
+            Assert.Equal("page.php?a=1", ProducerUrlHelper.RemoveRandom("page.php?rnd=123&a=1"));
+            Assert.Equal("/tmp/100%41.html", "/tmp/100%41.html".ConvertFilePathToFileUrl().ConvertFileUrlToFilePath());
+
+            var html = UrlAbsoluter.MakeUrlsAbsolute("<html><head><style>@import url(a.css); @import url(b.css);</style></head>" +
+                "<body><div style=\"background:url('img/c.png')\">x</div></body></html>", "http://example.com/");
+            Assert.Contains("@import url(http://example.com/a.css); @import url(http://example.com/b.css);", html);
+            Assert.Contains("url('http://example.com/img/c.png')", html);
+        }
+
         [Fact]
         public void UsageStatisticsAreWrittenWhenTheProgramFinishes()
         {
