@@ -146,6 +146,13 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.NotNull(test.FailedError);
         }
 
+        // As the PHP check reads the version a Debian or Ubuntu server reports.
+        [Fact]
+        public void PhpVersionWithADistributionSuffixKeepsItsLastPart()
+        {
+            Assert.Equal(new Version(5, 3, 1), new PhpServerCapabilities { PhpServerVersion = "5.3.1-9~lucid0" }.NumericPhpServerVersion);
+        }
+
         private sealed class SilentRenderGui : IRenderGui
         {
             public int PageCount { set { } }
