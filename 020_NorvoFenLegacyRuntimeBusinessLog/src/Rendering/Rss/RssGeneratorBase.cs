@@ -61,7 +61,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss
         {
             get
             {
-                StoreInformation storeinfo = StoreInformation;
+                StoreInformation storeinfo = StoreInformation.Clone();
                 // A path needs one concrete flavour, so AllFlavors is replaced before the output
                 // path is resolved.
                 if (storeinfo.OutputFlavor == OutputFlavor.AllFlavors)
