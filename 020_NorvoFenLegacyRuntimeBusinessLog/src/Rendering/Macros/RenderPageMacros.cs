@@ -73,7 +73,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                     }
                     else
                     {
-                        string macroArgument = gs[2].Value;
+                        // The argument group keeps the quotes around it, which DateTime.ToString
+                        // would treat as literal delimiters and the template link lookup would
+                        // not find, so they are removed first.
+                        string macroArgument = gs[2].Value.Trim('\'');
                         // With an argument, only last_change and url_absolute are handled; any
                         // other name leaves the replacement null.
                         if (macro == "last_change")
@@ -81,9 +84,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                             DateTime date = WebPage.ModifyDate;
                             // The argument is a .NET date format, so "yyyy-MM-dd" gives e.g.
                             // "2024-03-05" rather than the short date string.
-                            // The argument group keeps the quotes around it, which DateTime.ToString
-                            // would treat as literal delimiters, so they are removed first.
-                            rplacement = date.ToString(macroArgument.Trim('\''));
+                            rplacement = date.ToString(macroArgument);
                             rplacement = rplacement.Trim('\'');
                         }
                         else if (macro == "url_absolute")
