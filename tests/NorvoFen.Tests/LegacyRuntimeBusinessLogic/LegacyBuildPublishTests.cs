@@ -11,6 +11,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss;
+using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Sitemaps;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
@@ -54,14 +55,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             pg.SetAttribute("rss_dummy_areagrid_template_name", "Main");
             // The system date macro with a quoted format, as templates write it.
             var template = Path.Combine(_folder, "Test", "templates", "default.html");
-            File.WriteAllText(template, File.ReadAllText(template).Replace("</body>", "<p>#system(date,'yyyy')</p></body>"));
+            File.WriteAllText(template, File.ReadAllText(template).Replace("</body>", "<p>#system(date,'yyyy')</p><p>#page(url_absolute,'Main')</p></body>"));
             new FullRebuildAllController(host, project, OutputFlavor.OutputFlavor).Run(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
 
             var html = File.ReadAllText(Path.Combine(_folder, "Test", "Output", "index.html"));
             Assert.Contains("<title>Home</title>", html);
             Assert.Contains("<p>" + DateTime.Now.Year + "</p>", html);
+            Assert.Contains("<p>/index.html</p>", html);
             Assert.Contains("Hello legacy world.", html);
             Assert.Contains("&lt;div class=\"article\"&gt;Hello legacy world.&lt;/div&gt;", File.ReadAllText(Path.Combine(_folder, "Test", "Output", "feed.xml")));
+            // With all flavours, a feed's and a sitemap's link and file URL come out alike.
+            var all = new StoreInformation(OutputFlavor.AllFlavors);
+            var feed = new RssGeneratorBase(project, pg, all, project.SettingsTemplateLink.PrimaryTemplateLink.GetTemplateProject()).GetFeedInfo(pg);
+            Assert.Equal(feed.RssFileUrl, feed.RssFeedUrl);
+            var sitemap = new SitemapGeneratorBase(project, pg, all, project.SettingsTemplateLink.PrimaryTemplateLink.GetTemplateProject()).GetSitemapInfo(pg);
+            Assert.Equal(sitemap.SitemapFileUrl, sitemap.SitemapUrl);
         }
     
         /// <summary>
