@@ -70,15 +70,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.PageHeadlineC
 		{
 			// The match is only traced for diagnostics; the replacement below uses the same
 			// pattern.
-			Match m1 = Regex.Match(content, @"<\$\s+if.+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", RegexOptions.IgnoreCase);
+			Match m1 = Regex.Match(content, @"<\$\s+if(?:(?!\$>).)+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", RegexOptions.IgnoreCase);
 			if (m1.Success)
 			{
 				Trace.TraceInformation(m1.Value);
 			}
 
-			// Lazy matching removes each if-block up to its nearest end-if; without
-			// RegexOptions.Singleline "." skips newlines, so only blocks on one line are removed.
-			string ret = Regex.Replace(content, @"<\$\s+if.+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", String.Empty, RegexOptions.IgnoreCase);
+			// Lazy matching removes each if-block whose if tag holds show_pagetitle up to its
+			// nearest end-if; without RegexOptions.Singleline "." skips newlines, so only blocks
+			// on one line are removed.
+			string ret = Regex.Replace(content, @"<\$\s+if(?:(?!\$>).)+?show_pagetitle.+?<\$\s*end\s+if\s*\$>", String.Empty, RegexOptions.IgnoreCase);
 
 			return ret;
 		}
