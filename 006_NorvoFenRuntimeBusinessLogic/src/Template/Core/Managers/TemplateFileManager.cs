@@ -169,9 +169,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
                 try
                 {
                     Monitor.Enter(_manager._cacheLock, ref lockTaken);
-                    // First throws when no cached file has this full path, for example a path
-                    // outside the templates folder or an image file that getAll skipped.
-                    var info = _manager.GetCacheForAllFiles().First(info0 => string.Compare(info0.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0);
+                    // A path that no cached file has, for example a file created after the cache
+                    // was filled, is read from disk without being cached.
+                    var info = _manager.GetCacheForAllFiles().FirstOrDefault(info0 => string.Compare(info0.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0) ?? new FileInMemoryInfo(templateFilePath);
                     // Area infos are parsed lazily on first access and kept on the cached entry
                     // until the cache is cleared.
                     retVal = info.AreaInfos;
@@ -194,9 +194,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Managers
                 {
                     Monitor.Enter(_manager._cacheLock, ref lockTaken);
 
-                    // Same lookup as for area infos; an unknown path throws rather than falling
-                    // back to disk.
-                    var info = _manager.GetCacheForAllFiles().First(info0 => string.Compare(info0.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0);
+                    // Same lookup as for area infos; an unknown path is read from disk.
+                    var info = _manager.GetCacheForAllFiles().FirstOrDefault(info0 => string.Compare(info0.FilePath.FullName, templateFilePath.FullName, StringComparison.OrdinalIgnoreCase) == 0) ?? new FileInMemoryInfo(templateFilePath);
                     // FileContent is read first because reading it is what fills Encoding.
                     retVal = info.FileContent;
                     encodingTmp = info.Encoding;
