@@ -130,7 +130,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             content = Regex.Replace(content, @"page\.PageItems\b", "page.ScriptingGetPageItems( Library.VersioningVersion )", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
             //.Position XXX .OrderPosition
-            content = Regex.Replace(content, @"\.Position\b", ".OrderPosition", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            content = Regex.Replace(content, @"\.Position\b", ".OrderPosition", RegexOptions.Singleline);
 
             //page.GetPageItems(Library.VersioningVersion) XXX page.ScriptingGetPageItems( Library.VersioningVersion )
             content = Regex.Replace(content, @"page\.GetPageItems\(\s*Library\.VersioningVersion\s*\)", "page.ScriptingGetPageItems( Library.VersioningVersion )", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -229,9 +229,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             IterateTemplateHtmlFiles( _templateProject, fileContent =>
             {
                 fileContent = Regex.Replace( fileContent, @"<meta[^>]+?http-equiv\s*=\s*[""']{0,1}content-language[""']{0,1}.*?>", @"", RegexOptions.IgnoreCase | RegexOptions.Singleline );
-                // The head pattern also matches "<header" elements, so an inserted tag can end up
-                // after each of them too.
-                fileContent = Regex.Replace( fileContent, @"(<head.*?>\s*)", @"$1<meta http-equiv=""content-language"" content=""#attribute(meta_contentlanguage)"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
+                // The head pattern matches only the head element itself, not "<header" elements.
+                fileContent = Regex.Replace( fileContent, @"(<head\b.*?>\s*)", @"$1<meta http-equiv=""content-language"" content=""#attribute(meta_contentlanguage)"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
                 return fileContent;
             } );
         }
@@ -243,7 +242,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
                 // Only description tags whose content value is quoted are removed. An unquoted one
                 // stays and ends up beside the new tag.
                 fileContent = Regex.Replace( fileContent, @"<meta[^>]+?name\s*=\s*[""']{0,1}description[""']{0,1}.*?content\s*=\s*[""'].*?\s*[""'][^>]*>", @"", RegexOptions.IgnoreCase | RegexOptions.Singleline );
-                fileContent = Regex.Replace( fileContent, @"(<head.*?>\s*)", @"$1<meta name=""description"" content=""<$= Scope.Library.HtmlEncode(Scope.Library.RenderText(Context.Scope.CurrentPage.Description)) $>"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
+                fileContent = Regex.Replace( fileContent, @"(<head\b.*?>\s*)", @"$1<meta name=""description"" content=""<$= Scope.Library.HtmlEncode(Scope.Library.RenderText(Context.Scope.CurrentPage.Description)) $>"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
                 return fileContent;
             } );
         }
@@ -253,7 +252,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             IterateTemplateHtmlFiles( _templateProject, fileContent =>
             {
 		fileContent = Regex.Replace( fileContent, @"<meta[^>]+?name\s*=\s*[""']{0,1}keywords[""']{0,1}.*?content\s*=\s*[""'].*?\s*[""'][^>]*>", @"", RegexOptions.IgnoreCase | RegexOptions.Singleline );
-		fileContent = Regex.Replace( fileContent, @"(<head.*?>\s*)", @"$1<meta name=""keywords"" content=""<$= Scope.Library.HtmlEncode(Scope.Library.RenderText(Context.Scope.CurrentPage.SeoKeywords)) $>"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
+		fileContent = Regex.Replace( fileContent, @"(<head\b.*?>\s*)", @"$1<meta name=""keywords"" content=""<$= Scope.Library.HtmlEncode(Scope.Library.RenderText(Context.Scope.CurrentPage.SeoKeywords)) $>"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
                 return fileContent;
             } );
         }
@@ -263,7 +262,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
             IterateTemplateHtmlFiles( _templateProject, fileContent =>
             {
                 fileContent = Regex.Replace( fileContent, @"<meta[^>]+?name\s*=\s*[""']{0,1}robots[""']{0,1}.*?>", @"", RegexOptions.IgnoreCase | RegexOptions.Singleline );
-                fileContent = Regex.Replace( fileContent, @"(<head.*?>\s*)", @"$1<meta name=""robots"" content=""#attribute(meta_robots)"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
+                fileContent = Regex.Replace( fileContent, @"(<head\b.*?>\s*)", @"$1<meta name=""robots"" content=""#attribute(meta_robots)"" />", RegexOptions.IgnoreCase | RegexOptions.Singleline );
                 return fileContent;
             } );
         }
