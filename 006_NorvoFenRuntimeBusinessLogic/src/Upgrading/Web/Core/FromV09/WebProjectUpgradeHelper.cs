@@ -184,7 +184,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV09
 					                                         category, folder));
 				}
 
-				foreach (ZlpDirectoryInfo subFolder in folder.GetDirectories())
+				foreach (ZlpDirectoryInfo subFolder in folder.Exists ? folder.GetDirectories() : new ZlpDirectoryInfo[0])
 				{
 					doPerformUpdateToVersion86(subFolder, category, false);
 				}
