@@ -419,15 +419,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 						}
 
 						CancelHelper.CheckThrowCancel(this._cancelable, null);
-
-						// UseInheritance is dropped here and replaced by the two columns below.
-						// Its values are not copied into them.
-						if (this._webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritance]"))
-						{
-								this._webProject.DataQuerier.DropTableColumn("[PageItem]", "[UseInheritance]");
-						}
-
-						CancelHelper.CheckThrowCancel(this._cancelable, null);
 						if (!this._webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritanceFromParent]"))
 						{
 								string queryString = null;
@@ -473,6 +464,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 								this._webProject.DataQuerier.ExecuteNonQueryBatch(
 									SqlDataQuerier
 										.SplitSqlStatementsOnGO(queryString));
+						}
+
+						CancelHelper.CheckThrowCancel(this._cancelable, null);
+
+						// UseInheritance is replaced by the two columns above. It passed an item on to the
+						// subpages and no item was a copy yet, so its values go into UseInheritanceToChildren.
+						if (this._webProject.DataQuerier.ContainsTableColumn("[PageItem]", "[UseInheritance]"))
+						{
+								this._webProject.DataQuerier.ExecuteNonQuery("UPDATE [PageItem] SET [UseInheritanceToChildren] = [UseInheritance]");
+								this._webProject.DataQuerier.DropTableColumn("[PageItem]", "[UseInheritance]");
 						}
 
 
