@@ -151,6 +151,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.DefaultHtmlFo
 					<$ end if $>
 					<$ if headerTitle <> """" OR headerDescription <> """" then $>
 						<div class=""caption"">
+							<$ if headerTitle <> """" then $><strong><$=headerTitle$></strong><$ end if $>
 							<$=headerDescription$>
 						</div>
 					<$ end if $>
