@@ -153,13 +153,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
                                 string.Equals(machingProcessedHeaderInfo.OldHeaderLayoutInfo.FilePath.FullName, stockImageInLayout.FilePath.FullName,
                                     System.StringComparison.InvariantCultureIgnoreCase);
                             if (isEqualsImage && textAttributeInfo != null) {
-                                // The stored title can differ from the attribute when the
-                                // placeholder was skipped. In that case the comparison fails, and
-                                // the header is refilled on every run.
+                                // A placeholder, or a blank title and text, is not written to the
+                                // header, so there the stored value is compared with itself.
+                                bool isTextWritten = !string.IsNullOrWhiteSpace(textAttributeInfo.Text) || !string.IsNullOrWhiteSpace(textAttributeInfo.Title);
                                 string machingProcessedHeaderInfoTitle = (machingProcessedHeaderInfo.CreatedPageItemValues[String.Format("header-title-{0}", 1)] as string) ?? string.Empty;
-                                string newArticleTitle = textAttributeInfo.Title ?? string.Empty;
+                                string newArticleTitle = isTextWritten && textAttributeInfo.Title != @"Inhalte bearbeiten" ? textAttributeInfo.Title ?? string.Empty : machingProcessedHeaderInfoTitle;
                                 string machingProcessedHeaderInfoDescription = (machingProcessedHeaderInfo.CreatedPageItemValues[String.Format("header-description-{0}", 1)] as string) ?? string.Empty;
-                                string newArticleDescription = textAttributeInfo.Text ?? string.Empty;
+                                string newArticleDescription = isTextWritten && textAttributeInfo.Text != "Bewegen Sie die Maus über den Inhalt, den Sie ändern wollen und klicken dann auf den Button \"Bearbeiten\"." ? textAttributeInfo.Text ?? string.Empty : machingProcessedHeaderInfoDescription;
                                 return string.Equals(machingProcessedHeaderInfoTitle, newArticleTitle, System.StringComparison.InvariantCultureIgnoreCase)
                                 && string.Equals(machingProcessedHeaderInfoDescription, newArticleDescription, System.StringComparison.InvariantCultureIgnoreCase);
                             }
