@@ -31,9 +31,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12
 			// The new show_web_name is true if either the old name flag or the name-and-slogan
 			// flag was true.
 			_webProject.AttributeManager.SetGlobalAttribute("show_web_name", (_webProject.AttributeManager.GetGlobalAttribute("show_web_name").ToBoolean() || _webProject.AttributeManager.GetGlobalAttribute("show_web_name_slogan").ToBoolean()).ToString());
-			// Any non-whitespace value in show_copyright, even "False", becomes "True"; only a
-			// blank value becomes "False".
-			_webProject.AttributeManager.SetGlobalAttribute("show_copyright", (!string.IsNullOrWhiteSpace(_webProject.AttributeManager.GetGlobalAttribute("show_copyright"))).ToString());
+			_webProject.AttributeManager.SetGlobalAttribute("show_copyright", _webProject.AttributeManager.GetGlobalAttribute("show_copyright").ToBoolean().ToString());
 		}
 
 		private bool hasNonEmptyTextTemplateInAnyTemplate(string textTemplateName)
