@@ -265,7 +265,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
 
         ~TemplateProject()
         {
-            // Finalizer path; the project managers are disposed here as well.
+            // Finalizer path; the template managers are disposed here as well.
             doDispose();
         }
 
@@ -314,6 +314,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
                     // Drops any document from an earlier project so the next access parses the new
                     // file.
                     _templateXmlDocument = null;
+                    clearInMemoryCache();
                 }
 
                 var writeTime = ZlpIOHelper.GetFileLastWriteTime(XmlFilePath);
