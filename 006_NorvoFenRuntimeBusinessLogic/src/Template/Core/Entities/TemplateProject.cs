@@ -236,6 +236,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Core.Entities
 				lock (TemplateSyncAccessLock)
 				{
 					_templateXmlDocument = null;
+					clearInMemoryCache();
 				}
 				DateTime lastWriteTime = ZlpIOHelper.GetFileLastWriteTime(XmlFilePath);
 			}
