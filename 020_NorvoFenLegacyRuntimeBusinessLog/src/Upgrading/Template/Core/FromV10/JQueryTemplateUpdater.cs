@@ -40,7 +40,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10
       {
         var currentJQueryVersionString = getJQueryVersion(currentJQueryFileName);
         var currentJQueryVersion = new Version(currentJQueryVersionString);
-        var jqueryFileLinkPatterns = new[] { @"<script.*?src="".*?/jquery-([0-9\.]+)(?:\.min){0,1}\.js.*?>.*?</script>" };
+        var jqueryFileLinkPatterns = new[] { @"<script[^>]*?src=""[^""]*?/jquery-([0-9\.]+)(?:\.min){0,1}\.js.*?>.*?</script>" };
         var foundJqueryReference = false;
         foreach (var pattern in jqueryFileLinkPatterns)
         {
