@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Template.Core.FromV10
 				// <script type="text/javascript" src="Jquery/jquery-1.2.6.pack.js"></script>
 				// <script type="text/javascript" src="JQuery/jquery-1.4.2.js"></script>
 				//
-				string[] regexps = new string[] { @"<script.*?src="".*?/jquery-([0-9\.]+)(?:\.min){0,1}\.js.*?>.*?</script>" };
+				string[] regexps = new string[] { @"<script[^>]*?src=""[^""]*?/jquery-([0-9\.]+)(?:\.min){0,1}\.js.*?>.*?</script>" };
 				bool foundReferenceOnJQuery = false;
 				foreach (string regexp in regexps)
 				{
