@@ -1100,7 +1100,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
 
         [System.Reflection.Obfuscation(Exclude=true)] private void performUpdateToVersion69() {
             // vorsichtshalber löschen.
-            _webProject.DataQuerier.ExecuteNonQuery("DROP TABLE [DependencyDirtyReason]");
+            if (_webProject.DataQuerier.ContainsTable("[DependencyDirtyReason]"))
+                _webProject.DataQuerier.ExecuteNonQuery("DROP TABLE [DependencyDirtyReason]");
             _webProject.DataQuerier.ExecuteNonQuery("CREATE TABLE [DependencyDirtyReason] \r\n" +
                                                     "				(\r\n" +
                                                     "					[ID] COUNTER CONSTRAINT PrimaryKey PRIMARY KEY, \r\n" +
@@ -1115,7 +1116,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core {
         }
 
         [System.Reflection.Obfuscation(Exclude=true)] private void performUpdateToVersion70() {
-            _webProject.DataQuerier.ExecuteNonQuery("DROP TABLE [DependencyDirtyReason]");
+            if (_webProject.DataQuerier.ContainsTable("[DependencyDirtyReason]"))
+                _webProject.DataQuerier.ExecuteNonQuery("DROP TABLE [DependencyDirtyReason]");
             _webProject.DataQuerier.ExecuteNonQuery("CREATE TABLE [DependencyDirtyReason] \r\n" +
                                                     "				(\r\n" +
                                                     "					[ID] COUNTER CONSTRAINT PrimaryKey PRIMARY KEY, \r\n" +
