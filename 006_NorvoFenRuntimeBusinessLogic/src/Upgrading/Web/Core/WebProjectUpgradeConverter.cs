@@ -1813,10 +1813,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 		[Obfuscation(Exclude = true)]
 		private void performUpdateToVersion69()
 		{
-			// Drops and recreates the table without checking whether it exists, so its rows are
-			// discarded. Step 70 does the same again with an added PageID column.
-			_webProject.DataQuerier.ExecuteNonQuery(
-				@"DROP TABLE [DependencyDirtyReason]");
+			// Drops the table if it exists and recreates it, so its rows are discarded. Step 70
+			// does the same again with an added PageID column.
+			if (_webProject.DataQuerier.ContainsTable("[DependencyDirtyReason]"))
+				_webProject.DataQuerier.ExecuteNonQuery(
+					@"DROP TABLE [DependencyDirtyReason]");
 			_webProject.DataQuerier.ExecuteNonQuery(
 				@"CREATE TABLE [DependencyDirtyReason] 
 				(
@@ -1834,8 +1835,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core
 		[Obfuscation(Exclude = true)]
 		private void performUpdateToVersion70()
 		{
-			_webProject.DataQuerier.ExecuteNonQuery(
-				@"DROP TABLE [DependencyDirtyReason]");
+			if (_webProject.DataQuerier.ContainsTable("[DependencyDirtyReason]"))
+				_webProject.DataQuerier.ExecuteNonQuery(
+					@"DROP TABLE [DependencyDirtyReason]");
 			_webProject.DataQuerier.ExecuteNonQuery(
 				@"CREATE TABLE [DependencyDirtyReason] 
 				(
