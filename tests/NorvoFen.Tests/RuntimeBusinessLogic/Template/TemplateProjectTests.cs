@@ -48,6 +48,10 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Template
             Assert.Equal("(c) Test", project.TextTemplateManager.GetTextTemplate("copyright").Value);
             Assert.Equal("From the widgets", project.TextTemplateManager.GetTextTemplate("widgetNote").Value);
             Assert.Equal(new[] { "index.html" }, project.TemplateFileManager.GetFilePaths("*.html").Select(f => f.Name).ToArray());
+            // A template file added after the file cache was filled is read from disk.
+            var addedFile = new ZlpFileInfo(Path.Combine(folderPath, "templates", "added.html"));
+            File.WriteAllText(addedFile.FullName, "<html>added</html>");
+            Assert.Equal("<html>added</html>", project.TemplateFileManager.GetTemplateFileContent(addedFile, out _));
 
             // A reloaded project still follows the host's cache clear: its edited file is read again.
             project.Reload();
