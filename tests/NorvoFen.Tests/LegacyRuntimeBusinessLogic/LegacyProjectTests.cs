@@ -8,6 +8,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
+using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Template.Core.FromV10;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Dependencies;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Misc;
@@ -107,6 +108,17 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
                     project.DataQuerier.CreateParameterCollection(project.DataQuerier.CreateParameter("@ID", page.Key.ID)))));
                 Assert.Equal(page.Value, string.Join(" ", new RenderedPageKeywordsStorage(project).Read(page.Key).Split(' ').Where(k => k.Length > 0).OrderBy(k => k)));
             }
+        }
+
+        /// <summary>
+        /// The template upgrade renames the scripting objects' Position to OrderPosition; the position of a style in the
+        /// template's script stays.
+        /// </summary>
+        [Fact]
+        public void TemplateScriptUpgradeRenamesPositionButNotAStylesPosition()
+        {
+            Assert.Equal("<$= item.OrderPosition $><script>el.style.position = 'fixed';</script>",
+                TemplateProjectUpgradeHelper.ReplaceScriptSyntax("<$= item.Position $><script>el.style.position = 'fixed';</script>"));
         }
 
         [Fact]
