@@ -54,9 +54,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 
                 string fileNameTrial = fileNameTry + ZspPathHelper.GetExtension(originalFileName);
                 string actualFileNameTrial = LookupUniqueVisualOutputFileName(imageAsset, fileNameTrial);
-                // The name is accepted only when the uniqueness lookup returns it unchanged,
+                // The name is accepted only when the uniqueness lookup returns its sanitised form unchanged,
                 // ignoring case.
-                if (String.Compare(fileNameTrial, actualFileNameTrial, StringComparison.OrdinalIgnoreCase) == 0)
+                if (String.Compare(sanitizeVisualOutputFileName(fileNameTrial), actualFileNameTrial, StringComparison.OrdinalIgnoreCase) == 0)
                     break;
 
                 // After more than 1000 rejected indexes the loop gives up and uses a GUID name, so
@@ -118,11 +118,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         {
             WebProject webProject = imageAsset.WebProject;
 
-            // remove leading part
-            desiredFileName = ProducerStringHelper.MakeValidFileName(desiredFileName, new ValidFileOrFolderNameParameters() { ForUrl = true });
-
-            // remove invalid characters
-            desiredFileName = Regex.Replace(desiredFileName ?? String.Empty, ProducerStringHelper.InvalidFileNameCharactersGroup, @"-", RegexOptions.IgnoreCase);
+            desiredFileName = sanitizeVisualOutputFileName(desiredFileName);
 
             // The asset's own ID is excluded so it never conflicts with its current names.
             if (!hasAssetWithName(webProject, desiredFileName, imageAsset.ID))
@@ -150,6 +146,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // After 15 taken candidates a GUID suffix without dashes is appended to the original
             // stem.
             return $"{splittedPath?.NameWithoutExtension}-{Guid.NewGuid():N}{splittedPath?.Extension}";
+        }
+
+        private static string sanitizeVisualOutputFileName(string fileName)
+        {
+            // remove leading part
+            fileName = ProducerStringHelper.MakeValidFileName(fileName, new ValidFileOrFolderNameParameters() { ForUrl = true });
+
+            // remove invalid characters
+            return Regex.Replace(fileName ?? String.Empty, ProducerStringHelper.InvalidFileNameCharactersGroup, @"-", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
