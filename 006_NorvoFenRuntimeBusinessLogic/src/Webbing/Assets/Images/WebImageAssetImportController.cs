@@ -453,13 +453,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             }
             else
             {
-                if (tempOldOriginalAndWorkingCopy.Count > 0)
-                {
-                    foreach (KeyValuePair<ImageFileVersion, string> keyValuePair in tempOldOriginalAndWorkingCopy)
-                    {
-                        ZspSafeFileOperations.SafeDeleteFile(keyValuePair.Value);
-                    }
-                }
                 // A re-imported asset must already have a content copy name and an ObjectID.
                 // Without them the names below cannot be derived.
                 if (string.IsNullOrEmpty(importIntoImageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
@@ -469,6 +462,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
                 if (string.IsNullOrEmpty(importIntoImageAsset.ObjectID))
                 {
                     throw new ZpRuntimeBusinessLogicException("Object ID must be non-empty.");
+                }
+                if (tempOldOriginalAndWorkingCopy.Count > 0)
+                {
+                    foreach (KeyValuePair<ImageFileVersion, string> keyValuePair in tempOldOriginalAndWorkingCopy)
+                    {
+                        ZspSafeFileOperations.SafeDeleteFile(keyValuePair.Value);
+                    }
                 }
                 if (string.IsNullOrEmpty(importIntoImageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)))
                 {
