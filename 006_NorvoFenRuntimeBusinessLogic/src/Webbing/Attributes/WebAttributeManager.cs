@@ -782,8 +782,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 		}
 
 		/// <summary>
-		/// The global list is cleared only while the cache is active; the query provider is reset
-		/// in every case, outside the lock.
+		/// The global list is cleared and reloaded only while the cache is active; the query
+		/// provider is reset in every case, outside the lock.
 		/// </summary>
 		public void ClearCache()
 		{
@@ -792,6 +792,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 				if (IsCacheActive)
 				{
 					_cacheForGlobalAttributes.Clear();
+					_cacheForGlobalAttributes.Refill();
 				}
 			}
 
