@@ -140,9 +140,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             page.FolderName = readAttribute(pageNode, "folderName");
             page.IsActive = ConvertHelper.ToBoolean(readAttribute(pageNode, "isActive"), CultureInfo.InvariantCulture);
             page.Language2 = readAttribute(pageNode, "language2");
-            // A missing metaKeywords attribute makes readAttribute return null, and Split then
-            // throws NullReferenceException. An empty value gives one empty keyword.
-            page.MetaKeywords = readAttribute(pageNode, "metaKeywords").Split(';');
+            // A missing metaKeywords attribute makes readAttribute return null, which is treated
+            // as empty. An empty value gives one empty keyword.
+            page.MetaKeywords = (readAttribute(pageNode, "metaKeywords") ?? string.Empty).Split(';');
             page.Name = readAttribute(pageNode, "name");
             page.ObjectID = readAttribute(pageNode, "objectID");
             page.SitemapFlag = ConvertHelper.ToBoolean(readAttribute(pageNode, "sitemapFlag"), CultureInfo.InvariantCulture);
