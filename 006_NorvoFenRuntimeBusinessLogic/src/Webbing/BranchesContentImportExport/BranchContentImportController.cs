@@ -102,9 +102,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.BranchesContentImportExport {
 			page.FolderName = readAttribute(pageNode, "folderName");
 			page.IsActive = ConvertHelper.ToBoolean(readAttribute(pageNode, "isActive"), CultureInfo.InvariantCulture);
 			page.Language2 = readAttribute(pageNode, "language2");
-			// This throws if the metaKeywords attribute is absent, because readAttribute returns
-			// null for missing attributes.
-			page.MetaKeywords = readAttribute(pageNode, "metaKeywords").Split(';');
+			// An absent metaKeywords attribute, for which readAttribute returns null, is treated
+			// as empty.
+			page.MetaKeywords = (readAttribute(pageNode, "metaKeywords") ?? string.Empty).Split(';');
 			page.Name = readAttribute(pageNode, "name");
 			page.ObjectID = readAttribute(pageNode, "objectID");
 			page.SitemapFlag = ConvertHelper.ToBoolean(readAttribute(pageNode, "sitemapFlag"), CultureInfo.InvariantCulture);
