@@ -477,7 +477,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 
 		/// <summary>
 		/// Items with the same ID compare equal, whatever their position. Otherwise they are
-		/// ordered by OrderPosition alone. Two unsaved items (ID 0) are therefore always equal, and
+		/// ordered by OrderPosition, then by ID. Two unsaved items (ID 0) are therefore always equal, and
 		/// null sorts after every item.
 		/// </summary>
 		public int CompareTo(WebPageItem other)
@@ -489,13 +489,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 			if (compareResult == 0)
 				return 0;
 
-			compareResult															= _orderPosition.CompareTo(other._orderPosition);
+			var positionResult														= _orderPosition.CompareTo(other._orderPosition);
 
-			return compareResult;
+			return positionResult != 0 ? positionResult : compareResult;
 		}
 
 		/// <summary>
-		/// Equality follows CompareTo: same ID, or different IDs with the same OrderPosition.
+		/// Equality follows CompareTo: same ID.
 		/// GetHashCode is not overridden here.
 		/// </summary>
 		public bool Equals(WebPageItem other)
