@@ -77,11 +77,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
 		void IActivatableCache.ClearCache()
 		{
-            // Only the nulling of the fields is done under the lock. syncFill and the getters
-            // never take this lock, so a fill already running can write its results back after
-            // this clear.
+            // The fields are nulled and hasFilled cleared under the lock that every fill takes, so
+            // a fill already running finishes before this clear.
             lock (_thisLock)
             {
+                // With hasFilled false, the next getter that runs ensureFilled rebuilds every list.
+                hasFilled = false;
                 _allStyles = null;
                 _allStylesIncludingNonUserSelectables = null;
                 _allCategories = null;
@@ -95,9 +96,6 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
             // ensureFilled then refills synchronously because hasFilled is false. Refill replaces
             // the closed event with a new one.
             _allLoadedWait.Dispose();
-            // hasFilled is cleared last, so the next getter that runs ensureFilled rebuilds every
-            // list.
-            hasFilled = false;
         }
 
         #endregion
@@ -306,7 +304,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
                                            // ensureFilled.
                                            try
                                            {
-                                               syncFill();
+                                               lock (_thisLock)
+                                               {
+                                                   syncFill();
+                                               }
                                            }
                                            finally
                                            {
@@ -661,17 +662,20 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
         /// <summary>
         /// Waits up to 5 seconds for a background fill, then fills on the calling thread if no fill
-        /// has completed yet. If the wait times out while a background fill is still running, both
-        /// can fill at the same time.
+        /// has completed yet. If the wait times out while a background fill is still running, the
+        /// lock makes this wait for that fill.
         /// </summary>
         void ensureFilled()
         {
             ThreadingHelper.SafeWaitOne(_allLoadedWait, 5000); // wait until initial fill has completed
 
-            if (!hasFilled)
+            lock (_thisLock)
             {
-                // re-fill
-                syncFill();
+                if (!hasFilled)
+                {
+                    // re-fill
+                    syncFill();
+                }
             }
         }
 
