@@ -405,7 +405,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance
 
         /// <summary>
         /// Pulls articles from every ancestor onto this page, then has each descendant collect
-        /// articles from its own page and from this page's children.
+        /// articles from its parent page, top down.
         /// </summary>
         private void propagateStoreCase9(WebPage page)
         {
