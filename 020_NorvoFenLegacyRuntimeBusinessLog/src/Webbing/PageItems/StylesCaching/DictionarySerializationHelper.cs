@@ -40,7 +40,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
                     // Only the first '=' separates key from value, so a value may contain '='.
                     String[] parts = line.Split(new[] {'='}, 2);
 
-                    // Split always returns at least one part, so only the upper bound can fail.
+                    // Split with a count of 2 returns one or two parts, so this check does not fail.
                     if (parts.Length < 1 || parts.Length > 2)
                     {
                         throw new Exception(String.Format("Unable to deserialize line '{0}'.", line));
