@@ -156,8 +156,10 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             Assert.Equal(2, Convert.ToInt32(moved.ExecuteValue("SELECT COUNT(*) FROM [CalculatedPageView]")));
         }
 
-        [Fact]
-        public void ExportedContentImportsIntoAnotherProject()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ExportedContentImportsIntoAnotherProject(bool withoutKeywords)
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));
             var source = host.ManufactureNewWebProject(false);
@@ -169,6 +171,8 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
             var exported = new ContentExportController(source).Export(new ContentExportInformation
                 { DestinationFolderPath = Directory.CreateDirectory(Path.Combine(_folder, "Export")).FullName, Name = "Content" });
+            // A file whose page nodes lack the keywords attribute imports too.
+            if (withoutKeywords) File.WriteAllText(exported.ExportedFile.FilePath, File.ReadAllText(exported.ExportedFile.FilePath).Replace("metaKeywords=", "x="));
             new ContentImportController(target).Import(new ContentImportInformation { SourceFilePath = exported.ExportedFile.FilePath });
 
             // The import replaces the target's pages: the article now stands on the newly imported page.
