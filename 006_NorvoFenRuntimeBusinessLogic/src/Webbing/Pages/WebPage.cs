@@ -643,6 +643,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         }
         set
         {
+            checkLoadMetaKeywords();
             _metaKeywords = value == null || value.Length <= 0 ? new HashSet<string>() : value.ToHashSet();
         }
     }
