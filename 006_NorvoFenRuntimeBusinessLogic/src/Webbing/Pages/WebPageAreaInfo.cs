@@ -110,8 +110,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Pages
 		int IComparable<WebPageAreaInfo>.CompareTo(WebPageAreaInfo other)
 		{
 			int result = _orderPosition.CompareTo(other._orderPosition);
-			// UI names decide only when both sides have one. Otherwise the comparison falls
-			// through to the internal name.
+			// An area with a UI name sorts before one without; UI names decide only when both
+			// sides have one. Otherwise the comparison falls through to the internal name.
+			if (result == 0)
+			{
+				result = string.IsNullOrEmpty(_uiName).CompareTo(string.IsNullOrEmpty(other._uiName));
+			}
 			if (result == 0 && !string.IsNullOrEmpty(_uiName) && !string.IsNullOrEmpty(other._uiName))
 			{
 				result = string.CompareOrdinal(_uiName, other._uiName);
