@@ -271,8 +271,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Cor
             => CompareTo(obj as WebParagraphColumn);
 
         /// <summary>
-        /// Equal IDs compare as 0 whatever the positions; otherwise the order position alone
-        /// decides, and null sorts after any column.
+        /// Equal IDs compare as 0 whatever the positions; otherwise the order position decides,
+        /// then the ID, and null sorts after any column.
         /// </summary>
         public int CompareTo(WebParagraphColumn other)
         {
@@ -284,12 +284,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.ParagraphColumns.Cor
             {
                 return 0;
             }
-            return _orderPosition.CompareTo(other._orderPosition);
+            int compare = _orderPosition.CompareTo(other._orderPosition);
+            return compare != 0 ? compare : _id.CompareTo(other._id);
         }
 
         /// <summary>
-        /// Equality follows CompareTo, so two different columns at the same order position count as
-        /// equal.
+        /// Equality follows CompareTo, so only columns with the same ID count as equal.
         /// </summary>
         public bool Equals(WebParagraphColumn other)
             => CompareTo(other) == 0;
