@@ -120,7 +120,10 @@ public class SqlServerMoveConfiguration : IMoveConfiguration
                     TableName = DBHelper.ReadFieldString(row["Referencing_Object_name"]),
                     ConstraintName = DBHelper.ReadFieldString(row["Constraint_name"]),
                 };
-                infos.Add(fkInfo);
+                if (!infos.Exists(f => f.TableName == fkInfo.TableName && f.ConstraintName == fkInfo.ConstraintName))
+                {
+                    infos.Add(fkInfo);
+                }
             }
         }
 
