@@ -39,7 +39,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.UrlRewriting.Generators
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
             // The merger requires this 404 line in the generated text.
-            sb.AppendLine($"ErrorDocument 404 {MakeFullUrlWithoutServer(Get404Url())}");
+            sb.AppendLine($"ErrorDocument 404 {MakeFullUrlWithoutServer(Get404Url() ?? string.Empty)}");
             sb.AppendLine();
             sb.AppendLine("<IfModule mod_rewrite.c>");
             sb.AppendLine();
