@@ -847,10 +847,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Settings
 
 		void IActivatableCache.ClearCache()
 		{
-			// Only the cached current user holds clearable data here. The folder caches are reset
-			// separately by clearInMemoryCache.
+			// Only the cached current user holds clearable data here; it is dropped, so the next
+			// read looks it up again. The folder caches are reset separately by clearInMemoryCache.
 			if (_webProject != null && _webProject.IsLoaded && _currentUser != null)
 				(_currentUser as IActivatableCache).ClearCache();
+			_currentUser = null;
 		}
 
 		#endregion
