@@ -1450,12 +1450,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects
 		/// </summary>
 		public void Clear()
 		{
-			this._isReallyLoaded = false;
-
 			if (_databaseInformation != null)
 				_databaseInformation.SafeCloseConnectionStringGuard(false);
 
 			((IActivatableCache)this).ClearCache();
+
+			this._isReallyLoaded = false;
 
 			// Managers
 			clearInMemoryCache();
