@@ -122,6 +122,23 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         [Fact]
+        public void AssigningTheMetaKeywordsOfAStoredPageReplacesItsKeywordRows()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            project.DataQuerier.ExecuteNonQuery("INSERT INTO [PageIndexKeyword] ([IndexKeyword], [PageID]) VALUES ('old', 2)");
+
+            var page = project.PageManager.GetPageByID(2);
+            page.MetaKeywords = new[] { "new" };
+            page.Store(StoreInformation.All);
+
+            var rows = project.DataQuerier.ExecuteTable("SELECT [IndexKeyword] FROM [PageIndexKeyword] WHERE [PageID] = 2").Rows;
+            Assert.Equal(new[] { "new" }, rows.Cast<System.Data.DataRow>().Select(r => Convert.ToString(r[0])));
+        }
+
+        [Fact]
         public void BackupWritesAZipOfTheProject()
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));
@@ -209,7 +226,10 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             // The links of the start page point at the image asset and at the imported about page.
             var home = Convert.ToString(Assert.Single(articles, a => a.Page.Name == "Home").Values["Text"]);
             Assert.Contains(WebHelper.BuildObjectIDString(image), home);
-            Assert.Contains(WebHelper.BuildObjectIDString(Assert.Single(articles, a => a.Page.Name == "About us").Page), home);
+            var about = WebHelper.BuildObjectIDString(Assert.Single(articles, a => a.Page.Name == "About us").Page);
+            Assert.Contains(about, home);
+            // The link keeps the quotes around the page's object ID.
+            Assert.Contains("href=\"" + about + "\"", home);
             Assert.DoesNotContain("logo.png", home);
             Assert.Contains("We make websites.", File.ReadAllText(Path.Combine(result.ProjectFileOrFolderPath.FullName, "Output", "about.html")));
             // The built start page links the image in the media folder, the path's slashes kept.
