@@ -509,6 +509,8 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
                         if (!ReferenceEquals(parentNodeA, parentNodeB))
                             MoveNode(sourceTreeNode, parentNodeB);
                         newIndex = GetNodeIndex(destinationTreeNode);
+                        if (GetNodeIndex(sourceTreeNode) < newIndex)
+                            newIndex--;
                         SetNodeIndex(sourceTreeNode, newIndex);
                         break;
                     case ExtendedTreeDropOperationType.ReorderAsSiblingAfter:
