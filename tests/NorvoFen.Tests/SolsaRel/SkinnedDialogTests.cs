@@ -93,7 +93,7 @@ namespace NorvoFen.Tests.SolsaRel
         public void SkinnedDialog_OpensAndItsControlsTakeInput()
         {
             DialogResult result = DialogResult.None;
-            string typedName = null, chosenKind = null, treeChildren = null;
+            string typedName = null, chosenKind = null, treeChildren = null, afterDrop = null, beforeDrop = null;
             bool published = false;
             XtraTabPage pageAfterNavigation = null;
             object listSelection = null;
@@ -123,6 +123,12 @@ namespace NorvoFen.Tests.SolsaRel
                         // Expanding a node whose children are not loaded yet asks for them.
                         dialog.Tree.Nodes[0].Expanded = true;
                         treeChildren = string.Join(",", dialog.Tree.Nodes[0].Nodes.Select(n => n.GetNodeText()));
+                        // The second child dropped after the first, and the first dropped before the second, stay put.
+                        var website = dialog.Tree.Nodes[0];
+                        dialog.Tree.DoDropElement(website.Nodes[1], website.Nodes[0], ExtendedTreeDropOperationType.ReorderAsSiblingAfter, null);
+                        afterDrop = string.Join(",", website.Nodes.Select(n => n.GetNodeText()));
+                        dialog.Tree.DoDropElement(website.Nodes[0], website.Nodes[1], ExtendedTreeDropOperationType.ReorderAsSiblingBefore, null);
+                        beforeDrop = string.Join(",", website.Nodes.Select(n => n.GetNodeText()));
 
                         dialog.OkButton.PerformClick();
                     });
@@ -136,6 +142,8 @@ namespace NorvoFen.Tests.SolsaRel
             Assert.Equal("Seiten", pageAfterNavigation.Text);
             Assert.Equal("Kontakt", listSelection);
             Assert.Equal("Impressum,Datenschutz", treeChildren);
+            Assert.Equal("Impressum,Datenschutz", afterDrop);
+            Assert.Equal("Impressum,Datenschutz", beforeDrop);
             Assert.Equal(DialogResult.OK, result);
         }
     }

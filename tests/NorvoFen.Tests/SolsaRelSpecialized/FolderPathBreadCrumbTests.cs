@@ -3,7 +3,10 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.Utils.Drawing;
 using DevExpress.XtraEditors;
+using SolsaRel.Skinning;
+using SolsaRel.Skinning.CustomBreadCrumbEdit;
 using SolsaRel.Specialized.FolderPathBreadCrumb;
 using NorvoFen.Tests.SolsaRel;
 using Xunit;
@@ -41,6 +44,10 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                     Host.Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Enter));
                     Assert.Equal(typed, edit.Path);
                     Assert.Contains(edit.Properties.History, h => h.Path == typed);
+
+                    // The current node under the mouse paints hot and selected at once.
+                    Assert.Equal(SkinHelper.BreadCrumbNodeButtonForegroundColors.HoverSelected,
+                        new MySkinBreadCrumbNodePainter().GetNodeForeColor(null, ObjectState.Hot | ObjectState.Selected));
                 });
             }
             finally

@@ -36,6 +36,14 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 Assert.Equal(Color.Black, marks[0].Color);
                 Assert.Equal(10f, marks[0].PercentagePosition, 1);
             });
+
+            // A double click on the strip of a control that has no marks yet adds the first one.
+            var fresh = new GradientSelectionControl { Width = 216 };
+            Host.Show(fresh, new Size(240, 100), form =>
+            {
+                Host.Mouse(fresh, "OnMouseDoubleClick", 28, 40);
+                Assert.Equal(1, fresh.ElementCount);
+            });
         }
     }
 }

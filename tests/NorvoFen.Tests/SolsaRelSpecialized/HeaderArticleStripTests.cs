@@ -18,6 +18,9 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
             var strip = new CombinedTopSelectionSelectionControl { Width = 600 };
             Host.Show(strip, new Size(640, 140), form =>
             {
+                // Before any items: no selection, and keys are ignored.
+                Assert.Null(strip.GetSelectedHeaderItem());
+                Host.Call(strip.Controls[0], "OnKeyDown", new KeyEventArgs(Keys.Right));
                 strip.AddItems(new BaseHeaderItemInfo { Tag = "A" }, new BaseHeaderItemInfo { Tag = "B" }, new BaseHeaderItemInfo { Tag = "C" });
 
                 // Items are 100 wide, one pixel apart, from x 8: press on A, drop on C's right half.
@@ -31,6 +34,10 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                     DragDropEffects.Move, DragDropEffects.Move));
 
                 Assert.Equal(new object[] { "B", "C", "A" }, strip.GetItems().Select(i => i.Tag).ToArray());
+                Assert.Equal("A", strip.GetSelectedHeaderItem().Tag);
+
+                // A click in the padding left of the first item leaves the selection alone.
+                Host.Mouse(root, "OnMouseClick", 3, 10);
                 Assert.Equal("A", strip.GetSelectedHeaderItem().Tag);
             });
         }

@@ -50,6 +50,18 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                     Assert.Equal(1, wizard.SelectedTabPageIndex);
                     Assert.Equal("Name", header.Text);
                 }
+
+                // A wizard form without a header panel still opens on its first page.
+                var bare = new MyWizardTabControl { Dock = DockStyle.Fill };
+                bare.TabPages.Add(new MyWizardTabPage { Text = "Layout" });
+                using (var form = new Form { ClientSize = new Size(600, 400) })
+                {
+                    form.Controls.Add(bare);
+                    form.Controls.Add(new MyWizardFooterPanelControl { Dock = DockStyle.Bottom });
+                    form.Show();
+                    Application.DoEvents();
+                    Assert.Equal(0, bare.SelectedTabPageIndex);
+                }
             });
         }
     }
