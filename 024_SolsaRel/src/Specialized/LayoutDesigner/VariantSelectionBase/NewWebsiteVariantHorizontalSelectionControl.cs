@@ -452,6 +452,7 @@ namespace SolsaRel.Specialized.LayoutDesigner.VariantSelectionBase
         /// </summary>
         public void AddVariants(params BaseVariantInfo[] baseVariant)
             {
+            _activeVariantIndex = -1;
             _variants.Clear();
 
             if (baseVariant != null && baseVariant.Length > 0)
