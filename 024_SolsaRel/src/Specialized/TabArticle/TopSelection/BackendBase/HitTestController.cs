@@ -17,11 +17,15 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
   internal sealed class HitTestController
   {
     /// <summary>
-    /// Clears only the tracked references. Item flags and the painted selection are left as they
-    /// are.
+    /// Clears the current item's Selected flag and repaints it, then the tracked references.
     /// </summary>
     public void RemoveSelection()
     {
+      if (_currentSelectedLayout != null)
+      {
+        _currentSelectedLayout.State &= ~ItemState.Selected;
+        _owner.Invalidate(calcDrawRectangle(_currentSelectedLayout));
+      }
       _previousSelectedLayout = null;
       _currentSelectedLayout = null;
     }
