@@ -24,10 +24,13 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase {
         }
 
         /// <summary>
-        /// Clears only the tracking fields; the items keep their Selected flag and nothing is
-        /// repainted here.
+        /// Clears the current item's Selected flag and repaints it, then the tracking fields.
         /// </summary>
         public void RemoveSelection() {
+            if (_currentSelectedLayout != null) {
+                _currentSelectedLayout.State &= ~ItemState.Selected;
+                _owner.Invalidate(calcDrawRectangle(_currentSelectedLayout));
+            }
             _previousSelectedLayout = null;
             _currentSelectedLayout = null;
         }
