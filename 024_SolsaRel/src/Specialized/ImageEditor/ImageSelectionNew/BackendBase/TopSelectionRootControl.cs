@@ -120,12 +120,15 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
 
         /// <summary>
         /// ProcessCmdKey runs before normal key dispatch, so command keys such as the arrows and
-        /// Enter also reach OnKeyDown through this call. The keys are still passed on to the base
-        /// handling afterwards.
+        /// Enter also reach OnKeyDown through this call. Keys it handles stop here; the others are
+        /// passed on to the base handling afterwards.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            OnKeyDown(new KeyEventArgs(keyData));
+            var keyArgs = new KeyEventArgs(keyData);
+            OnKeyDown(keyArgs);
+            if (keyArgs.Handled)
+                return true;
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
