@@ -205,7 +205,10 @@ namespace SolsaRel.Specialized.TabArticle.TopSelection.BackendBase
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             // KeyDown-Event absetzen:
-            OnKeyDown(new KeyEventArgs(keyData));
+            var keyArgs = new KeyEventArgs(keyData);
+            OnKeyDown(keyArgs);
+            if (keyArgs.Handled)
+                return true;
 
             // Standardverhalten:
             return base.ProcessCmdKey(ref msg, keyData);
