@@ -126,11 +126,14 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase
 
         /// <summary>
         /// Every command key is passed to OnKeyDown first, so arrow, Home and End keys reach the
-        /// navigation there. The base result is still returned, so the key is not consumed here.
+        /// navigation there. A key handled there is consumed; others go on to the base handling.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            OnKeyDown(new KeyEventArgs(keyData));
+            var keyArgs = new KeyEventArgs(keyData);
+            OnKeyDown(keyArgs);
+            if (keyArgs.Handled)
+                return true;
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
