@@ -157,12 +157,15 @@ namespace SolsaRel.Specialized.Gradient.GradientSelection.Frontend
 
         /// <summary>
         /// Every command key is also fed to OnKeyDown, because arrow keys are otherwise taken by
-        /// dialog navigation before KeyDown is raised. The base result is still returned, so the
-        /// dialog keeps its own handling.
+        /// dialog navigation before KeyDown is raised. A key handled there is consumed; for the
+        /// others the dialog keeps its own handling.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            OnKeyDown(new KeyEventArgs(keyData));
+            var keyArgs = new KeyEventArgs(keyData);
+            OnKeyDown(keyArgs);
+            if (keyArgs.Handled)
+                return true;
 
             return base.ProcessCmdKey(ref msg, keyData);
         }
