@@ -294,13 +294,12 @@ namespace SolsaRel.Specialized.HeaderArticle.TopSelection.BackendBase
         public void AddItem(SolsaRel.Specialized.HeaderArticle.TopSelection.Configuration.BaseHeaderItemInfo info)
         {
             // This grows the width by one block, plus one separator pixel only when items already
-            // exist, matching the (n - 1) gaps in AddItems. _infos must already be set, as
-            // AddItems does.
-            Width += DimensionInfos.OneLayoutBlockWidth + (_infos.Length > 0 ? 1 : 0);
+            // exist, matching the (n - 1) gaps in AddItems.
+            Width += DimensionInfos.OneLayoutBlockWidth + (ItemCount > 0 ? 1 : 0);
 
-            var title = new BackendHeaderItemWrapper() { UnderlyingInfo = info, Index = _infos.Length, State = ItemState.None, Tag = null };
+            var title = new BackendHeaderItemWrapper() { UnderlyingInfo = info, Index = ItemCount, State = ItemState.None, Tag = null };
 
-            List<BackendHeaderItemWrapper> list = _infos.ToList();
+            List<BackendHeaderItemWrapper> list = (_infos ?? new BackendHeaderItemWrapper[0]).ToList();
             list.Add(title);
             _infos = list.ToArray();
 
