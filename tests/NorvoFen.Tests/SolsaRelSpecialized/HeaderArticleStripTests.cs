@@ -39,6 +39,12 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 // A click in the padding left of the first item leaves the selection alone.
                 Host.Mouse(root, "OnMouseClick", 3, 10);
                 Assert.Equal("A", strip.GetSelectedHeaderItem().Tag);
+
+                // An item added to a new strip with AddItem alone is shown selected.
+                var fresh = new CombinedTopSelectionSelectionControl { Width = 300, Top = 70 };
+                form.Controls.Add(fresh);
+                fresh.AddItem(new BaseHeaderItemInfo { Tag = "D" });
+                Assert.Equal("D", fresh.GetSelectedHeaderItem().Tag);
             });
         }
     }

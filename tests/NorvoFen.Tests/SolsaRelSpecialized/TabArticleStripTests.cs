@@ -38,6 +38,21 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
 
                 Assert.Equal(new[] { "B", "C", "A" }, strip.GetItems().Select(i => i.Text).ToArray());
                 Assert.Equal("A", strip.GetSelectedHeaderItem().Text);
+
+                // Text dragged in from elsewhere over a tab and dropped there leaves the order.
+                var outside = new DragEventArgs(new DataObject(DataFormats.Text, "fremd"), 0, drop.X, drop.Y,
+                    DragDropEffects.Copy, DragDropEffects.Copy);
+                Host.Call(root, "OnDragEnter", outside);
+                Host.Call(root, "OnDragOver", outside);
+                Host.Call(root, "OnDragLeave", System.EventArgs.Empty);
+                Host.Call(root, "OnDragDrop", outside);
+                Assert.Equal(new[] { "B", "C", "A" }, strip.GetItems().Select(i => i.Text).ToArray());
+
+                // A tab added to a new strip with AddItem alone is shown selected.
+                var fresh = new CombinedTopSelectionSelectionControl { Width = 300, Top = 60 };
+                form.Controls.Add(fresh);
+                fresh.AddItem(new BaseTabItemInfo { Text = "D" });
+                Assert.Equal("D", fresh.GetSelectedHeaderItem().Text);
             });
         }
     }
