@@ -28,6 +28,9 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
 
                     Assert.Equal(new[] { image }, strip.GetItems());
                     Assert.Same(image, strip.GetSelectedHeaderItem());
+
+                    strip.RemoveSelection();
+                    Assert.Null(strip.GetSelectedHeaderItem());
                 }
             });
         }

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
 using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Configuration;
 using SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Frontend;
 using NorvoFen.Tests.SolsaRel;
@@ -34,6 +36,15 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 cancel = true;
                 Host.Mouse(root, "OnMouseClick", 8 + 2 * (block + 4) + block / 2, root.Height / 2);
                 Assert.Same(second, picker.GetSelectedLayout());
+
+                // The strip takes the Right key itself, so the dialog does not move the focus on.
+                cancel = false;
+                Assert.True((bool)typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(root, new object[] { new Message(), Keys.Right }));
+                Assert.Same(third, picker.GetSelectedLayout());
+
+                picker.RemoveSelection();
+                Assert.Null(picker.GetSelectedLayout());
             });
         }
     }
