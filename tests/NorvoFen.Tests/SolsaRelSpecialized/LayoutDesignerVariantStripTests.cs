@@ -44,6 +44,10 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 Host.Mouse(strip, "OnMouseClick", step + 3, 5);
                 Assert.Same(variants[0], strip.GetSelectedVariant());
                 Assert.Equal(new[] { 0, 1, 2, 0 }, changed);
+
+                // A new list whose first selection is vetoed has nothing selected.
+                strip.AddVariants(new BaseVariantInfo { Text = "Gelb" });
+                Assert.Null(strip.GetSelectedVariant());
             });
         }
     }

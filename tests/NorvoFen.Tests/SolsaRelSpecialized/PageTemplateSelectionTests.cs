@@ -22,9 +22,12 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 var buttons = strip.Controls.OfType<PageTemplateButton>().ToArray();
                 Assert.Equal(3, buttons.Length);
                 Assert.Same(elements[0], strip.GetSelectedElement());
+                var changes = 0;
+                strip.SelectedIndexChanged += (s, e) => changes++;
 
                 Host.Call(buttons[2], "OnClick", EventArgs.Empty);
                 Assert.Equal(2, strip.SelectedIndex);
+                Assert.Equal(1, changes);
                 Assert.Same(elements[2], strip.GetSelectedElement());
                 Assert.Equal(new[] { false, false, true }, buttons.Select(b => b.Checked));
 

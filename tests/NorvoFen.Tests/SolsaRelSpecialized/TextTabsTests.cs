@@ -35,6 +35,7 @@ namespace NorvoFen.Tests.SolsaRelSpecialized
                 Assert.Equal("text", tabs.GetSelectedElement().Tag);
                 Assert.False(buttons[0].Checked);
                 Assert.True(changes > 0);
+                Assert.Equal(1, changes);
             });
         }
     }
