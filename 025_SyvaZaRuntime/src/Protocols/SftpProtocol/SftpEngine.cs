@@ -468,6 +468,7 @@ namespace SyvaZa.Runtime.Protocols.SftpProtocol
 								{
 									this._ensuredExistingPaths.Remove(folderPath);
 								}
+								this._ensuredExistingPaths.Clear();
 							}
 						});
 			}
