@@ -205,8 +205,9 @@ namespace SyvaZa.Runtime.Protocols.FileProtocol
 		}
 
 		/// <summary>
-		/// Returns true once the folder exists or has been created; the cache is never cleared, so
-		/// a folder deleted later by another process is still treated as present.
+		/// Returns true once the folder exists or has been created; the cache is cleared after each
+		/// removal by this engine, but a folder deleted by another process is still treated as
+		/// present.
 		/// </summary>
 		bool ensureDirectoryCreatedDuringSendFile(string remoteFolderPath)
 		{
@@ -243,6 +244,7 @@ namespace SyvaZa.Runtime.Protocols.FileProtocol
 				ZlpDirectoryInfo parentFolder = file.Directory;
 				if (parentFolder.IsEmpty && !isRoot(parentFolder)) parentFolder.SafeDelete();
 			}
+			_ensuredExistingPaths.Clear();
 			return result;
 		}
 
@@ -271,6 +273,7 @@ namespace SyvaZa.Runtime.Protocols.FileProtocol
 					(ZlpIOHelper.GetFiles(folderPath).Length == 0 && ZlpIOHelper.GetDirectories(folderPath).Length == 0);
 				if (shouldDelete) ZlpIOHelper.DeleteDirectory(folderPath, true);
 			}
+			_ensuredExistingPaths.Clear();
 			return result;
 		}
 
