@@ -34,7 +34,8 @@ namespace NorvoFen.Tests.Publishing
         {
             ["index.html"] = System.Text.Encoding.UTF8.GetBytes("<html><body>Hello</body></html>"),
             ["css/site.css"] = System.Text.Encoding.UTF8.GetBytes("body { color: red; }"),
-            ["img/logo.png"] = Enumerable.Range(0, 40000).Select(i => (byte)(i % 251)).ToArray()
+            ["img/logo.png"] = Enumerable.Range(0, 40000).Select(i => (byte)(i % 251)).ToArray(),
+            ["img/old/logo.png"] = System.Text.Encoding.UTF8.GetBytes("old")
         };
 
         /// <param name="remoteBase">The site's folder as the engine names it.</param>
@@ -106,6 +107,7 @@ namespace NorvoFen.Tests.Publishing
                         Files = { new SingleDownloadFileInformation { RemoteFilePath = remote(remoteBase, "img/logo.png"), LocalFolderPath = single } }
                     });
                     Assert.Equal(Site["img/logo.png"], File.ReadAllBytes(Path.Combine(single, prefix, downloadsKeepRemotePath ? "img/logo.png" : "logo.png")));
+                    Assert.Single(Directory.GetFiles(single, "*", SearchOption.AllDirectories));
                 }
 
                 if ((steps & RoundTrip.Remove) != 0)
@@ -120,6 +122,17 @@ namespace NorvoFen.Tests.Publishing
                     folderInformation.RemoteFolderPaths.Add(remoteBase);
                     engine.RemoveFolder(folderInformation);
                     Assert.False(Directory.Exists(serverFolder));
+
+                    // Uploading after the folder's removal, then after its only file's, creates it again.
+                    for (int i = 0; i < 2; i++)
+                    {
+                        var again = new SendFileInformation { LocalRootFolderPath = local };
+                        again.Files.Add(new SingleSendFileInformation { LocalFilePath = Path.Combine(local, "css", "site.css"), RemoteFolderPath = remote(remoteBase, "css") });
+                        engine.SendFile(again);
+                        Assert.True(File.Exists(Path.Combine(serverFolder, "css", "site.css")));
+                        fileInformation.RemoteFilePaths[0] = remote(remoteBase, "css/site.css");
+                        engine.RemoveFile(fileInformation);
+                    }
                 }
 
                 engine.Close(new CloseInformation());
