@@ -157,9 +157,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderConvert
                                 // header, so there the stored value is compared with itself.
                                 bool isTextWritten = !string.IsNullOrWhiteSpace(textAttributeInfo.Text) || !string.IsNullOrWhiteSpace(textAttributeInfo.Title);
                                 string machingProcessedHeaderInfoTitle = (machingProcessedHeaderInfo.CreatedPageItemValues[String.Format("header-title-{0}", 1)] as string) ?? string.Empty;
-                                string newArticleTitle = isTextWritten && textAttributeInfo.Title != @"Inhalte bearbeiten" ? textAttributeInfo.Title ?? string.Empty : machingProcessedHeaderInfoTitle;
+                                string newArticleTitle = isTextWritten && textAttributeInfo.Title != HeaderDimensions.OldAttributeHeaderTitleIgnoreText ? textAttributeInfo.Title ?? string.Empty : machingProcessedHeaderInfoTitle;
                                 string machingProcessedHeaderInfoDescription = (machingProcessedHeaderInfo.CreatedPageItemValues[String.Format("header-description-{0}", 1)] as string) ?? string.Empty;
-                                string newArticleDescription = isTextWritten && textAttributeInfo.Text != "Bewegen Sie die Maus über den Inhalt, den Sie ändern wollen und klicken dann auf den Button \"Bearbeiten\"." ? textAttributeInfo.Text ?? string.Empty : machingProcessedHeaderInfoDescription;
+                                string newArticleDescription = isTextWritten && textAttributeInfo.Text != HeaderDimensions.OldAttributeHeaderTextIgnoreText ? textAttributeInfo.Text ?? string.Empty : machingProcessedHeaderInfoDescription;
                                 return string.Equals(machingProcessedHeaderInfoTitle, newArticleTitle, System.StringComparison.InvariantCultureIgnoreCase)
                                 && string.Equals(machingProcessedHeaderInfoDescription, newArticleDescription, System.StringComparison.InvariantCultureIgnoreCase);
                             }

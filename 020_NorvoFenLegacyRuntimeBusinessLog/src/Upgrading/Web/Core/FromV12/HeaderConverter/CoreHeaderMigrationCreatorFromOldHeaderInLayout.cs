@@ -214,10 +214,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV12.HeaderC
                                 // is placed.
                                 var titleBefore = (processedHeaderInfo.CreatedPageItemValues[string.Format("header-title-{0}", 1)] as string) ?? string.Empty;
                                 var attributeTextWritten = string.IsNullOrWhiteSpace(textAttributeInfo.Text) == false || string.IsNullOrWhiteSpace(textAttributeInfo.Title) == false;
-                                var titleAfter = (attributeTextWritten && textAttributeInfo.Title != "Inhalte bearbeiten") ? (textAttributeInfo.Title ?? string.Empty) : titleBefore;
+                                var titleAfter = (attributeTextWritten && textAttributeInfo.Title != HeaderDimensions.OldAttributeHeaderTitleIgnoreText) ? (textAttributeInfo.Title ?? string.Empty) : titleBefore;
 
                                 var textBefore = (processedHeaderInfo.CreatedPageItemValues[string.Format("header-description-{0}", 1)] as string) ?? string.Empty;
-                                var textAfter = (attributeTextWritten && textAttributeInfo.Text != "Bewegen Sie die Maus über den Inhalt, den Sie ändern wollen und klicken dann auf den Button \"Bearbeiten\".") ? (textAttributeInfo.Text ?? string.Empty) : textBefore;
+                                var textAfter = (attributeTextWritten && textAttributeInfo.Text != HeaderDimensions.OldAttributeHeaderTextIgnoreText) ? (textAttributeInfo.Text ?? string.Empty) : textBefore;
 
                                 var textChanged =
                                     !string.Equals(titleBefore, titleAfter, System.StringComparison.InvariantCultureIgnoreCase) ||
