@@ -8,12 +8,12 @@ using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 namespace NorvoFen.Tests.MainConverter
 {
     /// <summary>
-    /// The built 027 converter (027_NorvoFenUpgradingMainConverter/bin/Debug/zpupgrader.exe), started under Mono in the
+    /// The built 027 converter (NorvoFen.Upgrading.MainConverter/bin/Debug/zpupgrader.exe), started under Mono in the
     /// test run's display (the tests run under xvfb-run).
     /// </summary>
     internal static class ZpUpgrader
     {
-        public static readonly string ExeFilePath = Path.Combine(RepositoryFolder("027_NorvoFenUpgradingMainConverter"), "bin", "Debug", "zpupgrader.exe");
+        public static readonly string ExeFilePath = Path.Combine(RepositoryFolder("NorvoFen.Upgrading.MainConverter"), "bin", "Debug", "zpupgrader.exe");
 
         public static string ExceptionMessageFilePath => Path.ChangeExtension(ExeFilePath, ".exception.msgtxt");
 
