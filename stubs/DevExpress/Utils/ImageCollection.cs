@@ -39,6 +39,6 @@ namespace DevExpress.Utils
         }
 
         public static void DrawImageListImage(GraphicsCache cache, object images, int index, Rectangle bounds, bool enabled)
-            => DrawImageListImage(cache, images, index, bounds, (ImageAttributes)null);
+            => DrawImageListImage(cache, images, index, bounds, null);
     }
 }

@@ -20,7 +20,7 @@ namespace DevExpress.XtraEditors
         protected override Size DefaultSize => new Size(75, 19);
         public new RepositoryItemCheckEdit Properties => (RepositoryItemCheckEdit)base.Properties;
         public bool Checked { get => EditValue is bool b && b; set => EditValue = value; }
-        public CheckState CheckState { get => EditValue == null ? CheckState.Indeterminate : Checked ? CheckState.Checked : CheckState.Unchecked; set => EditValue = value == CheckState.Indeterminate ? (object)null : value == CheckState.Checked; }
+        public CheckState CheckState { get => EditValue == null ? CheckState.Indeterminate : Checked ? CheckState.Checked : CheckState.Unchecked; set => EditValue = value == CheckState.Indeterminate ? null : value == CheckState.Checked; }
         public override string Text { get => Properties.Caption; set => Properties.Caption = value; }
 
         protected override void OnEditValueChanged()

@@ -125,7 +125,7 @@ namespace DevExpress.XtraTreeList.Painter
         protected virtual void DrawNodeImageCore(CustomDrawNodeImagesEventArgs e, Rectangle bounds, Point location, object imageList, int imageIndex)
         {
             if (ImageCollection.IsImageListImageExists(imageList, imageIndex))
-                ImageCollection.DrawImageListImage(e.Cache, imageList, imageIndex, new Rectangle(location, ImageCollection.GetImageListSize(imageList)), (System.Drawing.Imaging.ImageAttributes)null);
+                ImageCollection.DrawImageListImage(e.Cache, imageList, imageIndex, new Rectangle(location, ImageCollection.GetImageListSize(imageList)), null);
         }
     }
 
