@@ -29,7 +29,7 @@ namespace ZetaColorTools
 
             if (text.Equals("transparent", StringComparison.OrdinalIgnoreCase)) return Color.Transparent;
             var named = Color.FromName(text);
-            return named.IsKnownColor ? named : (Color?)null;
+            return named.IsKnownColor ? named : null;
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace Ralvenor.EnterpriseLibrary.Tools
             try
             {
                 var color = ColorTranslator.FromHtml(htmlColor.Trim());
-                return color.IsEmpty ? (Color?)null : color;
+                return color.IsEmpty ? null : color;
             }
             catch (Exception x) when (x is ArgumentException || x is FormatException)
             {
