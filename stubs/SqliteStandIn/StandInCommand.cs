@@ -60,7 +60,7 @@ namespace System.Data.SqlServerCe
         {
             var connection = (StandInConnection)Connection;
             return Execute(c => new TypedReader(c.ExecuteReader(),
-                (behavior & CommandBehavior.CloseConnection) != 0 ? connection.Close : (Action)null));
+                (behavior & CommandBehavior.CloseConnection) != 0 ? connection.Close : null));
         }
 
         private T Execute<T>(Func<SqliteCommand, T> run)
@@ -80,7 +80,7 @@ namespace System.Data.SqlServerCe
                     int index = _parameters.IndexOf(assignment.Key);
                     if (index < 0) continue;
                     DbParameter parameter = _parameters[index];
-                    parameter.Value = value is long number && parameter.DbType != DbType.Int64 ? (object)(int)number : value ?? DBNull.Value;
+                    parameter.Value = value is long number && parameter.DbType != DbType.Int64 ? (int)number : value ?? DBNull.Value;
                 }
                 return result;
             }
