@@ -46,7 +46,7 @@ namespace NorvoFen.Tests.SolsaRel
         {
             Exception failure = null;
             var done = new ManualResetEventSlim();
-            loop.Value.BeginInvoke((Action)(() =>
+            loop.Value.BeginInvoke(() =>
             {
                 // A program's UI thread is a foreground thread (the progress dialogs look at it); between tests the
                 // thread is a background one, so that the test process can end.
@@ -67,7 +67,7 @@ namespace NorvoFen.Tests.SolsaRel
                     Thread.CurrentThread.IsBackground = true;
                     done.Set();
                 }
-            }));
+            });
             if (!done.Wait(TimeSpan.FromSeconds(60))) throw new TimeoutException("UI thread did not finish.");
             if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
         }

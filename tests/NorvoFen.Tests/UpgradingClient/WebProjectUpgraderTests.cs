@@ -25,7 +25,7 @@ namespace NorvoFen.Tests.UpgradingClient
             File.WriteAllText(Path.Combine(folder, "project.zpproject"), "<norvoFen><webProject><configuration version=\"1\" /></webProject></norvoFen>");
             var file = Path.Combine(folder, "content", vistaDB ? "content.vdbx" : "content.sdf");
             File.WriteAllBytes(file, new byte[0]);
-            using (DbConnection connection = vistaDB ? (DbConnection)new VistaDBConnection("Data Source=" + file) : new SqlCeConnection("Data Source=" + file))
+            using (DbConnection connection = vistaDB ? new VistaDBConnection("Data Source=" + file) : new SqlCeConnection("Data Source=" + file))
             {
                 connection.Open();
                 run(connection, "CREATE TABLE [Settings] ([Name] nvarchar(100) NOT NULL, [Value] nvarchar(4000) NULL)");
