@@ -93,7 +93,7 @@ namespace NorvoFen.Tests.UpgradingClient
         }
 
         // The guard before the converter process starts: the exe must exist, with NorvoFen.AppVersion.dll of the same
-        // major version beside it. The run of the converter itself is tested with 027 (see notes of issue 13).
+        // major version beside it. The run of the converter itself is tested with 027.
         [Fact]
         public void ConverterOfAnotherMajorVersionIsRefusedBeforeItStarts()
         {
