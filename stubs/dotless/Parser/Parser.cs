@@ -48,8 +48,7 @@ namespace dotless.Core.Parser
             _text = input ?? string.Empty;
             _pos = 0;
             _fileName = fileName;
-            var root = parseBlock(false);
-            return root;
+            return parseBlock(false);
         }
 
         private Ruleset parseBlock(bool nested)
