@@ -85,7 +85,7 @@ namespace NorvoFen.Tests.UpgradingClient
         }
 
         // The latest version is the highest performUpdateToVersion<N> step of 014's converter (250). The test project
-        // does not reference 014 yet: then VersionNumbers scans the loaded assemblies, and finds the type below.
+        // references 014; where 014 can't be loaded, VersionNumbers scans the loaded assemblies, and finds the type below.
         [Fact]
         public void LatestDatabaseVersionIsTheConvertersLastStep()
         {
@@ -135,8 +135,8 @@ namespace NorvoFen.Tests.UpgradingClient
             Assert.False(checkNeedConvert(destination).NeedConvert);
         }
 
-        // Stands for 014's NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.WebProjectUpgradeConverter until the test
-        // project references 014: its last update steps.
+        // Stands for 014's NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.WebProjectUpgradeConverter where 014 can't
+        // be loaded: its last update steps.
         private sealed class NewConverterRuntimeWebProjectUpgradeConverter
         {
             private void performUpdateToVersion249() { }
