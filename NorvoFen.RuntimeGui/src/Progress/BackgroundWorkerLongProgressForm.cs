@@ -881,8 +881,8 @@ namespace NorvoFen.RuntimeGui.Progress
       // 
       // ProgressBarControl
       // 
-      this.ProgressBarControl.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
-                  | System.Windows.Forms.AnchorStyles.Right));
+      this.ProgressBarControl.Anchor = ((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
+                  | System.Windows.Forms.AnchorStyles.Right);
       this.ProgressBarControl.EditValue = 0;
       this.ProgressBarControl.Location = new System.Drawing.Point(15, 14);
       this.ProgressBarControl.Name = "ProgressBarControl";
@@ -891,11 +891,11 @@ namespace NorvoFen.RuntimeGui.Progress
       // 
       // textControl
       // 
-      this.textControl.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
+      this.textControl.Anchor = ((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
                   | System.Windows.Forms.AnchorStyles.Left)
-                  | System.Windows.Forms.AnchorStyles.Right)));
+                  | System.Windows.Forms.AnchorStyles.Right));
       this.textControl.Appearance.Font = new System.Drawing.Font("Segoe UI", 14F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
-      this.textControl.Appearance.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(79)))), ((int)(((byte)(79)))), ((int)(((byte)(79)))));
+      this.textControl.Appearance.ForeColor = System.Drawing.Color.FromArgb(((byte)(79)), ((byte)(79)), ((byte)(79)));
       this.textControl.Appearance.Options.UseFont = true;
       this.textControl.Appearance.Options.UseForeColor = true;
       this.textControl.Appearance.Options.UseTextOptions = true;
@@ -912,10 +912,10 @@ namespace NorvoFen.RuntimeGui.Progress
       // 
       // CmdCancel
       // 
-      this.CmdCancel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+      this.CmdCancel.Anchor = ((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right));
       this.CmdCancel.Appearance.Font = new System.Drawing.Font("Segoe UI", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel);
       this.CmdCancel.Appearance.Options.UseFont = true;
-      this.CmdCancel.AppearanceDisabled.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(185)))), ((int)(((byte)(185)))), ((int)(((byte)(185)))));
+      this.CmdCancel.AppearanceDisabled.ForeColor = System.Drawing.Color.FromArgb(((byte)(185)), ((byte)(185)), ((byte)(185)));
       this.CmdCancel.AppearanceDisabled.Options.UseForeColor = true;
       this.CmdCancel.Cursor = System.Windows.Forms.Cursors.Default;
       this.CmdCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
@@ -969,8 +969,8 @@ namespace NorvoFen.RuntimeGui.Progress
       // 
       // BackgroundWorkerLongProgressForm
       // 
-      this.Appearance.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(247)))), ((int)(((byte)(247)))), ((int)(((byte)(247)))));
-      this.Appearance.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(54)))), ((int)(((byte)(59)))), ((int)(((byte)(67)))));
+      this.Appearance.BackColor = System.Drawing.Color.FromArgb(((byte)(247)), ((byte)(247)), ((byte)(247)));
+      this.Appearance.ForeColor = System.Drawing.Color.FromArgb(((byte)(54)), ((byte)(59)), ((byte)(67)));
       this.Appearance.Options.UseBackColor = true;
       this.Appearance.Options.UseFont = true;
       this.Appearance.Options.UseForeColor = true;
