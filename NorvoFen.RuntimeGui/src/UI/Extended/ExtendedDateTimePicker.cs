@@ -20,7 +20,7 @@ namespace NorvoFen.RuntimeGui.UI.Extended
             {
                 // Unchecked means the date is empty, so callers get null instead of whatever date
                 // the control still shows.
-                return this.Checked ? this.Value : (object)null;
+                return this.Checked ? this.Value : null;
             }
             set
             {
