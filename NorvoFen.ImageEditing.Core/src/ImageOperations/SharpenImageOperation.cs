@@ -144,7 +144,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 		private static Bitmap doSmooth(Bitmap b, int fac)
 		{
 
-			var sourceBitmap = (Bitmap)b;
+			var sourceBitmap = b;
 
 			// The blur radius is the raw absolute factor, e.g. -30 gives radius 30, unlike
 			// sharpen, which scales to 0..1.
@@ -169,7 +169,7 @@ namespace NorvoFen.ImageEditing.Core.ImageOperations
 
 			// Scales the factor to 0..1, e.g. 50 gives 0.5, so the effect gets amount 100 and 50.
 			var fac2 = fac / 100f;
-			var sourceBitmap = (Bitmap)b;
+			var sourceBitmap = b;
 
 			var sharpenEffect = new SharpenEffect(200 * fac2, 100 * fac2);
 			sharpenEffect.ForceLegacy = true;
