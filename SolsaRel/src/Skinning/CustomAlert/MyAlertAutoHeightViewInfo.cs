@@ -45,7 +45,7 @@ namespace SolsaRel.Skinning.CustomAlert
       Rectangle result;
       // Both the cache and the window graphics are released in the finally block, even if
       // measuring throws.
-      Graphics g = Graphics.FromHwnd((Owner as Control).Handle);
+      Graphics g = Graphics.FromHwnd(Owner.Handle);
       var cache = new DevExpress.Utils.Drawing.GraphicsCache(g);
       try
       {

@@ -56,7 +56,7 @@ namespace SolsaRel.Skinning.CustomBreadCrumbEdit
             // EditorName, which EditorTypeName returns too; both must stay equal.
             EditorRegistrationInfo.Default.Editors.Add(new EditorClassInfo(EditorName,
                 typeof(MyBreadCrumbEdit), typeof(RepositoryItemMyBreadCrumbEdit),
-                typeof(MyBreadCrumbEditViewInfo), new MyBreadCrumbEditPainter(), true, (Image)null));
+                typeof(MyBreadCrumbEditViewInfo), new MyBreadCrumbEditPainter(), true, null));
         }
 
         /// <summary>

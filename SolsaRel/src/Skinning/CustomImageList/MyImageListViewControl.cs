@@ -57,7 +57,7 @@ namespace SolsaRel.Skinning.CustomImageList
             this.imageListView.GroupHeaderFont = new global::System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold);
             this.imageListView.Location = new System.Drawing.Point(1, 1);
             this.imageListView.Name = "imageListView";
-            this.imageListView.PersistentCacheSize = ((long)(100));
+            this.imageListView.PersistentCacheSize = 100;
             this.imageListView.Size = new System.Drawing.Size(205, 233);
             this.imageListView.TabIndex = 0;
             // 

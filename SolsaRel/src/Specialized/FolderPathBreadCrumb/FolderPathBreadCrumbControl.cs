@@ -41,7 +41,7 @@ namespace SolsaRel.Specialized.FolderPathBreadCrumb {
 
             // The history is filled only when the editor shows a visible combo drop-down button.
             var comboboxDropDownListButton =
-                ((RepositoryItemButtonEdit)Properties).Buttons.Cast<EditorButton>().FirstOrDefault(b => b.Kind == ButtonPredefines.Combo);
+                Properties.Buttons.Cast<EditorButton>().FirstOrDefault(b => b.Kind == ButtonPredefines.Combo);
             if(null != comboboxDropDownListButton && comboboxDropDownListButton.Visible) {
                 fillComboBoxDropDownList();
             }

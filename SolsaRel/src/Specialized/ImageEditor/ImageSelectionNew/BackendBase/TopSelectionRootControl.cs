@@ -307,7 +307,7 @@ namespace SolsaRel.Specialized.ImageEditor.ImageSelectionNew.BackendBase
                 {
                     // Clears Selected on every other item. For an out-of-range index no item
                     // matches, so the flag is cleared on all of them.
-                    _infos[i].State &= unchecked((ItemState)~(int)ItemState.Selected);
+                    _infos[i].State &= unchecked((ItemState)~ItemState.Selected);
                 }
             }
         }

@@ -120,7 +120,7 @@ namespace SolsaRel.Specialized.LayoutDesigner.CombinedLargeLayoutSelection.Front
       if (Controls.Count > 0) return;
       var control = new LayoutSelectRootControl {
         TabIndex = 0,
-        Anchor = (AnchorStyles) (AnchorStyles.Top | AnchorStyles.Left),
+        Anchor = AnchorStyles.Top | AnchorStyles.Left,
         Height = DimensionInfos.CoreGlobalInnerControlHeight,
         Left = 0,
         Top = (Height - DimensionInfos.CoreGlobalInnerControlHeight - 17) / 2,
