@@ -27,8 +27,8 @@ namespace SolsaRel.Specialized.MainForm.CustomTree
             get
             {
                 var scrollInfo = ReflectionHelpers.GetField<DevExpress.XtraTreeList.Scrolling.ScrollInfo>(_treeView, "scrollInfo");
-                bool xxx = (scrollInfo != null) && scrollInfo.VScrollVisible;
-                if (!xxx)
+                bool vScrollVisible = (scrollInfo != null) && scrollInfo.VScrollVisible;
+                if (!vScrollVisible)
                     return 0;
                 return SystemInformation.VerticalScrollBarWidth;
             }
@@ -201,11 +201,11 @@ namespace SolsaRel.Specialized.MainForm.CustomTree
                                 pBelow,
                                 _treeView.PointToScreen(pBelow)));
                         };
-                    _infoLabel.Click += (dasda, adsad) => { showMenuFromPictureBox(null); };
-                    _infoLabel.MouseMove += (dasda, adsad) => { handleMouseOverOrNotInfoLabel(); };
+                    _infoLabel.Click += (sender, e) => { showMenuFromPictureBox(null); };
+                    _infoLabel.MouseMove += (sender, e) => { handleMouseOverOrNotInfoLabel(); };
                     // Leaving the button also ends the hover, because the tree gets no MouseMove
                     // while the cursor is over its child.
-                    _infoLabel.MouseLeave += (dasda, adsad) => { handleMouseOverOrNotInfoLabel(); treeView_MouseLeave(null, null); };
+                    _infoLabel.MouseLeave += (sender, e) => { handleMouseOverOrNotInfoLabel(); treeView_MouseLeave(null, null); };
                     _infoLabel.BringToFront();
                 }
 
