@@ -935,13 +935,13 @@ namespace SolsaRel.Skinning.CustomTreeList.Extended
                 int nodeOrderPosition = i1.OrderPosition;
                 if (nodeOrderPosition <= lastFoundOrderPosition)
                 {
-                    int myKoop = lastFoundOrderPosition + 1;
-                    if (i1.OrderPosition != myKoop)
+                    int nextOrderPosition = lastFoundOrderPosition + 1;
+                    if (i1.OrderPosition != nextOrderPosition)
                     {
-                        i1.OrderPosition = myKoop;
+                        i1.OrderPosition = nextOrderPosition;
                         i1.StoreOrderPosition(postExecuteCallback, asynchronousMode, userState);
                     }
-                    lastFoundOrderPosition = myKoop;
+                    lastFoundOrderPosition = nextOrderPosition;
                 }
                 else
                 {
