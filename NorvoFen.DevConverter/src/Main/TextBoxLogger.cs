@@ -13,7 +13,7 @@ internal static class TextBoxLogger
 	{
 		if (textBox.InvokeRequired)
 		{
-			textBox.Invoke((Action)(() => LogLine(textBox, text, args)));
+			textBox.Invoke(() => LogLine(textBox, text, args));
 			return;
 		}
 
