@@ -95,34 +95,34 @@ namespace Ralvenor.VoyagerLibrary.Data
 
 		public static void ReadField(out int? target, object value)
 		{
-			target = isNull(value) ? (int?)null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
+			target = isNull(value) ? null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
 		}
 
 		public static void ReadField(out long? target, object value)
 		{
-			target = isNull(value) ? (long?)null : Convert.ToInt64(value, CultureInfo.InvariantCulture);
+			target = isNull(value) ? null : Convert.ToInt64(value, CultureInfo.InvariantCulture);
 		}
 
 		public static void ReadField(out bool? target, object value)
 		{
-			target = isNull(value) ? (bool?)null : Convert.ToBoolean(value, CultureInfo.InvariantCulture);
+			target = isNull(value) ? null : Convert.ToBoolean(value, CultureInfo.InvariantCulture);
 		}
 
 		public static void ReadField(out double? target, object value)
 		{
-			target = isNull(value) ? (double?)null : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+			target = isNull(value) ? null : Convert.ToDouble(value, CultureInfo.InvariantCulture);
 		}
 
 		public static void ReadField(out DateTime? target, object value)
 		{
-			target = isNull(value) ? (DateTime?)null : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
+			target = isNull(value) ? null : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
 		}
 
 		public static void ReadField(out Guid? target, object value)
 		{
 			Guid guid;
 			ReadField(out guid, value);
-			target = isNull(value) ? (Guid?)null : guid;
+			target = isNull(value) ? null : guid;
 		}
 
 		/// <summary>Reads an enum stored as its number or as its name.</summary>

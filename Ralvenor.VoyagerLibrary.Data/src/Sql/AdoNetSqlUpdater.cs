@@ -500,10 +500,10 @@ namespace Ralvenor.VoyagerLibrary.Data.Sql
                 // later derives the INSERT/UPDATE/DELETE statements from this SELECT, so the query
                 // must return key or unique columns of a single table for updates to work.
                 DataAdapter = new SqlDataAdapter(query, Connection);
-                ((SqlDataAdapter)DataAdapter).RowUpdating += dataAdapter_RowUpdating;
-                ((SqlDataAdapter)DataAdapter).RowUpdated += dataAdapter_RowUpdated;
+                DataAdapter.RowUpdating += dataAdapter_RowUpdating;
+                DataAdapter.RowUpdated += dataAdapter_RowUpdated;
 
-                CommandBuilder = new SqlCommandBuilder((SqlDataAdapter)DataAdapter);
+                CommandBuilder = new SqlCommandBuilder(DataAdapter);
                 ApplySettingsToCommandBuilder();
 
                 // A new DataSet replaces the previous one on each open, so rows from an earlier
@@ -586,10 +586,10 @@ namespace Ralvenor.VoyagerLibrary.Data.Sql
                 Connection.Open();
 
             DataAdapter = new SqlDataAdapter(Command);
-            ((SqlDataAdapter)DataAdapter).RowUpdating += dataAdapter_RowUpdating;
-            ((SqlDataAdapter)DataAdapter).RowUpdated += dataAdapter_RowUpdated;
+            DataAdapter.RowUpdating += dataAdapter_RowUpdating;
+            DataAdapter.RowUpdated += dataAdapter_RowUpdated;
 
-            CommandBuilder = new SqlCommandBuilder((SqlDataAdapter)DataAdapter);
+            CommandBuilder = new SqlCommandBuilder(DataAdapter);
             ApplySettingsToCommandBuilder();
 
             DataSet = new DataSet();
