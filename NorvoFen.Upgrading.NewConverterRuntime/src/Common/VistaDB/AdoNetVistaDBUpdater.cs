@@ -436,9 +436,9 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
 		/// <param name="query">The string to execute in the database.</param>
 		public override void Open(string query)
 		{
-			// The null cast picks the stored-procedure overload, so a plain query runs as a
+			// A null parameter collection picks the stored-procedure overload, so a plain query runs as a
 			// command with no parameters, typed by DetectCommandType.
-			Open(query, (IAdoNetParameterCollection) null);
+			Open(query, null);
 		}
 
 		/// <summary>
@@ -631,7 +631,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
 
 			// Update the InsertCommand with the proper parameters
 			// so we will be able to retrieve the last identity.
-			var insertCommand = (VistaDBCommand)((ICloneable)((VistaDBCommandBuilder)CommandBuilder).GetInsertCommand()).Clone();
+			var insertCommand = (VistaDBCommand)((VistaDBCommandBuilder)CommandBuilder).GetInsertCommand().Clone();
 
             // setting the @ID parameter for now does not work
             // when inserting into a VistaDB table
@@ -654,7 +654,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
 
             // Update the UpdateCommand with the proper parameters
             // for being returned the last identity
-			var updateCommand = (VistaDBCommand)((ICloneable)((VistaDBCommandBuilder)CommandBuilder).GetUpdateCommand()).Clone();
+			var updateCommand = (VistaDBCommand)((VistaDBCommandBuilder)CommandBuilder).GetUpdateCommand().Clone();
             // setting the @ID parameter for now does not work
             // when updating into a VistaDB table
             // but at least we do not raise an exception now	
@@ -676,7 +676,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Common.VistaDB
 			DataAdapter.UpdateCommand = updateCommand;
 
 			// Update the DeleteCommand as well.
-			var deleteCommand = (VistaDBCommand)((ICloneable)((VistaDBCommandBuilder)CommandBuilder).GetDeleteCommand()).Clone();
+			var deleteCommand = (VistaDBCommand)((VistaDBCommandBuilder)CommandBuilder).GetDeleteCommand().Clone();
 			// Delete is cloned unchanged so it still works once the builder is disposed.
 			DataAdapter.DeleteCommand = deleteCommand;
 

@@ -11,7 +11,7 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Helper
         /// </summary>
         public static string SafeGetBaseFolderPath(this WebProject webProject)
         {
-            return (webProject?.SettingsGeneral?.BaseFolder as DirectoryInfo)?.FullName;
+            return webProject?.SettingsGeneral?.BaseFolder?.FullName;
         }
     }
 }

@@ -632,11 +632,10 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web
         [UpgradeControl(OnlyExecuteWithoutBackup = true)]
         object performUpdateToVersion242()
         {
-            // Only projects with TLS settings are changed. The cast assumes those settings are
-            // FtpTlsSettings.
+            // Only projects with TLS settings are changed.
             if (_webProject.SettingsPublishing?.PublishingServer?.TlsSettings != null)
             {
-                ((FtpTlsSettings)_webProject.SettingsPublishing.PublishingServer.TlsSettings).TlsVersion = TlsVersion.TLS12;
+                _webProject.SettingsPublishing.PublishingServer.TlsSettings.TlsVersion = TlsVersion.TLS12;
 
                 _webProject.SettingsPublishing.Store();
                 _webProject.SettingsDynamic.Flush();

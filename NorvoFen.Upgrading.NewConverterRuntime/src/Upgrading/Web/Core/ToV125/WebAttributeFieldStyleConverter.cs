@@ -44,8 +44,8 @@ namespace NorvoFen.Upgrading.NewConverterRuntime.Upgrading.Web.Core.ToV125 {
                                 _webProject.DataQuerier.ExecuteNonQuery(
                                     "UPDATE [Attribute] SET [DynamicSettings]=@Dyn WHERE [ID]=@ID",
                                     _webProject.DataQuerier.CreateParameterCollection(
-                                        ((IAdoNetParameterCreator)_webProject.DataQuerier).CreateParameter("@Dyn", dyn),
-                                        ((IAdoNetParameterCreator)_webProject.DataQuerier).CreateParameter("@ID", row["ID"])),
+                                        _webProject.DataQuerier.CreateParameter("@Dyn", dyn),
+                                        _webProject.DataQuerier.CreateParameter("@ID", row["ID"])),
                                     new DataCacheInformation("Attribute"));
                             }
                         }
