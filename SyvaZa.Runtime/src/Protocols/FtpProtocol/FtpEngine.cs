@@ -544,8 +544,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
                 }                
             }
 
-            bool direxists = safeDirectoryExists(remoteFolderPath);
-            if (direxists)
+            if (safeDirectoryExists(remoteFolderPath))
             {
                 _ensuredExistingPaths.Add(remoteFolderPath);
                 return true;
@@ -615,8 +614,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
 
                                 // Fallback when FileExists fails: lists the parent folder and
                                 // looks the name up. This changes the server's working directory.
-                                bool check11 = list[filename] != null;
-                                fileexists = check11;
+                                fileexists = list[filename] != null;
                             }
                             catch (InvalidOperationException x)
                             {
@@ -635,8 +633,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
 
                                 FtpItemCollection list = _ftp.GetList();
 
-                                bool check12 = list[filename] != null;
-                                fileexists = check12;
+                                fileexists = list[filename] != null;
                             }
 
 
