@@ -444,7 +444,7 @@ namespace NorvoFen.RuntimeBusinessLogic.AppHost
 				WebEnvironment = this,
 				CachingEnvironment = this as ICachingEnvironment,
 				PersistanceEnvironment = this as IPersistanceEnvironment,
-				GlobalFolderEnvironment = this as IGlobalFolderEnvironment,
+				GlobalFolderEnvironment = this,
 				PreviewOutputWebServerEnvironment = this as IPreviewOutputWebServerEnvironment,
 				WebNotificationEnvironment = this as IWebNotificationEnvironment
 			};

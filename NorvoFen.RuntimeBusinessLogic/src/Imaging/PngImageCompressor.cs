@@ -89,7 +89,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
                     long newSize = new ZlpFileInfo(imageFilePathTemp).Length;
                     // Savings percent, floored at zero; 1000 bytes shrunk to 700 gives 100 - 70 =
                     // 30, and a larger output counts as 0.
-                    int newPercentage = Math.Max(0, 100 - ((int)((((double)newSize) / ((double)originalSize)) * 100.0)));
+                    int newPercentage = Math.Max(0, 100 - ((int)((((double)newSize) / originalSize) * 100.0)));
                     percentage += newPercentage;
                     // The original is overwritten only when the tool produced an output file.
                     ZlpSafeFileOperations.SafeCopyFile(imageFilePathTemp, imageFilePathOrig, true);

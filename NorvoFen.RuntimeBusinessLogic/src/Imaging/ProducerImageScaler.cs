@@ -32,12 +32,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
                     {
                         // Enlarging scales by the width ratio, which can still leave the height
                         // short; a 100x50 image for a 200x200 box becomes 200x100.
-                        float ratio = ((float)width) / ((float)image.Width);
+                        float ratio = ((float)width) / image.Width;
                         result = ImageScaler.ScaleImage(image, System.Math.Min(width, (int)(image.Width * ratio)), (int)(image.Height * ratio));
                     }
                     else
                     {
-                        float ratio = ((float)height) / ((float)image.Height);
+                        float ratio = ((float)height) / image.Height;
                         result = ImageScaler.ScaleImage(image, (int)(image.Width * ratio), System.Math.Min(height, (int)(image.Height * ratio)));
                     }
                 }
@@ -50,8 +50,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Imaging
             {
                 // The larger ratio is chosen so the scaled image covers the box in both
                 // dimensions; 400x200 into 100x100 uses 0.5 and gives 200x100.
-                float ratioWidth = ((float)width) / ((float)image.Width);
-                float ratioHeight = ((float)height) / ((float)image.Height);
+                float ratioWidth = ((float)width) / image.Width;
+                float ratioHeight = ((float)height) / image.Height;
                 result = ratioWidth > ratioHeight ? ImageScaler.ScaleImage(image, System.Math.Min(width, (int)(image.Width * ratioWidth)), (int)(image.Height * ratioWidth)) : ImageScaler.ScaleImage(image, (int)(image.Width * ratioHeight), System.Math.Min(height, (int)(image.Height * ratioHeight)));
             }
             // Offsets centre the crop; a 200x100 result in a 100x100 box starts at x=50, and

@@ -248,7 +248,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
                         FROM [PublishFileOperationJob] 
                         WHERE [ID]=@ID", dataQuerier.CreateParameterCollection(new DbParameter[]
                 {
-                    ((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("@ID", ID)
+                    WebProject.DataQuerier.CreateParameter("@ID", ID)
                 }), new DataCacheInformation(new[] { "PublishFileOperationJob" }));
             }
         }
@@ -351,7 +351,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
             return false;
         }
 
-        return a.Equals((object)b);
+        return a.Equals(b);
     }
 
     public static bool operator !=(PublishFileOperationJobInfo a, PublishFileOperationJobInfo b)
@@ -366,7 +366,7 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
             return true;
         }
 
-        return !a.Equals((object)b);
+        return !a.Equals(b);
     }
 
     public override object Clone()

@@ -163,7 +163,7 @@ namespace NorvoFen.RuntimeBusinessLogic.BuildPublish.Build
 				{
 				if (_pageCount != 0)
 					{
-					return (int)(((float)_processedPages / (float)_pageCount) * 100f);
+					return (int)(((float)_processedPages / _pageCount) * 100f);
 					}
 				return 0;
 				}

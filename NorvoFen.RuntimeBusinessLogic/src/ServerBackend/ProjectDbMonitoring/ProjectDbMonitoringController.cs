@@ -34,7 +34,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.ProjectDbMonitoring
 
                 LogCentral.Current.Info($"[{nameof(ProjectDbMonitoringController)}] Writing ID „{_uniqueID:D}“ content to file „{statusFile}“.");
                 // Null encoding leaves the choice of encoding to the library default.
-                statusFile.WriteAllText(getContentForFile(), (Encoding)null);
+                statusFile.WriteAllText(getContentForFile(), null);
             }
             else
             {

@@ -13,7 +13,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
         static decimal BcPow(double a, double b)
         {
             //a&b are your parameters
-            return (Decimal)Math.Floor((decimal)Math.Pow(a, b));
+            return Math.Floor((decimal)Math.Pow(a, b));
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper
             {
                 var n = (ulong)BcPow(Alphabet.Length, i);
                 // Decimal division avoids the precision loss of double for large values.
-                var m = (ulong)Math.Floor((Decimal)value / (Decimal)n) % (ulong)Alphabet.Length;
+                var m = (ulong)Math.Floor((Decimal)value / n) % (ulong)Alphabet.Length;
                 result = result + Alphabet[(int)m];
                 value -= m * n;
             }
