@@ -8,7 +8,7 @@ namespace NorvoFen.RuntimeBusinessLogic.DynamicModules;
 /// <summary>
 /// Helper for dynamic module executable info.
 /// </summary>
-public static class DxnamicModuleExecutableInfoHelper
+public static class DynamicModuleExecutableInfoHelper
 {
     /// <summary>
     /// File name of the JSON file that carries executable info for a module.

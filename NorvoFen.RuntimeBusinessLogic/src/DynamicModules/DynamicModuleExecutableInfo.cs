@@ -3,7 +3,7 @@ namespace NorvoFen.RuntimeBusinessLogic.DynamicModules
 	/// <summary>
 	/// Holds a name filter for a module executable.
 	/// </summary>
-	public sealed class DxnamicModuleExecutableInfo
+	public sealed class DynamicModuleExecutableInfo
 	{
 		public string ExeFilterIncludeName { get; set; }
 	}
