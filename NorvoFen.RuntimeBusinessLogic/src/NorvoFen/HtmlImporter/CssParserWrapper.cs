@@ -3,7 +3,7 @@
 using AngleSharp.Css.Dom;
 using AngleSharp.Css.Parser;
 
-namespace NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer
+namespace NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.AngleSharp
 {
     public static class CssParserWrapper
     {

@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Tools.Storage;
 using NorvoFen.CommonInterfaces;
-using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer;
+using NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.AngleSharp;
 using NorvoFen.RuntimeBase.App.AdditionalClientSettings;
 using NorvoFen.RuntimeBase.Sys;
 using NorvoFen.RuntimeBusinessLogic.FolderStorages;
@@ -17,7 +17,7 @@ using NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized.CssGradient.Parsing;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using ZetaShortPaths;
-using CssParserWrapper = NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.Azfer.CssParserWrapper;
+using CssParserWrapper = NorvoFen.HtmlImporter.ClientLibrary.Pc.Documents.Css.AngleSharp.CssParserWrapper;
 
 namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Local;
 
