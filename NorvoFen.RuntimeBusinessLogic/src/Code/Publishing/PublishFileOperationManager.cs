@@ -855,16 +855,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Publishing
 							result.AddRange(GenerateTodoJobCopy(outputFile, info));
 
 							// thumbnail image files
-							FileInfo[] thumbnailravingFilePaths = new WebImageAssetDirector(item).GetImageAssetThumbnailImageOutputFilePaths(templateLink);
-							if (thumbnailravingFilePaths != null)
+							FileInfo[] thumbnailFilePaths = new WebImageAssetDirector(item).GetImageAssetThumbnailImageOutputFilePaths(templateLink);
+							if (thumbnailFilePaths != null)
 							{
-								foreach (FileInfo thumbnailravingFilePath in thumbnailravingFilePaths)
+								foreach (FileInfo thumbnailFilePath in thumbnailFilePaths)
 								{
 									info = new PublishFileOperationJobInfo(
 										WebProject, item.ID,
 										FileOperationOriginalType.ImageAsset, true, item.GetUserReadableName());
 
-									result.AddRange(GenerateTodoJobCopy(thumbnailravingFilePath, info));
+									result.AddRange(GenerateTodoJobCopy(thumbnailFilePath, info));
 
 								}
 							}
