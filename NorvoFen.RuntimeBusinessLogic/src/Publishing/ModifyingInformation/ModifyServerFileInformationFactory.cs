@@ -38,9 +38,9 @@ static class ModifyServerFileInformationFactory
 
         if (persistance[EntryKey] == ModifyServerFileInformationUrlRewriteConfiguration.KeyName)
         {
-            var mauj = new ModifyServerFileInformationUrlRewriteConfiguration(publishJobInfo);
-            mauj.ReadFromPersistance(persistance);
-            return mauj;
+            var urlRewriteConfiguration = new ModifyServerFileInformationUrlRewriteConfiguration(publishJobInfo);
+            urlRewriteConfiguration.ReadFromPersistance(persistance);
+            return urlRewriteConfiguration;
         }
 
         throwException();
