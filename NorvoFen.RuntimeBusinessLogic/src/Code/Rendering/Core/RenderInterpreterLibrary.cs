@@ -175,7 +175,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
             // Wraps the single item in a one-row, one-column area grid so it goes through the
             // normal grid rendering path. The "*" article style accepts any style. Example: ID 42
             // with no attribute set renders grid-template "Standard" and page-item-id "42".
-            string noeeColumnsT = string.Format(@"<zp:grid type=""area"">
+            string areaGridMarkup = string.Format(@"<zp:grid type=""area"">
 					    <zp:param name=""area-name"" value=""__internal__RenderPageItem"" />
 					    <zp:param name=""orderposition"" value=""0"" />
 					    <zp:param name=""rows"" value=""1"" />
@@ -184,7 +184,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Rendering.Core
 					    <zp:param name=""page-item-id"" value=""{1}"" />
 					    <zp:param name=""valid-articlestyle"" value=""*"" />
 				    </zp:grid>", templateName, pageItemID);
-            return this.RenderText(noeeColumnsT);
+            return this.RenderText(areaGridMarkup);
         }
 
         [ProducerScripting]
