@@ -92,8 +92,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
         ClientToken = ServerBackendSettingsController.ClientToken,
         InstanceToken = ServerBackendSettingsController.InstanceToken
       });
-      var flag = !result.DoesMatch;
-      return flag;
+      return !result.DoesMatch;
     }
 
     public void Put(bool fullUpload
