@@ -69,14 +69,14 @@ public class ZipFileBackupTargetWriter : BackupTargetWriterBase
     /// </summary>
     public override void AddFile(string filePath, string relativeFilePath, Cancelable progress)
     {
-        string text = filePath;
-        if (!wasFileAdded(text))
+        string originalFilePath = filePath;
+        if (!wasFileAdded(originalFilePath))
         {
             // ProcessFile may replace filePath by reference. The entry then reads its bytes from
             // the new path but keeps the original relativeFilePath as its name inside the zip.
             ProcessFile?.Invoke(ref filePath);
             _entries.Add(new BackupZipEntry(filePath, relativeFilePath));
-            markFileAdded(text);
+            markFileAdded(originalFilePath);
         }
     }
 
@@ -154,8 +154,8 @@ public class ZipFileBackupTargetWriter : BackupTargetWriterBase
         {
             throw new InvalidOperationException("Backup-Zielordner wurde nicht initialisiert.");
         }
-        string text = $"Backup - {CoreBackupController.GetTitleForFileName(_globalFolderEnvironment, base.WebProject, _alternativeWebName)} - {DateTime.Now:yyyy-MM-dd HH_mm_ss} - {Guid.NewGuid():N}.zpautobackup.zip";
-        _zipFilePath = ZspPathHelper.Combine(_backupDestinationFolderPath, text);
+        string zipFileName = $"Backup - {CoreBackupController.GetTitleForFileName(_globalFolderEnvironment, base.WebProject, _alternativeWebName)} - {DateTime.Now:yyyy-MM-dd HH_mm_ss} - {Guid.NewGuid():N}.zpautobackup.zip";
+        _zipFilePath = ZspPathHelper.Combine(_backupDestinationFolderPath, zipFileName);
         // Creates the destination folder, including missing parent folders, so writing does not
         // fail on a fresh location.
         Directory.CreateDirectory(_backupDestinationFolderPath);
