@@ -315,21 +315,21 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
             return -1;
         }
 
-        int num = base.FieldCompare(a, b);
-        if (num == 0)
+        int baseComparison = base.FieldCompare(a, b);
+        if (baseComparison == 0)
         {
-            int num2 = a._operationType.CompareTo(b._operationType);
+            int operationTypeComparison = a._operationType.CompareTo(b._operationType);
             // Ordinal comparison, so paths that differ only in letter case are different jobs.
-            int num3 = string.CompareOrdinal(a._path, b._path);
-            if (num2 != 0)
+            int pathComparison = string.CompareOrdinal(a._path, b._path);
+            if (operationTypeComparison != 0)
             {
-                return num2;
+                return operationTypeComparison;
             }
 
-            return num3;
+            return pathComparison;
         }
 
-        return num;
+        return baseComparison;
     }
 
     public override int GetHashCode()
