@@ -900,10 +900,10 @@ public class PublishFileOperationManager : WebManagerBase, IDisposable
                                 true, 
                                 item.GetUserReadableName(),
                                 ImageCompressionType.None);
-                var result2 = new WebFileAssetController(item)
+                var outputFilePath = new WebFileAssetController(item)
                         .GetFileAssetOutputFilePath(_storeInformation);
 
-                result.UnionWith(generateTodoJobCopy(result2, info));
+                result.UnionWith(generateTodoJobCopy(outputFilePath, info));
             }
         }
 
