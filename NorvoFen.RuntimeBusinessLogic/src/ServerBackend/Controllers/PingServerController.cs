@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
       // Cancellation is checked only after the remote call returns, so a cancelled ping still
       // reaches the server.
       _information.Cancelable.CheckThrowCancel();
-      var result2 = new PingReceiveModel
+      var receiveModel = new PingReceiveModel
       {
         Action = result.Action,
         Values = result.Values?.Select(p =>
@@ -66,7 +66,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers
             Value = p.Value
           }).ToArray()
       };
-      return result2;
+      return receiveModel;
     }
   }
 }
