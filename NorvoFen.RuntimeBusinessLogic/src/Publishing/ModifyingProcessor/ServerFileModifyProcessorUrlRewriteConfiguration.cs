@@ -151,7 +151,6 @@ sealed class ServerFileModifyProcessorUrlRewriteConfiguration : ServerFileModify
     private static string checkInsertReplaceRewrites(string content, ModifyServerFileInformationUrlRewriteConfiguration modifyInfo)
     {
         var apacheRewriteTextMerger = new ApacheRewriteTextMerger();
-        var content2 = apacheRewriteTextMerger.Merge(content, modifyInfo.InMemoryFileContent);
-        return content2;
+        return apacheRewriteTextMerger.Merge(content, modifyInfo.InMemoryFileContent);
     }
 }
