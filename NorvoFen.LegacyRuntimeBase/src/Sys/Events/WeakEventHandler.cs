@@ -17,7 +17,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		/// <summary>
 		/// Null until registration sets it, and null again after Deregister.
 		/// </summary>
-		internal TaldeVia DeregisterCode;
+		internal ZetaAction DeregisterCode;
 
 		internal WeakEventHandler (object listeningObject)
 		{
@@ -30,14 +30,14 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		/// on every raise.
 		/// </summary>
 		public static WeakEventHandler Register<TEventSource, TEventListener> (TEventSource senderObject,
-		                                                                       TaldeVia
+		                                                                       ZetaAction
 		                                                                       	<TEventSource, EventHandler>
 		                                                                       	registerEvent,
-		                                                                       TaldeVia
+		                                                                       ZetaAction
 		                                                                       	<TEventSource, EventHandler>
 		                                                                       	deregisterEvent,
 		                                                                       TEventListener listeningObject,
-		                                                                       TaldeVia<TEventListener, object,
+		                                                                       ZetaAction<TEventListener, object,
 		                                                                         EventArgs> forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -75,8 +75,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 
 		private EventHandler MakeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>
 			(TEventSource senderObject,
-			 TaldeVia<TEventSource, EventHandler> deregisterEvent,
-			 TaldeVia<TEventListener, object, EventArgs>
+			 ZetaAction<TEventSource, EventHandler> deregisterEvent,
+			 ZetaAction<TEventListener, object, EventArgs>
 			 	forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -86,7 +86,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 			EventHandler weakEventHandlerCode = null;
 			// Holds senderObject strongly. The source already references the handler, so this adds
 			// no new lifetime.
-			DeregisterCode = new TaldeVia (() => deregisterEvent (senderObject, weakEventHandlerCode));
+			DeregisterCode = new ZetaAction (() => deregisterEvent (senderObject, weakEventHandlerCode));
 
 			weakEventHandlerCode = (sender, args) =>
 			       	{
@@ -125,14 +125,14 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 	public static class WeakEventHandler<TEventArgs> where TEventArgs : EventArgs
 	{
 		public static WeakEventHandler Register<TEventSource, TEventListener> (TEventSource senderObject,
-		                                                                        TaldeVia
+		                                                                        ZetaAction
 		                                                                        	<TEventSource, EventHandler<TEventArgs>>
 		                                                                        	registerEvent,
-		                                                                        TaldeVia
+		                                                                        ZetaAction
 		                                                                        	<TEventSource, EventHandler<TEventArgs>>
 		                                                                        	deregisterEvent,
 		                                                                        TEventListener listeningObject,
-		                                                                        TaldeVia<TEventListener, object,
+		                                                                        ZetaAction<TEventListener, object,
 		                                                                          TEventArgs> forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -159,8 +159,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 		private static EventHandler<TEventArgs> MakeDeregisterCodeAndWeakEventHandler<TEventSource, TEventListener>
 			(WeakEventHandler weh,
 			 TEventSource senderObject,
-			 TaldeVia<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
-			 TaldeVia<TEventListener, object, TEventArgs>
+			 ZetaAction<TEventSource, EventHandler<TEventArgs>> deregisterEvent,
+			 ZetaAction<TEventListener, object, TEventArgs>
 			 	forwarderAction)
 			where TEventSource : class
 			where TEventListener : class
@@ -168,7 +168,7 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 			// when we deregister the event we do not have to be weak viva-a-vis senderObject as
 			// both the registration and deregistration of the event are handled by the same object
 			EventHandler<TEventArgs> weakEventHandlerCode = null;
-			weh.DeregisterCode = new TaldeVia (() => deregisterEvent (senderObject, weakEventHandlerCode));
+			weh.DeregisterCode = new ZetaAction (() => deregisterEvent (senderObject, weakEventHandlerCode));
 
 			weakEventHandlerCode = (sender, args) =>
 			                                                	{

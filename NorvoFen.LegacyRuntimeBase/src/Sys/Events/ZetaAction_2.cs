@@ -5,6 +5,6 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 	/// </summary>
 
 	// ReSharper disable UnusedTypeParameter
-	public delegate void TaldeVia<in T1, in T2>(T1 arg1, T2 arg2);
+	public delegate void ZetaAction<in T1, in T2>(T1 arg1, T2 arg2);
 	// ReSharper restore UnusedTypeParameter
 }

@@ -5,6 +5,6 @@ namespace NorvoFen.LegacyRuntimeBase.Sys.Events
 	/// </summary>
 
 	// ReSharper disable UnusedTypeParameter
-	public delegate void TaldeVia<in T1, in T2, in T3>(T1 arg1, T2 arg2, T3 arg3);
+	public delegate void ZetaAction<in T1, in T2, in T3>(T1 arg1, T2 arg2, T3 arg3);
 	// ReSharper restore UnusedTypeParameter
 }
