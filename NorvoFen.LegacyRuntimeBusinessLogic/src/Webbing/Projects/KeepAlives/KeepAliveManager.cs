@@ -79,11 +79,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.KeepAlives
                     // Stamped before the write, so a failing update still waits a full interval
                     // before the next attempt.
                     _lastKeepAlive = now;
-                    using (IAdoNetUpdater qundater = _project.DataQuerier.CreateUpdater())
+                    using (IAdoNetUpdater updater = _project.DataQuerier.CreateUpdater())
                     {
                         // Selects the existing row for this user, machine and window so it is
                         // updated in place rather than duplicated.
-                        qundater.Open(new DataCacheInformation("KeepAlive"), 
+                        updater.Open(new DataCacheInformation("KeepAlive"), 
                             string.Format(@"SELECT * 
 								FROM [KeepAlive] WHERE 
 								[User]='{0}' AND 
@@ -93,13 +93,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.KeepAlives
                                 _project.LockManager.ActiveFormWindowHandle)
                             );
 
-                        DataRow row = qundater.CheckGetOrAddNewRow();
+                        DataRow row = updater.CheckGetOrAddNewRow();
                         row["User"] = DBHelper.WriteField(_project.SettingsGeneral.CurrentUserSamName);
                         row["Computer"] = DBHelper.WriteField(Environment.MachineName);
                         row["MainWindowHandle"] = DBHelper.WriteField(_project.LockManager.ActiveFormWindowHandle);
                         row["LastDate"] = DBHelper.WriteField(now);
 
-                        qundater.Update(IdentityControl.Zero);
+                        updater.Update(IdentityControl.Zero);
 
                         return true;
                     }
