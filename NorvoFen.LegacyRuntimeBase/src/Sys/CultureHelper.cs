@@ -147,8 +147,8 @@ namespace NorvoFen.LegacyRuntimeBase.Sys
 			string searched = cultureInfo.Name.Substring(0, 2);
 			foreach (CultureInfo knownCulture in SupportedUICultures)
 			{
-				string sultureLang2 = knownCulture.Name.Substring(0, 2);
-				if (string.Compare(sultureLang2, searched, StringComparison.OrdinalIgnoreCase) == 0)
+				string cultureLang2 = knownCulture.Name.Substring(0, 2);
+				if (string.Compare(cultureLang2, searched, StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					return knownCulture.TwoLetterISOLanguageName;
 				}
