@@ -360,8 +360,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 					// case, is left alone.
 					if (!inMemoryOnly)
 					{
-						var projectFileap = dataFolder.Name;
-						var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileap + ".zpweb");
+						var projectFileName = dataFolder.Name;
+						var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileName + ".zpweb");
 						if (String.Compare(projectFile.FullName, projectFilePath2, StringComparison.InvariantCultureIgnoreCase) != 0)
 						{
 							// Another file already holds the target name, so the first match is
@@ -386,8 +386,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 				else
 				{
 					// create new web path
-					var projectFileap = dataFolder.Name;
-					var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileap + ".zpweb");
+					var projectFileName = dataFolder.Name;
+					var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileName + ".zpweb");
 					if (!ZlpIOHelper.FileExists(projectFilePath2) && !inMemoryOnly)
 					{
 						ZlpIOHelper.MoveFile(webProducerFilePath, projectFilePath2);
@@ -406,8 +406,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading.Web.Core.FromV11
 					var projectFile = projectFiles[0];
 					if (!inMemoryOnly)
 					{
-						var projectFileap = dataFolder.Name;
-						var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileap + ".zpweb");
+						var projectFileName = dataFolder.Name;
+						var projectFilePath2 = ZlpPathHelper.Combine(dataFolder.FullName, projectFileName + ".zpweb");
 						if (String.Compare(projectFile.FullName, projectFilePath2, StringComparison.InvariantCultureIgnoreCase) != 0)
 						{
 							if (ZlpIOHelper.FileExists(projectFilePath2))
