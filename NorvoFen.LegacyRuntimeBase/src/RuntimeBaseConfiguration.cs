@@ -457,7 +457,7 @@ namespace NorvoFen.LegacyRuntimeBase {
 								ZlpSafeFileOperations.SafeDeleteFile(fi.FullName);
 								ZlpIOHelper.MoveFile(tempFile, fi.FullName);
 							} catch (UnauthorizedAccessException e) {
-								((Logger) LogCentral.Current).LogWarn(string.Format("Ignoring exception while storing external configuration file '{0}'.", fi.FullName), e);
+								LogCentral.Current.LogWarn(string.Format("Ignoring exception while storing external configuration file '{0}'.", fi.FullName), e);
 							}
 						}
 					}
