@@ -61,7 +61,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Upgrading
 
 			// The backup writes a temporary copy. The project is loaded again from that copy, and
 			// every later stage works on the copy.
-			webEnvironment = (IWebEnvironment)upgradeInformation.Host;
+			webEnvironment = upgradeInformation.Host;
 			webProject = webEnvironment.ManufactureNewWebProject(false);
 			webProject.Events.CheckOpen.Add((sender, e) => e.Success = true);
 			webProject.Load(new ZlpFileOrDirectoryInfo(backupController.TemporaryFolderPath));

@@ -185,7 +185,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Restore
 
         private void rebuildAll(string destinationFolderPath)
         {
-            WebProject webProject = ((IWebEnvironment)_host).ManufactureNewWebProject(false);
+            WebProject webProject = _host.ManufactureNewWebProject(false);
 
             webProject.Events.CheckOpen.Add((sender, e) => { e.Success = true; });
 
@@ -196,7 +196,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Restore
 
         private void ensureExternalTemplates(string destinationFolderPath)
         {
-            WebProject webProject = ((IWebEnvironment)_host).ManufactureNewWebProject(false);
+            WebProject webProject = _host.ManufactureNewWebProject(false);
 
             webProject.Events.CheckOpen.Add((sender, e) => { e.Success = true; });
 
@@ -207,7 +207,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Restore
 
         private void ensureTemplateStuffUpToDate(string destinationFolderPath)
         {
-            WebProject webProject = ((IWebEnvironment)_host).ManufactureNewWebProject(false);
+            WebProject webProject = _host.ManufactureNewWebProject(false);
 
             webProject.Events.CheckOpen.Add((sender, e) => { e.Success = true; });
 

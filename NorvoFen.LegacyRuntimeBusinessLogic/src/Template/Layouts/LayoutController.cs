@@ -148,7 +148,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts
             // returning null.
             if (normalizedPath.Exists)
             {
-                WebProject wp = ((IWebEnvironment)host).ManufactureNewWebProject(true);
+                WebProject wp = host.ManufactureNewWebProject(true);
                 wp.QuickLoad(normalizedPath);
                 return wp.SettingsLayout.Layout;
             }

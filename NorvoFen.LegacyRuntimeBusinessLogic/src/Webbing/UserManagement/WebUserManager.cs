@@ -75,7 +75,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 			base(webProject)
 		{
 			_host = host;
-			AppCacheManager.SafeRegisterCache((IAppCacheManagerHolder)_host, this);
+			AppCacheManager.SafeRegisterCache(_host, this);
 		}
 
 		public static string DefaultCategoryName
@@ -148,7 +148,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement
 
 		private void doDispose()
 		{
-			AppCacheManager.SafeUnregisterCache((IAppCacheManagerHolder)_host, this);
+			AppCacheManager.SafeUnregisterCache(_host, this);
 		}
 
 		#endregion

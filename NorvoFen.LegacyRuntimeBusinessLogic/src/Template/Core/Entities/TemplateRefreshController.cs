@@ -46,7 +46,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Core.Entities
                 renderFileOperationManager.DetectAndMarkModifiedTemplateAssets();
             }
 
-            ((IAppCacheManagerHolder)_host).AppCacheManager.ClearAll();
+            _host.AppCacheManager.ClearAll();
         }
     }
 }

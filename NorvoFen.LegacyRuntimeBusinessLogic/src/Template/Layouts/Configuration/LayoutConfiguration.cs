@@ -143,7 +143,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Configuration
 			// The stored flag is ignored on a manufacturer installation, so there the layout
 			// always reads as unprotected. Store writes the raw field, so the flag survives a save
 			// there.
-			get { return _isProtected && !((IRuntimeBaseHost)_layout.Host).IsManufacturerInstallation; }
+			get { return _isProtected && !_layout.Host.IsManufacturerInstallation; }
 			internal set { _isProtected = value; }
 		}
 

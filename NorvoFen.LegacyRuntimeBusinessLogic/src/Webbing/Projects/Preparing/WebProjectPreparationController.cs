@@ -28,7 +28,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Preparing {
 		}
 
 		private void processFolder(ZlpFileOrDirectoryInfo folder) {
-			using (WebProject wp = ((IWebEnvironment)(this._host)).ManufactureNewWebProject(false)) {
+			using (WebProject wp = this._host.ManufactureNewWebProject(false)) {
 				// The handler is added before Load so the open check is answered with success
 				// during loading.
 				wp.Events.CheckOpen.Add(new WebProjectCheckOpenEventHandler(targetWebProjectCheckOpen));
