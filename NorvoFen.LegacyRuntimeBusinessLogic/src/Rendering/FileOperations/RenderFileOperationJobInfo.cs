@@ -292,7 +292,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 						FROM [RenderFileOperationJob] 
 						WHERE [ID]=@ID";
 
-				WebProject.DataQuerier.ExecuteNonQuery(SQL, WebProject.DataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("@ID", ID)), new DataCacheInformation(new[] { "RenderFileOperationJob" }));
+				WebProject.DataQuerier.ExecuteNonQuery(SQL, WebProject.DataQuerier.CreateParameterCollection(WebProject.DataQuerier.CreateParameter("@ID", ID)), new DataCacheInformation(new[] { "RenderFileOperationJob" }));
 			}
 		}
 

@@ -357,11 +357,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Base
 				// one. Update then writes the generated ID back into _id through the ref.
 				updater.Open(new DataCacheInformation("Asset"), string.Format("SELECT * FROM [Asset] WHERE [ID]={0}", _id));
 
-				DataRow row = ((IAdoNetUpdater)updater).CheckGetOrAddNewRow();
+				DataRow row = updater.CheckGetOrAddNewRow();
 
 				Store(row, storeInformation);
 
-				((IAdoNetUpdater)updater).Update(ref _id, "Asset");
+				updater.Update(ref _id, "Asset");
 			}
 
 			if ((storeInformation == null) || storeInformation.MustCheckDependencies)

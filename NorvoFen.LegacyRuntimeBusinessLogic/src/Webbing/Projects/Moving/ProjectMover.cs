@@ -335,7 +335,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving
                                 {
                                     if (destinationTable.Columns.Contains(sourceColumn.ColumnName))
                                     {
-                                        parameters.Add(((IAdoNetParameterCreator)destinationConfiguration.DataQuerier).CreateParameter(String.Format("@Field{0}", i), correctValue(sourceRow[sourceColumn.ColumnName])));
+                                        parameters.Add(destinationConfiguration.DataQuerier.CreateParameter(String.Format("@Field{0}", i), correctValue(sourceRow[sourceColumn.ColumnName])));
 
                                         j++;
                                     }

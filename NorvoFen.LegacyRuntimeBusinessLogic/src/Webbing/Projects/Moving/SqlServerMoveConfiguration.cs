@@ -166,7 +166,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving
 	        DataQuerier = new AdoNetSqlQuerier();
 
 	        // No data cache, so every query reads the destination directly.
-	        DataQuerier.Initialize((DataCacheManager)null);
+	        DataQuerier.Initialize(null);
 
 	        DataQuerier.ConnectionString = connectionString;
 
