@@ -77,7 +77,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 		/// </summary>
 		PublishFileOperationManager PublishManager {
 			get {
-				if ((object)_publishManager == null) {
+				if (_publishManager == null) {
 					_publishManager = new PublishFileOperationManager(WebProject, _storeInformation);
 					_ownsPublishManager = true;
 				}
@@ -101,7 +101,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 		/// finalizer, does not dispose twice.
 		/// </summary>
 		void doDispose() {
-			if (_ownsPublishManager && (object)_publishManager != null) {
+			if (_ownsPublishManager && _publishManager != null) {
 				((IDisposable)_publishManager).Dispose();
 				_publishManager = null;
 			}
@@ -119,7 +119,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 					ORDER BY [ID]", new DataCacheInformation("RenderFileOperationJob")
 				);
 			RenderFileOperationJobInfoCollection items = new RenderFileOperationJobInfoCollection();
-			if ((object)rootDataTable != null) {
+			if (rootDataTable != null) {
 				foreach (DataRow dr in rootDataTable.Rows) {
 					RenderFileOperationJobInfo item = new RenderFileOperationJobInfo(WebProject);
 					item.Load(dr);
@@ -153,7 +153,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 				);
 			DataTable rootDataTable = WebProject.DataQuerier.ExecuteTable(sql1, new DataCacheInformation("RenderFileOperationJob"));
 			RenderFileOperationJobInfoCollection items = new RenderFileOperationJobInfoCollection();
-			if ((object)rootDataTable != null) {
+			if (rootDataTable != null) {
 				foreach (DataRow dr in rootDataTable.Rows) {
 					RenderFileOperationJobInfo item = new RenderFileOperationJobInfo(WebProject);
 					item.Load(dr);
@@ -239,7 +239,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.FileOperations
 					// A missing source file is only logged, and only when a notify sink with a log
 					// target exists; no exception is raised and nothing is published.
 					ILogTargetSimple logTarget = _notifySink != null ? _notifySink.LogTarget : null;
-					if ((object)logTarget != null) {
+					if (logTarget != null) {
 						logTarget.LogWarning(string.Format(Resources.SR_RenderFileOperationManager_ProcessJob_SkippingNonexistingFile, ZlpPathHelper.GetFileNameFromFilePath(absolutePath1)));
 					}
 				}

@@ -1448,7 +1448,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 		public override void CopyFrom(WebObjectBase source, StoreInformation storeInformation)
 		{
 			base.CopyFrom(source, storeInformation);
-			if ((object)this == source)
+			if (this == source)
 				return;
 			WebPage page = source as WebPage;
 			if (page == null)

@@ -385,10 +385,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview
             {
                 (_webProject as IActivatableCache).ClearCache();
                 IActivatableCache tpm = _webProject.TemplateProjectsManager;
-                // The object cast makes this a reference null check on the interface value.
-                if (null != (object) tpm)
+                if (null != tpm)
                 {
-                    (tpm as IActivatableCache).ClearCache();
+                    tpm.ClearCache();
                 }
             }
 
