@@ -54,7 +54,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebImageAssetScriptObject GetItem(int index)
         {
-            return (WebImageAssetScriptObject)this[index];
+            return this[index];
         }
     }
 }

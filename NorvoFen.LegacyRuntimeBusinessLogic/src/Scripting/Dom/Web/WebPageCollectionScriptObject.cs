@@ -53,7 +53,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebPageScriptObject GetItem(int index)
         {
-            return (WebPageScriptObject)this[index];
+            return this[index];
         }
     }
 }

@@ -53,7 +53,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Scripting.Dom.Web
         /// </summary>
         public WebPageItemScriptObject GetItem(int index)
         {
-            return (WebPageItemScriptObject)this[index];
+            return this[index];
         }
     }
 }
