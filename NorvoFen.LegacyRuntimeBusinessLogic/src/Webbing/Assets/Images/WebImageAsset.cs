@@ -183,7 +183,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
                 {
                     // Missing attributes default to deletable and to no transformations.
                     XmlHelper.ReadAttribute(out _isNotDeletable, n.Attributes["isNotDeletable"], (false));
-                    XmlHelper.ReadAttribute(out _transformationsXml, n.Attributes["transformationsXml"], (string)null);
+                    XmlHelper.ReadAttribute(out _transformationsXml, n.Attributes["transformationsXml"], null);
                 }
             }
         }

@@ -382,9 +382,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 				case ImageFileVersion.Foundation:
 				case ImageFileVersion.Original:
 				case ImageFileVersion.WorkingCopy:
-					// This cast relies on Foundation, Original and WorkingCopy sharing numeric
-					// values between ImageFileVersion and ImageFileVersion.
-					return getImageSizeInPixel(GetImage((ImageFileVersion) imageFileVersion));
+					return getImageSizeInPixel(GetImage(imageFileVersion));
 
 				case ImageFileVersion.ContentCopy:
 					// The stored content copy size wins when set; otherwise the working copy size
@@ -535,7 +533,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 
 			// zusätzlich überprüfen, ob die abweichung nicht zu hoch ist
 			// hierfür wählen wie ein Metrik der Seitenverhältnisse, hier also ist Breite/Soll-Breite
-			return ((float) isWidth)/((float) shouldHaveWidth) <= 1.2;
+			return ((float) isWidth)/shouldHaveWidth <= 1.2;
 		}
 
 		public void MarkImageAsProcessed(int imageWidthInPixel, string workingCopyFilePath, string contentCopyFilePath)

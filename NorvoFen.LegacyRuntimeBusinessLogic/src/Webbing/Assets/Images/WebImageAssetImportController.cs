@@ -128,7 +128,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
         /// </summary>
         public static WebImageAsset Import(WebImageAsset sourceImageAsset, string objectIDPrefix, WebProject destinationWebProject, IDictionary<int, int> mapOldToNewCategoryID, StoreInformation storeInformation)
         {
-            var res = (WebImageAsset)sourceImageAsset.Clone(CloneOptions.NoPhysicalFile, storeInformation);
+            var res = sourceImageAsset.Clone(CloneOptions.NoPhysicalFile, storeInformation);
             res.WebProject = destinationWebProject;
 
             // CategoryID

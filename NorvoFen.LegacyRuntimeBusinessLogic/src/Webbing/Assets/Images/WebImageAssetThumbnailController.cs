@@ -94,7 +94,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			// "photo-120.jpg", otherwise "photo-120x80.jpg".
 			string thumbnailImageFile = string.Format("{0}-{1}{2}",
 				ZlpPathHelper.GetFileNameWithoutExtension(imageFile.FullName),
-				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : (object)thumbnailWidth,
+				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : thumbnailWidth,
 				imageFile.Extension);
 
 			resultBaseFolderPath = ZlpPathHelper.Combine(resultBaseFolderPath, thumbnailImageFile);
@@ -142,7 +142,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			string thumbnailImageFile = string.Format("{0}-{1}{2}",
 				ZlpPathHelper.GetFileNameWithoutExtension(imageFileName),
-				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : (object)thumbnailWidth,
+				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : thumbnailWidth,
 				ZlpPathHelper.GetExtension(imageFileName));
 
 			resultBaseFolderPath = ZlpPathHelper.CombineVirtual(resultBaseFolderPath, thumbnailImageFile);
@@ -187,7 +187,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			string imageFileName = _imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy);
 			string thumbnailImageFile = string.Format("{0}-{1}{2}",
 				ZlpPathHelper.GetFileNameWithoutExtension(imageFileName),
-				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : (object)thumbnailWidth,
+				thumbnailHeight > 0 ? string.Format("{0}x{1}", thumbnailWidth, thumbnailHeight) : thumbnailWidth,
 				ZlpPathHelper.GetExtension(imageFileName));
 
 			resultBaseFolderPath = ZlpPathHelper.CombineVirtual(resultBaseFolderPath, thumbnailImageFile);
