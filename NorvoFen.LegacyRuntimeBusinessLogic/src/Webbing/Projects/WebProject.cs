@@ -1641,12 +1641,12 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects
 			{
 				if (!this.IsWidgetWebProject)
 				{
-					this._host.ThreadPoolManager.QueueWorkItem((ThreadQueueWorkItemCallback)(param => 
+					this._host.ThreadPoolManager.QueueWorkItem(param => 
 					{
 						this.KeepAliveManager.CleanupKeepAlive();
 						this.LockManager.CleanupLocks();
 						new WebFileChangeManager(this).CleanupOldEntries();
-					}));
+					});
 				}
 
 				this.clearInMemoryCache();
