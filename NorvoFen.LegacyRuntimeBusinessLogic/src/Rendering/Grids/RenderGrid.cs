@@ -299,7 +299,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Grids {
                 // CurrentColumnIndex, which the plug-in and FormatGridItem read while the loops
                 // run. Both are 1-based.
                 for (CurrentCol = 1; CurrentCol <= MaxCols; CurrentCol++) {
-                    ((IProgressLogTarget)Engine.Gui).CheckAsyncStopProcessing();
+                    Engine.Gui.CheckAsyncStopProcessing();
 
                     startTempCode += GridTemplate.ColumnStartCode;
                     // Template markup gathered since the last flush goes through the plug-in on

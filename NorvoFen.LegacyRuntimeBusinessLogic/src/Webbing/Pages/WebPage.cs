@@ -1000,7 +1000,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			row[@"ParentPageIDs"] = _parentPageIDs;
 			// Zero means "no parent" and is stored as NULL rather than as 0. Load reads it back as
 			// 0, so IsParentEmpty keeps working.
-			row[@"ParentPageID"] = _parentPageID == 0 ? (object)DBNull.Value : DBHelper.WriteField(_parentPageID);
+			row[@"ParentPageID"] = _parentPageID == 0 ? DBNull.Value : DBHelper.WriteField(_parentPageID);
 			row[@"ProjectFolderID"] = DBHelper.WriteField(_projectFolderID);
 			row[@"BuildState"] = DBHelper.WriteField((int)_outputBuildState);
 			row[@"PreviewBuildState"] = DBHelper.WriteField((int)_previewBuildState);

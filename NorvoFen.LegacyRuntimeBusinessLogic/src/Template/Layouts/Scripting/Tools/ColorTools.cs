@@ -33,7 +33,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Scripting.Tools
             if (o is Color)
             {
                 var systemColor = (Color) o;
-                rgbColor =  new RgbColor((double)systemColor.R, systemColor.G, systemColor.B, systemColor.A / 255.0);
+                rgbColor =  new RgbColor(systemColor.R, systemColor.G, systemColor.B, systemColor.A / 255.0);
                 return true;
             }
 
