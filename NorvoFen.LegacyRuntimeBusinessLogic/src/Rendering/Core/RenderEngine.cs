@@ -106,8 +106,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
                 ProducerFileHelper.CopyFile(filePath, destinationFilePath, this);
                 return true;
             }
-            bool flag = ProducerFileHelper.CopyFileIfNewer(filePath, destinationFilePath, this);
-            return flag;
+            return ProducerFileHelper.CopyFileIfNewer(filePath, destinationFilePath, this);
         }
 
         public void DoDeleteFile(ZlpFileInfo sourceFilePath)
