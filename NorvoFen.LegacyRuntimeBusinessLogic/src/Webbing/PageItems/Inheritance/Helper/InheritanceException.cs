@@ -61,13 +61,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Help
         {
             get
             {
-                string str1 = StringHelper.GetEnumDescription(ExceptionType);
-                string str2 = _localMessage;
-                if (!String.IsNullOrEmpty(str2))
+                string description = StringHelper.GetEnumDescription(ExceptionType);
+                string localMessage = _localMessage;
+                if (!String.IsNullOrEmpty(localMessage))
                 {
-                    return String.Format("{0} {1}", str1, str2);
+                    return String.Format("{0} {1}", description, localMessage);
                 }
-                return str1;
+                return description;
             }
         }
     }
