@@ -286,7 +286,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         /// </summary>
         private IEnumerable<PageItemSelectElementInformation> getAllStyles(bool onlyUserSelectable)
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
             return onlyUserSelectable ? this._allStyles : this._allStylesIncludingNonUserSelectables;
         }
@@ -297,7 +297,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         /// </summary>
         public IEnumerable<PageItemSelectCategoryInformation> GetAllCategories(PageItemSelectCategoryType allowedCategoryTypes)
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
 
             if (allowedCategoryTypes == PageItemSelectCategoryType.All)
@@ -722,21 +722,21 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
         public string[] GetAllArticleStyleNames()
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
             return this._allArticleStyleNames;
         }
 
         public string[] GetAllLocalArticleStyleNames()
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
             return this._allLocalArticleStyleNames;
         }
 
         public IEnumerable<string> GetAllDatabaseStyleNames()
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
 
             return this._allDatabaseStyleNames;
@@ -748,7 +748,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
         /// </summary>
         private void ensureFilled()
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             lock (this._thisLock)
             {
                 if (!this.hasFilled)
@@ -760,7 +760,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
         public PageItemSelectElementInformation[] GetStylesForRootCategory(WebStyleRootCategory rootCategory, bool onlyUserSelectable)
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
 
             // Styles without a root category are counted under the default root category only.
@@ -771,7 +771,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.StylesCaching
 
         public WebStyleRootCategory[] GetAllRootStyleCategories()
         {
-            ThreadingHelper.SafeWaitOne(this._allLoadedWait, 5000);
+            ThreadingHelper.SafeWaitOne(this._allLoadedWait, ThreadingHelper.DefaultWaitMilliseconds);
             this.ensureFilled();
 
             return this._allRootStyleCategories;
