@@ -60,7 +60,7 @@ public static class WebAssetCategoryExtensions
     public static IEnumerable<WebImageAsset> GetImages(this WebAssetCategory category)
     {
         return category != null
-            ? (IEnumerable<WebImageAsset>)category.WebProject.AssetManager.GetImageAssetsByCategoryID(category.ID)
+            ? category.WebProject.AssetManager.GetImageAssetsByCategoryID(category.ID)
             : new WebImageAssetCollection();
     }
 }

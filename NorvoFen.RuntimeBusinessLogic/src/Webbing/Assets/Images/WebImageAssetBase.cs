@@ -538,9 +538,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
 				case ImageFileVersion.Foundation:
 				case ImageFileVersion.WorkingCopy:
 				{
-					// This cast relies on Original, Foundation and WorkingCopy having the same
-					// numeric values in both enums.
-					var version = (ImageFileVersion)imageFileVersion;
+					var version = imageFileVersion;
 					
 					string filePath = this.GetFilePath(version);
 					var size = this.getImageSizeInPixel(version);

@@ -69,7 +69,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
             // at most 20% wider, for example 1200 for 1000 but not 1201.
             if (isWidth < shouldHaveWidth) return false;
             
-            double result = (float)isWidth / (float) shouldHaveWidth;
+            double result = (float)isWidth / shouldHaveWidth;
             return result <= 1.20;
         }
 
