@@ -1026,7 +1026,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 
 			doGetAllCumulatedEffectiveAttributes(0, result, page);
 
-			return new WebAttributeCollection((WebAttribute[])result.ToArray());
+			return new WebAttributeCollection(result.ToArray());
 		}
 
 		/// <summary>
@@ -1070,7 +1070,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 
 			doGetAllCumulatedEffectiveAttributesByCategory(0, result, categoryName, page);
 
-			return new WebAttributeCollection((WebAttribute[])result.ToArray());
+			return new WebAttributeCollection(result.ToArray());
 		}
 
 		private void doGetAllCumulatedEffectiveAttributesByCategory(int level, List<WebAttribute> result, string categoryName, WebPage page)
