@@ -1660,7 +1660,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Dependencies
                 SetAllPagesDirty(reason, PageSetDirtyMode.All);
                 return;
             }
-            clearMenuCache(MenuCacheRelevance.AffectsMenuCache, reason + " - setAllProjectFolderPagesDirty() called on project folder „" + ((WebPage)projectFolder).ToShortLogInfo() + "“.");
+            clearMenuCache(MenuCacheRelevance.AffectsMenuCache, reason + " - setAllProjectFolderPagesDirty() called on project folder „" + projectFolder.ToShortLogInfo() + "“.");
             WebProject.DataQuerier?.ExecuteNonQuery(
                 $@"UPDATE [Page] 
                         SET [BuildState]={(int)PageBuildState.Changed}, [PreviewBuildState]={(int)PageBuildState.Changed}
