@@ -663,8 +663,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				[DynamicSettings]=@DynamicSettings
 				WHERE [ID]=@ID";
 			var parameters																= WebProject.DataQuerier.CreateParameterCollection(
-				((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("DynamicSettings", StoreDynamicSettings(_dynamicSettings), NullBehaviour.DBNullOnEmptyString),
-				((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("ID", _id));
+				WebProject.DataQuerier.CreateParameter("DynamicSettings", StoreDynamicSettings(_dynamicSettings), NullBehaviour.DBNullOnEmptyString),
+				WebProject.DataQuerier.CreateParameter("ID", _id));
 
 			querier.ExecuteNonQuery(command, parameters, new DataCacheInformation("PageItem"));
 		}
@@ -752,7 +752,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Common
 				var querier												= WebProject.DataQuerier;
 				var command												= "DELETE FROM [PageItem] WHERE [ID]=@ID";
 				var parameters											= WebProject.DataQuerier.CreateParameterCollection(
-																						((IAdoNetParameterCreator)WebProject.DataQuerier).CreateParameter("@ID", _id));
+																						WebProject.DataQuerier.CreateParameter("@ID", _id));
 				querier.ExecuteNonQuery									(command,
 																						parameters,
 																						new DataCacheInformation("PageItem"));

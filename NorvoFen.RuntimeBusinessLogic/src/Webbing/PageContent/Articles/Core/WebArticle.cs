@@ -499,7 +499,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             var dataQuerier = WebProject.DataQuerier;
             if (dataQuerier != null)
             {
-                var parameters = dataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)dataQuerier).CreateParameter("@ID", _id));
+                var parameters = dataQuerier.CreateParameterCollection(dataQuerier.CreateParameter("@ID", _id));
                 const string sql = "DELETE FROM [PageItem] WHERE [ID]=@ID";
                 dataQuerier.ExecuteNonQuery(sql, parameters, new DataCacheInformation("PageItem"));
             }
@@ -687,7 +687,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
                 if (dataQuerier != null)
                 {
                     var parameters = dataQuerier.CreateParameterCollection(
-                        ((IAdoNetParameterCreator)dataQuerier).CreateParameter("@U", Guid.NewGuid().ToString("N")));
+                        dataQuerier.CreateParameter("@U", Guid.NewGuid().ToString("N")));
                     // _orderPosition and _id are ints, so putting them straight into the SQL text
                     // adds only digits.
                     string sql = $"UPDATE [PageItem] SET [UniqueStoreID]=@U, [Position]={_orderPosition} WHERE [ID]={_id}";
@@ -769,7 +769,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             var dataQuerier = WebProject.DataQuerier;
             var row =
                 dataQuerier?.ExecuteRow(sql,
-                dataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)dataQuerier).CreateParameter("@ID", _id)),
+                dataQuerier.CreateParameterCollection(dataQuerier.CreateParameter("@ID", _id)),
                 new DataCacheInformation("PageItem"));
             // A null row from the query, or no querier at all, leaves the fields unchanged,
             // because Load returns early.
