@@ -57,7 +57,7 @@ internal sealed class WebArticleImageIndexCreator
                   sb.Append(' ');
                }
 
-               var desc = ((WebAsset)image).GetDynamicDescription(refPage);
+               var desc = image.GetDynamicDescription(refPage);
                if (!string.IsNullOrWhiteSpace(desc))
                {
                   sb.Append(desc);
@@ -98,7 +98,7 @@ internal sealed class WebArticleImageIndexCreator
                sb.Append(' ');
             }
 
-            var desc = ((WebAsset)image).GetDynamicDescription(refPage);
+            var desc = image.GetDynamicDescription(refPage);
             if (!string.IsNullOrWhiteSpace(desc))
             {
                sb.Append(desc);
