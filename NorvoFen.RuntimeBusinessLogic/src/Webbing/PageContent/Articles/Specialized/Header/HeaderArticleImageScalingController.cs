@@ -166,8 +166,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
 		/// </summary>
 		private static float calcInMemoryImageZoomFactor(Size currentSize, Size newSize)
 		{
-			float zoomFactorWidth = ((float)(newSize.Width)) / ((float)(currentSize.Width));
-			float zoomFactorHeight = ((float)(newSize.Height)) / ((float)(currentSize.Height));
+			float zoomFactorWidth = ((float)(newSize.Width)) / currentSize.Width;
+			float zoomFactorHeight = ((float)(newSize.Height)) / currentSize.Height;
 			return Math.Max(0.1f, Math.Min(1, Math.Max(zoomFactorWidth, zoomFactorHeight)));
 		}
 
@@ -183,7 +183,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Specialized
 				(currentSize.Height * zoomFactor));
 
 			// Neue Bildgrösse
-			SizeF newImageSize = new SizeF((float)(newSize.Width), (float)(newSize.Height));
+			SizeF newImageSize = new SizeF(newSize.Width, newSize.Height);
 			
 			// Crop-Grösse
 			float cropWidth = Math.Min(zoomedImageSize.Width, newImageSize.Width);
