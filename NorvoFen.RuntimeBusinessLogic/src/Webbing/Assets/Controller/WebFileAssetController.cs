@@ -124,7 +124,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 		/// </summary>
 		public string GetFileAssetRelativeVirtualFilePath(TemplateProject templateProject, WebPage page, OutputInformation outputInformation)
 		{
-			string result2;
+			string virtualFilePath;
 			if (string.IsNullOrEmpty(this._fileAsset.AlternativeVirtualRelativeOutputFolder))
 			{
 				string templateOutputFolderRelativeToMediaFolder = string.Empty;
@@ -143,14 +143,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Controller
 
 				string filePath = PathHelper.CombineVirtual("/", templateLink.RawOutputBaseFolder, "media/files/",
 					templateOutputFolderRelativeToMediaFolder, this._fileAsset.IntelliVisualOutputFileName);
-				result2 = filePath;
+				virtualFilePath = filePath;
 			}
 			else
 			{
 				string filePath = PathHelper.CombineVirtual(this._fileAsset.AlternativeVirtualRelativeOutputFolder, this._fileAsset.IntelliVisualOutputFileName);
-				result2 = filePath;
+				virtualFilePath = filePath;
 			}
-			string result = result2;
+			string result = virtualFilePath;
 			// The link is made relative to the page's own output location, so it is valid from
 			// wherever the page is published.
 			result = this._webProject.PageManager.GetRelativePathFromTo(
