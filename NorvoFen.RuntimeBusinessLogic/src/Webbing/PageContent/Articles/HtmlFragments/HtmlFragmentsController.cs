@@ -65,8 +65,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.HtmlFragmen
 
                // True when no earlier fragment has the same title, compared without regard to
                // case. Later duplicates are dropped.
-               bool alreadyContains = result.None(r => string.Equals(r.Title, name, System.StringComparison.InvariantCultureIgnoreCase));
-               if (alreadyContains)
+               bool isNewTitle = result.None(r => string.Equals(r.Title, name, System.StringComparison.InvariantCultureIgnoreCase));
+               if (isNewTitle)
                {
                   string content = doReadFile(info);
 
