@@ -662,7 +662,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Attributes
 		/// <summary>
 		/// The newer callers' form (WebAttributeExtensions.SetAttribute, WebPage's layout values): a
 		/// uiName that is not null and the Entail flag are written as well. What isCalculated and
-		/// the two trailing flags select, nothing in the callers or 020 tells; they are not read.
+		/// the two trailing flags select, nothing in the callers or the legacy business logic tells; they are not read.
 		/// </summary>
 		public void SetPageAttribute(WebPage page, string name, string value, string categoryName, string uiName,
 			bool entail = true, bool isCalculated = false, bool flag8 = true, bool flag9 = false)

@@ -1,4 +1,4 @@
-// Missing class of 006 (its only callers are in 014's upgrade): an image asset whose file can't be read.
+// Missing class of this part (its only callers are in the upgrade of NorvoFen.Upgrading.NewConverterRuntime): an image asset whose file can't be read.
 using System;
 
 namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
