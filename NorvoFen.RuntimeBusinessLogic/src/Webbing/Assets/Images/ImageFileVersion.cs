@@ -6,7 +6,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images;
 public enum ImageFileVersion
 {
 	/// <summary>
-	/// Stored numbers; ImageFileVersion to ImageFileVersion reuse the same values for subsets of
+	/// Stored numbers; ImageFileVersion1 to ImageFileVersion4 reuse the same values for subsets of
 	/// these members.
 	/// </summary>
 	Foundation = 0,
