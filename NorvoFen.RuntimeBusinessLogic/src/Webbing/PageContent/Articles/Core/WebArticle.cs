@@ -1139,9 +1139,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Core
             string index = string.Empty;
             index += Name + " ";
             index += Index + " ";
-            string index2 = _values.Keys.Aggregate(index,
+            return _values.Keys.Aggregate(index,
                 (current, key) => current + _values[key] + " ");
-            return index2;
         }
 
         public override void CopyFrom(WebObjectBase source, StoreInformation storeInformation)
