@@ -196,10 +196,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Styles {
             if (node.OwnerDocument == null) {
                 throw new ArgumentOutOfRangeException("node");
             }
-            XmlAttribute attribute1 = node.OwnerDocument.CreateAttribute(name);
-            attribute1.Value = value;
+            XmlAttribute attribute = node.OwnerDocument.CreateAttribute(name);
+            attribute.Value = value;
             if (node.Attributes != null) {
-                node.Attributes.Append(attribute1);
+                node.Attributes.Append(attribute);
             }
         }
 
