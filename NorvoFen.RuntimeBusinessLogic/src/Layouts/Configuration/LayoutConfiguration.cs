@@ -257,7 +257,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
 
                     //-------------------------------------------
                     //presetFonts
-                    var fontsNode = ((JToken)variantsJson).SelectToken("$.fonts");
+                    var fontsNode = variantsJson.SelectToken("$.fonts");
 
                     if (fontsNode != null)
                     {

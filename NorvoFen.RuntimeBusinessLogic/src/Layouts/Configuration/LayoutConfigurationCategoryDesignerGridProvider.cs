@@ -249,7 +249,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Configuration
                 return userItem?.Value;
 
             return (userItem == null)
-                ? (object)null
+                ? null
                 : layoutItem.TranslateListEntryFromValueToName(userItem.Value);
         }
 

@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel
             // The field is cleared before Dispose, so calling Cleanup again does nothing.
             var scriptEngine = _scriptEngine;
             _scriptEngine = null;
-            ((IDisposable)scriptEngine).Dispose();
+            scriptEngine.Dispose();
          }
       }
 

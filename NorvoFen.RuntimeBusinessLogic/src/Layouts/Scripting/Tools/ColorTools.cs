@@ -30,7 +30,7 @@ public static class ColorTools
 
             case Color color:
                 rgbColor = new RgbColor(
-                    (double)color.R,
+                    color.R,
                     color.G,
                     color.B,
                     color.A / 255.0);

@@ -51,7 +51,7 @@ internal static class ColorTranslator
                 System.Drawing.Color? nullable =
                     ZetaColorTools.ColorConvertingHelper.Instance.ConvertHtmlColorToColor(htmlColor);
 
-                return !nullable.HasValue ? null : new RgbColor(nullable.Value.R, nullable.Value.G, nullable.Value.B, (float)nullable.Value.A / (double)byte.MaxValue);
+                return !nullable.HasValue ? null : new RgbColor(nullable.Value.R, nullable.Value.G, nullable.Value.B, nullable.Value.A / (double)byte.MaxValue);
         }
     }
 

@@ -426,7 +426,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
 
         private static WebPageStyle? loadPageStyle(IDictionary<string, JToken>? j, string? loadedFromJsonFilePath)
         {
-            var element = (JToken?)j?["style"];
+            var element = j?["style"];
             if (element != null)
             {
                 // A string reference is not supported for the page style; it yields no style, and
@@ -453,7 +453,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
         private static WebContainerStyle? loadContainerStyle(JObject? sharedJ, JObject j, string? loadedFromJsonFilePath,
             string? loadedFromSharedJsonFilePath, out string? refAreaName)
         {
-            var element = (JToken?)j["containerStyle"];
+            var element = j["containerStyle"];
             // When the area has no style of its own, the shared file's area with the same name is
             // searched. LoadedFromJsonFolderPath then records the shared file, so relative paths
             // in the style resolve against it.
@@ -497,7 +497,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
         private static WebParagraphStyle? loadParagraphStyle(JObject? sharedJ, JObject j, string? loadedFromJsonFilePath,
             string? loadedFromSharedJsonFilePath, out string? refAreaName)
         {
-            var element = (JToken?)j["paragraphStyle"];
+            var element = j["paragraphStyle"];
             // Same fallback as the container style: the shared area with the same name supplies
             // the style, and the origin path switches to the shared file.
             if (element == null && sharedJ != null)
@@ -537,7 +537,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
         private static WebParagraphColumnStyle? loadParagraphColumnStyle(JObject? sharedJ, JObject j,
             string? loadedFromJsonFilePath, string? loadedFromSharedJsonFilePath, out string? refAreaName)
         {
-            var element = (JToken?)j["paragraphColumnStyle"];
+            var element = j["paragraphColumnStyle"];
             // Same fallback as the container and paragraph styles, for the column style of a
             // paragraph.
             if (element == null && sharedJ != null)

@@ -25,7 +25,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Styles.Definitions.FieldDefiniti
 		/// </summary>
 		[LocalizableCategory("Category_Layout", typeof(StyleFieldResources))]
 		[LocalizableDisplayName("DisplayName_AutoScroll", typeof(StyleFieldResources))]
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		public bool? AutoScroll
 		{
 			get
