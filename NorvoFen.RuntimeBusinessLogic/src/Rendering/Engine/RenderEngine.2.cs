@@ -54,7 +54,7 @@ public partial class RenderEngine
                 if (jobsToDelete.Any())
                 {
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
-                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
+                    _context.Gui?.SetPageCount(jobsToDelete.Count + 1);
                     foreach (RenderFileOperationJobInfo fileOperationJob in jobsToDelete)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -76,7 +76,7 @@ public partial class RenderEngine
                 if (jobsToCopy.Any())
                 {
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
-                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
+                    _context.Gui?.SetPageCount(jobsToCopy.Count + 1);
                     // Copy log lines are collected between reset and flush. The finally block
                     // makes sure the collected lines are still written when a copy throws or the
                     // run is cancelled.
@@ -101,7 +101,7 @@ public partial class RenderEngine
                     }
                 }
 
-                (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                _context.Gui?.SetPageCount(-1);
                 (_context.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
                 BundleRenderCacheDirtyController bundleRenderCacheDirtyController = _context.WebProject.GetBundleRenderCacheDirtyController();
                 // Without store information the dirty check and the created mark cover every
@@ -179,7 +179,7 @@ public partial class RenderEngine
                 if (jobsToDelete.Any())
                 {
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien löschen:");
-                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToDelete.Count + 1);
+                    _context.Gui?.SetPageCount(jobsToDelete.Count + 1);
                     foreach (RenderFileOperationJobInfo fileOperationJob in jobsToDelete)
                     {
                         cancellationToken.ThrowIfCancellationRequested();
@@ -196,7 +196,7 @@ public partial class RenderEngine
                 if (jobsToCopy.Any())
                 {
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Dateien erstellen:");
-                    (_context.Gui as IRenderGui)?.SetPageCount(jobsToCopy.Count + 1);
+                    _context.Gui?.SetPageCount(jobsToCopy.Count + 1);
                     resetCopyFileLogAggregation();
                     try
                     {
@@ -218,7 +218,7 @@ public partial class RenderEngine
                     }
                 }
 
-                (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                _context.Gui?.SetPageCount(-1);
                 (_context.Gui as IProgressLogTarget)?.SetProgressText("Bundles");
                 BundleRenderCacheDirtyController bundleRenderCacheDirtyController = _context.WebProject.GetBundleRenderCacheDirtyController();
                 OutputFlavor outputFlavor = parameterInfo?.StoreInformation?.OutputFlavor ?? OutputFlavor.All;
@@ -277,7 +277,7 @@ public partial class RenderEngine
         if (pageCount > 0)
         {
             (_context.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
-            (_context.Gui as IRenderGui)?.SetPageCount(pageCount);
+            _context.Gui?.SetPageCount(pageCount);
             WebPageCollection pages = parameterInfo?.Pages;
             if (pages != null && pages.Count > 0)
             {
@@ -330,7 +330,7 @@ public partial class RenderEngine
         if (pageCount > 0)
         {
             (_context.Gui as IProgressLogTarget)?.SetProgressText("Seiten erstellen:");
-            (_context.Gui as IRenderGui)?.SetPageCount(pageCount);
+            _context.Gui?.SetPageCount(pageCount);
             WebPageCollection pages = parameterInfo?.Pages;
             if (pages != null && pages.Count > 0)
             {
@@ -377,7 +377,7 @@ public partial class RenderEngine
     {
         if (parameterInfo?.GenerateWebFontFilesIfApplicable == true)
         {
-            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            _context.Gui?.SetPageCount(-1);
             (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
             (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
             // nur für params.OutputFlavor; hier müssen auch Output und Preview-Dateien erzeugt werden!!!
@@ -412,7 +412,7 @@ public partial class RenderEngine
         cancellationToken.ThrowIfCancellationRequested();
         if (parameterInfo?.GenerateWebFontFilesIfApplicable ?? false)
         {
-            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            _context.Gui?.SetPageCount(-1);
             (_context.Gui as IProgressLogTarget)?.SetProgressText("Web-Fonts");
             (_context.Gui as ILogTarget)?.Log("Web-Fonts erstellen");
             // nur für params.OutputFlavor; hier müssen auch Output und Preview-Dateien erzeugt werden!!!
@@ -451,7 +451,7 @@ public partial class RenderEngine
                 bool anyShopDirty = new ShopDirtyController(_context.ShopContext, parameterInfo.IsRebuild).IsAnythingDirty(parameterInfo.StoreInformation?.OutputFlavor ?? OutputFlavor.All);
                 if (anyShopDirty)
                 {
-                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    _context.Gui?.SetPageCount(-1);
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Shop");
                     (_context.Gui as ILogTarget)?.Log("Shop wird erstellt");
                     _context.ShopValidation?.Invoke();
@@ -482,7 +482,7 @@ public partial class RenderEngine
                 bool anyServerBackendDirty = serverBackendDirtyController.IsAnythingDirty(parameterInfo.StoreInformation?.OutputFlavor ?? OutputFlavor.All);
                 if (anyServerBackendDirty)
                 {
-                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    _context.Gui?.SetPageCount(-1);
                     (_context.Gui as IProgressLogTarget)?.SetProgressText("Server-Backend");
                     (_context.Gui as ILogTarget)?.Log("Server-Backend wird erstellt");
                     // The same shop validation hook runs before the backend is generated.
@@ -506,7 +506,7 @@ public partial class RenderEngine
         if (parameterInfo?.GenerateRssIfApplicable == true && _parameterInfo?.StoreInformation?.OutputFlavor.HasFlag(OutputFlavor.Output) == true)
         {
             LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, _context.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, _context.WebProject.SettingsGeneral.RssGenerationOption, _context.WebProject.BuildDate, _context.WebProject.BuildStateModified);
-            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            _context.Gui?.SetPageCount(-1);
             (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
             // When RSS is turned off, or nothing needs generating, control falls through to the
             // delete check.
@@ -514,7 +514,7 @@ public partial class RenderEngine
             {
                 if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {
-                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    _context.Gui?.SetPageCount(-1);
                     (_context.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
                     (_context.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
                     _context.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);
@@ -556,13 +556,13 @@ public partial class RenderEngine
         {
             LogCentral.Current["RSS"].Info(@"RSS-Check: Generate={0}, Force={1}, NeedGenerate={2}, OutputFlavor={3}, Option={4}, BuildDate={5:O}, BuildStateModified={6}", parameterInfo.GenerateRssIfApplicable, parameterInfo.ForceRssGeneration, _context.WebProject.RssManager.NeedGenerateRss, _parameterInfo?.StoreInformation?.OutputFlavor, _context.WebProject.SettingsGeneral.RssGenerationOption, _context.WebProject.BuildDate, _context.WebProject.BuildStateModified);
             cancellationToken.ThrowIfCancellationRequested();
-            (_context.Gui as IRenderGui)?.SetPageCount(-1);
+            _context.Gui?.SetPageCount(-1);
             (_context.Gui as IProgressLogTarget)?.SetProgressText("RSS");
             if (_context.WebProject.SettingsGeneral.RssGenerationOption != ProjectRssGenerationOption.DoNotGenerateRssFeed)
             {
                 if (_context.WebProject.RssManager.NeedGenerateRss || parameterInfo.ForceRssGeneration)
                 {
-                    (_context.Gui as IRenderGui)?.SetPageCount(-1);
+                    _context.Gui?.SetPageCount(-1);
                     (_context.Gui as IProgressLogTarget)?.SetProgressText(Resources.SR_RenderEngine_Process_GeneratingRSSFeed);
                     (_context.Gui as ILogTarget)?.Log(Resources.SR_RenderEngine_Process_GeneratingRSSFeed2);
                     _context.WebProject.RssManager.GetAllRssRelevantPages().ToList().ForEach(createRss);

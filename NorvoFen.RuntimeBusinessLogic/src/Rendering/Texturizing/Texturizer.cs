@@ -61,7 +61,7 @@ public static class Texturizer
         var parser = new HtmlParser();
         var doc = parser.ParseDocument(text);
 
-        var enu = ((IDocument)doc).CreateNodeIterator(doc, FilterSettings.All);
+        var enu = doc.CreateNodeIterator(doc, FilterSettings.All);
 
         var bodyAppeared = false;
         while (true)

@@ -68,7 +68,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
                 strArray = new string[2]{ ".inc.php", ".view.php" };
             // A file such as page.inc.php is never treated as HTML, even when ".php" is a valid
             // extension.
-            bool flag2 = strArray.None((Func<string, bool>)(e => this._destinationFilePath.Name.EndsWith(e))) && collection.Any((Func<string, bool>)(e => this._destinationFilePath.Extension.EndsWith(e)));
+            bool flag2 = strArray.None(e => this._destinationFilePath.Name.EndsWith(e)) && collection.Any(e => this._destinationFilePath.Extension.EndsWith(e));
             this._compressHtml = information.CompressHtml & flag2;
             this._compressInlineJavaScript = flag2 && information.CompressJavaScriptInline;
             this._compressInlineCss = flag2 && information.CompressCssInline;

@@ -19,7 +19,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             // With no collected entries the plain exception text is used, so a LessException that
             // only carries a message still prints something.
             if (lessException == null || !lessException.ErrorsOrWarnings.Any())
-                return ExceptionHelper.GetTextWithReplacedDataValues((Exception) info);
+                return ExceptionHelper.GetTextWithReplacedDataValues(info);
             StringBuilder stringBuilder = new StringBuilder();
             foreach (var errorOrWarning in lessException.ErrorsOrWarnings)
             {

@@ -28,7 +28,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
 
         void dotless.Core.Loggers.ILogger.Log(LogLevel level, string message)
         {
-            string sMessage = $"[{(object) level}] {message}";
+            string sMessage = $"[{level}] {message}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
             switch (level)
@@ -46,7 +46,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
 
         void dotless.Core.Loggers.ILogger.Info(string message)
         {
-            string sMessage = $"[{(object) LogLevel.Info}] {message}";
+            string sMessage = $"[{LogLevel.Info}] {message}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
         }
@@ -56,7 +56,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             // string.Format throws FormatException if the message contains braces that do not
             // match args.
             string msg = string.Format(message, args);
-            string sMessage = $"[{(object) LogLevel.Info}] {msg}";
+            string sMessage = $"[{LogLevel.Info}] {msg}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
         }
@@ -64,7 +64,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
         void dotless.Core.Loggers.ILogger.Debug(string message)
         {
             // Debug messages are tagged as Info in the log.
-            string sMessage = $"[{(object) LogLevel.Info}] {message}";
+            string sMessage = $"[{LogLevel.Info}] {message}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
         }
@@ -72,14 +72,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
         void dotless.Core.Loggers.ILogger.Debug(string message, params object[] args)
         {
             string msg = string.Format(message, args);
-            string sMessage = $"[{(object) LogLevel.Info}] {msg}";
+            string sMessage = $"[{LogLevel.Info}] {msg}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
         }
 
         void dotless.Core.Loggers.ILogger.Warn(string message)
         {
-            string sMessage = $"[{(object) LogLevel.Warn}] {message}";
+            string sMessage = $"[{LogLevel.Warn}] {message}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
             this.getException().AddWarning(message);
@@ -88,7 +88,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
         void dotless.Core.Loggers.ILogger.Warn(string message, params object[] args)
         {
             string msg = string.Format(message, args);
-            string sMessage = $"[{(object)LogLevel.Warn}] {msg}";
+            string sMessage = $"[{LogLevel.Warn}] {msg}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
             // The formatted text is stored, not the raw format string.
@@ -97,7 +97,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
 
         void dotless.Core.Loggers.ILogger.Error(string message)
         {
-            string sMessage = $"[{(object) LogLevel.Error}] {message}";
+            string sMessage = $"[{LogLevel.Error}] {message}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
             this.getException().AddError(message);
@@ -106,7 +106,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
         void dotless.Core.Loggers.ILogger.Error(string message, params object[] args)
         {
             string msg = string.Format(message, args);
-            string sMessage = $"[{(object)LogLevel.Error}] {msg}";
+            string sMessage = $"[{LogLevel.Error}] {msg}";
             Trace.TraceInformation("[LESS] - " + sMessage);
             ((ILogTarget) this._central.RenderEngineContext.Gui)?.Log(sMessage);
             this.getException().AddError(msg);

@@ -28,7 +28,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
         public TemplateFileProcessor(IRenderingCentral central)
         {
             this._central = central;
-            this._key = MemCacheHelper.MakeKey((object) nameof(TemplateFileProcessor), (object) "cacheForProcessableExtensions");
+            this._key = MemCacheHelper.MakeKey(nameof(TemplateFileProcessor), "cacheForProcessableExtensions");
         }
 
         private RenderingDispatcherStatistics statistics => (this._central as IRenderingTelemetrySource)?.RenderingStatistics;
@@ -52,9 +52,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
                         strs1.Add(".less");
                     }
                     else
-                        strs1.AddRange(((IEnumerable<string>) globalAttribute.Split(',', ';')).Select(s => s.Trim()));
+                        strs1.AddRange(globalAttribute.Split(',', ';').Select(s => s.Trim()));
 
-                    memCacheManager?.SetData(this._key, (object) strs2);
+                    memCacheManager?.SetData(this._key, strs2);
                 }
 
                 return strs1;
@@ -85,7 +85,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             {
                 page = webProject.PageManager.GetFirstGlobalPage(webProject.PageManager.GetFirstProjectFolder(PageActiveMode.All, PageVisibleMode.All), PageActiveMode.All, PageVisibleMode.All);
                 if (page == null)
-                    throw new ZpRuntimeBusinessLogicException(string.Format(Resources.NoDummyPage, (object) destinationFilePath));
+                    throw new ZpRuntimeBusinessLogicException(string.Format(Resources.NoDummyPage, destinationFilePath));
             }
 
             // The root path is taken relative to the output folder when the file lies under it,
@@ -96,7 +96,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             relativePath = ZspPathHelper.ConvertBackSlashsToForwardSlashs(relativePath);
             // The page object returned by the page manager is changed directly. DontCachePageItems
             // keeps page items rendered for this asset out of the cache.
-            page.FolderName = (string) null;
+            page.FolderName = null;
             page.RootFolderName = relativePath;
             page.DontCachePageItems = true;
             return page;
@@ -156,7 +156,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
                 if (!lessEngine.LastTransformationSuccessful)
                 {
                     if (logger.Exception == null)
-                        throw new ZpRuntimeBusinessLogicException(string.Format(Resources.ErrorProcessingLess, (object) sourceFilePath));
+                        throw new ZpRuntimeBusinessLogicException(string.Format(Resources.ErrorProcessingLess, sourceFilePath));
                     logger.Exception.SourceFilePath = sourceFilePath.FullName;
                     throw logger.Exception;
                 }
