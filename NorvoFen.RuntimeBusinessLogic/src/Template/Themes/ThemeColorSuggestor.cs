@@ -180,18 +180,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
 					double gFac = factors[1] / 100.0;
 					double bFac = factors[2] / 100.0;
 
-					return Color.FromArgb(Math.Max(0, Math.Min(255, (int)(((int)color.R) * rFac))),
-										  Math.Max(0, Math.Min(255, (int)(((int)color.G) * gFac))),
-										  Math.Max(0, Math.Min(255, (int)(((int)color.B) * bFac))));
+					return Color.FromArgb(Math.Max(0, Math.Min(255, (int)(color.R * rFac))),
+										  Math.Max(0, Math.Min(255, (int)(color.G * gFac))),
+										  Math.Max(0, Math.Min(255, (int)(color.B * bFac))));
 				case ParentMode.DELTA:
 
 					int rDelta = factors[0];
 					int gDelta = factors[1];
 					int bDelta = factors[2];
 
-					return Color.FromArgb(Math.Max(0, Math.Min(255, ((int)color.R) + rDelta)),
-										  Math.Max(0, Math.Min(255, ((int)color.G) + gDelta)),
-										  Math.Max(0, Math.Min(255, ((int)color.B) + bDelta)));
+					return Color.FromArgb(Math.Max(0, Math.Min(255, color.R + rDelta)),
+										  Math.Max(0, Math.Min(255, color.G + gDelta)),
+										  Math.Max(0, Math.Min(255, color.B + bDelta)));
 				default:
 					throw new ArgumentOutOfRangeException("parentMode");
 			}

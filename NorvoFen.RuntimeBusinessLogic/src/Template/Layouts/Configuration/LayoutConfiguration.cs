@@ -212,7 +212,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Layouts.Configuration
         {
             // Protection is reported as false on a manufacturer installation even when the file
             // sets it; the raw flag is still what Store writes.
-            get { return _isProtected && !((IRuntimeBaseHost)_layout.Host).IsManufacturerInstallation; }
+            get { return _isProtected && !_layout.Host.IsManufacturerInstallation; }
             internal set { _isProtected = value; }
         }
 
