@@ -60,18 +60,18 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.FileContentProc
                 this._compressCssFiles = true;
             if (information.CompressJavaScriptFiles && IsCompressableJavaScriptFile(information.DestinationFilePath))
                 this._compressJavaScriptFiles = true;
-            string[] collection = information.AlternativeValidExtensions;
-            if (collection == null || collection.Length == 0)
-                collection = new string[2]{ ".html", ".htm" };
-            string[] strArray = information.AlternativeForbiddenExtensions;
-            if (strArray == null || strArray.Length == 0)
-                strArray = new string[2]{ ".inc.php", ".view.php" };
+            string[] validExtensions = information.AlternativeValidExtensions;
+            if (validExtensions == null || validExtensions.Length == 0)
+                validExtensions = new string[2]{ ".html", ".htm" };
+            string[] forbiddenExtensions = information.AlternativeForbiddenExtensions;
+            if (forbiddenExtensions == null || forbiddenExtensions.Length == 0)
+                forbiddenExtensions = new string[2]{ ".inc.php", ".view.php" };
             // A file such as page.inc.php is never treated as HTML, even when ".php" is a valid
             // extension.
-            bool flag2 = strArray.None(e => this._destinationFilePath.Name.EndsWith(e)) && collection.Any(e => this._destinationFilePath.Extension.EndsWith(e));
-            this._compressHtml = information.CompressHtml & flag2;
-            this._compressInlineJavaScript = flag2 && information.CompressJavaScriptInline;
-            this._compressInlineCss = flag2 && information.CompressCssInline;
+            bool isHtmlFile = forbiddenExtensions.None(e => this._destinationFilePath.Name.EndsWith(e)) && validExtensions.Any(e => this._destinationFilePath.Extension.EndsWith(e));
+            this._compressHtml = information.CompressHtml & isHtmlFile;
+            this._compressInlineJavaScript = isHtmlFile && information.CompressJavaScriptInline;
+            this._compressInlineCss = isHtmlFile && information.CompressCssInline;
             this._htmlEncoding = information.HtmlEncoding;
             if (!this._compressCssFiles && !this._compressJavaScriptFiles && !this._compressHtml && !this._compressInlineJavaScript && !this._compressInlineCss)
                 this.HasAnythingToCompress = false;
