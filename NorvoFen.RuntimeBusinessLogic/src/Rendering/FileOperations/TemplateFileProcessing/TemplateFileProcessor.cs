@@ -41,23 +41,23 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             get
             {
                 MemCacheManager memCacheManager = this._central.RenderEngineContext.CachingEnvironment?.MemCacheManager;
-                if (!(memCacheManager?.GetData(_key, null) is List<string> strs1))
+                if (!(memCacheManager?.GetData(_key, null) is List<string> extensions))
                 {
                     string globalAttribute = this._central.RenderEngineContext.WebProject.AttributeManager.GetGlobalAttribute("processable-template-file-extensions", "");
-                    List<string> strs2 = strs1 = new List<string>();
+                    extensions = new List<string>();
                     if (string.IsNullOrEmpty(globalAttribute))
                     {
-                        strs1.Add(".css");
-                        strs1.Add(".html");
-                        strs1.Add(".less");
+                        extensions.Add(".css");
+                        extensions.Add(".html");
+                        extensions.Add(".less");
                     }
                     else
-                        strs1.AddRange(globalAttribute.Split(',', ';').Select(s => s.Trim()));
+                        extensions.AddRange(globalAttribute.Split(',', ';').Select(s => s.Trim()));
 
-                    memCacheManager?.SetData(this._key, strs2);
+                    memCacheManager?.SetData(this._key, extensions);
                 }
 
-                return strs1;
+                return extensions;
             }
         }
 
