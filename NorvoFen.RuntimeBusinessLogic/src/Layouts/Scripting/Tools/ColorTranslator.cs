@@ -22,17 +22,17 @@ internal static class ColorTranslator
             // Shorthand form: each digit is doubled, so "f80" gives ff, 88, 00, which is (255,
             // 136, 0) and fully opaque.
             case 3:
-                var str1 = char.ToString(htmlColor[0]);
-                var str2 = char.ToString(htmlColor[1]);
-                var str3 = char.ToString(htmlColor[2]);
-                var str4 = str1 + str1;
-                var str5 = str2 + str2;
-                var str6 = str3 + str3;
+                var rDigit = char.ToString(htmlColor[0]);
+                var gDigit = char.ToString(htmlColor[1]);
+                var bDigit = char.ToString(htmlColor[2]);
+                var rHex = rDigit + rDigit;
+                var gHex = gDigit + gDigit;
+                var bHex = bDigit + bDigit;
                 // Digits are validated before Convert runs, so bad input yields null rather than
                 // an exception.
-                return !isHex(str4) || !isHex(str5) || !isHex(str6)
+                return !isHex(rHex) || !isHex(gHex) || !isHex(bHex)
                     ? null
-                    : new RgbColor(Convert.ToInt32(str4, 16), Convert.ToInt32(str5, 16), Convert.ToInt32(str6, 16), 1d);
+                    : new RgbColor(Convert.ToInt32(rHex, 16), Convert.ToInt32(gHex, 16), Convert.ToInt32(bHex, 16), 1d);
             case 6:
                 var cc1 = htmlColor.Substring(0, 2);
                 var cc2 = htmlColor.Substring(2, 2);
@@ -48,10 +48,10 @@ internal static class ColorTranslator
                     return RgbColor.Transparent;
                 }
 
-                System.Drawing.Color? nullable =
+                System.Drawing.Color? color =
                     ZetaColorTools.ColorConvertingHelper.Instance.ConvertHtmlColorToColor(htmlColor);
 
-                return !nullable.HasValue ? null : new RgbColor(nullable.Value.R, nullable.Value.G, nullable.Value.B, nullable.Value.A / (double)byte.MaxValue);
+                return !color.HasValue ? null : new RgbColor(color.Value.R, color.Value.G, color.Value.B, color.Value.A / (double)byte.MaxValue);
         }
     }
 
