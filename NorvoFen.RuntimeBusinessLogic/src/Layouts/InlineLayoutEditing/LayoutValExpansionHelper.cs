@@ -35,21 +35,21 @@ public static class LayoutValExpansionHelper
 		foreach (Match item in RenderingTextMacrosNew.OptionalRx.Matches(text ?? string.Empty))
 		{
 			List<Group> effectiveMatchGroups = item.GetEffectiveMatchGroups();
-			string value = effectiveMatchGroups[1].Value;
-			string value2 = effectiveMatchGroups[2].Value;
-			TextTemplate textTemplate = textTemplateManager.GetTextTemplate(value);
-			string value3 = textTemplate == null ? value2 : textTemplate.Value;
-			text = text.Replace(item.Value, RenderingTextMacrosNew.FormatValue(value3));
+			string templateName = effectiveMatchGroups[1].Value;
+			string defaultValue = effectiveMatchGroups[2].Value;
+			TextTemplate textTemplate = textTemplateManager.GetTextTemplate(templateName);
+			string replacement = textTemplate == null ? defaultValue : textTemplate.Value;
+			text = text.Replace(item.Value, RenderingTextMacrosNew.FormatValue(replacement));
 		}
 
 		// Matching is done again on the text from the first pass, so it sees the values that pass
 		// put in.
-		foreach (Match item2 in RenderingTextMacrosNew.Rx.Matches(text ?? string.Empty))
+		foreach (Match item in RenderingTextMacrosNew.Rx.Matches(text ?? string.Empty))
 		{
-			string value4 = item2.GetEffectiveMatchGroups()[1].Value;
-			TextTemplate textTemplate2 = textTemplateManager.GetTextTemplate(value4);
-			string value5 = textTemplate2 == null ? string.Empty : textTemplate2.Value;
-			text = text.Replace(item2.Value, RenderingTextMacrosNew.FormatValue(value5));
+			string templateName = item.GetEffectiveMatchGroups()[1].Value;
+			TextTemplate textTemplate = textTemplateManager.GetTextTemplate(templateName);
+			string replacement = textTemplate == null ? string.Empty : textTemplate.Value;
+			text = text.Replace(item.Value, RenderingTextMacrosNew.FormatValue(replacement));
 		}
 
 		return RenderingTextMacrosNew.Normalize(text);
