@@ -51,9 +51,9 @@ public static class HtmlAnnotationHelper
 	/// </summary>
 	public static string FormatTextAsHtml(string s)
 	{
-		int num = s.IndexOf('<');
-		int num2 = s.IndexOf('>');
-		if (num >= 0 && num2 > num)
+		int tagStart = s.IndexOf('<');
+		int tagEnd = s.IndexOf('>');
+		if (tagStart >= 0 && tagEnd > tagStart)
 		{
 			return s;
 		}
@@ -78,20 +78,20 @@ public static class HtmlAnnotationHelper
 			}
 			// Each pass swaps one placeholder for its live value and then continues the search
 			// after the inserted value, so a value holding "{context-item-" is not expanded again.
-			for (int num = result.IndexOf("{context-item-", StringComparison.Ordinal); num >= 0; num = result.IndexOf("{context-item-", num, StringComparison.Ordinal))
+			for (int placeholderStart = result.IndexOf("{context-item-", StringComparison.Ordinal); placeholderStart >= 0; placeholderStart = result.IndexOf("{context-item-", placeholderStart, StringComparison.Ordinal))
 			{
-				int num2 = result.IndexOf('}', num + "{context-item-".Length);
+				int placeholderEnd = result.IndexOf('}', placeholderStart + "{context-item-".Length);
 				// An unclosed brace ends expansion and leaves the rest of the text as it is.
-				if (num2 <= num)
+				if (placeholderEnd <= placeholderStart)
 				{
 					break;
 				}
-				string text = result.Substring(num + "{context-item-".Length, num2 - (num + "{context-item-".Length));
-				string text2 = result.Substring(num, num2 - num + 1);
-				string valueForKey = liveOtherValues.GetValueForKey(text, string.Empty);
+				string key = result.Substring(placeholderStart + "{context-item-".Length, placeholderEnd - (placeholderStart + "{context-item-".Length));
+				string placeholder = result.Substring(placeholderStart, placeholderEnd - placeholderStart + 1);
+				string valueForKey = liveOtherValues.GetValueForKey(key, string.Empty);
 				// Replace changes every copy of the same placeholder in one pass.
-				result = result.Replace(text2, valueForKey);
-				num += valueForKey?.Length ?? 0;
+				result = result.Replace(placeholder, valueForKey);
+				placeholderStart += valueForKey?.Length ?? 0;
 			}
 			result = ExpandOnlineCommandUrl(env, result);
 			return result;
@@ -140,13 +140,13 @@ public static class HtmlAnnotationHelper
 		// environment returns for it.
 		for (int i = html?.IndexOf("{online-command-", StringComparison.Ordinal) ?? (-1); i >= 0; i = html?.IndexOf("{online-command-", i, StringComparison.Ordinal) ?? (-1))
 		{
-			int num = html?.IndexOf('}', i + "{online-command-".Length) ?? (-1);
-			if (num <= i)
+			int commandEnd = html?.IndexOf('}', i + "{online-command-".Length) ?? (-1);
+			if (commandEnd <= i)
 			{
 				break;
 			}
-			string commandText = html?.Substring(i + "{online-command-".Length, num - (i + "{online-command-".Length));
-			string oldValue = html?.Substring(i, num - i + 1);
+			string commandText = html?.Substring(i + "{online-command-".Length, commandEnd - (i + "{online-command-".Length));
+			string oldValue = html?.Substring(i, commandEnd - i + 1);
 			string onlineCommandUrl = env.GetOnlineCommandUrl(commandText);
 			html = html?.Replace(oldValue ?? string.Empty, onlineCommandUrl);
 			i += onlineCommandUrl?.Length ?? 0;
