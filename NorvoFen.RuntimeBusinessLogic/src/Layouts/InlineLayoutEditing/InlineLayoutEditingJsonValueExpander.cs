@@ -52,12 +52,12 @@ public sealed class InlineLayoutEditingJsonValueExpander
 		foreach (Match item in matchCollection)
 		{
 			List<Group> effectiveMatchGroups = item.GetEffectiveMatchGroups();
-			string value = effectiveMatchGroups[1].Value;
+			string name = effectiveMatchGroups[1].Value;
 			// An unknown name expands to an empty string.
-			object value2 = getValue(value) ?? string.Empty;
+			object value = getValue(name) ?? string.Empty;
 			// Replace swaps every copy of the matched text at once, so a repeated macro is already
 			// gone when its later matches run.
-			text = text?.Replace(item.Value, WebArticleScriptObjectTypeHelper.GetAsRealType(value2).ToStringIntelligent());
+			text = text?.Replace(item.Value, WebArticleScriptObjectTypeHelper.GetAsRealType(value).ToStringIntelligent());
 		}
 
 		return RenderingTextMacrosNew.Normalize(text);
