@@ -31,10 +31,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             string path = import.Path;
             // Without a source file there is no folder to search from, so the import is left as
             // written.
-            FileInfo path1 = _sourceFilePath == null ? null : new ScopedAssetsReadController(_sourceFilePath.Directory, _central.FolderScopeSearchContext).LocateAsset(path, false);
-            if (path1 == null)
+            FileInfo importFilePath = _sourceFilePath == null ? null : new ScopedAssetsReadController(_sourceFilePath.Directory, _central.FolderScopeSearchContext).LocateAsset(path, false);
+            if (importFilePath == null)
                 return ImportAction.LeaveImport;
-            if (!doImportLessFile(path1, import))
+            if (!doImportLessFile(importFilePath, import))
                 return ImportAction.LeaveImport;
 
             return ImportAction.ImportLess;
@@ -42,22 +42,22 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
 
         private bool doImportLessFile(FileInfo filePath, Import import)
         {
-            string filePath1 = filePath.FullName;
-            bool flag = this.FileReader.DoesFileExist(filePath1);
+            string lessFilePath = filePath.FullName;
+            bool exists = this.FileReader.DoesFileExist(lessFilePath);
             // Allows @import "name" to find name.less. A path that already ends in .less is not
             // tried a second time.
-            if (!flag && !filePath1.EndsWith(".less"))
+            if (!exists && !lessFilePath.EndsWith(".less"))
             {
-                filePath1 = filePath1 + ".less";
-                flag = this.FileReader.DoesFileExist(filePath1);
+                lessFilePath = lessFilePath + ".less";
+                exists = this.FileReader.DoesFileExist(lessFilePath);
             }
 
-            if (!flag)
+            if (!exists)
                 return false;
-            string fileContents = this.FileReader.GetFileContents(filePath1);
+            string fileContents = this.FileReader.GetFileContents(lessFilePath);
             if (_doDispatch != null)
                 fileContents = _doDispatch(fileContents, filePath, makeOutputFilePath(filePath), _outputFlavor);
-            string imported = filePath1;
+            string imported = lessFilePath;
             List<string> paths = this.getPaths();
             // Pushes the import's folder onto the base importer's path stack for the time of the
             // nested parse, so that relative imports inside that file resolve against its folder.
@@ -67,7 +67,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             {
                 if (!string.IsNullOrEmpty(imported))
                     this.Imports.Add(imported);
-                import.InnerRoot = this.Parser().Parse(fileContents, filePath1);
+                import.InnerRoot = this.Parser().Parse(fileContents, lessFilePath);
             }
             catch
             {
