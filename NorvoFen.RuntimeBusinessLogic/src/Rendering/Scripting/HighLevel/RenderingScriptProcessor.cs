@@ -108,7 +108,6 @@ internal sealed class RenderingScriptProcessor
         var clone = context.CloneAsChild().SetFilePath(filePath);
 
         var rd = new RenderingDispatcher(clone);
-        var result1 = rd.Process(textToProcess);
-        return result1;
+        return rd.Process(textToProcess);
     }
 }
