@@ -160,11 +160,11 @@ public class Layout : IComparable, IComparable<Layout>
 				}
 			}
 
-			var list2 = list.ToList();
+			var sortedColors = list.ToList();
 			// Sorted with the shared colour comparison so the scheme order is stable and
 			// independent of configuration order.
-			list2.Sort(ColorHelper.ColorSortingComparison);
+			sortedColors.Sort(ColorHelper.ColorSortingComparison);
 
-			return list2.ToArray();
+			return sortedColors.ToArray();
 		}
 	}

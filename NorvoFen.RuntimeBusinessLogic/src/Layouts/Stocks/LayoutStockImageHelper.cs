@@ -33,12 +33,12 @@ public static class LayoutStockImageHelper
     internal static string MakeRelativeAssetFilePath(FileInfo filePath)
     {
         var fullname = filePath.FullName;
-        const string str = "\\assets\\";
-        var num = fullname.IndexOfNoCase(str);
-        return num < 0
+        const string assetsSegment = "\\assets\\";
+        var assetsIndex = fullname.IndexOfNoCase(assetsSegment);
+        return assetsIndex < 0
             ? filePath.Name
             : ZspPathHelper.ConvertBackSlashsToForwardSlashs(
-                fullname[(num + str.Length)..]
+                fullname[(assetsIndex + assetsSegment.Length)..]
                     .Trim('\\', '/'));
     }
 }

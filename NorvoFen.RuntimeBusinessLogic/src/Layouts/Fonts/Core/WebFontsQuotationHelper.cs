@@ -80,21 +80,21 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Fonts.Core
                     return families;
                 }
 
-                var items2 = new List<string>();
+                var quotedItems = new List<string>();
                 foreach (var item in items)
                 {
-                    var item2 = item.Trim('\'');
-                    if (item2.Contains(' '))
+                    var unquotedItem = item.Trim('\'');
+                    if (unquotedItem.Contains(' '))
                     {
-                        items2.Add("'" + item2 + "'");
+                        quotedItems.Add("'" + unquotedItem + "'");
                     }
                     else
                     {
-                        items2.Add(item2);
+                        quotedItems.Add(unquotedItem);
                     }
                 }
 
-                return string.Join(", ", items2);
+                return string.Join(", ", quotedItems);
             }
 
             // A single family that contains a space is wrapped as a whole.

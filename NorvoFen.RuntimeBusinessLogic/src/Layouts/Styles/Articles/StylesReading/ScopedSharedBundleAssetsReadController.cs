@@ -65,7 +65,7 @@ internal sealed class ScopedSharedBundleAssetsReadController
             throw new ZpRuntimeBusinessLogicException($"Keine Assets-JSON-Datei im Ordner „{sharedFolder.FullName}“ gefunden.");
         }
 
-        var result1 = new List<BundleSourceInfo>();
+        var result = new List<BundleSourceInfo>();
         // When several files match, only the first is read.
         var jsonFile = jsonFiles[0].CheckExists();
         var jsonText = jsonFile.ReadAllText();
@@ -74,9 +74,9 @@ internal sealed class ScopedSharedBundleAssetsReadController
             var json = JObject.Parse(jsonText);
             // A missing "assets" array reaches the loader as null; paths are resolved against the
             // file's own folder.
-            result1.AddRange(AssetsLoader.LoadAssets(json[@"assets"] as JArray, jsonFiles[0].Directory?.FullName));
+            result.AddRange(AssetsLoader.LoadAssets(json[@"assets"] as JArray, jsonFiles[0].Directory?.FullName));
         });
 
-        return result1;
+        return result;
     }
 }
