@@ -242,7 +242,7 @@ public sealed partial class RenderingObjectIDMacrosNew
 
                         // The whole matched link is escaped literally, so every copy of the same
                         // link in the text is replaced in one pass, not just this one.
-                        var match2 = 
+                        var matchPattern = 
                             Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                             + CheckAddGeneratedOidRX(oidID);
 
@@ -254,7 +254,7 @@ public sealed partial class RenderingObjectIDMacrosNew
 
                         // Regex.Replace reads '$' in the replacement as a group reference, so '$'
                         // sequences in a resolved URL are substituted rather than copied.
-                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl);
+                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, matchPattern, replacementUrl);
 
                         break;
                     }
@@ -289,7 +289,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         }
                         
                         var replacementUrl = replacementUrlTemp;
-                        var match2 =
+                        var matchPattern =
                             Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                             + CheckAddGeneratedOidRX(oidID);
 
@@ -297,7 +297,7 @@ public sealed partial class RenderingObjectIDMacrosNew
 
                         replacementUrl = ApplyQueryString(replacementUrl, oidQueryString);
 
-                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl);
+                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, matchPattern, replacementUrl);
 
                         break;
                     }
@@ -342,7 +342,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                             replacementUrl = doDispatch(replacementUrl);
                         }
                         
-                        var match2 = 
+                        var matchPattern = 
                             Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value) 
                             + CheckAddGeneratedOidRX(oidID);
 
@@ -350,7 +350,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         // passed into nested macros.
                         replacementUrl = ApplyQueryString(replacementUrl, oidQueryString);
 
-                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl);
+                        textToProcess = Regex.Replace(textToProcess ?? string.Empty, matchPattern, replacementUrl);
 
                         break;
                     }
@@ -367,7 +367,7 @@ public sealed partial class RenderingObjectIDMacrosNew
                         {
                             gui?.LogWarning(string.Format(Resources.ArticleNotFoundOrInactive, oidID, PageTemplateFileManager.GetPageTemplateFilePath(page, layout).Name));
 
-                            var match2 =
+                            var matchPattern =
                                 Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                                 + CheckAddGeneratedOidRX(oidID);
 
@@ -393,7 +393,7 @@ public sealed partial class RenderingObjectIDMacrosNew
 
                             replacementUrl1 = ApplyQueryString(replacementUrl1, oidQueryString);
 
-                            textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl1);
+                            textToProcess = Regex.Replace(textToProcess ?? string.Empty, matchPattern, replacementUrl1);
                         }
                         else
                         {
@@ -425,11 +425,11 @@ public sealed partial class RenderingObjectIDMacrosNew
 
                                 replacementUrl2 = ApplyQueryString(replacementUrl2, oidQueryString);
 
-                                var match2 =
+                                var matchPattern =
                                     Ralvenor.VoyagerLibrary.Tools.Text.StringHelper.EscapeRXPattern(match.Value)
                                     + CheckAddGeneratedOidRX(oidID);
 
-                                textToProcess = Regex.Replace(textToProcess ?? string.Empty, match2, replacementUrl2);
+                                textToProcess = Regex.Replace(textToProcess ?? string.Empty, matchPattern, replacementUrl2);
                             }
                         }
 

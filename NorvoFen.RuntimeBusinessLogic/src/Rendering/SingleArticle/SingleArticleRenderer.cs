@@ -52,13 +52,13 @@ internal sealed class SingleArticleRenderer
         result = LayoutPreviewManager.ExpandLayoutEditingPlaceholdersExtended(_central.IsLayoutEditor, result);
         result = previewManager.ExpandInlineEditingPlaceholdersExtended(result, !_removeInlineEditingPlaceholders && !_central.IsLayoutEditor);
 
-        var result1 = new SingleArticleRenderResult()
+        var renderResult = new SingleArticleRenderResult()
         {
             HeadElements = doDispatch(headElements, article.Page),
             Text = result,
         };
         
-        return result1;
+        return renderResult;
     }
 
     /// <summary>

@@ -55,13 +55,13 @@ internal sealed class SingleContainerRenderer
         // not the layout editor.
         result = previewManager.ExpandInlineEditingPlaceholdersExtended(result, !_removeInlineEditingPlaceholders && !_central.IsLayoutEditor);
         
-        var result1 = new SingleContainerRenderResult()
+        var renderResult = new SingleContainerRenderResult()
         {
             HeadElements = doDispatch(headElements, container.Page),
             Text = result
         };
         
-        return result1;
+        return renderResult;
     }
 
     /// <summary>

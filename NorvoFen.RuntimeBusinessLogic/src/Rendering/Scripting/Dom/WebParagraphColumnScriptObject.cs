@@ -226,9 +226,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom
             var result = values.ContainsKey(key) ? values[key] : fallBack;
             // Only string values are dispatched. A non-string stored value, or a non-string
             // fallback, becomes null through the as cast.
-            var result2 = doDispatch(result as string);
+            var dispatched = doDispatch(result as string);
 
-            return WebArticleScriptObjectTypeHelper.GetAsRealType(result2);
+            return WebArticleScriptObjectTypeHelper.GetAsRealType(dispatched);
         }
 
         /// <summary>

@@ -217,9 +217,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.Dom
             var result = values.ContainsKey(key) ? values[key] : fallBack;
             // Non-string values, including non-string fallbacks, reach the dispatcher as null
             // because of the as cast.
-            var result2 = doDispatch(result as string);
+            var dispatched = doDispatch(result as string);
 
-            return WebArticleScriptObjectTypeHelper.GetAsRealType(result2);
+            return WebArticleScriptObjectTypeHelper.GetAsRealType(dispatched);
         }
 
         /// <summary>

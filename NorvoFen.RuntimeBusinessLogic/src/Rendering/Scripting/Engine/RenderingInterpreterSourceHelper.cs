@@ -210,13 +210,13 @@ internal static class RenderingInterpreterSourceHelper
                 // both lines 5 and 20 as expanded.
                 if (lineInfo.IgnoreBlockStart && errorInLine >= lineInfo.LineNumber && errorInLine <= lineInfo.MatchingIgnoreBlockEndLineNumber)
                 {
-                    int index2 = lineInfo.MatchingIgnoreBlockEndLineNumber - 1;
+                    int endLineIndex = lineInfo.MatchingIgnoreBlockEndLineNumber - 1;
 
                     lineInfo.ExpandBlock = true;
-                    lineInfos[index2].ExpandBlock = true;
+                    lineInfos[endLineIndex].ExpandBlock = true;
 
                     lineInfo.DisplayLine = true;
-                    lineInfos[index2].DisplayLine = true;
+                    lineInfos[endLineIndex].DisplayLine = true;
 
                     excessEndBlocks++;
                 }
