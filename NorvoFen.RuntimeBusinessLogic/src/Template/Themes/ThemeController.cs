@@ -70,14 +70,14 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Themes
             }
 
             // new / missing items
-            foreach (ThemeItem item2 in themeWithValues.Configuration.AllItems)
+            foreach (ThemeItem themeItem in themeWithValues.Configuration.AllItems)
             {
-                ThemeItem targetThemeItem = mergedTheme.Configuration.AllItems.GetByUniqueID(item2.UniqueID);
+                ThemeItem targetThemeItem = mergedTheme.Configuration.AllItems.GetByUniqueID(themeItem.UniqueID);
                 if (targetThemeItem == null)
                 {
                     // Cloned into the merged configuration so that the new item belongs to it.
-                    ThemeItem item3 = item2.Clone(mergedTheme.Configuration);
-                    mergedTheme.Configuration.AllItems.SetOrAdd(item3);
+                    ThemeItem clonedItem = themeItem.Clone(mergedTheme.Configuration);
+                    mergedTheme.Configuration.AllItems.SetOrAdd(clonedItem);
                 }
             }
 
