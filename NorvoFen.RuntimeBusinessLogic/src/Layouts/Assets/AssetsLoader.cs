@@ -28,8 +28,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Assets
                     var fileName = props.First(p => p.Name.EqualsNoCase("fileName")).Value.ToObject<string>();
                     var mode = props.First(p => p.Name.EqualsNoCase("mode")).Value.ToObject<string>();
                     var media = props.FirstOrDefault(p => p.Name.EqualsNoCase("media")).GetString(string.Empty);
-                    // 500 is the default order, and AssetsWriter omits it on write.
-                    var order = props.FirstOrDefault(p => p.Name.EqualsNoCase("order")).GetInt32(500);
+                    // A missing order gives the default order, and AssetsWriter omits it on write.
+                    var order = props.FirstOrDefault(p => p.Name.EqualsNoCase("order")).GetInt32(BundleSourceInfo.DefaultOrderPosition);
                     // Both "ignore" and "ignores" are accepted, and whichever appears first is
                     // used.
                     var ignore = props.FirstOrDefault(p => p.Name.EqualsNoCase("ignore") || p.Name.EqualsNoCase("ignores"));

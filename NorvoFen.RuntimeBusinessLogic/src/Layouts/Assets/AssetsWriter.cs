@@ -29,8 +29,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Assets
                 {
                     p2.Add(new JProperty("ignores", makeIgnores(asset.Ignores)));
                 }
-                // 500 matches the loader's default order, so the two values must stay equal.
-                if (asset.OrderPosition != 500)
+                // The default order is left out; the loader falls back to the same value.
+                if (asset.OrderPosition != BundleSourceInfo.DefaultOrderPosition)
                 {
                     p2.Add(new JProperty("order", asset.OrderPosition));
                 }
