@@ -21,12 +21,11 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             // information and other flavors do not.
             lessEngine.Debug = outputFlavor == OutputFlavor.Preview;
             lessEngine.Logger = myLessLogger;
-            string less1 = less;
             DateTime now = DateTime.Now;
             // A made-up unique file name, used only because the engine needs a name to report in
             // its messages; no file is written under it.
             string fileName = $"in-memory-{now.Ticks}.less";
-            return lessEngine.TransformToCss(less1, fileName);
+            return lessEngine.TransformToCss(less, fileName);
         }
     }
 }
