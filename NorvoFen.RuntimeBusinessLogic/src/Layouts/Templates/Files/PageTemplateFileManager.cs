@@ -43,8 +43,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files
                 }
             }
 
-            var folderPath1 = layout.PageTemplatesFolderPath;
-            var fileInfos = folderPath1.Exists ? folderPath1.SafeGetFiles(filePattern) : [];
+            var folderPath = layout.PageTemplatesFolderPath;
+            var fileInfos = folderPath.Exists ? folderPath.SafeGetFiles(filePattern) : [];
 
             // Empty results are cached too, but the check above never returns them, so a missing
             // template is searched for again on every call.
