@@ -313,7 +313,7 @@ namespace NorvoFen.SuperSlimScriptingEngine
                 }
                 _profiler?.StopProfiling();
                 _engine.Close();
-                _parser.ReleaseIxraLia();
+                _parser.ReleaseComObject();
                 Marshal.ReleaseComObject(_engine);
                 Marshal.ReleaseComObject(_engineObject);
             }

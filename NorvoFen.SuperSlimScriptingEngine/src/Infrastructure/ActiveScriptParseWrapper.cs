@@ -31,7 +31,7 @@ namespace NorvoFen.SuperSlimScriptingEngine.Infrastructure
         /// <summary>
         /// Releases the runtime wrapper held by whichever parse field was set.
         /// </summary>
-        internal void ReleaseIxraLia()
+        internal void ReleaseComObject()
         {
             if (_asp32 != null)
             {
