@@ -26,13 +26,13 @@ public static class ProducerImageScaler
 			{
 				if (image.Width < boundingBoxWidth)
 				{
-					decimal num = (decimal)boundingBoxWidth / (decimal)image.Width;
-					image2 = new ZetaImagingScaler().ScaleImage(image, Math.Min(boundingBoxWidth, (int)Math.Ceiling((decimal)image.Width * num)), (int)Math.Ceiling((decimal)image.Height * num), information, useEmbeddedColorManagement);
+					decimal num = (decimal)boundingBoxWidth / image.Width;
+					image2 = new ZetaImagingScaler().ScaleImage(image, Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * num)), (int)Math.Ceiling(image.Height * num), information, useEmbeddedColorManagement);
 				}
 				else
 				{
-					decimal num2 = (decimal)boundingBoxHeight / (decimal)image.Height;
-					image2 = new ZetaImagingScaler().ScaleImage(image, (int)Math.Ceiling((decimal)image.Width * num2), Math.Min(boundingBoxHeight, (int)Math.Ceiling((decimal)image.Height * num2)), information, useEmbeddedColorManagement);
+					decimal num2 = (decimal)boundingBoxHeight / image.Height;
+					image2 = new ZetaImagingScaler().ScaleImage(image, (int)Math.Ceiling(image.Width * num2), Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * num2)), information, useEmbeddedColorManagement);
 				}
 			}
 			else
@@ -42,19 +42,19 @@ public static class ProducerImageScaler
 		}
 		else
 		{
-			decimal num3 = (decimal)boundingBoxWidth / (decimal)image.Width;
-			decimal num4 = (decimal)boundingBoxHeight / (decimal)image.Height;
+			decimal num3 = (decimal)boundingBoxWidth / image.Width;
+			decimal num4 = (decimal)boundingBoxHeight / image.Height;
 			if (num3 > num4)
 			{
 				// Math.Min absorbs ceiling overshoot from decimal rounding.
-				int newWidth2 = Math.Min(boundingBoxWidth, (int)Math.Ceiling((decimal)image.Width * num3));
-				int newHeight2 = (int)Math.Ceiling((decimal)image.Height * num3);
+				int newWidth2 = Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * num3));
+				int newHeight2 = (int)Math.Ceiling(image.Height * num3);
 				image2 = new ZetaImagingScaler().ScaleImage(image, newWidth2, newHeight2, information, useEmbeddedColorManagement);
 			}
 			else
 			{
-				int newWidth3 = (int)Math.Ceiling((decimal)image.Width * num4);
-				int newHeight3 = Math.Min(boundingBoxHeight, (int)Math.Ceiling((decimal)image.Height * num4));
+				int newWidth3 = (int)Math.Ceiling(image.Width * num4);
+				int newHeight3 = Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * num4));
 				image2 = new ZetaImagingScaler().ScaleImage(image, newWidth3, newHeight3, information, useEmbeddedColorManagement);
 			}
 		}
