@@ -41,7 +41,7 @@ namespace NorvoFen.SuperSlimScriptingEngine
         public SlimScriptEngine(ISlimScriptEngineLogger logger, ProfilerInfos useProfiler)
         {
             Logger = logger;
-            _engineObject = UseClassicScriptingEngine ? (object)new JScriptEngine() : new ChakraIe9ScriptEngine();
+            _engineObject = UseClassicScriptingEngine ? new JScriptEngine() : new ChakraIe9ScriptEngine();
             _engine = (IActiveScript)_engineObject;
             _parser = new ActiveScriptParseWrapper(_engine);
             _parser.InitNew();

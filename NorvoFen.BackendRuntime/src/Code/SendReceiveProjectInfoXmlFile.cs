@@ -259,7 +259,7 @@ namespace NorvoFen.BackendRuntime.Code
 		{
 			// Version is stored times ten, so 80 gives 8.0 and 85 gives 8.5; rounding to one place
 			// keeps exactly one decimal.
-			get { return Math.Round(((decimal) Version)/10.0m, 1); }
+			get { return Math.Round(Version/10.0m, 1); }
 		}
 
 		public int TotalContentFileSizeBytes

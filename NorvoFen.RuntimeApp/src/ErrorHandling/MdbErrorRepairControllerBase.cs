@@ -60,7 +60,7 @@ namespace NorvoFen.RuntimeApp.ErrorHandling
         private void doHandleBrokenMdbException(Exception e, System.IO.FileInfo databaseFilePath)
         {
             Trace.TraceError("Exception occurred: " + e?.Message + ", " + e?.StackTrace);
-            ((Logger)LogCentral.Current).LogError("Exception occurred.", e);
+            LogCentral.Current.LogError("Exception occurred.", e);
 
             // The repair tool is expected beside the entry assembly, falling back to this assembly
             // when there is no entry assembly; if the file is absent, nothing is offered.

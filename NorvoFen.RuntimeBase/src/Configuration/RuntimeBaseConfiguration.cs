@@ -46,7 +46,7 @@ public class RuntimeBaseConfiguration
           _applicationTitle = title.Title;
       }
 
-      return (string) _applicationTitle!;
+      return _applicationTitle!;
     }
   }
 

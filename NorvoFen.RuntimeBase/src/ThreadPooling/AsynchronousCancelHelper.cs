@@ -12,7 +12,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
             // Reads SmartThreadPool's non-public per-thread entry by reflection; if the member is
             // missing or the caller is not a pool thread, the result is null and this reports
             // false.
-            var ent = typeof(SmartThreadPool).GetProperty("CurrentThreadEntry", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null) as object;
+            var ent = typeof(SmartThreadPool).GetProperty("CurrentThreadEntry", BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null);
             var wi = ent?.GetType().GetProperty("CurrentWorkItem")?.GetValue(ent) as Amib.Threading.Internal.WorkItem;
             return wi != null && wi.IsCanceled;
         }

@@ -513,7 +513,7 @@ namespace NorvoFen.RuntimeBase.Data.VistaDB
             {
                 // The parameter is looked up by the name "@ID" that OnBeforeUpdate added to the
                 // insert command; if that name changes, this line throws.
-                object cmdResult = ((DbParameter)e.Command.Parameters[ "@ID" ]).Value;
+                object cmdResult = e.Command.Parameters[ "@ID" ].Value;
                 // Only inserts update LastIdentityValue; after an update or delete it keeps the
                 // value from the last inserted row.
                 LastIdentityValue = ConvertHelper.ToInt32( cmdResult );
