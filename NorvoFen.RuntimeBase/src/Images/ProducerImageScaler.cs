@@ -17,7 +17,7 @@ public static class ProducerImageScaler
 	public static Image ScaleAndCropImageBoundingBox(Image image, int boundingBoxWidth, int boundingBoxHeight, bool canEnlarge, bool useEmbeddedColorManagement, ZetaImagingFuncUsageInformation information = null)
 	{
 		information = (information ?? ZetaImagingFuncUsageInformation.Default);
-		Image image2;
+		Image scaledImage;
 		// Enlarging uses only the width factor when the width falls short, so 100x50 into 200x200
 		// becomes 200x100 and stays 100 high. Without canEnlarge the image is only cropped.
 		if (image.Width < boundingBoxWidth || image.Height < boundingBoxHeight)
@@ -26,45 +26,45 @@ public static class ProducerImageScaler
 			{
 				if (image.Width < boundingBoxWidth)
 				{
-					decimal num = (decimal)boundingBoxWidth / image.Width;
-					image2 = new ZetaImagingScaler().ScaleImage(image, Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * num)), (int)Math.Ceiling(image.Height * num), information, useEmbeddedColorManagement);
+					decimal widthFactor = (decimal)boundingBoxWidth / image.Width;
+					scaledImage = new ZetaImagingScaler().ScaleImage(image, Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * widthFactor)), (int)Math.Ceiling(image.Height * widthFactor), information, useEmbeddedColorManagement);
 				}
 				else
 				{
-					decimal num2 = (decimal)boundingBoxHeight / image.Height;
-					image2 = new ZetaImagingScaler().ScaleImage(image, (int)Math.Ceiling(image.Width * num2), Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * num2)), information, useEmbeddedColorManagement);
+					decimal heightFactor = (decimal)boundingBoxHeight / image.Height;
+					scaledImage = new ZetaImagingScaler().ScaleImage(image, (int)Math.Ceiling(image.Width * heightFactor), Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * heightFactor)), information, useEmbeddedColorManagement);
 				}
 			}
 			else
 			{
-				image2 = image;
+				scaledImage = image;
 			}
 		}
 		else
 		{
-			decimal num3 = (decimal)boundingBoxWidth / image.Width;
-			decimal num4 = (decimal)boundingBoxHeight / image.Height;
-			if (num3 > num4)
+			decimal widthFactor = (decimal)boundingBoxWidth / image.Width;
+			decimal heightFactor = (decimal)boundingBoxHeight / image.Height;
+			if (widthFactor > heightFactor)
 			{
 				// Math.Min absorbs ceiling overshoot from decimal rounding.
-				int newWidth2 = Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * num3));
-				int newHeight2 = (int)Math.Ceiling(image.Height * num3);
-				image2 = new ZetaImagingScaler().ScaleImage(image, newWidth2, newHeight2, information, useEmbeddedColorManagement);
+				int newWidth = Math.Min(boundingBoxWidth, (int)Math.Ceiling(image.Width * widthFactor));
+				int newHeight = (int)Math.Ceiling(image.Height * widthFactor);
+				scaledImage = new ZetaImagingScaler().ScaleImage(image, newWidth, newHeight, information, useEmbeddedColorManagement);
 			}
 			else
 			{
-				int newWidth3 = (int)Math.Ceiling(image.Width * num4);
-				int newHeight3 = Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * num4));
-				image2 = new ZetaImagingScaler().ScaleImage(image, newWidth3, newHeight3, information, useEmbeddedColorManagement);
+				int newWidth = (int)Math.Ceiling(image.Width * heightFactor);
+				int newHeight = Math.Min(boundingBoxHeight, (int)Math.Ceiling(image.Height * heightFactor));
+				scaledImage = new ZetaImagingScaler().ScaleImage(image, newWidth, newHeight, information, useEmbeddedColorManagement);
 			}
 		}
-		int x = (image2.Width - boundingBoxWidth) / 2;
-		int y = (image2.Height - boundingBoxHeight) / 2;
-		Rectangle rect = new Rectangle(Math.Max(0, x), Math.Max(0, y), Math.Min(image2.Width, boundingBoxWidth), Math.Min(image2.Height, boundingBoxHeight));
-		Bitmap result = ((Bitmap)image2).Clone(rect, image2.PixelFormat);
-		if (!ReferenceEquals(image2, image))
+		int x = (scaledImage.Width - boundingBoxWidth) / 2;
+		int y = (scaledImage.Height - boundingBoxHeight) / 2;
+		Rectangle rect = new Rectangle(Math.Max(0, x), Math.Max(0, y), Math.Min(scaledImage.Width, boundingBoxWidth), Math.Min(scaledImage.Height, boundingBoxHeight));
+		Bitmap result = ((Bitmap)scaledImage).Clone(rect, scaledImage.PixelFormat);
+		if (!ReferenceEquals(scaledImage, image))
 		{
-			image2.Dispose();
+			scaledImage.Dispose();
 		}
 		return result;
 	}
