@@ -18,40 +18,40 @@ public static class OrderPositionHelper
 	public static bool TryCalculateMovedOrderPosition(IReadOnlyList<IOrderPositionFloat> orderedItems, IOrderPositionFloat sourceItem, IOrderPositionFloat targetItem, bool insertBeforeTarget, out double orderPosition)
 	{
 		orderPosition = 0.0;
-		int num = findIndex(orderedItems, sourceItem);
-		if (num < 0)
+		int sourceIndex = findIndex(orderedItems, sourceItem);
+		if (sourceIndex < 0)
 		{
 			return false;
 		}
 		// From here on, indices are into the list without the source. Moving A after B in A, B, C
 		// gives slot 1, which lies between B and C.
 		List<IOrderPositionFloat> list = orderedItems.Where((IOrderPositionFloat item) => !object.ReferenceEquals(item, sourceItem)).ToList();
-		int num2 = 0;
+		int insertIndex = 0;
 		if (targetItem != null)
 		{
-			int num3 = findIndex(list, targetItem);
-			if (num3 < 0)
+			int targetIndex = findIndex(list, targetItem);
+			if (targetIndex < 0)
 			{
 				return false;
 			}
-			num2 = (insertBeforeTarget ? num3 : (num3 + 1));
+			insertIndex = (insertBeforeTarget ? targetIndex : (targetIndex + 1));
 		}
-		num2 = Math.Max(0, Math.Min(num2, list.Count));
+		insertIndex = Math.Max(0, Math.Min(insertIndex, list.Count));
 		// Equal indices mean the item would land back in its own slot. A single-item list always
 		// ends here.
-		if (num == num2)
+		if (sourceIndex == insertIndex)
 		{
 			return false;
 		}
-		IOrderPositionFloat orderPositionFloat = ((num2 > 0) ? list[num2 - 1] : null);
-		IOrderPositionFloat orderPositionFloat2 = ((num2 < list.Count) ? list[num2] : null);
-		if (orderPositionFloat == null && orderPositionFloat2 == null)
+		IOrderPositionFloat previousItem = ((insertIndex > 0) ? list[insertIndex - 1] : null);
+		IOrderPositionFloat nextItem = ((insertIndex < list.Count) ? list[insertIndex] : null);
+		if (previousItem == null && nextItem == null)
 		{
 			return false;
 		}
 		// Midpoint between the neighbours, so 2 and 3 give 2.5. At either end the new position is
 		// one step beyond the only neighbour.
-		double orderPosition2 = ((orderPositionFloat == null) ? (orderPositionFloat2.OrderPosition - 1.0) : ((orderPositionFloat2 == null) ? (orderPositionFloat.OrderPosition + 1.0) : ((orderPositionFloat.OrderPosition + orderPositionFloat2.OrderPosition) / 2.0)));
+		double orderPosition2 = ((previousItem == null) ? (nextItem.OrderPosition - 1.0) : ((nextItem == null) ? (previousItem.OrderPosition + 1.0) : ((previousItem.OrderPosition + nextItem.OrderPosition) / 2.0)));
 		orderPosition = orderPosition2;
 		return true;
 	}
@@ -91,24 +91,24 @@ public static class OrderPositionHelper
 	{
 		bool result = false;
 		// Starting at -1 lifts a first item at -1 or below to 0.
-		double num = -1.0;
+		double previousPosition = -1.0;
 		foreach (IOrderPositionFloat item in items)
 		{
 			double orderPosition = item.OrderPosition;
-			if (orderPosition <= num)
+			if (orderPosition <= previousPosition)
 			{
-				double num2 = num + 1.0;
-				if (Math.Abs(item.OrderPosition - num2) > 0.0001f)
+				double nextPosition = previousPosition + 1.0;
+				if (Math.Abs(item.OrderPosition - nextPosition) > 0.0001f)
 				{
-					item.OrderPosition = num2;
+					item.OrderPosition = nextPosition;
 					item.StoreOrderPosition(information);
 					result = true;
 				}
-				num = num2;
+				previousPosition = nextPosition;
 			}
 			else
 			{
-				num = orderPosition;
+				previousPosition = orderPosition;
 			}
 		}
 		return result;
@@ -120,24 +120,24 @@ public static class OrderPositionHelper
 	public static bool EnsureOrderPositionsSet(IEnumerable<IOrderPosition> items, OrderPositionStoreInformation orderPositionStoreInformation)
 	{
 		bool result = false;
-		int num = -1;
+		int previousPosition = -1;
 		foreach (IOrderPosition item in items)
 		{
 			int orderPosition = item.OrderPosition;
-			if (orderPosition <= num)
+			if (orderPosition <= previousPosition)
 			{
-				int num2 = num + 1;
-				if (item.OrderPosition != num2)
+				int nextPosition = previousPosition + 1;
+				if (item.OrderPosition != nextPosition)
 				{
-					item.OrderPosition = num2;
+					item.OrderPosition = nextPosition;
 					item.StoreOrderPosition(orderPositionStoreInformation);
 					result = true;
 				}
-				num = num2;
+				previousPosition = nextPosition;
 			}
 			else
 			{
-				num = orderPosition;
+				previousPosition = orderPosition;
 			}
 		}
 		return result;
