@@ -51,8 +51,7 @@ public static class OrderPositionHelper
 		}
 		// Midpoint between the neighbours, so 2 and 3 give 2.5. At either end the new position is
 		// one step beyond the only neighbour.
-		double orderPosition2 = ((previousItem == null) ? (nextItem.OrderPosition - 1.0) : ((nextItem == null) ? (previousItem.OrderPosition + 1.0) : ((previousItem.OrderPosition + nextItem.OrderPosition) / 2.0)));
-		orderPosition = orderPosition2;
+		orderPosition = ((previousItem == null) ? (nextItem.OrderPosition - 1.0) : ((nextItem == null) ? (previousItem.OrderPosition + 1.0) : ((previousItem.OrderPosition + nextItem.OrderPosition) / 2.0)));
 		return true;
 	}
 
