@@ -611,9 +611,9 @@ public sealed class ProducerCommandLineInfo
 
         if (text.ContainsNoCase("${FirstDiscoverableProject}"))
         {
-            string? value2 = GetFirstProjectFolderPath?.Invoke();
+            string? firstProjectFolderPath = GetFirstProjectFolderPath?.Invoke();
 
-            text = text.Replace("${FirstDiscoverableProject}", value2 ?? string.Empty);
+            text = text.Replace("${FirstDiscoverableProject}", firstProjectFolderPath ?? string.Empty);
         }
 
         return LogCentral.ExpandFilePathMacros(text);
