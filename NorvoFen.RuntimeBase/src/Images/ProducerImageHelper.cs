@@ -238,18 +238,18 @@ public static class ProducerImageHelper
 		{
 			// Stride can include row padding and is negative for bottom-up bitmaps, so rows are
 			// stepped by its absolute value.
-			int num = Math.Abs(bitmapData.Stride);
+			int stride = Math.Abs(bitmapData.Stride);
 			// checked throws OverflowException instead of allocating a wrapped size.
-			int num2 = checked(num * bitmapData.Height);
-			byte[] array = new byte[num2];
-			Marshal.Copy(bitmapData.Scan0, array, 0, num2);
+			int byteCount = checked(stride * bitmapData.Height);
+			byte[] pixelBytes = new byte[byteCount];
+			Marshal.Copy(bitmapData.Scan0, pixelBytes, 0, byteCount);
 			for (int i = 0; i < bitmapData.Height; i++)
 			{
-				int num3 = i * num;
+				int rowStart = i * stride;
 				for (int j = 0; j < bitmapData.Width; j++)
 				{
-					int num4 = num3 + j * 4 + 3;
-					if (array[num4] < byte.MaxValue)
+					int alphaIndex = rowStart + j * 4 + 3;
+					if (pixelBytes[alphaIndex] < byte.MaxValue)
 					{
 						return true;
 					}
@@ -318,47 +318,47 @@ public static class ProducerImageHelper
 			// only apply when it is missing.
 			while (stream.Position + 8 <= stream.Length)
 			{
-				string text = readFourCc(binaryReader);
+				string chunkId = readFourCc(binaryReader);
 				// Chunk sizes are little-endian 32-bit values.
-				uint num = binaryReader.ReadUInt32();
-				long num2 = stream.Position;
-				switch (text)
+				uint chunkSize = binaryReader.ReadUInt32();
+				long payloadStart = stream.Position;
+				switch (chunkId)
 				{
 				case "VP8X":
-					if (num < 10)
+					if (chunkSize < 10)
 					{
 						break;
 					}
-					byte num6 = binaryReader.ReadByte();
+					byte flags = binaryReader.ReadByte();
 					binaryReader.ReadBytes(3);
 					// Width and height are stored minus one as 24-bit values, and flag bit 0x02
 					// marks animation.
-					int width2 = 1 + readUInt24(binaryReader);
-					int height2 = 1 + readUInt24(binaryReader);
-					size = new Size(width2, height2);
-					isAnimated = (num6 & 2) != 0;
+					int canvasWidth = 1 + readUInt24(binaryReader);
+					int canvasHeight = 1 + readUInt24(binaryReader);
+					size = new Size(canvasWidth, canvasHeight);
+					isAnimated = (flags & 2) != 0;
 					break;
 				case "VP8 ":
 				{
-					if (num < 10)
+					if (chunkSize < 10)
 					{
 						break;
 					}
 					// Skips the 3-byte frame tag and the 3-byte start code. The top two bits of
 					// each 16-bit field hold scaling, not size.
 					binaryReader.ReadBytes(6);
-					int num4 = binaryReader.ReadUInt16() & 0x3FFF;
-					int num5 = binaryReader.ReadUInt16() & 0x3FFF;
+					int width = binaryReader.ReadUInt16() & 0x3FFF;
+					int height = binaryReader.ReadUInt16() & 0x3FFF;
 					if (size.IsEmpty)
 					{
-						size = new Size(num4, num5);
+						size = new Size(width, height);
 					}
 					encoding = WebPEncodingType.Lossy;
 					break;
 				}
 				case "VP8L":
 				{
-					if (num < 5)
+					if (chunkSize < 5)
 					{
 						break;
 					}
@@ -367,14 +367,14 @@ public static class ProducerImageHelper
 					{
 						return false;
 					}
-					byte value = binaryReader.ReadByte();
-					byte value2 = binaryReader.ReadByte();
-					byte value3 = binaryReader.ReadByte();
-					byte num3 = binaryReader.ReadByte();
+					byte byte0 = binaryReader.ReadByte();
+					byte byte1 = binaryReader.ReadByte();
+					byte byte2 = binaryReader.ReadByte();
+					byte byte3 = binaryReader.ReadByte();
 					// Width minus one and height minus one are 14-bit values packed across four
 					// bytes. Example: bytes FF 01 give width 1 + 256 + 255 = 512.
-					int width = 1 + ((value2 & 0x3F) << 8) + value;
-					int height = 1 + ((num3 & 0xF) << 10) + (value3 << 2) + ((value2 & 0xC0) >> 6);
+					int width = 1 + ((byte1 & 0x3F) << 8) + byte0;
+					int height = 1 + ((byte3 & 0xF) << 10) + (byte2 << 2) + ((byte1 & 0xC0) >> 6);
 					if (size.IsEmpty)
 					{
 						size = new Size(width, height);
@@ -386,12 +386,12 @@ public static class ProducerImageHelper
 				// Payloads are padded to even length, so size 13 moves the next chunk 14 bytes
 				// past the payload start. A target before the current position or past the end
 				// rejects the file.
-				long num7 = num2 + num + num % 2;
-				if (num7 < stream.Position || num7 > stream.Length)
+				long nextChunkPosition = payloadStart + chunkSize + chunkSize % 2;
+				if (nextChunkPosition < stream.Position || nextChunkPosition > stream.Length)
 				{
 					return false;
 				}
-				stream.Position = num7;
+				stream.Position = nextChunkPosition;
 			}
 			info = new WebPImageInfo(size, isAnimated, encoding);
 			// info is filled even when false is returned for a missing size.
