@@ -176,7 +176,7 @@ namespace NorvoFen.RuntimeBase.Images.Compression
 
             try
             {
-                int num = 0;
+                int processedCount = 0;
                 foreach (var file in input.ImageFilePaths)
                 {
                     // Cancellation is checked before each file, so a file already started is
@@ -249,8 +249,8 @@ namespace NorvoFen.RuntimeBase.Images.Compression
                             }
                     }
 
-                    num++;
-                    input.OneImageProcessedLog?.Invoke(num);
+                    processedCount++;
+                    input.OneImageProcessedLog?.Invoke(processedCount);
                 }
             }
             finally
