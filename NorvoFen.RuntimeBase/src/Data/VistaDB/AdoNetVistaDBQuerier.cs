@@ -191,23 +191,23 @@ namespace NorvoFen.RuntimeBase.Data.VistaDB
 			columnName = TrimQuotes(columnName);
 			// The seed is the highest existing value plus one, so an empty table starts at 1 and a
 			// table whose highest value is 5 starts at 6.
-			int num = ConvertHelper.ToInt32(base.ExecuteValue(connectionString, "SELECT ISNULL(MAX([" + columnName + "]), 0) FROM [" + tableName + "]"));
-			base.ExecuteNonQuery(connectionString, string.Format("ALTER TABLE [{0}]\r\n\t\t\t\t\tALTER COLUMN [{1}] INTEGER NOT NULL IDENTITY ({2}, 1)", tableName, columnName, num + 1));
+			int highestValue = ConvertHelper.ToInt32(base.ExecuteValue(connectionString, "SELECT ISNULL(MAX([" + columnName + "]), 0) FROM [" + tableName + "]"));
+			base.ExecuteNonQuery(connectionString, string.Format("ALTER TABLE [{0}]\r\n\t\t\t\t\tALTER COLUMN [{1}] INTEGER NOT NULL IDENTITY ({2}, 1)", tableName, columnName, highestValue + 1));
 		}
 
 		public override bool IsPrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName)
 		{
 			tableName = TrimQuotes(tableName);
 			columnName = TrimQuotes(columnName);
-			object obj = base.ExecuteValue(connectionString, string.Format("SELECT COUNT(*) \r\n\t\t\t\t\t\t\tFROM [database schema] \r\n\t\t\t\t\t\t\tWHERE typeId=2 AND scriptValue='{1}'\r\n\t\t\t\t\t\t\tAND foreignReference IN (SELECT objectId FROM [database schema] WHERE typeId=1 AND name='{0}')", escapeLiteral(tableName), escapeLiteral(columnName)));
-			if (obj == null)
+			object count = base.ExecuteValue(connectionString, string.Format("SELECT COUNT(*) \r\n\t\t\t\t\t\t\tFROM [database schema] \r\n\t\t\t\t\t\t\tWHERE typeId=2 AND scriptValue='{1}'\r\n\t\t\t\t\t\t\tAND foreignReference IN (SELECT objectId FROM [database schema] WHERE typeId=1 AND name='{0}')", escapeLiteral(tableName), escapeLiteral(columnName)));
+			if (count == null)
 			{
 				return false;
 			}
 			int result;
 			// Only a count of exactly 1 counts as a primary key; zero, a result that does not
 			// parse as an integer, or a count above 1 all give false.
-			return int.TryParse(obj.ToString(), out result) && result == 1;
+			return int.TryParse(count.ToString(), out result) && result == 1;
 		}
 
 		public override void MakePrimaryKeyColumn(SmartConnectionString connectionString, string tableName, string columnName)
