@@ -23,7 +23,7 @@ public static class ImageMemoryProtector
 			actionToProtect();
 			return;
 		}
-		for (int i = 0; i <= 3; i++)
+		for (int i = 0; i <= TryCount; i++)
 		{
 			try
 			{
@@ -32,9 +32,9 @@ public static class ImageMemoryProtector
 			}
 			catch (OutOfMemoryException ex)
 			{
-				LogAndTraceHelper.LogInfo(ex, $"Caught out-of-memory exception while protecting image memory. Loop count: {i} of {3}.");
+				LogAndTraceHelper.LogInfo(ex, $"Caught out-of-memory exception while protecting image memory. Loop count: {i} of {TryCount}.");
 				// The fourth failure is wrapped and thrown instead of retried.
-				if (i >= 3 && isRetryable(ex))
+				if (i >= TryCount && isRetryable(ex))
 				{
 					ZpRuntimeBaseException ex2 = new ZpRuntimeBaseException("Zu oft versucht, eine Bildoperation auszuführen.", ex);
 					ex.Data["Try count"] = i;
