@@ -432,10 +432,10 @@ public static class ProducerImageHelper
 
 	private static int readUInt24(BinaryReader reader)
 	{
-		byte num = reader.ReadByte();
-		byte num2 = reader.ReadByte();
-		byte num3 = reader.ReadByte();
+		byte byte0 = reader.ReadByte();
+		byte byte1 = reader.ReadByte();
+		byte byte2 = reader.ReadByte();
 		// Little-endian.
-		return num | (num2 << 8) | (num3 << 16);
+		return byte0 | (byte1 << 8) | (byte2 << 16);
 	}
 }
