@@ -211,8 +211,8 @@ public static class ProducerImageHelper
 		{
 			return false;
 		}
-		string text = extension.Trim().TrimStart('.').ToLowerInvariant();
-		if (!(text == "png") && !(text == "webp"))
+		string normalizedExtension = extension.Trim().TrimStart('.').ToLowerInvariant();
+		if (!(normalizedExtension == "png") && !(normalizedExtension == "webp"))
 		{
 			return false;
 		}
