@@ -67,9 +67,7 @@ namespace NorvoFen.RuntimeBase.ThreadPooling
       {
         lock (_thisLock)
         {
-          var queuedWorkItems1 = queuedWorkItems;
-
-          return queuedWorkItems1.Count;
+          return queuedWorkItems.Count;
         }
       }
     }
