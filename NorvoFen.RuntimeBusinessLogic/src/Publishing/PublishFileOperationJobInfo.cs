@@ -65,10 +65,10 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
     }
     protected override int DoCompareDerived(WebFileOperationJobInfo a, WebFileOperationJobInfo b)
     {
-        var num = base.DoCompareDerived(a, b);
-        if (num != 0)
+        var baseComparison = base.DoCompareDerived(a, b);
+        if (baseComparison != 0)
         {
-            return num;
+            return baseComparison;
         }
 
         return 0;
@@ -221,8 +221,8 @@ public sealed class PublishFileOperationJobInfo : WebFileOperationJobInfo, IComp
         DBHelper.ReadField(out _date, row["Date"]);
         DBHelper.ReadField(out _path, row["Path"]);
         DBHelper.ReadField(out _rawDynamicSettingsXml, row["DynamicSettings"]);
-        DBHelper.ReadField(out int num, row["Type"]);
-        _operationType = (PublishFileOperationType)num;
+        DBHelper.ReadField(out int operationType, row["Type"]);
+        _operationType = (PublishFileOperationType)operationType;
     }
 
     public override void Store(DataRow row)
