@@ -505,8 +505,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID",
 					this.WebProject.DataQuerier.CreateParameterCollection
 					(
-						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID)
 					),
 					new DataCacheInformation("Caching")
@@ -525,8 +525,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID AND [OutputFlavor]=@Flavor",
 						this.WebProject.DataQuerier.CreateParameterCollection
 						(
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Preview)
 						),
@@ -542,8 +542,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID AND [OutputFlavor]=@Flavor",
 						this.WebProject.DataQuerier.CreateParameterCollection
 						(
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
 						),
@@ -564,8 +564,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 						WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID AND [Version]=@Version",
 					this.WebProject.DataQuerier.CreateParameterCollection
 					(
-						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 						((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion)
 					),
@@ -583,8 +583,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID AND [Version]=@Version AND [OutputFlavor]=@Flavor",
 						this.WebProject.DataQuerier.CreateParameterCollection
 						(
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
 					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Preview)
@@ -601,8 +601,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Caching.Provider
 							WHERE ([Type]=@Type1 OR [Type]=@Type2) AND [PageID]=@ID AND [Version]=@Version AND [OutputFlavor]=@Flavor",
 						this.WebProject.DataQuerier.CreateParameterCollection
 						(
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)RenderCodeCacheItemType.Designed),
-							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)RenderCodeCacheItemType.Styles),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type1", (int)type1),
+							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Type2", (int)type2),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@ID", pageID),
 							((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Version", (int)outputInformation.VersioningVersion),
 					((IAdoNetParameterCreator)this.WebProject.DataQuerier).CreateParameter("@Flavor", (int)OutputFlavor.Output)
