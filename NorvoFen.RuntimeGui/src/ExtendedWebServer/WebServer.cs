@@ -264,9 +264,6 @@ namespace NorvoFen.RuntimeGui.ExtendedWebServer
           response.AddHeader("Pragma", "no-cache");
           response.AddHeader("Expires", "0");
           response.AddHeader("ETag", $"\"{Guid.NewGuid()}\"");
-          // Any origin may call this server, so pages loaded from other hosts can fetch its
-          // content.
-          response.AddHeader("Access-Control-Allow-Origin", "*"); // Erlaubt von beliebigen Domains ein Aufruf.
       }
 
        /// <summary>

@@ -47,6 +47,8 @@ namespace NorvoFen.Tests.RuntimeGui
                 var textResponse = get(textUrl);
                 Assert.Equal("no-store, no-cache, must-revalidate, max-age=0, proxy-revalidate, s-maxage=0, post-check=0, pre-check=0",
                     textResponse.Headers["Cache-Control"]);
+                // No other site's page may read what the server hands out.
+                Assert.Null(textResponse.Headers["Access-Control-Allow-Origin"]);
                 Assert.Equal("<p>Vorschau</p>", body(textResponse));
 
                 var fileResponse = get(fileUrl);
