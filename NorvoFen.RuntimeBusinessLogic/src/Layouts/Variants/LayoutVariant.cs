@@ -366,18 +366,19 @@ public sealed class LayoutVariant : IComparable, IComparable<LayoutVariant>
     /// </summary>
     private void checkDoRead()
     {
-        if (_hasRead)
-        {
-            return;
-        }
-
-        // This flag check runs outside the lock; callers such as Values and GetValue already hold
-        // the lock, and entering it again on the same thread nests.
-        _hasRead = true;
-        _variantValues.Clear();
-
+        // The flag is checked and set inside the lock, so another thread waits for a read in progress
+        // instead of taking the still empty lists; callers such as Values and GetValue already hold the
+        // lock, and entering it again on the same thread nests.
         using (_thisLock.EnterScope())
         {
+            if (_hasRead)
+            {
+                return;
+            }
+
+            _hasRead = true;
+            _variantValues.Clear();
+
             const string filename = "values.json";
 
             var file = BaseFolderPath.CombineFile(filename);

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using NorvoFen.RuntimeBusinessLogic.BuildPublish.Build;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Create;
@@ -154,6 +156,40 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
                 var project = test.Project;
                 Assert.Contains(System.Drawing.ColorTranslator.FromHtml("#336699").ToArgb(),
                     project.GetLayout().GetColorSchemeOfAllUsedColors(project.GetVariant()).Select(c => c.ToArgb()));
+            }
+        }
+
+        /// <summary>
+        /// A thread asking a fresh variant for its assets while another thread is reading its values.json waits for
+        /// that read, and does not take the still empty list. The file is a pipe, so the read lasts until it is written.
+        /// </summary>
+        [Fact]
+        public void AssetsAskedDuringAnotherThreadsReadWaitForIt()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "variant-" + Guid.NewGuid().ToString("N")));
+            try
+            {
+                Process.Start(new ProcessStartInfo("mkfifo", "values.json") { WorkingDirectory = folder.FullName, UseShellExecute = false }).WaitForExit();
+                var variant = new LayoutVariant(folder);
+                var values = Task.Run(() => variant.Values);
+                // The shell's empty line comes once the first thread has opened the pipe for reading; what the shell
+                // then reads goes into the pipe.
+                var shell = Process.Start(new ProcessStartInfo("sh", "-c \"exec 3>values.json; echo; cat >&3\"")
+                    { WorkingDirectory = folder.FullName, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+                shell.StandardOutput.ReadLine();
+                var assets = Task.Run(() => variant.Assets.Count());
+                assets.Wait(1000);
+                shell.StandardInput.Write("{ \"values\": [ { \"uniqueID\": \"mainColor\", \"value\": \"#336699\" } ], " +
+                    "\"assets\": [ { \"fileName\": \"css/style.css\", \"mode\": \"copy\" } ] }");
+                shell.StandardInput.Close();
+                shell.WaitForExit();
+
+                Assert.Single(values.Result);
+                Assert.Equal(1, assets.Result);
+            }
+            finally
+            {
+                folder.Delete(true);
             }
         }
     }
