@@ -162,8 +162,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Template.Managers
                     // Reading FileContent first loads the file and sets Encoding, so content has
                     // to be fetched before encoding for the encoding to be filled.
                     FileInMemoryInfo memoryInfo = _manager.getCacheFor_AllFiles().Find(info => string.Compare(info.FilePath.FullName, templateFilePath.FullName, true) == 0);
-                    encoding = memoryInfo.Encoding;
                     myRetval = memoryInfo.FileContent;
+                    encoding = memoryInfo.Encoding;
                 }
                 return myRetval;
             }
