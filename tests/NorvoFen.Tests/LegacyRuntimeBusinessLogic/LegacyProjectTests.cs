@@ -18,6 +18,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using ZetaLongPaths;
 using Xunit;
 
@@ -136,6 +137,24 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
             var rows = project.DataQuerier.ExecuteTable("SELECT [IndexKeyword] FROM [PageIndexKeyword] WHERE [PageID] = 2").Rows;
             Assert.Equal(new[] { "new" }, rows.Cast<System.Data.DataRow>().Select(r => Convert.ToString(r[0])));
+        }
+
+        [Fact]
+        public void CopyingAPageGivesTheCopyItsOwnPermissionsAndLeavesTheSourceItsOwn()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var group = new WebUserGroup(host, project) { Name = "Editors" };
+            group.Store(StoreInformation.All);
+            new WebPagePermission(project.PageManager.GetPageByID(2)) { UserGroup = group, CanEditPage = true }.Store(StoreInformation.All);
+
+            var copy = project.PageManager.FactorNewPage();
+            copy.CopyAndStoreDeepFrom(project.PageManager.GetPageByID(2), project.PageManager.GetProjectFolderByID(1), StoreInformation.All);
+
+            Assert.Single(project.PageManager.GetPageByID(2).Permissions);
+            Assert.Single(project.PageManager.GetPageByID(copy.ID).Permissions);
         }
 
         [Fact]

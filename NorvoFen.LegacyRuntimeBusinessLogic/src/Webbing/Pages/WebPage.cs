@@ -1532,9 +1532,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 			{
 				foreach (WebPagePermission prm in permissions)
 				{
-					// The source's permission objects are moved to the new page and stored. Unlike
-					// attributes, their IDs are not reset before storing.
+					// The source's permission objects are pointed at the new page and, like
+					// attributes, get their IDs reset so storing inserts new rows.
 					prm.PageID = ID;
+					prm.ResetID();
 					prm.Store(storeInformation);
 				}
 			}

@@ -1794,8 +1794,9 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         foreach (WebPagePermission perm in sourcePage.Permissions)
         {
             // Reuses the permission objects read from the source page; pointing them at the new
-            // page ID makes Store write them for the copy.
+            // page ID and resetting their ID makes Store insert them for the copy.
             perm.PageID = ID;
+            perm.ResetID();
             perm.Store(storeInformation);
         }
 
@@ -1803,7 +1804,7 @@ public class WebPage : WebEntityBase, IUniqueStoreID, IOrderPosition, IHierarchy
         foreach (WebAttribute attribute in sourcePage.Attributes)
         {
             attribute.PageID = ID;
-            // Unlike permissions, attributes have their ID reset so Store inserts new rows rather
+            // As with permissions, attributes have their ID reset so Store inserts new rows rather
             // than moving the source page's attributes.
             attribute.ResetID();
             attribute.Store(storeInformation);

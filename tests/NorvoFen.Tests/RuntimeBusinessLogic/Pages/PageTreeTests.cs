@@ -1,6 +1,7 @@
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using Xunit;
 
@@ -38,10 +39,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Pages
                 Assert.Equal(home.ID, manager.GetPageByID(team.ID).ParentPageID);
                 Assert.Empty(child(manager.GetAllProjectFolders().Single(), "About").ChildPages.Cast<WebPage>());
 
-                // Clone "Home" (its article, its child page "Team") below "About".
+                // Clone "Home" (its article, its permission, its child page "Team") below "About".
+                var group = new WebUserGroup(test.Project) { Name = "Editors", IsActive = true };
+                group.Store(StoreInformation.All);
+                new WebPagePermission(home) { UserGroupID = group.ID, CanEditPage = true }.Store(StoreInformation.All);
                 var about = child(manager.GetAllProjectFolders().Single(), "About");
                 var copy = manager.FactorNewPage();
                 copy.CopyAndStoreDeepFrom(manager.GetPageByID(home.ID), about, StoreInformation.All);
+                Assert.Single(manager.GetPageByID(home.ID).Permissions);
+                Assert.Single(manager.GetPageByID(copy.ID).Permissions);
                 Assert.NotEqual(home.ID, copy.ID);
                 Assert.Equal(about.ID, copy.ParentPageID);
                 Assert.NotEqual(home.ObjectID, copy.ObjectID);

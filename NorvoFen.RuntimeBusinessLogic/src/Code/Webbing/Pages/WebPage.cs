@@ -1095,9 +1095,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Pages
 			{
 				foreach (WebPagePermission permission in permissions)
 				{
-					// The source's permission objects are retargeted to the new page and stored.
-					// ResetID is not called on them as it is for attributes.
+					// The source's permission objects are retargeted to the new page and, like
+					// attributes, get their ID reset so Store inserts new rows for the copy.
 					permission.PageID = ID;
+					permission.ResetID();
 					permission.Store();
 				}
 			}
