@@ -2,12 +2,14 @@
 # Starts the FTP/FTPS (vsftpd) and SSH/SFTP/SCP (OpenSSH) servers that the publishing tests of
 # 025 SyvaZa.Runtime use, on 127.0.0.1, with one test account. Idempotent: installs what is
 # missing, keeps an existing account, key and certificate, and starts only daemons not yet
-# listening. Run as root. The tests read the same variables, with the same defaults:
-#   NORVOFEN_TEST_FTP_PORT (2121), NORVOFEN_TEST_SSH_PORT (2222),
+# listening. A second FTPS server speaks only TLS 1.0. Run as root. The tests read the same
+# variables, with the same defaults:
+#   NORVOFEN_TEST_FTP_PORT (2121), NORVOFEN_TEST_FTP_TLS10_PORT (2122), NORVOFEN_TEST_SSH_PORT (2222),
 #   NORVOFEN_TEST_USER (norvofentest), NORVOFEN_TEST_PASSWORD (Norvofen-Test-1),
 #   NORVOFEN_TEST_STATE (/var/lib/norvofen-test: certificate, host keys, the user's key id_ed25519).
 set -e
 FTP_PORT="${NORVOFEN_TEST_FTP_PORT:-2121}"
+FTP_TLS10_PORT="${NORVOFEN_TEST_FTP_TLS10_PORT:-2122}"
 SSH_PORT="${NORVOFEN_TEST_SSH_PORT:-2222}"
 USER_NAME="${NORVOFEN_TEST_USER:-norvofentest}"
 PASSWORD="${NORVOFEN_TEST_PASSWORD:-Norvofen-Test-1}"
@@ -77,6 +79,24 @@ CONF
     vsftpd "$STATE/vsftpd.conf"
 fi
 
+if ! listening "$FTP_TLS10_PORT"; then
+    cat > "$STATE/openssl-tls10.cnf" <<CONF
+openssl_conf = default_conf
+[default_conf]
+ssl_conf = ssl_sect
+[ssl_sect]
+system_default = tls10
+[tls10]
+MinProtocol = TLSv1
+MaxProtocol = TLSv1
+CipherString = DEFAULT@SECLEVEL=0
+CONF
+    sed -e "s/^listen_port=.*/listen_port=$FTP_TLS10_PORT/" -e "s/^pasv_min_port=.*/pasv_min_port=30200/" \
+        -e "s/^pasv_max_port=.*/pasv_max_port=30300/" "$STATE/vsftpd.conf" > "$STATE/vsftpd-tls10.conf"
+    echo "ssl_ciphers=DEFAULT@SECLEVEL=0" >> "$STATE/vsftpd-tls10.conf"
+    OPENSSL_CONF="$STATE/openssl-tls10.cnf" vsftpd "$STATE/vsftpd-tls10.conf"
+fi
+
 if ! listening "$SSH_PORT"; then
     for type in ed25519 rsa; do
         [ -f "$STATE/ssh_host_${type}_key" ] || ssh-keygen -q -t "$type" -N "" -f "$STATE/ssh_host_${type}_key"
@@ -96,7 +116,7 @@ CONF
     /usr/sbin/sshd -f "$STATE/sshd_config"
 fi
 
-for port in "$FTP_PORT" "$SSH_PORT"; do
+for port in "$FTP_PORT" "$FTP_TLS10_PORT" "$SSH_PORT"; do
     tries=0
     until listening "$port"; do
         tries=$((tries + 1))
@@ -104,4 +124,4 @@ for port in "$FTP_PORT" "$SSH_PORT"; do
         sleep 0.1
     done
 done
-echo "FTP/FTPS on 127.0.0.1:$FTP_PORT, SSH/SFTP/SCP on 127.0.0.1:$SSH_PORT, user $USER_NAME, home $HOME_DIR"
+echo "FTP/FTPS on 127.0.0.1:$FTP_PORT (TLS 1.0 only: $FTP_TLS10_PORT), SSH/SFTP/SCP on 127.0.0.1:$SSH_PORT, user $USER_NAME, home $HOME_DIR"

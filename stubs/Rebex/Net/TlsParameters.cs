@@ -14,6 +14,7 @@ namespace Rebex.Net
         SSL30 = 1,
         TLS10 = 2,
         TLS11 = 4,
+        TLS12 = 8,
         /// <summary>
         /// Every version: the platform chooses the best that both sides speak.
         /// </summary>
@@ -48,6 +49,7 @@ namespace Rebex.Net
 #pragma warning restore CS0618
                 if ((Version & TlsVersion.TLS10) != 0) protocols |= SslProtocols.Tls;
                 if ((Version & TlsVersion.TLS11) != 0) protocols |= SslProtocols.Tls11;
+                if ((Version & TlsVersion.TLS12) != 0) protocols |= SslProtocols.Tls12;
                 return protocols;
             }
         }

@@ -18,6 +18,7 @@ namespace NorvoFen.Tests.Publishing
         internal static readonly string User = setting("NORVOFEN_TEST_USER", "norvofentest");
         internal static readonly string Password = setting("NORVOFEN_TEST_PASSWORD", "Norvofen-Test-1");
         internal static readonly int FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_PORT", "2121"));
+        private static readonly int Tls10FtpPort = int.Parse(setting("NORVOFEN_TEST_FTP_TLS10_PORT", "2122"));
         internal static readonly int SshPort = int.Parse(setting("NORVOFEN_TEST_SSH_PORT", "2222"));
         private static readonly string State = setting("NORVOFEN_TEST_STATE", "/var/lib/norvofen-test");
         internal static readonly string Home = setting("NORVOFEN_TEST_HOME", "/home/" + User);
@@ -57,6 +58,26 @@ namespace NorvoFen.Tests.Publishing
             var engine = new FtpEngine(null);
             engine.Configure(configuration);
             PublishingRoundTrip.Run(engine, _site, _site, RoundTrip.All, sendFolder: true);
+        }
+
+        [Fact]
+        public void FtpsSpeaksTls10OnlyWhenTheSettingsAskForIt()
+        {
+            var configuration = ftp();
+            configuration.Port = Tls10FtpPort;
+            configuration.TlsSettings = new FtpTlsSettings();
+            using (var byDefault = new FtpEngine(null))
+            {
+                byDefault.Configure(configuration);
+                Assert.ThrowsAny<Exception>(() => byDefault.Open(new OpenInformation()));
+            }
+
+            configuration.TlsSettings.TlsVersion = TlsVersion.TLS10;
+            using (var chosen = new FtpEngine(null))
+            {
+                chosen.Configure(configuration);
+                chosen.Open(new OpenInformation());
+            }
         }
 
         [Fact]

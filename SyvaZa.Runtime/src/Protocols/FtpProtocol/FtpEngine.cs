@@ -228,6 +228,7 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
             Rebex.Net.TlsVersion tlsVersion = Rebex.Net.TlsVersion.None;
             if ((configuration.TlsSettings.TlsVersion & TlsVersion.TLS10) != 0) tlsVersion |= Rebex.Net.TlsVersion.TLS10;
             if ((configuration.TlsSettings.TlsVersion & TlsVersion.TLS11) != 0) tlsVersion |= Rebex.Net.TlsVersion.TLS11;
+            if ((configuration.TlsSettings.TlsVersion & TlsVersion.TLS12) != 0) tlsVersion |= Rebex.Net.TlsVersion.TLS12;
             if ((configuration.TlsSettings.TlsVersion & TlsVersion.SSL30) != 0) tlsVersion |= Rebex.Net.TlsVersion.SSL30;
 
             // When no version flag is selected, any version is allowed rather than none.

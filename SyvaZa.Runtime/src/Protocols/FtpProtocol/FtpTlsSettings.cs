@@ -3,13 +3,13 @@ namespace SyvaZa.Runtime.Protocols.FtpProtocol
 	public class FtpTlsSettings
 	{
 		/// <summary>
-		/// Defaults to explicit TLS, secure cipher suites, any TLS version and no key file.
+		/// Defaults to explicit TLS, secure cipher suites, TLS 1.2 and no key file.
 		/// </summary>
 		public FtpTlsSettings()
 		{
 			SecurityType = FtpSecurity.Explicit;
 			AllowedCipherSuites = TlsCipherSuite.Secure;
-			TlsVersion = TlsVersion.Any;
+			TlsVersion = TlsVersion.TLS12;
 			KeyFilePath = string.Empty;
 		}
 
