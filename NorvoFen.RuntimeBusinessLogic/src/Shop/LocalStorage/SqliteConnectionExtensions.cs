@@ -105,17 +105,29 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage
         public static List<Tuple<SQLite3.ColType, string, object>[]> Query(this SQLiteConnection connection, string query, params object[] args)
         {
             var cmd = connection?.CreateCommand(query, args);
-            return cmd != null ? executeUntypedQuery(connection, cmd).ToList() : new List<Tuple<SQLite3.ColType, string, object>[]>();
+            return cmd != null ? executeUntypedQuery(connection, cmd, args).ToList() : new List<Tuple<SQLite3.ColType, string, object>[]>();
         }
 
-        private static IEnumerable<Tuple<SQLite3.ColType, string, object>[]> executeUntypedQuery(SQLiteConnection connection, SQLiteCommand command)
+        private static IEnumerable<Tuple<SQLite3.ColType, string, object>[]> executeUntypedQuery(SQLiteConnection connection, SQLiteCommand command, object[] args)
         {
-            // The statement is prepared from CommandText alone, so the args bound by CreateCommand
-            // are not applied here. Execution is lazy, and Query's ToList runs it before
-            // returning.
+            // The statement is prepared from CommandText alone, so the args are bound here by
+            // position, one storage class each. Execution is lazy, and Query's ToList runs it
+            // before returning.
             var stmt = SQLite3.Prepare2(connection?.Handle, command.CommandText);
             try
             {
+                for (var i = 0; i < args.Length; i++)
+                {
+                    _ = args[i] switch
+                    {
+                        null => SQLite3.BindNull(stmt, i + 1),
+                        byte[] blob => SQLite3.BindBlob(stmt, i + 1, blob, blob.Length, new IntPtr(-1)),
+                        float or double or decimal => SQLite3.BindDouble(stmt, i + 1, Convert.ToDouble(args[i])),
+                        bool or Enum or sbyte or byte or short or ushort or int or uint or long or ulong => SQLite3.BindInt64(stmt, i + 1, Convert.ToInt64(args[i])),
+                        _ => SQLite3.BindText(stmt, i + 1, args[i].ToString(), -1, new IntPtr(-1))
+                    };
+                }
+
                 var colCount = SQLite3.ColumnCount(stmt);
 
                 while (SQLite3.Step(stmt) == SQLite3.Result.Row)

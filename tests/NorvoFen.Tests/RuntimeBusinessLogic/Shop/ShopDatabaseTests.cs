@@ -3,6 +3,7 @@ using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Common;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
+using NorvoFen.RuntimeBusinessLogic.Shop.LocalStorage;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using SQLite;
 using Xunit;
@@ -38,6 +39,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 {
                     Assert.Contains(db.GetTableInfo("ArticleLanguages"), c => c.Name == "SeoName");
                     Assert.Equal("19", db.ExecuteScalar<string>("SELECT Value FROM InternalSettings WHERE Name = 'LocalDatabaseVersion'"));
+                    // The untyped query binds its arguments as well.
+                    Assert.Equal("19", db.Query("SELECT Value FROM InternalSettings WHERE Name = ?", "LocalDatabaseVersion").Single()[0].Item3);
                 }
             }
         }
