@@ -40,10 +40,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Shop.Models
 
 		public bool IsActive { get; set; }
 
-		/// <summary>
-		/// Declared as bool, unlike the int OrderPosition on other models.
-		/// </summary>
-		public bool OrderPosition { get; set; }
+		public int OrderPosition { get; set; }
 
 		public bool IsFreeShipping { get; set; }
 

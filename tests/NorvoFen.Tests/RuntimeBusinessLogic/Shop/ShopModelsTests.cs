@@ -98,5 +98,22 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.Equal("A-13", new ShopArticleModel().Initialize(shop).Number);
             }
         }
+
+        [Fact]
+        public void TheShipmentCostRulesOfASetAreReadBackInTheirOrder()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var shop = test.Project.CreateShopContext();
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                var set = new ShopShipmentCostSetModel().Initialize(new ShopLegalEntityController(shop).GetDefaultEntity(), shop);
+                new ShopShipmentCostSetController(shop).Store(set);
+                var costs = new ShopShipmentCostController(shop);
+                foreach (var (name, position) in new[] { ("bis 5 kg", 2), ("bis 1 kg", 0), ("bis 2 kg", 1) })
+                    costs.Store(new ShopShipmentCostModel { Name = name, OrderPosition = position, ShipmentCostSetId = set.Id.Value });
+
+                Assert.Equal(new[] { "bis 1 kg", "bis 2 kg", "bis 5 kg" }, costs.GetAll().OrderBy(c => c.OrderPosition).Select(c => c.Name));
+            }
+        }
     }
 }

@@ -32,10 +32,7 @@ public sealed class ShopShipmentCostModel {
 
   public bool IsActive { get; set; }
 
-  /// <summary>
-  /// Typed as bool, unlike the int OrderPosition used on the other models.
-  /// </summary>
-  public bool OrderPosition { get; set; }
+  public int OrderPosition { get; set; }
 
   /// <summary>
   /// Read together with Amount and AmountMode.
