@@ -153,11 +153,15 @@ public sealed class ShopDirtyController
         // both versions match.
         if (this._force) return true;
 
+        // The dirty flag, set for example by a new API key, starts a copy as well; the copy job of
+        // the server configuration file clears it.
+        if (this.IsDirty(outputFlavor, ShopDirtyItem.ShopServerBackend)) return true;
+
         Version sourceVersion = this.getShopServerBackendSourceVersion();
         Version destinationVersion = this.GetShopServerBackendDestinationVersion(outputFlavor);
 
-        // Only a strictly greater source version starts a copy; an equal or older source, for
-        // example 2.1 against 2.1, does not.
+        // Otherwise only a strictly greater source version starts a copy; an equal or older
+        // source, for example 2.1 against 2.1, does not.
         bool ret = sourceVersion > destinationVersion;
 
         if (ret)

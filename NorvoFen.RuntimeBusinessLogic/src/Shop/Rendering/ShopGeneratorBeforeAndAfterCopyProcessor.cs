@@ -76,6 +76,11 @@ public class ShopGeneratorBeforeAndAfterCopyProcessor : IRenderFileBeforeAndAfte
         }
         else if (destinationFilePath.Name.EqualsNoCase(plainShopSettings.ServerConfigurationFileName!))
         {
+            new ShopDirtyController(context, false).SetDirty(job.StoreInformation?.OutputFlavor ?? OutputFlavor.All,
+                                                             false,
+                                                             ShopDirtyItem.ShopServerBackend,
+                                                             "Shop-Server-Konfiguration wurde kopiert.");
+
             // The placeholder is replaced only after a real copy, because without one the
             // destination file may not hold the template.
             if (copied)
@@ -120,6 +125,11 @@ public class ShopGeneratorBeforeAndAfterCopyProcessor : IRenderFileBeforeAndAfte
         }
         else if (destinationFilePath.Name.EqualsNoCase(plainShopSettings.ServerConfigurationFileName!))
         {
+            new ShopDirtyController(context, false).SetDirty(job.StoreInformation?.OutputFlavor ?? OutputFlavor.All,
+                                                             false,
+                                                             ShopDirtyItem.ShopServerBackend,
+                                                             "Shop-Server-Konfiguration wurde kopiert.");
+
             if (copied)
             {
                 ("Passe Shop-PHP-Konfiguration „" + job.AbsolutePath2 + "“ inhaltlich an.").LogInfo();

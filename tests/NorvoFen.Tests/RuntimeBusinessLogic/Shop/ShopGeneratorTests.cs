@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
+using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.Shop.Controllers.Primary;
 using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
@@ -9,6 +10,7 @@ using NorvoFen.RuntimeBusinessLogic.Shop.ModelsHelper;
 using NorvoFen.RuntimeBusinessLogic.Shop.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Misc;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
+using NorvoFen.RuntimeBusinessLogic.Webbing.PublishingSettings;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using SQLite;
 using Xunit;
@@ -55,6 +57,23 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 Assert.True(database.BeforeAndAfterCopyProcessor.ProcessBeforeCopy(central, new FileInfo(database.AbsolutePath1), new FileInfo(database.AbsolutePath2), parameters, database));
                 using (var prepared = new SQLiteConnection(database.AbsolutePath1))
                     Assert.EndsWith("about.html", prepared.ExecuteScalar<string>("SELECT RelativeUrl FROM PreparedPages WHERE PageOid = ?", legalEntity.AgbPageOid));
+
+                // Once the backend is published (its version.json, then its configuration file), a
+                // new API key still has it copied again, though both versions are equal.
+                var version = parameters.JobsToCopy.Single(j => j.IsShopJob && j.AbsolutePath2.EndsWith("version.json"));
+                Directory.CreateDirectory(Path.GetDirectoryName(version.AbsolutePath2));
+                File.Copy(version.AbsolutePath1, version.AbsolutePath2);
+                var configuration = new RenderFileOperationJobInfo(test.Project, FileOperationOriginalType.Template)
+                {
+                    StoreInformation = version.StoreInformation,
+                    AbsolutePath2 = Path.Combine(Path.GetDirectoryName(version.AbsolutePath2), "config.php"),
+                };
+                File.WriteAllText(configuration.AbsolutePath2, "<?php $apiKey = '{ZpsApiKey}';");
+                ((IRenderFileBeforeAndAfterCopyProcessor)new ShopGeneratorBeforeAndAfterCopyProcessor()).ProcessAfterCopy(central, null, new FileInfo(configuration.AbsolutePath2), parameters, configuration, true);
+                var dirty = new ShopDirtyController(shop, false);
+                Assert.False(dirty.MustCopyServerBackendFiles(OutputFlavor.Output));
+                settings.GenerateNewServerApiKey();
+                Assert.True(dirty.MustCopyServerBackendFiles(OutputFlavor.Output));
             }
         }
     }
