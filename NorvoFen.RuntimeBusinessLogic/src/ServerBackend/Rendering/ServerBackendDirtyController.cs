@@ -2,6 +2,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
 {
     using System;
     using System.IO;
+    using System.Linq;
     using System.Text;
     using global::MoreLinq;
     using global::ZetaShortPaths;
@@ -14,6 +15,7 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
     using NorvoFen.RuntimeBusinessLogic.Shop.Infrastructure;
     using NorvoFen.RuntimeBusinessLogic.Webbing.Pages;
     using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
+    using Ralvenor.VoyagerLibrary.Common;
     using Ralvenor.VoyagerLibrary.Logging;
 
     /// <summary>
@@ -31,7 +33,8 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
         }
 
         /// <summary>
-        /// Only the version comparison counts here; dirty flags stored by SetDirty are not read.
+        /// The same check as MustCopyServerBackendFiles: a dirty flag stored by SetDirty or a newer
+        /// source version.
         /// </summary>
         public bool IsAnythingDirty(OutputFlavor outputFlavor)
         {
@@ -114,7 +117,14 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
                 return true;
             }
 
-            // Copies only when the source is strictly newer; equal versions need no copy.
+            // The dirty flag, set for example by a new API key, starts a copy as well; the copy job of
+            // the server configuration file clears it.
+            if (outputFlavor.AsArray().Any(of => ConvertHelper.ToBoolean(this.project.SettingsDynamic[$"server-backend.{of}.{ServerBackendDirtyItem.ServerBackend}"])))
+            {
+                return true;
+            }
+
+            // Otherwise copies only when the source is strictly newer; equal versions need no copy.
             return this.getServerBackendSourceVersion() > this.getServerBackendDestinationVersion(outputFlavor);
         }
     }

@@ -6,6 +6,7 @@ using NorvoFen.CommonInterfaces;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Engine;
 using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 using ZetaShortPaths;
 
@@ -44,6 +45,9 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
             // untouched.
             if (destinationFilePath.Name.EqualsNoCase(serverConfigurationFileName))
             {
+                new ServerBackendDirtyController(project, false).SetDirty(job.StoreInformation?.OutputFlavor ?? OutputFlavor.All,
+                    false, ServerBackendDirtyItem.ServerBackend, "Server-Backend-Konfiguration wurde kopiert.");
+
                 if (copied)
                 {
                     LogAndTraceHelper.LogInfo($"Passe Shop-PHP-Konfiguration „{job.AbsolutePath2}“ inhaltlich an.");
@@ -85,6 +89,9 @@ namespace NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering
 
             if (destinationFilePath.Name.EqualsNoCase(serverConfigurationFileName))
             {
+                new ServerBackendDirtyController(project, false).SetDirty(job.StoreInformation?.OutputFlavor ?? OutputFlavor.All,
+                    false, ServerBackendDirtyItem.ServerBackend, "Server-Backend-Konfiguration wurde kopiert.");
+
                 if (copied)
                 {
                     LogAndTraceHelper.LogInfo($"Passe Shop-PHP-Konfiguration „{job.AbsolutePath2}“ inhaltlich an.");

@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using NorvoFen.RuntimeBase.Http;
+using NorvoFen.RuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Controllers;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.Models;
 using NorvoFen.RuntimeBusinessLogic.ServerBackend.RemoteWebApi;
+using NorvoFen.RuntimeBusinessLogic.ServerBackend.Rendering;
 using NorvoFen.RuntimeBusinessLogic.Webbing.Projects;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
 using PhpBackendServer;
@@ -53,6 +55,8 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.ServerBackend
             using var first = TestWebProject.Create();
             using var second = TestWebProject.Create();
             var apiKey = settings(first.Project).ServerApiKey;
+            // The new key has the published backend copied again, though no newer version is there.
+            Assert.True(new ServerBackendDirtyController(first.Project, false).MustCopyServerBackendFiles(OutputFlavor.Output));
             using var service = new PhpBackendService(_dataFolder, apiKey);
             var info = information(first.Project, service);
 
