@@ -793,6 +793,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets
 				return -1;
 			}
 
+			// Comparing an asset with itself returns 0, so Equals(this) is true.
+			if (ReferenceEquals(this, other))
+			{
+				return 0;
+			}
+
 			// Two distinct assets with the same order position make the comparison throw, so
 			// sorting needs distinct OrderPosition values.
 			if (_orderPosition.CompareTo(other._orderPosition) == 0)
