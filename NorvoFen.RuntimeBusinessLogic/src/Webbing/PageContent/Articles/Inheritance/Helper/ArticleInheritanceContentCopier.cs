@@ -34,9 +34,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Inheritance
             WebProject project = destinationPage.WebProject;
 
             ArticleDataAccessHelper articleDataAccessHelper = new ArticleDataAccessHelper(project);
-            // Only one ghost per source is allowed on a page; when one already exists nothing is
-            // created and null is returned.
-            bool createNew = !articleDataAccessHelper.HasGhostArticlesOnPage(destinationPage, inheritedFromArticleID);
+            // Only one ghost per source is allowed on a page, and none on the source article's own
+            // page; otherwise nothing is created and null is returned.
+            bool createNew = destinationPage.ID != copyFromArticle.PageID && !articleDataAccessHelper.HasGhostArticlesOnPage(destinationPage, inheritedFromArticleID);
 
             if (createNew)
             {

@@ -114,7 +114,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageContent.Articles.Inheritance
             }
 
             // Content copying runs after the inheritance fields are stored, so it sees the article
-            // as a root.
+            // as a root; its own page, which holds it, gets no ghost of it.
             ArticleInheritanceContentCopier.CopyContent(article.Page, article);
         }
 
