@@ -14,15 +14,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Articles.Inheritance.Helper
 		/// <summary>
 		/// Creates a new paragraph and column on the destination page holding an inheriting clone
 		/// linked to the effective root. Returns null when a ghost of that root already exists
-		/// there.
+		/// there, or when the destination is the source article's own page.
 		/// </summary>
 		public static WebArticle CopyContent(WebPage destinationPage, WebArticle copyFromArticle)
 		{
 			int infoInheritedFromArticleID = ArticleInheritanceHelper.GetEffectiveInheritedFromArticleID(copyFromArticle);
 			// ReSharper disable InconsistentNaming
 			WebProject webProject = destinationPage.WebProject;
-			if (!new ArticleDataAccessHelper(webProject).HasGhostArticlesOnPage(destinationPage, infoInheritedFromArticleID))
-			{// we dont copy content if we already have a ghost on that page
+			if (destinationPage.ID != copyFromArticle.PageID && !new ArticleDataAccessHelper(webProject).HasGhostArticlesOnPage(destinationPage, infoInheritedFromArticleID))
+			{// we dont copy content if we already have a ghost on that page, or onto the article's own page
 				WebParagraph pageParagraph = new WebParagraph(webProject){Page = destinationPage, AreaName = copyFromArticle.AreaName, OrderPosition = copyFromArticle.Paragraph.OrderPosition};
 				pageParagraph.Store();
 				WebParagraphColumn pageColumn = new WebParagraphColumn(webProject){ Page = destinationPage, Paragraph = pageParagraph, AreaName = copyFromArticle.AreaName };

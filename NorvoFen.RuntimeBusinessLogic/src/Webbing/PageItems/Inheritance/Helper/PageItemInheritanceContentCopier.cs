@@ -33,9 +33,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper
             bool hasGhostArticlesOnPage =
                 new PageItemDataAccessHelper(webProject).HasGhostArticlesOnPage(destinationPage, overridedInheritedFromPageItemID);
 
-            // Returns null when a ghost of this source is already on the page; callers that ignore
-            // the result rely on that.
-            if (!hasGhostArticlesOnPage)
+            // Returns null when a ghost of this source is already on the page, or the page is the
+            // source item's own; callers that ignore the result rely on that.
+            if (!hasGhostArticlesOnPage && destinationPage.ID != copyFromPageItem.PageID)
             {
                 WebParagraph newParagraph = new WebParagraph(webProject);
                 newParagraph.Page = destinationPage;
