@@ -78,8 +78,14 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 categories.EnsureAtLeastOneCategory();
                 var root = Assert.Single(categories.GetRootCategories());
 
+                // A delete that fails (no category has the id) leaves no transaction open, so the
+                // next delete is still there once the shop's connection is closed and opened again.
+                Assert.ThrowsAny<System.Exception>(() => categories.DeleteCategoryById(root.Id.Value + 1));
                 categories.Delete(root);
                 Assert.Empty(categories.GetRootCategories());
+                new ShopSettingsController(shop).WantOnlineShop = false;
+                new ShopSettingsController(shop).WantOnlineShop = true;
+                Assert.Empty(new ShopCategoryController(test.Project.CreateShopContext()).GetRootCategories());
             }
         }
 

@@ -200,6 +200,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
                     if (!wasInTransaction)
                         db1.Conn.BeginTransaction();
 
+                    try
                     {
                         // Articles whose only category is this one are deleted with it. Articles
                         // that are also in other categories stay and only lose their link below.
@@ -238,6 +239,12 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
 
                         if (!wasInTransaction)
                             db1.Conn.Commit();
+                    }
+                    catch
+                    {
+                        if (!wasInTransaction && db1.Conn.IsInTransaction)
+                            db1.Conn.Rollback();
+                        throw;
                     }
                 }
             }
