@@ -146,7 +146,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 			{
 				get
 				{
-					return TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
+					return TemplateProject.TemplateProjectsManager != null && TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 
 				}
 				set
