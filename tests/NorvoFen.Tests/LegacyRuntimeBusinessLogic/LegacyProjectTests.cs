@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup;
 using NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup.Targets;
+using NorvoFen.LegacyRuntimeBusinessLogic.Publishing.Testing;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Upgrading;
@@ -19,6 +21,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
+using NorvoFen.Tests.Publishing;
 using ZetaLongPaths;
 using Xunit;
 
@@ -177,6 +180,46 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             }
         }
     
+        /// <summary>
+        /// The online part of a backup, from the FTP server that .ci/run starts on 127.0.0.1: each folder that the
+        /// widgets' requirements name is downloaded below its own path, so files of one name in two folders are both kept.
+        /// </summary>
+        [Fact]
+        public void OnlineDataBackupKeepsTheFilesOfEachServerFolder()
+        {
+            var site = Path.Combine(ServerEngineTests.Home, "backup-" + Guid.NewGuid().ToString("N"));
+            var locations = new[] { "data/forms", "data/shop" };
+            try
+            {
+                foreach (var location in locations)
+                {
+                    Directory.CreateDirectory(Path.Combine(site, location));
+                    File.WriteAllText(Path.Combine(site, location, "entries.txt"), location);
+                }
+                var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+                File.WriteAllText(Path.Combine(host.WidgetsFolder.FullName, "requirements.xml"), "<requirements><php><writePermissions>" +
+                    string.Concat(locations.Select(l => "<writePermission folderPath=\"" + l + "\" />")) + "</writePermissions></php></requirements>");
+                // The requirements are read once a process: this host's are read afresh.
+                typeof(PhpRequiredCapabilities).GetField("_everRead", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                var folder = LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194);
+                LegacyTestHost.SetSetting(folder, "publishingSettings", "<settings><server id=\"1\" isPrimary=\"true\" visualName=\"FTP\" name=\"127.0.0.1\" port=\"" +
+                    ServerEngineTests.FtpPort + "\" username=\"" + ServerEngineTests.User + "\" folder=\"" + site + "\" publishingProtocolType=\"0\" /></settings>");
+                var project = host.ManufactureNewWebProject(false);
+                project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+                project.Load(new ZlpFileOrDirectoryInfo(folder));
+                project.SettingsPublishing.PrimaryPublishingServer.Password = ServerEngineTests.Password;
+
+                var downloaded = new DownloadOnlineDataFromServerController(host, project).FetchBackup(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
+
+                foreach (var location in locations)
+                    Assert.Equal(location, File.ReadAllText(Path.Combine(downloaded, location, "entries.txt")));
+            }
+            finally
+            {
+                if (Directory.Exists(site)) Directory.Delete(site, true);
+            }
+        }
+
         [Fact]
         public void ProjectMoverCopiesTheDatabaseIntoANewVistaDBFile()
         {

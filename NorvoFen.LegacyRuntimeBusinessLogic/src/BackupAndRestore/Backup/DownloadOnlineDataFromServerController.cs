@@ -68,8 +68,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup
 				ZlpIOHelper.CreateDirectory(tempFolder);
 				try
 				{
-					// Each location is downloaded into the same local root, so files from
-					// different locations share one folder tree.
+					// Each location is downloaded below its own relative path in the local root, so
+					// files of different locations that share a name are all kept.
 					foreach (PhpBackupLocation backupLocation in (new PhpRequiredCapabilities(_host)).BackupLocations)
 					{
 						// Cancellation is checked before each location; the catch below then
@@ -81,7 +81,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BackupAndRestore.Backup
 						DownloadFolderInformation folderInformation = new DownloadFolderInformation();
 						folderInformation.Folders.Add(new SingleDownloadFolderInformation
 							{
-								LocalFolderPath = ZlpPathHelper.Combine(tempFolder, string.Empty),
+								LocalFolderPath = ZlpPathHelper.Combine(tempFolder, backupLocation.Folder),
 								RemoteFolderPath = ZlpPathHelper.CombineVirtual(fileSpecificStorageRemoteRoot, backupLocation.Folder)
 							});
 						publishingEngine.DownloadFolder(folderInformation);
