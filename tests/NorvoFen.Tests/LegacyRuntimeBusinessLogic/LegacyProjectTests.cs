@@ -220,6 +220,15 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             }
         }
 
+        /// <summary>
+        /// The site search's words: an encoded letter stays in its word; other entities part words.
+        /// </summary>
+        [Fact]
+        public void SearchIndexWordsKeepTheirEncodedLetters()
+        {
+            Assert.Equal(new[] { "Café", "Müller", "Salt", "pepper" }, PageKeywordsWordTokenizer.Tokenize("<p>Caf&eacute; M&uuml;ller</p><p>Salt&amp;pepper</p>"));
+        }
+
         [Fact]
         public void ProjectMoverCopiesTheDatabaseIntoANewVistaDBFile()
         {

@@ -39,8 +39,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Core
 
 			result = RXRemoveHtmlTags.Replace(result, " ").Trim();
 			// Entities such as "&nbsp;" become a space. This can leave leading whitespace, e.g.
-			// "&amp;x" becomes " x", which splits into "" and "x".
-			result = RXRemoveHtmlEntities.Replace(result, " ");
+			// "&amp;x" becomes " x", which splits into "" and "x". An entity of a letter or digit
+			// is decoded in place, so "M&uuml;ller" stays one word.
+			result = RXRemoveHtmlEntities.Replace(result, m => char.IsLetterOrDigit(m.Value.HtmlDecode()[0]) ? m.Value.HtmlDecode() : " ");
 
 			if (string.IsNullOrEmpty(result))
 				return new string[0];
