@@ -54,9 +54,9 @@ namespace NorvoFen.BackendRuntime.Code
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _receiverEMailAddress, nRoot.Attributes["receiverEMailAddress"]);
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseName, nRoot.Attributes["senderLicenseName"]);
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _senderLicenseNumber, nRoot.Attributes["senderLicenseNumber"]);
-				// sentDate is read back from text written by DateTime.ToString() under the current
-				// culture, so a file written under one culture may not parse the same way under
-				// another.
+				// sentDate is written in the round-trip format, which parses the same under every
+				// culture; files written before that hold DateTime.ToString() text of the sender's
+				// culture and are read as before.
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _sentDate, nRoot.Attributes["sentDate"]);
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectName, nRoot.Attributes["webProjectName"]);
 				Ralvenor.EnterpriseLibrary.Common.XmlHelper.ReadAttribute(out _webProjectBaseFolderPath, nRoot.Attributes["webProjectBaseFolderPath"]);
@@ -155,9 +155,9 @@ namespace NorvoFen.BackendRuntime.Code
 			nRoot.Attributes.Append(a);
 
 			a = doc.CreateAttribute("sentDate");
-			// Written with the current culture's default format and no round-trip specifier;
-			// LoadFromXml must be able to parse this same text.
-			a.InnerText = _sentDate.ToString();
+			// Written with the round-trip specifier, so a receiver with another culture reads the
+			// same date; LoadFromXml must be able to parse this same text.
+			a.InnerText = _sentDate.ToString("o");
 			nRoot.Attributes.Append(a);
 
 			a = doc.CreateAttribute("webProjectName");

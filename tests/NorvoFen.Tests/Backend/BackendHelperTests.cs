@@ -44,5 +44,28 @@ namespace NorvoFen.Tests.Backend
 
             Assert.Null(OnlineWidgetsHelper.GetWidgetConfigurationInfos(Path.Combine(_backend.ContentFolder, "widgets")));
         }
+
+        [Fact]
+        public void SentDateOfAProjectInfoFileIsReadUnderAnotherCulture()
+        {
+            // Sent with a day-first culture, received with a month-first one.
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                var sent = new SendReceiveProjectInfoXmlFile();
+                sent.LoadFromString("<root sentDate=\"2024-04-03T10:00:00\" />");
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+                var text = sent.StoreToString();
+
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                var received = new SendReceiveProjectInfoXmlFile();
+                received.LoadFromString(text);
+                Assert.Equal(new System.DateTime(2024, 4, 3, 10, 0, 0), received.SentDate);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
