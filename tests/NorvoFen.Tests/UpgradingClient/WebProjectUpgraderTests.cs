@@ -76,6 +76,18 @@ namespace NorvoFen.Tests.UpgradingClient
         }
 
         [Fact]
+        public void LegacyVistaDBFileBesideTheSettingsFileIsRead()
+        {
+            var folder = makeProject(true, 230);
+            File.Move(Path.Combine(folder, "content", "content.vdbx"), Path.Combine(folder, "content.vdb4"));
+
+            var result = checkNeedConvert(folder);
+
+            Assert.True(result.NeedConvert);
+            Assert.True(result.NeedLegacyConverter);
+        }
+
+        [Fact]
         public void TooOldAndTooNewProjectsAreRefused()
         {
             var tooOld = Assert.Throws<ApplicationException>(() => checkNeedConvert(makeProject(false, 198)));

@@ -26,7 +26,9 @@ internal sealed class ProjectDatabaseInformationVistaDB : ProjectDatabaseInforma
             var fileBasePaths = new string[]
             {
                 ZspPathHelper.Combine(baseDir, "content", "content"),
-                ZspPathHelper.Combine(baseDir, "web", "web")
+                ZspPathHelper.Combine(baseDir, "web", "web"),
+                ZspPathHelper.Combine(baseDir, "content"),
+                ZspPathHelper.Combine(baseDir, "web")
             };
 
             var exts = new string[] { ".vdb4", ".vdb5", ".vdbx" };
