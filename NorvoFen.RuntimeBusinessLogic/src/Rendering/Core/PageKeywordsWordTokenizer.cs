@@ -38,8 +38,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Core
 			simpleText = removeCertainHtmlBlocks(simpleText);
 			simpleText = RXRemoveHtmlTags.Replace(simpleText, " ").Trim();
 			// Entities become spaces before decoding, so the later HtmlDecode sees few or no
-			// entities.
-			simpleText = RXRemoveHtmlEntities.Replace(simpleText, " ");
+			// entities; an entity of a letter or digit is decoded in place, so "M&uuml;ller" stays
+			// one word.
+			simpleText = RXRemoveHtmlEntities.Replace(simpleText, m => char.IsLetterOrDigit(PathHelper.HtmlDecode(m.Value)[0]) ? PathHelper.HtmlDecode(m.Value) : " ");
 			if(string.IsNullOrEmpty(simpleText))
 				return new string[0];
 

@@ -42,8 +42,9 @@ internal static class PageKeywordsWordTokenizerNew
         html = removeCertainHtmlBlocks(html);
         html = RXRemoveHtmlTags.Replace(html, " ");
         html = html.Trim();
-        // Entities are replaced before decoding, so "&amp;" never survives as "&" in a word.
-        html = RXRemoveHtmlEntities.Replace(html, " ");
+        // Entities are replaced before decoding, so "&amp;" never survives as "&" in a word; an
+        // entity of a letter or digit is decoded in place, so "M&uuml;ller" stays one word.
+        html = RXRemoveHtmlEntities.Replace(html, m => char.IsLetterOrDigit(PathHelper.HtmlDecode(m.Value)[0]) ? PathHelper.HtmlDecode(m.Value) : " ");
 
         if (string.IsNullOrEmpty(html))
         {

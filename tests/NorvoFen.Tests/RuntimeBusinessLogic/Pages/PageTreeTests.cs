@@ -57,6 +57,22 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Pages
             }
         }
 
+        /// <summary>
+        /// The site search's words of a page: a letter written as an entity stays in its word.
+        /// </summary>
+        [Fact]
+        public void Search_index_keeps_a_letter_written_as_an_entity_in_its_word()
+        {
+            using (var test = TestWebProject.Create())
+            {
+                var home = child(test.Project.PageManager.GetAllProjectFolders().Single(), "Home");
+                home.Description = "Caf&eacute; M&uuml;ller";
+                WebPageKeywordsHelper.UpdateKeywords(home);
+                var keywords = System.Convert.ToString(test.Project.DataQuerier.ExecuteValue("SELECT [Keywords] FROM [PageKeyword] WHERE [PageID] = " + home.ID));
+                Assert.Equal(new[] { "caf\u00e9", "home", "m\u00fcller", "welcome" }, keywords.Split(' ').OrderBy(k => k, System.StringComparer.Ordinal));
+            }
+        }
+
         [Fact]
         public void Search_results_page_is_made_once_with_the_site_search_widget()
         {
