@@ -179,14 +179,14 @@ namespace NorvoFen.RuntimeBase.Code.Sys
         public static Image FlipImageHorizontally(Image image)
         {
             Bitmap bmp = new Bitmap(image);
-            bmp.RotateFlip(RotateFlipType.Rotate180FlipX);
+            bmp.RotateFlip(RotateFlipType.RotateNoneFlipX);
             return bmp;
         }
 
         public static Image FlipImageVertically(Image image)
         {
             Bitmap bmp = new Bitmap(image);
-            bmp.RotateFlip(RotateFlipType.RotateNoneFlipX);
+            bmp.RotateFlip(RotateFlipType.RotateNoneFlipY);
             return bmp;
         }
 
