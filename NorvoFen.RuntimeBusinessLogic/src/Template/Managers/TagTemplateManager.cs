@@ -161,9 +161,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Template.Managers
 		{
 			get
 			{
-				// Also reads the host through TemplateProjectsManager without a null check.
 				return _currentReadProvider != null &&
 					_currentReadProvider.GetType() == typeof(ReadFromMemoryProvider) &&
+					TemplateProject.TemplateProjectsManager != null &&
 					TemplateProject.TemplateProjectsManager.WebProject.Host.AppCacheManager.UseApplicationLevelCaching;
 			}
 			set
