@@ -19,6 +19,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Create;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Import;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.Tests.Publishing;
@@ -158,6 +159,28 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
 
             Assert.Single(project.PageManager.GetPageByID(2).Permissions);
             Assert.Single(project.PageManager.GetPageByID(copy.ID).Permissions);
+        }
+
+        [Fact]
+        public void StoringAGlobalAttributeLoadedFromTheDatabaseKeepsItsFieldStyle()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var attribute = new WebAttribute(project) { Name = "Phone", UIName = "Telephone", Value = "123" };
+            // The field style that the attribute's editor shows, stored with it.
+            Assert.Equal("Telephone", attribute.FieldStyle.FieldDefinitions[0].DisplayName);
+            attribute.Store(StoreInformation.All);
+            var stored = Convert.ToString(project.DataQuerier.ExecuteValue("SELECT [DynamicSettings] FROM [Attribute] WHERE [ID] = " + attribute.ID));
+            Assert.Contains("StyleXml", stored);
+
+            // Loaded afresh, its value changed and stored again without its field style being read.
+            var loaded = project.AttributeManager.GetAttributeByID(attribute.ID);
+            loaded.Value = "456";
+            loaded.Store(StoreInformation.All);
+
+            Assert.Equal(stored, Convert.ToString(project.DataQuerier.ExecuteValue("SELECT [DynamicSettings] FROM [Attribute] WHERE [ID] = " + attribute.ID)));
         }
 
         [Fact]

@@ -513,7 +513,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes
 			row["Entail"] = DBHelper.WriteField(this._entail);
 			row["Category"] = DBHelper.WriteField(this._categoryName);
             row["UIName"] = DBHelper.WriteField(this._uiName);
-            row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(this._dynamicSettings));
+            row["DynamicSettings"] = DBHelper.WriteField(WebEntityBase.StoreDynamicSettings(this._dynamicSettings ?? WebEntityBase.LoadDynamicSettings(this._rawDynamicSettingsString)));
 		}
 
 		private void storeToDynamicSettings(StoreInformation storeInformation)
