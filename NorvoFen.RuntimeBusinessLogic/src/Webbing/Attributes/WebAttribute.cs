@@ -397,7 +397,7 @@ public sealed class WebAttribute : NorvoFen.RuntimeBusinessLogic.Webbing.Base.We
 		row["Entail"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_entail);
 		row["Category"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_categoryName);
 		row["UIName"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_uiName);
-		row["DynamicSettings"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(NorvoFen.RuntimeBusinessLogic.Webbing.Base.WebEntityBase.StoreDynamicSettings(_dynamicSettings));
+		row["DynamicSettings"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(NorvoFen.RuntimeBusinessLogic.Webbing.Base.WebEntityBase.StoreDynamicSettings(_dynamicSettings ?? NorvoFen.RuntimeBusinessLogic.Webbing.Base.WebEntityBase.LoadDynamicSettings(_rawDynamicSettingsString, null)));
 	}
 
 	private void storeToDynamicSettings()
