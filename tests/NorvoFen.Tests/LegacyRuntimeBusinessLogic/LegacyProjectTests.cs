@@ -184,6 +184,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         [Fact]
+        public void AStyleOfTheProjectOverridesTheWidgetsProjectsStyleOfTheSameNameFromTheMemoryCacheToo()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            // Both the project and the widgets project define the text style.
+            Assert.Same(project, project.StyleManager.GetArticleStyleByName("Text").WebProject);
+
+            ((NorvoFen.LegacyRuntimeBase.Caching.IActivatableCache)project.StyleManager).IsCacheActive = true;
+
+            Assert.Same(project, project.StyleManager.GetArticleStyleByName("Text").WebProject);
+        }
+
+        [Fact]
         public void BackupWritesAZipOfTheProject()
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));

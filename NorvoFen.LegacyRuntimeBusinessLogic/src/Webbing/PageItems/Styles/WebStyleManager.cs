@@ -379,10 +379,11 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 
 		private IEnumerable<WebArticleStyle> getCacheForAllArticleStylesMerged()
 		{
-			// The merged set is filled once, on the first call that finds it empty. The widgets
-			// project's styles are added first and this project's styles second. Because
+			// The merged set is filled once, on the first call that finds it empty. This project's
+			// styles are added first and the widgets project's styles second, so a lookup by name
+			// finds this project's style first, as the database provider does. Because
 			// HashSet.UnionWith never replaces an element it already holds, an entry that counts
-			// as equal to one already present keeps the widgets project's instance. Equality is
+			// as equal to one already present keeps this project's instance. Equality is
 			// decided by WebArticleStyle's own Equals and GetHashCode.
 			if(_cacheForAllArticleStylesMerged.Count <= 0)
 			{
@@ -391,8 +392,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 				// through its cache. The merged set therefore holds only the widgets project and
 				// this project, and never follows the rest of the bubble chain the database
 				// provider walks.
-				_cacheForAllArticleStylesMerged.UnionWith(widgetsWebProject.StyleManager.getAllArticleStyles());
 				_cacheForAllArticleStylesMerged.UnionWith(getCacheForAllArticleStyles());
+				_cacheForAllArticleStylesMerged.UnionWith(widgetsWebProject.StyleManager.getAllArticleStyles());
 			}
 			return _cacheForAllArticleStylesMerged;
 		}
@@ -409,8 +410,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Styles
 			if(_cacheForAllDatabaseStylesMerged.Count <= 0)
 			{
 				WebProject widgetsWebProject = this.WebProject.WidgetsWebProject;
-				_cacheForAllDatabaseStylesMerged.UnionWith(widgetsWebProject.StyleManager.getAllDatabaseStyles());
 				_cacheForAllDatabaseStylesMerged.UnionWith(getCacheForAllDatabaseStyles());
+				_cacheForAllDatabaseStylesMerged.UnionWith(widgetsWebProject.StyleManager.getAllDatabaseStyles());
 			}
 			return _cacheForAllDatabaseStylesMerged;
 		}
