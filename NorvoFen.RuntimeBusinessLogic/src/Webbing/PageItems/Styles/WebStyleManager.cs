@@ -427,11 +427,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 		{
 			if (this._cacheForAllArticleStylesMerged.Count <= 0)
 			{
-				// The widget project is read straight from the database rather than from its own
-				// cache, and its styles are added before this project's styles.
-				this._cacheForAllArticleStylesMerged.UnionWith(this.WebProject.WidgetsWebProject.StyleManager.getAllArticleStyles());
-				// Fills this project's own cache as a side effect before merging it in.
+				// Fills this project's own cache as a side effect before merging it in. Its styles
+				// are added first, so a lookup by name finds them before the widget project's.
 				this._cacheForAllArticleStylesMerged.UnionWith(this.getCacheForAllArticleStyles());
+				// The widget project is read straight from the database rather than from its own
+				// cache, and its styles are added after this project's styles.
+				this._cacheForAllArticleStylesMerged.UnionWith(this.WebProject.WidgetsWebProject.StyleManager.getAllArticleStyles());
 			}
 
 			return this._cacheForAllArticleStylesMerged;
@@ -451,8 +452,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.PageItems.Styles
 		{
 			if (this._cacheForAllDatabaseStylesMerged.Count <= 0)
 			{
-				this._cacheForAllDatabaseStylesMerged.UnionWith(this.WebProject.WidgetsWebProject.StyleManager.getAllDatabaseStyles());
 				this._cacheForAllDatabaseStylesMerged.UnionWith(this.getCacheForAllDatabaseStyles());
+				this._cacheForAllDatabaseStylesMerged.UnionWith(this.WebProject.WidgetsWebProject.StyleManager.getAllDatabaseStyles());
 			}
 
 			return this._cacheForAllDatabaseStylesMerged;
