@@ -21,6 +21,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects.Moving;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Helper;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.UserManagement;
 using NorvoFen.Tests.Publishing;
 using ZetaLongPaths;
@@ -181,6 +182,36 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             loaded.Store(StoreInformation.All);
 
             Assert.Equal(stored, Convert.ToString(project.DataQuerier.ExecuteValue("SELECT [DynamicSettings] FROM [Attribute] WHERE [ID] = " + attribute.ID)));
+        }
+
+        [Fact]
+        public void DeletingARootArticleMakesAnUnghostedCopyOnAChildPageARootWithoutAnotherCopy()
+        {
+            WebDependencyManager.IsDisabled = false;
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var root = project.PageItemManager.GetAllArticles(PageItemRetrieveActiveMode.ActiveAndInactive).Single();
+            root.UseInheritanceToChildren = true;
+            root.Store(StoreInformation.All);
+            var child = project.PageManager.FactorNewPage();
+            child.Name = child.Title = child.FileName = "Child";
+            child.ParentPage = root.Page;
+            child.Store(StoreInformation.All);
+            host.ThreadPoolManager.WaitForFinished();
+            var copy = PageItemInheritanceContentCopier.CopyContent(child, root) ?? project.PageItemManager.GetPageItems(child).Cast<WebPageItem>().Single();
+            copy.UseInheritanceFromParent = false;
+            copy.Store(StoreInformation.All);
+            host.ThreadPoolManager.WaitForFinished();
+
+            root.Delete(StoreInformation.All);
+            host.ThreadPoolManager.WaitForFinished();
+
+            var rows = project.DataQuerier.ExecuteTable("SELECT [ID], [InheritedFromPageItemID] FROM [PageItem] WHERE [PageID] = " + child.ID).Rows.Cast<System.Data.DataRow>().ToList();
+            var row = Assert.Single(rows);
+            Assert.Equal(copy.ID, Convert.ToInt32(row["ID"]));
+            Assert.Equal(DBNull.Value, row["InheritedFromPageItemID"]);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Help
         /// <summary>
         /// Creates a new paragraph, a column and a cloned item on destinationPage that inherit from
         /// the effective root ID. Returns null and changes nothing if the page already has a ghost
-        /// for that root.
+        /// for that root, or is the source item's own page.
         /// </summary>
         public static WebPageItem CopyContent(WebPage destinationPage, WebPageItem copyFromPageItem)
         {
@@ -27,7 +27,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Inheritance.Help
 
             WebProject webProject = destinationPage.WebProject;
             PageItemDataAccessHelper pageItemDataAccessHelper = new PageItemDataAccessHelper(webProject);
-            if (!pageItemDataAccessHelper.HasGhostArticlesOnPage(destinationPage, inheritedID))
+            if (destinationPage.ID != copyFromPageItem.PageID && !pageItemDataAccessHelper.HasGhostArticlesOnPage(destinationPage, inheritedID))
             {
                 WebParagraph paragraph = new WebParagraph(webProject)
                 {
