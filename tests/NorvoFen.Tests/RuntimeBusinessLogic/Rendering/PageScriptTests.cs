@@ -1,6 +1,7 @@
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Templates.Files;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Tools;
+using NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFileProcessing;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using Xunit;
 
@@ -58,6 +59,22 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Rendering
                 "<$ /* {{OmitSourceOutput:End}} */ $>\n<$ /* {{OmitSourceOutput:End}} */ $>\n<$= nosuch.thing $>\n");
             var nestedError = Assert.IsType<InterpreterException>(Record.Exception(() => BuildTests.BuildPage(nested.Project, BuildTests.PageNamed(nested.Project, "About"))));
             Assert.Contains("nosuch.thing", nestedError.CompleteSourceTextWithHiddenRegions);
+        }
+
+        /// <summary>
+        /// system.lessBlock() turns LESS into CSS; an error in the LESS stops the build with the LESS error.
+        /// </summary>
+        [Fact]
+        public void ALessBlockBecomesCssAndItsErrorStopsTheBuild()
+        {
+            using var web = RenderTestProject.Create("<style><$= system.lessBlock('@c: #336699; .a { color: @c; }') $></style>");
+            BuildTests.BuildPage(web.Project, BuildTests.PageNamed(web.Project, "About"));
+            Assert.Contains("#336699", File.ReadAllText(Path.Combine(RenderTestProject.OutputFolderPath(web.Project), "about.html")));
+
+            using var broken = RenderTestProject.Create("<style><$= system.lessBlock('.a { color: @nosuch; }') $></style>");
+            var error = Assert.IsType<InterpreterException>(Record.Exception(() => BuildTests.BuildPage(broken.Project, BuildTests.PageNamed(broken.Project, "About"))));
+
+            Assert.Contains(nameof(LessException), error.Message);
         }
     }
 }

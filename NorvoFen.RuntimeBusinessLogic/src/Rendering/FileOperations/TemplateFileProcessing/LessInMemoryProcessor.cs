@@ -25,7 +25,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.FileOperations.TemplateFilePro
             // A made-up unique file name, used only because the engine needs a name to report in
             // its messages; no file is written under it.
             string fileName = $"in-memory-{now.Ticks}.less";
-            return lessEngine.TransformToCss(less, fileName);
+            string css = lessEngine.TransformToCss(less, fileName);
+            // Errors logged by dotless do not throw from TransformToCss, so a failed transform
+            // throws the collected exception here.
+            if (!lessEngine.LastTransformationSuccessful && myLessLogger.Exception != null)
+                throw myLessLogger.Exception;
+            return css;
         }
     }
 }
