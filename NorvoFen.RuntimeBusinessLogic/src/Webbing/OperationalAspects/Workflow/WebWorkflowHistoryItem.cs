@@ -110,13 +110,8 @@ public class WebWorkflowHistoryItem : WebEntityBase, IDumpable {
 	public override void Delete(StoreInformation outputInformation) {
 		base.Delete(outputInformation);
 
-		this.WebProject.DataQuerier.ExecuteNonQuery(@"DELETE FROM [WorkflowHistoryItem] 
-				WHERE [ID]=@ID", 
-			this.WebProject.DataQuerier.CreateParameterCollection(
-				this.WebProject.DataQuerier.CreateParameter("@ID", this._id)), new DataCacheInformation("WorkflowHistoryItem"));
-
-		// The subquery selects from WorkflowHistoryItem, whose row was deleted just above, so this
-		// statement depends on that order.
+		// The subquery selects from WorkflowHistoryItem, so this runs before that row is deleted
+		// below.
 		this.WebProject.DataQuerier.ExecuteNonQuery(string.Format(@"DELETE FROM [WorkflowStackItem] 
 				WHERE [WorkflowHistoryItemID] IN
 				(
@@ -124,6 +119,11 @@ public class WebWorkflowHistoryItem : WebEntityBase, IDumpable {
 					FROM [WorkflowHistoryItem]
 					WHERE [WorkflowHistoryItem].[ID]={0}
 				)", this._id), new DataCacheInformation("WorkflowHistoryItem", "WorkflowStackItem"));
+
+		this.WebProject.DataQuerier.ExecuteNonQuery(@"DELETE FROM [WorkflowHistoryItem] 
+				WHERE [ID]=@ID", 
+			this.WebProject.DataQuerier.CreateParameterCollection(
+				this.WebProject.DataQuerier.CreateParameter("@ID", this._id)), new DataCacheInformation("WorkflowHistoryItem"));
 	}
 
 
