@@ -409,13 +409,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Rendering.Macros
 							{
 								if (MakeAllRenderedUrlsAbsolute)
 								{
-									// The absolute URL uses this project's base address and
-									// template project, not the linked one.
+									// The absolute URL uses this project's base address and,
+									// like the relative one, the linked template project.
 									replaceString = ZlpPathHelper.CombineVirtual(
 										WebProject.SettingsGeneral.WwwAddressWithProtocol,
 										WebProject.PageManager.GetVirtualRelativePageOutputFilePath(
 											placeHolderWebPage,
-											TemplateProject,
+											templateLink.GetTemplateProject(),
 											true));
 								}
 							}
