@@ -73,6 +73,42 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
     
         /// <summary>
+        /// In a feed, a link to a page through another template of the project becomes an absolute URL in that
+        /// template's output folder, as its relative link is.
+        /// </summary>
+        [Fact]
+        public void AFeedsLinkThroughAnotherTemplateKeepsThatTemplatesOutputFolder()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = openProject(host);
+            var folder = Path.Combine(_folder, "Test");
+            // A second template, a copy of the first, whose pages go to the output's "mobile" folder.
+            var mobile = Path.Combine(folder, "Mobile");
+            Directory.CreateDirectory(Path.Combine(mobile, "templates"));
+            Directory.CreateDirectory(Path.Combine(mobile, "_media"));
+            File.Copy(Path.Combine(folder, "Template.zptpl"), Path.Combine(mobile, "Template.zptpl"));
+            File.Copy(Path.Combine(folder, "templates", "default.html"), Path.Combine(mobile, "templates", "default.html"));
+            File.Copy(Path.Combine(folder, "_media", "site.css"), Path.Combine(mobile, "_media", "site.css"));
+            project.SettingsTemplateLink.AddTemplateLink(new NorvoFen.LegacyRuntimeBusinessLogic.TemplateWebbingConnection.WebSettingsTemplateLink(project)
+                { SymbolicName = "Mobile", RawTemplateFolder = "../Mobile", RawOutputBaseFolder = "mobile" });
+            project.SettingsTemplateLink.Store();
+            var article = project.PageItemManager.GetAllArticles(NorvoFen.LegacyRuntimeBusinessLogic.Webbing.PageItems.Common.PageItemRetrieveActiveMode.ActiveAndInactive).Single();
+            article.Page.ObjectID = "home";
+            article.Page.Store(StoreInformation.All);
+            // The stored object ID carries the project folder's prefix.
+            article.Values["Text"] = "<a href=\"oid://Mobile.page/" + article.Page.ObjectID + "\">Mobile</a>";
+            article.Store(StoreInformation.All);
+            project.SettingsGeneral.RssGenerationOption = ProjectRssGenerationOption.GenerateRssFeedForAllItemsExceptTheMarkedArticles;
+            article.Page.SetAttribute("rss_filename", "feed.xml");
+            article.Page.SetAttribute("rss_dummy_areagrid_template_name", "Main");
+            new FullRebuildAllController(host, project, OutputFlavor.OutputFlavor).Run(_ => Ralvenor.VoyagerLibrary.Common.IO.CancelMode.None);
+
+            // The page's own link is relative; the feed's is absolute, both into the "mobile" folder.
+            Assert.Contains("<a href=\"mobile/index.html\">Mobile</a>", File.ReadAllText(Path.Combine(folder, "Output", "index.html")));
+            Assert.Contains("&lt;a href=\"/mobile/index.html\"&gt;Mobile", File.ReadAllText(Path.Combine(folder, "Output", "feed.xml")));
+        }
+
+        /// <summary>
         /// The layout editor's template preview through the older render engine.
         /// </summary>
         [Fact]

@@ -334,10 +334,10 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Macros
                                 // it may be necessary to make such URLs absolute
                                 if (MakeAllRenderedUrlsAbsolute && page != null)
                                 {
-                                    // The absolute form uses this project's address and the
-                                    // current template project, not the linked project's.
+                                    // The absolute form uses this project's address and, like
+                                    // the relative one, the linked project's template.
                                     replacementUrl7 = ZlpPathHelper.CombineVirtual(WebProject.SettingsGeneral.WwwAddressWithProtocol,
-                                                                                   WebProject.PageManager.GetVirtualRelativePageOutputFilePath(page, TemplateProject, true));
+                                                                                   WebProject.PageManager.GetVirtualRelativePageOutputFilePath(page, templateLink.GetTemplateProject(), true));
                                 }
                             }
                             textToProcess = Regex.Replace(textToProcess, generateOidRX7, replacementUrl7);
