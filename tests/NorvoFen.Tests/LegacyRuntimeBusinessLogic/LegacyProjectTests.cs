@@ -340,6 +340,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         [Fact]
+        public void AnImportedFormGetsAFormCategory()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var file = Path.Combine(_folder, "forms.xml");
+            File.WriteAllText(file, "<branch><form name=\"Contact\" categoryName=\"Standard\" /></branch>");
+
+            new ContentImportController(project).Import(new ContentImportInformation { SourceFilePath = file });
+
+            Assert.Equal(NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.AssetType.Form, Assert.Single(project.AssetManager.GetAllFormAssets()).Category.Type);
+        }
+
+        [Fact]
         public void WebsiteImportOfALocalFolderMakesAProjectOfItsPagesAndFiles()
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));

@@ -377,9 +377,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
             checkThrowCancel(information.Cancelable);
 
             var formAsset = new WebFormAsset(_project);
-            // Forms look up their category through the image-category helper, so form categories
-            // are created with type Image.
-            formAsset.Category = checkGetCreateImageAssetCategory(readAttribute(formNode, "categoryName"));
+            formAsset.Category = checkGetCreateAssetCategory(readAttribute(formNode, "categoryName"), AssetType.Form);
             formAsset.ActionUrl = readAttribute(formNode, "actionUrl");
             formAsset.UICategoryName = readAttribute(formNode, "uiCategoryName");
 
@@ -416,7 +414,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
             checkThrowCancel(information.Cancelable);
 
             var imageAsset = new WebImageAsset(_project);
-            imageAsset.Category = checkGetCreateImageAssetCategory(readAttribute(imageNode, "categoryName"));
+            imageAsset.Category = checkGetCreateAssetCategory(readAttribute(imageNode, "categoryName"), AssetType.Image);
             imageAsset.IsNotDeletable = ConvertHelper.ToBoolean(readAttribute(imageNode, "isNotDeletable"), CultureInfo.InvariantCulture);
 
             imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy,
@@ -489,18 +487,18 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
         }
 
         /// <summary>
-        /// Matches by name case-insensitively, among image categories only. If none matches, a new
-        /// one is created and stored, so repeated names reuse the first match.
+        /// Matches by name case-insensitively, among categories of the given type only. If none
+        /// matches, a new one is created and stored, so repeated names reuse the first match.
         /// </summary>
-        private WebAssetCategory checkGetCreateImageAssetCategory(string categoryName) {
+        private WebAssetCategory checkGetCreateAssetCategory(string categoryName, AssetType type) {
             IEnumerable<WebAssetCategory> categories = _project.AssetManager.GetAllAssetCategories();
             foreach (WebAssetCategory category in categories) {
-                if (category.Type == AssetType.Image &&
+                if (category.Type == type &&
                     string.Compare(categoryName, category.Name, StringComparison.InvariantCultureIgnoreCase) == 0) {
                     return category;
                 }
             }
-            var newCategory = new WebAssetCategory(_project) {Type = AssetType.Image, Name = categoryName};
+            var newCategory = new WebAssetCategory(_project) {Type = type, Name = categoryName};
             newCategory.Store();
             return newCategory;
         }

@@ -419,7 +419,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 
             WebFormAsset asset = new WebFormAsset(_project)
             {
-                Category = checkGetCreateImageAssetCategory(readAttribute(formNode, "categoryName")),
+                Category = checkGetCreateAssetCategory(readAttribute(formNode, "categoryName"), AssetType.Form),
                 ActionUrl = readAttribute(formNode, "actionUrl"),
                 UICategoryName = readAttribute(formNode, "uiCategoryName"),
                 Description = readAttribute(formNode, "description"),
@@ -459,7 +459,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 
             WebImageAsset asset = new WebImageAsset(_project)
             {
-                Category = checkGetCreateImageAssetCategory(readAttribute(imageNode, "categoryName")),
+                Category = checkGetCreateAssetCategory(readAttribute(imageNode, "categoryName"), AssetType.Image),
                 IsNotDeletable = ConvertHelper.ToBoolean(readAttribute(imageNode, "isNotDeletable"), CultureInfo.InvariantCulture)
             };
             asset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, readAttribute(imageNode, "visualOutputFileName-contentCopy"));
@@ -546,16 +546,16 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
         }
 
         /// <summary>
-        /// Returns the first image category whose name matches without regard to case. When none
-        /// matches, it creates and stores a new one, which is how repeated names in the file share
-        /// a single category.
+        /// Returns the first category of the given type whose name matches without regard to case.
+        /// When none matches, it creates and stores a new one, which is how repeated names in the
+        /// file share a single category.
         /// </summary>
-        private WebAssetCategory checkGetCreateImageAssetCategory(string categoryName)
+        private WebAssetCategory checkGetCreateAssetCategory(string categoryName, AssetType type)
         {
             var categories = _project.AssetManager.GetAllAssetCategories();
             foreach (var category in categories)
             {
-                if (category.Type == AssetType.Image &&
+                if (category.Type == type &&
                     string.Compare(categoryName, category.Name, StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
                     return category;
@@ -564,7 +564,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
 
             WebAssetCategory wopImageCategory = new WebAssetCategory(_project)
             {
-                Type = AssetType.Image,
+                Type = type,
                 Name = categoryName
             };
             wopImageCategory.Store();
