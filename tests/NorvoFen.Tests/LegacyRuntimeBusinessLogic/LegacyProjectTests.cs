@@ -355,6 +355,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         [Fact]
+        public void AnImportedAttributeWithoutAFieldStyleKeepsItsDefaultOne()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var file = Path.Combine(_folder, "attributes.xml");
+            File.WriteAllText(file, "<branch><attribute name=\"Phone\" uiName=\"Telephone\"><value>123</value></attribute></branch>");
+
+            new ContentImportController(project).Import(new ContentImportInformation { SourceFilePath = file });
+
+            Assert.Equal("123", Assert.Single(project.AttributeManager.GetAttributes()).Value);
+        }
+
+        [Fact]
         public void WebsiteImportOfALocalFolderMakesAProjectOfItsPagesAndFiles()
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));

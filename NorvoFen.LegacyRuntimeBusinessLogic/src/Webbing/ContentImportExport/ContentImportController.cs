@@ -276,11 +276,13 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ContentImportExport {
             attribute.UIName = readAttribute(attributeNode, "uiName");
             attribute.Value = readChildNode(attributeNode, "value");
 
-            var fieldStyleDoc = new XmlDocument();
-            // A missing fieldStyle child gives null, and LoadXml then throws. So every attribute
-            // node needs a well-formed fieldStyle.
-            fieldStyleDoc.LoadXml(readChildNode(attributeNode, "fieldStyle"));
-            attribute.FieldStyle.LoadFromXml(fieldStyleDoc);
+            // Without a fieldStyle child the attribute keeps its default field style.
+            string fieldStyleXml = readChildNode(attributeNode, "fieldStyle");
+            if (!string.IsNullOrEmpty(fieldStyleXml)) {
+                var fieldStyleDoc = new XmlDocument();
+                fieldStyleDoc.LoadXml(fieldStyleXml);
+                attribute.FieldStyle.LoadFromXml(fieldStyleDoc);
+            }
 
             attribute.Store();
         }

@@ -301,12 +301,15 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ContentImportExport
             attribute.UIName = readAttribute(attributeNode, "uiName");
             attribute.Value = readChildNode(attributeNode, "value");
 
-            XmlDocument fieldStyleDoc = new XmlDocument();
-            fieldStyleDoc.XmlResolver = null;
-            // The fieldStyle child must hold well-formed XML text. When it is missing, LoadXml
-            // receives null and throws.
-            fieldStyleDoc.LoadXml(readChildNode(attributeNode, "fieldStyle"));
-            attribute.FieldStyle.LoadFromXml(fieldStyleDoc);
+            // Without a fieldStyle child the attribute keeps its default field style.
+            string fieldStyleXml = readChildNode(attributeNode, "fieldStyle");
+            if (!string.IsNullOrEmpty(fieldStyleXml))
+            {
+                XmlDocument fieldStyleDoc = new XmlDocument();
+                fieldStyleDoc.XmlResolver = null;
+                fieldStyleDoc.LoadXml(fieldStyleXml);
+                attribute.FieldStyle.LoadFromXml(fieldStyleDoc);
+            }
 
             attribute.Store();
         }
