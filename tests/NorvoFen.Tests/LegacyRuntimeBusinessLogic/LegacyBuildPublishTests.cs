@@ -13,6 +13,7 @@ using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Flavoring;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Rss;
 using NorvoFen.LegacyRuntimeBusinessLogic.Rendering.Sitemaps;
 using NorvoFen.LegacyRuntimeBusinessLogic.Template.Layouts.Preview;
+using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Attributes;
 using NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Projects;
 using ZetaLongPaths;
@@ -188,6 +189,24 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
             test = new ConnectionTestController(host, server, new SimpleWwwAddressHolder(string.Empty), null);
             test.Test(null, true);
             Assert.NotNull(test.FailedError);
+        }
+
+        /// <summary>
+        /// An image with an output name prefix whose content copy has no name yet, as after a content import.
+        /// </summary>
+        [Fact]
+        public void AContentCopyWithoutANameTakesTheWorkingCopysNameAfterThePrefix()
+        {
+            var project = openProject(new LegacyTestHost(Path.Combine(_folder, "host")));
+            var image = new WebImageAsset(project) { VisualOutputFileNamePrefix = "shop-" };
+            image.SetFileName(ImageFileVersion.WorkingCopy, "logo.png");
+            image.SetVisualOutputFileName(ImageFileVersion.WorkingCopy, "logo-large.png");
+            Directory.CreateDirectory(project.SettingsGeneral.MediaWorkingCopyImagesFolder.FullName);
+            using (var logo = new System.Drawing.Bitmap(4, 4)) logo.Save(image.GetFilePath(ImageFileVersion.WorkingCopy), System.Drawing.Imaging.ImageFormat.Png);
+
+            WebImageAssetFileVersionController.CreateContentCopy(image, project.SettingsTemplateLink.PrimaryTemplateLink.GetTemplateProject(), 100, new StoreInformation(OutputFlavor.OutputFlavor));
+
+            Assert.True(File.Exists(Path.Combine(_folder, "Test", "Output", "media", "images", "shop-logo-large.png")));
         }
 
         // As the PHP check reads the version a Debian or Ubuntu server reports.

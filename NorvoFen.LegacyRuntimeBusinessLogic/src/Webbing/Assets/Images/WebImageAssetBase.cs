@@ -798,8 +798,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Assets.Images
 			#region fallback
 
 			// es kann sein, dass noch der falsche Dateiname gespeichert ist (etwa, wenn importiert)
-			if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
-				imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset, imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)));
+			if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.ContentCopy)))
+				imageAsset.SetVisualOutputFileName(ImageFileVersion.ContentCopy, WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset, imageAsset.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.WorkingCopy)));
 
 			#endregion
 

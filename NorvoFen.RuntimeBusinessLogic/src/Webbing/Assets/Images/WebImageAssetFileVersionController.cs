@@ -373,12 +373,12 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Assets.Images
         private static FileInfo getImageAssetContentCopyOutputFilePath(WebImageAsset imageAsset, StoreInformation storeInformation)
         {
             WebProject webProject = imageAsset.WebProject;
-            if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileName(ImageFileVersion.ContentCopy)))
+            if (String.IsNullOrEmpty(imageAsset.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.ContentCopy)))
             {
                 imageAsset.SetVisualOutputFileName(
                     ImageFileVersion.ContentCopy,
                         WebImageAssetFileNameController.LookupUniqueVisualOutputFileName(imageAsset,
-                            imageAsset.GetVisualOutputFileName(ImageFileVersion.WorkingCopy)));
+                            imageAsset.GetVisualOutputFileNameWithoutPrefix(ImageFileVersion.WorkingCopy)));
             }
 
             string relativeContentCopyFolder = @"media\images";
