@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using Ralvenor.VoyagerLibrary.Data;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
@@ -710,8 +711,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 			}
 
 			// Names not starting with the backup prefix are returned unchanged. The title is taken
-			// up to the last " - ", for example "Backup - Site - 2020 - x.zip" yields "Site -
-			// 2020", since the prefix is cut from the front only.
+			// up to the last " - ", less the timestamp that CreateBackup writes before the GUID:
+			// "Backup - Site - 2020-01-01 10_00_00 - x.zip" yields "Site".
 			if (zipFileName.IndexOf("Backup - ") != 0)
 			{
 				return zipFileName;
@@ -725,10 +726,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.Backup
 				return zipFileName;
 			}
 
-			return zipFileName.Substring(
+			return Regex.Replace(zipFileName.Substring(
 				"Backup - ".Length,
 				titleIndex - "Backup - ".Length
-				);
+				), @" - \d{4}-\d{2}-\d{2} \d{2}_\d{2}_\d{2}$", string.Empty);
 		}
 		public FileInfo[] AllBackupFilePaths
 		{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
 using Zeta.EnterpriseLibrary.Common.IO;
@@ -394,9 +395,9 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
                 return zipFileName;
             }
 
-            // The last " - " is taken so that a title which itself contains " - " is kept whole.
-            // For "Backup - My - Site - 2020-01-01 10_00_00 - abc.zip" the result is "My - Site -
-            // 2020-01-01 10_00_00", because the timestamp and GUID are also separated by " - ".
+            // The last " - " is taken so that a title which itself contains " - " is kept whole,
+            // and the timestamp that CreateBackup writes before the GUID is cut off. For "Backup -
+            // My - Site - 2020-01-01 10_00_00 - abc.zip" the result is "My - Site".
             int p = zipFileName.LastIndexOf(" - ");
             // If no separator follows the prefix, the whole name is returned.
             if (p <= 0 || p <= "Backup - ".Length)
@@ -404,7 +405,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Webbing.Managers
                 return zipFileName;
             }
 
-            return zipFileName.Substring("Backup - ".Length, p-"Backup - ".Length);
+            return Regex.Replace(zipFileName.Substring("Backup - ".Length, p-"Backup - ".Length), @" - \d{4}-\d{2}-\d{2} \d{2}_\d{2}_\d{2}$", string.Empty);
         }
 
         public bool WantScheduledBackup
