@@ -163,6 +163,21 @@ namespace NorvoFen.Tests.LegacyRuntimeBusinessLogic
         }
 
         [Fact]
+        public void MovingTheProjectFolderToTheTopLevelStoresIt()
+        {
+            var host = new LegacyTestHost(Path.Combine(_folder, "host"));
+            var project = host.ManufactureNewWebProject(false);
+            project.Events.CheckOpen.Add((sender, e) => e.Success = true);
+            project.Load(new ZlpFileOrDirectoryInfo(LegacyTestHost.MakeProject(Path.Combine(_folder, "Test"), 194)));
+            var folder = project.PageManager.GetProjectFolderByID(1);
+            folder.Name = "Site";
+
+            ((NorvoFen.LegacyRuntimeBusinessLogic.Hierarchy.IHierarchy)folder).SetAndStoreNewParent(null);
+
+            Assert.Equal("Site", Convert.ToString(project.DataQuerier.ExecuteValue("SELECT [Name] FROM [Page] WHERE [ID] = 1")));
+        }
+
+        [Fact]
         public void StoringAGlobalAttributeLoadedFromTheDatabaseKeepsItsFieldStyle()
         {
             var host = new LegacyTestHost(Path.Combine(_folder, "host"));

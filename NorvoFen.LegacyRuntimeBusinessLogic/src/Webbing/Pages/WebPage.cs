@@ -810,18 +810,20 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.Pages
 		{
 			WebPage parentPage = WebProject.PageManager.GetPageByID(parent == null ? 0 : parent.HierarchyItemID);
 			ParentPage = parentPage;
-			// This throws if no page exists for the given parent ID, such as a null parent,
-			// because the lookup result is used directly.
-			switch (parentPage.Type)
+			// A null parent, or an ID with no page, leaves the page at the top level.
+			if (parentPage != null)
 			{
-				case PageType.Page:
-					_projectFolderID = parentPage.ProjectFolderID;
-					break;
-				case PageType.ProjectFolder:
-					_projectFolderID = parentPage.ID;
-					break;
-				default:
-					throw new ArgumentOutOfRangeException();
+				switch (parentPage.Type)
+				{
+					case PageType.Page:
+						_projectFolderID = parentPage.ProjectFolderID;
+						break;
+					case PageType.ProjectFolder:
+						_projectFolderID = parentPage.ID;
+						break;
+					default:
+						throw new ArgumentOutOfRangeException();
+				}
 			}
 			Store(StoreInformation.All);
 		}
