@@ -36,6 +36,24 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
         }
 
         /// <summary>
+        /// A number outside the Int16 range fails the function's number check, not the number's own range check.
+        /// </summary>
+        [Fact]
+        public void OutOfRangeNumberFailsTheNumberCheck()
+        {
+            var scripting = new LayoutScriptingController(null, null);
+            try
+            {
+                var error = Assert.Throws<InterpreterException>(() => scripting.EvaluateFormula("eq(40000, 1)", null));
+                Assert.NotEqual(new ArgumentOutOfRangeException("value").Message, error.Description);
+            }
+            finally
+            {
+                scripting.Cleanup();
+            }
+        }
+
+        /// <summary>
         /// A variant's value of a formula item is computed by the script host object, which reads the
         /// variant's own value of the item that the formula names.
         /// </summary>

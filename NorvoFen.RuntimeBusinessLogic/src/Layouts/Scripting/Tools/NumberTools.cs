@@ -14,7 +14,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
 
       /// <summary>
       /// Only string, double, int, short and byte convert. Any other type, including float and
-      /// long, yields null and false.
+      /// long, yields null and false, as does a double or int outside the Int16 range.
       /// </summary>
       public static bool TryParseNumber(out Number number, object o)
       {
@@ -38,10 +38,10 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
                if (trimmed.Length > 0)
                   return Number.TryParse(out number, trimmed);
                break;
-            case double d:
+            case double d when !(d < Number.MinValueDouble) && !(d > Number.MaxValueDouble):
                number = new Number(d);
                return true;
-            case int i:
+            case int i when i >= Number.MinValueInt && i <= Number.MaxValueInt:
                number = new Number(i);
                return true;
             case short sh:
