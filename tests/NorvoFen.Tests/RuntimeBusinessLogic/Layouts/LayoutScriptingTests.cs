@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Core;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.HighLevel;
+using NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools;
 using NorvoFen.RuntimeBusinessLogic.Layouts.Variants;
 using NorvoFen.RuntimeBusinessLogic.Rendering.Scripting.ErrorHandling;
 using NorvoFen.Tests.RuntimeBusinessLogic.TestProject;
@@ -51,6 +52,15 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Layouts
             {
                 scripting.Cleanup();
             }
+        }
+
+        /// <summary>
+        /// A pixel number carries its unit and prints with it.
+        /// </summary>
+        [Fact]
+        public void PixelNumberPrintsWithItsUnit()
+        {
+            Assert.Equal("5px", Number.Pixel(5).ToString());
         }
 
         /// <summary>

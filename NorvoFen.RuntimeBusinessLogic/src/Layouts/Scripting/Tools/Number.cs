@@ -390,7 +390,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
 
 		public static Number Pixel (int n)
 		{
-			return new Number(n);
+			return new Number(n, UnitType.Pixel);
 		}
 
 		public static Number Point (int n)
@@ -433,8 +433,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Layouts.Scripting.Tools
 		}
 		
 		/// <summary>
-		/// The implicit int conversion goes through Pixel, which makes a unitless number despite
-		/// its name.
+		/// The implicit int conversion goes through Pixel, so 5 becomes 5px.
 		/// </summary>
 		public static implicit operator Number (int n)
 		{
