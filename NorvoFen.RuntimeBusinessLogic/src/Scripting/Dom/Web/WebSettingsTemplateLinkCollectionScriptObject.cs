@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using NorvoFen.RuntimeBusinessLogic.AppHost;
 using NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Base;
 using NorvoFen.RuntimeBusinessLogic.TemplateWebbingConnection;
 
@@ -13,17 +14,17 @@ namespace NorvoFen.RuntimeBusinessLogic.Scripting.Dom.Web {
 [ComVisible(true)]
 public class WebSettingsTemplateLinkCollectionScriptObject : BaseCollectionScriptObject {
 
-	public WebSettingsTemplateLinkCollectionScriptObject(ScriptContext scriptContext, WebSettingsTemplateLinkCollection associatedObject) 
-		: base(scriptContext, convertArray(scriptContext, associatedObject)) {
+	public WebSettingsTemplateLinkCollectionScriptObject(IRuntimeBusinessLogicHost host, ScriptContext scriptContext, WebSettingsTemplateLinkCollection associatedObject) 
+		: base(host, scriptContext, convertArray(host, scriptContext, associatedObject)) {
 		
 		this._associatedObject = associatedObject;
 	}
 
 
-	static IList convertArray(ScriptContext scriptContext, IEnumerable<WebSettingsTemplateLink> associatedObject) {
+	static IList convertArray(IRuntimeBusinessLogicHost host, ScriptContext scriptContext, IEnumerable<WebSettingsTemplateLink> associatedObject) {
 		ArrayList templateLinkScriptObjectList = new ArrayList();
 		foreach (WebSettingsTemplateLink templateLink in associatedObject) {
-			templateLinkScriptObjectList.Add(new WebSettingsTemplateLinkScriptObject(scriptContext, templateLink));
+			templateLinkScriptObjectList.Add(new WebSettingsTemplateLinkScriptObject(host, scriptContext, templateLink));
 		}
 		return templateLinkScriptObjectList;
 	}
