@@ -129,8 +129,6 @@ namespace NorvoFen.SuperSlimScriptingEngine
             // A host exception raised through ThrowHostException takes precedence as the inner
             // exception over an earlier script error.
             var sourceException = _scriptFrame.HostError?.SourceException ?? _scriptFrame.ScriptError?.SourceException;
-            // bstrDescription is dereferenced for Contains, so a null description from the engine
-            // throws here.
             var exception = new SlimScriptEngineException(excepInfo.bstrDescription, sourceException)
             {
                 ExcepInfo = excepInfo,
@@ -140,7 +138,7 @@ namespace NorvoFen.SuperSlimScriptingEngine
                 ColumnNumber = charPos,
                 SourceLine = sourceLine,
                 SourceContext = contextSource,
-                WasCanceled = excepInfo.bstrDescription.Contains("3472389472389")
+                WasCanceled = excepInfo.bstrDescription?.Contains("3472389472389") == true
             };
             // Clearing HostError keeps a consumed host exception from being attached again to a
             // later error.
