@@ -360,7 +360,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
 
         /// <summary>
         /// Returns true only on a hit. Hits and misses are counted only when the manager is active
-        /// and the SQL is not empty. The key is the hash of the SQL text.
+        /// and the SQL is not empty. The key is the SQL text itself.
         /// </summary>
         internal bool GetDataTable<T>(out T result, string sql) where T : DataTable
         {
@@ -369,9 +369,8 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
             {
                 lock (_thisLock)
                 {
-                    int sqlHash = sql.GetHashCode();
                     DataItemHolder<object> dataHolder;
-                    if (_storage.GetDataTable(sqlHash, out dataHolder))
+                    if (_storage.GetDataTable(sql, out dataHolder))
                     {
                         var dataTable = (T)dataHolder.Item;
                         // Copying lets callers change the returned table without changing the
@@ -398,7 +397,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
         }
 
         /// <summary>
-        /// Stores the result under the hash of the SQL text, replacing whatever storage holds for
+        /// Stores the result under the SQL text, replacing whatever storage holds for
         /// that key. Does nothing when inactive or when the SQL is null or empty.
         /// </summary>
         internal void SetDataTable(string sql, object data, IList<string> relatedObjectNames)
@@ -408,10 +407,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching
             {
                 lock (_thisLock)
                 {
-                    int sqlHash = sql.GetHashCode();
                     // The creation time is taken here and used later for the age check.
                     var holder = new DataItemHolder<object>(data, relatedObjectNames);
-                    _storage.SetDataTable(sqlHash, holder);
+                    _storage.SetDataTable(sql, holder);
                     _addCount++;
                 }
             }

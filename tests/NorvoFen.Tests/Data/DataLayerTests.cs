@@ -125,6 +125,25 @@ namespace NorvoFen.Tests.Data
             Assert.Equal("C", readName());
         }
 
+        // Two queries whose cache keys (the connection string and the SQL, one a line) share a hash code.
+        [Fact]
+        public void CachedQueriesWithTheSameHashCodeKeepTheirOwnResults()
+        {
+            var cacheManager = new DataCacheManager();
+            cacheManager.Initialize(new DataCacheManagerConfiguration());
+            var querier = createQuerier(cacheManager);
+            querier.ExecuteNonQuery("INSERT INTO [Page] ([Name], [Active]) VALUES ('A', 1)");
+            string sql(int n) => "SELECT " + n + " AS [N] FROM [Page]";
+            int hash(int n) => (_connectionString.ConnectionString + "\n" + sql(n)).GetHashCode();
+            var seen = new System.Collections.Generic.Dictionary<int, int>();
+            int first, second = 0;
+            while (!seen.TryGetValue(hash(second), out first))
+                seen[hash(second)] = second++;
+
+            Assert.Equal(first, Convert.ToInt32(querier.ExecuteTable(sql(first), new DataCacheInformation("Page")).Rows[0]["N"]));
+            Assert.Equal(second, Convert.ToInt32(querier.ExecuteTable(sql(second), new DataCacheInformation("Page")).Rows[0]["N"]));
+        }
+
         // The background scavenger drops results older than their maximum age.
         [Fact]
         public void ScavengerDropsExpiredResults()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Ralvenor.VoyagerLibrary.Data.Caching.BackendStorage
 {
 	/// <summary>
-	/// Where a <see cref="DataCacheManager"/> keeps its entries, keyed by the hash of the SQL text.
+	/// Where a <see cref="DataCacheManager"/> keeps its entries, keyed by the SQL text.
 	/// </summary>
 	public abstract class DataCacheBackendStorageBase
 	{
@@ -13,9 +13,9 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching.BackendStorage
 
 		public abstract bool SupportsCleanupOldEntries { get; }
 
-		public abstract bool GetDataTable(int sqlHash, out DataItemHolder<object> dataHolder);
+		public abstract bool GetDataTable(string sql, out DataItemHolder<object> dataHolder);
 
-		public abstract void SetDataTable(int sqlHash, DataItemHolder<object> dataHolder);
+		public abstract void SetDataTable(string sql, DataItemHolder<object> dataHolder);
 
 		public abstract void Clear();
 

@@ -8,7 +8,7 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching.BackendStorage
 	/// </summary>
 	public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
 	{
-		private readonly Dictionary<int, DataItemHolder<object>> _items = new Dictionary<int, DataItemHolder<object>>();
+		private readonly Dictionary<string, DataItemHolder<object>> _items = new Dictionary<string, DataItemHolder<object>>();
 
 		public override int TotalItemsInCacheCount
 		{
@@ -20,14 +20,14 @@ namespace Ralvenor.VoyagerLibrary.Data.Caching.BackendStorage
 			get { return true; }
 		}
 
-		public override bool GetDataTable(int sqlHash, out DataItemHolder<object> dataHolder)
+		public override bool GetDataTable(string sql, out DataItemHolder<object> dataHolder)
 		{
-			return _items.TryGetValue(sqlHash, out dataHolder);
+			return _items.TryGetValue(sql, out dataHolder);
 		}
 
-		public override void SetDataTable(int sqlHash, DataItemHolder<object> dataHolder)
+		public override void SetDataTable(string sql, DataItemHolder<object> dataHolder)
 		{
-			_items[sqlHash] = dataHolder;
+			_items[sql] = dataHolder;
 		}
 
 		public override void Clear()
