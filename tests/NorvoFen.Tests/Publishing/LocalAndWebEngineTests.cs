@@ -75,6 +75,20 @@ namespace NorvoFen.Tests.Publishing
             Assert.Contains("cannot remove index.html", (string)exception.Data["Recorded output"]);
         }
 
+        // The command fills the error pipe (more than 64 KB) before it closes standard output.
+        [Fact]
+        public void ExternalEngineReadsALongErrorOutputWithoutHanging()
+        {
+            var engine = new ExternalEngine(null);
+            engine.Configure(new ExternalConfiguration { RemoveFileCommand = shell("yes failed | head -n 20000 >&2; exit 3") });
+            engine.Open(new OpenInformation());
+            var information = new RemoveFileInformation();
+            information.RemoteFilePaths.Add("/www/index.html");
+            var exception = Assert.Throws<AggregateException>(() =>
+                System.Threading.Tasks.Task.Run(() => engine.RemoveFile(information)).Wait(TimeSpan.FromSeconds(30)));
+            Assert.Contains("failed", (string)exception.InnerException.Data["Recorded output"]);
+        }
+
         [Fact]
         public void ProducerHostingEngineUploadsThroughTheHostingService()
         {

@@ -509,6 +509,10 @@ namespace SyvaZa.Runtime.Protocols.ExternalProtocol
             // Every line from both streams is collected in order of reading and returned as a
             // single text for error reports.
             var builder = new StringBuilder(recordedOutput);
+            // Standard error is read to its end alongside, so a program that fills it before
+            // closing standard output doesn't block while standard output is read below.
+            var errorReading = process.StandardError.ReadToEndAsync();
+            StringReader errorLines = null;
             do
             {
                 // Standard output is read line by line until the stream ends, which happens when
@@ -527,10 +531,11 @@ namespace SyvaZa.Runtime.Protocols.ExternalProtocol
                             LoggingEventArgs.DirectionType.Informative);
                     builder.AppendLine(standardOutput);
                 }
-                // Standard error is read only after standard output has ended. Its lines are
+                // Standard error is logged only after standard output has ended. Its lines are
                 // logged at Error level, while standard output lines are logged at Info level.
                 string errorOutput;
-                while ((errorOutput = process.StandardError.ReadLine()) != null)
+                errorLines = errorLines ?? new StringReader(errorReading.Result);
+                while ((errorOutput = errorLines.ReadLine()) != null)
                 {
                     NotifyLogging(new LoggingEventArgs(
                         LoggingLevel.Error,
