@@ -78,6 +78,12 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 categories.EnsureAtLeastOneCategory();
                 var root = Assert.Single(categories.GetRootCategories());
 
+                // A toggled active flag reads back at once and marks the database for the next publish.
+                test.Project.SettingsDynamic["ShopDirty.IsDirty.Output.LocalDatabase"] = false;
+                categories.ToggleActive(root.Id.Value);
+                Assert.NotEqual(root.IsActive, categories.GetCategoryById(root.Id.Value).IsActive);
+                Assert.True(System.Convert.ToBoolean(test.Project.SettingsDynamic["ShopDirty.IsDirty.Output.LocalDatabase"]));
+
                 // A delete that fails (no category has the id) leaves no transaction open, so the
                 // next delete is still there once the shop's connection is closed and opened again.
                 Assert.ThrowsAny<System.Exception>(() => categories.DeleteCategoryById(root.Id.Value + 1));

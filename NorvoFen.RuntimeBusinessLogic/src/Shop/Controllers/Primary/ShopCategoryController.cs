@@ -292,6 +292,9 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
                                ELSE        1
                                END
                 WHERE Id = ?;", categoryId);
+
+            Context.InMemCache.Clear();
+            this.CheckMarkDbAsDirty($"Speichere DB-Model vom Typ „{typeof(Category)}“.");
         }
     }
 
