@@ -92,6 +92,9 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Shop
                 new ShopSettingsController(shop).WantOnlineShop = false;
                 new ShopSettingsController(shop).WantOnlineShop = true;
                 Assert.Empty(new ShopCategoryController(test.Project.CreateShopContext()).GetRootCategories());
+                categories.EnsureAtLeastOneCategory();
+                categories.DeleteForAutomation(Assert.Single(categories.GetRootCategories()));
+                Assert.Empty(categories.GetRootCategories());
             }
         }
 

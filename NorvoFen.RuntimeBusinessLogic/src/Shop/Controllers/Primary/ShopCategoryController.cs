@@ -120,6 +120,7 @@ public sealed class ShopCategoryController : LocalBaseController<Category>
     public void DeleteForAutomation(Category model)
     {
         this.DeleteCore(model, true, false);
+        Context.InMemCache.Clear();
     }
 
     public void StoreOrderPosition(int categoryId, int orderPosition)
