@@ -175,8 +175,8 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
         }
 
         /// <summary>
-        /// Closes the guard and, outside a disposal path, disposes it too, then clears the caller's
-        /// reference so it cannot be used again. Passing null does nothing.
+        /// Closes and disposes the guard, on a disposal path too, so it leaves the static list, then
+        /// clears the caller's reference so it cannot be used again. Passing null does nothing.
         /// </summary>
         public static void SafeCloseFully(ref ConnectionPoolGuardingAccessMdbConnection connectionPoolGuard, bool isDisposing)
         {
@@ -184,12 +184,9 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.Webbing.ProjectStorage
             {
                 connectionPoolGuard.Close();
 
-                // When the caller is itself disposing, the guard's Dispose is skipped and only the
-                // connection is closed.
-                if (!isDisposing)
-                {
-                    ((IDisposable)connectionPoolGuard).Dispose();
-                }
+                // Nothing else disposes the guard, and the static list keeps its finalizer from
+                // running, so it is disposed whatever isDisposing says.
+                ((IDisposable)connectionPoolGuard).Dispose();
 
                 connectionPoolGuard = null;
                 System.GC.Collect();

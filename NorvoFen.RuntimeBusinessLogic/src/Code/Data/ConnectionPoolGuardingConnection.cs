@@ -88,15 +88,13 @@ namespace NorvoFen.RuntimeBusinessLogic.Code.Data {
         }
 
         /// <summary>
-        /// The caller's reference is always set to null. When isDisposing is true, Dispose is not
-        /// called, so the instance stays in the static list until its finalizer runs.
+        /// The caller's reference is always set to null. Dispose is called whatever isDisposing
+        /// says, as the static list keeps the instance's finalizer from running.
         /// </summary>
         public static void SafeCloseFully(ref ConnectionPoolGuardingConnection connectionPoolGuard, bool isDisposing) {
             if (connectionPoolGuard != null) {
                 connectionPoolGuard.Close();
-                if (!isDisposing) {
-                    connectionPoolGuard.Dispose();
-                }
+                connectionPoolGuard.Dispose();
                 connectionPoolGuard = null;
                 GC.Collect();
             }

@@ -137,8 +137,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 		}
 
 		/// <summary>
-		/// Nulls the caller's reference so it cannot be reused; pass isDisposing as true when
-		/// already inside a dispose path to avoid disposing twice.
+		/// Nulls the caller's reference so it cannot be reused; the guard is disposed whatever
+		/// isDisposing says, as nothing else disposes it and the registry keeps its finalizer from running.
 		/// </summary>
 		public static void SafeCloseFully(ref ConnectionPoolGuardingConnection connectionPoolGuard,
 			bool isDisposing)
@@ -146,10 +146,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
 			if (connectionPoolGuard != null)
 			{
 				connectionPoolGuard.Close();
-				if (!isDisposing)
-				{
-					connectionPoolGuard.Dispose();
-				}
+				connectionPoolGuard.Dispose();
 				connectionPoolGuard = null;
 				System.GC.Collect();
 			}

@@ -285,8 +285,8 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
         }
 
         /// <summary>
-        /// Sets the caller's reference to null. When isDisposing is true the caller is already
-        /// disposing, so only Close runs here to avoid disposing twice.
+        /// Sets the caller's reference to null. The guard is disposed whatever isDisposing says, as
+        /// nothing else disposes it and All keeps its finalizer from running.
         /// </summary>
         public static void SafeCloseFully(ref ConnectionPoolGuardingSqlCeConnection connectionPoolGuard, bool isDisposing)
         {
@@ -294,10 +294,7 @@ namespace NorvoFen.RuntimeBusinessLogic.Webbing.ProjectStorage
             {
                 connectionPoolGuard.Close();
 
-                if (!isDisposing)
-                {
-                    ((IDisposable) connectionPoolGuard).Dispose();
-                }
+                ((IDisposable) connectionPoolGuard).Dispose();
 
                 connectionPoolGuard = null;
 

@@ -47,5 +47,19 @@ namespace NorvoFen.Tests.RuntimeBusinessLogic.Core
                 project.Close(NorvoFen.RuntimeBase.ThreadPooling.WaitFinishedInfo.MainGroup, true);
             }
         }
+
+        [Fact]
+        public void A_guard_closed_on_a_disposal_path_is_not_reopened_by_OpenAll()
+        {
+            var file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".sdf");
+            File.WriteAllText(file, "");
+            var guard = new ConnectionPoolGuardingSqlCeConnection(new Ralvenor.VoyagerLibrary.Data.SmartConnectionString("Data Source=" + file));
+            var held = guard;
+
+            ConnectionPoolGuardingSqlCeConnection.SafeCloseFully(ref guard, true);
+            ConnectionPoolGuardingSqlCeConnection.OpenAll();
+
+            Assert.DoesNotContain("ConnectionState: Open", held.Dump());
+        }
     }
 }
