@@ -21,7 +21,7 @@ namespace NorvoFen.LegacyRuntimeBusinessLogic.BuildPublish.Publish {
 			this.WantProcessCopyJobs = true;
 			this.WantProcessNonCopyJobs = true;
 			this.DirtyMode = BuildPublishDirtyMode.Modified;
-			// Only Full replaces the job lists; other modes keep the lists already set and change
+			// Only FillLists replaces the job lists; other modes keep the lists already set and change
 			// just the flags and dirty mode.
 			if(listFillMode == ListFillMode.FillLists) {
 				this.PageJobsToCopy = GetPredefinedDirtyPageCopyJobs(StoreInformation);
